@@ -1,0 +1,12 @@
+namespace BatMobile.Export.Options
+{
+    /// <summary>
+    /// Compression level for export output.
+    /// </summary>
+    public enum Compression
+    {
+        None,
+        Default,
+        Level1
+    }
+}

@@ -1,0 +1,21 @@
+using BatMobile.SDK.Share;
+using BatMobile.Site.Reserve.Export.Options;
+
+namespace BatMobile.Export.Options
+{
+    /// <summary>
+    /// Column width as a value plus unit; how Value is read depends on GridUnitType.
+    /// </summary>
+    public class ReportGridLength
+    {
+        public ReportGridUnitType GridUnitType { get; set; }
+
+        public double Value { get; set; }
+
+        public ReportGridLength(double value, ReportGridUnitType gridUnitType)
+        {
+            GridUnitType = gridUnitType;
+            Value = value;
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace BatMobile.SDK.Controls.Calendar
+{
+    /// <summary>
+    /// Calendar grouping by day or by week.
+    /// </summary>
+    public enum CalendarDateMode
+    {
+        Day,
+        Week
+    }
+}

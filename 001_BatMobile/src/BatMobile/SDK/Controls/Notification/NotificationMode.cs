@@ -1,0 +1,13 @@
+namespace BatMobile.SDK.Controls.Notification
+{
+    /// <summary>
+    /// Severity of a notification.
+    /// </summary>
+    public enum NotificationMode
+    {
+        Success,
+        Failure,
+        Warning,
+        Info
+    }
+}

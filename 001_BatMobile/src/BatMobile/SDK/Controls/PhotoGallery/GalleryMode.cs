@@ -1,0 +1,11 @@
+namespace BatMobile.SDK.Controls.PhotoGallery
+{
+    /// <summary>
+    /// Gallery layout.
+    /// </summary>
+    public enum GalleryMode
+    {
+        Grid,
+        Horizontal
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+
+namespace BatMobile.SDK.Utils.Email
+{
+    /// <summary>
+    /// Template text kinds.
+    /// </summary>
+    [Serializable]
+    public enum TemplateLanguage
+    {
+        PlanText
+    }
+}

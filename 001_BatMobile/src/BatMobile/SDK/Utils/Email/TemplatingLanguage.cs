@@ -1,0 +1,13 @@
+using System;
+
+namespace BatMobile.SDK.Utils.Email
+{
+    /// <summary>
+    /// Template engine used.
+    /// </summary>
+    [Serializable]
+    public enum TemplatingLanguage
+    {
+        Mustache
+    }
+}

@@ -1,0 +1,10 @@
+namespace BatMobile.SDK.Utils
+{
+    /// <summary>
+    /// Platform base URL.
+    /// </summary>
+    public interface IBaseUrl
+    {
+        string Get();
+    }
+}

@@ -1,0 +1,10 @@
+namespace BatMobile.SDK.Utils
+{
+    /// <summary>
+    /// Typed clone.
+    /// </summary>
+    public interface ICloneable<T>
+    {
+        T Clone();
+    }
+}

@@ -1,0 +1,11 @@
+namespace BatMobile.SDK.Utils.Tracking
+{
+    /// <summary>
+    /// How an audit element was created.
+    /// </summary>
+    public enum AuditElementCreationType
+    {
+        LongPress,
+        Toolbar,
+    }
+}

@@ -1,0 +1,12 @@
+namespace BatMobile.Services
+{
+	/// <summary>
+	/// Error handling when fetching a resource.
+	/// </summary>
+	public enum BringResourceErrorHandling
+	{
+		Nothing,
+		ThrowsException,
+		ShowsMessages
+	}
+}

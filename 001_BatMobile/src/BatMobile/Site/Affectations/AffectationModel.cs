@@ -1,0 +1,17 @@
+using System;
+using System.Collections.Generic;
+using BatMobile.Skeleton.Spaces;
+using BatMobile.SDK.SaveDataSystem.JSon;
+using Newtonsoft.Json.Linq;
+
+namespace BatMobile.Site.Affectations
+{
+    /// <summary>
+    /// One assignment. MemberKeys is untyped, so each entry keeps whatever JSON type it had.
+    /// </summary>
+    [Serializable]
+    public class AffectationModel : SpaceObjectMock
+    {
+        public List<object> MemberKeys { get; set; }
+    }
+}

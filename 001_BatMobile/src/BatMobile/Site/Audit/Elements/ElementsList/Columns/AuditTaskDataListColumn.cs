@@ -1,0 +1,27 @@
+using BatMobile.SDK.Controls.DataList;
+using BatMobile.Site.Audit.Elements.ViewModel;
+using System;
+using System.Threading.Tasks;
+
+namespace BatMobile.Site.Audit.Elements.ElementsList.Columns
+{
+    public class AuditTaskDataListColumn : TaskDataListColumn
+    {
+        public AuditTaskDataListColumn(string id, string title
+            , Xamarin.Forms.ColumnDefinition columnDefinition
+            , Func<object, Task<string>> taskGetter
+            , Action<DataListColumn, object> action = null
+            , bool canSort = true
+            , bool canBeHidden = true
+            ) : base(id, title, columnDefinition, taskGetter, action, canSort, canBeHidden)
+        {
+        }
+
+
+        /// <summary>
+        /// Display text comes from the item's ValuesToString cache by column Id rather than from
+        /// the task getter; a missing entry shows as empty.
+        /// </summary>
+        public override string GetValueToString(object context) => context is AuditElementListItemViewModel item && item.ValuesToString.TryGetValue(Id, out var val) ? val : string.Empty;
+    }
+}

@@ -1,0 +1,28 @@
+using BatMobile.Export;
+using BatMobile.Site.Audit.Elements.Export.Options;
+using BatMobile.Site.Audit.Elements.Filters.Section;
+using BatMobile.Site.Audit.Elements.Options;
+using BatMobile.Site.Audit.Elements.Sorter;
+using BatMobile.Site.Audit.Search;
+using BatMobile.Site.Navigation;
+using BatMobile.Site.Options;
+using BatMobile.Skeleton.Localization;
+using PCLStorage;
+using SolbeRia.XForms.SDK.Localization;
+using SolbeRia.XForms.SDK.Resources;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using File = PCLStorage.File;
+
+namespace BatMobile.Site.Audit.Elements
+{
+	/// <summary>
+	/// An export context that can also supply, asynchronously, the audit elements to export.
+	/// </summary>
+	public interface IAuditElementsExportContext : IExportContext
+    {
+        /// <inheritdoc cref="ReportModel.AuditElements" />
+        Task<IEnumerable<AuditElementBase>> GetAuditElementsAsync();
+    }
+
+}

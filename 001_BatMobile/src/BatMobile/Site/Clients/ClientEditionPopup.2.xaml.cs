@@ -1,0 +1,25 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+using SolbeRia.XForms.SDK.Controls.Popups;
+using BatMobile.Referentiel.Contact;
+using BatMobile.SDK.Controls;
+using SolbeRia.XForms.SDK.Styles;
+using BatMobile.Site.Clients;
+
+namespace BatMobile.Site.Clients
+{ 
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class ClientEditionPopup : TemplatedPopupPage
+    {
+        /// <summary>
+        /// Popup that edits one contact; every entry binds by name to the current BindingContext,
+        /// so the view model set there must expose Societe, Civilite, AvailableCivilite, Nom,
+        /// Prenom, Telephone, Adresse, Email and Observations.
+        /// </summary>
+        public ClientEditionPopup()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using System;
+
+namespace BatMobile.Site.Clients
+{
+    /// <summary>
+    /// A member of a co-ownership board, kept as a shared area contact.
+    /// </summary>
+    [Serializable]
+    public class CoOwnershipBoardMember : ClientBase
+    {
+    }
+}

@@ -1,0 +1,29 @@
+using Newtonsoft.Json;
+using BatMobile.SDK.Utils;
+
+namespace BatMobile.Site.Clients
+{
+    [System.Serializable]
+    public class ProjectManagerClient : ProfessionalClient, ICloneable<ProjectManagerClient>, ICopyable<ProjectManagerClient>
+    {
+        public ProjectManagerClient() { }
+
+        public ProjectManagerClient(string id) : base(id) { }
+
+        /// <summary>
+        /// Copies into a fresh instance with the same Id, so edits on the clone leave the original
+        /// untouched until applied.
+        /// </summary>
+        public ProjectManagerClient Clone()
+        {
+            ProjectManagerClient projectManager = new ProjectManagerClient(Id);
+            projectManager.Copy(this);
+            return projectManager;
+        }
+
+        public void Copy(ProjectManagerClient otherClient)
+        {
+            base.Copy(otherClient);
+        }
+    }
+}

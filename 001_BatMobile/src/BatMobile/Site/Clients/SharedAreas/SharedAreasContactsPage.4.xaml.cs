@@ -1,0 +1,18 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using BatMobile.Skeleton.Framework;
+using SolbeRia.XForms.SDK;
+
+namespace BatMobile.Site.Clients.SharedAreas
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+
+    public partial class SharedAreasContactsPage : PageSkeleton
+    {
+        public SharedAreasContactsPage()
+        {
+            // Builds the XAML layout; named elements stay null until this runs.
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace BatMobile.Site.CompteRendu.Elements
+{
+	public enum MinuteNoteState
+	{
+		Todo,
+		InProgress,
+		Done
+	}
+}

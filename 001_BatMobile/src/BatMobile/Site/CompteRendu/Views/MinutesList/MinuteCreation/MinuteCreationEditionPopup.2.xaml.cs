@@ -1,0 +1,31 @@
+using BatMobile.Services;
+using Rg.Plugins.Popup.Pages;
+using Rg.Plugins.Popup.Services;
+using SolbeRia.Forms.Core;
+using SolbeRia.XForms.SDK.Converters;
+using SolbeRia.XForms.SDK.Renderers;
+using SolbeRia.XForms.SDK.Themes;
+using SolbeRia.XForms.SDK.TypedViews;
+using Xamarin.CommunityToolkit.Extensions;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using SGSDKColors = SolbeRia.XForms.SDK.Themes.SGSDKColors;
+using SGSDKConstants = SolbeRia.XForms.SDK.Themes.SGSDKConstants;
+
+
+namespace BatMobile.Site.CompteRendu.Views.MinutesList.MinuteCreation
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class MinuteCreationEditionPopup : TypedPopupPage<MinuteCreationEditionPopupViewModel>
+    {
+        public MinuteCreationEditionPopup(MinuteCreationEditionPopupViewModel viewModel)
+        {
+            // ViewModel and BindingContext are set before InitializeComponent so the XAML bindings
+            // resolve against the view model from the start.
+            ViewModel = viewModel;
+            BindingContext = viewModel;
+
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,223 @@
+using BatMobile.SDK;
+using BatMobile.SDK.Loc;
+using SolbeRia.XForms.SDK.Controls.Buttons;
+using SolbeRia.XForms.SDK.Controls.Buttons.DropDown;
+using SolbeRia.XForms.SDK.Controls.FontAwesome;
+using SolbeRia.XForms.SDK.Controls.Popups;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace BatMobile.Site.CompteRendu.Views.TreeView.Elements.Edition.MinuteNoteDelaySettingsPopup
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class MinuteNoteDelaySettingsPopup : TemplatedPopupPage
+    {
+        /// <summary>
+        /// Popup for choosing how note deadlines are computed; every control binds to the
+        /// BindingContext by property name, so renaming ModesList, DatesSuggestions or the commands
+        /// breaks the bindings silently.
+        /// </summary>
+        public MinuteNoteDelaySettingsPopup()
+        {
+            InitializeComponent();
+        }
+
+        private void InitializeComponent()
+        {
+            SetValue(PopupTitleMarginProperty, new Thickness(0, 10, 0, 5));
+            SetBinding(PopupTitleProperty, Loc("Wording.Minutes", "delayComputeSettings"));
+            SetValue(ActionTypeProperty, TemplatedPopupActionType.None);
+
+            var mainLayout = new StackLayout { Spacing = 10 };
+
+            var settingsLayout = new StackLayout { Margin = new Thickness(0, 10, 30, 0) };
+
+            var modesLayout = new StackLayout { Spacing = 16 };
+            modesLayout.SetBinding(BindableLayout.ItemsSourceProperty, "ModesList");
+            BindableLayout.SetItemTemplate(modesLayout, new DataTemplate(LoadModeItemTemplate));
+            settingsLayout.Children.Add(modesLayout);
+
+            var suggestionsButton = new DropDownButton { HorizontalOptions = LayoutOptions.End };
+            suggestionsButton.SetBinding(DropDownButton.ItemsSourceProperty, "DatesSuggestions");
+            suggestionsButton.SetValue(DropDownButton.PositionProperty, DropDownPosition.Bottom | DropDownPosition.Left | DropDownPosition.AlignEnd);
+            suggestionsButton.SetValue(DropDownButton.ItemsHorizontalTextAlignmentProperty, TextAlignment.Start);
+            suggestionsButton.SetValue(DropDownButton.MenuSeparatorsColorProperty, GetColor("LightBackgroundColor"));
+
+            var suggestionsContent = new StackLayout
+            {
+                Padding = new Thickness(1),
+                Orientation = StackOrientation.Horizontal,
+                Spacing = 2
+            };
+
+            var suggestionsIcon = new AwesomeLabel
+            {
+                FontSize = 13,
+                Text = "\uF078",
+                TextColor = GetColor("LightBlackTextColor"),
+                VerticalTextAlignment = TextAlignment.Center
+            };
+            suggestionsIcon.SetValue(AwesomeLabel.AwesomeTypeProperty, FontAwesomeTypes.Solid);
+            suggestionsContent.Children.Add(suggestionsIcon);
+
+            var suggestionsLabel = new Label
+            {
+                FontSize = 13,
+                TextColor = GetColor("LightBlackTextColor"),
+                VerticalTextAlignment = TextAlignment.Center
+            };
+            suggestionsLabel.SetBinding(Label.TextProperty, Loc("Wording.Minutes", "datesSuggestions"));
+            suggestionsContent.Children.Add(suggestionsLabel);
+
+            suggestionsButton.SetValue(ContentView.ContentProperty, suggestionsContent);
+            settingsLayout.Children.Add(suggestionsButton);
+
+            var referenceDateButton = new RoundedButton
+            {
+                HeightRequest = 36,
+                Margin = new Thickness(38, 0, 0, 0)
+            };
+            referenceDateButton.SetBinding(ContentButton.CommandProperty, "PickDelayReferenceDateCommand");
+            referenceDateButton.SetValue(RoundedButton.BorderColorProperty, GetColor("LightBlackTextColor"));
+            referenceDateButton.SetValue(ContentButton.ClickedBackgroundColorProperty, GetColor("LightBackgroundColor"));
+
+            var referenceDateContent = new StackLayout
+            {
+                Orientation = StackOrientation.Horizontal,
+                VerticalOptions = LayoutOptions.FillAndExpand,
+                HorizontalOptions = LayoutOptions.Center,
+                Spacing = 20
+            };
+
+            var calendarIcon = new AwesomeLabel
+            {
+                VerticalOptions = LayoutOptions.FillAndExpand,
+                VerticalTextAlignment = TextAlignment.Center,
+                FontSize = 16,
+                TextColor = GetColor("LightBlackTextColor"),
+                Text = "\uF073"
+            };
+            referenceDateContent.Children.Add(calendarIcon);
+
+            var referenceDateLabel = new Label
+            {
+                FontSize = 16,
+                VerticalOptions = LayoutOptions.FillAndExpand,
+                VerticalTextAlignment = TextAlignment.Center,
+                TextColor = GetColor("LightBlackTextColor")
+            };
+            referenceDateLabel.SetBinding(Label.TextProperty, "EditableDelayReferenceDateString");
+            referenceDateContent.Children.Add(referenceDateLabel);
+
+            referenceDateButton.SetValue(ContentView.ContentProperty, referenceDateContent);
+            settingsLayout.Children.Add(referenceDateButton);
+
+            mainLayout.Children.Add(settingsLayout);
+
+            var infoGrid = new Grid
+            {
+                ColumnSpacing = 10,
+                Margin = new Thickness(8, 0)
+            };
+            infoGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
+            infoGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+
+            var infoIcon = new AwesomeLabel
+            {
+                Text = "\uF05A",
+                TextColor = GetColor("LightBlackTextColor"),
+                FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label)),
+                VerticalTextAlignment = TextAlignment.Center,
+                HorizontalTextAlignment = TextAlignment.Center
+            };
+            infoIcon.SetValue(AwesomeLabel.AwesomeTypeProperty, FontAwesomeTypes.Solid);
+            Grid.SetColumn(infoIcon, 0);
+            infoGrid.Children.Add(infoIcon);
+
+            var infoLabel = new Label
+            {
+                FontSize = 12,
+                FontAttributes = FontAttributes.Italic,
+                TextColor = GetColor("LightBlackTextColor"),
+                VerticalTextAlignment = TextAlignment.Center
+            };
+            infoLabel.SetBinding(Label.TextProperty, Loc("Wording.Minutes", "delayParametersInfo"));
+            Grid.SetColumn(infoLabel, 1);
+            infoGrid.Children.Add(infoLabel);
+
+            mainLayout.Children.Add(infoGrid);
+
+            var buttonsLayout = new StackLayout
+            {
+                Orientation = StackOrientation.Horizontal,
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                VerticalOptions = LayoutOptions.End
+            };
+
+            var cancelButton = new RoundedButton
+            {
+                HorizontalOptions = LayoutOptions.Start,
+                VerticalOptions = LayoutOptions.Center
+            };
+            cancelButton.SetValue(RoundedButton.PaddingProperty, new Thickness(25, 8, 25, 8));
+            cancelButton.SetValue(RoundedButton.RadiusProperty, new CornerRadius(5));
+            cancelButton.SetValue(ContentButton.ClickedTextColorProperty, GetColor("AppColorLum030"));
+            cancelButton.SetValue(RoundedButton.BorderColorProperty, GetColor("AppColorLum030"));
+            cancelButton.SetBinding(ContentButton.CommandProperty, "CancelCommand");
+            cancelButton.SetValue(ContentButton.CommandParameterProperty, this);
+
+            var cancelLabel = new Label
+            {
+                VerticalOptions = LayoutOptions.Center,
+                HorizontalOptions = LayoutOptions.Center,
+                TextColor = GetColor("AppColorLum030"),
+                FontSize = 16
+            };
+            cancelLabel.SetBinding(Label.TextProperty, Loc("Wording.Skeleton", "cancel"));
+            cancelButton.SetValue(ContentView.ContentProperty, cancelLabel);
+            buttonsLayout.Children.Add(cancelButton);
+
+            var validateButton = new RoundedButton
+            {
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                VerticalOptions = LayoutOptions.Center
+            };
+            validateButton.SetValue(ContentButton.ClickedOpacityProperty, 0.75);
+            validateButton.SetValue(RoundedButton.RadiusProperty, new CornerRadius(5));
+            validateButton.SetValue(RoundedButton.PaddingProperty, new Thickness(0, 8, 0, 8));
+            validateButton.SetValue(RoundedButton.BackgroundColorProperty, GetColor("AppColorLum030"));
+            validateButton.SetBinding(ContentButton.CommandProperty, "ValidateCommand");
+            validateButton.SetValue(ContentButton.CommandParameterProperty, this);
+
+            var validateLabel = new Label
+            {
+                VerticalOptions = LayoutOptions.Center,
+                HorizontalOptions = LayoutOptions.Center,
+                TextColor = Color.White,
+                FontSize = 18
+            };
+            validateLabel.SetBinding(Label.TextProperty, Loc("Wording.Skeleton", "validate"));
+            validateButton.SetValue(ContentView.ContentProperty, validateLabel);
+            buttonsLayout.Children.Add(validateButton);
+
+            mainLayout.Children.Add(buttonsLayout);
+
+            SetValue(MainContentProperty, mainLayout);
+        }
+
+        private static BindingBase Loc(string dict, string text)
+        {
+            var extension = new LocExtension { Dict = dict, Assembly = "BatMobile", Text = text };
+            // ProvideValue receives null for the service provider, so LocExtension must not need
+            // one.
+            return ((IMarkupExtension<BindingBase>)extension).ProvideValue(null);
+        }
+
+        private static Color GetColor(string key)
+        {
+            // Casting throws when the key is absent from application resources or holds a
+            // non-Color.
+            return (Color)Application.Current.Resources[key];
+        }
+    }
+}

@@ -1,0 +1,27 @@
+using System.CodeDom.Compiler;
+using BatMobile.Navigation.Tabs.Abstract;
+using BatMobile.Site.CompteRendu.DataServices;
+using BatMobile.Site.Controls;
+using Xamarin.Forms.Xaml;
+
+namespace BatMobile.Site.CompteRendu.Views.TreeView
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class NotesMinuteTreePage
+    {
+        public NotesMinuteTreePage()
+        {
+            // Must run first, because thisFile and treeView are fields created from the XAML here
+            // and would be null before this call.
+            InitializeComponent();
+
+            thisFile.Initialize(async () =>
+            {
+                // The theme is applied before the notes load.
+                CurrentThemeColors.TreeViewGeneral(treeView);
+                var triservice = new CrListDataService();
+                var listeNote = await triservice.GetAllDataByCr(App.AppDb, CompteRenduData.Key);
+            });
+        }
+    }
+}

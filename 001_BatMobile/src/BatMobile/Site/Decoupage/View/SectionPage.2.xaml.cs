@@ -1,0 +1,85 @@
+using BatMobile.Export;
+using BatMobile.SDK.Device.Barcode;
+using BatMobile.SDK.Device.Location;
+using BatMobile.SDK.Exceptions;
+using BatMobile.SDK.Models;
+using BatMobile.SDK.Utils.Pdf;
+using BatMobile.SDK.Utils.Tracking;
+using BatMobile.Site.Decoupage.Tile;
+using PCLStorage;
+using SolbeRia.Annotations.FS.Domain;
+using SolbeRia.Annotations.FS.Layout;
+using SolbeRia.Annotations.Mobile.Service;
+using SolbeRia.Annotations.Mobile.Streams;
+using SolbeRia.Annotations.Models;
+using SolbeRia.Annotations.Pdf.Domain;
+using SolbeRia.Forms.Core.UI;
+using SolbeRia.XForms.SDK.Controls.TreeView.Tree;
+using SolbeRia.XForms.SDK.Dependencies;
+using SolbeRia.XForms.SDK.Lib.Maths;
+using SkiaSharp;
+using BatMobile.Skeleton.Framework;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using Xamarin.Essentials;
+using BatMobile.SDK.Loc.Wording;
+using BatMobile.SDK.Services.LisApp;
+using BatMobile.SDK.Services.LisApp.Decoupage;
+using BatMobile.SDK.Services.LisApp.Decoupage.Export;
+using BatMobile.SDK.Utils;
+using BatMobile.SDK.Utils.Themes;
+using SolbeRia.XForms.SDK.Controls.TreeView;
+
+namespace BatMobile.Site.Decoupage.View
+{
+    public partial class SectionPage : PageSkeleton, ITrackablePage
+    {
+        /// <summary>
+        /// Creates the template selector used by the section tree.
+        /// </summary>
+        private SectionTreeItemTemplateSelector CreateSectionTreeItemTemplateSelector()
+        {
+            // Each level gets its own template instance so plans, biens and zones render in
+            // distinct colours; the selector returns one of these three by node data type.
+            return new SectionTreeItemTemplateSelector
+            {
+                PlanTemplate = CreateTreeTileTemplate(Color.FromHex("#66D9FF")),
+                BienTemplate = CreateTreeTileTemplate(Color.FromHex("#FF927E")),
+                ZoneTemplate = CreateTreeTileTemplate(Color.FromHex("#FFC966"))
+            };
+        }
+
+        /// <summary>
+        /// Creates a tree tile template with the given color.
+        /// </summary>
+        /// <param name="color">The tile color.</param>
+        private DataTemplate CreateTreeTileTemplate(Color color)
+        {
+            // The factory runs once per realised tile, so every tile gets its own view while
+            // sharing the colour captured here.
+            return new DataTemplate(() =>
+            {
+                var tile = new TreeDecoupageTileView();
+                // Colour is set as a fixed value rather than bound, so it never follows the tile's
+                // binding context.
+                tile.SetValue(TreeDecoupageTileView.ColorProperty, color);
+                // The source is the page, not the tile, because a tile's own binding context is
+                // its tree node; this path reaches the page view model's
+                // ShowTileInformationCommand so every tile shares one command.
+                tile.SetBinding(TreeDecoupageTileView.ShowInformationCommandProperty,
+                    new Binding("BindingContext.ShowTileInformationCommand", source: this));
+                return tile;
+            });
+        }
+
+        /// <summary>
+        /// Creates the tile template used by the list.
+        /// </summary>
+        private DataTemplate CreateDecoupageTileTemplate()
+        {
+            // The flat list uses the plain tile with a uniform 5-unit margin and no colour or
+            // command binding.
+            return new DataTemplate(() => new DecoupageTileView { Margin = new Thickness(5) });
+        }
+    }
+}

@@ -1,0 +1,44 @@
+using BatMobile.SDK.Utils;
+using BatMobile.Site.Decoupage.Model;
+using BatMobile.Site.Decoupage.Plan;
+using BatMobile.Site.GrillesCotation.ControlPointTemplate;
+using BatMobile.Site.GrillesCotation.ControlPointTemplate.QuestionCp;
+using BatMobile.Skeleton.Model;
+using Humanizer;
+using Newtonsoft.Json.Linq;
+using SkiaSharp;
+using Xamarin.Forms;
+using ConformeValue = BatMobile.Site.GrillesCotation.ControlPointTemplate.ConformeValue;
+
+namespace BatMobile.Site.GrillesCotation.PointsControle
+{
+    public static class ConformeValueExtensionClass
+    {
+        /// <summary>
+        /// A missing value maps to transparent.
+        /// </summary>
+        public static Color ToColor(this ConformeValue? cv)
+        {
+            return cv.HasValue ? cv.Value.ToColor() : Color.Transparent;
+        }
+
+        /// <summary>
+        /// Colours come from the current application's resources, so Application.Current must be
+        /// set and hold these keys. Values not listed map to transparent.
+        /// </summary>
+        public static Color ToColor(this ConformeValue cv)
+        {
+            switch (cv)
+            {
+                case ConformeValue.Conforme:
+                    return (Color)Xamarin.Forms.Application.Current.Resources["ValidatedColor"];
+                case ConformeValue.NonConforme:
+                    return (Color)Xamarin.Forms.Application.Current.Resources["RaisedColor"];
+                case ConformeValue.SansObjet:
+                    return (Color)Xamarin.Forms.Application.Current.Resources["AbortedColor"];
+                default:
+                    return Color.Transparent;
+            }
+        }
+    }
+}

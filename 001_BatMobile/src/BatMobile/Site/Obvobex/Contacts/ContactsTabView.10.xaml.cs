@@ -1,0 +1,100 @@
+using BatMobile.SDK.Behaviors;
+using BatMobile.SDK.Loc;
+using BatMobile.Site.Clients;
+using Xamarin.CommunityToolkit.Behaviors;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using XFSDK.Embedded;
+
+namespace BatMobile.Site.Obvobex.Contacts
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+	public partial class ContactsTabView : ContentView
+	{
+		public ContactsTabView()
+		{
+            this.InitializeComponent();
+
+            this.Init();
+        }
+
+        private void Init()
+        {
+        }
+
+        private View CreateBoardMemberView()
+        {
+            var details = new StackLayout
+            {
+                Spacing = 10,
+                Padding = new Thickness(10),
+                Children =
+                {
+                    this.CreateField("Wording.Skeleton", "name", "Identite"),
+                    this.CreateField("Wording.Skeleton", "address", "Adresse"),
+                    this.CreateField("Wording.Business", "contact", "ContactString", 2),
+                    this.CreateField("Wording.Business", "observations", "Observations")
+                }
+            };
+
+            var separator = new BoxView { Style = this.FindStyle("listSeparator") };
+            var separatorBehavior = new SeparatorVisibilityBehavior();
+            // Binding to the separator's own BindingContext gives the behavior the list item this
+            // entry renders.
+            separatorBehavior.SetBinding(SeparatorVisibilityBehavior.ItemProperty, new Binding("BindingContext", source: separator));
+            // The source is the tab's own BindingContext, not the entry's, so the behavior can
+            // compare each item against the whole client list to decide separator visibility.
+            separatorBehavior.SetBinding(SeparatorVisibilityBehavior.SourceProperty, new Binding("BindingContext.CoOwnershipBoardMembersVM.Clients", source: this.contactsTab));
+            separator.Behaviors.Add(separatorBehavior);
+
+            return new StackLayout
+            {
+                Spacing = 0,
+                Children = { details, separator }
+            };
+        }
+
+        private StackLayout CreateField(string dict, string text, string path, int maxLines = -1)
+        {
+            var title = new Label { Style = this.FindStyle("listTitle") };
+            title.SetBinding(Label.TextProperty, Wording(dict, text));
+
+            // The default of -1 leaves the line count unlimited; the contact field passes 2 to cap
+            // it at two lines.
+            var value = new Label { Style = this.FindStyle("listValue"), MaxLines = maxLines };
+            value.SetBinding(Label.TextProperty, new Binding(path));
+
+            return new StackLayout
+            {
+                Spacing = 0,
+                Children = { title, value }
+            };
+        }
+
+        private static BindingBase Wording(string dict, string text)
+        {
+            var extension = new LocExtension
+            {
+                Dict = dict,
+                Assembly = "BatMobile",
+                Text = text
+            };
+            // ProvideValue is called with a null service provider, so the extension must build its
+            // binding without one.
+            return ((IMarkupExtension<BindingBase>)extension).ProvideValue(null);
+        }
+
+        private Style FindStyle(string key)
+        {
+            // Local resources are checked before application resources, so a style defined on this
+            // view overrides an application-wide one with the same key.
+            if (this.Resources != null && this.Resources.TryGetValue(key, out object value))
+                return value as Style;
+            if (Application.Current != null && Application.Current.Resources.TryGetValue(key, out value))
+                return value as Style;
+            // A missing key yields a null style, and the element keeps its default look.
+            return null;
+        }
+    }
+}

@@ -1,0 +1,45 @@
+using System;
+using System.Threading.Tasks;
+using BatMobile.Abstractions.Core;
+using BatMobile.SDK.Controls.Tooltip;
+using BatMobile.SDK.Extensions;
+using BatMobile.SDK.Models.Clients;
+using BatMobile.Site.Clients;
+using Humanizer;
+using SolbeRia.XForms.SDK.Utils;
+using SolbeRia.XForms.SDK.Views;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace BatMobile.Site.Obvobex.Contacts
+{
+	[XamlCompilation(XamlCompilationOptions.Compile)]
+	public partial class ContactsTabView : ContentView
+	{
+		public MutexAsyncCommand<View> OpenObvobexAccessTooltipCommand { get; set; }
+
+		public ContactsTabView()
+		{
+			// Created before InitializeComponent so XAML bindings find the command already set.
+			OpenObvobexAccessTooltipCommand = new MutexAsyncCommand<View>(OpenObvobexAccessTooltipAsync);
+
+			InitializeComponent();
+		}
+
+		private async Task OpenObvobexAccessTooltipAsync(View visualContext)
+		{
+			var c = visualContext.BindingContext;
+
+			// Views bound to any other context open no tooltip.
+			if (c is ClientAffectationsViewModel clientAVM)
+			{
+				// Conditional binds looser than +, so the no-email reason is appended only to the
+				// no-access text; a client who already has access always gets the plain access
+				// wording.
+				var tooltipText = clientAVM.HasObvobexClientAccess ? Wording.Business.obvobexClientsAccess : Wording.Business.obvobexClientsNoAccess + (clientAVM.CanToggleObvobexClientAccessWithEmail() ? string.Empty : "\n\n" + Wording.Business.obvobexClientsActivationNoEmail);
+
+				await TooltipService.OpenTooltipAsync(tooltipText, visualContext, 250d);
+			}
+		}
+	}
+}

@@ -1,0 +1,26 @@
+using BatMobile.SDK.Controls;
+using BatMobile.Site.Obvobex.Generic;
+using Xamarin.CommunityToolkit.Converters;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using Xamarin.Forms.Xaml.Diagnostics;
+
+namespace BatMobile.Site.Obvobex.Livraison
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class LivraisonTabView : ContentView
+    {
+        private ContentView livraisonTab;
+        private StackItemsControl itemsList;
+
+        private void __InitComponentRuntime()
+        {
+            // This field refers to this view itself.
+            livraisonTab = this;
+            itemsList = new StackItemsControl();
+            // Setting Content makes the list the view's only visual child, replacing anything
+            // assigned before; entries appear only through itemsList.
+            Content = itemsList;
+        }
+    }
+}

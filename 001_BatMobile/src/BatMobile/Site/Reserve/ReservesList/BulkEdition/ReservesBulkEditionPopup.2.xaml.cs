@@ -1,0 +1,18 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace BatMobile.Site.Reserve.ReservesList.BulkEdition
+{
+	[XamlCompilation(XamlCompilationOptions.Compile)]
+	public partial class ReservesBulkEditionPopup
+	{
+		/// <summary>
+		/// Code-behind only; layout, templates and bindings come from the XAML.
+		/// </summary>
+		public ReservesBulkEditionPopup()
+		{
+			// Must run first: builds the controls and resources that the XAML declares.
+			InitializeComponent();
+		}
+	}
+}

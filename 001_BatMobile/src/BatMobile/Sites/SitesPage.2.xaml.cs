@@ -1,0 +1,86 @@
+using BatMobile.Sites;
+using BatMobile.Site;
+using BatMobile.Site.Flags;
+using BatMobile.Structure.View;
+using BatMobile.Models.Datasync;
+
+namespace BatMobile.Sites
+{
+    using System;
+    using System.Annotations;
+    using System.Threading.Tasks;
+    using Favorites.Sites;
+    using Filters.Sites;
+    using Framework;
+    using Loc;
+    using Skeleton;
+    using Skeleton.Framework;
+    using SDK;
+    using SDK.Controls.Decorators;
+    using SDK.Controls.Popups;
+    using SDK.Controls.TabbedView;
+    using SDK.Popups;
+    using SDK.Utils.Tracking;
+    using Structure.Models;
+    using Tiles;
+    using Services.Models;
+    using Utils;
+    using Xamarin.Forms;
+    using Xamarin.Forms.Xaml;
+    using SolbeRia.XForms.SDK.Controls.Breadcrumb;
+    using SolbeRia.XForms.SDK.Controls.TreeView.Tree;
+    using SolbeRia.XForms.SDK.Controls.Buttons;
+    using SDK.Controls.Tile;
+
+    /// <summary>
+    /// Sites page.
+    /// </summary>
+    public partial class SitesPage : PageSkeleton, ITrackablePage
+    {
+        private async Task ShowContactPopupAsync()
+        {
+            await DisplayContactPopup();
+        }
+
+        private DataTemplate CreateSiteTileTemplate()
+        {
+            // The 5-unit margin spaces tiles apart in the grid.
+            return new DataTemplate(() => new SiteTileView { Margin = new Thickness(5) });
+        }
+
+        private DataTemplate CreateSiteGroupTileTemplate()
+        {
+            return new DataTemplate(() =>
+            {
+                var view = new SiteGroupTileView { Margin = new Thickness(5) };
+                // The command is looked up on the page's binding context, because the tile's own
+                // binding context is the item being shown, not the page.
+                view.SetBinding(SiteGroupTileView.OpenCommandProperty, new Binding("BindingContext.NavigateToSiteGroupCommand", source: MPage));
+                // The parameter comes from the item's SiteGroup, so the command receives the group
+                // to open.
+                view.SetBinding(SiteGroupTileView.OpenCommandParameterProperty, new Binding("SiteGroup"));
+                return view;
+            });
+        }
+
+        private DataTemplate CreateSiteGroupTreeTileTemplate()
+        {
+            return new DataTemplate(() =>
+            {
+                var view = new SiteGroupTreeTileView();
+                // As with group tiles, the command comes from the page's binding context, since
+                // the tree node's binding context is the node.
+                view.SetBinding(ContentButton.CommandProperty, new Binding("BindingContext.NavigateToSiteGroupCommand", source: MPage));
+                // Tree nodes wrap their view model, so the path goes through Data to reach the
+                // group.
+                view.SetBinding(ContentButton.CommandParameterProperty, new Binding("Data.SiteGroup"));
+                return view;
+            });
+        }
+
+        private DataTemplate CreateSiteTreeTileTemplate()
+        {
+            return new DataTemplate(() => new SiteTreeTileView());
+        }
+    }
+}

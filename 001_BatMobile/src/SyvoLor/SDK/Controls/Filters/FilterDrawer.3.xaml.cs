@@ -1,0 +1,10 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace SyvoLor.SDK.Controls.Filters
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class FilterDrawer : Drawer
+    {
+    }
+}

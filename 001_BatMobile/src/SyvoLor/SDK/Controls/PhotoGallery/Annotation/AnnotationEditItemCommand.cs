@@ -1,0 +1,3 @@
+using SolbeRia.Annotations.Tools;
+
+namespace SyvoLor.SDK.Controls.PhotoGallery.Annotation { }

@@ -1,0 +1,3 @@
+using Xamarin.Forms;
+
+namespace SyvoLor.SDK.Controls.PhotoGallery.Annotation { }

@@ -1,0 +1,52 @@
+using Rg.Plugins.Popup.Pages;
+using SolbeRia;
+
+namespace SyvoLor.SDK.Controls.PhotoGallery.Annotation
+{
+    using SolbeRia.Forms.Core;
+    using System.Collections.Generic;
+    using Utils;
+    using Rg.Plugins.Popup.Services;
+    using SolbeRia.Annotations.Models;
+    using SolbeRia.Annotations.Tools;
+    using SyvoLor.SDK.Output.Abstraction;
+    using Xamarin.Forms;
+    using Xamarin.Forms.Xaml;
+
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class AnnotationPopup : PopupPageBase
+    {
+        public AnnotationPopup()
+        {
+            InitializeComponent();
+
+            // Assigned in the constructor, so it is in place before the popup can be shown.
+            PopupDisappearedCallback = OnPopupFinished;
+
+            AnnotationActions = new List<AnnotationActionViewModel>
+                {
+                    new AnnotationActionViewModel(AnnotationBoundModel.ActionDelete, "BRBinIcon")
+                    {
+                        Name = RB.Get("Delete", "Common")
+                    },
+                };
+            // Called after the action list is assigned, so it sees the delete action.
+            Update();
+        }
+
+        public override void OnDisappearingAnimationEnd(bool isAnimatingOut)
+        {
+            base.OnDisappearingAnimationEnd(isAnimatingOut);
+
+            // Runs only after the closing animation has ended, so the opener hears the result once
+            // the popup is fully gone. Nothing is reported when no callback is set.
+            PopupDisappearedCallback?.Invoke(CloseParams);
+        }
+
+        public IScreenshotBoundPageModel ScreenshotBoundPageModel { get; }
+
+        public AnnotationBoundModel ModelBoundToAnnotation { get; }
+
+        public bool IsCancelled { get; set; }
+    }
+}

@@ -1,0 +1,59 @@
+using SyvoLor.SDK.Loc;
+using SyvoLor.Site.Clients;
+using SyvoLor.Site.Obvobex.IoTViews;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace SyvoLor.Site.Obvobex.Contacts {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class ContactsTabView : ContentView {
+
+        // Item layout for a project manager's client (ProjectManagerClientViewModel).
+        private DataTemplate CreateClientTemplate() {
+            // The factory runs once per realised item, so every row gets its own labels and
+            // bindings; sharing one layout would let rows overwrite each other.
+            return new DataTemplate(() => {
+                var layout = new StackLayout {
+                    Spacing = 10,
+                    Padding = new Thickness(10)
+                };
+                layout.Children.Add(CreateDetailField("Wording.Business", "organization", "Societe"));
+                layout.Children.Add(CreateDetailField("Wording.Skeleton", "name", "SimpleIdentite"));
+                layout.Children.Add(CreateDetailField("Wording.Business", "contact", "ContactString", 2));
+                return layout;
+            });
+        }
+
+        private static View CreateDetailField(string dict, string text, string path, int maxLines = -1) {
+            var field = new StackLayout { Spacing = 0 };
+
+            var title = new Label();
+            title.SetBinding(Label.TextProperty, Localize(dict, text));
+            // A dynamic resource lets caption styling change with the app's resources at runtime.
+            title.SetDynamicResource(VisualElement.StyleProperty, "listTitle");
+            field.Children.Add(title);
+
+            var value = new Label();
+            value.SetBinding(Label.TextProperty, path);
+            value.SetDynamicResource(VisualElement.StyleProperty, "listValue");
+            // -1 is the "no limit" sentinel; any other value, including zero, is applied to
+            // MaxLines.
+            if (maxLines != -1)
+                value.MaxLines = maxLines;
+            field.Children.Add(value);
+
+            return field;
+        }
+
+        private static BindingBase Localize(string dict, string text) {
+            var extension = new LocExtension {
+                Dict = dict,
+                Assembly = "SyvoLor",
+                Text = text
+            };
+            // The extension is called outside XAML, so no service provider exists and null is
+            // passed; it yields a binding so the caption follows the active language.
+            return ((IMarkupExtension<BindingBase>)extension).ProvideValue(null);
+        }
+	}
+}

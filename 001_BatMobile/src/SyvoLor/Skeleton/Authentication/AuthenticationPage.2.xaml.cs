@@ -1,0 +1,10 @@
+using SyvoLor.Skeleton.Framework;
+using Xamarin.Forms.Xaml;
+using System.Runtime;
+using Xamarin.Forms;
+
+namespace SyvoLor.Skeleton.Authentication {
+	[XamlCompilation(XamlCompilationOptions.Compile)]
+	public partial class AuthenticationPage : PageSkeleton {
+    }
+}

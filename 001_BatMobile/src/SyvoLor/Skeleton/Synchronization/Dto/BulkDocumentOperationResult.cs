@@ -1,0 +1,34 @@
+using SyvoLor.CouchDB.Agent.Model_changes;
+using SyvoLor.CouchDB.Document;
+using SyvoLor.Skeleton.Synchronization.Bulk;
+using Newtonsoft.Json;
+
+namespace SyvoLor.Skeleton.Synchronization.Dto
+{
+    public class BulkDocumentOperationResult
+    {
+        [JsonProperty("id")]
+        public string? Id { get; set; }
+
+        [JsonProperty("rev")]
+        public string? Rev { get; set; }
+
+        [JsonProperty("error")]
+        public string? Error { get; set; }
+
+        [JsonProperty("reason")]
+        public string? Reason { get; set; }
+
+        [JsonProperty("doc")]
+        public ICouchDBDocument? Doc { get; set; }
+
+        [JsonIgnore]
+        public BulkError BulkError => Error.StringToBulkError();
+
+        public bool IsErrorResponse()
+        {
+            // An empty error string counts as success.
+            return !string.IsNullOrEmpty(Error);
+        }
+    }
+}

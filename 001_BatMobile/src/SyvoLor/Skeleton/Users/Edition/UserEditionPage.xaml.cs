@@ -1,0 +1,28 @@
+using SyvoLor.Skeleton.Framework;
+using SyvoLor.SDK.Utils.Tracking;
+using System;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace SyvoLor.Skeleton.Users.Edition
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class UserEditionPage : PageSkeleton, ITrackablePage
+    {
+        public string FriendlyName => "User edition";
+        public bool TrackOnce => false;
+
+        public UserEditionPage(IPageSkeletonViewModel vm) : base(vm, false, false, false)
+        {
+            InitializeComponent();
+        }
+
+        protected override void OnSizeAllocated(double width, double height)
+        {
+            base.OnSizeAllocated(width, height);
+            // Caps the fields at 700 units on wide screens: a 1024-wide page gives 700, a 360-wide
+            // page keeps 360.
+            fields.WidthRequest = Math.Min(width, 700);
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace SolbeRia.XForms.SDK.Controls.Gantt
+{
+    public enum GanttItemState
+    {
+        Todo, InProgress, Done
+    }
+}
