@@ -8,7 +8,6 @@ using SolbeRia.PCL.SDK.Authentication.Model;
 using SolbeRia.PCL.SDK.Utils;
 using System.Net.Http.Headers;
 using System.Net;
-using SolbeRia.PCL.SDK.Services;
 
 namespace SolbeRia.PCL.SDK.Authentication
 {
