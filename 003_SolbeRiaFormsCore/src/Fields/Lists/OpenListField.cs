@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using SolbeRia.Forms.Core.Fields.Lists.Options;
 
 namespace SolbeRia.Forms.Core.Fields.Lists
 {

@@ -12,4 +12,11 @@ namespace SolbeRia.Forms.Core.Fields.Lists.Options
         /// </summary>
         IEnumerable<O> Options { get; }
     }
+
+    /// <summary>
+    /// A field whose value is one of its options.
+    /// </summary>
+    public interface IOptionsField<T> : IOptionsField<T, T>
+    {
+    }
 }
