@@ -87,7 +87,7 @@ namespace SolbeRia.PCL.SDK.Authentication
             }
         }
 
-        public void Init(string host, string rootPath, string loginPart, string refreshPart, string exchangePart,  string refreshToken)
+        public void Init(string host, string rootPath, string loginPart, string refreshPart, string exchangePart,  string refreshToken = null)
         {
             Host = host;
             RootPath = rootPath;
