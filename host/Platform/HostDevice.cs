@@ -1,0 +1,43 @@
+// Stand-in for Android's device information (what Forms.Init sets on a phone): a phone screen in
+// portrait, and the system resources (styles) that Application asks DependencyService for.
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+
+namespace BatMobile.Host.Platform
+{
+    public class HostDeviceInfo : DeviceInfo
+    {
+        public override Size PixelScreenSize => new Size(1080, 2340);
+
+        public override Size ScaledScreenSize => new Size(360, 780);
+
+        public override double ScalingFactor => 3;
+    }
+
+    public class HostSystemResources : ISystemResourcesProvider
+    {
+        public IResourceDictionary GetSystemResources() => new ResourceDictionary();
+    }
+
+    /// <summary>
+    /// Does, on this machine, what Forms.Init does on Android: platform services on a main loop,
+    /// device information, the phone idiom and the system resources.
+    /// </summary>
+    public static class HostForms
+    {
+        public static MainLoop MainLoop { get; private set; }
+
+        public static void Init()
+        {
+            if (MainLoop != null)
+            {
+                return;
+            }
+            MainLoop = new MainLoop();
+            Device.PlatformServices = new HostPlatformServices(MainLoop);
+            Device.Info = new HostDeviceInfo();
+            Device.SetIdiom(TargetIdiom.Phone);
+            DependencyService.Register<ISystemResourcesProvider, HostSystemResources>();
+        }
+    }
+}
