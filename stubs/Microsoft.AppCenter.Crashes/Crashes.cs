@@ -1,7 +1,6 @@
-// Stand-in for the Microsoft.AppCenter.Crashes package. Nothing is sent: the errors tracked are kept
-// in memory (TrackedErrors), and no crash report is ever held for the user's confirmation.
+// Stand-in for the Microsoft.AppCenter.Crashes package. A crash service is not rebuilt: nothing is
+// sent, tracked errors are dropped, and no crash report is ever held for the user's confirmation.
 using System;
-using System.Collections.Generic;
 
 namespace Microsoft.AppCenter.Crashes
 {
@@ -16,21 +15,10 @@ namespace Microsoft.AppCenter.Crashes
 
     public static class Crashes
     {
-        private static readonly List<Exception> _trackedErrors = new List<Exception>();
-
         public static ShouldAwaitUserConfirmationCallback ShouldAwaitUserConfirmation { get; set; }
-
-        /// <summary>
-        /// The errors given to TrackError, oldest first.
-        /// </summary>
-        public static IReadOnlyList<Exception> TrackedErrors
-        {
-            get { lock (_trackedErrors) return _trackedErrors.ToArray(); }
-        }
 
         public static void TrackError(Exception exception)
         {
-            lock (_trackedErrors) _trackedErrors.Add(exception);
         }
 
         /// <summary>
