@@ -1,17 +1,17 @@
 using System;
-using SyvoLor.SDK.Controls;
-using SyvoLor.SDK.Utils;
-using SyvoLor.Skeleton.Framework;
+using BatMobile.SDK.Controls;
+using BatMobile.SDK.Utils;
+using BatMobile.Skeleton.Framework;
 using SolbeRia.XForms.SDK.Controls.Buttons;
 using SolbeRia.XForms.SDK.Controls.Buttons.DropDown;
 using SolbeRia.XForms.SDK.Controls.FontAwesome;
 using Xamarin.Forms;
 using Xamarin.Forms.PancakeView;
 using Xamarin.Forms.Xaml;
-using ExtendedButton = SyvoLor.SDK.Controls.Buttons.ExtendedButton;
+using ExtendedButton = BatMobile.SDK.Controls.Buttons.ExtendedButton;
 using IosCell = Xamarin.Forms.PlatformConfiguration.iOSSpecific.Cell;
 
-namespace SyvoLor.Export
+namespace BatMobile.Export
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ReportsInboxPage : PageSkeleton

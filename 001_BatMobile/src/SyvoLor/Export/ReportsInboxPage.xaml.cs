@@ -1,7 +1,7 @@
-using SyvoLor.Skeleton.Framework;
+using BatMobile.Skeleton.Framework;
 using Xamarin.Forms.Xaml;
 
-namespace SyvoLor.Export
+namespace BatMobile.Export
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ReportsInboxPage : PageSkeleton
@@ -12,8 +12,8 @@ namespace SyvoLor.Export
         void __InitComponentRuntime()
         {
             // Must run first, because the name lookup below only finds elements after loading.
-            global::Xamarin.Forms.Xaml.Extensions.LoadFromXaml(this, typeof(global::SyvoLor.Export.ReportsInboxPage));
-            inboxPage = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::SyvoLor.Skeleton.Framework.PageSkeleton>((global::Xamarin.Forms.Element)this, "inboxPage");
+            global::Xamarin.Forms.Xaml.Extensions.LoadFromXaml(this, typeof(global::BatMobile.Export.ReportsInboxPage));
+            inboxPage = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::BatMobile.Skeleton.Framework.PageSkeleton>((global::Xamarin.Forms.Element)this, "inboxPage");
         }
     }
 }

@@ -1,10 +1,10 @@
 using Rg.Plugins.Popup.Pages;
 using SolbeRia.XForms.SDK.Controls.FontAwesome;
-using SyvoLor.SDK.Behaviors;
+using BatMobile.SDK.Behaviors;
 using Xamarin.Forms;
-using SyvoLor.SDK;
+using BatMobile.SDK;
 
-namespace SyvoLor.Modules
+namespace BatMobile.Modules
 {
     public partial class MissingModulesInformationsPopup : SolbeRia.XForms.SDK.Controls.Popups.TemplatedPopupPage
     {

@@ -1,16 +1,16 @@
 using System;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
-using SyvoLor.Skeleton;
-using SyvoLor.Skeleton.Framework;
-using SyvoLor.SDK.Controls.TabbedView;
+using BatMobile.Skeleton;
+using BatMobile.Skeleton.Framework;
+using BatMobile.SDK.Controls.TabbedView;
 using SolbeRia.XForms.SDK.Utils;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using SyvoLor.SDK.Utils.Tracking;
+using BatMobile.SDK.Utils.Tracking;
 using SolbeRia.XForms.SDK.Controls.FontAwesome;
 
-namespace SyvoLor.Sites
+namespace BatMobile.Sites
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SitesPage : PageSkeleton, ITrackablePage

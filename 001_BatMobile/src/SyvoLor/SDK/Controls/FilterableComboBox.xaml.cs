@@ -1,6 +1,6 @@
 using Xamarin.Forms;
 
-namespace SyvoLor.SDK.Controls
+namespace BatMobile.SDK.Controls
 {
     public partial class FilterableComboBox
     {

@@ -4,7 +4,7 @@ using Xamarin.Forms.Xaml;
 using System.Threading.Tasks;
 using System;
 
-namespace SyvoLor.SDK.Controls
+namespace BatMobile.SDK.Controls
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class FilterableMultilineComboBox : FilterableComboBoxBase

@@ -1,14 +1,14 @@
-using SyvoLor.Pattern.App_Admin;
-using SyvoLor.Pattern.BroadcastMR;
-using SyvoLor.Pattern.Site_Selection;
-using SyvoLor.SDK.Utils.Tracking;
-using SyvoLor.Service;
-using SyvoLor.Site.Dashboard;
-using SyvoLor.Site.Plan.Item;
-using SyvoLor.Site.Plan.PlanMass;
-using SyvoLor.Site.Reserve.Item;
-using SyvoLor.Skeleton.Framework;
-using SyvoLor.View.Reserve;
+using BatMobile.Pattern.App_Admin;
+using BatMobile.Pattern.BroadcastMR;
+using BatMobile.Pattern.Site_Selection;
+using BatMobile.SDK.Utils.Tracking;
+using BatMobile.Service;
+using BatMobile.Site.Dashboard;
+using BatMobile.Site.Plan.Item;
+using BatMobile.Site.Plan.PlanMass;
+using BatMobile.Site.Reserve.Item;
+using BatMobile.Skeleton.Framework;
+using BatMobile.View.Reserve;
 using Humanizer;
 using MobileSDK.Framework.Utils;
 using Newtonsoft.Json;
@@ -19,7 +19,7 @@ using System.Runtime.CompilerServices;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-namespace SyvoLor.Site.Plan
+namespace BatMobile.Site.Plan
 {
 	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class PlanPage : PageSkeleton, ITrackablePage

@@ -1,10 +1,10 @@
-using SyvoLor.SDK.Controls;
+using BatMobile.SDK.Controls;
 
-using SyvoLor.Skeleton.Framework.Extensions;
-using SyvoLor.SDK.Extensions;
-using SyvoLor.SDK.Loc;
-using SyvoLor.SDK.Interfaces;
-using SyvoLor.Skeleton.Framework.PageModelEssentials;
+using BatMobile.Skeleton.Framework.Extensions;
+using BatMobile.SDK.Extensions;
+using BatMobile.SDK.Loc;
+using BatMobile.SDK.Interfaces;
+using BatMobile.Skeleton.Framework.PageModelEssentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -13,7 +13,7 @@ using SolbeRia.PCL.SDK.Interfaces;
 using SolbeRia.Forms.Core.Data;
 using SolbeRia.PCL.SDK.Logging;
 
-namespace SyvoLor.Skeleton.Framework
+namespace BatMobile.Skeleton.Framework
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PageSkeleton : ContentPage, IPageSkeleton

@@ -1,6 +1,6 @@
-namespace SyvoLor.SDK.Controls.Filters
+namespace BatMobile.SDK.Controls.Filters
 {
-	using SyvoLor.SDK.Loc;
+	using BatMobile.SDK.Loc;
 	using Xamarin.Forms;
 	using Xamarin.Forms.Xaml;
 	using SolbeRia.XForms.SDK.Controls.FontAwesome;

@@ -1,7 +1,7 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-namespace SyvoLor.SDK.Controls.Filters
+namespace BatMobile.SDK.Controls.Filters
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class FilterDrawer : Drawer

@@ -1,11 +1,11 @@
-using SyvoLor.SDK.Controls.Filters.Filter;
-using SyvoLor.SDK.ViewModels.Display.SRP;
-using SyvoLor.SDK.ViewModels.Display.SRP.Filters;
+using BatMobile.SDK.Controls.Filters.Filter;
+using BatMobile.SDK.ViewModels.Display.SRP;
+using BatMobile.SDK.ViewModels.Display.SRP.Filters;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-namespace SyvoLor.SDK.Controls.Filters
+namespace BatMobile.SDK.Controls.Filters
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class FilterDrawer : Drawer

@@ -1,16 +1,16 @@
 using System.Xml.Serialization;
-using SyvoLor.Site.Adapters.Shared;
-using SyvoLor.Skeleton;
-using SyvoLor.Skeleton.Framework;
-using SyvoLor.Skeleton.Response;
-using SyvoLor.Skeleton.Response.Shared;
-using SyvoLor.Site.Helpers.Rules;
+using BatMobile.Site.Adapters.Shared;
+using BatMobile.Skeleton;
+using BatMobile.Skeleton.Framework;
+using BatMobile.Skeleton.Response;
+using BatMobile.Skeleton.Response.Shared;
+using BatMobile.Site.Helpers.Rules;
 using Microsoft.AppCenter.Crashes;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-namespace SyvoLor.Site.Clients.SharedAreas
+namespace BatMobile.Site.Clients.SharedAreas
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SharedAreasContactsPage : PageSkeleton

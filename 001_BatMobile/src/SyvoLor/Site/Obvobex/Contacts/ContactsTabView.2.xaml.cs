@@ -1,7 +1,7 @@
 using Xamarin.Forms;
-using SyvoLor.Site.Clients;
+using BatMobile.Site.Clients;
 
-namespace SyvoLor.Site.Obvobex.Contacts
+namespace BatMobile.Site.Obvobex.Contacts
 {
     public partial class ContactsTabView : ContentView
     {

@@ -1,10 +1,10 @@
-using SyvoLor.SDK.Loc;
-using SyvoLor.Site.Clients;
-using SyvoLor.Site.Obvobex.IoTViews;
+using BatMobile.SDK.Loc;
+using BatMobile.Site.Clients;
+using BatMobile.Site.Obvobex.IoTViews;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-namespace SyvoLor.Site.Obvobex.Contacts {
+namespace BatMobile.Site.Obvobex.Contacts {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ContactsTabView : ContentView {
 
@@ -48,7 +48,7 @@ namespace SyvoLor.Site.Obvobex.Contacts {
         private static BindingBase Localize(string dict, string text) {
             var extension = new LocExtension {
                 Dict = dict,
-                Assembly = "SyvoLor",
+                Assembly = "BatMobile",
                 Text = text
             };
             // The extension is called outside XAML, so no service provider exists and null is

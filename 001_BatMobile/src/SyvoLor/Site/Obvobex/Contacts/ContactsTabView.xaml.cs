@@ -2,7 +2,7 @@ using System.Runtime.CompilerServices;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-namespace SyvoLor.Site.Obvobex.Contacts
+namespace BatMobile.Site.Obvobex.Contacts
 {
     [global::Xamarin.Forms.Xaml.XamlFilePath("Site\\Obvobex\\Contacts\\ContactsTabView.xaml")]
     [global::Xamarin.Forms.Xaml.XamlCompilation(global::Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]

@@ -1,11 +1,11 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using SyvoLor.Site.ViewModels;
-using SyvoLor.SDK;
-using SyvoLor.SDK.Controls;
+using BatMobile.Site.ViewModels;
+using BatMobile.SDK;
+using BatMobile.SDK.Controls;
 using SolbeRia.XForms.SDK.Controls.Popups;
 
-namespace SyvoLor.Site.Reserve.Export
+namespace BatMobile.Site.Reserve.Export
 {
 	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class ReservesReceptionExportOptionsPopup : TemplatedPopupPage

@@ -1,11 +1,11 @@
-using SyvoLor.Site.Reserve.Forms;
-using SyvoLor.Site.Reserve.Forms.CoreFields;
-using SyvoLor.Site.Reserve.Forms.CoreFields.MultipleChoices;
-using SyvoLor.Site.Reserve.Forms.LegacyFields.Priority;
+using BatMobile.Site.Reserve.Forms;
+using BatMobile.Site.Reserve.Forms.CoreFields;
+using BatMobile.Site.Reserve.Forms.CoreFields.MultipleChoices;
+using BatMobile.Site.Reserve.Forms.LegacyFields.Priority;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-namespace SyvoLor.Site.Reserve.FormTabs
+namespace BatMobile.Site.Reserve.FormTabs
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DescriptionTabView : ContentView

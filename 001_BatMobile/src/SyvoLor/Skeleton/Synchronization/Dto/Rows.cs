@@ -2,11 +2,11 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using SyvoLor.CouchDB.Document;
+using BatMobile.CouchDB.Document;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
-namespace SyvoLor.Skeleton.Synchronization.Dto
+namespace BatMobile.Skeleton.Synchronization.Dto
 {
     [JsonObject]
     public class Rows : IEnumerable<Row>, IRows

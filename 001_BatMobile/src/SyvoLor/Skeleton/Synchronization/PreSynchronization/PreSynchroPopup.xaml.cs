@@ -4,7 +4,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.PancakeView;
 using Xamarin.Forms.Xaml;
 
-namespace SyvoLor.Skeleton.Synchronization.PreSynchronization
+namespace BatMobile.Skeleton.Synchronization.PreSynchronization
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PreSynchroPopup : TemplatedPopupPage

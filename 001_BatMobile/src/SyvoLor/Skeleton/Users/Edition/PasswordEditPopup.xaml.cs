@@ -1,28 +1,28 @@
 using System.Collections.Generic;
-using SyvoLor.Forms.Core.Enums;
-using SyvoLor.Forms.Core.Models.Recipe;
-using SyvoLor.Forms.Core.Models.Recipe.Workflow;
-using SyvoLor.Forms.Core.Service.Recipes;
-using SyvoLor.Forms.Core.Service.Recipes.Executor;
-using SyvoLor.Forms.Core.Service.User;
-using SyvoLor.Forms.Core.UoD;
-using SyvoLor.Forms.Core.Utility;
-using SyvoLor.Forms.Core.Validation;
-using SyvoLor.Skeleton.ViewTreeObjects.Interfaces;
-using SyvoLor.Skeleton.ViewTreeObjects.PopupPages;
-using SyvoLor.Skeleton.ViewTreeObjects.ViewCells;
-using SyvoLor.Skeleton.ViewTreeObjects.Views;
-using SyvoLor.SDK.Controls;
-using SyvoLor.SDK.Logger;
-using SyvoLor.SDK.Style.Theme;
-using SyvoLor.Skeleton.Services;
-using SyvoLor.Skeleton.Users.Authentication;
+using BatMobile.Forms.Core.Enums;
+using BatMobile.Forms.Core.Models.Recipe;
+using BatMobile.Forms.Core.Models.Recipe.Workflow;
+using BatMobile.Forms.Core.Service.Recipes;
+using BatMobile.Forms.Core.Service.Recipes.Executor;
+using BatMobile.Forms.Core.Service.User;
+using BatMobile.Forms.Core.UoD;
+using BatMobile.Forms.Core.Utility;
+using BatMobile.Forms.Core.Validation;
+using BatMobile.Skeleton.ViewTreeObjects.Interfaces;
+using BatMobile.Skeleton.ViewTreeObjects.PopupPages;
+using BatMobile.Skeleton.ViewTreeObjects.ViewCells;
+using BatMobile.Skeleton.ViewTreeObjects.Views;
+using BatMobile.SDK.Controls;
+using BatMobile.SDK.Logger;
+using BatMobile.SDK.Style.Theme;
+using BatMobile.Skeleton.Services;
+using BatMobile.Skeleton.Users.Authentication;
 using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-namespace SyvoLor.Skeleton.Users.Edition
+namespace BatMobile.Skeleton.Users.Edition
 {
     /// <summary>
     ///  Popup for editting password(s)

@@ -1,10 +1,10 @@
-using SyvoLor.Skeleton.Framework;
-using SyvoLor.SDK.Utils.Tracking;
+using BatMobile.Skeleton.Framework;
+using BatMobile.SDK.Utils.Tracking;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-namespace SyvoLor.SkeletonImpl.Users.Edition
+namespace BatMobile.SkeletonImpl.Users.Edition
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class UserEditionPage : PageSkeleton, ITrackablePage

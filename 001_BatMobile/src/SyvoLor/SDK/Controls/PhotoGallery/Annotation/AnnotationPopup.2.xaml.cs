@@ -7,7 +7,7 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-namespace SyvoLor.SDK.Controls.PhotoGallery.Annotation
+namespace BatMobile.SDK.Controls.PhotoGallery.Annotation
 {
 	public partial class AnnotationPopup : PopupPageBase
 	{

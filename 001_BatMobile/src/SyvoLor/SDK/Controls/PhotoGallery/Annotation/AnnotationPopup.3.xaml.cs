@@ -8,7 +8,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 
-namespace SyvoLor.SDK.Controls.PhotoGallery.Annotation
+namespace BatMobile.SDK.Controls.PhotoGallery.Annotation
 {
     public partial class AnnotationPopup : PopupPageBase
     {

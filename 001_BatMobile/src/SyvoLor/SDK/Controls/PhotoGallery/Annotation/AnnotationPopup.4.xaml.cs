@@ -2,7 +2,7 @@ using SolbeRia.Annotations.Tools;
 using SolbeRia.XForms.SDK;
 using Xamarin.Forms;
 
-namespace SyvoLor.SDK.Controls.PhotoGallery.Annotation
+namespace BatMobile.SDK.Controls.PhotoGallery.Annotation
 {
     public partial class AnnotationPopup : PopupPageBase
     {

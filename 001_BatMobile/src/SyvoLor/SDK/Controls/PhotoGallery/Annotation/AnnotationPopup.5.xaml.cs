@@ -1,7 +1,7 @@
 using Rg.Plugins.Popup.Pages;
 using SolbeRia;
 
-namespace SyvoLor.SDK.Controls.PhotoGallery.Annotation
+namespace BatMobile.SDK.Controls.PhotoGallery.Annotation
 {
     using SolbeRia.Forms.Core;
     using System.Collections.Generic;
@@ -9,7 +9,7 @@ namespace SyvoLor.SDK.Controls.PhotoGallery.Annotation
     using Rg.Plugins.Popup.Services;
     using SolbeRia.Annotations.Models;
     using SolbeRia.Annotations.Tools;
-    using SyvoLor.SDK.Output.Abstraction;
+    using BatMobile.SDK.Output.Abstraction;
     using Xamarin.Forms;
     using Xamarin.Forms.Xaml;
 

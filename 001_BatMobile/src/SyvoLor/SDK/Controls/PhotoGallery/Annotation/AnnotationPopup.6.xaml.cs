@@ -1,8 +1,8 @@
 using System;
 using SolbeRia.Annotations;
 using System.Linq;
-using SyvoLor.Skeleton;
-using SyvoLor.SDK.Controls.FileView;
+using BatMobile.Skeleton;
+using BatMobile.SDK.Controls.FileView;
 using SolbeRia.Annotations.Tools;
 using SkiaSharp;
 using Xamarin.Essentials;
@@ -11,7 +11,7 @@ using Xamarin.Forms.Xaml;
 using System.Windows.Input;
 using PointF = SkiaSharp.SKPoint;
 
-namespace SyvoLor.SDK.Controls.PhotoGallery.Annotation
+namespace BatMobile.SDK.Controls.PhotoGallery.Annotation
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AnnotationPopup : PopupPageBase

@@ -5,7 +5,7 @@ using Xamarin.Forms.Xaml;
 
 #endregion
 
-namespace SyvoLor.SDK.Controls.PhotoGallery.Annotation
+namespace BatMobile.SDK.Controls.PhotoGallery.Annotation
 {
   [XamlCompilation( XamlCompilationOptions.Compile )]
   public partial class AnnotationPopup : PopupPageBase

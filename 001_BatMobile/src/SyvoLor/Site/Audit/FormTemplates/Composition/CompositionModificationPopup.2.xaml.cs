@@ -1,10 +1,10 @@
-using SyvoLor.Site.Audit.Elements;
-using SyvoLor.SDK.Controls;
-using SyvoLor.Site.Audit.FormTemplates.Selection;
+using BatMobile.Site.Audit.Elements;
+using BatMobile.SDK.Controls;
+using BatMobile.Site.Audit.FormTemplates.Selection;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-namespace SyvoLor.Site.Audit.FormTemplates.Composition
+namespace BatMobile.Site.Audit.FormTemplates.Composition
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CompositionModificationPopup : SolbeRia.XForms.SDK.Controls.Popups.TemplatedPopupPage

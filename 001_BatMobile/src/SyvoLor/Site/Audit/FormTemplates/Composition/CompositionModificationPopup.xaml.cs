@@ -4,7 +4,7 @@ using SolbeRia.XForms.SDK.Controls.Popups;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-namespace SyvoLor.Site.Audit.FormTemplates.Composition {
+namespace BatMobile.Site.Audit.FormTemplates.Composition {
     [XamlCompilation (XamlCompilationOptions.Compile)]
     public partial class CompositionModificationPopup : TemplatedPopupPage
     {

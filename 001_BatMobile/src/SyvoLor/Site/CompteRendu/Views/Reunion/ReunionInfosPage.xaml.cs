@@ -1,18 +1,18 @@
 #pragma warning disable 1591
 
 using System.Collections.Generic;
-using SyvoLor.Skeleton.Framework;
-using SyvoLor.SDK.Controls;
-using SyvoLor.SDK.Controls.Buttons;
-using SyvoLor.SDK.Loc;
+using BatMobile.Skeleton.Framework;
+using BatMobile.SDK.Controls;
+using BatMobile.SDK.Controls.Buttons;
+using BatMobile.SDK.Loc;
 using SolbeRia.XForms.SDK.Controls.FontAwesome;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
 
-namespace SyvoLor.Site.CompteRendu.Views.Reunion
+namespace BatMobile.Site.CompteRendu.Views.Reunion
 {
-	public partial class ReunionInfosPage : global::SyvoLor.Skeleton.Framework.PageSkeleton
+	public partial class ReunionInfosPage : global::BatMobile.Skeleton.Framework.PageSkeleton
 	{
 		
 		/// <summary>
@@ -22,7 +22,7 @@ namespace SyvoLor.Site.CompteRendu.Views.Reunion
 		[global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
 		private void InitializeComponent() {
 			if (global::Xamarin.Forms.Internals.ResourceLoader.IsEnabled) {
-				var resourceLocator = new global::Xamarin.Forms.Internals.ResourceLoader.ResourceLoadingQuery { AssemblyName = typeof(global::SyvoLor.Site.CompteRendu.Views.Reunion.ReunionInfosPage).Assembly.GetName(), ResourcePath = "Site/CompteRendu/Views/Reunion/Informations/ReunionInfosPage.xaml", Instance = this };
+				var resourceLocator = new global::Xamarin.Forms.Internals.ResourceLoader.ResourceLoadingQuery { AssemblyName = typeof(global::BatMobile.Site.CompteRendu.Views.Reunion.ReunionInfosPage).Assembly.GetName(), ResourcePath = "Site/CompteRendu/Views/Reunion/Informations/ReunionInfosPage.xaml", Instance = this };
 				if (global::Xamarin.Forms.Internals.ResourceLoader.CanProvideContentFor(resourceLocator)) {
 					__InitComponentRuntime();
 					return;
@@ -150,7 +150,7 @@ namespace SyvoLor.Site.CompteRendu.Views.Reunion
 			Grid.SetRow(datePicker, 1);
 			datePicker.HorizontalOptions = LayoutOptions.Fill;
 			datePicker.SetValue(DatePickerButton.CanResetProperty, false);
-			datePicker.SetValue(DatePickerButton.DefaultValueProperty, global::SyvoLor.Skeleton.ApplicationServices.NO_DATE_SELECTED_NULLABLE);
+			datePicker.SetValue(DatePickerButton.DefaultValueProperty, global::BatMobile.Skeleton.ApplicationServices.NO_DATE_SELECTED_NULLABLE);
 			datePicker.SetBinding(DatePickerButton.SelectedDateProperty, new Binding("Date", BindingMode.TwoWay));
 			datePicker.SetValue(DatePickerButton.DisplayCalendarIconProperty, true);
 			datePicker.TextColor = (Color)FindStaticResource("LightBlackTextColor");
@@ -315,7 +315,7 @@ namespace SyvoLor.Site.CompteRendu.Views.Reunion
 		/// </summary>
 		private static BindingBase Loc(string dict, string text)
 		{
-			var extension = new LocExtension { Dict = dict, Assembly = "SyvoLor", Text = text };
+			var extension = new LocExtension { Dict = dict, Assembly = "BatMobile", Text = text };
 			return ((IMarkupExtension<BindingBase>)extension).ProvideValue(new global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider());
 		}
 

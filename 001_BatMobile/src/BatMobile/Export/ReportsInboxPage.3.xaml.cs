@@ -1,0 +1,108 @@
+namespace BatMobile.Export
+{
+    using BatMobile.Export.Download;
+    using BatMobile.Export.Jobs;
+    using BatMobile.Skeleton.Framework;
+    using SolbeRia.XForms.SDK.Controls.AlphaViews;
+    using SolbeRia.XForms.SDK.Controls.Buttons.DropDown;
+    using System;
+    using Xamarin.CommunityToolkit.ObjectModel;
+    using Xamarin.CommunityToolkit.UI.Views;
+    using Xamarin.Forms;
+    using Xamarin.Forms.Xaml;
+    using XF;
+
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class ReportsInboxPage : PageSkeleton
+    {
+        public ReportsInboxPage()
+        {
+            this.InitializeComponent();
+
+            // These handlers subscribe to static resources, which keep a reference to this page
+            // for as long as the handlers stay attached.
+            ExportJobViewModel.ExportJobResource.ScheduleFailed   += new EventHandler<ExportJobViewModel>(OnScheduleFailed);
+            ExportJobViewModel.ExportJobResource.ExportJobsLoaded += new EventHandler(OnExportJobsLoaded);
+            // The page's DownloadCommand re-queries CanExecute whenever the shared download
+            // command's availability changes.
+            ExportJobViewModel.ExportJobResource.DownloadCommand.CanExecuteChanged += new EventHandler((_, __) => this.DownloadCommand.ChangeCanExecute());
+            // A change in download status can also change whether downloading is allowed, so the
+            // same re-query runs here.
+            ExportJobDownloadResult.ExportJobDownloadResource.StatusChanged += new EventHandler<EventArgs?>((_, __) => this.DownloadCommand.ChangeCanExecute());
+        }
+
+        private static DataTemplate CreateExportJobTemplate()
+        {
+            // The factory runs for each row view that is created, so every row gets its own
+            // controls and bindings.
+            return new DataTemplate(() =>
+            {
+                var tapGesture = new TapGestureRecognizer();
+                // "." passes the whole ExportJobViewModel of the row as the command parameter.
+                tapGesture.SetBinding(TapGestureRecognizer.CommandParameterProperty, ".");
+
+                var actionButton = new Button();
+                actionButton.SetBinding(Button.CommandParameterProperty, ".");
+
+                var nameLabel = new Label();
+                nameLabel.SetBinding(Label.TextProperty, nameof(ExportJobViewModel.Name));
+
+                var typeLengthLabel = new Label();
+                typeLengthLabel.SetBinding(Label.TextProperty, nameof(ExportJobViewModel.TypeLength));
+
+                var groupLabel = new Label();
+                groupLabel.SetBinding(Label.TextProperty, nameof(ExportJobViewModel.ExportGroupDescription));
+
+                var expirationLabel = new Label();
+                expirationLabel.SetBinding(Label.TextProperty, nameof(ExportJobViewModel.ExpirationInfo));
+
+                var errorView = new ContentView();
+                errorView.SetBinding(VisualElement.IsVisibleProperty, nameof(ExportJobViewModel.IsInError));
+
+                var analysingView = new ContentView();
+                analysingView.SetBinding(VisualElement.IsVisibleProperty, nameof(ExportJobViewModel.IsAnalysing));
+
+                var pendingIndicator = new ActivityIndicator();
+                pendingIndicator.SetBinding(ActivityIndicator.IsRunningProperty, nameof(ExportJobViewModel.IsPendingOrRunning));
+
+                var timedOutView = new ContentView();
+                timedOutView.SetBinding(VisualElement.IsVisibleProperty, nameof(ExportJobViewModel.IsTimedOut));
+
+                var selectedCheckBox = new CheckBox();
+                // CheckBox.IsChecked binds TwoWay by default, so ticking the box writes back to
+                // IsSelected.
+                selectedCheckBox.SetBinding(CheckBox.IsCheckedProperty, nameof(ExportJobViewModel.IsSelected));
+
+                var actionItemsLayout = new StackLayout();
+                actionItemsLayout.SetBinding(BindableLayout.ItemsSourceProperty, nameof(ExportJobViewModel.ActionItems));
+
+                var loadingIndicator = new ActivityIndicator();
+                loadingIndicator.SetBinding(ActivityIndicator.IsRunningProperty, nameof(ExportJobViewModel.IsLoading));
+
+                // The order of Children sets the top-to-bottom order of the row.
+                var content = new StackLayout
+                {
+                    Children =
+                    {
+                        selectedCheckBox,
+                        nameLabel,
+                        typeLengthLabel,
+                        groupLabel,
+                        expirationLabel,
+                        errorView,
+                        analysingView,
+                        pendingIndicator,
+                        timedOutView,
+                        actionItemsLayout,
+                        actionButton,
+                        loadingIndicator,
+                    },
+                };
+                // Taps anywhere on the row reach this recognizer.
+                content.GestureRecognizers.Add(tapGesture);
+
+                return content;
+            });
+        }
+    }
+}

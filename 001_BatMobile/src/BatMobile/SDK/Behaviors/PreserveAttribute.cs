@@ -1,0 +1,24 @@
+using System;
+namespace BatMobile.SDK.Behaviors
+{
+    /// <summary>
+    /// Declared here so types can be marked without a platform reference; the fields are set as
+    /// named arguments.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.All)]
+    public class PreserveAttribute : Attribute
+    {
+        public bool AllMembers;
+        public bool Conditional;
+
+        public PreserveAttribute(bool allMembers, bool conditional)
+        {
+            AllMembers = allMembers;
+            Conditional = conditional;
+        }
+
+        public PreserveAttribute()
+        {
+        }
+    }
+}

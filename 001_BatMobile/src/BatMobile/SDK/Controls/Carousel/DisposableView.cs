@@ -1,0 +1,12 @@
+using Xamarin.Forms;
+
+namespace BatMobile.SDK.Controls.Carousel
+{
+    /// <summary>
+    /// The carousel calls Dispose on these views whenever it removes them.
+    /// </summary>
+    public abstract class DisposableView : ContentView
+    {
+        public abstract void Dispose();
+    }
+}

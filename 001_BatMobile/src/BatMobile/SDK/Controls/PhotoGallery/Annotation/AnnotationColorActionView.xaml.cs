@@ -1,0 +1,4 @@
+using SolbeRia.Annotations.ViewModels;
+using Xamarin.Forms;
+
+namespace BatMobile.SDK.Controls.PhotoGallery.Annotation { }

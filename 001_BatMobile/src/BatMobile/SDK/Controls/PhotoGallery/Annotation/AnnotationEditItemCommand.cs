@@ -1,0 +1,3 @@
+using SolbeRia.Annotations.Tools;
+
+namespace BatMobile.SDK.Controls.PhotoGallery.Annotation { }

@@ -1,0 +1,5 @@
+using SolbeRia.Annotations.Tools;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+
+namespace BatMobile.SDK.Controls.PhotoGallery.Annotation { }

@@ -1,0 +1,3 @@
+using Xamarin.Forms;
+
+namespace BatMobile.SDK.Controls.PhotoGallery.Annotation { }

@@ -1,4 +1,0 @@
-using SolbeRia.Annotations.ViewModels;
-using Xamarin.Forms;
-
-namespace SyvoLor.SDK.Controls.PhotoGallery.Annotation { }

@@ -1,3 +1,0 @@
-using SolbeRia.Annotations.Tools;
-
-namespace SyvoLor.SDK.Controls.PhotoGallery.Annotation { }

@@ -1,5 +1,0 @@
-using SolbeRia.Annotations.ViewModels;
-using Xamarin.Essentials;
-using Xamarin.Forms;
-
-namespace SyvoLor.SDK.Controls.PhotoGallery.Annotation { }

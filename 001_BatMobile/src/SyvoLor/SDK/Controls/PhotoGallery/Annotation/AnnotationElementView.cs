@@ -1,9 +1,0 @@
-using SolbeRia.Annotations.Tools;
-using SolbeRia.Annotations.Tools.Table;
-using SkiaSharp;
-using SkiaSharp.Views.Forms;
-using Xamarin.Forms;
-using SolbeRia.Annotations.ViewModels.Models;
-using Xamarin.Essentials;
-
-namespace SyvoLor.SDK.Controls.PhotoGallery.Annotation { }

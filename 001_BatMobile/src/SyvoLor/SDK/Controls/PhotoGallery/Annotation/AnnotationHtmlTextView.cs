@@ -1,3 +1,0 @@
-using Xamarin.Forms;
-
-namespace SyvoLor.SDK.Controls.PhotoGallery.Annotation { }

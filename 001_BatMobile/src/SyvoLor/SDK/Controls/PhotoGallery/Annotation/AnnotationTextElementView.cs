@@ -1,9 +1,0 @@
-using Xamarin.Forms;
-using SolbeRia.Annotations.Tools;
-using SolbeRia.Annotations.ViewModels.Models;
-using SolbeRia.Annotations.Tools.Table;
-using SkiaSharp;
-using Xamarin.Essentials;
-using SolbeRia.Annotations.HtmlServices;
-
-namespace SyvoLor.SDK.Controls.PhotoGallery.Annotation { }

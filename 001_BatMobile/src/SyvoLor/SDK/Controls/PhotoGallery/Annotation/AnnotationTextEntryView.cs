@@ -1,7 +1,0 @@
-using SolbeRia.Annotations.Tools;
-using SolbeRia.Annotations.ViewModels;
-using SolbeRia.Annotations.ViewModels.Models;
-using Xamarin.Essentials;
-using Xamarin.Forms;
-
-namespace SyvoLor.SDK.Controls.PhotoGallery.Annotation { }

@@ -1,0 +1,21 @@
+using System;
+
+namespace SolbeRia.XForms.SDK.Utils
+{
+    public static class DateTools
+    {
+        /// <summary>
+        /// Gives you "today" in local time, but at midnight UTC this meaning is the same day in the RestApi format. 
+        /// It also gives a DateTimeKind.Utc so that it is compatible with UI pickers that must give a DateTimeKind.Local date
+        /// </summary>
+        /// <returns>Today at midnight UTC</returns>
+        public static DateTime LocalTodayAtMidnightUtc()
+        {
+            // Example: at 00:30 on the 5th in UTC+2 the UTC date is still the 4th, but this
+            // returns the 5th 00:00 marked Utc.
+            var today = DateTime.Today; // gets midnight local time 
+            return DateTime.SpecifyKind(today, DateTimeKind.Utc); // same clock reading, now marked as Utc
+        }
+    }
+
+}
