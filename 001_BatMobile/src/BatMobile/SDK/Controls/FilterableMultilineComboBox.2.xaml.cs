@@ -20,7 +20,6 @@ namespace BatMobile.SDK.Controls
             typeof(FilterableMultilineComboBox),
             false,
             BindingMode.TwoWay);
-        public bool LineBreaksDisabled { get; set; }
 
         /// <summary>
         /// Each call of the factory builds a fresh layout, recognizer and trigger, so no two cells

@@ -9,16 +9,10 @@ namespace BatMobile.SDK.Controls
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class FilterableMultilineComboBox : FilterableComboBoxBase
     {
-        public static readonly BindableProperty LineBreaksDisabledProperty = BindableProperty.Create(nameof(LineBreaksDisabled), typeof(bool), typeof(FilterableMultilineComboBox), false);
         public bool LineBreaksDisabled
         {
             get { return (bool)GetValue(LineBreaksDisabledProperty); }
             set { SetValue(LineBreaksDisabledProperty, value); }
-        }
-
-        public FilterableMultilineComboBox()
-        {
-            InitializeComponent();
         }
 
         protected override void ResetFilter(bool forceCompleteMatch = false)
