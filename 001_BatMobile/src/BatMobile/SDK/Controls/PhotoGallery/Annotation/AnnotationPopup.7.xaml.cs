@@ -25,15 +25,6 @@ namespace BatMobile.SDK.Controls.PhotoGallery.Annotation
 
 		#endregion
 
-		#region constructors
-
-		public AnnotationPopup()
-		{
-			InitializeComponent();
-		}
-
-		#endregion
-
 		#region properties
 
 		public Point CurrentPoint

@@ -16,24 +16,6 @@ namespace BatMobile.SDK.Controls.PhotoGallery.Annotation
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AnnotationPopup : PopupPageBase
     {
-        public AnnotationPopup()
-        {
-            InitializeComponent();
-
-            // Assigned in the constructor, so it is in place before the popup can be shown.
-            PopupDisappearedCallback = OnPopupFinished;
-
-            AnnotationActions = new List<AnnotationActionViewModel>
-                {
-                    new AnnotationActionViewModel(AnnotationBoundModel.ActionDelete, "BRBinIcon")
-                    {
-                        Name = RB.Get("Delete", "Common")
-                    },
-                };
-            // Called after the action list is assigned, so it sees the delete action.
-            Update();
-        }
-
         public override void OnDisappearingAnimationEnd(bool isAnimatingOut)
         {
             base.OnDisappearingAnimationEnd(isAnimatingOut);

@@ -16,12 +16,6 @@ namespace BatMobile.SDK.Controls.PhotoGallery.Annotation
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AnnotationPopup : PopupPageBase
     {
-        /// <summary>
-        /// The constructor reads this right after InitializeComponent, so BindingContext must
-        /// already hold an AnnotationsViewModel by then; any other type fails the cast.
-        /// </summary>
-        private AnnotationsViewModel ViewModel => (AnnotationsViewModel) BindingContext;
-        
         public AnnotationPopup()
         {
             InitializeComponent();

@@ -10,11 +10,6 @@ namespace BatMobile.SDK.Controls.Filters
 	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class FilterDrawer : Drawer
 	{
-		protected FilterDrawer() : base()
-		{
-			InitializeComponent();
-		}
-
 		protected DataTemplate LabelItemTemplate
 		{
 			// The factory runs once per rendered row, so every row gets its own controls bound to
