@@ -8,22 +8,6 @@ namespace BatMobile.Site.Obvobex.Contacts {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ContactsTabView : ContentView {
 
-        // Item layout for a project manager's client (ProjectManagerClientViewModel).
-        private DataTemplate CreateClientTemplate() {
-            // The factory runs once per realised item, so every row gets its own labels and
-            // bindings; sharing one layout would let rows overwrite each other.
-            return new DataTemplate(() => {
-                var layout = new StackLayout {
-                    Spacing = 10,
-                    Padding = new Thickness(10)
-                };
-                layout.Children.Add(CreateDetailField("Wording.Business", "organization", "Societe"));
-                layout.Children.Add(CreateDetailField("Wording.Skeleton", "name", "SimpleIdentite"));
-                layout.Children.Add(CreateDetailField("Wording.Business", "contact", "ContactString", 2));
-                return layout;
-            });
-        }
-
         private static View CreateDetailField(string dict, string text, string path, int maxLines = -1) {
             var field = new StackLayout { Spacing = 0 };
 
