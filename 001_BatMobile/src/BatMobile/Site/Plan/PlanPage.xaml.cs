@@ -17,17 +17,6 @@ using Xamarin.Forms.Xaml;
 namespace BatMobile.Site.Plan {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PlanPage : PageSkeleton, ITrackablePage {
-        public override void OnAppearing() {
-            base.OnAppearing();
-            // A null PlanList or a failed bounds check returns early, so the tap handler is
-            // attached only when CheckBounds returns true.
-            if (!(this.PlanList?.CheckBounds() ?? false)) {
-                return;
-            }
-
-  DependencyService.Get<ILastGestureTapDetectableProvider>().LastGestureTap.Tapped += this.OnLastClickDetected;
-        }
-
         private async void QuickCreation_OnTaken(object sender, EventArgs e) {
             if (this.BindingContext is PlanViewModel planVm) {
                 // A failed or cancelled capture is handled and the camera reopens until the entry
