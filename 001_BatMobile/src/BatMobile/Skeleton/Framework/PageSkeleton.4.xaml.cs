@@ -19,24 +19,7 @@ namespace BatMobile.Skeleton.Framework
     public partial class PageSkeleton : ContentPage, IPageSkeleton
     {
         public bool HasError { get; set; } = false;
-        /// <summary>
-        /// This hides ContentPage.IsBusy, so setting it does not change the base property or
-        /// anything bound to it.
-        /// </summary>
-        public new bool IsBusy { get; set; } = false;
         public FlowState FlowState { get; set; } = FlowState.Normal;
-
-        /// <summary>
-        /// The XAML reads this through x:Static when InitializeComponent runs, so a change only
-        /// affects pages built afterwards.
-        /// </summary>
-        public static double BUTTON_WIDTH { get; set; } = MobileHelper.BUTTON_WIDTH;
-        public static double NAVIGATIONBAR_FASIZE { get; set; } = MobileHelper.NAVIGATIONBAR_FASIZE;
-
-        public PageSkeleton()
-        {
-            InitializeComponent();
-        }
 
         public PageSkeleton(PageModel model)
         {
