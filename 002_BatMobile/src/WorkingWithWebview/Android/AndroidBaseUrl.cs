@@ -10,7 +10,7 @@ namespace WorkingWithWebview.Android
     /// <summary>
     /// Points web content at files packaged in the app's assets folder.
     /// </summary>
-    public class AndroidBaseUrl : SyvoLor.SDK.Utils.IBaseUrl
+    public class AndroidBaseUrl : BatMobile.SDK.Utils.IBaseUrl
     {
         public string Get()
         {
