@@ -1,7 +1,7 @@
 using System;
 using Xamarin.Forms;
 
-namespace SyvoLor.SDK.Controls
+namespace SolbeRia.XForms
 {
     /// <summary>
     /// Represents an event with a <see cref="Point"/>
