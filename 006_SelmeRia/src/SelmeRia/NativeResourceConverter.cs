@@ -1,7 +1,6 @@
 using Android.Graphics;
 using Java.Lang;
 using SelmeRia.Droid;
-using SelmeRia.Droid.Util;
 using System;
 using System.IO;
 using System.Threading;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
 using PCLStorage;
+using FileAccess = PCLStorage.FileAccess;
 using System.Linq;
 using System.Net.Http;
 using System.Threading;
