@@ -8,7 +8,6 @@ using SolbeRia.PCL.SDK.Authentication.Model;
 using SolbeRia.PCL.SDK.Utils;
 using System.Net.Http.Headers;
 using System.Net;
-using SolbeRia.PCL.SDK.Services;
 
 namespace SolbeRia.PCL.SDK.Authentication
 {
@@ -88,7 +87,7 @@ namespace SolbeRia.PCL.SDK.Authentication
             }
         }
 
-        public void Init(string host, string rootPath, string loginPart, string refreshPart, string exchangePart,  string refreshToken)
+        public void Init(string host, string rootPath, string loginPart, string refreshPart, string exchangePart,  string refreshToken = null)
         {
             Host = host;
             RootPath = rootPath;
