@@ -1,4 +1,3 @@
-using Xamarin.CommunityToolkit.Views;
 using Xamarin.Forms;
 
 namespace SolbeRia.XForms.SDK.Controls.FontAwesome

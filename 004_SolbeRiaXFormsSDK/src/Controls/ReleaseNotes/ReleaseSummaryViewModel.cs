@@ -1,4 +1,3 @@
-using SolbeRia.XForms.SDK.Controls.CustomTitles;
 using SolbeRia.XForms.SDK.Utils;
 using System;
 using System.Collections.ObjectModel;

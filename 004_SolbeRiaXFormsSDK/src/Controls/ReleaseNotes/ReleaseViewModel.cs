@@ -1,5 +1,4 @@
 using SolbeRia.PCL.SDK.Observable;
-using SolbeRia.XForms.SDK.Controls.CustomTitles;
 using SolbeRia.XForms.SDK.Controls.VideoPlayer;
 using SolbeRia.XForms.SDK.Services;
 using SolbeRia.XForms.SDK.Utils;

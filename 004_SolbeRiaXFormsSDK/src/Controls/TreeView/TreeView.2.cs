@@ -9,7 +9,7 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView
         /// Builds one entry: a row of expander and draggable content, above an indented block with
         /// the children, which repeats this template through "treeTemplate".
         /// </summary>
-        private object LoadDataTemplate()
+        private object LoadSubTreeTemplate()
         {
             var expanderTapGestureRecognizer = new TapGestureRecognizer();
             // The command lives on the tree, and its parameter is the entry's own data item, so

@@ -2,12 +2,13 @@ using SolbeRia.XForms.SDK.Animations;
 using SolbeRia.XForms.SDK.Animations.Actions;
 using SolbeRia.XForms.SDK.Controls.DragAndDrop;
 using SolbeRia.XForms.SDK.Controls.DragAndDrop.Effects;
+using SolbeRia.XForms.SDK.Controls.TreeView.Tree;
+using Xamarin.Forms.Internals;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace SolbeRia.XForms.SDK.Controls.TreeView
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class TreeView : ExtendedScrollView
     {
         /// <summary>
@@ -90,11 +91,13 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView
                     Margin = new Thickness(0)
                 };
 
-                childrenStack.SetBinding(IsVisibleProperty, new Binding { Path = nameof(HasItems) });
-                childrenStack.SetBinding(BindableLayout.ItemsSourceProperty, new Binding { Path = nameof(Items) });
-                // Children reuse the tree's ItemTemplate as it was when this node template was
-                // created.
-                BindableLayout.SetItemTemplate(childrenStack, this.ItemTemplate);
+                childrenStack.SetBinding(IsVisibleProperty, new Binding { Path = nameof(ITree.HasItems) });
+                childrenStack.SetBinding(BindableLayout.ItemsSourceProperty, new Binding { Path = nameof(ITree.Items) });
+                // Each child is built by the node template (TreeView.4), which finds "childrenStack"
+                // through this scope and "this" through the tree's.
+                NameScope.SetNameScope(rootStack, new NameScope());
+                ((INameScope)NameScope.GetNameScope(rootStack)).RegisterName("childrenStack", childrenStack);
+                BindableLayout.SetItemTemplate(childrenStack, new DataTemplate(() => new an.ao { parentValues = new object[] { rootStack, this } }.LoadDataTemplate()));
 
                 rootStack.Children.Add(childrenStack);
                 return rootStack;

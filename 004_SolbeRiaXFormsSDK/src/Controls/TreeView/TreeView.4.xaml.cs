@@ -14,11 +14,11 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView {
 	using SolbeRia.XForms.SDK.Controls.TreeView;
 	using SolbeRia.XForms.SDK.Controls;
 	using System.Windows.Input;
-	using Xamarin.CommunityToolkit.UI.Views;
 
 	public partial class TreeView : ExtendedScrollView {
 		private sealed partial class an {
 			internal sealed partial class ao {
+				internal object[] parentValues;
 				/// <summary>
 				/// Builds the visual for one tree node each time the template is instantiated. The
 				/// result is a StackLayout with the node's children on top and a drop area below

@@ -1,5 +1,4 @@
 using SolbeRia.XForms.SDK.Controls.DragAndDrop;
-using SolbeRia.XForms.SDK.Controls.DragAndDrop.Events;
 using SolbeRia.XForms.SDK.Controls.TreeView.Tree;
 using Tree = SolbeRia.XForms.SDK.Controls.TreeView.Tree;
 using Xamarin.Forms;
@@ -15,7 +14,7 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView
         /// Builds a leaf row: a draggable wrapper around a templated control, both bound to the
         /// row's item.
         /// </summary>
-        private object LoadDataTemplate()
+        private object LoadLeafTemplate()
         {
             var draggableView = new Controls.DragAndDrop.DraggableView();
             var leafControl = new TemplatedControl();

@@ -4,17 +4,11 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using System.Runtime.CompilerServices;
-using SolbeRia.XForms.SDK.Controls.Draggable;
 
 namespace SolbeRia.XForms.SDK.Controls.TreeView
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class TreeView : ExtendedScrollView
     {
-        /// <summary>
-        /// Takes an object and returns a nullable height.
-        /// </summary>
-        public Func<object, double?> GetSkeletonLoaderHeightDelegate { get; set; }
         /// <summary>
         /// Static field initializers run in textual order, so this must stay above
         /// ContainerHoverIndicatorColorProperty, which reads it as its default. The value is
@@ -22,13 +16,6 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView
         /// the default of existing TreeViews.
         /// </summary>
         public static Color ContainerIndicatorColor = Color.FromHex("#2f2f2f");
-
-        public TreeView()
-        {
-            // This loads the XAML half of this partial class. Elements declared there are not
-            // available before this call.
-            InitializeComponent();
-        }
 
         /// <summary>
         /// No change callback is registered, so assigning a new root runs no code in this class.
@@ -41,11 +28,6 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView
             propertyChanged: null,
             defaultBindingMode: BindingMode.OneWay
             );
-        public ITree RootNode
-        {
-            get { return (ITree)GetValue(RootNodeProperty); }
-            set { SetValue(RootNodeProperty, value); }
-        }
 
         public static readonly BindableProperty ItemTemplateSelectorProperty = BindableProperty.Create(
             propertyName: nameof(ItemTemplateSelector),
@@ -53,11 +35,6 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView
             declaringType: typeof(TreeView),
             defaultValue: default(DataTemplateSelector)
             );
-        public DataTemplateSelector ItemTemplateSelector
-        {
-            get { return (DataTemplateSelector)GetValue(ItemTemplateSelectorProperty); }
-            set { SetValue(ItemTemplateSelectorProperty, value); }
-        }
 
         /// <summary>
         /// OnCanDragChanged runs only when the stored value actually changes, so setting CanDrag to
@@ -70,11 +47,6 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView
             defaultValue: default(bool),
             defaultBindingMode: BindingMode.OneWay,
             propertyChanged: OnCanDragChanged);
-        public bool CanDrag
-        {
-            get { return (bool)GetValue(CanDragProperty); }
-            set { SetValue(CanDragProperty, value); }
-        }
 
         public static readonly BindableProperty DropAreaColorProperty = BindableProperty.Create(
             nameof(DropAreaColor),
@@ -83,11 +55,6 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView
             Color.White,
             BindingMode.OneWay
             );
-        public Color DropAreaColor
-        {
-            get { return (Color)GetValue(DropAreaColorProperty); }
-            set { SetValue(DropAreaColorProperty, value); }
-        }
 
         public static readonly BindableProperty InnerPaddingProperty = BindableProperty.Create(
             nameof(InnerPadding),
@@ -97,11 +64,6 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView
             BindingMode.OneWay
             );
         
-        public Thickness InnerPadding
-        {
-            get { return (Thickness)GetValue(InnerPaddingProperty); }
-            set { SetValue(InnerPaddingProperty, value); }
-        }
 
         /// <summary>
         /// The default requires a long press before a drag starts.
@@ -113,11 +75,6 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView
             SolbeRia.XForms.SDK.Controls.DragAndDrop.DragMode.LongPressNeeded,
             BindingMode.OneWay
             );
-        public DragMode DragMode
-        {
-            get { return (DragMode)GetValue(DragModeProperty); }
-            set { SetValue(DragModeProperty, value); }
-        }
 
         /// <summary>
         /// As with CanDrag, OnShowDropAreasOnDragOnlyChanged runs only on an actual value change.
@@ -130,11 +87,6 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView
             defaultValue: false, 
             defaultBindingMode: BindingMode.OneWay,
             propertyChanged: OnShowDropAreasOnDragOnlyChanged);
-        public bool ShowDropAreasOnDragOnly
-        {
-            get { return (bool)GetValue(ShowDropAreasOnDragOnlyProperty); }
-            set { SetValue(ShowDropAreasOnDragOnlyProperty, value); }
-        }
 
         public static readonly BindableProperty DropZoneTemplateProperty = BindableProperty.Create(
             nameof(DropZoneTemplate),
@@ -143,11 +95,6 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView
             defaultValue: default(ControlTemplate),
             defaultBindingMode: BindingMode.OneWay
             );
-        public ControlTemplate DropZoneTemplate
-        {
-            get { return (ControlTemplate)GetValue(DropZoneTemplateProperty); }
-            set { SetValue(DropZoneTemplateProperty, value); }
-        }
 
         /// <summary>
         /// OneWayToSource: the control pushes its value out to the bound source, and changes on the
@@ -160,11 +107,6 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView
             default(object), 
             BindingMode.OneWayToSource
             );
-        public object DragContext
-        {
-            get { return (object)GetValue(DragContextProperty); }
-            set { SetValue(DragContextProperty, value); }
-        }
 
         /// <summary>
         /// The default of 0.0 gives drop areas no height unless a binding or setter provides one.
@@ -176,11 +118,6 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView
             defaultValue: 0.0,
             BindingMode.OneWay
         );
-        public double DropAreasHeight
-        {
-            get { return (double)GetValue(DropAreasHeightProperty); }
-            set { SetValue(DropAreasHeightProperty, value); }
-        }
 
         /// <summary>
         /// This is a separate height from DropAreasHeight. Its default is 20.0.
@@ -192,11 +129,6 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView
             defaultValue: 20.0,
             BindingMode.OneWay
         );
-        public double HoveredDropAreasHeight
-        {
-            get { return (double)GetValue(HoveredDropAreasHeightProperty); }
-            set { SetValue(HoveredDropAreasHeightProperty, value); }
-        }
 
         public static readonly BindableProperty ContainerHoverIndicatorColorProperty = BindableProperty.Create(
             nameof(ContainerHoverIndicatorColor),
@@ -205,11 +137,6 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView
             defaultValue: ContainerIndicatorColor,
             BindingMode.OneWay
         );
-        public Color ContainerHoverIndicatorColor
-        {
-            get { return (Color)GetValue(ContainerHoverIndicatorColorProperty); }
-            set { SetValue(ContainerHoverIndicatorColorProperty, value); }
-        }
 
         public static readonly BindableProperty GetSkeletonLoaderHeightDelegateProperty = BindableProperty.Create(
             nameof(GetSkeletonLoaderHeightDelegate),

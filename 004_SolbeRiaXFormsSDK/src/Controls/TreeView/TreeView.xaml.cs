@@ -1,6 +1,5 @@
 using SolbeRia.XForms.SDK.Controls.DragAndDrop;
 using SolbeRia.XForms.SDK.Controls.DragAndDrop.Effects;
-using SolbeRia.XForms.SDK.Controls.Templates;
 using SolbeRia.XForms.SDK.Controls.TreeView.Tree;
 using System;
 using System.Collections.Generic;

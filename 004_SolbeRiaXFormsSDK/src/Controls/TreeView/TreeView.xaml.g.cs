@@ -4,6 +4,8 @@ using SolbeRia.XForms.SDK.Controls.DragAndDrop.Effects;
 
 namespace SolbeRia.XForms.SDK.Controls.TreeView {
     public partial class TreeView : ExtendedScrollView {
+        private TreeView @this;
+
         private void InitializeComponent() {
             INameScope nameScope = NameScope.GetNameScope(this);
             if (nameScope == null)
@@ -29,7 +31,7 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView {
             resources.Add("dropAreaStyle", dropAreaStyle);
             resources.Add("animationDuration", 150);
 
-            var treeTemplate = new DataTemplate(LoadTreeTemplate);
+            var treeTemplate = CreateNodeTemplate();
             resources.Add("treeTemplate", treeTemplate);
             var subTreeTemplate = new DataTemplate(LoadSubTreeTemplate);
             resources.Add("subTreeTemplate", subTreeTemplate);

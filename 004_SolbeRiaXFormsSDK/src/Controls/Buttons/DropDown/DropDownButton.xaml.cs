@@ -1,4 +1,3 @@
-using SolbeRia.XForms.SDK.Xaml;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;

@@ -1,5 +1,4 @@
 using SolbeRia.PCL.SDK.Observable;
-using SolbeRia.XForms.SDK.Controls.TreeView.Nodes;
 using SolbeRia.XForms.SDK.Utils;
 using System;
 using System.Collections;

@@ -1,6 +1,6 @@
 using Xamarin.Forms;
 
-namespace SyvoLor.SDK.Controls.Carousel
+namespace SolbeRia.XForms.SDK.Utils
 {
     /// <summary>
     /// The carousel calls Dispose on these views whenever it removes them.

@@ -1,6 +1,6 @@
 using Xamarin.Forms;
 
-namespace SyvoLor.SDK.Controls
+namespace SolbeRia.XForms.SDK.Controls.Interactive
 {
     /// <summary>
     /// Represents an event with a <see cref="Point"/> and <see cref="SwipeDirection"/>

@@ -1,7 +1,0 @@
-namespace SolbeRia.XForms.SDK.Controls.Gantt
-{
-    public enum GanttItemState
-    {
-        Todo, InProgress, Done
-    }
-}

@@ -1,0 +1,16 @@
+using System.Resources;
+
+namespace SolbeRia.XForms.SDK.Wordings
+{
+    /// <summary>
+    /// Texts of General.resx.
+    /// </summary>
+    public static class General
+    {
+        public static ResourceManager ResourceManager { get; } = new ResourceManager("SolbeRia.XForms.SDK.Wordings.General", typeof(General).Assembly);
+
+        public static string close => ResourceManager.GetString(nameof(close));
+        public static string no => ResourceManager.GetString(nameof(no));
+        public static string yes => ResourceManager.GetString(nameof(yes));
+    }
+}
