@@ -1,0 +1,22 @@
+using System.Runtime.CompilerServices;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace BatMobile.Site.Obvobex.Contacts
+{
+    [global::Xamarin.Forms.Xaml.XamlFilePath("Site\\Obvobex\\Contacts\\ContactsTabView.xaml")]
+    [global::Xamarin.Forms.Xaml.XamlCompilation(global::Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
+    public partial class ContactsTabView : ContentView
+    {
+		/// <summary>
+		/// Each field mirrors a named element in the XAML file given above, so a rename must happen
+		/// in both places or the element is no longer bound.
+		/// </summary>
+		global::Xamarin.Forms.AbsoluteLayout contactsTabViewLayout;
+		global::Xamarin.Forms.RelativeLayout backgroundLayout;
+		global::Xamarin.Forms.Grid containerLayout;
+		global::Xamarin.Forms.Frame contactSearchFrame;
+		global::Xamarin.Forms.Grid contractSearchGrid;
+		global::Xamarin.Forms.Image searchIcn;
+    }
+}
