@@ -1,0 +1,122 @@
+using System.Collections.ObjectModel;
+using System.IO;
+using System.Threading.Tasks;
+using BatMobile.Host.Platform;
+using SolbeRia.XForms.PdfViewer;
+using SolbeRia.XForms.PdfViewer.Droid;
+using SolbeRia.XForms.PdfViewer.Layers;
+using UglyToad.PdfPig.Writer;
+using Xamarin.Forms;
+using Xunit;
+
+namespace BatMobile.Tests.PdfViewer
+{
+    /// <summary>
+    /// Pins and layers over a plan: view and page coordinates, taps, and zoom. The plan is a
+    /// 200x300 page in a 400x600 view, so it is first shown at scale 2 filling the view.
+    /// </summary>
+    public class OverlayTests
+    {
+        private class Pin : IDocumentLocatable
+        {
+            public Pin(Point p) { DocumentX = p.X; DocumentY = p.Y; }
+            public double DocumentX { get; }
+            public double DocumentY { get; }
+            public bool IsVisible { get; set; } = true;
+        }
+
+        private static async Task LoadPlanAsync(DocumentView view, System.Action<Stream> setSource)
+        {
+            var builder = new PdfDocumentBuilder();
+            builder.AddPage(200, 300);
+            var rendered = new TaskCompletionSource<bool>();
+            view.DocumentRendered += (s, e) => rendered.TrySetResult(true);
+            new PdfViewHandler(view);
+            setSource(new MemoryStream(builder.Build()));
+            Assert.Same(rendered.Task, await Task.WhenAny(rendered.Task, Task.Delay(5000)));
+        }
+
+        private static async Task<(OverlayView, DocumentView, ObservableCollection<object>)> OverlayAsync()
+        {
+            HostForms.Init();
+            var doc = new DocumentView();
+            var pins = new ObservableCollection<object>();
+            var overlay = new OverlayView
+            {
+                Content = doc,
+                ItemTemplate = new DataTemplate(() => new BoxView { WidthRequest = 20, HeightRequest = 20 }),
+                ItemsSource = pins
+            };
+            // With no platform Forms lays out no children, so the document gets its size here.
+            overlay.Layout(new Rectangle(0, 0, 400, 600));
+            doc.Layout(overlay.Bounds);
+            await LoadPlanAsync(doc, s => doc.Source = s);
+            return (overlay, doc, pins);
+        }
+
+        private static Point CentreOf(View view) => AbsoluteLayout.GetLayoutBounds(view).Center;
+
+        [Fact]
+        public async Task PinPlacedAtTapStaysOnItsPagePointWhenZoomed()
+        {
+            var (overlay, doc, pins) = await OverlayAsync();
+            overlay.OverlayMode = OverlayMode.Input;
+            overlay.InputModeTapEventCommand = new Command<Point>(p => pins.Add(new Pin(p)));
+
+            doc.NotifySingleTapped(100, 150);
+            var pin = (Pin) Assert.Single(pins);
+            Assert.Equal(new Point(0.25, 0.25), new Point(pin.DocumentX, pin.DocumentY));
+            Assert.Equal(new Point(100, 150), CentreOf(overlay.Children[1]));
+
+            // Twice the zoom about the view's centre: the page point moves from (100, 150) to (0, 0).
+            doc.ZoomScale = 4;
+            var centre = CentreOf(overlay.Children[1]);
+            Assert.Equal(new Point(0, 0), centre);
+            doc.TransformReversePosition(centre.X, centre.Y, out var x, out var y);
+            Assert.Equal(new Point(0.25, 0.25), new Point(x, y));
+        }
+
+        [Fact]
+        public async Task TapsInBrowseModeOrOffThePageAreNotPassedOn()
+        {
+            var (overlay, doc, pins) = await OverlayAsync();
+            Point? tapped = null, longTapped = null;
+            overlay.InputModeTapEventCommand = new Command<Point>(p => tapped = p);
+            overlay.LongTapCommand = new Command<Point>(p => longTapped = p);
+
+            doc.NotifySingleTapped(100, 150);
+            doc.NotifyLongTapped(100, 150);
+            Assert.Null(tapped);
+            Assert.Equal(new Point(0.25, 0.25), longTapped);
+
+            // At scale 1 the page is shown 200x300 in the middle of the view, from (100, 150).
+            overlay.OverlayMode = OverlayMode.Input;
+            doc.ZoomScale = 1;
+            doc.NotifySingleTapped(50, 50);
+            Assert.Null(tapped);
+            doc.NotifySingleTapped(150, 225);
+            Assert.Equal(new Point(0.25, 0.25), tapped);
+        }
+
+        [Fact]
+        public async Task LayersFollowThePageAndTapsComeInPageCoordinates()
+        {
+            HostForms.Init();
+            var view = new LayeredPdfView();
+            var layer = new ScalablePdfContentLayer();
+            view.Children.Add(layer);
+            view.Layout(new Rectangle(0, 0, 400, 600));
+            view.DocumentView.Layout(view.Bounds);
+            await LoadPlanAsync(view.DocumentView, s => view.PdfSource = s);
+            Point? tapped = null;
+            view.SingleTapped += (s, e) => tapped = e.Point;
+
+            view.DocumentView.ZoomScale = 4;
+            Assert.Equal((200d, 300d, 4d, -200d, -300d),
+                (layer.WidthRequest, layer.HeightRequest, layer.Scale, layer.TranslationX, layer.TranslationY));
+            view.DocumentView.NotifySingleTapped(0, 0);
+            Assert.Equal(new Point(0.25, 0.25), tapped);
+            Assert.Equal(new Point(0.25, 0.25), view.PdfInfosExporter.TransformToDocumentPosition(0, 0));
+        }
+    }
+}
