@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Xamarin.Forms;
@@ -91,7 +92,7 @@ namespace SolbeRia.XForms.PdfViewer
             };
         }
 
-        private System.Collections.Generic.List<PdfContentLayer> Layers => Children.OfType<PdfContentLayer>().ToList();
+        private List<PdfContentLayer> Layers => Children.OfType<PdfContentLayer>().ToList();
 
         private Point ToDocument(Point viewPoint)
         {
