@@ -1,5 +1,5 @@
 using BatMobile.Modules;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using BatMobile.Skeleton.Users;
 using SolbeRia.XForms.SDK.Services;
 using SolbeRia.XForms.SDK.Utils;

@@ -1,5 +1,5 @@
 using System.Threading.Tasks;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using SolbeRia.PCL.SDK.Observable;
 using SolbeRia.XForms.SDK.Utils;
 using MoreLinq;

@@ -8,7 +8,7 @@ using BatMobile.Services;
 using BatMobile.Site.Audit.Elements;
 using BatMobile.Site.Reserve.Export;
 using BatMobile.Site.Reserve.Export.Options;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using BatMobile.Skeleton.Authentication;
 using BatMobile.Skeleton.Users;
 using BatMobile.Synchronization.Services.Export;

@@ -9,7 +9,7 @@ using BatMobile.Site.Reserve.Export.Jobs;
 using BatMobile.Site.CompteRendu.Export.Jobs;
 using BatMobile.Site.Audit.Elements.Jobs;
 using BatMobile.Skeleton.Save;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using BatMobile.Synchronization.Services.Export;
 using BatMobile.Utils;
 using SolbeRia.XForms.SDK.Utils;

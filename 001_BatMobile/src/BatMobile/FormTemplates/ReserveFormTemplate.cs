@@ -1,7 +1,7 @@
 using BatMobile.Database;
 using BatMobile.Referentiel;
 using BatMobile.SDK.Serialization;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using BatMobile.Skeleton.Model;
 using BatMobile.Skeleton.Save;
 using BatMobile.Utils;

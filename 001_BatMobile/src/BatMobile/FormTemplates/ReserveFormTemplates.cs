@@ -3,7 +3,7 @@ using SolbeRia.Forms.Core.Forms;
 using System.IO;
 using System.Reflection;
 using System.Threading.Tasks;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using BatMobile.Utils;
 
 namespace BatMobile.FormTemplates

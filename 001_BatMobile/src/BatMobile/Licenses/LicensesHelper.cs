@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 using BatMobile.Database;
 using BatMobile.Licenses.Dto;
 using BatMobile.Modules;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using BatMobile.Skeleton.Save;
 using BatMobile.Utils;
 using SolbeRia.XForms.SDK.Utils;

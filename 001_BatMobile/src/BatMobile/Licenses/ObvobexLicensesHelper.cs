@@ -4,7 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using BatMobile.Database;
 using BatMobile.Licenses.Dto;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using BatMobile.Skeleton.Save;
 using BatMobile.Utils;
 using SolbeRia.XForms.SDK.Utils;

@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Services;
 using SolbeRia.XForms.SDK.Services;

@@ -1,6 +1,6 @@
 using BatMobile.SDK.Controls.PhotoGallery;
 using BatMobile.SDK.Utils;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using BatMobile.Skeleton.Save;
 using BatMobile.Wording;
 using SolbeRia.PCL.SDK.Utils;

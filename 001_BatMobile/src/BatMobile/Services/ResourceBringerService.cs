@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 using BatMobile.CouchDB.Connection;
 using BatMobile.CouchDB.Exceptions;
 using BatMobile.Database.Accessors;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using BatMobile.Skeleton.Authentication;
 using BatMobile.Utils;
 using BatMobile.Wording;

@@ -1,6 +1,6 @@
 using BatMobile.FormTemplates.Audit;
 using BatMobile.Models;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using BatMobile.Skeleton.Authentication;
 using BatMobile.Skeleton.Users;
 using BatMobile.SDK.Utils.Security;

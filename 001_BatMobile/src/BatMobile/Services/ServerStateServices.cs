@@ -1,7 +1,6 @@
 using BatMobile.CouchDB.Connection;
 using BatMobile.Database;
 using BatMobile.Skeleton;
-using BatMobile.Skeleton.ApplicationServices;
 using BatMobile.Skeleton.Save;
 using BatMobile.Skeleton.Synchronization;
 using BatMobile.Synchronization.Services;

@@ -1,5 +1,5 @@
 using BatMobile.Licenses;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using BatMobile.Skeleton.Users;
 using BatMobile.Structure.Models;
 using BatMobile.Structure.Models.Affectations;

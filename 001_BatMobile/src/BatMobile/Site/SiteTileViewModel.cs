@@ -9,7 +9,7 @@ using BatMobile.Site.Flags;
 using BatMobile.Site.Reserve;
 using BatMobile.SDK.Controls.Tile;
 using BatMobile.SDK.Utils.Tracking;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using BatMobile.Skeleton.Framework;
 using BatMobile.Skeleton.Model;
 using BatMobile.Sites;

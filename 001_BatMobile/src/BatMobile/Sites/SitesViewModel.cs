@@ -20,7 +20,7 @@ using BatMobile.Site;
 using BatMobile.Site.Reserve;
 using BatMobile.Site.Reserve.ReservesList;
 using BatMobile.Site.Flags;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using BatMobile.Skeleton.Framework;
 using BatMobile.Skeleton.Navigation;
 using BatMobile.Skeleton.Save;

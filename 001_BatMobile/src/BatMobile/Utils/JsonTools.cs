@@ -1,4 +1,4 @@
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Threading.Tasks;

@@ -1,7 +1,7 @@
 using BatMobile.CouchDB.Exceptions;
 using BatMobile.SDK.Loc;
 using BatMobile.SDK.Utils;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using BatMobile.Utils;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

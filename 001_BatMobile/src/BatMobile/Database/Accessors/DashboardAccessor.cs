@@ -2,7 +2,7 @@ using BatMobile.Modules;
 using BatMobile.SDK.Controls.Filters;
 using BatMobile.SDK.Serialization;
 using BatMobile.Site.Reserve.ReserveModules;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using BatMobile.Utils;
 using MoreLinq;
 using SolbeRia.XForms.SDK.Utils;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using BatMobile.SDK.Serialization;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using BatMobile.Utils;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

@@ -10,7 +10,7 @@ using BatMobile.SDK.Utils;
 using Xamarin.Forms;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using BatMobile.Support;
 using System.Linq;
 using BatMobile.Wording;

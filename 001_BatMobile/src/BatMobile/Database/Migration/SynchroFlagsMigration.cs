@@ -1,5 +1,5 @@
 using BatMobile.Sites;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using System;
 using System.Linq;
 using System.Threading.Tasks;

@@ -3,7 +3,7 @@ using BatMobile.Export.Options.Mail;
 using BatMobile.Fs;
 using BatMobile.Services;
 using BatMobile.Site.GED.Import;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using BatMobile.Skeleton.Authentication;
 using BatMobile.Skeleton.Save;
 using BatMobile.SkeletonImpl.Users;

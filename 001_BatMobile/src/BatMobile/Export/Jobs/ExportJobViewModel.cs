@@ -17,7 +17,7 @@ using BatMobile.Site.Decoupage.Services;
 using BatMobile.Site.GED.Services;
 using BatMobile.Site.Models;
 using BatMobile.Site.Services;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using BatMobile.Skeleton.Export.Options;
 using BatMobile.Skeleton.Save;
 using BatMobile.Skeleton.Services.ViewModels;

@@ -8,7 +8,6 @@ using BatMobile.Database.Accessors;
 using BatMobile.Export.Options;
 using BatMobile.SDK.Controls.Notification;
 using BatMobile.Services;
-using BatMobile.Skeleton.ApplicationServices;
 using BatMobile.Skeleton.Save;
 using BatMobile.Skeleton.Users;
 using BatMobile.Skeleton.WebService;

@@ -1,4 +1,4 @@
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using System;
 using System.Collections.Generic;
 using System.Linq;

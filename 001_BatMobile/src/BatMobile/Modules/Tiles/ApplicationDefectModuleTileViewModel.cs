@@ -3,7 +3,7 @@ using BatMobile.Site.Decoupage.Model;
 using BatMobile.Site.Decoupage.Tile;
 using BatMobile.Site.Decoupage.View;
 using BatMobile.Site.Reserve;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using BatMobile.Skeleton.Framework;
 using System;
 using System.Threading.Tasks;

@@ -1,7 +1,7 @@
 using BatMobile.Site;
 using BatMobile.Site.CompteRendu.Views.MinutesList;
 using BatMobile.Site.GED.Views;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using BatMobile.Skeleton.Framework;
 using SolbeRia.XForms.SDK.Utils;
 using System.Threading.Tasks;

@@ -1,6 +1,6 @@
 using BatMobile.SDK.Controls.Tooltip;
 using BatMobile.Site;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using SolbeRia.Annotations.Utils;
 using System.Threading.Tasks;
 using Xamarin.Forms;

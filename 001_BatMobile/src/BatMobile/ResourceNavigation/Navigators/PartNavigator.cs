@@ -14,7 +14,7 @@ using BatMobile.Site.GrillesCotation.View;
 using BatMobile.Site.Reserve;
 using BatMobile.Site.Reserve.ReserveModules;
 using BatMobile.Site.Registers;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using BatMobile.Skeleton.Save;
 using BatMobile.Skeleton.Synchronization;
 using BatMobile.Skeleton.Users;

@@ -1,4 +1,4 @@
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using SolbeRia.XForms.SDK.Utils;
 using Xamarin.Forms;
 

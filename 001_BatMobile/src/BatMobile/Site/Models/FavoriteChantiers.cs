@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 using BatMobile.CouchDB.Connection;
 using BatMobile.Utils.Linq;
 using BatMobile.Database;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using BatMobile.Skeleton.Model;
 using BatMobile.Skeleton.Save;
 using Newtonsoft.Json;

@@ -15,7 +15,7 @@ using BatMobile.Skeleton.Model;
 using BatMobile.Skeleton.Save;
 using BatMobile.SDK.Controls.Notification;
 using BatMobile.SDK.Utils.Exceptions;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 
 namespace BatMobile.Site.NoteImport
 {

@@ -2,7 +2,7 @@ using BatMobile.SDK.Controls;
 using BatMobile.SDK.Loc;
 using BatMobile.Site.Common.UserSettings;
 using BatMobile.Site.NoteSync.AppSettings;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using Lottie.Forms;
 using SolbeRia.XForms.SDK.Controls.Popups;
 using SolbeRia.XForms.SDK.Controls.Views;

@@ -1,4 +1,4 @@
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using BatMobile.Site.ApplicationServices;
 using Newtonsoft.Json;
 using SolbeRia.PCL.SDK.Authentication;

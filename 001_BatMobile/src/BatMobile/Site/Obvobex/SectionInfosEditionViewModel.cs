@@ -14,7 +14,7 @@ using SolbeRia.XForms.SDK.Utils;
 using BatMobile.Site.Obvobex.Compteurs;
 using BatMobile.Site.Obvobex.Statut;
 using BatMobile.Site.Obvobex.Synchronization;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using BatMobile.Site.Obvobex.Synthese;
 using BatMobile.Site.Obvobex.Bien;
 using BatMobile.Site.Obvobex.Vente;

@@ -10,7 +10,7 @@ using BatMobile.Skeleton.Users;
 using BatMobile.SkeletonImpl.Users;
 using BatMobile.Modules;
 using BatMobile.Site.Reserve;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using SolbeRia.XForms.SDK.Utils;
 
 namespace BatMobile.Site.Obvobex

@@ -49,7 +49,6 @@ using Xamarin.Forms;
 using BatMobile.Site.Reserve.OPR;
 using System.Windows.Input;
 using BatMobile.Skeleton;
-using BatMobile.Skeleton.ApplicationServices;
 using BatMobile.Skeleton.DbModels;
 using BatMobile.Skeleton.Edition;
 using BatMobile.Skeleton.Navigation;

@@ -7,7 +7,7 @@ using BatMobile.Licenses;
 using BatMobile.Services;
 using BatMobile.Services.Messager;
 using BatMobile.Site.Flags;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using BatMobile.Skeleton.Save;
 using BatMobile.Skeleton.Settings;
 using BatMobile.Skeleton.Spaces;

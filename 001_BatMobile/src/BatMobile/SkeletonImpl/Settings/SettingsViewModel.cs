@@ -1,7 +1,7 @@
 using System.Windows.Input;
 using SolbeRia.XForms.SDK.Utils;
 using System.Threading.Tasks;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using System;
 using BatMobile.Services;
 using BatMobile.Skeleton.Settings.ReleaseNotes;

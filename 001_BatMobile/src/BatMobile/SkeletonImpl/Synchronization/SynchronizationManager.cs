@@ -6,7 +6,7 @@ using System;
 
 namespace BatMobile.SkeletonImpl.Synchronization
 {
-    using BatMobile.Skeleton.ApplicationServices;
+    using BatMobile.Skeleton;
     using BatMobile.Skeleton.Authentication;
     using BatMobile.Skeleton.Save;
     using BatMobile.Skeleton.Spaces;

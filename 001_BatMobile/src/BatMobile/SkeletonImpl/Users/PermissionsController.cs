@@ -6,7 +6,7 @@ using BatMobile.Structure.Models;
 using BatMobile.Skeleton.Users;
 using BatMobile.Skeleton.Models;
 using BatMobile.Structure.Models.Affectations;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 
 namespace BatMobile.SkeletonImpl.Users
 {

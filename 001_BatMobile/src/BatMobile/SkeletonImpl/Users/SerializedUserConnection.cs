@@ -1,5 +1,4 @@
 using BatMobile.Skeleton;
-using BatMobile.Skeleton.ApplicationServices;
 using BatMobile.Skeleton.Save;
 using BatMobile.Skeleton.Spaces;
 

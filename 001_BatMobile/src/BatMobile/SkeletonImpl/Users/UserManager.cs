@@ -1,4 +1,4 @@
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using BatMobile.Skeleton.Security;
 using BatMobile.SkeletonImpl.Users.Edition;
 using SolbeRia.XForms.SDK.Navigation;

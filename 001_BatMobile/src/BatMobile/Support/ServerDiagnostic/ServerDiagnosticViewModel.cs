@@ -3,7 +3,7 @@ using BatMobile.CouchDB.Connection;
 using BatMobile.CouchDB.Exceptions;
 using BatMobile.SDK.Utils;
 using BatMobile.Services;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using BatMobile.Skeleton.Databases.Normalized;
 using BatMobile.Skeleton.Synchronization;
 using BatMobile.Skeleton.Users;

@@ -11,7 +11,7 @@ namespace BatMobile.Site.Audit.Elements
     using BatMobile.Site.Numerotations;
     using BatMobile.Site.Reserve.Base;
     using BatMobile.Site.Reserve.Position;
-    using BatMobile.Skeleton.ApplicationServices;
+    using BatMobile.Skeleton;
     using BatMobile.Skeleton.Database;
     using BatMobile.Skeleton.Model;
     using BatMobile.Skeleton.Save;

@@ -10,7 +10,7 @@ namespace BatMobile.Site.Audit.Elements
     using BatMobile.SDK.Controls.Filters;
     using BatMobile.SDK.Controls.Tables;
     using BatMobile.Services.App;
-    using BatMobile.Skeleton.ApplicationServices;
+    using BatMobile.Skeleton;
     using BatMobile.Skeleton.Statics;
 
     public class AuditElementsExportContext : ExportContextBase

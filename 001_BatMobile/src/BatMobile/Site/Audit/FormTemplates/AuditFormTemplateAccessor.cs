@@ -11,7 +11,7 @@ using System.Threading.Tasks;
 using BatMobile.Database.Accessors;
 using BatMobile.SDK.Serialization;
 using BatMobile.Site.Audit.FormTemplates.Composition;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 
 namespace BatMobile.Site.Audit.FormTemplates
 {

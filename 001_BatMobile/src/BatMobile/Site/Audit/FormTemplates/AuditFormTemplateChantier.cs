@@ -1,7 +1,7 @@
 using System;
 using BatMobile.Database;
 using BatMobile.FormTemplates.Audit;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 
 namespace BatMobile.Site.Audit.FormTemplates
 {

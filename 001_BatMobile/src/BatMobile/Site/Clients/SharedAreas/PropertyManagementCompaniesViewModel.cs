@@ -2,7 +2,7 @@
 
 using BatMobile.SDK.Enum;
 using BatMobile.Site.Enum;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using BatMobile.Skeleton.Edition;
 using BatMobile.Site.Model;
 using System;

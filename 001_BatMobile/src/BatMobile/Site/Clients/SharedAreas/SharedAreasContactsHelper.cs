@@ -1,5 +1,5 @@
 using BatMobile.Database.Accessors;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using BatMobile.Skeleton.Save;
 using BatMobile.Site.ViewModel.Site;
 using System;

@@ -13,7 +13,7 @@ using BatMobile.Site.Reserve;
 using BatMobile.Site.Reserve.Export;
 using BatMobile.Site.Reserve.Export.Options;
 using BatMobile.SkeletonImpl.Users;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using BatMobile.Skeleton.Edition;
 using BatMobile.Skeleton.Framework;
 using BatMobile.Skeleton.Navigation;

@@ -16,7 +16,6 @@ using BatMobile.Database.Accessors;
 using BatMobile.Wording;
 using BatMobile.Skeleton.Save;
 using BatMobile.Site.Flags;
-using BatMobile.Skeleton.ApplicationServices;
 using BatMobile.Skeleton.Utils;
 using BatMobile.Site.CompteRendu.Export.Options;
 

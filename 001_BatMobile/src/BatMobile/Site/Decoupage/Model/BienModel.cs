@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using System.Linq;
 using System.Runtime.Serialization;
 using Xamarin.Forms;
-using BatMobile.Skeleton.ApplicationServices;
 using BatMobile.Database.Accessors;
 using SolbeRia.PCL.SDK;
 using Task = System.Threading.Tasks.Task;

@@ -19,7 +19,6 @@ using BatMobile.Site.Reserve.Edition;
 using BatMobile.Site.Reserve.Export.Options;
 using BatMobile.Site.Reserve.Forms.LegacyFields;
 using BatMobile.Skeleton;
-using BatMobile.Skeleton.ApplicationServices;
 using BatMobile.Skeleton.Users;
 using BatMobile.Skeleton.Edition;
 using BatMobile.Skeleton.Navigation;

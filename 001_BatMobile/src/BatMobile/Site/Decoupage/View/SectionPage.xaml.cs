@@ -1,6 +1,6 @@
 using BatMobile.Skeleton.Framework;
 using BatMobile.SDK.Utils.Tracking;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

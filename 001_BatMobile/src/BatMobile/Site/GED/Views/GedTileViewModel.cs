@@ -6,7 +6,7 @@ using BatMobile.SDK.Utils;
 using BatMobile.Services;
 using BatMobile.Site.GED.Docs;
 using BatMobile.Site.GED.Utils;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using SolbeRia.PCL.ResourceBringer;
 using SolbeRia.PCL.SDK.Observable;
 using SolbeRia.XForms.SDK.Controls.Breadcrumb;

@@ -3,7 +3,7 @@ using BatMobile.SDK.Controls.Tile;
 using BatMobile.Site.GED.Docs;
 using BatMobile.Site.GED.Folders;
 using BatMobile.Site.GED.Utils;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using BatMobile.Skeleton.Framework;
 using BatMobile.Skeleton.Navigation;
 using BatMobile.SkeletonImpl.Serialization;

@@ -5,7 +5,7 @@ using BatMobile.Services;
 using BatMobile.Site.GrillesCotation;
 using BatMobile.Site.GrillesCotation.Composition;
 using BatMobile.Site.GrillesCotation.Pieces;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using BatMobile.Skeleton.Save;
 using BatMobile.Wording;
 using Rg.Plugins.Popup.Extensions;

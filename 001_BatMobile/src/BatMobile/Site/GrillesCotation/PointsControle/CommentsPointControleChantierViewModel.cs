@@ -13,7 +13,6 @@ using BatMobile.Site.Reserve;
 using BatMobile.Site.Reserve.GDC;
 using BatMobile.Site.Reserve.Ods;
 using BatMobile.Skeleton;
-using BatMobile.Skeleton.ApplicationServices;
 using BatMobile.Skeleton.Model;
 using BatMobile.Skeleton.Save;
 using BatMobile.SDK.Conversion;

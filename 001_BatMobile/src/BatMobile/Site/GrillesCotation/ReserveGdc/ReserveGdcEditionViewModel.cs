@@ -6,7 +6,7 @@ using BatMobile.Site.Reserve;
 using BatMobile.Site.Reserve.Base;
 using BatMobile.Site.Reserve.Edition;
 using BatMobile.Site.Reserve.History;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using BatMobile.Skeleton.Edition;
 using BatMobile.Skeleton.Navigation;
 using BatMobile.Skeleton.Save;

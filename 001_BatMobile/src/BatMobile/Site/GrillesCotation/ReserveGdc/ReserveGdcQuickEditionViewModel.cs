@@ -11,7 +11,7 @@ using BatMobile.Site.Reserve.Edition;
 using BatMobile.Site.Reserve.GDC;
 using BatMobile.Site.Tags;
 using BatMobile.Skeleton.AnalyticsTools;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using BatMobile.Skeleton.Edition;
 using BatMobile.Skeleton.Interfaces.LocalisationService;
 using BatMobile.Skeleton.Model;

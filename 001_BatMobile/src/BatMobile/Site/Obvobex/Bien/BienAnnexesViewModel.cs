@@ -1,7 +1,7 @@
 using BatMobile.SDK.Controls;
 using BatMobile.Site.Decoupage.Model.Infos;
 using BatMobile.Site.Obvobex.Synchronization;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using BatMobile.Skeleton.Edition;
 using BatMobile.Suggestions;
 using static BatMobile.Wording.Business;

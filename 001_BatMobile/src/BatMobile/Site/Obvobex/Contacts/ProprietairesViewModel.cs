@@ -9,7 +9,7 @@ using BatMobile.Site.Navigation;
 using BatMobile.Services;
 using BatMobile.Skeleton.Save;
 using BatMobile.Controls;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using BatMobile.Site.Decoupage.Model;
 using BatMobile.Site.Decoupage.Model.Infos;
 using BatMobile.Site.Obvobex.Synchronization;

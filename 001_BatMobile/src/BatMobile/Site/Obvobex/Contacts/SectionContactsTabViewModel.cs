@@ -8,7 +8,7 @@ using BatMobile.Site.Decoupage.Model.Infos;
 using BatMobile.Utils;
 using BatMobile.Site.Obvobex.Synchronization;
 using BatMobile.Site.Clients.SharedAreas;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using BatMobile.Wording;
 using SolbeRia.PCL.SDK.Observable;
 using SolbeRia.Forms.Core;

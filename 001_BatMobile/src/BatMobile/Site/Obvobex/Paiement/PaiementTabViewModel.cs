@@ -16,7 +16,7 @@ using BatMobile.Utils;
 using BatMobile.Wording;
 using Xamarin.Forms;
 using System.IO;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using Xamarin.Essentials;
 using SolbeRia.PCL.ResourceBringer;
 using SolbeRia.XForms.SDK.Utils;

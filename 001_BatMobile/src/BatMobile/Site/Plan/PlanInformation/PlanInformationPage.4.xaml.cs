@@ -11,7 +11,7 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using BatMobile.SDK.Utils.Tracking;
 using Rg.Plugins.Popup.Extensions;
 using static BatMobile.Skeleton.Framework.PageSkeleton;

@@ -1,4 +1,4 @@
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using BatMobile.Skeleton.Framework;
 using BatMobile.SDK.Utils.Tracking;
 using Xamarin.Forms;

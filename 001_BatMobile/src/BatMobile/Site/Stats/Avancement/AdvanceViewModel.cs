@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 
 using BatMobile.Site.OBVOBEX;
 using BatMobile.Site.Reserve.Base;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using BatMobile.Skeleton.Users;
 
 namespace BatMobile.Site.Stats.Avancement

@@ -9,7 +9,6 @@ using BatMobile.SDK.Utils.Tracking;
 using BatMobile.Services;
 using BatMobile.Skeleton;
 using BatMobile.Skeleton.API;
-using BatMobile.Skeleton.ApplicationServices;
 using BatMobile.Skeleton.Authentication;
 using BatMobile.Skeleton.Configuration;
 using BatMobile.Skeleton.Edition;

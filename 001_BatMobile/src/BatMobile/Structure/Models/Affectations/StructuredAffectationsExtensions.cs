@@ -1,5 +1,5 @@
 using BatMobile.Domain.Affectations;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using BatMobile.Skeleton.Users;
 using BatMobile.Site;
 using BatMobile.Site.Affectations;

@@ -3,7 +3,7 @@ using BatMobile.Skeleton.Spaces;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using BatMobile.Export.Jobs;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using BatMobile.SDK.Utils;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

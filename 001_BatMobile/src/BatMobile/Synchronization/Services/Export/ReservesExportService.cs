@@ -1,7 +1,7 @@
 using System.Threading.Tasks;
 using BatMobile.Skeleton.Spaces;
 using BatMobile.Site.Reserve.Export;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using BatMobile.Export.Options;
 using BatMobile.Export.Jobs;
 using BatMobile.SDK.Utils;

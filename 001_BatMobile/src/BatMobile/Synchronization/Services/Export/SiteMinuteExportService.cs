@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using BatMobile.Skeleton.Spaces;
 using BatMobile.Site.CompteRendu.Export;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using BatMobile.SDK.Utils;
 using BatMobile.Export.Jobs;
 

@@ -1,7 +1,7 @@
 using Newtonsoft.Json.Linq;
 using System.Threading.Tasks;
 using BatMobile.Skeleton.Spaces;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using BatMobile.Export.Jobs;
 using BatMobile.SDK.Utils;
 using BatMobile.Site.CompteRendu.Export;

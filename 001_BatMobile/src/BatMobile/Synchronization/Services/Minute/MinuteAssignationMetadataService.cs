@@ -1,6 +1,6 @@
 using System.Threading.Tasks;
 using BatMobile.Site.CompteRendu.Synchronization;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using BatMobile.SDK.Utils;
 using Newtonsoft.Json.Linq;
 

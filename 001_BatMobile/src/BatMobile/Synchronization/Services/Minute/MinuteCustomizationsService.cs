@@ -1,5 +1,5 @@
 using System.Threading.Tasks;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using BatMobile.Site.CompteRendu.Models.Customization;
 using BatMobile.SDK.Utils;
 using Newtonsoft.Json.Linq;

@@ -1,7 +1,7 @@
 using System.Threading.Tasks;
 using BatMobile.Site.CompteRendu.Section;
 using BatMobile.Site.CompteRendu.Synchronization;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using BatMobile.SDK.Utils;
 using Newtonsoft.Json.Linq;
 

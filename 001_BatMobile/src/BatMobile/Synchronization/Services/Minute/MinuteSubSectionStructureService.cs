@@ -1,5 +1,5 @@
 using System.Threading.Tasks;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using BatMobile.Site.CompteRendu.Synchronization;
 using BatMobile.SDK.Utils;
 using Newtonsoft.Json.Linq;

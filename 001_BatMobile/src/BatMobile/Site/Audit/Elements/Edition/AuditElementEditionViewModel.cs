@@ -12,7 +12,7 @@ using BatMobile.Site.Reserve.Base;
 using BatMobile.Site.Reserve.Forms;
 using BatMobile.Site.Reserve.Forms.CoreFields;
 using BatMobile.Site.Reserve.Position;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using BatMobile.Skeleton.Model;
 using BatMobile.Skeleton.Save;
 using BatMobile.SDK.Utils;

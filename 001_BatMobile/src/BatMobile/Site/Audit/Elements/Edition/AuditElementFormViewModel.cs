@@ -7,7 +7,7 @@ using BatMobile.Models.Audit;
 using BatMobile.Modules;
 using BatMobile.Services;
 using BatMobile.SDK.Utils.Tracking;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using BatMobile.Skeleton.Edition;
 using BatMobile.Skeleton.Framework;
 using BatMobile.Skeleton.Model;

@@ -6,7 +6,7 @@ using BatMobile.FormTemplates.Audit;
 using BatMobile.ResourceNavigation.Navigators.ThirdPartyNavigators;
 using BatMobile.Services;
 using BatMobile.Site.Audit.FormTemplates.Selection;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using BatMobile.Skeleton.Authentication;
 using BatMobile.Skeleton.Synchronization.Referentiel;
 using SolbeRia.PCL.SDK.Observable;

@@ -1,7 +1,7 @@
 using BatMobile.Database.Accessors;
 using BatMobile.FormTemplates.Audit;
 using BatMobile.Site.Audit.Elements.Edition;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using BatMobile.Wording;
 using System;
 using System.Linq;

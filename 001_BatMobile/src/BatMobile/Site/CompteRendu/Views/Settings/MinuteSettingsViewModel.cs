@@ -3,7 +3,7 @@ using BatMobile.Site.CompteRendu.Models.Section;
 using BatMobile.Site.CompteRendu.Views.Settings.Tabs.Customizing;
 using BatMobile.Site.CompteRendu.Views.Settings.Tabs.General;
 using BatMobile.Site.CompteRendu.Views.Settings.Tabs.Sections;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using BatMobile.Skeleton.Framework;
 using BatMobile.Skeleton.Navigation;
 using SolbeRia.XForms.SDK.Utils;

@@ -1,4 +1,4 @@
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using Xamarin.Forms;
 
 namespace BatMobile.Site.Reserve.FormTabs.Comments

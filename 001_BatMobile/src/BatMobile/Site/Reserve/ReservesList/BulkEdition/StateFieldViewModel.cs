@@ -5,7 +5,7 @@ using BatMobile.Site.Reserve.Base;
 using BatMobile.Site.Reserve.Forms;
 using BatMobile.Site.Reserve.History;
 using BatMobile.Site.Reserve.Item;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using System;
 using Xamarin.Forms;
 

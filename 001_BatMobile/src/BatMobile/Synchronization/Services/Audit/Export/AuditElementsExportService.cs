@@ -1,7 +1,7 @@
 using System.Threading.Tasks;
 using BatMobile.Skeleton.Spaces;
 using BatMobile.Site.Audit.Elements;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using BatMobile.SDK.Utils;
 using BatMobile.Export.Jobs;
 using BatMobile.Synchronization.Services.Export;

@@ -17,7 +17,7 @@ using BatMobile.Services;
 using BatMobile.Site.CompteRendu.Elements.Clipboard;
 using BatMobile.Site.Decoupage.Model;
 using BatMobile.Site.Plan.PlanPicker;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using BatMobile.Skeleton.MenuSystem;
 using BatMobile.Skeleton.Model;
 using BatMobile.Skeleton.Save;

@@ -3,7 +3,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using BatMobile.Site.CompteRendu.Elements;
 using BatMobile.Skeleton.Save;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using BatMobile.SDK.Controls.PhotoGallery;
 using BatMobile.Services;
 using Plugin.Media.Abstractions;
