@@ -3,7 +3,7 @@ using BatMobile.Export.Options;
 using BatMobile.Export.Options.Mail;
 using BatMobile.Export.Options.Notifications;
 using BatMobile.Modules;
-using BatMobile.ResourceNavigation.Navigators.ThirdPartyNavigators;
+using static BatMobile.ResourceNavigation.Navigators.ThirdPartyNavigators;
 using BatMobile.SDK.Controls.Buttons;
 using SolbeRia.XForms.SDK.Controls.Buttons.DropDown;
 using BatMobile.SDK.Controls.Popups;

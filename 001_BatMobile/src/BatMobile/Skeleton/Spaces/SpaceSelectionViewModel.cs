@@ -1,5 +1,5 @@
 using BatMobile.Popups;
-using BatMobile.ResourceNavigation.Navigators.ThirdPartyNavigators;
+using static BatMobile.ResourceNavigation.Navigators.ThirdPartyNavigators;
 using BatMobile.Services;
 using SolbeRia.PCL.SDK.Observable;
 using SolbeRia.XForms.SDK.Utils;

@@ -1,5 +1,5 @@
 using BatMobile.CouchDB.Exceptions;
-using BatMobile.ResourceNavigation.Navigators.ThirdPartyNavigators;
+using static BatMobile.ResourceNavigation.Navigators.ThirdPartyNavigators;
 using BatMobile.SDK.Controls.Gallery;
 using BatMobile.SDK.Controls.Notification;
 using BatMobile.SDK.Controls.PhotoGallery;
