@@ -1,4 +1,3 @@
-using BatMobile.Database.Tools;
 using SolbeRia.PCL.ResourceBringer;
 
 namespace BatMobile.Services

@@ -1,5 +1,4 @@
 using BatMobile.FormTemplates.Audit;
-using BatMobile.Models;
 using BatMobile.Skeleton;
 using BatMobile.Skeleton.Authentication;
 using BatMobile.Skeleton.Users;

@@ -1,4 +1,3 @@
-using BatMobile.Data.Model;
 using Rg.Plugins.Popup.Enums;
 using SolbeRia.XForms.SDK.Controls.Popups;
 using Xamarin.Forms;

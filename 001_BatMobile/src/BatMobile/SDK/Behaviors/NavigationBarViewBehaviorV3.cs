@@ -1,5 +1,3 @@
-using BatMobile.Annotations;
-using BatMobile.SDK.ViewModels;
 using SolbeRia.XForms.SDK.Behaviors;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,4 +1,3 @@
-using BatMobile.SDK.Animations;
 using SolbeRia.XForms.SDK.Animations;
 using System.Threading.Tasks;
 using Xamarin.Essentials;

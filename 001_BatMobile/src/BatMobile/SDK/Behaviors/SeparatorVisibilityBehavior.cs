@@ -1,4 +1,3 @@
-using BatMobile.SDK.Animations;
 using SolbeRia.XForms.SDK.Animations;
 using System.Linq;
 using Xamarin.Forms;

@@ -1,4 +1,3 @@
-using BatMobile.SDK.Animations;
 using SolbeRia.XForms.SDK.Animations;
 using System;
 using System.Threading.Tasks;

@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 
-using RectangularEntry = BatMobile.SDK.Controls.RoundedEntry;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

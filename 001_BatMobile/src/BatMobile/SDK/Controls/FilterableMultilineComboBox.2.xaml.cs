@@ -1,6 +1,5 @@
 using System.Linq;
 using BatMobile.SDK.Loc;
-using BatMobile.SDK.Services;
 using Newtonsoft.Json;
 using SolbeRia.XForms.SDK.Controls;
 using SolbeRia.XForms.SDK.Controls.Buttons;

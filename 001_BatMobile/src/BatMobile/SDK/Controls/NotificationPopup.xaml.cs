@@ -2,8 +2,6 @@ using BatMobile.Services;
 using System.Threading.Tasks;
 using System;
 using Rg.Plugins.Popup.Pages;
-using BatMobile.Pages.Appointment;
-using BatMobile.Pages.Profiling;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using System;
-using BatMobile.SDK.Helpers.Types;
 using SolbeRia.XForms.SDK;
 using SolbeRia.XForms.SDK.Controls.Interactive;
 using Xamarin.Forms;

@@ -1,4 +1,3 @@
-using BatMobile.SDK.Helpers.Types;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using SolbeRia.PCL.SDK.BaseMVVM;
 using SolbeRia.PCL.SDK.Observable;
 using SolbeRia.XForms.SDK.Controls.Breadcrumb;
 using SolbeRia.XForms.SDK.Controls.Buttons.DropDown;

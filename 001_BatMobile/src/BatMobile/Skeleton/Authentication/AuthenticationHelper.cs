@@ -9,10 +9,6 @@ using BatMobile.Database;
 using BatMobile.Database.Accessors;
 using BatMobile.Licenses;
 using BatMobile.Licenses.Device;
-using BatMobile.Runtime;
-using BatMobile.Skeleton.Enums;
-using BatMobile.Skeleton.Responses;
-using BatMobile.Skeleton.Roles;
 using BatMobile.Skeleton.Save;
 using BatMobile.Skeleton.Spaces;
 using BatMobile.Skeleton.Synchronization;
@@ -27,7 +23,6 @@ using SolbeRia.PCL.SDK.Authentication;
 using SolbeRia.PCL.SDK.Authentication.Model;
 using SolbeRia.PCL.SDK.Authentication.Exceptions;
 using SolbeRia.PCL.SDK.Utils;
-using CouchDbClient = BatMobile.CouchDB.CouchDbClient;
 
 namespace BatMobile.Skeleton.Authentication
 {

@@ -13,7 +13,6 @@ using BatMobile.SDK.Utils.Security;
 using BatMobile.Services;
 using BatMobile.Skeleton.Save;
 using BatMobile.Skeleton.Synchronization;
-using BatMobile.Skeleton.Synchronization.Conflicts;
 using BatMobile.Skeleton.Users;
 using BatMobile.SkeletonImpl.Users;
 using BatMobile.Utils;

@@ -1,9 +1,6 @@
 using System;
 using System.Threading.Tasks;
-using BatMobile.Models;
-using BatMobile.Models.Users;
 using BatMobile.Services;
-using BatMobile.ViewModels;
 using Nito.AsyncEx;
 using SolbeRia.PCL.SDK.Authentication;
 using SolbeRia.PCL.SDK.Authentication.Exceptions;

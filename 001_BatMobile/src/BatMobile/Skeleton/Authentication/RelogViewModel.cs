@@ -1,7 +1,5 @@
-using BatMobile.SDK.Utils.UtilServices;
 using BatMobile.Services;
 using SolbeRia.PCL.SDK.Authentication;
-using SolbeRia.PCL.SDK.Services;
 using SolbeRia.XForms.SDK.Utils;
 using System;
 using System.Threading.Tasks;

@@ -3,7 +3,6 @@ using BatMobile.Skeleton.Users;
 using System;
 using System.Threading.Tasks;
 using BatMobile.Utils;
-using BatMobile.Skeleton.Processes;
 using System.Data.Common;
 
 namespace BatMobile.Skeleton.Authentication

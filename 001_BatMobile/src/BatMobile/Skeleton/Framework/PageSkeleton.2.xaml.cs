@@ -2,8 +2,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
 using Rg.Plugins.Popup.Extensions;
-using BatMobile.Framework;
-using BatMobile.Pages.Infrastructure;
 
 namespace BatMobile.Skeleton.Framework
 {

@@ -1,17 +1,10 @@
 using BatMobile.SDK.Controls;
 
-using BatMobile.Skeleton.Framework.Extensions;
-using BatMobile.SDK.Extensions;
 using BatMobile.SDK.Loc;
-using BatMobile.SDK.Interfaces;
-using BatMobile.Skeleton.Framework.PageModelEssentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 using SolbeRia.XForms.SDK.Extensions;
-using SolbeRia.PCL.SDK.Interfaces;
-using SolbeRia.Forms.Core.Data;
-using SolbeRia.PCL.SDK.Logging;
 
 namespace BatMobile.Skeleton.Framework
 {

@@ -1,4 +1,3 @@
-using BatMobile.SDK.Services;
 using BatMobile.Services;
 using BatMobile.Skeleton.Navigation;
 using BatMobile.Skeleton.Users;

@@ -9,7 +9,6 @@ using BatMobile.Services;
 using BatMobile.SDK.Serialization;
 using BatMobile.Site.Flags;
 using BatMobile.CouchDB.Document;
-using BatMobile.SDK.Sites;
 using BatMobile.SDK.Utils;
 using BatMobile.Skeleton.Model;
 using BatMobile.Skeleton.Synchronization;

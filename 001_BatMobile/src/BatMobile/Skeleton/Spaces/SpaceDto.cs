@@ -1,5 +1,4 @@
 using System;
-using BatMobile.Structure.Dto;
 using Newtonsoft.Json;
 using PCLStorage;
 

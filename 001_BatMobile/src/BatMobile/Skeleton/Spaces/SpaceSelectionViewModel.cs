@@ -1,4 +1,3 @@
-using BatMobile.Popups;
 using static BatMobile.ResourceNavigation.Navigators.ThirdPartyNavigators;
 using BatMobile.Services;
 using SolbeRia.PCL.SDK.Observable;

@@ -1,4 +1,3 @@
-using BatMobile.SDK.Settings;
 
 namespace BatMobile.Skeleton.Synchronization
 {

@@ -1,4 +1,3 @@
-using BatMobile.SDK.Enums;
 using SolbeRia.XForms.SDK.Controls.Popups;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;

@@ -27,9 +27,7 @@ using BatMobile.SkeletonImpl.Authentication;
 using BatMobile.Synchronization.Services;
 using BatMobile.Synchronization.Services.Users;
 using BatMobile.Synchronization.SynchronizationHistory;
-using BatMobile.Synchronization.Services.VersionController;
 using System.Net.Http;
-using BatMobile.Synchronization.Services.Records;
 using BatMobile.Services;
 
 

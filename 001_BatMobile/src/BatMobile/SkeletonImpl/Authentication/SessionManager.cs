@@ -17,7 +17,6 @@ using BatMobile.SDK.Utils;
 using BatMobile.Skeleton.Users;
 using Humanizer;
 using SolbeRia.XForms.SDK.Utils;
-using ISettingsContext = BatMobile.Skeleton.Settings.ISettingsContext;
 
 namespace BatMobile.SkeletonImpl.Authentication
 {

@@ -4,7 +4,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using BatMobile.Skeleton.Navigation;
 using BatMobile.Skeleton.Settings.ReleaseNotes;
-using BatMobile.SkeletonImpl.Navigators;
 using BatMobile.Wording;
 using BatMobile.ResourceNavigation.Navigators;
 namespace BatMobile.SkeletonImpl.Settings

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using BatMobile.Modules;
 using BatMobile.Referentiel;
-using BatMobile.Skeleton.Models;
 using BatMobile.Skeleton.Users;
 using BatMobile.Structure.Models.Affectations;
 using Humanizer;

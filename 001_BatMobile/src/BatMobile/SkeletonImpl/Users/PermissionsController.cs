@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using BatMobile.Modules;
 using BatMobile.Structure.Models;
 using BatMobile.Skeleton.Users;
-using BatMobile.Skeleton.Models;
 using BatMobile.Structure.Models.Affectations;
 using BatMobile.Skeleton;
 

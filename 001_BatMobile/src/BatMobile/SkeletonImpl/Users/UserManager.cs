@@ -1,5 +1,4 @@
 using BatMobile.Skeleton;
-using BatMobile.Skeleton.Security;
 using BatMobile.SkeletonImpl.Users.Edition;
 using SolbeRia.XForms.SDK.Navigation;
 using SolbeRia.XForms.SDK.Utils;

@@ -1,4 +1,3 @@
-using BatMobile.SDK.Animations;
 using SolbeRia.XForms.SDK.Animations;
 using SolbeRia.XForms.SDK.Controls.Buttons;
 using SolbeRia.XForms.SDK.Controls.DragAndDrop;

@@ -1,4 +1,3 @@
-using BatMobile.Behaviors.String;
 using Humanizer;
 using MoreLinq;
 using SolbeRia.XForms.SDK.Utils;

@@ -1,6 +1,4 @@
 using BatMobile.SDK.Controls.Filters.Filter;
-using BatMobile.SDK.ViewModels.Display.SRP;
-using BatMobile.SDK.ViewModels.Display.SRP.Filters;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

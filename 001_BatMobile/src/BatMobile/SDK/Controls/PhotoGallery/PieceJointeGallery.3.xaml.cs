@@ -5,11 +5,7 @@ using System.Collections.ObjectModel;
 using System.IO;
 using System.Threading.Tasks;
 
-using BatMobile.Interfaces;
 using BatMobile.SDK.Controls.PhotoGallery.Annotation;
-using BatMobile.SDK.Controls.PhotoGallery.Conversion;
-using BatMobile.SDK.Controls.PhotoGallery.Selection;
-using BatMobile.SDK.Models.PCL;
 using BatMobile.Utils;
 
 using Plugin.Media.Abstractions;

@@ -1,6 +1,5 @@
 using Xamarin.Forms;
 
-using SolbeRia.XForms.PdfViewer.Controls;
 using SolbeRia.XForms.SDK.Utils;
 using SolbeRia.XForms.SDK.Controls.ReleaseNotes;
 using Xamarin.Forms.Xaml;

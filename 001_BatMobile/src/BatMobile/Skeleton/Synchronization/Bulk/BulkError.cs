@@ -1,9 +1,7 @@
 using BatMobile.Skeleton.Save;
 using BatMobile.Skeleton.Synchronization.Dto;
-using BatMobile.Skeleton.Synchronization.Dto.Json;
 using BatMobile.Skeleton.Synchronization.Exceptions;
 using Newtonsoft.Json;
-using SolbeRia.Database;
 
 namespace BatMobile.Skeleton.Synchronization.Bulk
 {

@@ -1,4 +1,3 @@
-using BatMobile.CouchDB.Agent.Model_changes;
 using BatMobile.CouchDB.Document;
 using BatMobile.Skeleton.Synchronization.Bulk;
 using Newtonsoft.Json;

@@ -1,5 +1,4 @@
 using BatMobile.Skeleton.Save;
-using BatMobile.Skeleton.Save.Recovery.Offline;
 using BatMobile.Skeleton.Synchronization.Exceptions;
 using BatMobile.Skeleton.Users;
 using System.Threading.Tasks;

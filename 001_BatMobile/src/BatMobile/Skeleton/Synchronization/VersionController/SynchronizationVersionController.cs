@@ -1,5 +1,4 @@
 using BatMobile.Synchronization.Services;
-using BatMobile.Synchronization.Services.VersionController;
 using BatMobile.Utils;
 using Newtonsoft.Json.Linq;
 using System;

@@ -1,6 +1,5 @@
 using BatMobile.CouchDB.Exceptions;
 using static BatMobile.ResourceNavigation.Navigators.ThirdPartyNavigators;
-using BatMobile.SDK.Controls.Gallery;
 using BatMobile.SDK.Controls.Notification;
 using BatMobile.SDK.Controls.PhotoGallery;
 using BatMobile.SDK.Utils;
@@ -8,9 +7,7 @@ using BatMobile.SDK.Utils.Exceptions;
 using BatMobile.SDK.Utils.Tracking;
 using BatMobile.Services;
 using BatMobile.Skeleton;
-using BatMobile.Skeleton.API;
 using BatMobile.Skeleton.Authentication;
-using BatMobile.Skeleton.Configuration;
 using BatMobile.Skeleton.Edition;
 using BatMobile.Skeleton.Framework;
 using BatMobile.Skeleton.Model;

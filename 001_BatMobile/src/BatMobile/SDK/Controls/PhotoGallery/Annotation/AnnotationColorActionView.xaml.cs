@@ -1,4 +1,3 @@
-using SolbeRia.Annotations.ViewModels;
 using Xamarin.Forms;
 
 namespace BatMobile.SDK.Controls.PhotoGallery.Annotation { }

@@ -1,4 +1,3 @@
-using SolbeRia.Annotations.ViewModels;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 

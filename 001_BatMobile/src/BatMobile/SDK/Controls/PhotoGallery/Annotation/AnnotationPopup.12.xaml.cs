@@ -7,9 +7,7 @@ namespace BatMobile.SDK.Controls.PhotoGallery.Annotation
     using System.Collections.Generic;
     using Utils;
     using Rg.Plugins.Popup.Services;
-    using SolbeRia.Annotations.Models;
     using SolbeRia.Annotations.Tools;
-    using BatMobile.SDK.Output.Abstraction;
     using Xamarin.Forms;
     using Xamarin.Forms.Xaml;
 

@@ -2,7 +2,6 @@ using System;
 using SolbeRia.Annotations;
 using System.Linq;
 using BatMobile.Skeleton;
-using BatMobile.SDK.Controls.FileView;
 using SolbeRia.Annotations.Tools;
 using SkiaSharp;
 using Xamarin.Essentials;

@@ -1,4 +1,3 @@
-using BatMobile.Model;
 using Newtonsoft.Json;
 using Rg.Plugins.Popup.Extensions;
 using SolbeRia.Annotations.Tools;

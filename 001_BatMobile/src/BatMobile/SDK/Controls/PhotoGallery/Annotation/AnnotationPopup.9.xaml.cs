@@ -1,6 +1,5 @@
 using Rg.Plugins.Popup.Pages;
 using SolbeRia.Annotations.Tools;
-using SolbeRia.Annotations.ViewModels;
 using SolbeRia.XForms.SDK.Controls.Buttons;
 using SolbeRia.XForms.SDK.Controls.FontAwesome;
 using Xamarin.Essentials;

@@ -1,6 +1,4 @@
 using SolbeRia.Annotations.Tools;
-using SolbeRia.Annotations.ViewModels;
-using SolbeRia.Annotations.ViewModels.Models;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 

@@ -1,0 +1,10 @@
+namespace BatMobile.Skeleton.Users
+{
+    /// <summary>
+    /// Status of an invitation to a space.
+    /// </summary>
+    public enum InviteStatus
+    {
+        PENDING
+    }
+}
