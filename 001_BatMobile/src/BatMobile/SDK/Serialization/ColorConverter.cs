@@ -10,12 +10,12 @@ namespace BatMobile.SDK.Serialization
     /// </summary>
     public class ColorConverter : JsonConverter<Color>
     {       
-        public override Color ReadJson(JsonReader reader, Type objectType, Color existingValue, bool hasExistingValue, JsonSerializer serializer)
+        public override Color ReadJson(JsonReader reader, Type objectType, Color existingValue, bool hasExistingValue, Newtonsoft.Json.JsonSerializer serializer)
         {
             return Color.FromHex((string)reader.Value);
         }
 
-        public override void WriteJson(JsonWriter writer, Color value, JsonSerializer serializer)
+        public override void WriteJson(JsonWriter writer, Color value, Newtonsoft.Json.JsonSerializer serializer)
         {
             writer.WriteValue(value.ToHex());
         }
@@ -23,14 +23,14 @@ namespace BatMobile.SDK.Serialization
 
     public class NullableColorConverter : JsonConverter<Color?>
     {
-        public override Color? ReadJson(JsonReader reader, Type objectType, Color? existingValue, bool hasExistingValue, JsonSerializer serializer)
+        public override Color? ReadJson(JsonReader reader, Type objectType, Color? existingValue, bool hasExistingValue, Newtonsoft.Json.JsonSerializer serializer)
         {
             // A null, empty or whitespace-only string becomes a null colour instead of going to
             // FromHex.
             return string.IsNullOrWhiteSpace((string)reader.Value) ? default(Color?) : Color.FromHex((string) reader.Value);
         }
 
-        public override void WriteJson(JsonWriter writer, Color? value, JsonSerializer serializer)
+        public override void WriteJson(JsonWriter writer, Color? value, Newtonsoft.Json.JsonSerializer serializer)
         {
             // A null colour is written as a JSON null.
             writer.WriteValue(value?.ToHex());

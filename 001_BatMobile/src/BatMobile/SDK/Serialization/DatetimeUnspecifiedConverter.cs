@@ -21,7 +21,7 @@ namespace BatMobile.SDK.Serialization {
             return date.ToUniversalTime();
         }
 
-        public override DateTime ReadJson(JsonReader reader, Type objectType, DateTime existingValue, bool hasExistingValue, JsonSerializer serializer) {
+        public override DateTime ReadJson(JsonReader reader, Type objectType, DateTime existingValue, bool hasExistingValue, Newtonsoft.Json.JsonSerializer serializer) {
             var token = JToken.Load(reader);
             // Arrays and objects are rejected. Only a scalar token can be cast to DateTime.
             if (!(token is JValue)) {
@@ -29,7 +29,7 @@ namespace BatMobile.SDK.Serialization {
             }
             return ForceTimeZoneUniversal((DateTime)token);
         }
-        public override void WriteJson(JsonWriter writer, DateTime value, JsonSerializer serializer) {
+        public override void WriteJson(JsonWriter writer, DateTime value, Newtonsoft.Json.JsonSerializer serializer) {
             writer.WriteValue(ForceTimeZoneUniversal(value));
         }
     }

@@ -14,13 +14,13 @@ namespace BatMobile.SDK.Serialization
         /// </summary>
         public override bool CanWrite => false;
 
-        public override void WriteJson(JsonWriter writer, Dictionary<ExportTag, string> value, JsonSerializer serializer)
+        public override void WriteJson(JsonWriter writer, Dictionary<ExportTag, string> value, Newtonsoft.Json.JsonSerializer serializer)
         {
             throw new NotSupportedException();
         }
 
         public override Dictionary<ExportTag, string> ReadJson(JsonReader reader, Type objectType, Dictionary<ExportTag, string> existingValue, bool hasExistingValue,
-            JsonSerializer serializer)
+            Newtonsoft.Json.JsonSerializer serializer)
         {
             if (reader.TokenType == JsonToken.Null)
                 return null;

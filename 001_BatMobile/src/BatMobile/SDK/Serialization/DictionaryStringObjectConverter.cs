@@ -14,11 +14,11 @@ namespace BatMobile.SDK.Serialization {
             }
         }
 
-        public override void WriteJson(JsonWriter writer, Dictionary<string, object> value, JsonSerializer serializer) {
+        public override void WriteJson(JsonWriter writer, Dictionary<string, object> value, Newtonsoft.Json.JsonSerializer serializer) {
             throw new NotSupportedException();
         }
 
-        public override Dictionary<string, object> ReadJson(JsonReader reader, Type objectType, Dictionary<string, object> existingValue, bool hasExistingValue, JsonSerializer serializer) {
+        public override Dictionary<string, object> ReadJson(JsonReader reader, Type objectType, Dictionary<string, object> existingValue, bool hasExistingValue, Newtonsoft.Json.JsonSerializer serializer) {
             if (reader.TokenType == JsonToken.Null) {
                 return null;
             }

@@ -9,13 +9,13 @@ namespace BatMobile.SDK.Serialization
     {
         public override bool CanWrite => false;
 
-        public override void WriteJson(JsonWriter writer, Dictionary<string, string> value, JsonSerializer serializer)
+        public override void WriteJson(JsonWriter writer, Dictionary<string, string> value, Newtonsoft.Json.JsonSerializer serializer)
         {
             throw new NotSupportedException();
         }
 
         public override Dictionary<string, string> ReadJson(JsonReader reader, Type objectType, Dictionary<string, string> existingValue, bool hasExistingValue,
-            JsonSerializer serializer)
+            Newtonsoft.Json.JsonSerializer serializer)
         {
             // A JSON null gives a null dictionary, not an empty one.
             if (reader.TokenType == JsonToken.Null)

@@ -16,7 +16,7 @@ namespace BatMobile.SDK.Serialization
 
         ITypeNameConverter TypeNameConverter { get; }
 
-        JsonSerializer Serializer { get; }
+        Newtonsoft.Json.JsonSerializer Serializer { get; }
 
         JsonSerializerSettings BuildDefaultSerializerSettings();
 

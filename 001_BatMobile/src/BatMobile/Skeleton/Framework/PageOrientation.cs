@@ -8,7 +8,17 @@ namespace BatMobile.Skeleton.Framework
     public enum PageOrientation
     {
         Landscape,
-        Portrait
+        Portrait,
+
+        /// <summary>
+        /// Horizontal orientation (landscape).
+        /// </summary>
+        Horizontal = Landscape,
+
+        /// <summary>
+        /// Vertical orientation (portrait).
+        /// </summary>
+        Vertical = Portrait
     }
 
     public static class PageOrientationExtention
