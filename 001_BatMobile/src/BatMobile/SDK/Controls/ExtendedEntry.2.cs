@@ -8,7 +8,7 @@ namespace BatMobile.SDK.Controls
    /// Entry that tracks its own focus state so GotFocus and LostFocus fire only on a real change,
    /// never twice in a row.
    /// </summary>
-   public class ExtendedEntry : Entry
+   public partial class ExtendedEntry : Entry
    {
       #region Protected Members
 
@@ -22,10 +22,6 @@ namespace BatMobile.SDK.Controls
 
       #region Public Fields
 
-      public static readonly BindableProperty BorderColorProperty =
-         BindableProperty.Create("BorderColor", typeof(Color), typeof(ExtendedEntry), Color.Transparent);
-      public static readonly BindableProperty FocusedColorProperty =
-         BindableProperty.Create(nameof(FocusedColor), typeof(Color), typeof(ExtendedEntry), Color.Transparent);
       public static readonly BindableProperty ButtonCommandProperty =
            BindableProperty.CreateAttached("ButtonCommand", typeof(ICommand), typeof(ExtendedEntry), default(ICommand));
       public static readonly BindableProperty ButtonImageProperty =
@@ -34,18 +30,6 @@ namespace BatMobile.SDK.Controls
       #endregion
 
       #region Public Members
-
-      public Color BorderColor
-      {
-         get { return (Color)GetValue(BorderColorProperty); }
-         set { SetValue(BorderColorProperty, value); }
-      }
-
-      public Color FocusedColor
-      {
-         get { return (Color)GetValue(FocusedColorProperty); }
-         set { SetValue(FocusedColorProperty, value); }
-      }
 
       public ICommand ButtonCommand
       {
@@ -61,31 +45,11 @@ namespace BatMobile.SDK.Controls
 
       #endregion
 
-      #region Constructor
-
-      public ExtendedEntry()
-         : base()
-      {
-      }
-
-      #endregion
-
       #region Public Members
 
       public void SetFocus()
       {
          this.Focus();
-      }
-
-      protected override void OnPropertyChanged(string propertyName = null)
-      {
-         base.OnPropertyChanged(propertyName);
-         // Keeps the flag in step with the platform focus, so a later OnLostFocus or OnGotFocus
-         // call that matches the current state raises nothing.
-         if (propertyName == IsFocusedProperty.PropertyName)
-         {
-            IsRealleyFocused = IsFocused;
-         }
       }
 
       public event EventHandler LostFocus

@@ -7,7 +7,7 @@ namespace BatMobile.SDK.Controls
     /// Entry with the same styling settings as ExtendedEditor. It can focus itself when it becomes
     /// visible, toggles password masking through a command, and dims its text while disabled.
     /// </summary>
-    public class ExtendedEntry : Entry
+    public partial class ExtendedEntry : Entry
     {
         /// <summary>
         /// Not read anywhere in this class.
@@ -89,6 +89,12 @@ namespace BatMobile.SDK.Controls
         protected override void OnPropertyChanged([CallerMemberName] string propertyName = null)
         {
             base.OnPropertyChanged(propertyName);
+            // Keeps the flag in step with the platform focus, so a later OnLostFocus or OnGotFocus
+            // call that matches the current state raises nothing.
+            if (propertyName == IsFocusedProperty.PropertyName)
+            {
+                IsRealleyFocused = IsFocused;
+            }
 
             // Focus only on a change to visible, not on other property changes.
             if (FocusWhenVisible && propertyName == IsVisibleProperty.PropertyName && IsVisible)

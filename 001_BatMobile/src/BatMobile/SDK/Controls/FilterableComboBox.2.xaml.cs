@@ -14,7 +14,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BatMobile.SDK.Controls
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class FilterableComboBox : FilterableComboBoxBase
 	{
 		/// <summary>

@@ -10,7 +10,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BatMobile.SDK.Controls
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class FilterableMultilineComboBox : FilterableComboBoxBase
     {
         public static readonly BindableProperty LineBreaksDisabledProperty = BindableProperty.Create(

@@ -6,7 +6,6 @@ using System;
 
 namespace BatMobile.SDK.Controls
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class FilterableMultilineComboBox : FilterableComboBoxBase
     {
         public bool LineBreaksDisabled

@@ -8,7 +8,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BatMobile.SDK.Controls.Filters
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class FilterDrawer : Drawer
 	{
 		/// <summary>
@@ -137,17 +136,5 @@ namespace BatMobile.SDK.Controls.Filters
 			return root;
 		}
 
-		private static BindingBase Localized(string text)
-		{
-			var extension = new LocExtension
-			{
-				Dict = "Wording.Skeleton",
-				Assembly = "BatMobile",
-				Text = text
-			};
-			// Calling ProvideValue with a null service provider assumes LocExtension builds its
-			// binding without needing any service from XAML.
-			return ((IMarkupExtension<BindingBase>)extension).ProvideValue(null);
-		}
 	}
 }

@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BatMobile.SDK.Controls.Filters
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class FilterDrawer : Drawer
     {
         public DrawerMode Mode { get; set; }

@@ -7,7 +7,6 @@ namespace BatMobile.SDK.Controls.Filters
 	using SolbeRia.XForms.SDK.Controls.Buttons;
 	using SolbeRia.XForms.SDK.Converters;
 
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class FilterDrawer : Drawer
 	{
 		protected DataTemplate LabelItemTemplate

@@ -7,21 +7,8 @@ using Xamarin.Forms.Xaml;
 
 namespace BatMobile.Skeleton.Synchronization.PreSynchronization
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PreSynchroPopup : TemplatedPopupPage
     {
-        public PreSynchroPopup()
-        {
-            // nameof only checks member names at compile time; these bindings resolve at runtime
-            // against whatever BindingContext the popup receives.
-            BuildLayout();
-
-            // Resize keeps the search entry above the on-screen keyboard on Android; other
-            // platforms ignore this setting.
-            PlatformConfiguration.AndroidSpecific.Page.SetWindowSoftInputModeAdjust(this,
-                                                                                    WindowSoftInputModeAdjust.Resize);
-        }
-
         private void BuildLayout()
         {
             preSynchroPopup = this;

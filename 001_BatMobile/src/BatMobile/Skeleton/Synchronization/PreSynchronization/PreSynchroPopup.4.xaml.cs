@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BatMobile.Skeleton.Synchronization.PreSynchronization
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PreSynchroPopup : TemplatedPopupPage
     {
         public PreSynchroPopup(PreSynchroViewModel vm)

@@ -10,7 +10,6 @@ namespace BatMobile.Skeleton.Users.Edition
     /// <summary>
     ///  Popup for editting password(s)
     /// </summary>
-    [XamlCompilationAttribute(XamlCompilationOptions.Compile)]
     public partial class PasswordEditPopup : TemplatedPopupPage
     {
         #region Private static members

@@ -11,7 +11,6 @@ namespace BatMobile.SDK.Controls.PhotoGallery.Annotation
     using Xamarin.Forms;
     using Xamarin.Forms.Xaml;
 
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AnnotationPopup : PopupPageBase
     {
         public override void OnDisappearingAnimationEnd(bool isAnimatingOut)

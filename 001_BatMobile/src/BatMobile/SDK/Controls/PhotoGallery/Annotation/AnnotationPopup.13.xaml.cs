@@ -12,7 +12,6 @@ using PointF = SkiaSharp.SKPoint;
 
 namespace BatMobile.SDK.Controls.PhotoGallery.Annotation
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AnnotationPopup : PopupPageBase
     {
         public AnnotationPopup()

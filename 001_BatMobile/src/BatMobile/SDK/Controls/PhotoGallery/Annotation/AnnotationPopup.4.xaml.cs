@@ -9,7 +9,6 @@ using Xamarin.Forms.Internals;
 
 namespace BatMobile.SDK.Controls.PhotoGallery.Annotation
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AnnotationPopup : PopupPageBase
     {
     }

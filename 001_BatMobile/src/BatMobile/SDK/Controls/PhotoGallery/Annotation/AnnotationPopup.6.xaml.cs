@@ -8,7 +8,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BatMobile.SDK.Controls.PhotoGallery.Annotation
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class AnnotationPopup : PopupPageBase
 	{
 	}

@@ -12,7 +12,6 @@ using Point = Xamarin.Forms.Point;
 namespace BatMobile.SDK.Controls.PhotoGallery.Annotation
 {
 	[Xamarin.Forms.Xaml.XamlFilePathAttribute("SDK\\Controls\\PhotoGallery\\Annotation\\AnnotationPopup.xaml")]
-	[Xamarin.Forms.Xaml.XamlCompilationAttribute(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
 	public partial class AnnotationPopup : PopupPageBase
 	{
 		#region fields

@@ -1,5 +1,0 @@
-using SolbeRia.Annotations.Tools;
-using Xamarin.Essentials;
-using Xamarin.Forms;
-
-namespace BatMobile.SDK.Controls.PhotoGallery.Annotation { }
