@@ -4,6 +4,12 @@ using Xamarin.Forms;
 
 namespace Lottie.Forms
 {
+    public enum AnimationSource
+    {
+        AssetOrBundle,
+        Stream
+    }
+
     public enum RepeatMode
     {
         Infinite,
@@ -12,7 +18,9 @@ namespace Lottie.Forms
 
     public class AnimationView : View
     {
-        public static readonly BindableProperty AnimationProperty = BindableProperty.Create(nameof(Animation), typeof(string), typeof(AnimationView));
+        public static readonly BindableProperty AnimationProperty = BindableProperty.Create(nameof(Animation), typeof(object), typeof(AnimationView));
+
+        public static readonly BindableProperty AnimationSourceProperty = BindableProperty.Create(nameof(AnimationSource), typeof(AnimationSource), typeof(AnimationView), AnimationSource.AssetOrBundle);
 
         public static readonly BindableProperty AutoPlayProperty = BindableProperty.Create(nameof(AutoPlay), typeof(bool), typeof(AnimationView), true);
 
@@ -21,12 +29,18 @@ namespace Lottie.Forms
         public static readonly BindableProperty SpeedProperty = BindableProperty.Create(nameof(Speed), typeof(float), typeof(AnimationView), 1f);
 
         /// <summary>
-        /// The animation file (a JSON resource name).
+        /// The animation file (a JSON resource name), or a stream when AnimationSource is Stream.
         /// </summary>
-        public string Animation
+        public object Animation
         {
-            get => (string)GetValue(AnimationProperty);
+            get => GetValue(AnimationProperty);
             set => SetValue(AnimationProperty, value);
+        }
+
+        public AnimationSource AnimationSource
+        {
+            get => (AnimationSource)GetValue(AnimationSourceProperty);
+            set => SetValue(AnimationSourceProperty, value);
         }
 
         public bool AutoPlay

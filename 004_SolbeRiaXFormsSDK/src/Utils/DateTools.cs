@@ -1,4 +1,6 @@
 using System;
+using System.Globalization;
+using PublicHoliday;
 
 namespace SolbeRia.XForms.SDK.Utils
 {
@@ -15,6 +17,30 @@ namespace SolbeRia.XForms.SDK.Utils
             // returns the 5th 00:00 marked Utc.
             var today = DateTime.Today; // gets midnight local time 
             return DateTime.SpecifyKind(today, DateTimeKind.Utc); // same clock reading, now marked as Utc
+        }
+
+        /// <summary>
+        /// First day of the week: the current culture's, or Monday without it.
+        /// </summary>
+        public static DayOfWeek GetFirstDayOfWeek(bool withCulture = true)
+        {
+            return withCulture ? CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek : DayOfWeek.Monday;
+        }
+
+        /// <summary>
+        /// The date on which the week holding date starts, weeks starting on startDay.
+        /// </summary>
+        public static DateTime GetFirstDayOfWeek(DateTime date, DayOfWeek startDay)
+        {
+            return date.Date.AddDays(-(((int)date.DayOfWeek - (int)startDay + 7) % 7));
+        }
+
+        /// <summary>
+        /// Tells the public holidays (France's).
+        /// </summary>
+        public static PublicHolidayBase GetHolidayChecker()
+        {
+            return new FrancePublicHoliday();
         }
     }
 

@@ -10,7 +10,9 @@ namespace SolbeRia.XForms.SDK.Wordings
         public static ResourceManager ResourceManager { get; } = new ResourceManager("SolbeRia.XForms.SDK.Wordings.General", typeof(General).Assembly);
 
         public static string close => ResourceManager.GetString(nameof(close));
+        public static string dayLetter => ResourceManager.GetString(nameof(dayLetter));
         public static string no => ResourceManager.GetString(nameof(no));
+        public static string weekLetter => ResourceManager.GetString(nameof(weekLetter));
         public static string yes => ResourceManager.GetString(nameof(yes));
     }
 }

@@ -21,13 +21,13 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView {
 
             var dropAreaStyle = new Style(typeof(Frame));
             dropAreaStyle.Setters.Add(new Setter { Property = VisualElement.BackgroundColorProperty, Value = new Binding("DropAreaColor", source: this) });
-            dropAreaStyle.Setters.Add(new Setter { Property = Layout.PaddingProperty, Value = new Thickness(0) });
+            dropAreaStyle.Setters.Add(new Setter { Property = Xamarin.Forms.Layout.PaddingProperty, Value = new Thickness(0) });
             dropAreaStyle.Setters.Add(new Setter { Property = Frame.CornerRadiusProperty, Value = 3f });
             dropAreaStyle.Setters.Add(new Setter { Property = Frame.HasShadowProperty, Value = false });
             dropAreaStyle.Setters.Add(new Setter { Property = View.HorizontalOptionsProperty, Value = LayoutOptions.FillAndExpand });
             dropAreaStyle.Setters.Add(new Setter { Property = View.MarginProperty, Value = new Thickness(24, 0, 0, 0) });
             dropAreaStyle.Setters.Add(new Setter { Property = VisualElement.InputTransparentProperty, Value = true });
-            dropAreaStyle.Setters.Add(new Setter { Property = Layout.IsClippedToBoundsProperty, Value = true });
+            dropAreaStyle.Setters.Add(new Setter { Property = Xamarin.Forms.Layout.IsClippedToBoundsProperty, Value = true });
             resources.Add("dropAreaStyle", dropAreaStyle);
             resources.Add("animationDuration", 150);
 
@@ -45,7 +45,7 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView {
 
             SetValue(View.VerticalOptionsProperty, LayoutOptions.FillAndExpand);
             SetValue(ExtendedScrollView.IOSBounceProperty, false);
-            SetBinding(Layout.PaddingProperty, new Binding("InnerPadding", source: this));
+            SetBinding(Xamarin.Forms.Layout.PaddingProperty, new Binding("InnerPadding", source: this));
             SetBinding(DroppableEffect.DragMovedCommandProperty, new Binding("DragMovedCommand", source: this));
             SetValue(DroppableEffect.CanDropProperty, false);
 

@@ -10,7 +10,7 @@ namespace SolbeRia.XForms.SDK.Controls.DragAndDrop.Effects
         /// </summary>
         public static readonly BindableProperty CancelCommandProperty =
             BindableProperty.CreateAttached(
-                nameof(CancelCommand),
+                "CancelCommand",
                 typeof(Command),
                 typeof(DroppableEffect),
                 null);

@@ -1,0 +1,20 @@
+using System;
+using Xamarin.Essentials;
+
+namespace SolbeRia.XForms.SDK.Utils
+{
+    /// <summary>
+    /// Conversions from device-independent units to the screen's pixels.
+    /// </summary>
+    public static class DensityHelper
+    {
+        public static float DensityAsFloat => (float)DeviceDisplay.MainDisplayInfo.Density;
+
+        /// <summary>
+        /// Whole pixels, rounded.
+        /// </summary>
+        public static int ToPhysicalPixel(this double value) => (int)Math.Round(value * DeviceDisplay.MainDisplayInfo.Density);
+
+        public static float ToPhysicalPixel(this float value) => value * DensityAsFloat;
+    }
+}
