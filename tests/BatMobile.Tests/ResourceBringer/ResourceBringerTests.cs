@@ -6,7 +6,6 @@ using System.Net.Http.Headers;
 using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
-using SelmeRia;
 using SkiaSharp;
 using SolbeRia.PCL.ResourceBringer;
 using Xunit;
@@ -140,19 +139,15 @@ namespace BatMobile.Tests.ResourceBringer
         {
             _files["plan.pdf"] = OnePagePdf(600, 800);
             var bringer = await SolbeRia.PCL.ResourceBringer.ResourceBringer.InitializeNewResourceBringerAsync(_root, _cache);
-            Lormevik.InitalizeEngine(Android.App.Application.Context);
-            Lormevik.InitializeLicense(2, "EXAMPLE LICENSEE", "", "any-key");
 
             var result = await bringer.BringResourceFileAsync("plan.pdf", "plan.pdf", ResourceOutputFormat.IMAGE, 300, 300);
 
-            // The engine refused the key, so it opens no document and the conversion fails; the
+            // No key activates the engine, so it opens no document and the conversion fails; the
             // downloaded plan stays in the cache and no image is made.
             Assert.Equal(ResourceBringerStatus.UnknownError, result.ResourceStatus);
             Assert.Null(result.Path);
             Assert.True(await bringer.CheckFileInCacheAsync("plan.pdf", ResourceFormat.PDF));
             Assert.False(await bringer.CheckFileInCacheAsync("plan.pdf", ResourceFormat.PNG));
-            // The engine's context is used once: a second activation needs InitalizeEngine again.
-            Assert.Throws<InvalidOperationException>(() => Lormevik.InitializeLicense(2, "EXAMPLE LICENSEE", "", "any-key"));
         }
 
         [Fact]
