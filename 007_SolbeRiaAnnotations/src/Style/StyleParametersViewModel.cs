@@ -142,8 +142,8 @@ namespace SolbeRia.Annotations.Style
         public void UpdateCurrentStyle(SKColor internalColor, SKColor externalColor, SKColor backgroundColor, byte alpha, float strokeSize, AnnotationToolType tool)
         {
             CurrentColor = tool.IsDefaultShapeSolid() ? internalColor : externalColor;
-            CurrentInternalColor = DoubleColorsEnabled ? internalColor : CurrentInternalColor;
-            CurrentTextBackgroundColor = backgroundColor;
+            CurrentInternalColor = tool.IsClosedShape() ? internalColor : CurrentInternalColor;
+            CurrentTextBackgroundColor = tool.IsTextTool() ? backgroundColor : CurrentTextBackgroundColor;
             _currentOpacity = alpha;
             _currentSize = strokeSize / (StyleParameters.Density * (tool.IsTextTool() ? TextSizeRatio : 1));
             OnPropertyChanged(string.Empty);
