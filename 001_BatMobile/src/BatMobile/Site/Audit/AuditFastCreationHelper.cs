@@ -10,8 +10,6 @@ using BatMobile.Site.Reserve.Forms.LegacyFields.DateButoir;
 using BatMobile.Site.Reserve.Forms.LegacyFields.Etape;
 using BatMobile.Site.Reserve.Forms.LegacyFields.Localisation;
 using BatMobile.Site.Reserve.Forms.Values;
-using BatMobile.Skeleton.Global;
-using BatMobile.Skeleton.Infos;
 
 // Used to avoid to reinit fields once audit is created consecutively in a site
 namespace BatMobile.Site.Audit

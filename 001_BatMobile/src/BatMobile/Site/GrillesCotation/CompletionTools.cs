@@ -1,5 +1,3 @@
-using BatMobile.Annotations;
-using BatMobile.Annotations.Data;
 using BatMobile.Site.Decoupage.Model;
 using System;
 using System.Diagnostics;

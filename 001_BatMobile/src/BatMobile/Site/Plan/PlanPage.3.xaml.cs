@@ -1,14 +1,6 @@
-using BatMobile.Pattern.App_Admin;
-using BatMobile.Pattern.BroadcastMR;
-using BatMobile.Pattern.Site_Selection;
 using BatMobile.SDK.Utils.Tracking;
-using BatMobile.Service;
-using BatMobile.Site.Dashboard;
-using BatMobile.Site.Plan.Item;
-using BatMobile.Site.Plan.PlanMass;
 using BatMobile.Site.Reserve.Item;
 using BatMobile.Skeleton.Framework;
-using BatMobile.View.Reserve;
 using Humanizer;
 using MobileSDK.Framework.Utils;
 using Newtonsoft.Json;

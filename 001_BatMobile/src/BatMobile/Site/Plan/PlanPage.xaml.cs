@@ -1,9 +1,5 @@
 using System;
-using BatMobile.Navigation;
-using BatMobile.Reservations;
-using BatMobile.Reservations.Planning;
 using BatMobile.SDK.Controls;
-using BatMobile.SDK.Controls.ImageTake;
 using BatMobile.SDK.Utils.Tracking;
 using BatMobile.Site.Reserve.Edition;
 using BatMobile.Skeleton.Framework;

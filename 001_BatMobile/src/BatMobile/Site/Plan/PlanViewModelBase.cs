@@ -1,4 +1,3 @@
-using BatMobile.Scan.Finder;
 using BatMobile.Site.Decoupage.Model;
 using BatMobile.Site.Plan.WorkingAreas;
 using BatMobile.Skeleton;

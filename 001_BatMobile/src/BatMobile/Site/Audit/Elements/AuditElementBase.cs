@@ -12,7 +12,6 @@ namespace BatMobile.Site.Audit.Elements
     using BatMobile.Site.Reserve.Base;
     using BatMobile.Site.Reserve.Position;
     using BatMobile.Skeleton.ApplicationServices;
-    using BatMobile.Skeleton.Database;
     using BatMobile.Skeleton.Model;
     using BatMobile.Skeleton.Save;
     using BatMobile.Skeleton.Synchronization;
@@ -27,11 +26,8 @@ namespace BatMobile.Site.Audit.Elements
     using System.Runtime.Serialization;
     using System.Threading.Tasks;
     using SolbeRia.Annotations;
-    using SolbeRia.Forms.Common.Constants;
-    using SolbeRia.Forms.Core.Common;
     using SolbeRia.Forms.Core.Fields;
     using SolbeRia.Forms.Core.Values;
-    using SolbeRia.PCL.SDK.Extensions;
     using SolbeRia.XForms.SDK.Utils;
     using Xamarin.Essentials;
     using Xamarin.Forms;

@@ -8,10 +8,7 @@ namespace BatMobile.Site.Audit.Elements
 {
     using global::Humanizer;
     using BatMobile.SDK.Controls.Filters;
-    using BatMobile.SDK.Controls.Tables;
-    using BatMobile.Services.App;
     using BatMobile.Skeleton.ApplicationServices;
-    using BatMobile.Skeleton.Statics;
 
     public class AuditElementsExportContext : ExportContextBase
     {

@@ -1,14 +1,7 @@
 using BatMobile.Export;
 using BatMobile.Site.Audit.Elements.Export.Options;
-using BatMobile.Site.Audit.Elements.Filters.Section;
 using BatMobile.Site.Audit.Elements.Options;
-using BatMobile.Site.Audit.Elements.Sorter;
-using BatMobile.Site.Audit.Search;
-using BatMobile.Site.Navigation;
-using BatMobile.Site.Options;
-using BatMobile.Skeleton.Localization;
 using PCLStorage;
-using SolbeRia.XForms.SDK.Localization;
 using SolbeRia.XForms.SDK.Resources;
 using System.Collections.Generic;
 using System.Threading.Tasks;

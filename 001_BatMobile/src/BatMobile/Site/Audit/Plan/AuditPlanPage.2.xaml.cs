@@ -1,34 +1,17 @@
 using System;
 using System.Globalization;
-using BatMobile.Communication;
-using BatMobile.Data.Model;
-using BatMobile.Data.Service;
-using BatMobile.Framework.Services;
-using BatMobile.Site.Audit.Elements.List;
 using BatMobile.Site.Audit.Elements.ViewModel;
-using BatMobile.Site.Audit.Menu;
-using BatMobile.Site.Audit.Orange;
 using BatMobile.Skeleton.Framework;
-using BatMobile.Site.Audit.Setting;
 using BatMobile.Site.Audit.Viewer;
 using SolbeRia.PCL.SDK.Observable;
-using SolbeRia.Xamarin.Forms.Framework.Control;
 using SolbeRia.XForms.PdfViewer;
 using SolbeRia.XForms.SDK.Behaviors;
 using SolbeRia.XForms.SDK.Controls.Buttons;
 using SolbeRia.XForms.SDK.Utils;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using BatMobile.Site.Plan.Partial_Plans;
-using BatMobile.SDK.Control;
-using BatMobile.SDK.Annotation.Comment;
-using BatMobile.SDK.Annotation.Comment.Popup;
 using BatMobile.Site.Audit.Elements.ElementsList;
 using BatMobile.Site.Plan;
-using BatMobile.Site.Plan.Navigation;
-using BatMobile.Site.Plan.Partial;
-using BatMobile.Site.Plan.Partial_Undo_Redo;
-using BatMobile.Skeleton.Header;
 
 namespace BatMobile.Site.Audit.Plan
 {

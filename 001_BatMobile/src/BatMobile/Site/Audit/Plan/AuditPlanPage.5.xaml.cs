@@ -1,7 +1,5 @@
 using System.Linq;
 using BatMobile.Site.Audit.Viewer;
-using SolbeRia.XForms.SDK.Controls.Animations;
-using SolbeRia.XForms.SDK.Services.Page;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using SolbeRia.XForms.SDK.Animations;
@@ -9,7 +7,6 @@ using SolbeRia.XForms.SDK.Animations.Actions;
 using SolbeRia.XForms.SDK.Controls;
 using SolbeRia.XForms.SDK.Controls.DragAndDrop;
 using SolbeRia.XForms.SDK.Behaviors;
-using SolbeRia.XForms.SDK.Util;
 using Xamarin.Forms.PancakeView;
 
 namespace BatMobile.Site.Audit.Plan 

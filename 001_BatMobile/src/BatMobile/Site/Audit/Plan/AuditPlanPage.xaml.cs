@@ -1,9 +1,7 @@
 using BatMobile.Site.Audit.Elements.ViewModel;
-using BatMobile.Site.Audit.Elements.XForms.Controls;
 using BatMobile.Site.Audit.Viewer;
 using BatMobile.Skeleton;
 using BatMobile.Skeleton.Framework;
-using SolbeRia.PCL.Tools;
 using SolbeRia.XForms.SDK.Controls.FontAwesome;
 using SolbeRia.XForms.SDK.Utils;
 using System;

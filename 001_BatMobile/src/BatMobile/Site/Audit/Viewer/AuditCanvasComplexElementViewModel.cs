@@ -5,7 +5,6 @@ using BatMobile.FormTemplates.Audit;
 using BatMobile.SDK.Utils;
 using BatMobile.Site.Audit.Elements;
 using BatMobile.Site.Audit.Elements.ViewModel;
-using BatMobile.Site.Audit.Measuring;
 using BatMobile.Site.Plan.Mesure;
 using SolbeRia.PCL.SDK.Observable;
 using SolbeRia.XForms.PdfViewer;

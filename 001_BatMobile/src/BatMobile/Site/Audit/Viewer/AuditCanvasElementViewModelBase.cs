@@ -7,7 +7,6 @@ using BatMobile.FormTemplates.Audit;
 using BatMobile.SDK.Utils;
 using BatMobile.Site.Audit.Elements;
 using BatMobile.Site.Audit.Elements.ViewModel;
-using BatMobile.Site.Audit.Measuring;
 using DLToolkit.Forms.Controls;
 using SolbeRia.PCL.SDK.Observable;
 using SolbeRia.XForms.PdfViewer;

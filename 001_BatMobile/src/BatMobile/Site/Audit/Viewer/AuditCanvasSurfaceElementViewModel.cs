@@ -11,7 +11,6 @@ using BatMobile.Site.Audit.Elements.ViewModel;
 using BatMobile.Site.Plan.Mesure;
 using SolbeRia.XForms.PdfViewer;
 using SolbeRia.XForms.SDK.Utils;
-using SolbeRia.XForms.SDK.CollectionViews;
 using SolbeRia.PCL.SDK.Observable;
 
 namespace BatMobile.Site.Audit.Viewer

@@ -10,7 +10,6 @@ using BatMobile.Skeleton.Save;
 using BatMobile.Wording;
 using Rg.Plugins.Popup.Extensions;
 using SolbeRia.PCL.SDK.Observable;
-using SolbeRia.PCL.SDK.Trace;
 using SolbeRia.XForms.SDK.Utils;
 using System;
 using System.Collections.Generic;

@@ -9,14 +9,11 @@ using Nito.AsyncEx;
 using Newtonsoft.Json;
 
 using BatMobile.Database;
-using BatMobile.Exceptions;
 using BatMobile.Utils;
 using BatMobile.SDK.Serialization;
 using BatMobile.Services;
 using BatMobile.Skeleton.Model;
 using BatMobile.Skeleton.Save;
-using BatMobile.Referentiel.Diag;
-using BatMobile.Services.WebService;
 using BatMobile.Site.GrillesCotation.PointsControle;
 using BatMobile.Referentiel.GrillesCotation;
 using BatMobile.Referentiel.GrillesCotation.Pieces;

@@ -1,8 +1,5 @@
 using BatMobile.SDK.Utils;
 using BatMobile.Site.Decoupage.Model;
-using BatMobile.Site.Decoupage.Plan;
-using BatMobile.Site.GrillesCotation.ControlPointTemplate;
-using BatMobile.Site.GrillesCotation.ControlPointTemplate.QuestionCp;
 using BatMobile.Skeleton.Model;
 using Humanizer;
 using Newtonsoft.Json.Linq;

@@ -1,6 +1,5 @@
 using BatMobile.Referentiel.GrillesCotation.PointsControle;
 using BatMobile.Site.Decoupage.Model;
-using BatMobile.Site.GrillesCotation.Model;
 using BatMobile.Site.GrillesCotation.PointsControle;
 using BatMobile.Site.GrillesCotation.ReserveGdc;
 using SolbeRia.PCL.SDK.Observable;

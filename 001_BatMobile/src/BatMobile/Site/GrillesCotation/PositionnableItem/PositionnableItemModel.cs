@@ -2,7 +2,6 @@ using BatMobile.Database;
 using BatMobile.Site.GrillesCotation.ReserveGdc;
 using BatMobile.Skeleton.Model;
 using BatMobile.Site.Decoupage.Model;
-using BatMobile.Site.Decoupage.Plan;
 using BatMobile.Site.Reserve.Position;
 using BatMobile.Utils;
 using Newtonsoft.Json;
@@ -14,14 +13,12 @@ using Xamarin.Forms;
 using SQLite;
 using Newtonsoft.Json.Linq;
 using BatMobile.Site.GrillesCotation.PointsControle;
-using BatMobile.Skeleton.List;
 using SolbeRia.XForms.SDK.Utils;
 using BatMobile.Site.Reserve;
 using BatMobile.Site.Reserve.Base;
 using SolbeRia.XForms.PdfViewer;
 using BatMobile.SDK.Utils;
 using BatMobile.Skeleton.Save;
-using BatMobile.Site.CustomField;
 
 namespace BatMobile.Site.GrillesCotation.PositionnableItem
 {

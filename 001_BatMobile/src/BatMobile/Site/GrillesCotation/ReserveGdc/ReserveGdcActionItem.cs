@@ -1,9 +1,7 @@
 using System;
 using BatMobile.Site.GrillesCotation.PositionnableItem;
 using BatMobile.Site.Reserve.Base;
-using BatMobile.Site.Reserve.DiffReserve;
 using BatMobile.Site.Reserve.Edition;
-using BatMobile.Site.Reserve.MyReserves;
 using BatMobile.Skeleton.Edition;
 
 namespace BatMobile.Site.GrillesCotation.ReserveGdc

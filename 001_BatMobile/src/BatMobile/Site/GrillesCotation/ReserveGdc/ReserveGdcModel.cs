@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using BatMobile.Database;
 using BatMobile.Site.Assignation;
 using BatMobile.Site.Reserve.Base;
-using BatMobile.Site.Reserve.ModuleId;
 using BatMobile.Site.Reserve.Resolver;
 using BatMobile.Utils;
 using Newtonsoft.Json;

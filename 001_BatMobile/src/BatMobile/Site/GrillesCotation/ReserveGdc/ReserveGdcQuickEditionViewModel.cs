@@ -1,22 +1,14 @@
 using BatMobile.Modules;
-using BatMobile.Modules.Custom.ShortcutModule.Reserve;
-using BatMobile.PlanComponents.DessinPlan;
-using BatMobile.PlanComponents.Tools;
 using BatMobile.Services;
-using BatMobile.Site.Attachments;
 using BatMobile.Site.Decoupage.Model;
 using BatMobile.Site.GrillesCotation.PositionnableItem;
 using BatMobile.Site.Reserve.Base;
 using BatMobile.Site.Reserve.Edition;
 using BatMobile.Site.Reserve.GDC;
-using BatMobile.Site.Tags;
-using BatMobile.Skeleton.AnalyticsTools;
 using BatMobile.Skeleton.ApplicationServices;
 using BatMobile.Skeleton.Edition;
-using BatMobile.Skeleton.Interfaces.LocalisationService;
 using BatMobile.Skeleton.Model;
 using BatMobile.Skeleton.Save;
-using BatMobile.SDK.XamarinForms.Images;
 using SolbeRia.PCL.ResourceBringer;
 using SolbeRia.XForms.SDK;
 using SolbeRia.XForms.SDK.Utils;
@@ -25,7 +17,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using BatMobile.Utils;
-using SolbeRia.MediaLoader;
 
 namespace BatMobile.Site.GrillesCotation.ReserveGdc
 {

@@ -1,7 +1,6 @@
 using BatMobile.Database;
 using BatMobile.Referentiel;
 using BatMobile.Referentiel.GrillesCotation;
-using BatMobile.Skeleton.Event;
 using BatMobile.Skeleton.Model;
 using BatMobile.Skeleton.Save;
 using BatMobile.Utils;

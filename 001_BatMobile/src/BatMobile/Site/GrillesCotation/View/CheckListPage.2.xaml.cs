@@ -1,9 +1,5 @@
 using System.Runtime.CompilerServices;
-using BatMobile.Site.CallOut;
 using BatMobile.Site.GrillesCotation.PointsControle;
-using BatMobile.Site.GrillesCotation.ViewModel;
-using SolbeRia.XForms.SDK.Controls.CatalogView.CatalogViews;
-using SolbeRia.XForms.SDK.ViewController;
 using SolbeRia.XForms.SDK.Utils;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,20 +1,14 @@
 using System;
 using System.Threading.Tasks;
-using BatMobile.Services.Robot;
-using BatMobile.Site.GrillesCotation.Pages;
 using BatMobile.Site.GrillesCotation.Pieces;
 using Rg.Plugins.Popup.Services;
 using SolbeRia.XForms.SDK.Controls.Buttons;
 using SolbeRia.XForms.SDK.Controls.FontAwesome;
-using SolbeRia.XForms.SDK.Controls.Lists;
-using SolbeRia.XForms.SDK.Controls.Lists.VirtualizingScrollView;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using SolbeRia.Forms.Core;
-using SolbeRia.Annotations.DesignTimeDataContext;
 using BatMobile.Site.GrillesCotation.PointsControle;
 using BatMobile.SDK.Loc;
-using BatMobile.Site.GrillesCotation.Junction;
 
 namespace BatMobile.Site.GrillesCotation.View
 {

@@ -1,23 +1,10 @@
 using System;
 using System.Threading.Tasks;
-using BatMobile.Skeleton.Core.Interfaces;
-using BatMobile.Skeleton.Extensions;
 using BatMobile.Skeleton.Framework;
-using BatMobile.Skeleton.Services;
-using BatMobile.Site.BaremeMaterielImpl.Model;
-using BatMobile.Site.GrillesCotation.Controls;
-using BatMobile.Site.GrillesCotation.FilterTriage;
-using BatMobile.Site.GrillesCotation.FilterTriage.model;
-using BatMobile.Site.GrillesCotation.Helper;
-using BatMobile.Site.GrillesCotation.Helpers;
 using BatMobile.Site.GrillesCotation.PointsControle;
-using BatMobile.Site.GrillesCotation.ProprietaireScreen;
-using BatMobile.Site.GrillesCotation.Utils;
-using BatMobile.Site.GrillesCotation.ViewModel;
 using BatMobile.SDK.Utils.Tracking;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
-using SolbeRia.Annotations.Attributes;
 using SolbeRia.Annotations.Helpers;
 using ValueTask = System.Threading.Tasks.ValueTask;
 #pragma warning disable HAA0301

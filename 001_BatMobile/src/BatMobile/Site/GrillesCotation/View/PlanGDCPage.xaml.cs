@@ -8,8 +8,6 @@ using Xamarin.Forms.Xaml;
 using SolbeRia.XForms.SDK;
 using SolbeRia.XForms.SDK.Controls.DragAndDrop.Effects;
 
-using BatMobile.Site.Core.Model;
-using BatMobile.Site.Core.ViewModel;
 using BatMobile.Site.GrillesCotation.ReserveGdc;
 using BatMobile.Site.Plan;
 

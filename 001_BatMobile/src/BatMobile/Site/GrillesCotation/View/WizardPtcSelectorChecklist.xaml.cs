@@ -1,6 +1,4 @@
-using BatMobile.Infrastructure;
 using BatMobile.SDK.Controls.Wizard;
-using BatMobile.ViewModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

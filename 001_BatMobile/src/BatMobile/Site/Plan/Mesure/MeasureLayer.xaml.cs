@@ -1,14 +1,11 @@
 using System;
 using System.Linq;
-using BatMobile.SDK.Resources.External;
 using BatMobile.SDK.Utils;
 using SolbeRia.XForms.PdfViewer;
 using SolbeRia.XForms.PdfViewer.Layers;
-using SolbeRia.XForms.PdfViewer.Events;
 using SkiaSharp;
 using SkiaSharp.Views.Forms;
 using Xamarin.Forms;
-using BatMobile.SDK.Models.Constants;
 using BatMobile.SDK.Controls;
 using SolbeRia.XForms.SDK.Utils;
 

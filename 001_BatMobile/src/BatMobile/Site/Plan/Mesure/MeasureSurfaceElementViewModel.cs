@@ -1,4 +1,3 @@
-using BatMobile.SDK.Assets;
 using SolbeRia.PCL.SDK.Observable;
 using SkiaSharp;
 using System;

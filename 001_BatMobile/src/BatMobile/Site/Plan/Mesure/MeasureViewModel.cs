@@ -6,10 +6,8 @@ namespace BatMobile.Site.Plan.Mesure
     using System.Collections.ObjectModel;
     using System.Linq;
     using System.Threading.Tasks;
-    using BatMobile.Services.Remote.Device;
     using BatMobile.Site.Plan.Mesure.ScaleEditor;
     using BatMobile.SDK.Utils;
-    using BatMobile.Site.ReleaseNotes;
     using BatMobile.Skeleton.ReleaseNotes.IllustratedHelpPopup;
     using SolbeRia.XForms.PdfViewer;
     using SolbeRia.XForms.SDK.Utils;

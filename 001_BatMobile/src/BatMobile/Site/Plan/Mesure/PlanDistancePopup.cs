@@ -1,5 +1,4 @@
 using BatMobile.Skeleton.Framework;
-using BatMobile.Skeleton.Framework.ControlsHelper;
 using BatMobile.SDK.Utils;
 using SkiaSharp;
 using System;
@@ -8,7 +7,6 @@ using System.Linq;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using BatMobile.SDK.Effects.TouchTracking;
-using BatMobile.SDK.Effects.CanvasTouchTracking;
 
 namespace BatMobile.Site.Plan.Mesure
 {

@@ -1,5 +1,4 @@
 using BatMobile.SDK.Effects.TouchTracking;
-using BatMobile.SDK.Views.Canvas;
 using SkiaSharp;
 using SkiaSharp.Views.Forms;
 using System;

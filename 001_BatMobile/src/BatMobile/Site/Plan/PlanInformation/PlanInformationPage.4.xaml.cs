@@ -1,7 +1,6 @@
 using BatMobile.Skeleton.Framework;
 using BatMobile.SDK.Utils;
 using Humanizer;
-using SolbeRia.PCL.SDK.Extensions;
 using SolbeRia.PCL.SDK.Observable;
 using System;
 using System.Collections.Generic;

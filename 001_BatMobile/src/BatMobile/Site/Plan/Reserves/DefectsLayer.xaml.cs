@@ -3,7 +3,6 @@ using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.Linq;
 using BatMobile.Site.Reserve.Item;
-using BatMobile.Site.Reserve.Line;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

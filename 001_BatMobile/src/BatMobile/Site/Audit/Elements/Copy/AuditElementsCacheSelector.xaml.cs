@@ -1,6 +1,4 @@
-using BatMobile.Font;
 using BatMobile.FormTemplates.Audit;
-using BatMobile.Models;
 using BatMobile.Services;
 using BatMobile.Site.Audit.Elements.ViewModel;
 using Rg.Plugins.Popup.Pages;

@@ -22,7 +22,6 @@ using Xamarin.Forms;
 using BatMobile.Site.Assignation;
 using SolbeRia.Forms.Core.Fields;
 using SolbeRia.XForms.SDK.Utils;
-using SolbeRia.XForms.SDK.MVVM;
 using BatMobile.SDK.Controls.PhotoGallery;
 using BatMobile.Site.Audit.FormTemplates.Selection;
 using BatMobile.Site.Audit.FormTemplates;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using BatMobile.Models.Audit;
 using BatMobile.Modules;
 using BatMobile.Services;
 using BatMobile.SDK.Utils.Tracking;

@@ -1,5 +1,3 @@
-using BatMobile.Audit.Analytics;
-using BatMobile.Site.Audit.Data.Form;
 using BatMobile.Site.Audit.FormTemplates.Selection;
 using Rg.Plugins.Popup.Animations;
 using System;

@@ -1,8 +1,6 @@
 using BatMobile.SDK;
-using BatMobile.SDK.Intl;
 using BatMobile.Site.Reserve.Forms;
 using BatMobile.Site.Reserve.Forms.CoreFields.MultipleChoices;
-using BatMobile.Site.Reserve.Forms.Form;
 using BatMobile.Site.Reserve.Forms.LegacyFields.DateButoir;
 using BatMobile.Site.Reserve.Forms.LegacyFields.Intitule;
 using BatMobile.Site.Reserve.Forms.LegacyFields.Observation;

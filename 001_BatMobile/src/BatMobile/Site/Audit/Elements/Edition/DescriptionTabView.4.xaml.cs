@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 using BatMobile.Site.Reserve.Forms.CoreFields;
 using SolbeRia.XForms.SDK.Controls.Buttons;
 using BatMobile.Site.Reserve;
-using BatMobile.SDK.Values;
 using SolbeRia.XForms.SDK.Controls.Carousel;
 using BatMobile.Site.Reserve.Forms.CoreFields.MultipleChoices;
 

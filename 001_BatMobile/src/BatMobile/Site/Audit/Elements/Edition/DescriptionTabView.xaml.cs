@@ -1,11 +1,5 @@
 using System.Reflection;
-using BatMobile.Elements;
-using BatMobile.Forms;
-using BatMobile.Site.Audit.Model;
-using BatMobile.Site.Audit.ViewModel;
-using BatMobile.Site.Reserve.Elements;
 using BatMobile.Site.Reserve.Forms;
-using BatMobile.Site.Reserve.Model;
 using SolbeRia.XForms.SDK.Controls;
 using SolbeRia.XForms.SDK.Controls.Buttons;
 using SolbeRia.XForms.SDK.Controls.FontAwesome;

@@ -1,5 +1,3 @@
-using BatMobile.Services.Requests;
-using SolbeRia.Forms.Core.Fields.CloseListMultiple;
 
 namespace BatMobile.Site.Audit.Elements.Edition
 {

@@ -1,16 +1,9 @@
 using BatMobile.Database.Accessors;
 using BatMobile.FormTemplates.Audit;
-using BatMobile.SDK.Database.Accessors.Columns;
-using BatMobile.Site.Audit.Accessors;
 using BatMobile.Site.Audit.Elements.ViewModel;
 using BatMobile.Site.Audit.FormTemplates;
 using BatMobile.Site.Audit.FormTemplates.Composition;
-using BatMobile.Site.Audit.Models;
-using BatMobile.Site.DataLoader.Info;
-using BatMobile.Site.Document.History;
-using BatMobile.Site.Reserve.Accessors;
 using BatMobile.Site.Reserve.Forms;
-using BatMobile.Site.Reserve.ViewModel;
 using BatMobile.Skeleton.Users;
 using SolbeRia.Forms.Core.Fields;
 using SolbeRia.Forms.Core.Values;

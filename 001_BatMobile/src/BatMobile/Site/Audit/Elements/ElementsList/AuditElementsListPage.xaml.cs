@@ -5,7 +5,6 @@ using BatMobile.SDK;
 using BatMobile.Site.Audit.Elements.ElementsList;
 using BatMobile.Skeleton;
 using BatMobile.Skeleton.ApplicationServices;
-using BatMobile.Skeleton.Extension.Page;
 using BatMobile.Skeleton.Framework;
 using SolbeRia.XForms.SDK.Controls.FontAwesome;
 using SolbeRia.XForms.SDK.Utils;

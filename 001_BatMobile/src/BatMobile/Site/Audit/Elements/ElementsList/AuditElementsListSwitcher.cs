@@ -1,8 +1,4 @@
 using BatMobile.Site.Audit.Elements.ElementsList.Columns;
-using BatMobile.Site.Audit.Elements.ElementsList.Sort;
-using BatMobile.Site.Audit.Elements.Search;
-using BatMobile.Site.Audit.Elements.ViewModel.FilterPopup;
-using BatMobile.Site.Decoupage.Labels.AuditExtension;
 using BatMobile.Site.Decoupage.Model;
 using BatMobile.SDK.Controls.DataList;
 using BatMobile.SDK.Controls.Filters;

@@ -1,4 +1,3 @@
-using BatMobile.SDK.Binding.Audit.Reserve;
 using BatMobile.Site.Audit.Elements.ViewModel;
 using BatMobile.Utils;
 using SolbeRia.PCL.SDK.Observable;

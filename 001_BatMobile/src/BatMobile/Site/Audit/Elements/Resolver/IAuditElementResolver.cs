@@ -1,8 +1,4 @@
 using BatMobile.Site.Audit.Elements.Options;
-using BatMobile.Site.Audit.FormTemplates.Options;
-using BatMobile.Site.Audit.Sorter;
-using BatMobile.Site.Audit.Views;
-using SolbeRia.Session;
 
 namespace BatMobile.Site.Audit.Elements.Resolver
 {

@@ -1,5 +1,4 @@
 using SolbeRia.PCL.SDK.Observable;
-using SolbeRia.XForms.SDK.Optimizations;
 using SolbeRia.XForms.SDK.Utils;
 using System.Collections.Specialized;
 using Xamarin.Forms;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using BatMobile.FormTemplates.Audit;
-using BatMobile.ResourceNavigation.Navigators.ThirdPartyNavigators;
 using BatMobile.Services;
 using BatMobile.Site.Audit.FormTemplates.Selection;
 using BatMobile.Skeleton.ApplicationServices;

@@ -1,5 +1,4 @@
 using System.Linq;
-using BatMobile.Localisation;
 using BatMobile.SDK.Utils;
 using SolbeRia.XForms.PdfViewer;
 using SkiaSharp;

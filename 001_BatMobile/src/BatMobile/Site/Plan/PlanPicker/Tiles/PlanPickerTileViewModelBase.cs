@@ -2,7 +2,6 @@ using System.Threading.Tasks;
 using BatMobile.Site.Decoupage.Model;
 using BatMobile.SDK.Controls.Tile;
 using SolbeRia.XForms.SDK.Utils;
-using BatMobile.Site.Plan.Plans;
 using BatMobile.Site.Plan;
 using BatMobile.Skeleton.Model;
 using System;

@@ -1,13 +1,10 @@
 using PCLStorage;
 using SQLite;
-using BatMobile.AssetsLib;
-using BatMobile.Tools;
 
 using SolbeRia.Forms.Core.Fields;
 using SolbeRia.Forms.Core.Fields.Dates;
 using SolbeRia.Forms.Core.Fields.Lists;
 using SolbeRia.Forms.Core.Fields.Custom;
-using SolbeRia.Forms.Core.Fields.Rows;
 
 using BatMobile.Site.Reserve.Forms;
 using BatMobile.Site.Audit.Elements.Options;
