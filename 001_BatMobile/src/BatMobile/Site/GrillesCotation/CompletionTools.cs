@@ -1,5 +1,6 @@
 using BatMobile.Site.Decoupage.Model;
 using System;
+using JetBrains.Annotations;
 using System.Diagnostics;
 using System.Linq;
 using System.Threading;

@@ -13,7 +13,6 @@ namespace BatMobile.Site.Plan
 	/// <summary>
 	/// La page qui affiche le plan du site
 	/// </summary>
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class PlanPage : PageSkeleton, ITrackablePage
 	{
 		/// <summary>

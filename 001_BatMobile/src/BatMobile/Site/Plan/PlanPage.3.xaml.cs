@@ -13,7 +13,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BatMobile.Site.Plan
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class PlanPage : PageSkeleton, ITrackablePage
 	{
 		public PlanPage()

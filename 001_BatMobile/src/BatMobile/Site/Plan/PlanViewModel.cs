@@ -36,6 +36,7 @@ using BatMobile.Site.Reserve.Position;
 using MoreLinq;
 using SolbeRia.Forms.Core.Fields;
 using SolbeRia.PCL.SDK.Observable;
+using SolbeRia.XForms;
 using SolbeRia.XForms.PdfViewer;
 using SolbeRia.XForms.SDK.Controls.DragAndDrop.Effects;
 using SolbeRia.XForms.SDK.Utils;

@@ -7,7 +7,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BatMobile.Site.Audit.Elements
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AuditElementsExportOptionsPopup : TemplatedPopupPage
     {
         private DataTemplate CreateColumnOptionsTemplate()

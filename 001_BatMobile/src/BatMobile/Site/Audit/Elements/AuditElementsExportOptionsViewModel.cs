@@ -17,6 +17,7 @@ using BatMobile.Site.Audit.Elements.Options;
 using BatMobile.Site.Audit.FormTemplates;
 using BatMobile.Site.Flags;
 using BatMobile.Site.Reserve.Export.Options;
+using OrganizationViewModel = BatMobile.Site.Audit.Elements.Options.OrganizationViewModel;
 using BatMobile.Skeleton;
 using BatMobile.Skeleton.Save;
 using BatMobile.Skeleton.Utils;

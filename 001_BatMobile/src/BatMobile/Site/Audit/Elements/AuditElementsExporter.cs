@@ -15,6 +15,7 @@ using BatMobile.Site.Audit.FormTemplates;
 using BatMobile.Site.Reserve.Base;
 using BatMobile.Site.Reserve.Export.Filters;
 using BatMobile.Site.Reserve.Export.Options;
+using ReportColumnOption = BatMobile.Site.Audit.Elements.Options.ReportColumnOption;
 using BatMobile.Site.Reserve.OBVOBEX;
 using BatMobile.Skeleton.Save;
 using BatMobile.Skeleton.Users;

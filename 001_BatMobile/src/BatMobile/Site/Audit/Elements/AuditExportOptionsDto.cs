@@ -3,6 +3,7 @@ using BatMobile.Export.Filters;
 using BatMobile.Export.Options;
 using BatMobile.Site.Audit.Elements.Options;
 using BatMobile.Site.Reserve.Export.Options;
+using Organization = BatMobile.Site.Audit.Elements.Options.Organization;
 using BatMobile.Skeleton.Users;
 using ICSharpCode.SharpZipLib.Zip;
 using System;

@@ -18,7 +18,6 @@ namespace BatMobile.Site.Audit.Plan
     /// <summary>
 	/// Page de la visite
 	/// </summary>
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AuditPlanPage : PageSkeleton
     {
         #region Constructor

@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BatMobile.Site.Audit.Plan
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AuditPlanPage : Skeleton.Framework.PageSkeleton
     {
         private sealed partial class ElementOutOfPlanTemplate

@@ -9,7 +9,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BatMobile.Site.Audit.Plan
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AuditPlanPage : BatMobile.Skeleton.Framework.PageSkeleton
     {
         /// <summary>

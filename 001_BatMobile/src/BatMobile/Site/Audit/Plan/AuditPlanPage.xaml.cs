@@ -71,12 +71,12 @@ namespace BatMobile.Site.Audit.Plan
 			}
 		}
 
-		void pdfView_SingleTapped(object sender, SolbeRia.XForms.PdfViewer.PointEventArgs e)
+		void pdfView_SingleTapped(object sender, SolbeRia.XForms.PointEventArgs e)
 		{
 			auditLayer.PdfViewSingleTapped(sender, e);
 		}
 
-		void pdfView_LongTapped(object sender, SolbeRia.XForms.PdfViewer.PointEventArgs e)
+		void pdfView_LongTapped(object sender, SolbeRia.XForms.PointEventArgs e)
 		{
 			auditLayer.PdfViewLongTapped(sender, e);
 		}
@@ -139,7 +139,7 @@ namespace BatMobile.Site.Audit.Plan
 			}
 		}
 
-		void pdfView_MoveTried(object sender, SolbeRia.XForms.PdfViewer.PointEventArgs e)
+		void pdfView_MoveTried(object sender, SolbeRia.XForms.PointEventArgs e)
 		{
 			if (ViewModel as AuditPlanViewModel is AuditPlanViewModel avm)
 			{

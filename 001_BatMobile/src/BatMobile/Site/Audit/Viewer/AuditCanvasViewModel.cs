@@ -7,6 +7,7 @@ using SolbeRia.XForms.SDK.Utils;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 
+using SolbeRia.XForms;
 using SolbeRia.XForms.PdfViewer;
 
 using BatMobile.Services;

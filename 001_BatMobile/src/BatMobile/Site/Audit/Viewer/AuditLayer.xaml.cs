@@ -5,6 +5,7 @@ using System.Linq;
 using SkiaSharp;
 using SkiaSharp.Views.Forms;
 
+using SolbeRia.XForms;
 using SolbeRia.XForms.PdfViewer;
 using SolbeRia.XForms.PdfViewer.Layers;
 using SolbeRia.XForms.SDK.Utils;

@@ -6,7 +6,6 @@ using BatMobile.Site.GrillesCotation.PointsControle;
 
 namespace BatMobile.Site.GrillesCotation.View
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class CheckListPage : ContentView
 	{
 		public CheckListPage ()

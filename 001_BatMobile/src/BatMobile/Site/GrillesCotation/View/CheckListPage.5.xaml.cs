@@ -13,7 +13,6 @@ using Xamarin.Essentials;
 
 namespace BatMobile.Site.GrillesCotation.View
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CheckListPage : ContentView
     {
     }

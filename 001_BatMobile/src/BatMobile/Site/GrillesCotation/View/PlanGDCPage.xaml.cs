@@ -101,7 +101,7 @@ namespace BatMobile.Site.GrillesCotation.View
 			}
 		}
 
-		private void pdfView_SingleTapped(object sender, SolbeRia.XForms.PdfViewer.PointEventArgs e)
+		private void pdfView_SingleTapped(object sender, SolbeRia.XForms.PointEventArgs e)
 		{
 			BienViewModel bienVM = BindingContext as BienViewModel;
 			if (bienVM != null)
@@ -119,7 +119,7 @@ namespace BatMobile.Site.GrillesCotation.View
 			}
 		}
 
-		private void pdfView_LongTapped(object sender, SolbeRia.XForms.PdfViewer.PointEventArgs e)
+		private void pdfView_LongTapped(object sender, SolbeRia.XForms.PointEventArgs e)
 		{
 			BienViewModel bienVM = BindingContext as BienViewModel;
 			if (bienVM != null)
@@ -166,7 +166,7 @@ namespace BatMobile.Site.GrillesCotation.View
 			}
 		}
 
-		private void pdfView_MoveTried(object sender, SolbeRia.XForms.PdfViewer.PointEventArgs e)
+		private void pdfView_MoveTried(object sender, SolbeRia.XForms.PointEventArgs e)
 		{
 			BienViewModel bienVM = BindingContext as BienViewModel;
 			if (bienVM != null && bienVM.SelectedPlan != null)

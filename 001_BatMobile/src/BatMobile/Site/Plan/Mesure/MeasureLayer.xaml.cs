@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using BatMobile.SDK.Utils;
+using SolbeRia.XForms;
 using SolbeRia.XForms.PdfViewer;
 using SolbeRia.XForms.PdfViewer.Layers;
 using SkiaSharp;

@@ -8,7 +8,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BatMobile.Site.Plan.PlanInformation
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class PlanInformationPage : PageSkeleton, ITrackablePage
 	{
 	    /// <summary>

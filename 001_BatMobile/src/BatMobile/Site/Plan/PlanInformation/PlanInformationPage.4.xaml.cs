@@ -19,7 +19,6 @@ using BatMobile.Skeleton.Users;
 
 namespace BatMobile.Site.Plan.PlanInformation
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PlanInformationPage : PageSkeleton, ITrackablePage
     {
     }

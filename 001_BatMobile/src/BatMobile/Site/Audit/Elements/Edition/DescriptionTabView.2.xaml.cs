@@ -16,7 +16,6 @@ using Xamarin.Essentials;
 
 namespace BatMobile.Site.Audit.Elements.Edition
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DescriptionTabView : ContentView
     {
         public DescriptionTabView()

@@ -11,7 +11,6 @@ using BatMobile.Site.Reserve.Forms.CoreFields.MultipleChoices;
 
 namespace BatMobile.Site.Audit.Elements.Edition
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DescriptionTabView : ContentView
     {
         public DescriptionTabView()

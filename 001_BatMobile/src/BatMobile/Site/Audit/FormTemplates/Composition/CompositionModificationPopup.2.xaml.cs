@@ -6,7 +6,6 @@ using SolbeRia.XForms.SDK.Controls.Popups;
 
 namespace BatMobile.Site.Audit.FormTemplates.Composition
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CompositionModificationPopup : TemplatedPopupPage
     {
         /// <summary>

@@ -9,7 +9,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BatMobile.Site.Audit.FormTemplates.Composition
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CompositionModificationPopup: SolbeRia.XForms.SDK.Controls.Popups.TemplatedPopupPage
     {
         private readonly CompositionModificationPopupViewModel _viewModel;
