@@ -21,6 +21,15 @@ namespace BatMobile.Site.GrillesCotation.View
             defaultBindingMode: BindingMode.TwoWay,
             propertyChanged: OnItemToScrollToChanged);
 
+        /// <summary>
+        /// Brings the new item into view in the check list.
+        /// </summary>
+        private static void OnItemToScrollToChanged(BindableObject bindable, object oldValue, object newValue)
+        {
+            if (newValue != null)
+                ((CheckListPage)bindable).mainView?.ScrollTo(newValue, position: ScrollToPosition.Center);
+        }
+
         private void __InitComponentRuntime()
         {
             // Must run before the lookups below, since FindByName searches the name scope that

@@ -15,9 +15,6 @@ namespace BatMobile.Site.GrillesCotation.View
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CheckListPage : ContentView
     {
-        public static readonly BindableProperty ItemToScrollToProperty =
-            BindableProperty.Create(nameof(ItemToScrollTo),typeof(PointControleChantierViewModel),typeof(CheckListPage));
-
         private CheckListPage Page;
         private ContentButton conformeButtonBulk;
         private ContentButton nonconformeButtonBulk;

@@ -60,26 +60,17 @@ namespace BatMobile.Site.GrillesCotation.View
 			set { SetValue(PositionModeProperty, value); }
 		}
 
-		public static readonly BindableProperty PositionModeProperty =
-			BindableProperty.Create(nameof(PositionMode), typeof(GrilleMultiPageMode), typeof(GrilleMultiPage), GrilleMultiPageMode.Checklist, propertyChanged: PositionModeChanged);
-
 		public bool PtcSelectorOpened
 		{
 			get { return (bool)GetValue(PtcSelectorOpenedProperty); }
 			set { SetValue(PtcSelectorOpenedProperty, value); }
 		}
 
-		public static readonly BindableProperty PtcSelectorOpenedProperty =
-			BindableProperty.Create(nameof(PtcSelectorOpened), typeof(bool), typeof(GrilleMultiPage), false, propertyChanged: OnPtcSelectorOpenedChanged);
-
 		public bool CreationWizardOpened
 		{
 			get { return (bool)GetValue(CreationWizardOpenedProperty); }
 			set { SetValue(CreationWizardOpenedProperty, value); }
 		}
-
-		public static readonly BindableProperty CreationWizardOpenedProperty =
-			BindableProperty.Create(nameof(CreationWizardOpened), typeof(bool), typeof(GrilleMultiPage), false, propertyChanged: OnCreationWizardOpenedChanged);
 		#endregion
 
 		private static void PositionModeChanged(BindableObject bindable, object oldValue, object newValue)

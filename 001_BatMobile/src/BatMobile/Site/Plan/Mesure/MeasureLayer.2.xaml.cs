@@ -10,11 +10,6 @@ namespace BatMobile.Site.Plan.Mesure
 	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class MeasureLayer : CanvasPdfContentLayer
 	{
-		public MeasureLayer()
-		{
-			InitializeComponent();
-		}
-
 		private DataTemplate CreateUnitTemplate()
 		{
 			// The factory runs once per row, so each row gets its own controls.

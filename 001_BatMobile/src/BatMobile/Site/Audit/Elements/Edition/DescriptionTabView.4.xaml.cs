@@ -13,11 +13,6 @@ namespace BatMobile.Site.Audit.Elements.Edition
 {
     public partial class DescriptionTabView : ContentView
     {
-        public DescriptionTabView()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Each read of these properties builds a new DataTemplate, so the same field type gets a
         /// fresh template instance every time it is asked for.
