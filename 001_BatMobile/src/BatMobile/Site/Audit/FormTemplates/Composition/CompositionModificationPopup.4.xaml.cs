@@ -5,7 +5,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace BatMobile.Site.Audit.FormTemplates.Composition {
-    [XamlCompilation (XamlCompilationOptions.Compile)]
     public partial class CompositionModificationPopup : TemplatedPopupPage
     {
         /// <summary>
