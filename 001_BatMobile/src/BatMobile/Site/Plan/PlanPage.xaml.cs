@@ -13,6 +13,13 @@ using Xamarin.Forms.Xaml;
 namespace BatMobile.Site.Plan {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PlanPage : PageSkeleton, ITrackablePage {
+        /// <summary>
+        /// Name reported to usage tracking; the page is tracked on every visit.
+        /// </summary>
+        public string FriendlyName => "Drawing";
+
+        public bool TrackOnce => false;
+
         private async void QuickCreation_OnTaken(object sender, EventArgs e) {
             if (this.BindingContext is PlanViewModel planVm) {
                 // A failed or cancelled capture is handled and the camera reopens until the entry

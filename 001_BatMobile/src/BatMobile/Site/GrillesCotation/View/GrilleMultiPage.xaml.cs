@@ -24,7 +24,7 @@ namespace BatMobile.Site.GrillesCotation.View
 		/// "Checklist (drawing)". With TrackOnce false, every mode switch is tracked under the
 		/// current name.
 		/// </summary>
-		public string FriendlyName => "Checklist (" + (PositionMode == GrilleMultiPageMode.Checklist ? "checklist" : "drawing") + ")";
+		public string FriendlyName => "Checklist (" + (PositionMode == GrilleMultiPageMode.CheckList ? "checklist" : "drawing") + ")";
 		public bool TrackOnce => false;
 
 		public MutexAsyncCommand OpenSettingsDrawerCommand { get; private set; }
