@@ -1,9 +1,7 @@
 using BatMobile.Site.Audit.Elements.ViewModel;
-using BatMobile.Site.Audit.Elements.XForms.Controls;
 using BatMobile.Site.Audit.Viewer;
 using BatMobile.Skeleton;
 using BatMobile.Skeleton.Framework;
-using SolbeRia.PCL.Tools;
 using SolbeRia.XForms.SDK.Controls.FontAwesome;
 using SolbeRia.XForms.SDK.Utils;
 using System;
@@ -73,12 +71,12 @@ namespace BatMobile.Site.Audit.Plan
 			}
 		}
 
-		void pdfView_SingleTapped(object sender, SolbeRia.XForms.PdfViewer.PointEventArgs e)
+		void pdfView_SingleTapped(object sender, SolbeRia.XForms.PointEventArgs e)
 		{
 			auditLayer.PdfViewSingleTapped(sender, e);
 		}
 
-		void pdfView_LongTapped(object sender, SolbeRia.XForms.PdfViewer.PointEventArgs e)
+		void pdfView_LongTapped(object sender, SolbeRia.XForms.PointEventArgs e)
 		{
 			auditLayer.PdfViewLongTapped(sender, e);
 		}
@@ -141,7 +139,7 @@ namespace BatMobile.Site.Audit.Plan
 			}
 		}
 
-		void pdfView_MoveTried(object sender, SolbeRia.XForms.PdfViewer.PointEventArgs e)
+		void pdfView_MoveTried(object sender, SolbeRia.XForms.PointEventArgs e)
 		{
 			if (ViewModel as AuditPlanViewModel is AuditPlanViewModel avm)
 			{

@@ -8,8 +8,6 @@ using Xamarin.Forms.Xaml;
 using SolbeRia.XForms.SDK;
 using SolbeRia.XForms.SDK.Controls.DragAndDrop.Effects;
 
-using BatMobile.Site.Core.Model;
-using BatMobile.Site.Core.ViewModel;
 using BatMobile.Site.GrillesCotation.ReserveGdc;
 using BatMobile.Site.Plan;
 
@@ -103,7 +101,7 @@ namespace BatMobile.Site.GrillesCotation.View
 			}
 		}
 
-		private void pdfView_SingleTapped(object sender, SolbeRia.XForms.PdfViewer.PointEventArgs e)
+		private void pdfView_SingleTapped(object sender, SolbeRia.XForms.PointEventArgs e)
 		{
 			BienViewModel bienVM = BindingContext as BienViewModel;
 			if (bienVM != null)
@@ -121,7 +119,7 @@ namespace BatMobile.Site.GrillesCotation.View
 			}
 		}
 
-		private void pdfView_LongTapped(object sender, SolbeRia.XForms.PdfViewer.PointEventArgs e)
+		private void pdfView_LongTapped(object sender, SolbeRia.XForms.PointEventArgs e)
 		{
 			BienViewModel bienVM = BindingContext as BienViewModel;
 			if (bienVM != null)
@@ -168,7 +166,7 @@ namespace BatMobile.Site.GrillesCotation.View
 			}
 		}
 
-		private void pdfView_MoveTried(object sender, SolbeRia.XForms.PdfViewer.PointEventArgs e)
+		private void pdfView_MoveTried(object sender, SolbeRia.XForms.PointEventArgs e)
 		{
 			BienViewModel bienVM = BindingContext as BienViewModel;
 			if (bienVM != null && bienVM.SelectedPlan != null)
