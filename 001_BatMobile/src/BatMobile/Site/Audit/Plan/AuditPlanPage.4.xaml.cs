@@ -1,28 +1,14 @@
 using BatMobile.FormTemplates;
 using BatMobile.FormTemplates.Audit;
-using BatMobile.FormTemplates.Audit.AuditCache;
-using BatMobile.Framework;
-using BatMobile.Root;
-using BatMobile.Site.Audit.Elements.Template;
-using BatMobile.Site.Audit.Elements.View;
 using BatMobile.Site.Audit.Elements.ViewModel;
-using BatMobile.Site.Audit.Main;
-using BatMobile.Site.Audit.Plan.ViewModel;
-using BatMobile.Site.DamageItem.Template;
-using BatMobile.Site.DamageItem.View;
-using BatMobile.Site.DamageItem.ViewModel;
 using SolbeRia.Annotations;
-using SolbeRia.Essentials;
-using SolbeRia.Framework;
 using SolbeRia.XForms;
-using SolbeRia.XForms.Controls;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace BatMobile.Site.Audit.Plan
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AuditPlanPage : BatMobile.Skeleton.Framework.PageSkeleton
     {
         /// <summary>

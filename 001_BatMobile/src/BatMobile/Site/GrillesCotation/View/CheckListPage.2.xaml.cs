@@ -1,9 +1,5 @@
 using System.Runtime.CompilerServices;
-using BatMobile.Site.CallOut;
 using BatMobile.Site.GrillesCotation.PointsControle;
-using BatMobile.Site.GrillesCotation.ViewModel;
-using SolbeRia.XForms.SDK.Controls.CatalogView.CatalogViews;
-using SolbeRia.XForms.SDK.ViewController;
 using SolbeRia.XForms.SDK.Utils;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -24,6 +20,15 @@ namespace BatMobile.Site.GrillesCotation.View
             defaultValue: null,
             defaultBindingMode: BindingMode.TwoWay,
             propertyChanged: OnItemToScrollToChanged);
+
+        /// <summary>
+        /// Brings the new item into view in the check list.
+        /// </summary>
+        private static void OnItemToScrollToChanged(BindableObject bindable, object oldValue, object newValue)
+        {
+            if (newValue != null)
+                ((CheckListPage)bindable).mainView?.ScrollTo(newValue, position: ScrollToPosition.Center);
+        }
 
         private void __InitComponentRuntime()
         {

@@ -2,11 +2,9 @@ using System;
 using System.Threading.Tasks;
 using BatMobile.SDK.Utils.Tracking;
 using BatMobile.Services;
-using BatMobile.Site.GrillesCotation.ViewModel;
 using BatMobile.Skeleton;
 using BatMobile.Skeleton.Framework;
 using BatMobile.Wording;
-using SolbeRia.Shared.Utils;
 using SolbeRia.XForms.SDK.Utils;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -26,7 +24,7 @@ namespace BatMobile.Site.GrillesCotation.View
 		/// "Checklist (drawing)". With TrackOnce false, every mode switch is tracked under the
 		/// current name.
 		/// </summary>
-		public string FriendlyName => "Checklist (" + (PositionMode == GrilleMultiPageMode.Checklist ? "checklist" : "drawing") + ")";
+		public string FriendlyName => "Checklist (" + (PositionMode == GrilleMultiPageMode.CheckList ? "checklist" : "drawing") + ")";
 		public bool TrackOnce => false;
 
 		public MutexAsyncCommand OpenSettingsDrawerCommand { get; private set; }
@@ -62,26 +60,17 @@ namespace BatMobile.Site.GrillesCotation.View
 			set { SetValue(PositionModeProperty, value); }
 		}
 
-		public static readonly BindableProperty PositionModeProperty =
-			BindableProperty.Create(nameof(PositionMode), typeof(GrilleMultiPageMode), typeof(GrilleMultiPage), GrilleMultiPageMode.Checklist, propertyChanged: PositionModeChanged);
-
 		public bool PtcSelectorOpened
 		{
 			get { return (bool)GetValue(PtcSelectorOpenedProperty); }
 			set { SetValue(PtcSelectorOpenedProperty, value); }
 		}
 
-		public static readonly BindableProperty PtcSelectorOpenedProperty =
-			BindableProperty.Create(nameof(PtcSelectorOpened), typeof(bool), typeof(GrilleMultiPage), false, propertyChanged: OnPtcSelectorOpenedChanged);
-
 		public bool CreationWizardOpened
 		{
 			get { return (bool)GetValue(CreationWizardOpenedProperty); }
 			set { SetValue(CreationWizardOpenedProperty, value); }
 		}
-
-		public static readonly BindableProperty CreationWizardOpenedProperty =
-			BindableProperty.Create(nameof(CreationWizardOpened), typeof(bool), typeof(GrilleMultiPage), false, propertyChanged: OnCreationWizardOpenedChanged);
 		#endregion
 
 		private static void PositionModeChanged(BindableObject bindable, object oldValue, object newValue)

@@ -6,20 +6,13 @@ using Xamarin.Forms.Xaml;
 using BatMobile.Site.Reserve.Forms.CoreFields;
 using SolbeRia.XForms.SDK.Controls.Buttons;
 using BatMobile.Site.Reserve;
-using BatMobile.SDK.Values;
 using SolbeRia.XForms.SDK.Controls.Carousel;
 using BatMobile.Site.Reserve.Forms.CoreFields.MultipleChoices;
 
 namespace BatMobile.Site.Audit.Elements.Edition
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DescriptionTabView : ContentView
     {
-        public DescriptionTabView()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Each read of these properties builds a new DataTemplate, so the same field type gets a
         /// fresh template instance every time it is asked for.
