@@ -13,6 +13,7 @@ using SelmeRia;
 using SolbeRia.XForms.SDK.Utils;
 using Xamarin.Forms;
 using BatMobile.Services;
+using BatMobile.ResourceNavigation;
 
 namespace BatMobile
 {

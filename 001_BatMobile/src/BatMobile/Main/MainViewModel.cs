@@ -32,6 +32,7 @@ using BatMobile.SkeletonImpl.Settings;
 using BatMobile.Wording;
 using SolbeRia.PCL.SDK.Observable;
 using Xamarin.Forms;
+using SolbeRia.XForms.SDK.Utils;
 using static BatMobile.Skeleton.ApplicationServices;
 using Application = Xamarin.Forms.Application;
 

@@ -6,6 +6,7 @@ using BatMobile.SDK.Utils.Exceptions;
 using BatMobile.Skeleton;
 using BatMobile.Skeleton.Spaces;
 using BatMobile.Skeleton.Synchronization.Exceptions;
+using BatMobile.Skeleton.Save;
 using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Services

@@ -42,7 +42,7 @@ namespace BatMobile.Skeleton
         public NavigationHistory ReturnedDataHistory { get; } = new NavigationHistory();
 
 
-        protected BatMobile.ResourceNavigation.Navigators.ResourceNavigator _pendingResourceNavigator;
+        protected BatMobile.ResourceNavigation.ResourceNavigator _pendingResourceNavigator;
 
         protected virtual async Task StartAsync(NavigationPage nav, string appName, string appTitle)
         {

@@ -39,6 +39,7 @@ using BatMobile.DocumentIssue;
 using BatMobile.SiteList;
 using BatMobile.SDK.Ged;
 using BatMobile.SkeletonImpl.Settings;
+using SolbeRia.XForms.SDK.Utils;
 
 namespace BatMobile.Database.Migration
 {

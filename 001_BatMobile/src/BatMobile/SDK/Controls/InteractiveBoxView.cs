@@ -2,6 +2,7 @@ using System;
 using SolbeRia.XForms.SDK;
 using SolbeRia.XForms.SDK.Controls.Interactive;
 using Xamarin.Forms;
+using SolbeRia.XForms;
 
 namespace BatMobile.SDK.Controls
 {

@@ -1,5 +1,7 @@
 using System;
 using Xamarin.Forms;
+using SolbeRia.XForms.SDK.Controls.Interactive;
+using SolbeRia.XForms;
 
 namespace BatMobile.SDK.Controls
 {

@@ -4,6 +4,7 @@ using SolbeRia.XForms.SDK.Controls.Interactive;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
+using SolbeRia.XForms;
 
 namespace BatMobile.SDK.Controls
 {

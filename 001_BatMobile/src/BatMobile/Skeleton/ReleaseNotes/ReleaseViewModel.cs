@@ -6,6 +6,7 @@ using System.Linq;
 using Xamarin.Forms;
 using System.Collections.Generic;
 using System.Reflection;
+using SolbeRia.XForms.SDK.Utils;
 
 namespace BatMobile.Skeleton.ReleaseNotes
 {
@@ -13,7 +14,7 @@ namespace BatMobile.Skeleton.ReleaseNotes
     /// Wraps one ReleaseNote page for binding. Titre, Infos and the paths read through to Model on
     /// each access, so a null Model makes them throw.
     /// </summary>
-    public class ReleaseViewModel : BatMobile.SDK.Utils.ObservableObject
+    public class ReleaseViewModel : SolbeRia.XForms.SDK.Utils.ObservableObject
     {
         private VideoSource _videoResource;
 

@@ -1,3 +1,4 @@
+using SolbeRia.XForms.SDK.Utils;
 namespace BatMobile.SDK.Controls.Carousel
 {
     using BatMobile.SDK.Utils;
