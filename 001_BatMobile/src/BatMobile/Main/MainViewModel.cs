@@ -500,7 +500,7 @@ namespace BatMobile.Main
             }
         }
 
-        private bool CanOpenSettings()
+        public bool CanOpenSettings()
         {
             return !IsSynchronizationRunning;
         }
@@ -562,9 +562,9 @@ namespace BatMobile.Main
         /// <summary>
         /// Going back from the home page means logging out, with the same guard and confirmation.
         /// </summary>
-        public override async Task NavigateBackAsync()
+        public override async Task<bool> NavigateBackAsync()
         {
-            await LogoutAsync();
+            return await LogoutAsync();
         }
     }
 }

@@ -49,7 +49,7 @@ namespace BatMobile.Site
     /// </summary>
     [Serializable]
     [DatabaseTable(DatabaseTableType.Standard)]
-    public class SiteModel : DocumentBase, IAffectationsSource, ISavable
+    public class SiteModel : ProjectBase, IAffectationsSource, ISavable
     {
         public static readonly string Prefix = "Chantier";
 
@@ -140,7 +140,7 @@ namespace BatMobile.Site
         }
 
         //------ Data verification ------
-        internal async Task<List<ISavable>> CheckProjectConsistencyAsync()
+        internal override async Task<List<ISavable>> CheckProjectConsistencyAsync()
         {
             List<ISavable> toSave = new List<ISavable>();
             // Only BienModel parts not marked ToDelete are checked. The result lists every object

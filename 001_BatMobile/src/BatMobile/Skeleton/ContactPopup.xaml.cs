@@ -1,4 +1,3 @@
-using Rg.Plugins.Popup.Enums;
 using SolbeRia.XForms.SDK.Controls.Popups;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

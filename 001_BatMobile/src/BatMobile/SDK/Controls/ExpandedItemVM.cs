@@ -1,7 +1,5 @@
 using System;
 using System.ComponentModel;
-using Rg.Plugins.Popup.Enums;
-using Rg.Plugins.Popup.Exceptions;
 using Rg.Plugins.Popup.Pages;
 using Xamarin.Forms;
 

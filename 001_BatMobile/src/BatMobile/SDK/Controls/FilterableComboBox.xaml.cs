@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using SolbeRia.XForms.SDK.Extensions;
 using SolbeRia.XForms.SDK.Controls.FontAwesome;
 
 namespace BatMobile.SDK.Controls

@@ -8,7 +8,6 @@ using System.Threading.Tasks;
 using BatMobile.Utils;
 using BatMobile.Wording;
 using PCLStorage;
-using PCLStorage.Exceptions;
 using SolbeRia.XForms.SDK.Utils;
 using Xamarin.Forms;
 using FileAccess = PCLStorage.FileAccess;

@@ -2,7 +2,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using BatMobile.Services;
 using Rg.Plugins.Popup.Animations;
-using Rg.Plugins.Popup.Enums;
 using SolbeRia.XForms.SDK.Controls.Popups;
 using SolbeRia.XForms.SDK.Utils;
 using Xamarin.Forms;

@@ -1,6 +1,5 @@
 using BatMobile.Skeleton;
 using BatMobile.SkeletonImpl.Users.Edition;
-using SolbeRia.XForms.SDK.Navigation;
 using SolbeRia.XForms.SDK.Utils;
 
 namespace BatMobile.SkeletonImpl.Users

@@ -8,7 +8,7 @@ using Xamarin.Forms.Xaml;
 
 namespace BatMobile.Skeleton.Synchronization.PreSynchronization
 {
-    public partial class PreSynchroPopup : TemplatedPopupPage
+    public partial class PreSynchroPopup
     {
         /// <summary>
         /// Builds the row shown for each item: an outer grid with the sync-state view in an auto

@@ -12,7 +12,7 @@ using Xamarin.Forms.Xaml;
 namespace BatMobile.Skeleton.Synchronization.PreSynchronization
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class PreSynchroPopup : TemplatedPopupPage
+    public partial class PreSynchroPopup
     {
         /// <summary>
         /// Self-reference assigned at the start of InitializeComponent, standing in for the x:Name

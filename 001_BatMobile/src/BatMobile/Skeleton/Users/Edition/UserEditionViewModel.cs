@@ -488,7 +488,7 @@ namespace BatMobile.Skeleton.Users.Edition
         /// Back navigation saves when there are valid changes, otherwise it goes through cancel,
         /// which may ask for confirmation.
         /// </summary>
-        public override async Task NavigateBackAsync()
+        public override async Task<bool> NavigateBackAsync()
         {
             if (HasChanged)
             {
@@ -498,6 +498,7 @@ namespace BatMobile.Skeleton.Users.Edition
             {
                 await CancelFormPageAsync();
             }
+            return true;
         }
 
         /// <summary>

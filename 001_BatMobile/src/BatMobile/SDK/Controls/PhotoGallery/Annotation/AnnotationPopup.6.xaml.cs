@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using Rg.Plugins.Popup.Extensions;
 using SolbeRia.Annotations.Tools;
-using Xamarin.CommunityToolkit.ObjectModel;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Rg.Plugins.Popup.Contracts;
-using Rg.Plugins.Popup.Enums;
 using Rg.Plugins.Popup.Extensions;
 using SolbeRia.XForms.SDK.Controls.Buttons;
 using SolbeRia.XForms.SDK.Controls.FontAwesome;
