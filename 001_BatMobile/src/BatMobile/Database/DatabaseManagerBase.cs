@@ -316,4 +316,12 @@ namespace BatMobile.Database
 			Type = type;
 		}
 	}
+
+	/// <summary>
+	/// Marks a record type that belongs to a construction site: SitesAccessor deletes its rows
+	/// when the site's data is removed.
+	/// </summary>
+	public class SiteTable : Attribute
+	{
+	}
 }
