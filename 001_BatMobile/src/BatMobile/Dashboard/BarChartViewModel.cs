@@ -3,7 +3,6 @@ using OxyPlot;
 using OxyPlot.Axes;
 using OxyPlot.Series;
 using OxyPlot.Xamarin.Forms.Interfaces;
-using SolbeRia.PCL.SDK.Interface;
 using SolbeRia.PCL.SDK.Observable;
 using SolbeRia.XForms.SDK.Charting;
 using SolbeRia.XForms.SDK.Utils;

@@ -1,6 +1,5 @@
 namespace BatMobile.Export
 {
-    using BatMobile.Export.Download;
     using BatMobile.Export.Jobs;
     using BatMobile.Skeleton.Framework;
     using SolbeRia.XForms.SDK.Controls.AlphaViews;
@@ -10,7 +9,6 @@ namespace BatMobile.Export
     using Xamarin.CommunityToolkit.UI.Views;
     using Xamarin.Forms;
     using Xamarin.Forms.Xaml;
-    using XF;
 
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ReportsInboxPage : PageSkeleton

@@ -1,5 +1,4 @@
 using System.Threading.Tasks;
-using BatMobile.Resources.Language;
 using BatMobile.Services;
 using BatMobile.Skeleton.Framework;
 using SolbeRia.XForms.SDK.Utils;

@@ -11,7 +11,6 @@ using BatMobile.Site.Reserve.Export.Jobs;
 using BatMobile.Skeleton;
 using BatMobile.Skeleton.Authentication;
 using BatMobile.Skeleton.Framework;
-using BatMobile.Skeleton.Images;
 using BatMobile.Skeleton.Navigation;
 using BatMobile.Skeleton.Users;
 using MoreLinq;

@@ -1,5 +1,3 @@
-using BatMobile.SDK.Share;
-using BatMobile.Site.Reserve.Entity;
 using BatMobile.Site.Reserve.Export.Options;
 using Xamarin.Forms;
 

@@ -4,6 +4,7 @@ using System;
 using System.Collections.ObjectModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using SolbeRia.XForms.SDK.Utils;
 
 namespace BatMobile.Modules
 {

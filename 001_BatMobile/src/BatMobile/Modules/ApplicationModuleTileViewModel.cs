@@ -1,4 +1,3 @@
-using BatMobile.Skeleton.ApplicationSettings;
 using Xamarin.Forms;
 
 namespace BatMobile.Modules

@@ -5,11 +5,8 @@ using Xamarin.Essentials;
 using Xamarin.Forms.Xaml;
 using System.Linq;
 using System.Threading.Tasks;
-using BatMobile.Localization;
 using BatMobile.Skeleton.Utils;
 using SolbeRia.PCL.SDK.Observable;
-using Dalvodex.Bases.Collections;
-using Dalvodex.PCL.Serialization;
 
 namespace BatMobile.Modules
 {

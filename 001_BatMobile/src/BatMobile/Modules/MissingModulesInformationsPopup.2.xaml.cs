@@ -5,7 +5,6 @@ using Xamarin.Forms.PancakeView;
 using SolbeRia.XForms.SDK.Controls.Popups;
 using SolbeRia.XForms.SDK.Controls;
 using SolbeRia.XForms.SDK.Controls.FontAwesome;
-using BatMobile.Extensions;
 using BatMobile.Utils;
 using BatMobile.Resources;
 using BatMobile.SDK.Loc;

@@ -2,7 +2,6 @@ using BatMobile;
 using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Pages;
 using SolbeRia.PCL.SDK;
-using SolbeRia.Security;
 using SolbeRia.XForms.SDK;
 using SolbeRia.XForms.SDK.Controls.Popups;
 using SolbeRia.XForms.SDK.Extensions;

@@ -2,8 +2,6 @@ namespace BatMobile.Modules
 {
 	using System;
 	using BatMobile.Site.Affectations;
-	using BatMobile.Skeleton.Gateways;
-	using BatMobile.Site.Affectations.BoundedRequests;
 
 	public class ModuleContext : IDisposable
 	{

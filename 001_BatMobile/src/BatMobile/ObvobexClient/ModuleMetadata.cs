@@ -1,4 +1,3 @@
-using BatMobile.ObvobexClient.ModelServices;
 using BatMobile.ObvobexClient;
 using BatMobile.Skeleton.Model;
 

@@ -1,8 +1,6 @@
 using System.Threading.Tasks;
 using BatMobile.Database;
-using BatMobile.ObvobexClient.ModelServices;
 using BatMobile.Skeleton.Save;
-using BatMobile.Skeleton.Services;
 using SQLite;
 
 namespace BatMobile.ObvobexClient

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using BatMobile.Modules.PDF;
 using BatMobile.ResourceNavigation.Navigators;
 
 

@@ -2,28 +2,17 @@ using BatMobile.Sites;
 using BatMobile.Site;
 using BatMobile.Site.Flags;
 using BatMobile.Structure.View;
-using BatMobile.Models.Datasync;
 
 namespace BatMobile.Sites
 {
     using System;
-    using System.Annotations;
     using System.Threading.Tasks;
-    using Favorites.Sites;
-    using Filters.Sites;
-    using Framework;
-    using Loc;
     using Skeleton;
     using Skeleton.Framework;
     using SDK;
-    using SDK.Controls.Decorators;
-    using SDK.Controls.Popups;
     using SDK.Controls.TabbedView;
-    using SDK.Popups;
     using SDK.Utils.Tracking;
     using Structure.Models;
-    using Tiles;
-    using Services.Models;
     using Utils;
     using Xamarin.Forms;
     using Xamarin.Forms.Xaml;

@@ -11,7 +11,6 @@ using BatMobile.Skeleton;
 using BatMobile.Skeleton.Framework;
 using BatMobile.Structure.View;
 using DLToolkit.Forms.Controls;
-using SolbeRia.PCL.SDK.ShortcutTool;
 using SolbeRia.XForms.SDK.Controls.Buttons;
 using SolbeRia.XForms.SDK.Controls.FontAwesome;
 using SolbeRia.XForms.SDK.Utils;

@@ -1,4 +1,3 @@
-using BatMobile.Framework.Controllers.CommandFactory.Structures;
 using BatMobile.SDK.Controls.Tile;
 using BatMobile.Site;
 using BatMobile.Structure.Models;

@@ -2,7 +2,7 @@ using System;
 using System.Net.Http.Headers;
 using BatMobile.SDK.Utils;
 using BatMobile.Skeleton.Synchronization;
-using SolbeRia.PCL.ResourceBringer;
+using ResourceDownloader = SolbeRia.PCL.ResourceBringer.ResourceDownloader;
 
 namespace BatMobile.CouchDB.Connection
 {

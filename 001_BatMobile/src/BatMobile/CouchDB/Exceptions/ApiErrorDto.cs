@@ -1,5 +1,6 @@
 using BatMobile.Skeleton;
 using Newtonsoft.Json;
+using BatMobile.Skeleton.Save;
 
 namespace BatMobile.CouchDB.Exceptions
 {

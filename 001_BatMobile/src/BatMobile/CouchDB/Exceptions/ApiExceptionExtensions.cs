@@ -1,7 +1,6 @@
 using System.Net;
 using BatMobile.Skeleton;
 using BatMobile.Skeleton.Synchronization.Exceptions;
-using BatMobile.Sync.Features;
 using Newtonsoft.Json;
 
 namespace BatMobile.CouchDB.Exceptions

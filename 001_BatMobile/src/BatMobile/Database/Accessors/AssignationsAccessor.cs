@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using BatMobile.Site.Assignation;
-using BatMobile.Skeleton.Model.Site;
 using BatMobile.Skeleton.Save;
 using BatMobile.Utils;
 

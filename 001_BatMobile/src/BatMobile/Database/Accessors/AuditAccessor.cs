@@ -7,10 +7,8 @@ using BatMobile.Site.Audit.Elements;
 using BatMobile.Site.Audit.Elements.Copy;
 using BatMobile.Site.Audit.FormTemplates.Composition;
 using BatMobile.Site.Decoupage.Model;
-using BatMobile.Site.FicheObservationBatimentale;
 using BatMobile.Skeleton.Save;
 using BatMobile.Skeleton.Utils;
-using BatMobile.Skeleton.Common;
 using BatMobile.Utils;
 using SolbeRia.XForms.SDK.Utils;
 

@@ -1,7 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using BatMobile.Skeleton.Domain.Action;
-using BatMobile.Skeleton.LazyLoading.Synchronization;
 using BatMobile.Skeleton.Save;
 using BatMobile.Skeleton.Synchronization;
 

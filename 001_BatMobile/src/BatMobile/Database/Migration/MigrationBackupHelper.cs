@@ -4,7 +4,6 @@ using System.IO;
 using System.IO.Compression;
 using System.Threading.Tasks;
 using BatMobile.SDK.Controls;
-using BatMobile.SDK.Network;
 using BatMobile.Skeleton.Save;
 using BatMobile.SDK.Utils;
 using Xamarin.Forms;

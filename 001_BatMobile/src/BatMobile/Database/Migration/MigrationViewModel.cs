@@ -8,7 +8,6 @@ using BatMobile.Main;
 using BatMobile.Skeleton.Save;
 using Newtonsoft.Json.Linq;
 using BatMobile.Site;
-using BatMobile.Site.SiteManagement;
 using BatMobile.Site.GrillesCotation.Navigation;
 using BatMobile.Site.Numerotations;
 using BatMobile.Site.Suggestions;
@@ -27,18 +26,10 @@ using BatMobile.Skeleton.Utils;
 using static BatMobile.Skeleton.ApplicationServices;
 using BatMobile.Services;
 using BatMobile.Skeleton.Navigation;
-using BatMobile.Skeleton.Reserves.Repositories;
-using BatMobile.Skeleton.CommonUI.ListGroupings;
-using BatMobile.Skeleton.GridBuilder;
-using BatMobile.Site.Inspection.Utils;
-using BatMobile.Site.Aggregate;
-using BatMobile.Site.Inspection.Models;
 using BatMobile.Site.Reserve;
 using BatMobile.Site.GED;
-using BatMobile.DocumentIssue;
-using BatMobile.SiteList;
-using BatMobile.SDK.Ged;
 using BatMobile.SkeletonImpl.Settings;
+using SolbeRia.XForms.SDK.Utils;
 
 namespace BatMobile.Database.Migration
 {

@@ -1,6 +1,5 @@
 using BatMobile.Sites;
 using BatMobile.Skeleton.Save;
-using BatMobile.Skeleton.SiteInfrastructure.Site.CheckForUpdates;
 using BatMobile.Utils;
 using SolbeRia.XForms.SDK.Utils;
 using System;

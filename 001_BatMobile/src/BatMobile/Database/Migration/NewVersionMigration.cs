@@ -1,4 +1,3 @@
-using BatMobile.Skeleton.SiteInfrastructure.Site.CheckForUpdates;
 using BatMobile.Utils;
 using System;
 using System.Threading.Tasks;

@@ -1,5 +1,4 @@
 using BatMobile.Site.Flags;
-using BatMobile.Skeleton.Services;
 using BatMobile.Skeleton.Synchronization;
 using BatMobile.Sites;
 using BatMobile.Utils;

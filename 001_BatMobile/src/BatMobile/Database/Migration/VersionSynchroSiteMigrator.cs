@@ -1,9 +1,6 @@
 using BatMobile.Skeleton.Save;
-using BatMobile.Skeleton.Services;
-using BatMobile.Skeleton.SiteInfrastructure.Site.CheckForUpdates;
 using BatMobile.Skeleton.Synchronization;
 using BatMobile.Utils;
-using SolbeRia.PCL.SDK.Services.Network;
 using SolbeRia.XForms.SDK.Utils;
 using System.Threading.Tasks;
 using Xamarin.Forms;

@@ -1,6 +1,5 @@
 using BatMobile.Database;
 using BatMobile.Export.Options.Mail;
-using BatMobile.Fs;
 using BatMobile.Services;
 using BatMobile.Site.GED.Import;
 using BatMobile.Skeleton;

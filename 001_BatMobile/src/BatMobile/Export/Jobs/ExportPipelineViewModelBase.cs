@@ -10,7 +10,6 @@ using BatMobile.SDK.Controls.Notification;
 using BatMobile.Services;
 using BatMobile.Skeleton.Save;
 using BatMobile.Skeleton.Users;
-using BatMobile.Skeleton.WebService;
 using BatMobile.Structure.Models;
 using BatMobile.Structure.Models.Affectations;
 using BatMobile.Wording;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using BatMobile.SDK.Loc;
-using BatMobile.SDK.Share;
 using BatMobile.SDK.Utils;
 using BatMobile.Site.Reserve.Export.Options;
 

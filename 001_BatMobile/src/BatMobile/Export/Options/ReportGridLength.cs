@@ -1,4 +1,3 @@
-using BatMobile.SDK.Share;
 using BatMobile.Site.Reserve.Export.Options;
 
 namespace BatMobile.Export.Options

@@ -1,5 +1,4 @@
 using BatMobile.SDK.Loc;
-using BatMobile.SDK.Share;
 using BatMobile.Site.Reserve.Export.Options;
 
 namespace BatMobile.Export.Options

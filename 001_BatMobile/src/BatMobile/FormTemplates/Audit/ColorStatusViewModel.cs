@@ -1,4 +1,3 @@
-using BatMobile.SDK.Resources;
 using SolbeRia.XForms.SDK.Utils;
 using Xamarin.Forms;
 

@@ -1,5 +1,4 @@
 using System;
-using BatMobile.DataModels.Licensing.QuadrigeAPI;
 using BatMobile.Services.DeviceInfos;
 using BatMobile.Skeleton.Save;
 using BatMobile.Skeleton.Users;

@@ -1,10 +1,10 @@
-using BatMobile.Skeleton.Inspect;
 using BatMobile.Database;
 using BatMobile.Skeleton.Model;
 using SQLite;
 using System;
 using Newtonsoft.Json;
 using PCLStorage;
+using System.ComponentModel;
 
 namespace BatMobile.Referentiel.Contact
 {

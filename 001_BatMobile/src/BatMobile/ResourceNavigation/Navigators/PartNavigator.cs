@@ -13,7 +13,6 @@ using BatMobile.Site.GrillesCotation;
 using BatMobile.Site.GrillesCotation.View;
 using BatMobile.Site.Reserve;
 using BatMobile.Site.Reserve.ReserveModules;
-using BatMobile.Site.Registers;
 using BatMobile.Skeleton;
 using BatMobile.Skeleton.Save;
 using BatMobile.Skeleton.Synchronization;

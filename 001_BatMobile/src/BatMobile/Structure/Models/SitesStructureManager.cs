@@ -6,7 +6,6 @@ using BatMobile.Utils;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using BatMobile.Domain.Rights;
 using BatMobile.Skeleton.Users;
 using BatMobile.Structure.Models.Affectations;
 using BatMobile.Database.Accessors;

@@ -4,7 +4,6 @@ using BatMobile.CouchDB.Exceptions;
 using BatMobile.SDK.Utils;
 using BatMobile.Services;
 using BatMobile.Skeleton;
-using BatMobile.Skeleton.Databases.Normalized;
 using BatMobile.Skeleton.Synchronization;
 using BatMobile.Skeleton.Users;
 using BatMobile.Synchronization.Services;

@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using BatMobile.Database;
-using BatMobile.Database.Documents;
 using BatMobile.SDK.Utils;
 using BatMobile.Skeleton.Spaces;
 using BatMobile.Site.Models;

@@ -5,7 +5,6 @@ using BatMobile.Site.Audit.Elements;
 using BatMobile.Site.Models;
 using BatMobile.Skeleton.Synchronization.Dto;
 using BatMobile.Skeleton.Model;
-using static BatMobile.Site.Models.Site;
 
 using Newtonsoft.Json.Linq;
 using BatMobile.Utils;

@@ -3,6 +3,7 @@ using BatMobile.CouchDB.Connection;
 using BatMobile.Skeleton;
 using BatMobile.Skeleton.Spaces;
 using BatMobile.SDK.Utils;
+using BatMobile.Skeleton.Save;
 
 namespace BatMobile.Synchronization.Services
 {

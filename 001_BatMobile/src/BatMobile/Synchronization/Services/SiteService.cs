@@ -1,8 +1,6 @@
 using System.Threading.Tasks;
 using BatMobile.Site.Decoupage.Model;
 using BatMobile.Site.Infos;
-using BatMobile.Site.SharedAreas;
-using BatMobile.Site.Wharf;
 using BatMobile.Skeleton.Synchronization.Dto;
 
 namespace BatMobile.Synchronization.Services

@@ -1,7 +1,5 @@
 using BatMobile.Site.Infos;
-using BatMobile.Site.SharedAreas;
 using BatMobile.Skeleton.Spaces;
-using BatMobile.Site.Wharf;
 using BatMobile.SDK.Utils;
 using BatMobile.Site.Decoupage.Model;
 using System.Net.Http;

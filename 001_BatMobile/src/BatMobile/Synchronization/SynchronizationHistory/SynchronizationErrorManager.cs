@@ -6,7 +6,6 @@ using BatMobile.Database.Accessors;
 using BatMobile.Services;
 using BatMobile.SynchronizationHistory;
 using BatMobile.Utils;
-using SolbeRia.PCL.SDK.Weak;
 using SolbeRia.XForms.SDK.Utils;
 using SolbeRia.XForms.SDK.Utils.EventHandlers;
 

@@ -1,10 +1,7 @@
 using SolbeRia.XForms.SDK.Utils;
-using BatMobile.Interface;
 using System;
-using BatMobile.Controls.Popups.SynchronizationHistory;
 using BatMobile.Database.Accessors;
 using System.Threading.Tasks;
-using BatMobile.Error;
 using BatMobile.Services;
 using BatMobile.SynchronizationHistory;
 using BatMobile.Site.Models;

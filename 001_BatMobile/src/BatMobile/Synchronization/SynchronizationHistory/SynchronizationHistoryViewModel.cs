@@ -4,8 +4,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using BatMobile.Database.Accessors;
-using BatMobile.Interface;
-using BatMobile.Navigation;
 using SolbeRia.XForms.SDK.Utils;
 using BatMobile.Services;
 using BatMobile.Skeleton.Framework;
@@ -14,7 +12,6 @@ using SolbeRia.PCL.SDK.Observable;
 using BatMobile.Site.Reserve.ReservesList;
 using BatMobile.SDK.Controls.Filters;
 using BatMobile.SDK.Controls.Filters.Filter;
-using SolbeRia.PCL.SDK.Weak;
 using SolbeRia.XForms.SDK.Utils.EventHandlers;
 using Xamarin.Forms;
 

@@ -1,4 +1,3 @@
-using BatMobile.Domain.Affectations;
 using BatMobile.Skeleton;
 using BatMobile.Skeleton.Users;
 using BatMobile.Site;

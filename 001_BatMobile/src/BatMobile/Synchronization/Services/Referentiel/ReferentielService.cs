@@ -11,9 +11,7 @@ using BatMobile.CouchDB.Connection;
 using BatMobile.Skeleton.Synchronization.Dto;
 using BatMobile.Structure.Models.Referentiel;
 using Xamarin.Forms;
-using BatMobileApp.Repository;
 using Newtonsoft.Json;
-using BatMobile.SDK.Log;
 
 namespace BatMobile.Synchronization.Services.Referentiel
 {

@@ -10,9 +10,7 @@ using BatMobile.CouchDB.Connection;
 using BatMobile.Skeleton.Synchronization.Dto;
 using BatMobile.Structure.Models.Referentiel;
 using Xamarin.Forms;
-using BatMobileApp.Repository;
 using Newtonsoft.Json;
-using BatMobile.SDK.Log;
 
 namespace BatMobile.Synchronization.Services.Referentiel
 {

@@ -1,7 +1,6 @@
 using BatMobile.Site.Reserve.Export.Options;
 using BatMobile.SDK.Utils;
 using BatMobile.Skeleton.Utils;
-using B2BClient.Optimisation;
 using System.Net.Http;
 using Newtonsoft.Json.Linq;
 
