@@ -2,7 +2,6 @@ using BatMobile.Database.Accessors;
 using OxyPlot;
 using OxyPlot.Axes;
 using OxyPlot.Series;
-using OxyPlot.Xamarin.Forms.Interfaces;
 using SolbeRia.PCL.SDK.Observable;
 using SolbeRia.XForms.SDK.Charting;
 using SolbeRia.XForms.SDK.Utils;

@@ -6,15 +6,13 @@ using BatMobile.Skeleton.Synchronization;
 
 namespace BatMobile.CouchDB.Connection
 {
-    public class DefaultBasicAuthClientConfig : IClientConfig
+    public class DefaultBasicAuthClientConfig : ClientConfigBase
     {
         public AuthenticationHeaderValue AuthenticationHeader =>
             new AuthenticationHeaderValue("Basic",
                 Convert.ToBase64String(Encoding.UTF8.GetBytes(
-                    ApplicationServices.Session.CurrentUser.Username + ":" + ApplicationServices.Session.SecurePassword.Decrypt())));
+                    ApplicationServices.Session.CurrentUser.Username + ":" + ApplicationServices.UserConnection.Password.Decrypt())));
 
-        public string Host => ApplicationServices.Host;
-
-        public string RootPath => ServerSettings.DefaultWebServiceName;
+        public override void ApplyHeaders(HttpRequestHeaders headers) => headers.Authorization = AuthenticationHeader;
     }
 }

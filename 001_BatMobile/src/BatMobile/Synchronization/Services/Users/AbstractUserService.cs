@@ -4,6 +4,7 @@ using BatMobile.CouchDB.Connection;
 using BatMobile.Skeleton.Spaces;
 using BatMobile.Skeleton.Synchronization.Dto;
 using BatMobile.SkeletonImpl.Users.Edition;
+using Humanizer;
 using Newtonsoft.Json.Linq;
 
 namespace BatMobile.Synchronization.Services.Users
@@ -16,7 +17,9 @@ namespace BatMobile.Synchronization.Services.Users
         /// <summary>
         /// Example: the user id u1 gives abstractuser/u1/.
         /// </summary>
-        private string RelativeUrl(string userId) => "abstractuser/{0}/".FormatWith(userId);
+        private string UserRelativeUrl(string userId) => "abstractuser/{0}/".FormatWith(userId);
+
+        protected override string RelativeUrl => "abstractuser";
 
         /// <summary>
         /// Read from the migration handler on every access, so it can differ from the id given at
@@ -33,7 +36,7 @@ namespace BatMobile.Synchronization.Services.Users
         /// </summary>
         public async Task<StandardResponse> AddUserAsync(JObject data, string userId, CancellationToken token)
         {
-            return await PutAsync<StandardResponse>(data, RelativeUrl(userId), null, token);
+            return await PutAsync<StandardResponse>(data, UserRelativeUrl(userId), null, token);
         }
     }
 }
