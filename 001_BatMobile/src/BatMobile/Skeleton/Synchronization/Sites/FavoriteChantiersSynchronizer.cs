@@ -3,7 +3,8 @@ using System.Linq;
 using System.Threading.Tasks;
 using BatMobile.CouchDB.Connection;
 using BatMobile.SDK.Utils;
-using BatMobile.Site.Models;
+using BatMobile.Sites.Favorite;
+using BatMobile.Synchronization.Services;
 using BatMobile.Utils;
 using Newtonsoft.Json.Linq;
 
@@ -24,7 +25,7 @@ namespace BatMobile.Skeleton.Synchronization.Sites
 
         public async Task UpdateAsync()
         {
-            var serverChatiers = await WebServicesClient.Get<FavoriteChantiers>(WSConsts.FAVORITES).NoSync();
+            var serverChatiers = await new FavoriteChantiersService().GetFavoriteChantiersAsync().NoSync();
 
             await serverChatiers.SaveForImport().NoSync();
         }
@@ -39,14 +40,12 @@ namespace BatMobile.Skeleton.Synchronization.Sites
                 // non-empty.
                 if (currentUserChantiers.ChantiersIdsToRemove.Any())
                 {
-                    var json = new JObject { { "Chantiers", new JArray(currentUserChantiers.ChantiersIdsToRemove) } };
-                    await WebServicesClient.Put<FavoriteChantiers>(WSConsts.FAVORITES_REMOVE, json).NoSync();
+                    await new FavoriteChantiersService().RemoveFavoriteChantiersAsync(currentUserChantiers.ChantiersIdsToRemove).NoSync();
                 }
 
                 if (currentUserChantiers.ChantiersIdsToAdd.Any())
                 {
-                    var json = new JObject { { "Chantiers", new JArray(currentUserChantiers.ChantiersIdsToAdd) } };
-                    await WebServicesClient.Put<FavoriteChantiers>(WSConsts.FAVORITES_ADD, json).NoSync();
+                    await new FavoriteChantiersService().AddFavoriteChantiersAsync(currentUserChantiers.ChantiersIdsToAdd).NoSync();
                 }
             }
         }
