@@ -10,7 +10,6 @@ namespace BatMobile.Export
     using Xamarin.Forms;
     using Xamarin.Forms.Xaml;
 
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ReportsInboxPage : PageSkeleton
     {
         public ReportsInboxPage()

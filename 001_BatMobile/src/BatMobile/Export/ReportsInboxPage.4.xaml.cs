@@ -13,7 +13,6 @@ using IosCell = Xamarin.Forms.PlatformConfiguration.iOSSpecific.Cell;
 
 namespace BatMobile.Export
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ReportsInboxPage : PageSkeleton
     {
         private static readonly Color DarkTextColor = Color.FromHex("#303030");

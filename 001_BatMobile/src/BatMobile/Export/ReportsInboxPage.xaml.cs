@@ -121,7 +121,7 @@ namespace BatMobile.Export
                 RowHeight = Device.RuntimePlatform == Device.Android ? -1 : Device.RuntimePlatform == Device.iOS ? 78 : 0,
                 HasUnevenRows = Device.RuntimePlatform == Device.Android,
                 GroupHeaderTemplate = new DataTemplate(CreateGroupHeaderCell),
-                ItemTemplate = new DataTemplate(CreateJobCell)
+                ItemTemplate = new DataTemplate(CreateExportJobCell)
             };
             AbsoluteLayout.SetLayoutBounds(pipelinesList, new Rectangle(0, 0, 1, 1));
             AbsoluteLayout.SetLayoutFlags(pipelinesList, AbsoluteLayoutFlags.All);
@@ -147,6 +147,21 @@ namespace BatMobile.Export
             {
                 Children = { sortButton, pipelinesList, noDataIndicator }
             };
+        }
+
+        /// <summary>
+        /// Header row of one export pipeline: its name, type, context, date and progression.
+        /// </summary>
+        private static ViewCell CreateGroupHeaderCell()
+        {
+            var layout = new StackLayout { Padding = new Thickness(0, 10, 0, 5), Spacing = 2 };
+            foreach (var path in new[] { "Name", "Type", "ContextName", "Date", "Progression" })
+            {
+                var label = new Label();
+                label.SetBinding(Label.TextProperty, path);
+                layout.Children.Add(label);
+            }
+            return new ViewCell { View = layout };
         }
 
         /// <summary>

@@ -10,7 +10,6 @@ using SolbeRia.PCL.SDK.Observable;
 
 namespace BatMobile.Modules
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class MissingModulesInformationsPopup : TemplatedPopupPage
 	{
 		public static Task<bool> OpenPopup(BatMobile.Site.SiteModel site)

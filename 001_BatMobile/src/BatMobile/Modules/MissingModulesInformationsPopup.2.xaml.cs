@@ -16,7 +16,6 @@ namespace BatMobile.Modules
     /// <summary>
     /// Une popup pour afficher les modules manquants
     /// </summary>
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MissingModulesInformationsPopup : TemplatedPopupPage
     {
         #region Private Fields

@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BatMobile.Modules
 {
-	[XamlCompilation (XamlCompilationOptions.Compile)]
 	public partial class MissingModulesInformationsPopup : TemplatedPopupPage
 	{
 		/// <summary>

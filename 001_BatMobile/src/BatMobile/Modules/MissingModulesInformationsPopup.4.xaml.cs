@@ -9,7 +9,6 @@ using BatMobile.SDK.Loc;
 
 namespace BatMobile.Modules
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MissingModulesInformationsPopup : TemplatedPopupPage
     {
         public MissingModulesInformationsPopup() => LoadDataTemplate(() =>

@@ -24,7 +24,6 @@ using BatMobile.Site;
 namespace BatMobile.Sites
 {
 	[XamlFilePath("Sites\\SitesPage.xaml")]
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class SitesPage : BatMobile.Skeleton.Framework.PageSkeleton, BatMobile.SDK.Utils.Tracking.ITrackablePage
 	{
 		/// <summary>
