@@ -1,13 +1,10 @@
 using BatMobile.SDK.Controls.Filters.Filter;
-using BatMobile.SDK.ViewModels.Display.SRP;
-using BatMobile.SDK.ViewModels.Display.SRP.Filters;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace BatMobile.SDK.Controls.Filters
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class FilterDrawer : Drawer
     {
         public DrawerMode Mode { get; set; }
