@@ -3,7 +3,6 @@ using OxyPlot;
 using OxyPlot.Axes;
 using OxyPlot.Series;
 using SolbeRia.PCL.SDK.Observable;
-using SolbeRia.XForms.SDK.Charting;
 using SolbeRia.XForms.SDK.Utils;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,7 @@
 using BatMobile.SDK.Controls.Tooltip;
 using BatMobile.Site;
 using BatMobile.Skeleton;
-using SolbeRia.Annotations.Utils;
+using SolbeRia.XForms.SDK.Utils;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 

@@ -7,7 +7,6 @@ using BatMobile.Services;
 using BatMobile.SynchronizationHistory;
 using BatMobile.Utils;
 using SolbeRia.XForms.SDK.Utils;
-using SolbeRia.XForms.SDK.Utils.EventHandlers;
 
 namespace BatMobile.Synchronization.SynchronizationHistory
 {

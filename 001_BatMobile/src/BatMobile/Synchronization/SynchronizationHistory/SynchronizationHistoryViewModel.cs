@@ -12,7 +12,6 @@ using SolbeRia.PCL.SDK.Observable;
 using BatMobile.Site.Reserve.ReservesList;
 using BatMobile.SDK.Controls.Filters;
 using BatMobile.SDK.Controls.Filters.Filter;
-using SolbeRia.XForms.SDK.Utils.EventHandlers;
 using Xamarin.Forms;
 
 namespace BatMobile.Synchronization.SynchronizationHistory
