@@ -11,7 +11,6 @@ using BatMobile.Skeleton;
 using BatMobile.Skeleton.Framework;
 using BatMobile.Structure.View;
 using DLToolkit.Forms.Controls;
-using SolbeRia.PCL.SDK.ShortcutTool;
 using SolbeRia.XForms.SDK.Controls.Buttons;
 using SolbeRia.XForms.SDK.Controls.FontAwesome;
 using SolbeRia.XForms.SDK.Utils;
@@ -25,7 +24,6 @@ using BatMobile.Site;
 namespace BatMobile.Sites
 {
 	[XamlFilePath("Sites\\SitesPage.xaml")]
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class SitesPage : BatMobile.Skeleton.Framework.PageSkeleton, BatMobile.SDK.Utils.Tracking.ITrackablePage
 	{
 		/// <summary>
