@@ -39,7 +39,9 @@ namespace Rg.Plugins.Popup.Services
                 if (page.Parent == null && Application.Current != null)
                     page.Parent = Application.Current;
                 _stack.Add(page);
+                page.SendAppearingAnimation(true);
                 page.SendAppearing();
+                page.SendAppearingAnimation(false);
                 return Task.CompletedTask;
             }
 
@@ -58,14 +60,15 @@ namespace Rg.Plugins.Popup.Services
                     await RemovePageAsync(page, animate);
             }
 
-            public Task RemovePageAsync(PopupPage page, bool animate = true)
+            public async Task RemovePageAsync(PopupPage page, bool animate = true)
             {
                 if (!_stack.Remove(page))
                     throw new InvalidOperationException("The page has not been pushed yet or has been removed already");
+                await page.SendDisappearingAnimation(true);
                 page.SendDisappearing();
+                await page.SendDisappearingAnimation(false);
                 if (page.Parent == Application.Current)
                     page.Parent = null;
-                return Task.CompletedTask;
             }
         }
     }

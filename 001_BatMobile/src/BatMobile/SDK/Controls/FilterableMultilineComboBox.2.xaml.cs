@@ -4,7 +4,6 @@ using Newtonsoft.Json;
 using SolbeRia.XForms.SDK.Controls;
 using SolbeRia.XForms.SDK.Controls.Buttons;
 using SolbeRia.XForms.SDK.Utils;
-using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

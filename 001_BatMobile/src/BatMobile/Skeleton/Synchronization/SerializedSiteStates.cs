@@ -8,6 +8,7 @@ using Newtonsoft.Json;
 using SQLite;
 using System;
 using System.Collections.Concurrent;
+using System.ComponentModel;
 using System.Linq;
 using System.Threading.Tasks;
 

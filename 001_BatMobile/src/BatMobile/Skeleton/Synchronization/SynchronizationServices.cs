@@ -12,7 +12,6 @@ using BatMobile.Skeleton.Users;
 using BatMobile.Structure.Models;
 using BatMobile.Structure.Models.Affectations;
 using BatMobile.Utils;
-using CouchDB.Synchronization.StorageAdapters;
 using BatMobile.SDK.Utils;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

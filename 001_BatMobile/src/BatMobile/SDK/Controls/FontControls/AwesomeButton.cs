@@ -1,6 +1,6 @@
 using Xamarin.Forms;
 using SolbeRia.XForms.SDK.Controls.FontAwesome;
-using SolbeRia.Annotations;
+using JetBrains.Annotations;
 
 namespace BatMobile.SDK.Controls.FontControls
 {

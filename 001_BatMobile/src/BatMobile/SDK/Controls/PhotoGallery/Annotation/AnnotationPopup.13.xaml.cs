@@ -4,6 +4,7 @@ using System.Linq;
 using BatMobile.Skeleton;
 using SolbeRia.Annotations.Tools;
 using SkiaSharp;
+using SkiaSharp.Views.Forms;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,0 +1,14 @@
+using Xamarin.Forms;
+
+namespace BatMobile.SDK.ElementsVisualizer
+{
+    /// <summary>
+    /// Templates of an <see cref="ElementsVisualizer"/>: one for the grid mode, one for the tree mode.
+    /// </summary>
+    public class VisualizationTemplateSelector
+    {
+        public DataTemplateSelector GridTemplate { get; set; }
+
+        public DataTemplateSelector TreeTemplate { get; set; }
+    }
+}
