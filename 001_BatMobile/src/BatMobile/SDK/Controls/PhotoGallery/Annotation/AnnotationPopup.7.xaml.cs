@@ -51,16 +51,7 @@ namespace BatMobile.SDK.Controls.PhotoGallery.Annotation
 			return false;
 		}
 
-		/// <summary>
-		/// Returning false leaves the hardware back button to the default popup handling instead of
-		/// consuming it here.
-		/// </summary>
-		protected override bool OnBackButtonPressed()
-		{
-			return false;
-		}
-
-		public override bool ForceClose
+		public bool ForceClose
 		{
 			get
 			{
