@@ -16,6 +16,7 @@ using BatMobile.Skeleton.Users;
 using BatMobile.Synchronization.Services;
 using BatMobile.Synchronization.Services.Users;
 using BatMobile.SDK.Utils;
+using BatMobile.SDK.Utils.Exceptions;
 using BatMobile.Services;
 using BatMobile.Utils;
 using PCLStorage;
@@ -112,144 +113,53 @@ namespace BatMobile.Skeleton.Authentication
          await LaunchUserAsync(await Session.GetNewSessionAsync(target, space));
       }
 
+      /// <summary>
+      /// Signs in (password, else the stored refresh token), then, as the demo and the server diagnostic do with
+      /// the same services: server metadata, current user, a licence seat for this device, and the space.
+      /// </summary>
       public async Task<AuthenticationInfos> TryAuthenticateAsync(string username = null, string password = null, SpaceDto space = null)
       {
-         Tokens tokens = await TrySignInAsync(username, password).NoSync();
+         ServerSettings serverSettings = new ServerSettings();
+         OAuth2Service.Instance.Init(serverSettings.DefaultHostApi, serverSettings.DefaultWebServiceName,
+                                     WSConsts.OAUTH2_LOGIN, WSConsts.OAUTH2_REFRESH, WSConsts.OAUTH2_EXCHANGE);
          UserDto user = null;
 
          try
          {
-            user = await OAuth2Service.Instance.GetUserFromIdTokenAsync(tokens).NoSync();
-            ApplicationServices.ServerMetadata = await ServerMetaService.Instance.GetServerMetadataAsync().NoSync();
+            Tokens tokens = await TrySignInAsync(username, password).NoSync();
+            if (tokens == null)
+               return new AuthenticationInfos(AuthenticationResult.Fail, null);
 
-            var lstLicenses = await LicensesService.Instance.RequestSlotAsync(space?.SourceId).NoSync();
-            IEnumerable<SpaceDto> spaces = await OAuth2Service.Instance.GetWorkSpacesAsync().NoSync();
-            var startingSlotResult = LicensesService.Instance.ChooseStartingSpace(spaces, lstLicenses);
-            var localSlotResult = RequestSlotResultDto.Build(lstLicenses.ToList());
+            ApplicationServices.ServerMetadata = await new ServerMetaService(new DefaultNoAuthClientConfig()).GetServerMetaAsync().NoSync();
+            await ApplicationServices.ServerMetadata.SaveForImport().NoSync();
 
-            SpaceSelectionResult spaceSelection = SpaceSelectionResult.Build(spaces, localSlotResult);
-            if (!SpaceService.CheckForValidSpace(spaceSelection))
-               throw new ApiException(ErrorEnum.NO_SPACES_AVAILABLE) { ApiError = new ApiErrorDto { ErrorDescription = ErrorDescriptionEnum.NO_API_AVAILABLE.ToEnumString() }, StatusCode = HttpStatusCode.PreconditionFailed };
+            user = await new CurrentUserService().GetCurrentUserAsync().NoSync();
+            if (user.IsClientFinal())
+               return new AuthenticationInfos(AuthenticationResult.UnauthorizedUserType, user);
 
-            if (startingSlotResult != RequestSlotResultDto.Empty && startingSlotResult.Result == RequestSlotStateEnum.Replaced)
-            {
-               LicenseReplacementInfo replaced = startingSlotResult.ReplacedLicenses.FirstOrDefault();
+            RequestSlotResultDto slot = await RequestSlotHelper.RequestSlotAsync(user.UserKey).NoSync();
+            if (slot == null)
+               return new AuthenticationInfos(AuthenticationResult.SlotRequestError, user);
+            if (!slot.IsAuthorized)
+               return new AuthenticationInfos(AuthenticationResult.NoSlotAvailableForDevice, user);
 
-               SpaceDto replacedSpace = SpaceService.GetSpace(spaces, replaced?.Organization.OrganizationAlias,
-                                                         replaced?.Database.DatabaseName) ?? space;
-               if (replacedSpace != null && replacedSpace.Id != space?.Id &&
-                   !CouchDbClient.Instance.Connection.Credentials.UserName.XEquals(username))
-               {
-                  String warningMsg = string.Format("{0}/{1}", replaced.Organization.OrganizationAlias,
-                      replaced.Database.DatabaseName);
-                  throw new PopupException(Strings.PopupSeatReplaced.BindVars(warningMsg)).AddInfo("warningMsg", warningMsg);
-               }
-               space = replacedSpace;
-            }
-            if (space == null)
-            {
-               if (spaceSelection.UniqueSpace != null)
-                  space = spaceSelection.UniqueSpace;
-               else if (space == null)
-                  throw new PopupException(Strings.PopupUnknownSpaceError);
-            }
+            SpaceSelectionResult spaceSelection = await SpaceManager.SelectSpaceAsync(user, space).NoSync();
+            if (spaceSelection.State != SpaceSelectionState.Selected)
+               return new AuthenticationInfos(AuthenticationResult.Cancel, user);
 
-            var spaceTemp = spaceSelection.Spaces.FirstOrDefault(s => s.Id.XEquals(space.Id));
-            space.BusinessName = spaceTemp?.BusinessName;
-            space.Database.ReplicationAddress = spaceTemp?.Database?.ReplicationAddress;
-            switch (spaceSelection.AuthenticationResult)
-            {
-               case AuthenticationResult.SuccessRegister:
-               case AuthenticationResult.Success:
-               case AuthenticationResult.SSLTrustFailure:
-                  if (CouchDbClient.Instance.Connection.Credentials.UserName == username)
-                  {
-                     ServerSettings serverSettings = ServerSettings.GetServerSettings(ApplicationServices.ServerMetadata.ServerAddress);
-                     OAuth2ClientConfig authClientConfig = serverSettings.OAuth2ClientConfig;
-                     var connInfo = new ConnectionInformation
-                     {
-                        Database = space?.Database?.DatabaseName,
-                        Organization = space?.Organization?.OrganizationAlias,
-                        Username = username,
-                        Password = password,
-                        Space = space
-                     };
-                     OAuth2UserInfo o2ui = await OAuth2Service.Instance.GetUserInfosAsync().NoSync();
-                     connInfo.FamilyName = o2ui.FamilyName ?? ((DefaultOAuth2ClientConfig)authClientConfig).LastName;
-                     connInfo.GivenName = o2ui.GivenName ?? ((DefaultOAuth2ClientConfig)authClientConfig).FirstName;
-                     using (CouchDbClient tempCouchDbClient = CouchDbClient.GetDetachedInstance(connInfo))
-                     {
-                        await tempCouchDbClient.EnsureFullCommitAsync().NoSync();
-                        IEnumerable<KeyValuePair<String, String>> result =
-                           (await ServerMetaService.Instance.DistantRolesAsync()).ToArray();
-                        if (result.All(p => p.Key != space.Id))
-                        {
-                           RolesServices.Instance.DeleteAllRoles(ApplicationServices.Database.GetAllRoles(), SessionDto.Instance.CurrentSpaceId);
-                           return new AuthenticationInfos(AuthenticationResult.GetRoleOffline, user, space,
-                              tokens.RefreshToken);
-                        }
-                        ApplicationServices.Database.ClearAndAddRoles(result);
-                     }
-                  }
-                  else
-                  {
-                     SerializedServerState distantServerState = await ServerMetaService.Instance.DistantServerStateAsync().NoSync();
-                     AuthenticationResult authenticationResult = MigrationService.GetMigrationState(distantServerState);
-                     switch (authenticationResult)
-                     {
-                        case AuthenticationResult.Success:
-                            IEnumerable<KeyValuePair<String, String>> result =
-                              (await ServerMetaService.Instance.DistantRolesAsync()).ToArray();
-                           if (result.All(p => p.Key != space.Id))
-                           {
-                              RolesServices.Instance.DeleteAllRoles(ApplicationServices.Database.GetAllRoles(), SessionDto.Instance.CurrentSpaceId);
-                              return new AuthenticationInfos(AuthenticationResult.GetRoleOffline, user, space,
-                                 tokens.RefreshToken);
-                           }
-                           RolesServices.Instance.DeleteAllRoles(ApplicationServices.Database.GetAllRoles(), SessionDto.Instance.CurrentSpaceId);
-                           ApplicationServices.Database.ClearAndAddRoles(result);   
-                           break;
-                        default:
-                           return new AuthenticationInfos(authenticationResult, user);
-                     }
-                     return new AuthenticationInfos(spaceSelection.AuthenticationResult, user, space,
-                        tokens.RefreshToken);
-                  }
-                  break;
-            }
-
-            return new AuthenticationInfos(spaceSelection.AuthenticationResult, user, space, tokens.RefreshToken);
+            return new AuthenticationInfos(AuthenticationResult.Success, user, spaceSelection.Space, tokens.RefreshToken, tokens.AccessToken);
          }
-         catch (AuthException xex)
+         catch (AuthException)
          {
-            return new AuthenticationInfos(xex.AuthenticationResult, null);
+            return new AuthenticationInfos(AuthenticationResult.Fail, null);
          }
-         catch (ApiException apiException)
+         catch (ApiException apiException) when (apiException.StatusCode == HttpStatusCode.Unauthorized)
          {
-            if (apiException.ErrorCode == ErrorEnum.UNAUTHORIZED)
-            {
-                return new AuthenticationInfos(AuthenticationResult.FailInvalidCredentials, null);
-            }
-            switch (apiException.ApiError.ErrorDescription)
-            {
-               case ErrorDescriptionEnum.NO_LICENSE_AVAILABLE:
-               case ErrorDescriptionEnum.NO_API_AVAILABLE:
-                  String authMsg = Strings.PopupNoSeats.BindVars(string.Concat("\n", 
-                      CouchDbClient.Instance.Connection.Credentials.UserName));
-                  throw new PopupException(authMsg).AddInfo("authMsg", authMsg);
-               default:
-                  throw;
-            }
+            return new AuthenticationInfos(AuthenticationResult.Fail, user);
          }
-         catch (ServerException sex) when (sex.StatusCode == HttpStatusCode.Forbidden)
+         catch (Exception e) when (e.IsNetWorkException())
          {
-            if (user != null)
-            {
-               return new AuthenticationInfos(AuthenticationResult.Success, user, null,
-                  tokens.RefreshToken);
-            }
-
-            throw;
+            return new AuthenticationInfos(AuthenticationResult.NoConnectionNoLocalUser, user);
          }
       }
 
