@@ -10,7 +10,7 @@ using BatMobile.Services;
 
 namespace BatMobile.SDK.Controls.NumberEditionPopup
 {
-    public partial class NumberEditionPopup : PopupPageBase
+    public partial class NumberEditionPopup : SolbeRia.XForms.SDK.Controls.Popups.PopupPageBase
     {
         public NumberEditionPopup(NumberEditionViewModel vm)
         {

@@ -19,7 +19,7 @@ using BatMobile.SDK.Utils;
 namespace BatMobile.SDK.Controls.PhotoGallery
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class CameraView : PopupPageBase
+    public partial class CameraView : SolbeRia.XForms.SDK.Controls.Popups.PopupPageBase
     {
         private readonly TaskCompletionSource<CameraViewResult> _tcs;
         
