@@ -44,7 +44,6 @@ using Xamarin.Forms;
 using BatMobile.Site.Reserve.OPR;
 using System.Windows.Input;
 using BatMobile.Skeleton;
-using BatMobile.Skeleton.ApplicationServices;
 using BatMobile.Skeleton.Edition;
 using BatMobile.Skeleton.Navigation;
 using BatMobile.Skeleton.Users;

@@ -4,9 +4,8 @@ using System.Threading.Tasks;
 using BatMobile.Modules;
 using BatMobile.Structure.Models;
 using BatMobile.Skeleton.Users;
-using BatMobile.Skeleton.Models;
 using BatMobile.Structure.Models.Affectations;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 
 namespace BatMobile.SkeletonImpl.Users
 {

@@ -8,7 +8,7 @@ namespace BatMobile.Site.Audit.Elements
 {
     using global::Humanizer;
     using BatMobile.SDK.Controls.Filters;
-    using BatMobile.Skeleton.ApplicationServices;
+    using BatMobile.Skeleton;
 
     public class AuditElementsExportContext : ExportContextBase
     {

@@ -6,7 +6,6 @@ using BatMobile.Site.Decoupage.Model;
 using BatMobile.Site.Reserve;
 using BatMobile.Site.Reserve.GDC;
 using BatMobile.Skeleton;
-using BatMobile.Skeleton.ApplicationServices;
 using BatMobile.Skeleton.Model;
 using BatMobile.Skeleton.Save;
 using SolbeRia.XForms.SDK.Utils;

@@ -5,7 +5,7 @@ using BatMobile.Site.GrillesCotation.PositionnableItem;
 using BatMobile.Site.Reserve.Base;
 using BatMobile.Site.Reserve.Edition;
 using BatMobile.Site.Reserve.GDC;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using BatMobile.Skeleton.Edition;
 using BatMobile.Skeleton.Model;
 using BatMobile.Skeleton.Save;
