@@ -11,7 +11,6 @@ using BatMobile.Skeleton.Synchronization;
 using BatMobile.Skeleton.Users;
 using BatMobile.Database;
 using BatMobile.Database.Accessors;
-using BatMobile.MvvmSkeleton.ViewModels.Site.Edition;
 using BatMobile.SDK.Serialization;
 using BatMobile.Skeleton.Model;
 using BatMobile.Skeleton.Save;
@@ -23,12 +22,10 @@ using BatMobile.Site.Audit.Elements.Edition;
 using BatMobile.Site.Audit.FormTemplates;
 using BatMobile.Site.Audit.FormTemplates.Composition;
 using BatMobile.Site.Clients.SharedAreas;
-using BatMobile.Site.Construction.GrillesAPoint;
 using BatMobile.Site.Decoupage.Model;
 using BatMobile.Site.GED.Folders;
 using BatMobile.Site.GrillesCotation.Settings;
 using BatMobile.Site.Infos;
-using BatMobile.Site.Importation.Savings;
 using BatMobile.Site.Models;
 using BatMobile.Site.Numerotations;
 using BatMobile.Site.Reserve.Base;
@@ -40,7 +37,6 @@ using BatMobile.Skeleton.Utils;
 using Humanizer;
 using Newtonsoft.Json;
 using SQLite;
-using BatMobile.Site.Models.Energie;
 
 namespace BatMobile.Site
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using BatMobile.Skeleton.Spaces;
-using BatMobile.SDK.SaveDataSystem.JSon;
 using Newtonsoft.Json.Linq;
 
 namespace BatMobile.Site.Affectations

@@ -7,12 +7,7 @@ using Xamarin.Forms.Xaml;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using BatMobile.Site.Decoupage.Infos;
-using BatMobile.SDK.ApplicationEvents;
-using BatMobile.Site.Common;
-using BatMobile.Site.Common.ObservableCollectionEvents;
 using BatMobile.Site.Decoupage;
-using BatMobile.Site.Decoupage.Project;
 using SolbeRia.XForms.SDK.Utils;
 
 namespace BatMobile.Site.Clients

@@ -1,16 +1,11 @@
 using System;
 using System.Threading.Tasks;
-using BatMobile.Site.Synchronization;
 using BatMobile.Skeleton.Save;
 using BatMobile.Database;
 using BatMobile.Services;
-using BatMobile.Skeleton.Services;
 using BatMobile.SDK.Serialization;
-using BatMobile.Skeleton.DataDumpers;
-using BatMobile.Skeleton.Guarantee;
 using BatMobile.Skeleton.Synchronization;
 using BatMobile.SDK;
-using BatMobile.Skeleton.Services.Interfaces;
 using BatMobile.Synchronization;
 using BatMobile.Synchronization.Services;
 using BatMobile.Utils;

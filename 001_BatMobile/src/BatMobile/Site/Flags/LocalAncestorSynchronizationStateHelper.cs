@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using BatMobile.Skeleton.Save;
 using BatMobile.Database;
-using BatMobile.Skeleton.Services.Interfaces;
 using BatMobile.Utils;
 
 namespace BatMobile.Site.Flags

@@ -1,6 +1,5 @@
 using BatMobile.Database;
 using BatMobile.Database.Accessors;
-using BatMobile.SDK.Ancestors;
 using BatMobile.SDK.Serialization;
 using BatMobile.SDK.Utils;
 using BatMobile.Site.Reserve.Forms.LegacyFields.RDV;

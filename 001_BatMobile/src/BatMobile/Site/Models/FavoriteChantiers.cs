@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using BatMobile.CouchDB.Connection;
-using BatMobile.Utils.Linq;
 using BatMobile.Database;
 using BatMobile.Skeleton;
 using BatMobile.Skeleton.Model;

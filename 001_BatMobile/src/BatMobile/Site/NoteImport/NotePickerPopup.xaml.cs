@@ -1,11 +1,8 @@
 using BatMobile.SDK.Controls;
 using BatMobile.SDK.Loc;
-using BatMobile.Site.Common.UserSettings;
-using BatMobile.Site.NoteSync.AppSettings;
 using BatMobile.Skeleton;
 using Lottie.Forms;
 using SolbeRia.XForms.SDK.Controls.Popups;
-using SolbeRia.XForms.SDK.Controls.Views;
 using SolbeRia.XForms.SDK.Utils;
 using Xamarin.Essentials;
 using Xamarin.Forms;

@@ -1,5 +1,4 @@
 using BatMobile.Skeleton;
-using BatMobile.Site.ApplicationServices;
 using Newtonsoft.Json;
 using SolbeRia.PCL.SDK.Authentication;
 using SolbeRia.PCL.SDK.Authentication.Model;

@@ -1,6 +1,5 @@
 namespace BatMobile.Site.Numerotations
 {
-    using BatMobile.Extensions;
     using System.Collections;
     using System.Collections.Generic;
 

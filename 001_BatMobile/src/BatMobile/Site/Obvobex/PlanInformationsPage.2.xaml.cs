@@ -10,7 +10,6 @@ namespace BatMobile.Site.Obvobex
 	using BatMobile.Site.Decoupage.Model.Infos;
 	using BatMobile.Site.Obvobex.Bien;
 	using BatMobile.Site.Obvobex.Compteurs;
-	using BatMobile.Site.Obvobex.Compteurs.Model;
 	using BatMobile.Site.Obvobex.Contacts;
 	using BatMobile.Site.Obvobex.ElementRemis;
 	using BatMobile.Site.Obvobex.Livraison;

@@ -1,9 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using MoreLinq;
-using SolbeRia.PCL.SDK.Bindings.Extensions;
-using SolbeRia.Forms.Core.Extensions;
-using SolbeRia.Forms.Core.Resources;
 using BatMobile.Site.Obvobex.ElementRemis;
 using BatMobile.Site.Obvobex.Statut;
 using BatMobile.Site.Obvobex.Synthese;
@@ -17,8 +14,6 @@ using BatMobile.Skeleton.Framework;
 using BatMobile.SDK.Loc;
 using SolbeRia.XForms.SDK.Controls.FontAwesome;
 using System.Reflection;
-using BatMobile.SDK.Base.Controls;
-using SolbeRia.PCL.SDK.Logging;
 using BatMobile.SDK.Controls.TabbedView;
 using BatMobile.Export;
 using BatMobile.Export.Options;

@@ -1,15 +1,11 @@
 #region NameSpaces
 
-using BatMobile.SDK.Enum;
-using BatMobile.Site.Enum;
 using BatMobile.Skeleton;
 using BatMobile.Skeleton.Edition;
-using BatMobile.Site.Model;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using BatMobile.Skeleton.ViewModel;
 using BatMobile.Skeleton.Save;
 using SolbeRia.XForms.SDK.Utils;
 using Plugin.LocalNotification;

@@ -1,6 +1,4 @@
 using BatMobile.Database.Accessors;
-using BatMobile.SDK.Save.Driver;
-using BatMobile.Skeleton.Resource;
 using BatMobile.Skeleton.Save;
 using BatMobile.Utils;
 using BatMobile.Wording;

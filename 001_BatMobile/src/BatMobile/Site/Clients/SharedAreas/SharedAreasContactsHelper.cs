@@ -1,14 +1,11 @@
 using BatMobile.Database.Accessors;
 using BatMobile.Skeleton;
 using BatMobile.Skeleton.Save;
-using BatMobile.Site.ViewModel.Site;
 using System;
 using System.Threading.Tasks;
 using BatMobile.SDK.Utils;
 using Xamarin.Essentials;
-using BatMobile.Skeleton.ViewModel;
 using BatMobile.Utils;
-using BatMobile.Site.ViewModel.Abstract;
 
 namespace BatMobile.Site.Clients.SharedAreas
 {

@@ -5,17 +5,12 @@ using Xamarin.Forms.PancakeView;
 using Xamarin.Forms.Xaml;
 
 using BatMobile.Export.Options;
-using BatMobile.Infrastructure;
 using BatMobile.SDK;
 using BatMobile.SDK.Controls;
 using BatMobile.SDK.Loc;
-using BatMobile.Site.Clients.SharedAreas.CoOwnershipBoardMembers;
 using BatMobile.Site.Obvobex;
 using BatMobile.Skeleton.Framework;
-using BatMobile.Site.Clients.SharedAreas.ProjectManagerClients;
-using BatMobile.Site.Clients.SharedAreas.PropertyManagementCompanies;
 
-using SolbeRia.PCL.SDK.Events;
 using SolbeRia.XForms.SDK.Controls.Buttons;
 using SolbeRia.XForms.SDK.Controls.FontAwesome;
 

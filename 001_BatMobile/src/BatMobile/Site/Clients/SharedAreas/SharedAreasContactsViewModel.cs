@@ -1,14 +1,10 @@
-using BatMobile.Accounts;
 using BatMobile.Database.Accessors;
-using BatMobile.Domain.Base;
 using BatMobile.Export;
 using BatMobile.Export.Options;
 using BatMobile.Services;
 using BatMobile.Services.Messager;
-using BatMobile.Site.Business;
 using BatMobile.Site.Decoupage.Model;
 using BatMobile.Site.Decoupage.Model.Infos;
-using BatMobile.Site.Modules;
 using BatMobile.Site.Reserve;
 using BatMobile.Site.Reserve.Export;
 using BatMobile.Site.Reserve.Export.Options;
@@ -18,7 +14,6 @@ using BatMobile.Skeleton.Edition;
 using BatMobile.Skeleton.Framework;
 using BatMobile.Skeleton.Navigation;
 using BatMobile.Skeleton.Save;
-using BatMobile.Sorting;
 using BatMobile.Synchronization;
 using BatMobile.Wording;
 using SolbeRia.XForms.SDK.Utils;
@@ -26,9 +21,6 @@ using System;
 using System.Threading;
 using System.Threading.Tasks;
 using Humanizer;
-using BatMobile.Export.Options.PreSetFilter.ValueGetterFactory;
-using BatMobile.Export.Options.PreSetFilter.ValueGetter;
-using BatMobile.Extensions;
 using System.Runtime.CompilerServices;
 
 namespace BatMobile.Site.Clients.SharedAreas

@@ -1,6 +1,5 @@
 using System;
 using BatMobile.Site.Reserve;
-using SolbeRia.PCL.SDK.Models;
 
 namespace BatMobile.Site.Decoupage.Tile
 {

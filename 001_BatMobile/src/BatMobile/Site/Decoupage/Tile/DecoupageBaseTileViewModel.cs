@@ -1,7 +1,6 @@
 using BatMobile.Site.Decoupage.Model;
 using BatMobile.Site.Stats.Avancement;
 using BatMobile.SDK.Controls.Tile;
-using BatMobile.Skeleton.Models;
 using SolbeRia.XForms.SDK.Utils;
 using System;
 using System.Threading;

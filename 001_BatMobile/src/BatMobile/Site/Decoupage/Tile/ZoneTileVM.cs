@@ -1,6 +1,4 @@
 using BatMobile.Site.Decoupage;
-using BatMobile.Site.Model;
-using BatMobile.Site.Services;
 
 namespace BatMobile.Site.Decoupage.Tile
 {

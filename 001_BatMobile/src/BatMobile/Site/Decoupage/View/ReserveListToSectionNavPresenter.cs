@@ -1,5 +1,4 @@
 using BatMobile.Site.Reserve;
-using BatMobile.Site.Reserve.Model;
 using System;
 using System.Windows.Input;
 using Xamarin.Forms;
@@ -7,7 +6,6 @@ using System.Threading.Tasks;
 using BatMobile.SDK.Controls.FontControls;
 using BatMobile.Site.Decoupage.Model;
 using BatMobile.Modules;
-using BatMobile.Site.ZoneSite;
 using BatMobile.Site.Decoupage.Tile;
 
 namespace BatMobile.Site.Decoupage.View

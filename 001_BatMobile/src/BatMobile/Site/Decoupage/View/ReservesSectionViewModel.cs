@@ -9,7 +9,6 @@ using BatMobile.Export.Options;
 using BatMobile.Modules;
 using BatMobile.Services.Messager;
 using BatMobile.Site.Assignation;
-using BatMobile.Site.Decoupage.Service;
 using BatMobile.Site.Decoupage.Tile;
 using BatMobile.Site.Flags;
 using BatMobile.Site.GrillesCotation.Navigation;
@@ -36,7 +35,6 @@ using BatMobile.Site.Reserve.OBVOBEX;
 using BatMobile.Site.Decoupage.Model.Infos;
 using BatMobile.Site.Decoupage.Model;
 using SolbeRia.XForms.SDK.Controls.TreeView.Tree;
-using BatMobile.Site.FicheNav;
 
 namespace BatMobile.Site.Decoupage.View
 {

@@ -9,7 +9,6 @@ using System;
 using BatMobile.Skeleton.Framework;
 using BatMobile.SDK.Search;
 using BatMobile.SDK.Utils;
-using BatMobile.Site.Decoupage.Search;
 using BatMobile.Site.GrillesCotation.Navigation;
 using BatMobile.Skeleton;
 using BatMobile.Skeleton.Navigation;

@@ -8,7 +8,6 @@ using BatMobile.Database;
 using BatMobile.Skeleton;
 using BatMobile.Skeleton.Save;
 using BatMobile.Skeleton.Synchronization;
-using BatMobile.Synchronization.Interface;
 using BatMobile.Utils;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

@@ -1,4 +1,3 @@
-using BatMobile.CouchDB.SkeletonImpl;
 using BatMobile.Site.GED.Utils;
 using BatMobile.Site.GED.Views;
 using BatMobile.SkeletonImpl.Serialization;

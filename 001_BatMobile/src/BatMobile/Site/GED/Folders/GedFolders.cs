@@ -1,4 +1,3 @@
-using BatMobile.CouchDB.SkeletonImpl;
 using BatMobile.Database;
 using BatMobile.Database.Accessors;
 using BatMobile.Site.GED.Docs;

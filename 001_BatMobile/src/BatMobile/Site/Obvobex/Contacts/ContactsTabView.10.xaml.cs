@@ -1,11 +1,9 @@
 using BatMobile.SDK.Behaviors;
 using BatMobile.SDK.Loc;
 using BatMobile.Site.Clients;
-using Xamarin.CommunityToolkit.Behaviors;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using XFSDK.Embedded;
 
 namespace BatMobile.Site.Obvobex.Contacts
 {

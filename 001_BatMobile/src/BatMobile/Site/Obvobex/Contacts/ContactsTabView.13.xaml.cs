@@ -1,6 +1,5 @@
 using BatMobile.SDK.Loc;
 using BatMobile.Site.Clients;
-using BatMobile.Site.Obvobex.IoTViews;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

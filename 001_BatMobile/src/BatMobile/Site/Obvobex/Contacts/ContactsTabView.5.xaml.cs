@@ -1,7 +1,4 @@
-using BatMobile.Site.Class;
 using BatMobile.Site.Decoupage.Model;
-using BatMobile.Site.Decoupage.Model.Calendar;
-using BatMobile.Site.Decoupage.Model.Data;
 using BatMobile.Site.Decoupage.Model.Infos;
 using Newtonsoft.Json.Linq;
 using Xamarin.CommunityToolkit.Extensions;

@@ -1,7 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using MoreLinq;
-using BatMobile.Decoupage.Obvobex;
 using BatMobile.Site.Decoupage.Model.Infos;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,6 +1,5 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using BatMobile.SDK.Data;
 using BatMobile.Site.Clients;
 
 namespace BatMobile.Site.Obvobex.Contacts {

@@ -1,8 +1,5 @@
 using BatMobile.Site;
-using BatMobile.Site.Buildings;
 using BatMobile.Site.Clients;
-using BatMobile.Site.Obvobex.ClientDetails.CompanyDetails;
-using BatMobile.Site.Reports.Pager;
 using SolbeRia;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

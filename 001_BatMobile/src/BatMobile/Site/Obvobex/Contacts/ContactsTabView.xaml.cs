@@ -1,13 +1,9 @@
 using System;
 using System.Threading.Tasks;
-using BatMobile.Abstractions.Core;
 using BatMobile.SDK.Controls.Tooltip;
-using BatMobile.SDK.Extensions;
-using BatMobile.SDK.Models.Clients;
 using BatMobile.Site.Clients;
 using Humanizer;
 using SolbeRia.XForms.SDK.Utils;
-using SolbeRia.XForms.SDK.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -9,18 +9,12 @@ using Xamarin.Forms;
 using BatMobile.Structure.Models.Affectations;
 using BatMobile.Site.Decoupage.Model;
 using BatMobile.Site.Decoupage.Model.Infos;
-using BatMobile.Skeleton.Logs;
-using BatMobile.Utils.Extensions;
 using BatMobile.Site.Obvobex.Synchronization;
 using SolbeRia.Annotations.Utils;
-using BatMobile.Skeleton.Models.Metadata;
-using BatMobile.Skeleton.Plans.SiteData.Infos;
-using BatMobile.Site.Navigation.PlanView;
 using BatMobile.SkeletonImpl.Users;
 using BatMobile.Site.Clients;
 using BatMobile.Site.Clients.SharedAreas;
 using BatMobile.Site.Obvobex.ClientsAffectations;
-using BatMobile.Site.LeftMenu;
 using BatMobile.Utils;
 
 namespace BatMobile.Site.Obvobex.Contacts

@@ -5,16 +5,13 @@ using System.Threading.Tasks;
 using System.Collections.Specialized;
 using SolbeRia.XForms.SDK.Utils;
 using SolbeRia.PCL.SDK.Observable;
-using BatMobile.Site.Navigation;
 using BatMobile.Services;
 using BatMobile.Skeleton.Save;
-using BatMobile.Controls;
 using BatMobile.Skeleton;
 using BatMobile.Site.Decoupage.Model;
 using BatMobile.Site.Decoupage.Model.Infos;
 using BatMobile.Site.Obvobex.Synchronization;
 using Humanizer;
-using BatMobile.ViewModels;
 using BatMobile.Site.Clients;
 using BatMobile.Skeleton.Edition;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using BatMobile.Site.Localization;
 using BatMobile.Site.Decoupage.Model;
 using BatMobile.Site.Decoupage.Model.Infos;
 using BatMobile.Utils;

@@ -5,7 +5,6 @@ using BatMobile.Site.Clients;
 using BatMobile.Site.Decoupage.Model.Infos;
 using BatMobile.Site.Obvobex.Synchronization;
 using BatMobile.Skeleton.Edition;
-using BatMobile.Skeleton.Enregistrement;
 using BatMobile.Skeleton.Save;
 using SolbeRia.XForms.SDK.Utils;
 

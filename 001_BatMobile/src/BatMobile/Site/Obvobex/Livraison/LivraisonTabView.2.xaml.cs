@@ -1,6 +1,4 @@
 using BatMobile.SDK.Controls;
-using BatMobile.Site.Obvobex.Generic;
-using Xamarin.CommunityToolkit.Converters;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.Forms.Xaml.Diagnostics;

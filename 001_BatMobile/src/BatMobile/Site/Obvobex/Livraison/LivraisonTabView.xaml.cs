@@ -1,18 +1,8 @@
-using BatMobile.SDK.ConfigAndAccounts;
-using BatMobile.SDK.DependencyInjection;
-using BatMobile.SDK.Log;
-using BatMobile.SDK.Wording;
 using BatMobile.SDK.Loc;
 
-using BatMobile.Site.Resources.Components.Pdf;
-using BatMobile.Site.Resources.Components.Xaml;
-using BatMobile.Site.Obvobex.Livraison.Pdf;
 
-using SolbeRia.XForms.SDK.Controls.DataGrid;
 using SelmeRia;
 using SolbeRia.XForms.SDK;
-using SolbeRia.XForms.SDK.App;
-using SolbeRia.XForms.SDK.Controls.Pdf;
 using SolbeRia.XForms.SDK.Controls.Buttons;
 
 using Xamarin.Forms;
@@ -25,14 +15,11 @@ using static BatMobile.Site.Obvobex.Livraison.Pdf.LivraisonDelimitationArea;
 
 
 using SolbeRia.Forms.Core;
-using BatMobile.SDK.Api;
 using Humanizer;
 
 using static BatMobile.Site.Obvobex.Livraison.LivraisonOverview;
 using static BatMobile.SDK.Controls.StackItemsControl;
-using BatMobile.Site.Obvobex.Livraison.Exceptions;
 using BatMobile.SDK.Controls;
-using BatMobile.Site.Resources.Components.DataGrid;
 using static BatMobile.SDK.ConfigAndAccounts.ConfigurationManager;
 
 namespace BatMobile.Site.Obvobex.Livraison

@@ -4,11 +4,7 @@ using Xamarin.Forms;
 
 using BatMobile.Database;
 using BatMobile.Site.Decoupage.Model;
-using BatMobile.Site.Edl.Model;
 using BatMobile.Site.Obvobex.Synchronization;
-using BatMobile.Site.Opr.Synchronization;
-using BatMobile.Site.Signalement.ViewModel;
-using BatMobile.Skeleton.IO.StateObject;
 using BatMobile.Utils;
 
 namespace BatMobile.Site.Obvobex.Statut

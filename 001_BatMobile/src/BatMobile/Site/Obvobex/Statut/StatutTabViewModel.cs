@@ -1,9 +1,7 @@
 using System.Threading.Tasks;
 using Xamarin.Forms;
-using BatMobile.Site.Decoupage.Conventions;
 using BatMobile.Site.Decoupage.Model;
 using BatMobile.Site.Decoupage.Model.Infos;
-using BatMobile.Site.Obvobex.Article;
 using BatMobile.Site.Obvobex.Synchronization;
 using SolbeRia.XForms.SDK;
 using SolbeRia.XForms.SDK.Utils;

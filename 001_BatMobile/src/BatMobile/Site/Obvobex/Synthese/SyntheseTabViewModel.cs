@@ -7,7 +7,6 @@ using BatMobile.Database.Accessors;
 using BatMobile.SDK.Utils;
 using BatMobile.Site.Clients;
 using BatMobile.Site.Clients.SharedAreas;
-using BatMobile.Site.Decoupage.Helpers;
 using BatMobile.Site.Decoupage.Model;
 using BatMobile.Site.Decoupage.Model.Infos;
 using BatMobile.Site.Obvobex.Synchronization;

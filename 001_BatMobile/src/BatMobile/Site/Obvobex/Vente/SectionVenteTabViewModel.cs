@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
-using BatMobile.Environment;
 using BatMobile.Site.Decoupage.Model.Infos;
 using BatMobile.Utils;
 using BatMobile.Site.Obvobex.Synchronization;

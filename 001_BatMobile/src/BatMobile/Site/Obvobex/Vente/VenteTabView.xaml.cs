@@ -2,8 +2,6 @@ using BatMobile.SDK.Loc;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using BatMobile.AppContext;
-using BatMobile.Site.Obvobex.DomainModel;
 using BatMobile.SDK.Controls;
 using BatMobile.Site.Reserve;
 using BatMobile.Site.Reserve.Base;

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 
-using BatMobile.Site.OBVOBEX;
 using BatMobile.Site.Reserve.Base;
 using BatMobile.Skeleton;
 using BatMobile.Skeleton.Users;

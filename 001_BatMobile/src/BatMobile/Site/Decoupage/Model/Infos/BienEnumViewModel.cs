@@ -1,4 +1,3 @@
-using BatMobile.Site.Decoupage.Model.constant;
 
 namespace BatMobile.Site.Decoupage.Model.Infos
 {

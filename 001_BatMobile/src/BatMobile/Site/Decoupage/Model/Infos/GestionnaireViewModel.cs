@@ -1,5 +1,4 @@
 using BatMobile.Site.Clients;
-using BatMobile.Site.Decoupage.Model.Domaine;
 
 namespace BatMobile.Site.Decoupage.Model.Infos
 {
