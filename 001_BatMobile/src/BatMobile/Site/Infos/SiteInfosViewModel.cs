@@ -1,4 +1,5 @@
 using BatMobile.SDK.Utils;
+using SolbeRia.XForms.SDK.Utils;
 
 namespace BatMobile.Site.Infos
 {

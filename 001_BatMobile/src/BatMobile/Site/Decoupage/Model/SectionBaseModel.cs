@@ -11,6 +11,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using BatMobile.Utils;
 using BatMobile.SDK.Utils;
+using BatMobile.Skeleton.Synchronization;
 
 namespace BatMobile.Site.Decoupage.Model
 {

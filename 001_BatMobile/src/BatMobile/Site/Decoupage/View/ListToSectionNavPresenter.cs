@@ -10,6 +10,7 @@ using System.Windows;
 using BatMobile.SkeletonImpl.Users;
 using BatMobile.Skeleton.Edition;
 using BatMobile.Modules;
+using BatMobile.Site.Decoupage.Tile;
 
 namespace BatMobile.Site.Decoupage.View
 {

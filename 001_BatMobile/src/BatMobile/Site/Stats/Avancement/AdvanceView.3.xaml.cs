@@ -1,3 +1,4 @@
+using SolbeRia.PCL.SDK.Converters;
 namespace BatMobile.Site.Stats.Avancement
 {
     using BatMobile.SDK.Loc;

@@ -20,6 +20,7 @@ using SolbeRia.XForms.SDK.Utils;
 using BatMobile.SDK.Serialization;
 using BatMobile.Utils;
 using SQLite;
+using System.ComponentModel;
 
 namespace BatMobile.Site.Decoupage.Model.Infos
 {
