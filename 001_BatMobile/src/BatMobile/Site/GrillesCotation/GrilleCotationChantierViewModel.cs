@@ -12,7 +12,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
-using static BatMobile.Skeleton.ApplicationServices.Messager;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Site.GrillesCotation
 {
@@ -549,7 +549,7 @@ namespace BatMobile.Site.GrillesCotation
             // Points change only after the user confirms. Cancelling leaves every point as it was.
             if (!state)
             {
-                var result = await MessageAsync(Wording.Business.checkConformeAllConfirmationTitle,
+                var result = await Messager.MessageAsync(Wording.Business.checkConformeAllConfirmationTitle,
                     message, Wording.Skeleton.ok, Wording.Skeleton.cancel);
 
                 if (result)

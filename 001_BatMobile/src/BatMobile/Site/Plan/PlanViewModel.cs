@@ -54,7 +54,6 @@ using Newtonsoft.Json;
 using Rg.Plugins.Popup.Extensions;
 using SkiaSharp;
 using SkiaSharp.Views.Forms;
-using Keyboard = BatMobile.Skeleton.ApplicationServices.Keyboard;
 
 namespace BatMobile.Site.Plan
 {

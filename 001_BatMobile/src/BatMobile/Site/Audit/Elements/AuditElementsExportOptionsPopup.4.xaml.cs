@@ -7,7 +7,7 @@ using Xamarin.Forms.Xaml;
 
 namespace BatMobile.Site.Audit.Elements
 {
-    public partial class AuditElementsExportOptionsPopup : TemplatedPopupPage
+    public partial class AuditElementsExportOptionsPopup : SolbeRia.XForms.SDK.Controls.Popups.TemplatedPopupPage
     {
         private DataTemplate CreateColumnOptionsTemplate()
         {

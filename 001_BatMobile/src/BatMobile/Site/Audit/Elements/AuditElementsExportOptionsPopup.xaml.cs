@@ -1,6 +1,5 @@
 using System.Linq;
 using System.Threading.Tasks;
-using Analytics;
 using BatMobile.Export.Options.Template;
 using SolbeRia.XForms.SDK.Utils;
 using BatMobile.Services;

@@ -5,7 +5,6 @@ using PCLStorage;
 using SolbeRia.XForms.SDK.Resources;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using File = PCLStorage.File;
 
 namespace BatMobile.Site.Audit.Elements
 {

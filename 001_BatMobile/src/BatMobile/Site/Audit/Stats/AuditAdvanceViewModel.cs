@@ -6,7 +6,6 @@ namespace BatMobile.Site.Audit.Stats
     using System.Linq;
     using System.Threading;
     using System.Threading.Tasks;
-    using Site.Assessment.Stats;
     using Site.Audit.Elements;
     using Site.Stats.Avancement;
 

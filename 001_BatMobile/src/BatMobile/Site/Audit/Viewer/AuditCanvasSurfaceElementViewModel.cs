@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using System.Collections.Specialized;
-using NPolyBool;
 using SkiaSharp;
 using Xamarin.Forms;
 using BatMobile.SDK.Utils;

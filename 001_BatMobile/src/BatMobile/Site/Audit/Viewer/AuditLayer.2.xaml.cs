@@ -11,7 +11,6 @@ using SkiaSharp;
 using SkiaSharp.Views.Forms;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Point = SolbeRia.Forms.Core.Controls.SKCanvas.DataModels.Point;
 
 namespace BatMobile.Site.Audit.Viewer
 {

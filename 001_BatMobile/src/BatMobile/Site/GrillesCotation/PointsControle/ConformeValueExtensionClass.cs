@@ -5,7 +5,6 @@ using Humanizer;
 using Newtonsoft.Json.Linq;
 using SkiaSharp;
 using Xamarin.Forms;
-using ConformeValue = BatMobile.Site.GrillesCotation.ControlPointTemplate.ConformeValue;
 
 namespace BatMobile.Site.GrillesCotation.PointsControle
 {

@@ -16,7 +16,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using SolbeRia.XForms.SDK.Utils;
 using Xamarin.Forms;
-using INavigationService = BatMobile.Skeleton.Navigation.INavigationService;
 
 namespace BatMobile.Site.GrillesCotation.ReserveGdc
 {

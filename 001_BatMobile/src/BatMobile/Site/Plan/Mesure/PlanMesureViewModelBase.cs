@@ -5,6 +5,7 @@ using BatMobile.Site.Decoupage.Model;
 using SolbeRia.Annotations.Helpers;
 using SolbeRia.Annotations.Tools;
 using SolbeRia.PCL.ResourceBringer;
+using SolbeRia.XForms.SDK.Utils;
 using SkiaSharp;
 using System;
 using System.Collections.ObjectModel;

@@ -1,5 +1,4 @@
 using BatMobile.SDK.Controls;
-using Rg.Plugins.Popup.Enums;
 using Xamarin.Forms.Xaml;
 
 namespace BatMobile.Site.Plan.Mesure

@@ -9,7 +9,6 @@ using Rg.Plugins.Popup.Extensions;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using ImageButton = BatMobile.SDK.Controls.ImageButton;
 
 namespace BatMobile.Site.Audit.Elements.Edition
 {

@@ -6,6 +6,7 @@ using SolbeRia.XForms.SDK.Controls.Popups;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
+using TemplatedPopupPage = SolbeRia.XForms.SDK.Controls.Popups.TemplatedPopupPage;
 
 namespace BatMobile.Site.Audit.FormTemplates.Composition
 {
@@ -170,6 +171,34 @@ namespace BatMobile.Site.Audit.FormTemplates.Composition
             rootLayout.Children.Add(grid);
 
             SetValue(TemplatedPopupPage.MainContentProperty, rootLayout);
+        }
+
+        private sealed class ElementFormTemplateLoader
+        {
+            internal object[] parentValues;
+            internal CompositionModificationPopup root;
+            internal object LoadDataTemplate() => CreateCompositionItemTemplate().CreateContent();
+        }
+
+        private sealed class ElementGroupTemplateLoader
+        {
+            internal object[] parentValues;
+            internal CompositionModificationPopup root;
+            internal object LoadDataTemplate() => root.CreateGroupItemTemplate().CreateContent();
+        }
+
+        private sealed class GroupTemplateLoader
+        {
+            internal object[] parentValues;
+            internal CompositionModificationPopup root;
+            internal object LoadDataTemplate() => root.CreateItemsControl();
+        }
+
+        private sealed class ItemTemplateLoader
+        {
+            internal object[] parentValues;
+            internal CompositionModificationPopup root;
+            internal object LoadDataTemplate() => root.CreateItemView();
         }
     }
 }
