@@ -6,12 +6,11 @@ using BatMobile.Site.Decoupage.Model;
 using System.Threading.Tasks;
 using BatMobile.Site.Audit.Elements.ElementsList;
 using BatMobile.Site.Audit.Elements;
-using BatMobile.Site.Audit.Elements.ElementsList.Filters;
 using System.Windows;
-using BatMobile.Site.Reserve.ListFilters;
 using BatMobile.SkeletonImpl.Users;
 using BatMobile.Skeleton.Edition;
 using BatMobile.Modules;
+using BatMobile.Site.Decoupage.Tile;
 
 namespace BatMobile.Site.Decoupage.View
 {
