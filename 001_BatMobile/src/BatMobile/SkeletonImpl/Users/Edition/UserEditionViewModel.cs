@@ -1,5 +1,5 @@
 using BatMobile.CouchDB.Exceptions;
-using BatMobile.ResourceNavigation.Navigators.ThirdPartyNavigators;
+using static BatMobile.ResourceNavigation.Navigators.ThirdPartyNavigators;
 using BatMobile.SDK.Controls.Gallery;
 using BatMobile.SDK.Controls.Notification;
 using BatMobile.SDK.Controls.PhotoGallery;
@@ -9,7 +9,6 @@ using BatMobile.SDK.Utils.Tracking;
 using BatMobile.Services;
 using BatMobile.Skeleton;
 using BatMobile.Skeleton.API;
-using BatMobile.Skeleton.ApplicationServices;
 using BatMobile.Skeleton.Authentication;
 using BatMobile.Skeleton.Configuration;
 using BatMobile.Skeleton.Edition;
