@@ -1,5 +1,4 @@
 using BatMobile.Database;
-using BatMobile.Site.Core.Model;
 using BatMobile.Site.CompteRendu.Models.Customization;
 using BatMobile.Site.CompteRendu.Models.Section;
 using BatMobile.Site.CompteRendu.Templates;

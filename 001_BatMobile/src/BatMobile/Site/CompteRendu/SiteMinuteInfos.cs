@@ -1,15 +1,11 @@
 using BatMobile.Database;
 using BatMobile.Database.Accessors;
-using BatMobile.Site.Areas.Core;
-using BatMobile.Site.Core.Model.Listing;
 using BatMobile.Site.Decoupage.Model.Infos;
 using BatMobile.SDK.Serialization;
 using BatMobile.Skeleton;
-using BatMobile.Skeleton.Model.Entities.Infos;
 using BatMobile.Skeleton.Save;
 using BatMobile.Site.CompteRendu.Assignation;
 using BatMobile.Site.CompteRendu.Section;
-using BatMobile.Site.Tools;
 using BatMobile.Utils;
 using Microsoft.AppCenter.Crashes;
 using MoreLinq;

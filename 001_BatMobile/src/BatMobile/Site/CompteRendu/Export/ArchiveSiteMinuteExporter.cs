@@ -5,7 +5,6 @@ using BatMobile.SDK.Loc;
 using BatMobile.Export;
 using BatMobile.Export.Options;
 using BatMobile.Skeleton.Utils;
-using BatMobile.Site.Appreciation;
 using BatMobile.Services;
 using BatMobile.Services.Messager;
 using BatMobile.Synchronization.Services.Export;

@@ -1,6 +1,5 @@
 using BatMobile.Database;
 using BatMobile.Site.CompteRendu.Models.Section;
-using BatMobile.Skeleton.Attributes;
 using BatMobile.SDK.Utils;
 using BatMobile.Synchronization.Services;
 using BatMobile.Synchronization.Services.Minute;

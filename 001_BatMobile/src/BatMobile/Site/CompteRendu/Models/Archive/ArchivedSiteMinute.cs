@@ -1,9 +1,7 @@
 using BatMobile.Database;
 using BatMobile.Site.CompteRendu.Models.Customization;
-using BatMobile.Site.CompteRendu.Models.Minutes;
 using BatMobile.Utils;
 using BatMobile.Synchronization.Services;
-using BatMobile.Skeleton.Attributes;
 using SolbeRia.XForms.SDK.Utils;
 using System;
 using System.Threading.Tasks;

@@ -1,6 +1,4 @@
 using BatMobile.Database;
-using BatMobile.Site.CompteRendu.Models.Minutes;
-using BatMobile.Skeleton.Attributes;
 using BatMobile.SDK.Utils;
 using BatMobile.Synchronization.Services;
 using BatMobile.Synchronization.Services.Minute;

@@ -1,5 +1,4 @@
 using BatMobile.Site.Assignation;
-using BatMobile.Site.CompteRendu.Extensions;
 using BatMobile.Site.CompteRendu.Section;
 using BatMobile.Site.Models;
 using BatMobile.Skeleton.Save;

@@ -6,14 +6,11 @@ using BatMobile.Database.Accessors;
 using BatMobile.SDK.Controls.Calendar;
 using BatMobile.SDK.Utils;
 using BatMobile.Services;
-using BatMobile.Site.CompteRendu.Controls;
 using BatMobile.Site.CompteRendu.Elements;
 using BatMobile.Site.CompteRendu.Helpers;
 using BatMobile.Site.CompteRendu.Models.Customization;
 using BatMobile.Site.CompteRendu.Models.Elements;
 using BatMobile.Site.CompteRendu.Models.Section;
-using BatMobile.Site.CompteRendu.Models.Sections;
-using BatMobile.Site.CompteRendu.Models.Site;
 using BatMobile.Site.CompteRendu.Section;
 using BatMobile.Site.CompteRendu.Synchronization;
 using BatMobile.Site.CompteRendu.Views.TreeView;
@@ -24,12 +21,9 @@ using BatMobile.Utils;
 using MoreLinq;
 using Nito.AsyncEx;
 using SolbeRia.XForms.SDK.Controls.Gantt;
-using SolbeRia.XForms.SDK.Controls.Input.Entry;
-using SolbeRia.XForms.SDK.Controls.Input.TimePicker;
 using SolbeRia.XForms.SDK.Controls.TreeView.Tree;
 using SolbeRia.XForms.SDK.Utils;
 using Xamarin.Forms;
-using Xamarin.Forms.Markup;
 
 namespace BatMobile.Site.CompteRendu.Views.Gantt
 {

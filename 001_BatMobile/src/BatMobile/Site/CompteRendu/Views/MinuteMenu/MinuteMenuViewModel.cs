@@ -16,7 +16,6 @@ using BatMobile.Services;
 using BatMobile.Services.Messager;
 using BatMobile.Skeleton;
 using BatMobile.Skeleton.Framework;
-using BatMobile.Skeleton.Files;
 using BatMobile.Skeleton.Model;
 using BatMobile.Skeleton.Utils;
 using BatMobile.Skeleton.Navigation;

@@ -6,7 +6,6 @@ using BatMobile.Skeleton.Framework;
 using BatMobile.Skeleton.Model;
 using BatMobile.Skeleton.Navigation;
 using BatMobile.Utils;
-using SolbeRia.PCL.SDK.Extensions;
 using SolbeRia.PCL.SDK.Observable;
 using SolbeRia.XForms.SDK.Controls.Buttons.DropDown;
 using SolbeRia.XForms.SDK.Utils;

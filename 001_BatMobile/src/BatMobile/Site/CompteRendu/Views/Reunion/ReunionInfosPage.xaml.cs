@@ -1,19 +1,13 @@
 namespace BatMobile.Site.CompteRendu.Views.Reunion {
     using Skeleton.Framework;
     using Skeleton;
-    using Skeleton.Framework.Pages;
-    using Service;
     using Site.Decoupage.Model.Infos;
     using System;
     using System.Threading.Tasks;
-    using Utils.Extensions;
-    using SolbeRia.XForms.SDK.MVVM;
     using Xamarin.Forms;
     using Xamarin.Forms.Xaml;
-    using Site.CompteRendu.Views.Reunion.Presences.ChoixEntreprise;
     using Skeleton.Navigation;
     using SolbeRia.XForms.SDK.Utils;
-    using Controls.Prinolor.PrinolorComboBoxTap;
     using System.Threading;
 
     /// <summary>

@@ -6,7 +6,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using BatMobile.Database;
 using BatMobile.Database.Accessors;
-using BatMobile.Models;
 using BatMobile.Services;
 using BatMobile.SDK.Controls.Calendar;
 using BatMobile.Site.CompteRendu.Helpers;

@@ -1,7 +1,4 @@
 using System.CodeDom.Compiler;
-using BatMobile.Navigation.Tabs.Abstract;
-using BatMobile.Site.CompteRendu.DataServices;
-using BatMobile.Site.Controls;
 using Xamarin.Forms.Xaml;
 
 namespace BatMobile.Site.CompteRendu.Views.TreeView

@@ -7,7 +7,6 @@ using SolbeRia.XForms.SDK.Controls.TreeView.Tree;
 using BatMobile.Site.CompteRendu.Views.TreeView.Elements;
 using BatMobile.Skeleton.Framework;
 using SolbeRia.XForms.SDK.Utils;
-using BatMobile.Site.CompteRendu.Controls.Gantt;
 
 namespace BatMobile.Site.CompteRendu.Views.TreeView
 {

@@ -1,7 +1,5 @@
 namespace BatMobile.Site.CompteRendu.Views.Reunion.Presences {
     using Skeleton;
-    using Skeleton.Framework.Pages;
-    using Skeleton.Storage;
     using Site.CompteRendu.Assignation;
     using System;
     using System.Collections.Generic;
@@ -11,8 +9,6 @@ namespace BatMobile.Site.CompteRendu.Views.Reunion.Presences {
     using Skeleton.Framework;
     using Xamarin.Forms.Xaml;
     using Site.CompteRendu.Views.Reunion.Presences.Lists;
-    using SolbeRia.XForms.SDK.Navigation;
-    using SolbeRia.XForms.SDK.MVVM;
     using SolbeRia.XForms.SDK.Utils;
 
     /// <summary>

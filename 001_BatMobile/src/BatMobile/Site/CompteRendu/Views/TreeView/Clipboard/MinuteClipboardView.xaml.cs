@@ -1,4 +1,3 @@
-using BatMobile.Site.CompteRendu.Controllers.Settings;
 using SolbeRia.XForms.SDK;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -4,33 +4,16 @@ using System.Linq;
 using System.Threading.Tasks;
 
 using BatMobile.Database;
-using BatMobile.Exceptions;
-using BatMobile.Errors;
 using BatMobile.Resources;
-using BatMobile.Resources.Images;
-using BatMobile.SDK.Views;
-using BatMobile.Services.Logs;
-using BatMobile.Services.Wording;
 using BatMobile.Skeleton.Save;
-using BatMobile.Skeleton.Wording;
-using BatMobile.Site.CompteRendu.Managers;
-using BatMobile.Site.CompteRendu.Managers.SubSectionLoader;
 using BatMobile.Site.CompteRendu.Models;
-using BatMobile.Site.CompteRendu.Models.Api.Helpers;
 using BatMobile.Site.CompteRendu.Section;
 using SolbeRia.XForms.SDK.Controls.TreeView.Tree;
 using SolbeRia.XForms.SDK.Utils;
 using BatMobile.Site.CompteRendu.Views.TreeView.Elements;
 using BatMobile.Site.CompteRendu.Elements;
-using BatMobile.Site.CompteRendu.Tool;
-using BatMobile.Site.CompteRendu.Managers.ChangesHandler;
-using BatMobile.Site.CompteRendu.Models.Elements.Enums;
-using BatMobile.Site.CompteRendu.Models.Elements.Factory;
 using BatMobile.Site.CompteRendu.Models.Elements;
-using BatMobile.Site.CompteRendu.Views.TreeView.Utils;
-using BatMobile.Site.CompteRendu.Managers.ClipboardMinuteElementsManager;
 using static BatMobile.Skeleton.Save.LazySerialization;
-using BatMobile.Site.CompteRendu.Views.TreeView.Elements.Factory;
 using BatMobile.Utils;
 
 namespace BatMobile.Site.CompteRendu.Views.TreeView.Clipboard

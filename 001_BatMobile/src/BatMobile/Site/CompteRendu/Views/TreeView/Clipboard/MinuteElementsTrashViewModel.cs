@@ -1,6 +1,5 @@
 namespace BatMobile.Site.CompteRendu.Views.TreeView.Clipboard
 {
-    using BatMobile.Site.CompteRendu.Models.Elements.Paragraph;
     using BatMobile.Site.CompteRendu.Views.TreeView.Elements;
     using SolbeRia.XForms.SDK.Controls.TreeView;
     using SolbeRia.XForms.SDK.Controls.TreeView.Tree;

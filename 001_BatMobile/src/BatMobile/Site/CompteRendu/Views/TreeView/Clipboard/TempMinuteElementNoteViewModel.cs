@@ -1,23 +1,13 @@
 namespace BatMobile.Site.CompteRendu.Views.TreeView.Clipboard
 {
     using BatMobile.Database;
-    using BatMobile.Interface;
     using BatMobile.Site.CompteRendu;
     using BatMobile.Site.CompteRendu.Elements;
     using BatMobile.Site.CompteRendu.Models.Elements;
-    using BatMobile.Site.CompteRendu.Web;
-    using BatMobile.Site.CompteRendu.Web.Services;
-    using BatMobile.Site.CompteRendu.Web.Services.ItemSources;
     using BatMobile.Site.CompteRendu.Views.TreeView.Elements;
     using BatMobile.Skeleton;
-    using BatMobile.Skeleton.App;
-    using BatMobile.Skeleton.Extensions;
     using BatMobile.Skeleton.Save;
-    using SolbeRia.XForms.Controls.ImageEditor;
-    using SolbeRia.XForms.Controls.List.FlowListView;
-    using SolbeRia.XForms.Pages;
     using SolbeRia.XForms.SDK.Controls;
-    using SolbeRia.XForms.SDK.Models.ImageEditor;
     using Stubble.Core.Builders;
     using System;
     using System.Runtime.CompilerServices;

@@ -1,13 +1,9 @@
-using BatMobile.Site.CompteRendu.Resources;
 using BatMobile.Site.CompteRendu.Views.TreeView.Elements;
 using BatMobile.Skeleton.Framework;
-using BatMobile.XComponent;
-using SolbeRia.XForms.SDK.Controls.DragAndDrop.Events;
 using SolbeRia.XForms.SDK.Controls.DragAndDrop;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using SolbeRia.XForms.SDK.Controls.TreeView;
-using BatMobile.Site.CompteRendu.Models.SupportData.Paging;
 
 namespace BatMobile.Site.CompteRendu.Views.TreeView.Intemperies
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using BatMobile.Site.CompteRendu.ViewModels.TreeView.Intemperies;
 using BatMobile.Skeleton.Framework;
 using SolbeRia.XForms.SDK.Controls.DragAndDrop;
 using SolbeRia.XForms.SDK.Controls.TreeView.Tree;

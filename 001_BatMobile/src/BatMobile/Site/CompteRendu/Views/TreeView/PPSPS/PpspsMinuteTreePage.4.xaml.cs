@@ -1,27 +1,14 @@
 using Xamarin.Forms;
 using Humanizer;
 using Microsoft.AppCenter.Crashes;
-using BatMobile.Site.CompteRendu.Controllers;
-using BatMobile.Site.CompteRendu.Interfaces;
 using BatMobile.Site.CompteRendu.Models;
-using BatMobile.Model;
-using BatMobile.Site.Session;
-using BatMobile.DAO.Cache.PPSPS;
 using BatMobile.SDK.Controls;
 using BatMobile.Skeleton.Framework;
-using BatMobile.Site.CompteRendu.Controllers.TreeView;
-using BatMobile.Site.CompteRendu.Controllers.TreeView.PPSPS;
-using BatMobile.Site.CompteRendu.Controllers.TreeView.Structure;
-using BatMobile.Site.CompteRendu.Models.PPSPS;
 using BatMobile.Site.Models;
-using BatMobile.Site.Session.ValueObjects;
 using SolbeRia.XForms.SDK.Animations.Actions;
-using SolbeRia.XForms.SDK.Animations.Wave;
 using SolbeRia.XForms.SDK.Controls.Buttons;
-using SolbeRia.XForms.SDK.Controls.Buttons.Model;
 using SolbeRia.XForms.SDK.Controls.DragAndDrop;
 using SolbeRia.XForms.SDK.Controls.TreeView;
-using SolbeRia.PCL.SDK.Extensions;
 
 namespace BatMobile.Site.CompteRendu.Views.TreeView.PPSPS
 {

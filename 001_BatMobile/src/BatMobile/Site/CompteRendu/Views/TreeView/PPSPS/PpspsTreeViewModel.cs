@@ -2,19 +2,14 @@
 
 using BatMobile.Database.Accessors;
 using BatMobile.Site.CompteRendu.Elements;
-using BatMobile.Site.CompteRendu.IBs;
 using BatMobile.Site.CompteRendu.Models.Elements;
 using BatMobile.Site.CompteRendu.Models.Section;
 using BatMobile.Site.CompteRendu.Section;
-using BatMobile.Site.CompteRendu.SignatureNew;
-using BatMobile.Site.CompteRendu.SignatureNew.FormFillingModel;
-using BatMobile.Site.CompteRendu.Signatures;
 using BatMobile.Site.CompteRendu.Synchronization;
 using BatMobile.Site.CompteRendu.Views.TreeView.Clipboard;
 using BatMobile.Site.CompteRendu.Views.TreeView.Elements;
 using BatMobile.Site.CompteRendu.Views.TreeView.Elements.Edition;
 using BatMobile.Site.CompteRendu.Views.TreeView.PPSPS.Edition;
-using BatMobile.Skeleton.Extensions;
 using BatMobile.Skeleton.Navigation;
 using SolbeRia.XForms.SDK.Controls.DragAndDrop.Effects;
 using SolbeRia.XForms.SDK.Controls.TreeView.Tree;
@@ -25,10 +20,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Xamarin.Forms;
-using BatMobile.Site.CompteRendu.RDF;
-using BatMobile.Skeleton.Resources;
 using BatMobile.Skeleton.Save;
-using CompteRendu.Views.Site.Minute.TreeViewElements.SignatureNew.NewFormFilling;
 using Humanizer;
 
 #endregion

@@ -1,7 +1,5 @@
 using BatMobile.Database;
 using BatMobile.Database.Accessors;
-using BatMobile.Database.Objects.Library;
-using BatMobile.Html.Extension;
 using BatMobile.SDK.Controls.Calendar;
 using BatMobile.SDK.Controls.NumberEditionPopup;
 using BatMobile.Services;
@@ -9,7 +7,6 @@ using BatMobile.Site.CompteRendu.Elements;
 using BatMobile.Site.CompteRendu.Models;
 using BatMobile.Site.CompteRendu.Models.Elements;
 using BatMobile.Site.CompteRendu.Section;
-using BatMobile.Tools;
 using BatMobile.Utils;
 using BatMobile.Wording;
 using SolbeRia.XForms.SDK.Controls.Buttons.DropDown;

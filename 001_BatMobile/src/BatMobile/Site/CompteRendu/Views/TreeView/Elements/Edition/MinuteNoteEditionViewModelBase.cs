@@ -7,25 +7,20 @@ using System.Threading.Tasks;
 using BatMobile.Database;
 using SDKUtils = SolbeRia.XForms.SDK.Utils;
 using Command = Xamarin.Forms.Command;
-using BatMobile.Database.Interface;
 using BatMobile.Site.CompteRendu.Elements;
 using BatMobile.Site.CompteRendu.Models.Elements;
 using BatMobile.Site.CompteRendu.Models.Section;
 using BatMobile.Site.CompteRendu.Section;
 using BatMobile.Site.CompteRendu.Views.TreeView.Clipboard;
 using BatMobile.Services;
-using BatMobile.Site.CompteRendu.Elements.Clipboard;
 using BatMobile.Site.Decoupage.Model;
 using BatMobile.Site.Plan.PlanPicker;
 using BatMobile.Skeleton;
-using BatMobile.Skeleton.MenuSystem;
 using BatMobile.Skeleton.Model;
 using BatMobile.Skeleton.Save;
 using BatMobile.Utils;
-using SolbeRia.XForms.Widgets.Graphics;
 using Xamarin.Forms;
 using BatMobile.SDK.Controls.PhotoGallery;
-using BatMobile.Skeleton.MenuSystem.UserAction;
 
 namespace BatMobile.Site.CompteRendu.Views.TreeView.Elements.Edition
 {

@@ -1,5 +1,4 @@
 using BatMobile.Services;
-using BatMobile.Site.CompteRendu.Edition;
 using BatMobile.Site.CompteRendu.Helpers;
 using BatMobile.Site.CompteRendu.Models.Elements;
 using BatMobile.Site.CompteRendu.Models.Section;

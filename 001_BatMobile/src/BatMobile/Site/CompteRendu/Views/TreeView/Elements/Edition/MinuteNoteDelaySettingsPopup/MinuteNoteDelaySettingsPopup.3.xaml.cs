@@ -1,12 +1,7 @@
 using System.Runtime.CompilerServices;
-using BatMobile.Site.CompteRendu.Services;
-using BatMobile.Site.CompteRendu.ViewModels.TreeView.Edition;
 using PCLStorage;
 using Plugin.Media;
 using Plugin.Media.Abstractions;
-using SolbeRia.ResourceBring;
-using SolbeRia.XForms.SDK.Attributes;
-using SolbeRia.XForms.SDK.Extensions;
 using SolbeRia.XForms.SDK.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
