@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using System.Runtime.Serialization;
 using BatMobile.Site.CompteRendu.Helpers;
 using SQLite;

@@ -18,7 +18,6 @@ using BatMobile.Site.CompteRendu.Views.Gantt.Legend;
 using BatMobile.Site.CompteRendu.Views.TreeView.Clipboard;
 using BatMobile.Site.CompteRendu.Views.TreeView.Elements;
 using BatMobile.Site.NoteImport;
-using BatMobile.Skeleton.ApplicationServices.Session;
 using BatMobile.Skeleton.Framework;
 using BatMobile.Skeleton.Navigation;
 using BatMobile.Skeleton.Save;

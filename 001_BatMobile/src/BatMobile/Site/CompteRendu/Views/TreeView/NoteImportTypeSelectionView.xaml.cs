@@ -1,4 +1,5 @@
 using BatMobile.SDK.Controls;
+using SolbeRia.XForms;
 using SolbeRia.XForms.SDK;
 using SolbeRia.XForms.SDK.Behaviors;
 using Xamarin.Forms;

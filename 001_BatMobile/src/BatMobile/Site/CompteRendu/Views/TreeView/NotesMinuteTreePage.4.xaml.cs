@@ -25,19 +25,6 @@ namespace BatMobile.Site.CompteRendu.Views.TreeView
             return noteView;
         }
 
-        private object LoadTitleDataTemplate()
-        {
-            var titleView = new MinuteElementTitleView();
-            // Shows Data.ChildrenCountInfo beside the title, with a left margin of 10.
-            var childrenCountLabel = new Label { Margin = new Thickness(10, 0, 0, 0) };
-            childrenCountLabel.SetBinding(Label.TextProperty, new Binding("Data.ChildrenCountInfo"));
-
-            var layout = new StackLayout { Spacing = 2 };
-            layout.Children.Add(titleView);
-            layout.Children.Add(childrenCountLabel);
-            return layout;
-        }
-
         /// <summary>
         /// Note row without tap, long-press or selection bindings.
         /// </summary>

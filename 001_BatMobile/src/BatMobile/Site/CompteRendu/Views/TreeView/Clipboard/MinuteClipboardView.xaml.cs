@@ -1,3 +1,4 @@
+using SolbeRia.XForms;
 using SolbeRia.XForms.SDK;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -15,15 +15,8 @@ namespace BatMobile.Site.CompteRendu.Views.TreeView.Elements
     using SolbeRia.XForms.SDK.Utils;
     using Xamarin.Forms;
 
-    [Xamarin.Forms.Xaml.XamlCompilation(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
-
     public partial class MinuteElementNoteView : Xamarin.Forms.PancakeView.PancakeView
     {
-        /// <summary>
-        /// Whether this item is in "selection mode"
-        /// </summary>
-        public bool IsInSelectionMode { get; set; }
-
         /// <summary>
         /// Observable binding property for IsInSelectionMode
         /// </summary>

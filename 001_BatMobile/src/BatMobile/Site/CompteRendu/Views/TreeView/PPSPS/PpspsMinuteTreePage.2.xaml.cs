@@ -325,5 +325,31 @@ namespace BatMobile.Site.CompteRendu.Views.TreeView.PPSPS
         {
             return (Color)Application.Current.Resources[key];
         }
+
+        private PageSkeleton thisFile;
+        private SdkTreeView treeView;
+
+        // Template loaders that the compiled view above instantiates: the tree item, the clipboard
+        // item and the drop zone.
+        private sealed class cdg
+        {
+            internal object[] parentValues;
+            internal PpspsMinuteTreePage root;
+            internal object LoadDataTemplate() => root.LoadDataTemplate().CreateContent();
+        }
+
+        private sealed class cdh
+        {
+            internal object[] parentValues;
+            internal PpspsMinuteTreePage root;
+            internal object LoadDataTemplate() => root.LoadHeaderDataTemplate();
+        }
+
+        private sealed class cdi
+        {
+            internal object[] parentValues;
+            internal PpspsMinuteTreePage root;
+            internal object LoadDataTemplate() => root.LoadContentTemplate();
+        }
     }
 }

@@ -16,7 +16,7 @@ namespace BatMobile.Site.CompteRendu.Views.TreeView.PPSPS
     {
         #region Private Methods
 
-        private object LoadDataTemplate()
+        private object LoadHeaderDataTemplate()
         {
             // Header row for one tree entry: the minute view stacked above the child-count label,
             // spaced 2 apart.

@@ -12,6 +12,31 @@ namespace BatMobile.Site.CompteRendu.Views.Reunion.Presences.Group
         public static readonly BindableProperty IsLightProperty =
             BindableProperty.Create("IsLight", typeof(bool), typeof(ContactPresenceDataView), false, BindingMode.TwoWay);
 
+        public bool IsLight
+        {
+            get => (bool)GetValue(IsLightProperty);
+            set => SetValue(IsLightProperty, value);
+        }
+
+        private ContactPresenceDataView cpdv;
+        private Grid thisPresence;
+        private RoundedButton callButton;
+
+        public ContactPresenceDataView()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Loader of the attendance template that the built view instantiates.
+        /// </summary>
+        private sealed class cla
+        {
+            internal object[] parentValues;
+            internal ContactPresenceDataView root;
+            internal object LoadDataTemplate() => root.CreateAttendanceTemplate().CreateContent();
+        }
+
         /// <summary>
         /// Builds one rounded button per attendance state. Inside the template the binding context
         /// is the item, so page-level values are bound through the view's own BindingContext.

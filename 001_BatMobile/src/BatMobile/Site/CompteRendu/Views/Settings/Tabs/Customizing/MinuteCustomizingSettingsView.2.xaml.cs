@@ -8,14 +8,8 @@ using SolbeRia.XForms.SDK.Controls.FontAwesome;
 
 namespace BatMobile.Site.CompteRendu.Views.Settings.Tabs.Customizing
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MinuteCustomizingSettingsView : ContentView
     {
-        public MinuteCustomizingSettingsView()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// The page is built in code; styles are created first so later elements can reference
         /// them.

@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BatMobile.Site.CompteRendu.Views.Settings.Tabs.Customizing
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MinuteCustomizingSettingsView : ContentView
     {
         [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]

@@ -1,4 +1,5 @@
 using BatMobile.SDK.Loc;
+using JetBrains.Annotations;
 using SolbeRia.Annotations;
 using SolbeRia.XForms.SDK.Controls.Popups;
 using SolbeRia.XForms.SDK.Utils;

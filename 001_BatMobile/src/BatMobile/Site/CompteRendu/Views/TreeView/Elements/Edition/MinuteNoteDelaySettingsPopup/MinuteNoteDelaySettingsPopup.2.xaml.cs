@@ -1,4 +1,5 @@
 using BatMobile.SDK;
+using BatMobile.SDK.Controls.Buttons;
 using BatMobile.SDK.Loc;
 using SolbeRia.XForms.SDK.Controls.Buttons;
 using SolbeRia.XForms.SDK.Controls.Buttons.DropDown;
@@ -9,7 +10,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BatMobile.Site.CompteRendu.Views.TreeView.Elements.Edition.MinuteNoteDelaySettingsPopup
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MinuteNoteDelaySettingsPopup : TemplatedPopupPage
     {
         /// <summary>
@@ -203,6 +203,50 @@ namespace BatMobile.Site.CompteRendu.Views.TreeView.Elements.Edition.MinuteNoteD
             mainLayout.Children.Add(buttonsLayout);
 
             SetValue(MainContentProperty, mainLayout);
+        }
+
+        /// <summary>
+        /// One delay mode: a radio mark, its label and what the mode gives for a task to do and a
+        /// task done; a tap sends the item to SelectedModeCommand (as MinuteNoteDelaySettingsPopup.xaml).
+        /// </summary>
+        private object LoadModeItemTemplate()
+        {
+            var grid = new Grid { RowSpacing = 2 };
+            grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
+            grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
+            grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+
+            var radio = new ExtendedRadioButton { RadioColor = GetColor("AppColor"), InputTransparent = true };
+            radio.SetBinding(RadioButton.IsCheckedProperty, "IsSelected");
+            grid.Children.Add(radio, 0, 0);
+
+            var label = new Label { TextColor = GetColor("LightBlackTextColor"), FontSize = 16, FontAttributes = FontAttributes.Bold, VerticalTextAlignment = TextAlignment.Center };
+            label.SetBinding(Label.TextProperty, "Label");
+            grid.Children.Add(label, 1, 3, 0, 1);
+
+            AddModeInfo(grid, 1, "delayComputationTaskToDo", "TaskToDoInfo");
+            AddModeInfo(grid, 2, "delayComputationTaskDone", "TaskDoneInfo");
+
+            var button = new ContentButton { Content = grid };
+            button.SetBinding(ContentButton.CommandProperty, new Binding("BindingContext.SelectedModeCommand", source: this));
+            button.SetBinding(ContentButton.CommandParameterProperty, ".");
+            return button;
+        }
+
+        private static void AddModeInfo(Grid grid, int row, string wordingKey, string infoPath)
+        {
+            grid.Children.Add(new AwesomeLabel { Text = "\uf111", TextColor = GetColor("LightBlackTextColor"), FontSize = 5, AwesomeType = FontAwesomeTypes.Regular, Padding = new Thickness(0, 6, 0, 0), VerticalTextAlignment = TextAlignment.Start, HorizontalTextAlignment = TextAlignment.Center }, 1, row);
+            var wording = new Span { TextColor = GetColor("LightBlackTextColor") };
+            wording.SetBinding(Span.TextProperty, Loc("Wording.Minutes", wordingKey));
+            var colon = new Span { TextColor = GetColor("LightBlackTextColor") };
+            colon.SetBinding(Span.TextProperty, Loc("Wording.Skeleton", "colon"));
+            var info = new Span { TextColor = Color.Gray };
+            info.SetBinding(Span.TextProperty, infoPath);
+            var text = new FormattedString();
+            text.Spans.Add(wording);
+            text.Spans.Add(colon);
+            text.Spans.Add(info);
+            grid.Children.Add(new Label { FontSize = 12, FontAttributes = FontAttributes.Italic, VerticalTextAlignment = TextAlignment.Start, FormattedText = text }, 2, row);
         }
 
         private static BindingBase Loc(string dict, string text)
