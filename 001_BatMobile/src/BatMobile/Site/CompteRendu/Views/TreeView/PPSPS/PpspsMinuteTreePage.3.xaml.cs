@@ -7,7 +7,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BatMobile.Site.CompteRendu.Views.TreeView.PPSPS
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class PpspsMinuteTreePage : BatMobile.Skeleton.Framework.PageSkeleton
 	{
 		/// <summary>
