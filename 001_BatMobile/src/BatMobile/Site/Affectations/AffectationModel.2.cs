@@ -7,9 +7,8 @@ namespace BatMobile.Site.Affectations
 	/// <summary>
 	/// Stores one assignment set per site, in a standard database table.
 	/// </summary>
-	[Serializable]
 	[DatabaseTable(DatabaseTableType.Standard)]
-	public class AffectationModel : AffectationBase
+	public partial class AffectationModel : AffectationBase
 	{
 		#region Properties
 

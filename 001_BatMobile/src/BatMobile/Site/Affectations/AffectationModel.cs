@@ -9,7 +9,7 @@ namespace BatMobile.Site.Affectations
     /// One assignment. MemberKeys is untyped, so each entry keeps whatever JSON type it had.
     /// </summary>
     [Serializable]
-    public class AffectationModel : SpaceObjectMock
+    public partial class AffectationModel
     {
         public List<object> MemberKeys { get; set; }
     }

@@ -8,8 +8,7 @@ using BatMobile.Site.Clients;
 
 namespace BatMobile.Site.Clients
 { 
-    [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class ClientEditionPopup : TemplatedPopupPage
+    public partial class ClientEditionPopup : SolbeRia.XForms.SDK.Controls.Popups.TemplatedPopupPage
     {
         /// <summary>
         /// Popup that edits one contact; every entry binds by name to the current BindingContext,

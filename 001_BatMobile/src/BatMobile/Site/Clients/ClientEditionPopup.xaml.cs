@@ -13,7 +13,7 @@ using SolbeRia.XForms.SDK.Utils;
 namespace BatMobile.Site.Clients
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class ClientEditionPopup : TemplatedPopupPage
+    public partial class ClientEditionPopup : SolbeRia.XForms.SDK.Controls.Popups.TemplatedPopupPage
     {
         private TaskCompletionSource<bool> _tcs;
 

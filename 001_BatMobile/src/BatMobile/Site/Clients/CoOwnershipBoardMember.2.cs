@@ -3,8 +3,7 @@ using BatMobile.SDK.Utils;
 
 namespace BatMobile.Site.Clients
 {
-    [System.Serializable]
-    public class CoOwnershipBoardMember : ClientBase, ICloneable<CoOwnershipBoardMember>, ICopyable<CoOwnershipBoardMember>
+    public partial class CoOwnershipBoardMember : ClientBase, ICloneable<CoOwnershipBoardMember>, ICopyable<CoOwnershipBoardMember>
     {
         public CoOwnershipBoardMember() { }
 

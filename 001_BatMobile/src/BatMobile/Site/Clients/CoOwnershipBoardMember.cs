@@ -6,7 +6,7 @@ namespace BatMobile.Site.Clients
     /// A member of a co-ownership board, kept as a shared area contact.
     /// </summary>
     [Serializable]
-    public class CoOwnershipBoardMember : ClientBase
+    public partial class CoOwnershipBoardMember
     {
     }
 }

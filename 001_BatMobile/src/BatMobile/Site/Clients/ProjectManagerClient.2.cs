@@ -3,8 +3,7 @@ using BatMobile.SDK.Utils;
 
 namespace BatMobile.Site.Clients
 {
-    [System.Serializable]
-    public class ProjectManagerClient : ProfessionalClient, ICloneable<ProjectManagerClient>, ICopyable<ProjectManagerClient>
+    public partial class ProjectManagerClient : ProfessionalClient, ICloneable<ProjectManagerClient>, ICopyable<ProjectManagerClient>
     {
         public ProjectManagerClient() { }
 

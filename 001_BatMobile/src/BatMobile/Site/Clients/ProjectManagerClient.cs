@@ -6,7 +6,7 @@ namespace BatMobile.Site.Clients
     /// A project manager client, kept as a shared area contact.
     /// </summary>
     [Serializable]
-    public class ProjectManagerClient : ClientBase
+    public partial class ProjectManagerClient
     {
     }
 }

@@ -3,8 +3,7 @@ using BatMobile.SDK.Utils;
 
 namespace BatMobile.Site.Clients
 {
-    [System.Serializable]
-    public class PropertyManagementCompany : ProfessionalClient, ICloneable<PropertyManagementCompany>, ICopyable<PropertyManagementCompany>
+    public partial class PropertyManagementCompany : ProfessionalClient, ICloneable<PropertyManagementCompany>, ICopyable<PropertyManagementCompany>
     {
         public PropertyManagementCompany() { }
 

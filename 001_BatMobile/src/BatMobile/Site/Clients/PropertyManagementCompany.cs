@@ -6,7 +6,7 @@ namespace BatMobile.Site.Clients
     /// A property management company, kept as a shared area contact.
     /// </summary>
     [Serializable]
-    public class PropertyManagementCompany : ClientBase
+    public partial class PropertyManagementCompany
     {
     }
 }

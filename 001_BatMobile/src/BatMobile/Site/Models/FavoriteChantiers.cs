@@ -114,7 +114,7 @@ namespace BatMobile.Site.Models
             ChantiersIdsToAdd.Remove(siteId);
         }
 
-        public override string Infos()
+        public string Infos()
         {
             return string.Empty;
         }

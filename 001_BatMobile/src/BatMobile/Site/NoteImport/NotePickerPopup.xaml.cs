@@ -11,7 +11,7 @@ using Xamarin.Forms.Xaml;
 namespace BatMobile.Site.NoteImport
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class NotePickerPopup : TemplatedPopupPage
+    public partial class NotePickerPopup : SolbeRia.XForms.SDK.Controls.Popups.TemplatedPopupPage
     {
         WeakEventHandler<System.EventArgs> _onVMTokensChangedHandler;
 

@@ -8,7 +8,6 @@ using System;
 using System.Threading;
 using System.Threading.Tasks;
 using Xamarin.Forms;
-using Utils = BatMobile.Skeleton.ApplicationServices.Utils;
 
 namespace BatMobile.Site.NoteImport
 {

@@ -25,7 +25,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using static BatMobile.Site.Decoupage.Model.Infos;
+using BatMobile.Site.Decoupage.Model.Infos;
 
 namespace BatMobile.Site.Obvobex
 {

@@ -23,7 +23,6 @@ namespace BatMobile.Site.Obvobex
 	using BatMobile.Utils;
 	using Xamarin.Forms.Xaml;
 
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class PlanInformationsPage : PageSkeleton
 	{
 	}

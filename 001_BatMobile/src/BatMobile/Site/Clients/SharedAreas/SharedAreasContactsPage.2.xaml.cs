@@ -14,11 +14,9 @@ using BatMobile.Skeleton.Framework;
 using SolbeRia.XForms.SDK.Controls.Buttons;
 using SolbeRia.XForms.SDK.Controls.FontAwesome;
 
-using XService = BatMobile.Services.General.SupportingArea.CommunityContactsService;
 
 namespace BatMobile.Site.Clients.SharedAreas
 {
-    [XamlCompilation (XamlCompilationOptions.Compile)]
     public partial class SharedAreasContactsPage : PageSkeleton
     {
         private const string ExportIcon = "\uF15C";

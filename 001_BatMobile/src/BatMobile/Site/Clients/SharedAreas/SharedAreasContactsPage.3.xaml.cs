@@ -9,7 +9,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BatMobile.Site.Clients.SharedAreas
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SharedAreasContactsPage
     {
     }

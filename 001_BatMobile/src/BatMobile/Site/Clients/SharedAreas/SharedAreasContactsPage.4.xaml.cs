@@ -5,7 +5,6 @@ using SolbeRia.XForms.SDK;
 
 namespace BatMobile.Site.Clients.SharedAreas
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
 
     public partial class SharedAreasContactsPage : PageSkeleton
     {

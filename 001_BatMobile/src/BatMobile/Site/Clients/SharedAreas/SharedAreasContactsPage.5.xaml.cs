@@ -140,15 +140,12 @@ namespace BatMobile.Site.Clients.SharedAreas
                 return rootLayout;
             }
 
-            private static RelativeSource PageSource()
+            private static RelativeBindingSource PageSource()
             {
                 // Resolves to the nearest enclosing SharedAreasContactsPage, so commands and the
                 // client list come from the page's view model rather than from the item this
                 // template is bound to.
-                return new RelativeSource(RelativeSourceMode.FindAncestor)
-                {
-                    AncestorType = typeof(SharedAreasContactsPage)
-                };
+                return new RelativeBindingSource(RelativeBindingSourceMode.FindAncestor, typeof(SharedAreasContactsPage));
             }
 
             private static BindingBase Loc(string dict, string text)

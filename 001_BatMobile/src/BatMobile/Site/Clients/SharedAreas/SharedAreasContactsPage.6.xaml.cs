@@ -5,7 +5,6 @@ using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
 namespace BatMobile.Site.Clients.SharedAreas
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class SharedAreasContactsPage : PageSkeleton
 	{
 	}

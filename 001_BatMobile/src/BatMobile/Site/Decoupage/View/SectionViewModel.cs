@@ -20,6 +20,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Forms;
+using SolbeRia.XForms.SDK.Utils;
 
 namespace BatMobile.Site.Decoupage.View
 {
@@ -307,17 +308,17 @@ namespace BatMobile.Site.Decoupage.View
             return Task.FromResult(true);
         }
 
-        public override async Task NavigateBackAsync()
+        public override async Task<bool> NavigateBackAsync()
         {
             // Subcontractors go back carrying the site id. Other users use the default back
             // navigation.
             if (ApplicationServices.Session.CurrentUser.IsSubcontractor())
             {
-                await NavigateBackWithDataAsync(new SiteIdNavigationParameter(_site.Id));
+                return await NavigateBackWithDataAsync(new SiteIdNavigationParameter(_site.Id));
             }
             else
             {
-                await base.NavigateBackAsync();
+                return await base.NavigateBackAsync();
             }
         }
     }

@@ -12,13 +12,12 @@ using BatMobile.Site.Clients.SharedAreas;
 using BatMobile.Site.Decoupage.Model;
 using BatMobile.Site.Decoupage.Tile;
 using BatMobile.Site.Plan;
-using BatMobile.Skeleton.ApplicationServices.Session;
 using BatMobile.Skeleton.Framework;
 using BatMobile.Skeleton.Navigation;
 using BatMobile.Utils;
 using SolbeRia.XForms.SDK.Controls.Breadcrumb;
 using SolbeRia.XForms.SDK.Controls.TreeView.Tree;
-using SolbeRia.XForms.SDK.Controls.TreeView.TreeView;
+using SolbeRia.XForms.SDK.Controls.TreeView;
 using SolbeRia.XForms.SDK.Utils;
 using Xamarin.Forms;
 

@@ -12,7 +12,7 @@ using Xamarin.Forms.Xaml;
 namespace BatMobile.Site.Obvobex.Bien {
 
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class BienAnnexeEditionPopup : TemplatedPopupPage {
+    public partial class BienAnnexeEditionPopup : SolbeRia.XForms.SDK.Controls.Popups.TemplatedPopupPage {
 
         private TaskCompletionSource<bool> _tcs;
 

@@ -7,15 +7,8 @@ using Xamarin.Forms.Xaml;
 
 namespace BatMobile.Site.Obvobex.Contacts
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class ContactsTabView : ContentView
 	{
-		public ContactsTabView()
-		{
-            this.InitializeComponent();
-
-            this.Init();
-        }
 
         private void Init()
         {
@@ -50,23 +43,6 @@ namespace BatMobile.Site.Obvobex.Contacts
             {
                 Spacing = 0,
                 Children = { details, separator }
-            };
-        }
-
-        private StackLayout CreateField(string dict, string text, string path, int maxLines = -1)
-        {
-            var title = new Label { Style = this.FindStyle("listTitle") };
-            title.SetBinding(Label.TextProperty, Wording(dict, text));
-
-            // The default of -1 leaves the line count unlimited; the contact field passes 2 to cap
-            // it at two lines.
-            var value = new Label { Style = this.FindStyle("listValue"), MaxLines = maxLines };
-            value.SetBinding(Label.TextProperty, new Binding(path));
-
-            return new StackLayout
-            {
-                Spacing = 0,
-                Children = { title, value }
             };
         }
 

@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 namespace BatMobile.Site.Obvobex.Contacts
 {
     [global::Xamarin.Forms.Xaml.XamlFilePath("Site\\Obvobex\\Contacts\\ContactsTabView.xaml")]
-    [global::Xamarin.Forms.Xaml.XamlCompilation(global::Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
     public partial class ContactsTabView : ContentView
     {
 		/// <summary>

@@ -4,7 +4,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace BatMobile.Site.Obvobex.Contacts {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ContactsTabView : ContentView {
 
         private static View CreateDetailField(string dict, string text, string path, int maxLines = -1) {

@@ -3,7 +3,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace BatMobile.Site.Obvobex.Contacts {
-  [XamlCompilation(XamlCompilationOptions.Compile)]
   public partial class ContactsTabView : ContentView {
 
     /// <summary>

@@ -5,11 +5,9 @@ using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using TermPage = BatMobile.Site.Decoupage.Model.TermPage;
 
 namespace BatMobile.Site.Obvobex.Contacts
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ContactsTabView : Xamarin.Forms.ContentView
     {
         private static DataTemplate CreateClientTemplate()

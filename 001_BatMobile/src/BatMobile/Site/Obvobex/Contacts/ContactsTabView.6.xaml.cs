@@ -6,12 +6,7 @@ namespace BatMobile.Site.Obvobex.Contacts {
     using SolbeRia.XForms.SDK.Controls.Buttons;
     
     
-    [global::Xamarin.Forms.Xaml.XamlCompilationAttribute(global::Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
     public partial class ContactsTabView : Xamarin.Forms.ContentView {
-        
-        public ContactsTabView() {
-            this.InitializeComponent();
-        }
         
         /// <summary>
         /// Each entry gets its own freshly built view tree.
@@ -110,26 +105,5 @@ namespace BatMobile.Site.Obvobex.Contacts {
             return field;
         }
         
-        private static BindingBase Loc(string dict, string text) {
-            var loc = new LocExtension {
-                Dict = dict,
-                Assembly = "BatMobile",
-                Text = text
-            };
-            // ProvideValue receives a null service provider here, so this only works while
-            // LocExtension builds its binding without one.
-            return ((IMarkupExtension<BindingBase>)loc).ProvideValue(null);
-        }
-        
-        /// <summary>
-        /// Keys in this view's own Resources win over the application's; a key found in neither
-        /// throws from the application dictionary.
-        /// </summary>
-        private object FindResource(string key) {
-            object value;
-            if (Resources != null && Resources.TryGetValue(key, out value))
-                return value;
-            return Application.Current.Resources[key];
-        }
     }
 }

@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BatMobile.Site.Obvobex.Contacts
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ContactsTabView : ContentView
     {
     }

@@ -10,7 +10,7 @@ using Xamarin.Forms.Xaml;
 namespace BatMobile.Site.Obvobex.ElementRemis
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class ElementRemisEditionPopup : TemplatedPopupPage
+    public partial class ElementRemisEditionPopup : SolbeRia.XForms.SDK.Controls.Popups.TemplatedPopupPage
     {
         /// <summary>
         /// Created only by WaitForResultAsync, so a command run before that call would dereference

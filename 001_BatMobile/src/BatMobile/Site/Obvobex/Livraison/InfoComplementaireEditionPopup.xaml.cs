@@ -13,7 +13,7 @@ using Xamarin.Forms.Xaml;
 namespace BatMobile.Site.Obvobex.Livraison
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class InfoComplementaireEditionPopup : TemplatedPopupPage
+    public partial class InfoComplementaireEditionPopup : SolbeRia.XForms.SDK.Controls.Popups.TemplatedPopupPage
     {
         private TaskCompletionSource<bool> _tcs;
 

@@ -8,8 +8,6 @@ namespace BatMobile.Site.Obvobex.Livraison
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class LivraisonTabView : ContentView
     {
-        private ContentView livraisonTab;
-        private StackItemsControl itemsList;
 
         private void __InitComponentRuntime()
         {

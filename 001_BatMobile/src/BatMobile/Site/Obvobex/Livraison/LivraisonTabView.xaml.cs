@@ -9,18 +9,13 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.Forms.PancakeView;
 
-using static BatMobile.SDK.Loc.LocalizationExtension;
-using static SolbeRia.XForms.SDK.Controls.Pdf.PdfView;
-using static BatMobile.Site.Obvobex.Livraison.Pdf.LivraisonDelimitationArea;
 
 
 using SolbeRia.Forms.Core;
 using Humanizer;
 
-using static BatMobile.Site.Obvobex.Livraison.LivraisonOverview;
 using static BatMobile.SDK.Controls.StackItemsControl;
 using BatMobile.SDK.Controls;
-using static BatMobile.SDK.ConfigAndAccounts.ConfigurationManager;
 
 namespace BatMobile.Site.Obvobex.Livraison
 {

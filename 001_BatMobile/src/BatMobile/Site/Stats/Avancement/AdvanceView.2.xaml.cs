@@ -7,6 +7,22 @@ namespace BatMobile.Site.Stats.Avancement
 {
     public partial class AdvanceView : ContentView
     {
+        /// <summary>
+        /// The view: the four counters (hidden in Total mode) above the total line (hidden in
+        /// ByStatus mode), built from the templated parent's BindingContext.
+        /// </summary>
+        private void InitializeComponent()
+        {
+            ControlTemplate = new ControlTemplate(() =>
+            {
+                var counters = (View)new CountersTemplate().LoadDataTemplate();
+                counters.SetBinding(VisualElement.IsVisibleProperty, new TemplateBinding(nameof(AdvanceMode), converter: new NotEqualConverter(), converterParameter: AdvanceMode.Total));
+                var total = new ContentView { Content = CreateTotalCountLabel() };
+                total.SetBinding(VisualElement.IsVisibleProperty, new TemplateBinding(nameof(AdvanceMode), converter: new NotEqualConverter(), converterParameter: AdvanceMode.ByStatus));
+                return new StackLayout { Spacing = 0, Children = { counters, total } };
+            });
+        }
+
         private sealed partial class CountersTemplate
         {
             /// <summary>

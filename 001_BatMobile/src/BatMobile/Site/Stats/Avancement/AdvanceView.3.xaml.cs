@@ -6,7 +6,6 @@ namespace BatMobile.Site.Stats.Avancement
     using Xamarin.Forms;
 	using Xamarin.Forms.Xaml;
 
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class AdvanceView : ContentView
     {
         /// <summary>

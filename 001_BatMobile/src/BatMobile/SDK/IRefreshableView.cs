@@ -1,0 +1,10 @@
+namespace BatMobile.SDK
+{
+	/// <summary>
+	/// A view that can reload what it shows.
+	/// </summary>
+	public interface IRefreshableView
+	{
+		void Refresh();
+	}
+}
