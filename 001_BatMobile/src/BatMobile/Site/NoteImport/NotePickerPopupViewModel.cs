@@ -1,5 +1,4 @@
 using BatMobile.Skeleton;
-using BatMobile.Site.ApplicationServices;
 using Newtonsoft.Json;
 using SolbeRia.PCL.SDK.Authentication;
 using SolbeRia.PCL.SDK.Authentication.Model;
@@ -9,7 +8,6 @@ using System;
 using System.Threading;
 using System.Threading.Tasks;
 using Xamarin.Forms;
-using Utils = BatMobile.Skeleton.ApplicationServices.Utils;
 
 namespace BatMobile.Site.NoteImport
 {

@@ -10,7 +10,6 @@ namespace BatMobile.Site.Obvobex
 	using BatMobile.Site.Decoupage.Model.Infos;
 	using BatMobile.Site.Obvobex.Bien;
 	using BatMobile.Site.Obvobex.Compteurs;
-	using BatMobile.Site.Obvobex.Compteurs.Model;
 	using BatMobile.Site.Obvobex.Contacts;
 	using BatMobile.Site.Obvobex.ElementRemis;
 	using BatMobile.Site.Obvobex.Livraison;
@@ -24,7 +23,6 @@ namespace BatMobile.Site.Obvobex
 	using BatMobile.Utils;
 	using Xamarin.Forms.Xaml;
 
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class PlanInformationsPage : PageSkeleton
 	{
 	}

@@ -1,3 +1,4 @@
+using SolbeRia.PCL.SDK.Converters;
 namespace BatMobile.Site.Stats.Avancement
 {
     using BatMobile.SDK.Loc;
@@ -5,7 +6,6 @@ namespace BatMobile.Site.Stats.Avancement
     using Xamarin.Forms;
 	using Xamarin.Forms.Xaml;
 
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class AdvanceView : ContentView
     {
         /// <summary>
