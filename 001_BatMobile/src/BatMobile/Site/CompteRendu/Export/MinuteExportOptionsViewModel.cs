@@ -21,6 +21,9 @@ using BatMobile.Site.CompteRendu.Export.Options;
 
 namespace BatMobile.Site.CompteRendu.Export
 {
+    using Element = Options.Element;
+    using Section = Options.Section;
+
     /// <summary>
     /// View model behind the meeting-report export popup. The caller shows the popup, calls
     /// LoadVMAsync, then awaits WaitForNewResultAsync. That task ends with true when the user

@@ -14,6 +14,8 @@ using BatMobile.Wording;
 
 namespace BatMobile.Site.CompteRendu.Export
 {
+    using Section = Options.Section;
+
 	/// <summary>
 	/// Holds the site minute that derived exporters read names, ids and report info from.
 	/// </summary>

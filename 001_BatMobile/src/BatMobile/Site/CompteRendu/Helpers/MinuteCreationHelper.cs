@@ -165,7 +165,7 @@ namespace BatMobile.Site.CompteRendu.Helpers
             var sections = await minute.GetSectionsAsync().NoSync();
             foreach (var section in sections)
             {
-                var sectionDto = new MinuteSectionDto(MinuteSectionDto.BuildIdForSection(section.Id), section.Id, minute.Id, section.Name, includeCreatedDate: true);
+                var sectionDto = new MinuteSectionDto(MinuteSectionDto.BuildIdForSection(section.Id), section.Id, minute.Id, section.Name, section.IsVisible);
 
                 // Subsection order becomes the structure index, 0, 1, 2 and so on, so the order of
                 // the Add calls in the initializers fixes the stored layout.

@@ -7,7 +7,7 @@ namespace BatMobile.Site.CompteRendu.Section
     /// </summary>
     public class MinuteFakeSubSectionWithElements : MinuteSubSectionWithElements
     {
-        protected MinuteFakeSubSectionWithElements(string id) : base(id, null)
+        protected MinuteFakeSubSectionWithElements(string id) : base(id)
         {
         }
 

@@ -129,10 +129,10 @@ namespace BatMobile.Site.CompteRendu.Views.MinutesList
 
             // An empty or null name means the creation popup gave no minute, so nothing is
             // created.
-            if (!string.IsNullOrEmpty(creationResult.Name))
+            if (!string.IsNullOrEmpty(creationResult.title))
             {
                 IsLoading = true;
-                var newMinute = await MinuteCreationHelper.CreateNewMinuteAsync(_site.Id, creationResult.Name, creationResult.Template);
+                var newMinute = await MinuteCreationHelper.CreateNewMinuteAsync(_site.Id, creationResult.title, creationResult.template);
                 var newMinuteVM = new SiteMinuteViewModel(newMinute, DeleteCRCommand, CanProfileEdit);
                 Minutes.Add(newMinuteVM);
                 // The new entry is loaded before re-sorting so that sorting by name or date sees

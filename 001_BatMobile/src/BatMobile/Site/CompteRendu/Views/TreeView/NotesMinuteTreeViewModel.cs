@@ -529,8 +529,8 @@ namespace BatMobile.Site.CompteRendu.Views.TreeView
 
         protected virtual MinuteElementNoteViewModel CreateNote(bool isTask = true)
         {
-            // false creates a DropNote and true creates a Task, matching the two palette items.
-            MinuteNoteType noteType = isTask ? MinuteNoteType.Task : MinuteNoteType.DropNote;
+            // false creates a Note and true creates a Task, matching the two palette items.
+            MinuteNoteType noteType = isTask ? MinuteNoteType.Task : MinuteNoteType.Note;
 
             MinuteElementNoteViewModel noteVM = new MinuteElementNoteViewModel(
                 new MinuteElementNote(

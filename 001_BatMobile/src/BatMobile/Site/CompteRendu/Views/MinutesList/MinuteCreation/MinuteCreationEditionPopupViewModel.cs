@@ -59,7 +59,7 @@ namespace BatMobile.Site.CompteRendu.Views.MinutesList.MinuteCreation
         {
             Templates = new ObservableCollection<SiteMinuteTemplateViewModel>(templates.Select(t => new SiteMinuteTemplateViewModel(t)));
             //Insert the empty one
-            Templates.Insert(0, new SiteMinuteTemplateViewModel());
+            Templates.Insert(0, new SiteMinuteTemplateViewModel(null));
 
             // Runs before ValidateCommand exists, which is why the Title setter uses a
             // null-conditional call on it.

@@ -17,9 +17,8 @@ namespace BatMobile.Site.CompteRendu.Views.TreeView.Intemperies
         {
             // The template is built anew for each call, so every tree node gets its own view whose
             // bindings resolve against this page and the node.
-            return new DataTemplate
-            {
-                LoadTemplate = () =>
+            return new DataTemplate(
+                () =>
                 {
                     var view = new MinuteIntemperieView();
 
@@ -48,8 +47,7 @@ namespace BatMobile.Site.CompteRendu.Views.TreeView.Intemperies
                                                 source: this));
 
                     return view;
-                },
-            };
+                });
         }
 
         /// <summary>
@@ -58,9 +56,8 @@ namespace BatMobile.Site.CompteRendu.Views.TreeView.Intemperies
         /// <returns></returns>
         private DataTemplate MinuteIntemperiesGroupTemplate()
         {
-            return new DataTemplate
-            {
-                LoadTemplate = () =>
+            return new DataTemplate(
+                () =>
                 {
                     var countLabel = new Label
                     {
@@ -81,8 +78,7 @@ namespace BatMobile.Site.CompteRendu.Views.TreeView.Intemperies
                     };
 
                     return view;
-                },
-            };
+                });
         }
 
         /// <summary>
@@ -91,9 +87,8 @@ namespace BatMobile.Site.CompteRendu.Views.TreeView.Intemperies
         /// <returns></returns>
         private DataTemplate MinuteIntemperiesTemplate()
         {
-            return new DataTemplate
-            {
-                LoadTemplate = () =>
+            return new DataTemplate(
+                () =>
                 {
                     // Unlike the free-text template, this view has no click, long-press or
                     // selection bindings, so a plain entry does not react to touch through these
@@ -101,8 +96,7 @@ namespace BatMobile.Site.CompteRendu.Views.TreeView.Intemperies
                     var view = new MinuteIntemperieView();
 
                     return view;
-                },
-            };
+                });
         }
 
         /// <summary>
@@ -110,9 +104,8 @@ namespace BatMobile.Site.CompteRendu.Views.TreeView.Intemperies
         /// </summary>
         private DataTemplate AddMinuteTemplate()
         {
-            return new DataTemplate
-            {
-                LoadTemplate = () =>
+            return new DataTemplate(
+                () =>
                 {
                     // EMPLACEMENT POUR AJOUTER UNE Intempérie DANS LE DOCUMENT
                     var viewDefine = new ContentView
@@ -133,8 +126,7 @@ namespace BatMobile.Site.CompteRendu.Views.TreeView.Intemperies
                                           });
 
                     return viewDefine;
-                },
-            };
+                });
         }
     }
 }

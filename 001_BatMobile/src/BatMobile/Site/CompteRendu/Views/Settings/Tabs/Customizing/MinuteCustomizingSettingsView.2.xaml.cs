@@ -1,4 +1,5 @@
 using Xamarin.Forms;
+using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
 using BatMobile.SDK.Controls;
 using BatMobile.SDK.Loc;
@@ -17,6 +18,9 @@ namespace BatMobile.Site.CompteRendu.Views.Settings.Tabs.Customizing
         private void InitializeComponent()
         {
             @this = this;
+            var nameScope = NameScope.GetNameScope(this) ?? new NameScope();
+            NameScope.SetNameScope(this, nameScope);
+            nameScope.RegisterName("this", this);
 
             var resources = new ResourceDictionary();
             Resources = resources;
@@ -208,6 +212,18 @@ namespace BatMobile.Site.CompteRendu.Views.Settings.Tabs.Customizing
                 Padding = new Thickness(10),
                 Content = mainLayout
             };
+        }
+
+        // Item views of the three lists, built by the templates of the other pieces.
+        private object CreateDelayModeItem() => CreateDelayModeTemplate().CreateContent();
+
+        private object CreateNewElementColorItem() => new cjf { parentValues = new object[] { this } }.LoadDataTemplate();
+
+        private object CreatePenaltySettingItem() => new CheckableItemTemplate { parentValues = new object[] { this }, root = this }.LoadDataTemplate();
+
+        private sealed partial class cjf
+        {
+            internal object[] parentValues;
         }
 
         private static Color LighterColor(string key)

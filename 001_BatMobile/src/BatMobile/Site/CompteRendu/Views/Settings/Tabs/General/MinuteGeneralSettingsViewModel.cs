@@ -201,8 +201,8 @@ namespace BatMobile.Site.CompteRendu.Views.Settings.Tabs.General
             foreach (var moved in _movedSubSections)
             {
                 // Decided at save time, so a subsection created and then moved is still sent as
-                // Create.
-                var action = IsSubSectionNew(moved.subSection.SubSection, sectionDto) ? SectionStructureActions.Create : SectionStructureActions.Move;
+                // Add.
+                var action = IsSubSectionNew(moved.subSection.SubSection, sectionDto) ? SectionStructureActions.Add : SectionStructureActions.Move;
                 sectionDto.AddToEditedStructure(moved.subSection.SubSection.Id, moved.structurePosition, action);
             }
 

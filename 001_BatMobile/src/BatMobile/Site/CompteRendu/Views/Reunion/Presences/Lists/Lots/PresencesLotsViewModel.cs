@@ -111,7 +111,7 @@ namespace BatMobile.Site.CompteRendu.Views.Reunion.Presences.Lists.Lots
         public PresencesLotsLotsItemViewModel(List<AssignationMetadata> assignations, SiteMinuteViewModel minuteVM) : base(assignations, minuteVM) { }
         protected override async Task OpenGroupPresencesAsync()
         {
-            var vm = new PresencesGroupsLotsLotsViewModel(Name, _assignations, _minuteVM);
+            var vm = new PresencesGroupsLotsLotsViewModel(Name, _assignations, _minuteVM, null);
             await AppViewModel.Instance.NavigateAsync(new PresencesGroupsPage(vm));
             vm.GroupChanged += _onGroupChangedHandler.Handler;
         }

@@ -114,7 +114,7 @@ namespace BatMobile.Site.CompteRendu.Views.Reunion.Presences.Lists.Roles
         public PresencesRolesRolesItemViewModel(List<AssignationMetadata> assignations, SiteMinuteViewModel minuteVM) : base(assignations, minuteVM) { }
         protected override async Task OpenGroupPresencesAsync()
         {
-            var vm = new PresencesGroupsRolesRolesViewModel(Name, _assignations, _minuteVM);
+            var vm = new PresencesGroupsRolesRolesViewModel(Name, _assignations, _minuteVM, null);
             await AppViewModel.Instance.NavigateAsync(new PresencesGroupsPage(vm));
             vm.GroupChanged += _onGroupChangedHandler.Handler;
         }

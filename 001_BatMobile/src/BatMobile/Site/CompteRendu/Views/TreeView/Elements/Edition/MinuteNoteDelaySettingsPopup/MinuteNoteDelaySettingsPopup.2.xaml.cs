@@ -1,5 +1,4 @@
 using BatMobile.SDK;
-using BatMobile.SDK.Controls.Buttons;
 using BatMobile.SDK.Loc;
 using SolbeRia.XForms.SDK.Controls.Buttons;
 using SolbeRia.XForms.SDK.Controls.Buttons.DropDown;
@@ -216,7 +215,7 @@ namespace BatMobile.Site.CompteRendu.Views.TreeView.Elements.Edition.MinuteNoteD
             grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
             grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
 
-            var radio = new ExtendedRadioButton { RadioColor = GetColor("AppColor"), InputTransparent = true };
+            var radio = new BatMobile.SDK.Controls.Buttons.ExtendedRadioButton { RadioColor = GetColor("AppColor"), InputTransparent = true };
             radio.SetBinding(RadioButton.IsCheckedProperty, "IsSelected");
             grid.Children.Add(radio, 0, 0);
 
