@@ -293,6 +293,15 @@ namespace BatMobile.Site.CompteRendu.Views.Reunion
 			Content = new ScrollView { Content = mainLayout };
 		}
 
+		private ReunionInfosPage thisPage;
+		private TimePicker nextTimePicker;
+
+		private void __InitComponentRuntime() {
+			Xamarin.Forms.Xaml.Extensions.LoadFromXaml(this, typeof(ReunionInfosPage));
+			thisPage = this.FindByName<ReunionInfosPage>("thisPage");
+			nextTimePicker = this.FindByName<TimePicker>("nextTimePicker");
+		}
+
 		private Frame CreateCard(StackLayout content)
 		{
 			return new Frame {
