@@ -16,7 +16,7 @@ namespace BatMobile.Site.CompteRendu.Export {
 
         public MinuteExportOptionsPopup (MinuteExportOptionsViewModel vm) {
             this.BindingContext = vm;
-            this.CloseCommand = new MutexAsyncCommand (() => this.OnCloseRequestedAsync (TemplatedPopup));
+            this.CloseCommand = new MutexAsyncCommand (() => this.CloseAsync ());
             this.OpenTemplateActionsCommand = new MutexAsyncCommand (this.OpenTemplateActionsAsync);
             this.InitializeComponent ();
         }
