@@ -30,10 +30,10 @@ namespace BatMobile.Site.CompteRendu.Elements
                 case MinuteNoteState.InProgress:
                     return GanttItemState.InProgress;
                 case MinuteNoteState.Done:
-                    return GanttItemState.Achieved;
+                    return GanttItemState.Done;
                 case MinuteNoteState.Todo:
                 default:
-                    return GanttItemState.NotStarted;
+                    return GanttItemState.Todo;
             }
         }
         

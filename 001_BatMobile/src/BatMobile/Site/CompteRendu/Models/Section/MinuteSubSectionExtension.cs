@@ -107,7 +107,7 @@ namespace BatMobile.Site.CompteRendu.Models.Section
         public static async Task<ITacheChantier> GetSubSectionTache(this MinuteSubSection subSection)
         {
             // Without a "TacheId" tag, no lookup is made and null is returned.
-            return subSection.Tags.TryGetValue("TacheId", out string tacheId) ? await tacheId.GetTacheAsync() : null;
+            return subSection.Tags.TryGetValue("TacheId", out string tacheId) ? await TacheEntrepriseExtension.GetTacheAsync(tacheId) : null;
         }
 
         /// <summary>

@@ -130,7 +130,7 @@ namespace BatMobile.Site.CompteRendu.Views.TreeView.PPSPS
             AbsoluteLayout.SetLayoutBounds(tree, new Rectangle(0, 0, 1, 1));
             AbsoluteLayout.SetLayoutFlags(tree, AbsoluteLayoutFlags.All);
             tree.SetBinding(SdkTreeView.CanDragProperty, "CanProfileEdit");
-            tree.SetValue(SdkTreeView.DragModeProperty, DragMode.LongPress);
+            tree.SetValue(SdkTreeView.DragModeProperty, DragMode.LongPressNeeded);
             tree.SetValue(SdkTreeView.DropAreasHeightProperty, 0d);
             tree.SetValue(SdkTreeView.ShowDropAreasOnDragOnlyProperty, false);
             tree.SetBinding(SdkTreeView.DragContextProperty, "DragContext");
