@@ -3,7 +3,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
 using BatMobile.Skeleton.Framework;
-using BatMobile.SDK.Extensions;
 using SolbeRia.XForms.SDK.Controls.TreeView;
 using SolbeRia.XForms.SDK.Controls.Buttons;
 using SolbeRia.XForms.SDK.Controls.DragAndDrop;
@@ -11,11 +10,7 @@ using SolbeRia.XForms.SDK.Controls.DragAndDrop.Effects;
 using SolbeRia.XForms.SDK.Controls.FontAwesome;
 using SolbeRia.XForms.SDK.Animations.Actions;
 using SolbeRia.XForms.SDK.Behaviors;
-using BatMobile.Site.CompteRendu.Services;
-using BatMobile.Site.CompteRendu.ViewModels.Values;
-using BatMobile.Site.CompteRendu.Views.Popups;
 using BatMobile.Site.CompteRendu.Views.TreeView.Clipboard;
-using SolbeRia.Forms.Core.Assertions;
 using BatMobile.SDK.Loc;
 using SdkTreeView = SolbeRia.XForms.SDK.Controls.TreeView.TreeView;
 
@@ -135,7 +130,7 @@ namespace BatMobile.Site.CompteRendu.Views.TreeView.PPSPS
             AbsoluteLayout.SetLayoutBounds(tree, new Rectangle(0, 0, 1, 1));
             AbsoluteLayout.SetLayoutFlags(tree, AbsoluteLayoutFlags.All);
             tree.SetBinding(SdkTreeView.CanDragProperty, "CanProfileEdit");
-            tree.SetValue(SdkTreeView.DragModeProperty, DragMode.LongPress);
+            tree.SetValue(SdkTreeView.DragModeProperty, DragMode.LongPressNeeded);
             tree.SetValue(SdkTreeView.DropAreasHeightProperty, 0d);
             tree.SetValue(SdkTreeView.ShowDropAreasOnDragOnlyProperty, false);
             tree.SetBinding(SdkTreeView.DragContextProperty, "DragContext");
@@ -329,6 +324,32 @@ namespace BatMobile.Site.CompteRendu.Views.TreeView.PPSPS
         private static Color AppColor(string key)
         {
             return (Color)Application.Current.Resources[key];
+        }
+
+        private PageSkeleton thisFile;
+        private SdkTreeView treeView;
+
+        // Template loaders that the compiled view above instantiates: the tree item, the clipboard
+        // item and the drop zone.
+        private sealed class cdg
+        {
+            internal object[] parentValues;
+            internal PpspsMinuteTreePage root;
+            internal object LoadDataTemplate() => root.LoadDataTemplate().CreateContent();
+        }
+
+        private sealed class cdh
+        {
+            internal object[] parentValues;
+            internal PpspsMinuteTreePage root;
+            internal object LoadDataTemplate() => root.LoadHeaderDataTemplate();
+        }
+
+        private sealed class cdi
+        {
+            internal object[] parentValues;
+            internal PpspsMinuteTreePage root;
+            internal object LoadDataTemplate() => root.LoadContentTemplate();
         }
     }
 }
