@@ -4,13 +4,11 @@ using Xamarin.Forms.Xaml;
 using SolbeRia.XForms.SDK.Controls.Popups;
 using BatMobile.Referentiel.Contact;
 using BatMobile.SDK.Controls;
-using SolbeRia.XForms.SDK.Styles;
 using BatMobile.Site.Clients;
 
 namespace BatMobile.Site.Clients
 { 
-    [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class ClientEditionPopup : TemplatedPopupPage
+    public partial class ClientEditionPopup : SolbeRia.XForms.SDK.Controls.Popups.TemplatedPopupPage
     {
         /// <summary>
         /// Popup that edits one contact; every entry binds by name to the current BindingContext,

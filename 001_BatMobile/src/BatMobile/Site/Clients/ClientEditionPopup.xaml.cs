@@ -7,18 +7,13 @@ using Xamarin.Forms.Xaml;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using BatMobile.Site.Decoupage.Infos;
-using BatMobile.SDK.ApplicationEvents;
-using BatMobile.Site.Common;
-using BatMobile.Site.Common.ObservableCollectionEvents;
 using BatMobile.Site.Decoupage;
-using BatMobile.Site.Decoupage.Project;
 using SolbeRia.XForms.SDK.Utils;
 
 namespace BatMobile.Site.Clients
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class ClientEditionPopup : TemplatedPopupPage
+    public partial class ClientEditionPopup : SolbeRia.XForms.SDK.Controls.Popups.TemplatedPopupPage
     {
         private TaskCompletionSource<bool> _tcs;
 

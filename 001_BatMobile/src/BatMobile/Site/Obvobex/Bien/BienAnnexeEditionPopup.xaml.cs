@@ -6,14 +6,13 @@ using BatMobile.SDK.Controls;
 using BatMobile.SDK.Loc;
 using Rg.Plugins.Popup.Pages;
 using SolbeRia.XForms.SDK.Controls.Popups;
-using SolbeRia.XForms.SDK.Controls.Popups.Builders;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace BatMobile.Site.Obvobex.Bien {
 
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class BienAnnexeEditionPopup : TemplatedPopupPage {
+    public partial class BienAnnexeEditionPopup : SolbeRia.XForms.SDK.Controls.Popups.TemplatedPopupPage {
 
         private TaskCompletionSource<bool> _tcs;
 

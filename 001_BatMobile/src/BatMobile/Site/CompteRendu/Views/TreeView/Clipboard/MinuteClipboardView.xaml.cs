@@ -1,4 +1,4 @@
-using BatMobile.Site.CompteRendu.Controllers.Settings;
+using SolbeRia.XForms;
 using SolbeRia.XForms.SDK;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
