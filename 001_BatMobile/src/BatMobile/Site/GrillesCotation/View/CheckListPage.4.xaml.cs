@@ -6,14 +6,8 @@ using BatMobile.Site.GrillesCotation.PointsControle;
 
 namespace BatMobile.Site.GrillesCotation.View
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class CheckListPage : ContentView
 	{
-		public CheckListPage ()
-		{
-			InitializeComponent();
-		}
-
 		/// <summary>
 		/// Local resources win over application-wide ones. If neither has the key, the application
 		/// dictionary indexer throws rather than returning null.

@@ -1,7 +1,6 @@
 using BatMobile.Skeleton.Framework;
 using BatMobile.SDK.Utils;
 using Humanizer;
-using SolbeRia.PCL.SDK.Extensions;
 using SolbeRia.PCL.SDK.Observable;
 using System;
 using System.Collections.Generic;
@@ -20,7 +19,6 @@ using BatMobile.Skeleton.Users;
 
 namespace BatMobile.Site.Plan.PlanInformation
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PlanInformationPage : PageSkeleton, ITrackablePage
     {
     }
