@@ -241,11 +241,11 @@ namespace BatMobile.Site
         /// Derived from the site id rather than stored, so it stays the same for a given site.
         /// </summary>
         [Ignore]
-        private string AffectationId => AffectationModel.GetDocumentId(this.Id);
+        private string AffectationId => Affectations.AffectationModel.GetDocumentId(this.Id);
 
         public async Task<AffectationBase> GetAffectationsAsync()
         {
-            return await LazySerialization.GetOrCreateAsync<AffectationModel>(this.Id, this.AffectationId).NoSync();
+            return await LazySerialization.GetOrCreateAsync<Affectations.AffectationModel>(this.Id, this.AffectationId).NoSync();
         }
 
         [JsonIgnore]

@@ -17,6 +17,7 @@ using BatMobile.Sites.Favorite;
 using BatMobile.Skeleton.Users;
 using SolbeRia.XForms.SDK.Utils;
 using Xamarin.Forms;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Site
 {

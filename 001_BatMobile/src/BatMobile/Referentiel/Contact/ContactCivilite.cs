@@ -11,6 +11,7 @@ namespace BatMobile.Referentiel.Contact
 		Mr = 0,
 		Mrs = 1,
 		MrAndMrs = 2,
-		Other = 3
+		Other = 3,
+		Nothing = 4
 	}
 }

@@ -17,6 +17,11 @@ namespace BatMobile.Site.Clients
         /// </summary>
         public PropertyManagementCompanyViewModel(PropertyManagementCompany model, IAccessService accessService) : base(model, null, accessService) { }
 
+        /// <summary>
+        /// Raises the change of every shown value, so a refreshed tab shows the contact again.
+        /// </summary>
+        public void PopulateContactList() => OnValuesChanged();
+
         public void Copy(PropertyManagementCompanyViewModel client)
         {
             base.Copy(client);

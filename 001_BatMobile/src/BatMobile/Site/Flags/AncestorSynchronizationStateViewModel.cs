@@ -1,6 +1,7 @@
 using BatMobile.Skeleton;
 using SolbeRia.XForms.SDK.Utils;
 using Xamarin.Forms;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Site.Flags
 {

@@ -12,6 +12,7 @@ using SQLite;
 using System.Collections.Generic;
 using BatMobile.SDK.Serialization;
 using System.Runtime.Serialization;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Site.Models
 {

@@ -16,6 +16,7 @@ using BatMobile.Skeleton.Save;
 using BatMobile.SDK.Controls.Notification;
 using BatMobile.SDK.Utils.Exceptions;
 using BatMobile.Skeleton;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Site.NoteImport
 {

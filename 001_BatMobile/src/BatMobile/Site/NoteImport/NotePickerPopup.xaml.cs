@@ -7,6 +7,7 @@ using SolbeRia.XForms.SDK.Utils;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Site.NoteImport
 {

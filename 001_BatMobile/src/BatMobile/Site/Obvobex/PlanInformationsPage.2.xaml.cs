@@ -121,7 +121,7 @@ namespace BatMobile.Site.Obvobex
 			// stored as suggestions.
 			foreach (var elem in _originalPlanInfos.AdditionalNumeros.Where(suggestion =>
 				!BienTabVM.BienAnnexesVM.DefaultSuggestionKeys.Any(defaultSuggKey =>
-					suggestion.Intitule.IsDefaultBusinessWording(defaultSuggKey))))
+					Translator.IsDefaultBusinessWording(suggestion.Intitule, defaultSuggKey))))
 			{
 				suggestions.AddIntituleNumerosSuggestion(elem.Intitule);
 			}
@@ -129,7 +129,7 @@ namespace BatMobile.Site.Obvobex
 			// Default handed-over item labels are skipped in the same way.
 			foreach (var elem in _originalPlanInfos.AdditionalElementRemis.Where(suggestion =>
 				!ElementsRemisTabVM.ElementsRemisVM.DefaultSuggestionKeys.Any(defaultSuggKey =>
-					suggestion.Intitule.IsDefaultBusinessWording(defaultSuggKey))))
+					Translator.IsDefaultBusinessWording(suggestion.Intitule, defaultSuggKey))))
 			{
 				suggestions.AddIntituleElementsSuggestion(elem.Intitule);
 			}

@@ -28,7 +28,7 @@ namespace BatMobile.Site.Obvobex
         private const string ExportReportCommandPath = "BindingContext.ExportReportCommand";
         private const string ExportIcon = "\uF15C";
 
-        public PlanInformationsPage()
+        public PlanInformationsPage(IPageSkeletonViewModel viewModel) : base(viewModel)
         {
 			InitializeComponent();
         }

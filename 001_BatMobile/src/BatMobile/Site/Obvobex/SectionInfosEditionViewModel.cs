@@ -21,6 +21,7 @@ using BatMobile.Site.Obvobex.Vente;
 using BatMobile.Site.Obvobex.Paiement;
 using BatMobile.Site.Obvobex.Livraison;
 using BatMobile.Site.Obvobex.Contacts;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Site.Obvobex
 {

@@ -12,6 +12,7 @@ using BatMobile.Modules;
 using BatMobile.Site.Reserve;
 using BatMobile.Skeleton;
 using SolbeRia.XForms.SDK.Utils;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Site.Obvobex
 {

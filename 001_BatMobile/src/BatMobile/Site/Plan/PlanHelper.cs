@@ -44,7 +44,7 @@ namespace BatMobile.Site.Plan
                     ? new PlanInfosEditionViewModel(site, plan, await plan.GetPlanInfosAsync(),
                         await PlanInfosEditor.GetOrCreateEditorAsync(site.Id, plan.Id), sharedAreasContacts, accessService)
                     : (InfosEditionViewModelBase)new SectionInfosEditionViewModel(site, (SectionBaseModel)part, sharedAreasContacts, accessService);
-                await AppViewModel.Instance.NavigateAsync(new PlanInformationsPage { BindingContext = vm });
+                await AppViewModel.Instance.NavigateAsync(new PlanInformationsPage(vm));
             }
             else if (part is PlanModel plan)
             {

@@ -10,7 +10,7 @@ namespace BatMobile.Site.Suggestions
         /// <summary>
         /// Null or empty text shows the noValue_m placeholder; whitespace is shown as is.
         /// </summary>
-        public string TextToDisplay => !string.IsNullOrEmpty(this.Text) ? Text : Skeleton.noValue_m;
+        public string TextToDisplay => !string.IsNullOrEmpty(this.Text) ? Text : Wording.Skeleton.noValue_m;
 
         public SuggestionViewModel(string text)
         {

@@ -25,7 +25,7 @@ namespace BatMobile.Site.ViewModels
             }
         }
 
-        public string NomToDisplay => Model != null ? Model.Nom : Skeleton.noValue_f;
+        public string NomToDisplay => Model != null ? Model.Nom : Wording.Skeleton.noValue_f;
 
         public EntrepriseViewModel(EntrepriseModel model)
         {

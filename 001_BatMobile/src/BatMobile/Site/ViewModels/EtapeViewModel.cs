@@ -14,7 +14,7 @@ namespace BatMobile.Site.ViewModels
         /// The placeholder appears only when there is no model; a model with a null label shows
         /// null.
         /// </summary>
-        public virtual string LabelToDisplay => Model != null ? Model.Label : Skeleton.noValue_f;
+        public virtual string LabelToDisplay => Model != null ? Model.Label : Wording.Skeleton.noValue_f;
 
         public EtapeViewModel(Etape model)
         {

@@ -13,7 +13,7 @@ namespace BatMobile.Site.ViewModels
         /// <summary>
         /// Order matters: a real task label wins, then the temporary label, then the placeholder.
         /// </summary>
-        public string LabelToDisplay => Model?.Label ?? _defaultLabel ?? Skeleton.noValue_m;
+        public string LabelToDisplay => Model?.Label ?? _defaultLabel ?? Wording.Skeleton.noValue_m;
 
         private string _defaultLabel = null;
         

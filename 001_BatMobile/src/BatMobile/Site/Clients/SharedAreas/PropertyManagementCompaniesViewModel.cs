@@ -11,6 +11,7 @@ using SolbeRia.XForms.SDK.Utils;
 using Plugin.LocalNotification;
 using Xamarin.Forms;
 using Rg.Plugins.Popup.Services;
+using static BatMobile.Skeleton.ApplicationServices;
 
 #endregion
 

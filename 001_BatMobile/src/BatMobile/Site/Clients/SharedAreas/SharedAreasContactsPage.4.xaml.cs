@@ -8,10 +8,5 @@ namespace BatMobile.Site.Clients.SharedAreas
 
     public partial class SharedAreasContactsPage : PageSkeleton
     {
-        public SharedAreasContactsPage()
-        {
-            // Builds the XAML layout; named elements stay null until this runs.
-            InitializeComponent();
-        }
     }
 }

@@ -22,6 +22,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Humanizer;
 using System.Runtime.CompilerServices;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Site.Clients.SharedAreas
 {

@@ -28,6 +28,7 @@ using BatMobile.Synchronization.Services;
 using BatMobile.Referentiel.GrillesCotation;
 using BatMobile.Referentiel.GrillesCotation.PointsControle;
 using BatMobile.SDK.Utils;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Site.Decoupage.Model
 {

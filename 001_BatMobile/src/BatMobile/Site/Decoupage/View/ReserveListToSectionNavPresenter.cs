@@ -10,7 +10,7 @@ using BatMobile.Site.Decoupage.Tile;
 
 namespace BatMobile.Site.Decoupage.View
 {
-    public class ReserveListToSectionNavPresenter : IReserveListAltViewNavPresenter
+    public class ReserveListToSectionNavPresenter : IReserveListAltViewNavPresenter, IListAltViewNavPresenter
     {
         Decoupage.Model.SectionBaseModel _currentSection;
         IDecoupageResolver<Decoupage.Tile.PartBaseTileVM> _tileFactory;

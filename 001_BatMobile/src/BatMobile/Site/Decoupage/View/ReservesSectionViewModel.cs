@@ -35,6 +35,7 @@ using BatMobile.Site.Reserve.OBVOBEX;
 using BatMobile.Site.Decoupage.Model.Infos;
 using BatMobile.Site.Decoupage.Model;
 using SolbeRia.XForms.SDK.Controls.TreeView.Tree;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Site.Decoupage.View
 {
@@ -121,7 +122,7 @@ namespace BatMobile.Site.Decoupage.View
 
 		protected override async Task SwitchToElementsAsync()
 		{
-			ReservesListPage page = new ReservesListPage(new ReservesListViewModel(ReserveAccessService, _site, Model, new ListToSectionNavPresenter(_site, ReserveAccessService, _tileFactory, Model)), true);
+			ReservesListPage page = new ReservesListPage(new ReservesListViewModel(ReserveAccessService, _site, Model, new ListToSectionNavPresenter(_site, ReserveAccessService, _tileFactory, Model), null), true);
 			await AppViewModel.Instance.NavigateAsync(page);
 		}
 
@@ -364,7 +365,7 @@ namespace BatMobile.Site.Decoupage.View
 			{
 				LocalAncestorSynchronizationState lass = await LocalAncestorSynchronizationStateHelper.GetStateAsync(_site.Id);
 				// The prompt is skipped when no synchronisation state is stored for the site.
-				if (lass != null && lass.AncestorState != LocalAncestorSynchronizationStateEnum.UpToDate)
+				if (lass != null && lass.AncestorState != AncestorSynchronizationState.UpToDate)
 				{
 					if (await AppViewModel.Instance.MessageAsync(string.Empty, Wording.Skeleton.subcontractorSynchronizeQuery, Wording.Skeleton.yes, Wording.Skeleton.no))
 					{

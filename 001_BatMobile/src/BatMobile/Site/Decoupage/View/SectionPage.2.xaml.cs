@@ -9,12 +9,28 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.Essentials;
 using BatMobile.SDK.Utils;
+using BatMobile.SDK.ElementsVisualizer;
 using SolbeRia.XForms.SDK.Controls.TreeView;
 
 namespace BatMobile.Site.Decoupage.View
 {
     public partial class SectionPage : PageSkeleton, ITrackablePage
     {
+        /// <summary>
+        /// The view: the section's parts in the elements visualizer, as tiles or as a tree.
+        /// </summary>
+        private void InitializeComponent()
+        {
+            var elementsVisualizer = new ElementsVisualizer();
+            elementsVisualizer.SetBinding(ElementsVisualizer.ManagerProperty, "ElementsVisualizationManager");
+            elementsVisualizer.VisualizationTemplates = new VisualizationTemplateSelector
+            {
+                GridTemplate = CreateDecoupageTileTemplate(),
+                TreeTemplate = CreateSectionTreeItemTemplateSelector()
+            };
+            Content = elementsVisualizer;
+        }
+
         /// <summary>
         /// Creates the template selector used by the section tree.
         /// </summary>

@@ -3,6 +3,7 @@ using BatMobile.SDK.Utils.Tracking;
 using BatMobile.Skeleton;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Site.Decoupage.View
 {
@@ -23,7 +24,7 @@ namespace BatMobile.Site.Decoupage.View
 			    // toolbar item.
 			    ToolBarItemsPrimary.Insert(0,
 				    new SkeletonToolBarItem('\uF059'.ToString(), Wording.Skeleton.contact, new Command(async () => await DisplayContactPopup()),
-					    SolbeRia.XForms.SDK.Controls.FontAwesome.FontAwesomeTypes.FontAwesomeSolid));
+					    SolbeRia.XForms.SDK.Controls.FontAwesome.FontAwesomeTypes.Solid));
 		    }
 		    
 			InitializeComponent();

@@ -20,6 +20,7 @@ using SolbeRia.XForms.SDK.Controls.TreeView.Tree;
 using SolbeRia.XForms.SDK.Controls.TreeView;
 using SolbeRia.XForms.SDK.Utils;
 using Xamarin.Forms;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Site.Decoupage.View
 {
@@ -116,8 +117,8 @@ namespace BatMobile.Site.Decoupage.View
             // Les commandes
             ElementsVisualizationManager = new ElementsVisualizationManager<DecoupageBaseTileViewModel>(this, sorts)
             {
-                Mode = UserSettings.PreferredNavigationMode,
-                SelectedSort = sorts.First((s) => s.Mode == UserSettings.PreferredSortMode),
+                Mode = Session.UserSettings.PreferredNavigationMode,
+                SelectedSort = sorts.First((s) => s.Mode == Session.UserSettings.PreferredSortMode),
             };
 
             ShowTileInformationCommand = new MutexAsyncCommand<DecoupageBaseTileViewModel>(async (dbtvm) => await ShowInformationAsync(dbtvm.Model));
@@ -290,10 +291,10 @@ namespace BatMobile.Site.Decoupage.View
         public async Task UpdateFromSwitchAsync()
         {
             IsLoading = true;
-            UserSettings.PreferredNavigationMode = ElementsVisualizationManager.Mode;
+            Session.UserSettings.PreferredNavigationMode = ElementsVisualizationManager.Mode;
             // When no sort is selected, Default is saved.
-            UserSettings.PreferredSortMode = ElementsVisualizationManager.SelectedSort?.Mode ?? SortMode.Default;
-            await UserSettings.SaveForImport();
+            Session.UserSettings.PreferredSortMode = ElementsVisualizationManager.SelectedSort?.Mode ?? SortMode.Default;
+            await Session.UserSettings.SaveForImport();
             await LoadDataIfNecessaryAsync();
             IsLoading = false;
         }

@@ -6,6 +6,7 @@ using SolbeRia.XForms.SDK.Controls.FontAwesome;
 using SolbeRia.XForms.SDK.Utils;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Site.GED.Views
 {

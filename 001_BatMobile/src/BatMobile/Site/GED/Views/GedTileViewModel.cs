@@ -12,6 +12,7 @@ using SolbeRia.PCL.SDK.Observable;
 using SolbeRia.XForms.SDK.Controls.Breadcrumb;
 using SolbeRia.XForms.SDK.Utils;
 using Xamarin.Forms;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Site.GED.Views
 {

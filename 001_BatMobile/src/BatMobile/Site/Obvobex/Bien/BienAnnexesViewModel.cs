@@ -13,6 +13,7 @@ using System.Collections.Specialized;
 using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Site.Obvobex.Bien
 {
@@ -81,7 +82,7 @@ namespace BatMobile.Site.Obvobex.Bien
 
         private async Task InitializeIntituleSuggestions()
         {
-            var suggestions = await Suggestions.Suggestions.GetOrCreateCurrentSuggestionsAsync();
+            var suggestions = await BatMobile.Suggestions.Suggestions.GetOrCreateCurrentSuggestionsAsync();
             if (suggestions != null && suggestions.IntituleNumerosSuggestions.Any())
             {
                 _suggestions.AddRange(suggestions.IntituleNumerosSuggestions.Select(sug => new SimpleEmphasizableItem(sug, true, null)));

@@ -46,19 +46,6 @@ namespace BatMobile.Site.Obvobex.Contacts
             };
         }
 
-        private static BindingBase Wording(string dict, string text)
-        {
-            var extension = new LocExtension
-            {
-                Dict = dict,
-                Assembly = "BatMobile",
-                Text = text
-            };
-            // ProvideValue is called with a null service provider, so the extension must build its
-            // binding without one.
-            return ((IMarkupExtension<BindingBase>)extension).ProvideValue(null);
-        }
-
         private Style FindStyle(string key)
         {
             // Local resources are checked before application resources, so a style defined on this

@@ -10,7 +10,7 @@ using BatMobile.Structure.Models.Affectations;
 using BatMobile.Site.Decoupage.Model;
 using BatMobile.Site.Decoupage.Model.Infos;
 using BatMobile.Site.Obvobex.Synchronization;
-using SolbeRia.Annotations.Utils;
+using SolbeRia.XForms.SDK.Utils;
 using BatMobile.SkeletonImpl.Users;
 using BatMobile.Site.Clients;
 using BatMobile.Site.Clients.SharedAreas;

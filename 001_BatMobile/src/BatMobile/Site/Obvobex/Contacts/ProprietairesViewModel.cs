@@ -14,6 +14,7 @@ using BatMobile.Site.Obvobex.Synchronization;
 using Humanizer;
 using BatMobile.Site.Clients;
 using BatMobile.Skeleton.Edition;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Site.Obvobex.Contacts
 {

@@ -92,7 +92,7 @@ namespace BatMobile.Site.Obvobex.ElementRemis
 
         private async Task InitializeSuggestionsAsync()
         {
-            Suggestions.Suggestions suggestions = await Suggestions.Suggestions.GetOrCreateCurrentSuggestionsAsync();
+            BatMobile.Suggestions.Suggestions suggestions = await BatMobile.Suggestions.Suggestions.GetOrCreateCurrentSuggestionsAsync();
             if (suggestions != null && suggestions.IntituleElementsSuggestions.Any())
             {
                 // Stored suggestions are flagged for emphasis and placed before the defaults.

@@ -12,6 +12,7 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Linq;
 using System.Threading.Tasks;
+using static BatMobile.Skeleton.ApplicationServices;
 using Wording = BatMobile.Wording;
 
 namespace BatMobile.Site.Obvobex.Livraison
@@ -98,7 +99,7 @@ namespace BatMobile.Site.Obvobex.Livraison
 		/// </summary>
 		async Task InitializeIntituleSuggestions()
 		{
-			Suggestions.Suggestions suggestions = await Suggestions.Suggestions.GetOrCreateCurrentSuggestionsAsync();
+			BatMobile.Suggestions.Suggestions suggestions = await BatMobile.Suggestions.Suggestions.GetOrCreateCurrentSuggestionsAsync();
 
 			if (suggestions != null && suggestions.IntituleInfosSuggestions.Any()) _suggestions.AddRange(suggestions.IntituleInfosSuggestions.Select(sug => new SimpleEmphasizableItem(sug, true, null)));
 		}

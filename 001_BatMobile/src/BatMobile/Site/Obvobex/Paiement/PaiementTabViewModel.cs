@@ -21,6 +21,7 @@ using Xamarin.Essentials;
 using SolbeRia.PCL.ResourceBringer;
 using SolbeRia.XForms.SDK.Utils;
 using System.Collections.Generic;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Site.Obvobex.Paiement
 {

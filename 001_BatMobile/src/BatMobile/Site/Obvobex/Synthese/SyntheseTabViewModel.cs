@@ -20,6 +20,7 @@ using BatMobile.Skeleton.Users;
 using BatMobile.Wording;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Site.Obvobex.Synthese
 {

@@ -8,6 +8,7 @@ using System.Threading.Tasks;
 using BatMobile.Site.Reserve.Base;
 using BatMobile.Skeleton;
 using BatMobile.Skeleton.Users;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Site.Stats.Avancement
 {
@@ -147,19 +148,19 @@ namespace BatMobile.Site.Stats.Avancement
                     // up to fewer than the non-deleted items.
                     switch (state)
                     {
-                        case ReserveStates.Levee:
+                        case (int)ReserveState.Raised:
                             raisedCount++;
                             break;
 
-                        case ReserveStates.Corrigee:
+                        case (int)ReserveState.Corrected:
                             correctedCount++;
                             break;
 
-                        case ReserveStates.Validee:
+                        case (int)ReserveState.Validated:
                             validatedCount++;
                             break;
 
-                        case ReserveStates.NonDefinit:
+                        case (int)ReserveState.Pending:
                             pendingCount++;
                             break;
                     }

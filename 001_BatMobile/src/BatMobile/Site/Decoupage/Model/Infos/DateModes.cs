@@ -16,6 +16,16 @@ namespace BatMobile.Site.Decoupage.Model.Infos
 		/// <summary>
 		/// Mode with date and hour.
 		/// </summary>
-		Date
+		Date,
+
+		/// <summary>
+		/// The date is still to be defined.
+		/// </summary>
+		ToBeDefined,
+
+		/// <summary>
+		/// No date is kept.
+		/// </summary>
+		NoDate
 	}
 }

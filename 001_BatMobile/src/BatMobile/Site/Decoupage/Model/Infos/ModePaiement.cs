@@ -22,11 +22,11 @@ namespace BatMobile.Site.Decoupage.Model.Infos
             switch (modePaiement)
             {
                 case ModePaiement.CHEQUE:
-                    return Skeleton.bankCheck;
+                    return Wording.Skeleton.bankCheck;
                 case ModePaiement.VIREMENT:
-                    return Skeleton.bankTransfer;
+                    return Wording.Skeleton.bankTransfer;
                 case ModePaiement.OTHER:
-                    return Skeleton.other;
+                    return Wording.Skeleton.other;
                 // Any value outside these three cases shows as an empty string rather than
                 // throwing.
                 default:
