@@ -182,7 +182,7 @@ namespace BatMobile.Site.Obvobex
         /// Returns the items present in every list, each repeated as many times as its smallest
         /// count across the lists, as clones. For example, [a,a,b] and [a,a,a,c] give [a,a].
         /// </summary>
-        public static List<T> KeepSharedItems<T>(IEnumerable<List<T>> lists, IEqualityComparer<T> comparer) where T : ICloneable<T>
+        public static List<T> KeepSharedItems<T>(this IEnumerable<List<T>> lists, IEqualityComparer<T> comparer) where T : ICloneable<T>
         {
             var result = new List<T>();
             var occurrences = new List<Dictionary<T, int>>();

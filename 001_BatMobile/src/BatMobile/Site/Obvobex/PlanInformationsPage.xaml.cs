@@ -28,6 +28,10 @@ namespace BatMobile.Site.Obvobex
         private const string ExportReportCommandPath = "BindingContext.ExportReportCommand";
         private const string ExportIcon = "\uF15C";
 
+        private PlanInformationsPage PlanInfosPage;
+        private TabbedView tabs;
+        private TabbedPageItem syntheseTab;
+
         public PlanInformationsPage(IPageSkeletonViewModel viewModel) : base(viewModel)
         {
 			InitializeComponent();

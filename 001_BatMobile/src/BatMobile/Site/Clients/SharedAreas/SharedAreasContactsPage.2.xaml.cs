@@ -1,11 +1,13 @@
 using System;
 
 using Xamarin.Forms;
+using Xamarin.Forms.Internals;
 using Xamarin.Forms.PancakeView;
 using Xamarin.Forms.Xaml;
 
 using BatMobile.Export.Options;
 using BatMobile.SDK;
+using BatMobile.SDK.Behaviors;
 using BatMobile.SDK.Controls;
 using BatMobile.SDK.Loc;
 using BatMobile.Site.Obvobex;
@@ -24,6 +26,11 @@ namespace BatMobile.Site.Clients.SharedAreas
 
         private void InitializeComponent ()
         {
+            // The page answers to its name, as x:Name does on a XAML root, for the rows' lookups.
+            var nameScope = new NameScope ();
+            NameScope.SetNameScope (this, nameScope);
+            ((INameScope)nameScope).RegisterName ("sharedAreasContactsPage", this);
+
             Resources = new ResourceDictionary ();
             // Merged before any FindStyle call, so section styles defined in TabStyles resolve
             // from the page first.
@@ -146,6 +153,47 @@ namespace BatMobile.Site.Clients.SharedAreas
             section.Children.Add (listBackground);
 
             return section;
+        }
+
+        private object LoadCoOwnershipBoardMemberTemplate () => new cwc ().LoadDataTemplate ();
+
+        private object LoadProjectManagerClientTemplate () => new cwd { parentValues = new object[] { this } }.LoadDataTemplate ();
+
+        /// <summary>
+        /// One management company row, as in SharedAreasContactsPage.xaml: its fields, editing on
+        /// tap, a delete button, then a separator.
+        /// </summary>
+        private object LoadPropertyManagementCompanyTemplate ()
+        {
+            var fields = new StackLayout { Spacing = 10d };
+            foreach (var (dict, text, path, maxLines) in new[] { ("Wording.Business", "organization", "Societe", -1), ("Wording.Skeleton", "name", "SimpleIdentite", -1), ("Wording.Business", "contact", "ContactString", 2) })
+            {
+                var title = new Label { Style = FindStyle ("listTitle") };
+                title.SetBinding (Label.TextProperty, Localized (dict, text));
+                var value = new Label { Style = FindStyle ("listValue"), MaxLines = maxLines };
+                value.SetBinding (Label.TextProperty, path);
+                fields.Children.Add (new StackLayout { Spacing = 0d, Children = { title, value } });
+            }
+            AbsoluteLayout.SetLayoutBounds (fields, new Rectangle (0d, 0d, 1d, 1d));
+            AbsoluteLayout.SetLayoutFlags (fields, AbsoluteLayoutFlags.All);
+
+            var deleteButton = new ContentButton { Style = FindStyle ("deleteFromListButton") };
+            deleteButton.SetBinding (ContentButton.CommandProperty, new Binding ("BindingContext.PropertyManagementCompaniesVM.DeleteClientCommand", source: this));
+            deleteButton.SetBinding (ContentButton.CommandParameterProperty, ".");
+            AbsoluteLayout.SetLayoutBounds (deleteButton, new Rectangle (1d, 0d, -1d, -1d));
+            AbsoluteLayout.SetLayoutFlags (deleteButton, AbsoluteLayoutFlags.PositionProportional);
+
+            var editButton = new ContentButton { ClickedBackgroundColor = (Color)Application.Current.Resources["AppColorLum60"], Padding = new Thickness (10d), Content = new AbsoluteLayout { Children = { fields, deleteButton } } };
+            editButton.SetBinding (ContentButton.CommandProperty, new Binding ("BindingContext.PropertyManagementCompaniesVM.EditClientCommand", source: this));
+            editButton.SetBinding (ContentButton.CommandParameterProperty, ".");
+
+            var separator = new BoxView { Style = FindStyle ("listSeparator") };
+            var separatorBehavior = new SeparatorVisibilityBehavior ();
+            separatorBehavior.SetBinding (SeparatorVisibilityBehavior.ItemProperty, new Binding ("BindingContext", source: separator));
+            separatorBehavior.SetBinding (SeparatorVisibilityBehavior.SourceProperty, new Binding ("BindingContext.PropertyManagementCompaniesVM.Clients", source: this));
+            separator.Behaviors.Add (separatorBehavior);
+
+            return new StackLayout { Spacing = 0d, Children = { editButton, separator } };
         }
 
         private Style FindStyle (string key)

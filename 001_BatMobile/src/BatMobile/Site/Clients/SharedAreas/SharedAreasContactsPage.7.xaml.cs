@@ -13,6 +13,8 @@ namespace BatMobile.Site.Clients.SharedAreas
 	{
 		private sealed partial class cwd
 		{
+			internal object[] parentValues;
+
 			internal object LoadDataTemplate()
 			{
 				var container = new StackLayout { Spacing = 0 };

@@ -134,7 +134,7 @@ namespace BatMobile.Site.Decoupage.Model
 
         public virtual async Task<IEnumerable<ISynchronizable>> GetDocumentsAsync(IEnumerable<PartBaseModel> allProjects)
         {
-            IList<ISynchronizable> documents = new List<ISynchronizable>(await base.GetDocumentsAsync().NoSync());
+            List<ISynchronizable> documents = new List<ISynchronizable>(await base.GetDocumentsAsync().NoSync());
 
             // Direct children are found by PredecessorId, and null entries are skipped. Sections
             // recurse with the same preloaded list; other parts gather their own documents.

@@ -138,7 +138,7 @@ namespace BatMobile.Site.Decoupage.View
 		/// <inheritdoc />
 		public async Task<IEnumerable<AuditElementBase>> GetAuditElementsAsync()
 		{
-			return await AuditAccessService.GetElementsAsync(Model);
+			return await AuditAccessService.GetElementsAsync(Model, default);
 		}
 
 		/// <summary>

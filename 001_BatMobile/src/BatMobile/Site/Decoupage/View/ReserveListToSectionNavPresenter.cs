@@ -24,6 +24,8 @@ namespace BatMobile.Site.Decoupage.View
         public ICommand SwitchToAltViewCommand { get; private set; }
         public FontAwesomeTypes FontType => FontAwesomeTypes.Solid;
 
+        SolbeRia.XForms.SDK.Controls.FontAwesome.FontAwesomeTypes IListAltViewNavPresenter.FontType => SolbeRia.XForms.SDK.Controls.FontAwesome.FontAwesomeTypes.Solid;
+
 
         public ReserveListToSectionNavPresenter(SiteModel site, IReserveAccessService accessService, IDecoupageResolver<PartBaseTileVM> tileFactory, SectionBaseModel part)
         {

@@ -12,6 +12,7 @@ using BatMobile.SDK.Utils;
 using BatMobile.Site.GrillesCotation.Navigation;
 using BatMobile.Skeleton;
 using BatMobile.Skeleton.Navigation;
+using BatMobile.Skeleton.Users;
 using BatMobile.Skeleton.Synchronization;
 using SolbeRia.PCL.SDK.Observable;
 using System.Collections.Generic;

@@ -209,7 +209,7 @@ namespace BatMobile.Site.Obvobex.ClientsAffectations
 
 			// Requires module metadata to exist, be enabled with Enabled status, and the site to
 			// hold a licence.
-			return obvobex != null && obvobex.IsEnabled && obvobex.Status == VersionProductStatus.Enabled && obvobexLicencedSites.Contains(siteId);
+			return obvobex != null && obvobex.IsEnabled && obvobex.Status == ObvobexClientStatus.On && obvobexLicencedSites.Contains(siteId);
 		}
 
 		public static async Task<MessageResult> ConfirmObvobexClientAccessToggleAsync(BatMobile.Site.Clients.ClientAffectationsViewModel clientAVM)

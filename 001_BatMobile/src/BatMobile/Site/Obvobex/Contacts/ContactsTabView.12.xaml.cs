@@ -17,5 +17,6 @@ namespace BatMobile.Site.Obvobex.Contacts
 		global::Xamarin.Forms.Frame contactSearchFrame;
 		global::Xamarin.Forms.Grid contractSearchGrid;
 		global::Xamarin.Forms.Image searchIcn;
+		global::Xamarin.Forms.StackLayout proprietairesList;
     }
 }

@@ -11,6 +11,8 @@ using global::SolbeRia.XForms.SDK.Controls.Buttons;
 namespace BatMobile.Site.Obvobex.Contacts {
 	public partial class ContactsTabView : global::Xamarin.Forms.ContentView {
 		private sealed partial class LocataireTemplate {
+			internal object[] parentValues;
+
 			/// <summary>
 			/// Builds one list entry per call, so each entry gets its own controls and its own name
 			/// scope, and no two entries share state.

@@ -11,6 +11,8 @@ namespace BatMobile.Site.Obvobex.Livraison
     {
         private sealed partial class bpf
         {
+            internal object[] parentValues;
+
             /// <summary>
             /// Builds one list row for an additional note: a tappable card that opens the note for
             /// editing, with a delete button on its right and a separator line under it. Every

@@ -7,6 +7,7 @@ using SolbeRia.XForms.SDK.Controls.Buttons;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using Xamarin.Forms.Internals;
 using Xamarin.Forms.PancakeView;
 
 
@@ -32,6 +33,10 @@ namespace BatMobile.Site.Obvobex.Livraison
         private void InitializeComponent()
         {
             livraisonTab = this;
+            // The tab answers to its name, as x:Name does on a XAML root, for the rows' lookups.
+            var nameScope = new NameScope();
+            NameScope.SetNameScope(this, nameScope);
+            ((INameScope)nameScope).RegisterName("livraisonTab", this);
 
             var resources = new ResourceDictionary();
             resources.MergedDictionaries.Add(new TabStyles());
@@ -143,6 +148,8 @@ namespace BatMobile.Site.Obvobex.Livraison
             entry.SetBinding(Entry.TextProperty, textPath);
             return entry;
         }
+
+        object CreateInfoComplementaireView() => new bpf { parentValues = new object[] { itemsList, this } }.LoadDataTemplate();
 
         T Resource<T>(string key)
         {
