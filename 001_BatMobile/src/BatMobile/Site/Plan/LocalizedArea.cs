@@ -20,5 +20,24 @@ namespace BatMobile.Site.Plan
 
         [JsonProperty("Localisation")]
         public string Localisation { get; set; }
+
+        /// <summary>
+        /// True when the position lies inside the polygon that the points draw, in their order
+        /// (even-odd rule).
+        /// </summary>
+        public bool ContainsPoint(Point position)
+        {
+            var points = new List<Point>(Points ?? new HashSet<Point>());
+            var inside = false;
+            for (int i = 0, j = points.Count - 1; i < points.Count; j = i++)
+            {
+                if ((points[i].Y > position.Y) != (points[j].Y > position.Y)
+                    && position.X < (points[j].X - points[i].X) * (position.Y - points[i].Y) / (points[j].Y - points[i].Y) + points[i].X)
+                {
+                    inside = !inside;
+                }
+            }
+            return inside;
+        }
     }
 }
