@@ -2,7 +2,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.Diagnostics;
 
-namespace BatMobile.Utils
+namespace SolbeRia.XForms.SDK.Utils
 {
     public static class DebugHelper
     {
@@ -19,7 +19,7 @@ namespace BatMobile.Utils
 
         public enum TraceType
         {
-            BreakingNews = 0, GoodNews, Error, Normal
+            BreakingNews = 0, GoodNews, Error, Normal, Warning, WARNING = Warning, Crash
         }
         /// <summary>
         /// This extension method is private, so it can only be used inside this class.
@@ -58,7 +58,7 @@ namespace BatMobile.Utils
             }
         }
 
-        public static void ConsoleTrace(string trace, TraceType type)
+        public static void ConsoleTrace(string trace, TraceType type = TraceType.Normal)
         {
 
         }
