@@ -18,4 +18,25 @@ namespace Rg.Plugins.Popup.Animations
         public Easing EasingOut { get; set; } = Easing.Linear;
         public bool HasBackgroundAnimation { get; set; } = true;
     }
+
+    public class MoveAnimation : FadeAnimation
+    {
+        public Rg.Plugins.Popup.Enums.MoveAnimationOptions PositionIn { get; set; }
+        public Rg.Plugins.Popup.Enums.MoveAnimationOptions PositionOut { get; set; }
+    }
+
+    public class ScaleAnimation : MoveAnimation
+    {
+        public double ScaleIn { get; set; } = 0.8;
+        public double ScaleOut { get; set; } = 0.8;
+    }
+}
+
+namespace Rg.Plugins.Popup.Enums
+{
+    /// <summary>Where the popup comes from and goes to.</summary>
+    public enum MoveAnimationOptions
+    {
+        Center, Left, Right, Top, Bottom
+    }
 }

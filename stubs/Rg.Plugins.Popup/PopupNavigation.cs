@@ -32,15 +32,14 @@ namespace Rg.Plugins.Popup.Services
 
             public IReadOnlyList<PopupPage> PopupStack => _stack.ToList();
 
-            public Task PushAsync(PopupPage page, bool animate = true)
+            public async Task PushAsync(PopupPage page, bool animate = true)
             {
                 if (_stack.Contains(page))
                     throw new InvalidOperationException("The page has been pushed already. Pop or remove the page before to push it again");
                 if (page.Parent == null && Application.Current != null)
                     page.Parent = Application.Current;
                 _stack.Add(page);
-                page.SendAppearing();
-                return Task.CompletedTask;
+                await page.AppearAsync();
             }
 
             public Task PopAsync(bool animate = true)
@@ -58,14 +57,13 @@ namespace Rg.Plugins.Popup.Services
                     await RemovePageAsync(page, animate);
             }
 
-            public Task RemovePageAsync(PopupPage page, bool animate = true)
+            public async Task RemovePageAsync(PopupPage page, bool animate = true)
             {
                 if (!_stack.Remove(page))
                     throw new InvalidOperationException("The page has not been pushed yet or has been removed already");
-                page.SendDisappearing();
+                await page.DisappearAsync();
                 if (page.Parent == Application.Current)
                     page.Parent = null;
-                return Task.CompletedTask;
             }
         }
     }

@@ -1,5 +1,6 @@
 // Replaces Rg.Plugins.Popup's PopupPage (package Rg.Plugins.Popup): a page shown above the others through PopupNavigation.
 using System;
+using System.Threading.Tasks;
 using Rg.Plugins.Popup.Interfaces.Animations;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
@@ -24,6 +25,29 @@ namespace Rg.Plugins.Popup.Pages
         public bool BackgroundInputTransparent { get => (bool)GetValue(BackgroundInputTransparentProperty); set => SetValue(BackgroundInputTransparentProperty, value); }
         public bool IsAnimationEnabled { get => (bool)GetValue(IsAnimationEnabledProperty); set => SetValue(IsAnimationEnabledProperty, value); }
         public IPopupAnimation Animation { get => (IPopupAnimation)GetValue(AnimationProperty); set => SetValue(AnimationProperty, value); }
+
+        protected virtual void OnAppearingAnimationBegin() { }
+        protected virtual void OnAppearingAnimationEnd() { }
+        protected virtual Task OnAppearingAnimationEndAsync() => Task.CompletedTask;
+        protected virtual void OnDisappearingAnimationEnd() { }
+        protected virtual Task OnDisappearingAnimationEndAsync() => Task.CompletedTask;
+
+        /// <summary>What PopupNavigation does on a push: the page appears, no platform animates it here.</summary>
+        internal async Task AppearAsync()
+        {
+            OnAppearingAnimationBegin();
+            SendAppearing();
+            OnAppearingAnimationEnd();
+            await OnAppearingAnimationEndAsync();
+        }
+
+        /// <summary>What PopupNavigation does on a removal.</summary>
+        internal async Task DisappearAsync()
+        {
+            SendDisappearing();
+            OnDisappearingAnimationEnd();
+            await OnDisappearingAnimationEndAsync();
+        }
 
         /// <summary>Called on a tap outside the content; true closes the popup.</summary>
         protected virtual bool OnBackgroundClicked() => CloseWhenBackgroundIsClicked;

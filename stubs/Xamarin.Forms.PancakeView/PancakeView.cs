@@ -1,6 +1,8 @@
-// Replaces Xamarin.Forms.PancakeView's PancakeView (package Xamarin.Forms.PancakeView): a ContentView with a gradient background.
+// Replaces Xamarin.Forms.PancakeView's PancakeView (package Xamarin.Forms.PancakeView): a ContentView with a gradient background, rounded corners, a border and a shadow.
+using System;
 using System.Collections.ObjectModel;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 
 namespace Xamarin.Forms.PancakeView
 {
@@ -17,8 +19,61 @@ namespace Xamarin.Forms.PancakeView
     {
     }
 
+    public class Border : BindableObject
+    {
+        public static readonly BindableProperty ColorProperty = BindableProperty.Create(nameof(Color), typeof(Color), typeof(Border), Color.Default);
+        public static readonly BindableProperty ThicknessProperty = BindableProperty.Create(nameof(Thickness), typeof(int), typeof(Border), 0);
+
+        public Color Color { get => (Color)GetValue(ColorProperty); set => SetValue(ColorProperty, value); }
+        public int Thickness { get => (int)GetValue(ThicknessProperty); set => SetValue(ThicknessProperty, value); }
+    }
+
+    public class DropShadow : BindableObject
+    {
+        public Color Color { get; set; } = Color.Black;
+        public Point Offset { get; set; } = new Point(0, 0);
+        public float BlurRadius { get; set; } = 10;
+        public float Opacity { get; set; } = 0.4f;
+    }
+
+    public class BorderMarkupExtension : IMarkupExtension<Border>
+    {
+        public Color Color { get; set; } = Color.Default;
+        public int Thickness { get; set; }
+
+        public Border ProvideValue(IServiceProvider serviceProvider) => new Border { Color = Color, Thickness = Thickness };
+        object IMarkupExtension.ProvideValue(IServiceProvider serviceProvider) => ProvideValue(serviceProvider);
+    }
+
+    public class ShadowMarkupExtension : IMarkupExtension<DropShadow>
+    {
+        public Color Color { get; set; } = Color.Black;
+        public Point Offset { get; set; } = new Point(0, 0);
+        public float BlurRadius { get; set; } = 10;
+        public float Opacity { get; set; } = 0.4f;
+
+        public DropShadow ProvideValue(IServiceProvider serviceProvider) => new DropShadow { Color = Color, Offset = Offset, BlurRadius = BlurRadius, Opacity = Opacity };
+        object IMarkupExtension.ProvideValue(IServiceProvider serviceProvider) => ProvideValue(serviceProvider);
+    }
+
     public class PancakeView : ContentView
     {
+        public static readonly BindableProperty CornerRadiusProperty = BindableProperty.Create(nameof(CornerRadius), typeof(CornerRadius), typeof(PancakeView), default(CornerRadius));
+        public static readonly BindableProperty BorderProperty = BindableProperty.Create(nameof(Border), typeof(Border), typeof(PancakeView));
+        public static readonly BindableProperty ShadowProperty = BindableProperty.Create(nameof(Shadow), typeof(DropShadow), typeof(PancakeView));
+
+        public CornerRadius CornerRadius { get => (CornerRadius)GetValue(CornerRadiusProperty); set => SetValue(CornerRadiusProperty, value); }
+        public Border Border { get => (Border)GetValue(BorderProperty); set => SetValue(BorderProperty, value); }
+        public DropShadow Shadow { get => (DropShadow)GetValue(ShadowProperty); set => SetValue(ShadowProperty, value); }
+
+        /// <summary>The border's bindings read the view's binding context.</summary>
+        protected override void OnBindingContextChanged()
+        {
+            base.OnBindingContextChanged();
+            if (Border != null)
+                SetInheritedBindingContext(Border, BindingContext);
+        }
+
         public static readonly BindableProperty BackgroundGradientStopsProperty = BindableProperty.Create(nameof(BackgroundGradientStops), typeof(GradientStopCollection), typeof(PancakeView), defaultValueCreator: bindable => new GradientStopCollection());
         public static readonly BindableProperty BackgroundGradientStartPointProperty = BindableProperty.Create(nameof(BackgroundGradientStartPoint), typeof(Point), typeof(PancakeView), new Point(0, 0));
         public static readonly BindableProperty BackgroundGradientEndPointProperty = BindableProperty.Create(nameof(BackgroundGradientEndPoint), typeof(Point), typeof(PancakeView), new Point(1, 0));

@@ -35,6 +35,10 @@ namespace SolbeRia.XForms.SDK.Utils
             return date.Date.AddDays(-(((int)date.DayOfWeek - (int)startDay + 7) % 7));
         }
 
+        public static DateTime GetLastDayOfWeek(DateTime date, DayOfWeek startDay) => GetFirstDayOfWeek(date, startDay).AddDays(6);
+
+        public static DateTime GetFirstDayOfMonth(DateTime date) => new DateTime(date.Year, date.Month, 1);
+
         /// <summary>
         /// Tells the public holidays (France's).
         /// </summary>

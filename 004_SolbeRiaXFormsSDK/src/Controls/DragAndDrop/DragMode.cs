@@ -3,5 +3,5 @@ namespace SolbeRia.XForms.SDK.Controls.DragAndDrop
     /// <summary>
     /// Simple is the first member, so it is the default value.
     /// </summary>
-    public enum DragMode { Simple, LongPressNeeded }
+    public enum DragMode { Simple, LongPressNeeded, LongPress = LongPressNeeded }
 }

@@ -7,6 +7,10 @@ namespace SolbeRia.XForms.SDK.Controls.FontAwesome
     {
         Regular,
         Light,
-        Solid
+        Solid,
+        // Other names the app gives the same fonts.
+        FontAwesomeRegular = Regular, Normal = Regular, Fa = Regular, Remove = Regular,
+        Light2 = Light, Thin = Light,
+        FontAwesomeSolid = Solid
     }
 }

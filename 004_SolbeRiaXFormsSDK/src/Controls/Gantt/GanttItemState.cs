@@ -9,7 +9,8 @@ namespace SolbeRia.XForms.SDK.Controls.Gantt
     {
         Todo,
         InProgress,
-        Done
+        Done,
+        NotStarted = Todo, Achieved = Done
     }
 
     public static class GanttItemStateExtension

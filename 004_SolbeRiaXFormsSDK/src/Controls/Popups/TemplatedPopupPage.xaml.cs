@@ -186,7 +186,11 @@ namespace SolbeRia.XForms.SDK.Controls.Popups
 
 		private async void CloseButton_Tapped(object sender, EventArgs e)
 		{
-			
+			// A bound command takes over closing; without one the popup closes itself.
+			if (CloseCommand != null && CloseCommand.CanExecute(null))
+				CloseCommand.Execute(null);
+			else
+				await ServicesManager.DisplayPopupService.ClosePopupAsync(this);
 		}
 
 		protected override bool OnBackgroundClicked()
