@@ -1,7 +1,7 @@
-// Replaces Xamarin.Essentials' Browser (package Xamarin.Essentials, whose served build throws here): opens the address with the system's handler.
+// Replaces Xamarin.Essentials' Browser (package Xamarin.Essentials, whose served build throws here): hands the address to the platform as Device.OpenUri does.
 using System;
-using System.Diagnostics;
 using System.Threading.Tasks;
+using Xamarin.Forms;
 
 namespace Xamarin.Essentials
 {
@@ -11,7 +11,7 @@ namespace Xamarin.Essentials
 
         public static Task<bool> OpenAsync(Uri uri)
         {
-            Process.Start(new ProcessStartInfo(uri.AbsoluteUri) { UseShellExecute = true });
+            Device.OpenUri(uri);
             return Task.FromResult(true);
         }
     }
