@@ -2,6 +2,7 @@ using BatMobile.SDK.Controls;
 using SolbeRia.XForms.SDK.Animations;
 using SolbeRia.XForms.SDK.Controls.Popups;
 using Xamarin.Forms.Xaml;
+using TemplatedPopupPage = SolbeRia.XForms.SDK.Controls.Popups.TemplatedPopupPage;
 
 namespace BatMobile.Modules
 {

@@ -2,6 +2,8 @@ using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.PancakeView;
 using Xamarin.Forms.Xaml;
+using GradientStop = Xamarin.Forms.PancakeView.GradientStop;
+using GradientStopCollection = Xamarin.Forms.PancakeView.GradientStopCollection;
 
 namespace BatMobile.SDK.Controls
 {

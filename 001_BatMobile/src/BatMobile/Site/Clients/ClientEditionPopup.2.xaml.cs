@@ -6,6 +6,7 @@ using BatMobile.Referentiel.Contact;
 using BatMobile.SDK.Controls;
 using SolbeRia.XForms.SDK.Styles;
 using BatMobile.Site.Clients;
+using TemplatedPopupPage = SolbeRia.XForms.SDK.Controls.Popups.TemplatedPopupPage;
 
 namespace BatMobile.Site.Clients
 { 

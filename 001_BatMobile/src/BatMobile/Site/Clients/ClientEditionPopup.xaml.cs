@@ -14,6 +14,7 @@ using BatMobile.Site.Common.ObservableCollectionEvents;
 using BatMobile.Site.Decoupage;
 using BatMobile.Site.Decoupage.Project;
 using SolbeRia.XForms.SDK.Utils;
+using TemplatedPopupPage = SolbeRia.XForms.SDK.Controls.Popups.TemplatedPopupPage;
 
 namespace BatMobile.Site.Clients
 {

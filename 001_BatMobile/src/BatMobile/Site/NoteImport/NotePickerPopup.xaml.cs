@@ -10,6 +10,7 @@ using SolbeRia.XForms.SDK.Utils;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using TemplatedPopupPage = SolbeRia.XForms.SDK.Controls.Popups.TemplatedPopupPage;
 
 namespace BatMobile.Site.NoteImport
 {

@@ -4,6 +4,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using BatMobile.SDK.Controls;
 using SolbeRia.XForms.SDK.Controls.Popups;
+using TemplatedPopupPage = SolbeRia.XForms.SDK.Controls.Popups.TemplatedPopupPage;
 
 namespace BatMobile.Export.Options.Template
 {

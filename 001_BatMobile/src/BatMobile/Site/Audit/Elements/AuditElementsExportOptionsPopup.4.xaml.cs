@@ -4,6 +4,7 @@ using SolbeRia.XForms.SDK.Controls.Buttons;
 using SolbeRia.XForms.SDK.Controls.Popups;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using TemplatedPopupPage = SolbeRia.XForms.SDK.Controls.Popups.TemplatedPopupPage;
 
 namespace BatMobile.Site.Audit.Elements
 {

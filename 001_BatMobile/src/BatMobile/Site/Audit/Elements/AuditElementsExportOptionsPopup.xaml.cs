@@ -10,6 +10,8 @@ using Xamarin.Forms.PancakeView;
 using Xamarin.Forms.Xaml;
 using Color = Xamarin.Forms.Color;
 using Point = Xamarin.Forms.Point;
+using GradientStop = Xamarin.Forms.PancakeView.GradientStop;
+using GradientStopCollection = Xamarin.Forms.PancakeView.GradientStopCollection;
 
 namespace BatMobile.Site.Audit.Elements
 {

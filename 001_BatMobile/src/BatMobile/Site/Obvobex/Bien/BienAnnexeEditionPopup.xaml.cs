@@ -9,6 +9,7 @@ using SolbeRia.XForms.SDK.Controls.Popups;
 using SolbeRia.XForms.SDK.Controls.Popups.Builders;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using TemplatedPopupPage = SolbeRia.XForms.SDK.Controls.Popups.TemplatedPopupPage;
 
 namespace BatMobile.Site.Obvobex.Bien {
 

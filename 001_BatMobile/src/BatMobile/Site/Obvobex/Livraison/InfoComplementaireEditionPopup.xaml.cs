@@ -10,6 +10,7 @@ using Rg.Plugins.Popup.Events;
 using SolbeRia.XForms.SDK.Controls.Popups;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using TemplatedPopupPage = SolbeRia.XForms.SDK.Controls.Popups.TemplatedPopupPage;
 
 namespace BatMobile.Site.Obvobex.Livraison
 {

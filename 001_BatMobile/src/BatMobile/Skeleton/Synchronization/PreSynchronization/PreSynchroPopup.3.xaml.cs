@@ -5,6 +5,7 @@ using SolbeRia.XForms.SDK.Controls.FontAwesome;
 using SolbeRia.XForms.SDK.Controls.Popups;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using TemplatedPopupPage = SolbeRia.XForms.SDK.Controls.Popups.TemplatedPopupPage;
 
 namespace BatMobile.Skeleton.Synchronization.PreSynchronization
 {

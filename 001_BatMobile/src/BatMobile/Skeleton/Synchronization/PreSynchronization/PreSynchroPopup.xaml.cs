@@ -8,6 +8,7 @@ using SolbeRia.XForms.SDK.Controls.Popups;
 using SolbeRia.XForms.SDK.Controls.TreeView;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using TemplatedPopupPage = SolbeRia.XForms.SDK.Controls.Popups.TemplatedPopupPage;
 
 namespace BatMobile.Skeleton.Synchronization.PreSynchronization
 {

@@ -3,6 +3,7 @@ using SolbeRia.XForms.SDK.Controls.Popups;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using StackLayout = Xamarin.Forms.StackLayout;
+using TemplatedPopupPage = SolbeRia.XForms.SDK.Controls.Popups.TemplatedPopupPage;
 
 namespace BatMobile.Site.Reserve.ReservesList.BulkEdition
 {
