@@ -5,7 +5,6 @@ using OxyPlot.Series;
 using OxyPlot.Xamarin.Forms.Interfaces;
 using SolbeRia.PCL.SDK.Interface;
 using SolbeRia.PCL.SDK.Observable;
-using SolbeRia.XForms.SDK.Charting;
 using SolbeRia.XForms.SDK.Utils;
 using System;
 using System.Collections.Generic;

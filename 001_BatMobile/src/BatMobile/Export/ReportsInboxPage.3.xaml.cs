@@ -3,10 +3,8 @@ namespace BatMobile.Export
     using BatMobile.Export.Download;
     using BatMobile.Export.Jobs;
     using BatMobile.Skeleton.Framework;
-    using SolbeRia.XForms.SDK.Controls.AlphaViews;
     using SolbeRia.XForms.SDK.Controls.Buttons.DropDown;
     using System;
-    using Xamarin.CommunityToolkit.ObjectModel;
     using Xamarin.CommunityToolkit.UI.Views;
     using Xamarin.Forms;
     using Xamarin.Forms.Xaml;

@@ -5,7 +5,6 @@ using SolbeRia.PCL.SDK;
 using SolbeRia.Security;
 using SolbeRia.XForms.SDK;
 using SolbeRia.XForms.SDK.Controls.Popups;
-using SolbeRia.XForms.SDK.Extensions;
 using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms.Xaml;
 

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
-using XamarinEssentialsTools = Xamarin.Essentials.Tools;
 
 
 namespace BatMobile.Services

@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using Rg.Plugins.Popup.Enums;
-using Rg.Plugins.Popup.Exceptions;
 using Rg.Plugins.Popup.Pages;
 using Xamarin.Forms;
 

@@ -5,7 +5,6 @@ using RectangularEntry = BatMobile.SDK.Controls.RoundedEntry;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using SolbeRia.XForms.SDK.Extensions;
 using SolbeRia.XForms.SDK.Controls.FontAwesome;
 
 namespace BatMobile.SDK.Controls

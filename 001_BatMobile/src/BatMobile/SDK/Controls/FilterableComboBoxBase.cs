@@ -7,7 +7,6 @@ using System.Linq;
 using SolbeRia.PCL.SDK.Observable;
 using SolbeRia.PCL.SDK.Utils;
 using SolbeRia.XForms.SDK.Utils;
-using SolbeRia.XForms.SDK.Validations.Model;
 using Xamarin.Forms;
 
 namespace BatMobile.SDK.Controls

@@ -1,6 +1,5 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using SolbeRia.XForms.SDK.Helpers;
 using SolbeRia.XForms.SDK.Animations;
 using SolbeRia.XForms.SDK.Animations.Actions;
 using SolbeRia.XForms.SDK.Behaviors;

@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 using SolbeRia.XForms.SDK.Controls.Popups;
 using BatMobile.Referentiel.Contact;
 using BatMobile.SDK.Controls;
-using SolbeRia.XForms.SDK.Styles;
 using BatMobile.Site.Clients;
 using TemplatedPopupPage = SolbeRia.XForms.SDK.Controls.Popups.TemplatedPopupPage;
 

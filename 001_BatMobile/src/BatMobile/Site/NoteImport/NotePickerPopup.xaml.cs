@@ -5,7 +5,6 @@ using BatMobile.Site.NoteSync.AppSettings;
 using BatMobile.Skeleton.ApplicationServices;
 using Lottie.Forms;
 using SolbeRia.XForms.SDK.Controls.Popups;
-using SolbeRia.XForms.SDK.Controls.Views;
 using SolbeRia.XForms.SDK.Utils;
 using Xamarin.Essentials;
 using Xamarin.Forms;

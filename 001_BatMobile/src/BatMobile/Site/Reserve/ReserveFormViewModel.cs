@@ -28,10 +28,7 @@ using BatMobile.Skeleton.Users;
 using BatMobile.Wording;
 using SolbeRia.PCL.SDK.Annotations;
 using SolbeRia.PCL.SDK.Services;
-using SolbeRia.XForms.SDK.Expressions;
-using SolbeRia.XForms.SDK.Framework.ViewModel;
 using SolbeRia.XForms.SDK.Utils;
-using SolbeRia.XForms.SDK.Viewer;
 using Xamarin.Forms;
 using System;
 using System.Collections.Generic;
@@ -52,8 +49,6 @@ using BatMobile.Site.GrillesCotation.PositionnableItem;
 using BatMobile.Site.GrillesCotation;
 using BatMobile.Site.Sites.ImmutablesSite;
 using BatMobile.Site.Reserve.FormTabs.Subcontractor;
-using SolbeRia.XForms.SDK.Framework;
-using SolbeRia.XForms.SDK.Controls.CheckBox;
 using SolbeRia.Forms.Core.Controls;
 
 namespace BatMobile.Site.Reserve

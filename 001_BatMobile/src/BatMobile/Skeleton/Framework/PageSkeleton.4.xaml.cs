@@ -8,7 +8,6 @@ using BatMobile.Skeleton.Framework.PageModelEssentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using SolbeRia.XForms.SDK.Extensions;
 using SolbeRia.PCL.SDK.Interfaces;
 using SolbeRia.Forms.Core.Data;
 using SolbeRia.PCL.SDK.Logging;

@@ -1,5 +1,4 @@
 using SolbeRia.XForms.SDK.Controls.ReleaseNotes;
-using SolbeRia.XForms.SDK.Controls.ReleaseNotes.Model;
 using Newtonsoft.Json;
 using System;
 using System.IO;

@@ -13,7 +13,6 @@ using BatMobile.Structure.Models;
 using BatMobile.Structure.Models.Affectations;
 using BatMobile.Utils;
 using CouchDB.Synchronization.StorageAdapters;
-using SolbeRia.XForms.SDK.Navigation;
 using BatMobile.SDK.Utils;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

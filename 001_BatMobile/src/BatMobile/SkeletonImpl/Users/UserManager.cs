@@ -1,7 +1,6 @@
 using BatMobile.Skeleton.ApplicationServices;
 using BatMobile.Skeleton.Security;
 using BatMobile.SkeletonImpl.Users.Edition;
-using SolbeRia.XForms.SDK.Navigation;
 using SolbeRia.XForms.SDK.Utils;
 
 namespace BatMobile.SkeletonImpl.Users

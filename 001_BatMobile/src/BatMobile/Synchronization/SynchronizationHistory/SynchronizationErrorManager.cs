@@ -8,7 +8,6 @@ using BatMobile.SynchronizationHistory;
 using BatMobile.Utils;
 using SolbeRia.PCL.SDK.Weak;
 using SolbeRia.XForms.SDK.Utils;
-using SolbeRia.XForms.SDK.Utils.EventHandlers;
 
 namespace BatMobile.Synchronization.SynchronizationHistory
 {

@@ -15,7 +15,6 @@ using BatMobile.Site.Reserve.ReservesList;
 using BatMobile.SDK.Controls.Filters;
 using BatMobile.SDK.Controls.Filters.Filter;
 using SolbeRia.PCL.SDK.Weak;
-using SolbeRia.XForms.SDK.Utils.EventHandlers;
 using Xamarin.Forms;
 
 namespace BatMobile.Synchronization.SynchronizationHistory

@@ -1,8 +1,6 @@
 using BatMobile.SDK.Loc;
 using SolbeRia.XForms.SDK.Controls.Buttons;
-using SolbeRia.XForms.SDK.Controls.Drawers;
 using SolbeRia.XForms.SDK.Controls.FontAwesome;
-using Xamarin.CommunityToolkit.UI.Views.Options;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -15,8 +15,6 @@ using SolbeRia.Annotations.Models;
 using SolbeRia.Annotations.Pdf.Domain;
 using SolbeRia.Forms.Core.UI;
 using SolbeRia.XForms.SDK.Controls.TreeView.Tree;
-using SolbeRia.XForms.SDK.Dependencies;
-using SolbeRia.XForms.SDK.Lib.Maths;
 using SkiaSharp;
 using BatMobile.Skeleton.Framework;
 using Xamarin.Forms;

@@ -1,7 +1,6 @@
 using BatMobile.SDK.Loc.Wording;
 using BatMobile.Site.Decoupage.Tile;
 using SolbeRia.XForms.SDK.Controls.TreeView.Tree;
-using SolbeRia.XForms.SDK.Dependencies;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 

@@ -20,7 +20,6 @@ using BatMobile.Skeleton.Framework;
 using BatMobile.Skeleton.Navigation;
 using BatMobile.Utils;
 using SolbeRia.XForms.SDK.Controls.Breadcrumb;
-using SolbeRia.XForms.SDK.Controls.Popup.View;
 using SolbeRia.XForms.SDK.Controls.TreeView.Tree;
 using SolbeRia.XForms.SDK.Controls.TreeView.TreeView;
 using SolbeRia.XForms.SDK.Utils;

@@ -4,7 +4,6 @@ using SolbeRia.XForms.SDK.Utils;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using ItemTappedEventArgs = SolbeRia.XForms.SDK.Controls.CatalogView.CatalogViews.ItemTappedEventArgs;
 
 namespace BatMobile.Site.GrillesCotation.View
 {

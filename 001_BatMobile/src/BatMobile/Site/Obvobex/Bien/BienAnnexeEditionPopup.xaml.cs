@@ -6,7 +6,6 @@ using BatMobile.SDK.Controls;
 using BatMobile.SDK.Loc;
 using Rg.Plugins.Popup.Pages;
 using SolbeRia.XForms.SDK.Controls.Popups;
-using SolbeRia.XForms.SDK.Controls.Popups.Builders;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using TemplatedPopupPage = SolbeRia.XForms.SDK.Controls.Popups.TemplatedPopupPage;

@@ -1,7 +1,6 @@
 using BatMobile.SDK.Behaviors;
 using BatMobile.SDK.Loc;
 using BatMobile.Site.Clients;
-using Xamarin.CommunityToolkit.Behaviors;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -7,7 +7,6 @@ using BatMobile.SDK.Models.Clients;
 using BatMobile.Site.Clients;
 using Humanizer;
 using SolbeRia.XForms.SDK.Utils;
-using SolbeRia.XForms.SDK.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

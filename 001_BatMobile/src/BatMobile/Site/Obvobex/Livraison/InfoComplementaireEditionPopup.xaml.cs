@@ -6,7 +6,6 @@ using BatMobile.SDK.Controls;
 using BatMobile.SDK.Loc;
 using BatMobile.SDK.Utils;
 using Newtonsoft.Json;
-using Rg.Plugins.Popup.Events;
 using SolbeRia.XForms.SDK.Controls.Popups;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

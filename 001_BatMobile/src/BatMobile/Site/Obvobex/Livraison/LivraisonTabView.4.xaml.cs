@@ -1,6 +1,4 @@
 using Humanizer;
-using SolbeRia.XForms.SDK.Attributes;
-using SolbeRia.XForms.SDK.Components;
 using SolbeRia.XForms.SDK.Resources;
 using SolbeRia.XForms.SDK.Utils;
 using System.Collections.Generic;
@@ -15,7 +13,6 @@ using BatMobile.SDK.Utils;
 using BatMobile.Utils;
 using BatMobile.Site.Obvobex.LotApr.Plan;
 using BatMobile.Site.Obvobex.Synchronization;
-using SolbeRia.XForms.SDK.Utils.Extensions;
 
 namespace BatMobile.Site.Obvobex.Livraison
 {

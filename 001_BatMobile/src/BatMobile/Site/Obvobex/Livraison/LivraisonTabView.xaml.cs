@@ -8,11 +8,8 @@ using BatMobile.Site.Resources.Components.Pdf;
 using BatMobile.Site.Resources.Components.Xaml;
 using BatMobile.Site.Obvobex.Livraison.Pdf;
 
-using SolbeRia.XForms.SDK.Controls.DataGrid;
 using SelmeRia;
 using SolbeRia.XForms.SDK;
-using SolbeRia.XForms.SDK.App;
-using SolbeRia.XForms.SDK.Controls.Pdf;
 using SolbeRia.XForms.SDK.Controls.Buttons;
 
 using Xamarin.Forms;
@@ -20,7 +17,6 @@ using Xamarin.Forms.Xaml;
 using Xamarin.Forms.PancakeView;
 
 using static BatMobile.SDK.Loc.LocalizationExtension;
-using static SolbeRia.XForms.SDK.Controls.Pdf.PdfView;
 using static BatMobile.Site.Obvobex.Livraison.Pdf.LivraisonDelimitationArea;
 
 

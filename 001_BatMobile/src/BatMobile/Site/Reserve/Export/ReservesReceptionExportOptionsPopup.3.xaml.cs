@@ -1,7 +1,6 @@
 using BatMobile.Export.Options;
 using BatMobile.Site.Reserve.Export.Options;
 using SolbeRia.XForms.SDK.Controls.Popups;
-using SolbeRia.XForms.SDK.Windows;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 namespace BatMobile.Site.Reserve.Export

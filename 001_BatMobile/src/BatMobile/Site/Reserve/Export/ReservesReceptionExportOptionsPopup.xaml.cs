@@ -8,7 +8,6 @@ using PCLStorage;
 using SolbeRia.Annotations;
 using SolbeRia.XForms.SDK.Controls.Popups;
 using SolbeRia.XForms.SDK.Utils;
-using SolbeRia.XForms.SDK.Utils.Interface;
 using Stubble.Core.Builders;
 using System;
 using System.Linq;

@@ -1,7 +1,6 @@
 using BatMobile.BusinessObjects.Utils;
 using BatMobile.SDK.Tools;
 using SolbeRia.XForms.SDK.Controls.Popups;
-using SolbeRia.XForms.SDK.Controls.Popups.Infos;
 using System.Collections.Generic;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -3,7 +3,6 @@ using BatMobile.SDK.Resources;
 using BatMobile.Skeleton.Save;
 using SolbeRia.PCL.SDK.Observable;
 using SolbeRia.XForms.SDK.Utils;
-using SolbeRia.XForms.SDK.Utils.Log;
 using Xamarin.Forms;
 using System;
 using System.Linq;

@@ -1,4 +1,3 @@
-using SolbeRia.XForms.SDK.Localization;
 using SolbeRia.XForms.SDK.Resources;
 
 namespace BatMobile.Skeleton.Settings.Documentation

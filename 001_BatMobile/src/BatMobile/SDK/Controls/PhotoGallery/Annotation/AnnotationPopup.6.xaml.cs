@@ -2,7 +2,6 @@ using BatMobile.Model;
 using Newtonsoft.Json;
 using Rg.Plugins.Popup.Extensions;
 using SolbeRia.Annotations.Tools;
-using Xamarin.CommunityToolkit.ObjectModel;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

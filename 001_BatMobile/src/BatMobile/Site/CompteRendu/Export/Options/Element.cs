@@ -1,5 +1,4 @@
 using BatMobile.Site.CompteRendu.Export.Options;
-using SolbeRia.XForms.SDK.Localization;
 using SolbeRia.XForms.SDK.Resources;
 
 namespace BatMobile.Site.CompteRendu.Export.Options

@@ -5,7 +5,6 @@ using BatMobile.Site.CompteRendu.Models.Customization;
 using SolbeRia.XForms.SDK.Utils;
 using System;
 using System.Threading.Tasks;
-using SolbeRia.XForms.SDK.Wording;
 using BatMobile.Site.CompteRendu.Extensions;
 using BatMobile.Utils;
 

@@ -3,7 +3,6 @@ using BatMobile.Site.CompteRendu.Extensions;
 using BatMobile.SDK.Construction;
 using BatMobile.Skeleton.Save;
 using SolbeRia.XForms.SDK.Utils;
-using SolbeRia.XForms.SDK.Wording;
 using System;
 using BatMobile.Skeleton;
 

@@ -1,5 +1,4 @@
 using SolbeRia.XForms.SDK.Utils;
-using SolbeRia.XForms.SDK.Wording;
 
 namespace BatMobile.Site.CompteRendu.Models.Elements
 {

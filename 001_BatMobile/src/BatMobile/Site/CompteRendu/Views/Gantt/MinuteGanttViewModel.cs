@@ -24,8 +24,6 @@ using BatMobile.Utils;
 using MoreLinq;
 using Nito.AsyncEx;
 using SolbeRia.XForms.SDK.Controls.Gantt;
-using SolbeRia.XForms.SDK.Controls.Input.Entry;
-using SolbeRia.XForms.SDK.Controls.Input.TimePicker;
 using SolbeRia.XForms.SDK.Controls.TreeView.Tree;
 using SolbeRia.XForms.SDK.Utils;
 using Xamarin.Forms;

@@ -1,7 +1,6 @@
 using BatMobile.Site.CompteRendu.Section;
 using SolbeRia.XForms.SDK.Controls.Gantt;
 using SolbeRia.XForms.SDK.Controls.TreeView.Tree;
-using SolbeRia.XForms.SDK.ViewModel;
 using System;
 using System.Collections.Generic;
 using System.Linq;

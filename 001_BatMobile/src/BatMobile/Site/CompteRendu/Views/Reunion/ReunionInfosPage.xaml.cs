@@ -7,7 +7,6 @@ namespace BatMobile.Site.CompteRendu.Views.Reunion {
     using System;
     using System.Threading.Tasks;
     using Utils.Extensions;
-    using SolbeRia.XForms.SDK.MVVM;
     using Xamarin.Forms;
     using Xamarin.Forms.Xaml;
     using Site.CompteRendu.Views.Reunion.Presences.ChoixEntreprise;

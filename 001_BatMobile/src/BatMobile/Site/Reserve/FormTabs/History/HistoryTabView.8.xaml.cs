@@ -1,7 +1,6 @@
 using BatMobile.Data;
 using BatMobile.Data.Requests;
 using SolbeRia.XForms.SDK.Utils;
-using SolbeRia.XForms.SDK.Sections;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -8,7 +8,6 @@ using SAG.Forms.Core.Navigation;
 using SolbeRia.PCL.SDK.Enums;
 using SolbeRia.PCL.SDK.Extensions;
 using SolbeRia.XForms.SDK;
-using SolbeRia.XForms.SDK.Formatters;
 using System.Collections.Generic;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

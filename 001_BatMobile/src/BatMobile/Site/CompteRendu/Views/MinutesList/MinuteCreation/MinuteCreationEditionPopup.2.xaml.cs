@@ -3,14 +3,9 @@ using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 using SolbeRia.Forms.Core;
 using SolbeRia.XForms.SDK.Converters;
-using SolbeRia.XForms.SDK.Renderers;
-using SolbeRia.XForms.SDK.Themes;
-using SolbeRia.XForms.SDK.TypedViews;
 using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using SGSDKColors = SolbeRia.XForms.SDK.Themes.SGSDKColors;
-using SGSDKConstants = SolbeRia.XForms.SDK.Themes.SGSDKConstants;
 
 
 namespace BatMobile.Site.CompteRendu.Views.MinutesList.MinuteCreation

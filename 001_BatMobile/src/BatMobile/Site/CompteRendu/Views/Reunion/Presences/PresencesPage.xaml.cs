@@ -11,8 +11,6 @@ namespace BatMobile.Site.CompteRendu.Views.Reunion.Presences {
     using Skeleton.Framework;
     using Xamarin.Forms.Xaml;
     using Site.CompteRendu.Views.Reunion.Presences.Lists;
-    using SolbeRia.XForms.SDK.Navigation;
-    using SolbeRia.XForms.SDK.MVVM;
     using SolbeRia.XForms.SDK.Utils;
 
     /// <summary>

@@ -17,7 +17,6 @@ namespace BatMobile.Site.CompteRendu.Views.TreeView.Clipboard
     using SolbeRia.XForms.Controls.List.FlowListView;
     using SolbeRia.XForms.Pages;
     using SolbeRia.XForms.SDK.Controls;
-    using SolbeRia.XForms.SDK.Models.ImageEditor;
     using Stubble.Core.Builders;
     using System;
     using System.Runtime.CompilerServices;

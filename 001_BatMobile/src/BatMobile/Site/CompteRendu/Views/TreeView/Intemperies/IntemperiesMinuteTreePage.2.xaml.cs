@@ -1,9 +1,5 @@
 using BatMobile.Invites.Views;
 using SolbeRia.XForms.SDK.Controls.TreeView;
-using SolbeRia.XForms.SDK.Tree;
-using SolbeRia.XForms.SDK.Tree.Converters;
-using SolbeRia.XForms.SDK.Tree.Converters.Converters;
-using SolbeRia.XForms.SDK.Tree.Converters.Values;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -2,7 +2,6 @@ using BatMobile.Site.CompteRendu.Resources;
 using BatMobile.Site.CompteRendu.Views.TreeView.Elements;
 using BatMobile.Skeleton.Framework;
 using BatMobile.XComponent;
-using SolbeRia.XForms.SDK.Controls.DragAndDrop.Events;
 using SolbeRia.XForms.SDK.Controls.DragAndDrop;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,4 +1,3 @@
-using SolbeRia.XForms.SDK.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.Forms.PancakeView;

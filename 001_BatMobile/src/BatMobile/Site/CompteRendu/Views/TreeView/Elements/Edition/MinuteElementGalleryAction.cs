@@ -2,7 +2,6 @@ using System;
 using BatMobile.SDK.Controls.PhotoGallery;
 using BatMobile.Site.CompteRendu.Elements;
 using BatMobile.Site.CompteRendu.Models.Elements;
-using Xamarin.CommunityToolkit.ObjectModel;
 
 namespace BatMobile.Site.CompteRendu.Views.TreeView.Elements.Edition
 {

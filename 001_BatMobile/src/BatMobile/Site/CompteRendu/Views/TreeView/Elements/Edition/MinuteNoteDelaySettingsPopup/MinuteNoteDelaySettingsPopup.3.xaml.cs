@@ -5,8 +5,6 @@ using PCLStorage;
 using Plugin.Media;
 using Plugin.Media.Abstractions;
 using SolbeRia.ResourceBring;
-using SolbeRia.XForms.SDK.Attributes;
-using SolbeRia.XForms.SDK.Extensions;
 using SolbeRia.XForms.SDK.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
