@@ -9,6 +9,7 @@ using BatMobile.SDK.Utils;
 using BatMobile.SDK.Utils.Tracking;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using FontAwesomeTypes = SolbeRia.XForms.SDK.Controls.FontAwesome.FontAwesomeTypes;
 
 namespace BatMobile.Main
 {

@@ -20,6 +20,7 @@ using Xamarin.Forms.Xaml;
 using System.CodeDom.Compiler;
 using BatMobile.Demo;
 using BatMobile.Site;
+using FontAwesomeTypes = SolbeRia.XForms.SDK.Controls.FontAwesome.FontAwesomeTypes;
 
 
 namespace BatMobile.Sites

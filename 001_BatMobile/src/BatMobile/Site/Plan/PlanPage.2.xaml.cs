@@ -7,6 +7,8 @@ using SolbeRia.XForms.SDK.Controls.Buttons;
 using SolbeRia.XForms.SDK.Controls.DragAndDrop;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using ContentButton = BatMobile.SDK.Controls.Buttons.ContentButton;
+using DragMode = BatMobile.SDK.Controls.Buttons.DragMode;
 
 namespace BatMobile.Site.Plan
 {

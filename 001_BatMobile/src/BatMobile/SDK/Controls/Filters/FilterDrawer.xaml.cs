@@ -7,6 +7,7 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using AwesomeLabel = SolbeRia.XForms.SDK.Controls.FontAwesome.AwesomeLabel;
+using FontAwesomeTypes = BatMobile.SDK.Controls.FontControls.FontAwesomeTypes;
 
 namespace BatMobile.SDK.Controls.Filters
 {

@@ -4,6 +4,7 @@ using BatMobile.SDK.Utils.Tracking;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using BatMobile.SDK.Controls.FontControls;
+using FontAwesomeTypes = SolbeRia.XForms.SDK.Controls.FontAwesome.FontAwesomeTypes;
 
 namespace BatMobile.Site.Plan.PlanInformation
 {
