@@ -1,3 +1,4 @@
+using System;
 using System.Globalization;
 using SolbeRia.XForms.SDK.Wordings;
 
@@ -8,9 +9,7 @@ namespace SolbeRia.XForms.SDK.Utils
         /// <summary>
         /// Day is the first member, so it is the default value.
         /// </summary>
-        Day, Week,
-        // How the app's views write a date.
-        Full, Date, DateTime, DaysAndMonth, DaysAndMonthAndYear, WeekdayAndMonth
+        Day, Week, WeekdayAndMonth, DaysAndMonth, DaysAndMonthAndYear, Date, DateTime, Full
     }
 
     public static class DateFormatExtensions
@@ -24,7 +23,8 @@ namespace SolbeRia.XForms.SDK.Utils
         }
 
         /// <summary>
-        /// The date written in the current culture; Week gives the week's number ("S12 2024").
+        /// The date written in the format, in the current culture: Week gives the week of the
+        /// year after the week letter ("S12"), as the Gantt diagram heads its weeks.
         /// </summary>
         public static string GetDateToString(this DateFormat dateFormat, System.DateTime date)
         {
@@ -32,17 +32,15 @@ namespace SolbeRia.XForms.SDK.Utils
             switch (dateFormat)
             {
                 case DateFormat.Week:
-                    return General.weekLetter.ToUpper() + culture.Calendar.GetWeekOfYear(date, CalendarWeekRule.FirstFourDayWeek, System.DayOfWeek.Monday) + date.ToString(" yyyy", culture);
-                case DateFormat.Full:
-                    return date.ToString("dddd d MMMM yyyy", culture);
+                    return General.weekLetter.ToUpper() + culture.Calendar.GetWeekOfYear(date, CalendarWeekRule.FirstFullWeek, DateTools.GetFirstDayOfWeek());
+                case DateFormat.WeekdayAndMonth:
+                    return date.ToString("ddd d MMM", culture);
+                case DateFormat.DaysAndMonth:
+                    return date.ToString("dd/MM", culture);
                 case DateFormat.DateTime:
                     return date.ToString("g", culture);
-                case DateFormat.DaysAndMonth:
-                    return date.ToString("d MMMM", culture);
-                case DateFormat.DaysAndMonthAndYear:
-                    return date.ToString("d MMMM yyyy", culture);
-                case DateFormat.WeekdayAndMonth:
-                    return date.ToString("dddd d MMMM", culture);
+                case DateFormat.Full:
+                    return date.ToString("D", culture);
                 default:
                     return date.ToString("d", culture);
             }

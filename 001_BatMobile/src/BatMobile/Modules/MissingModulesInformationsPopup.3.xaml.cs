@@ -6,7 +6,6 @@ using TemplatedPopupPage = SolbeRia.XForms.SDK.Controls.Popups.TemplatedPopupPag
 
 namespace BatMobile.Modules
 {
-	[XamlCompilation (XamlCompilationOptions.Compile)]
 	public partial class MissingModulesInformationsPopup : TemplatedPopupPage
 	{
 		/// <summary>

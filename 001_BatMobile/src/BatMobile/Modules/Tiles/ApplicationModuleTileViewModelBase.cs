@@ -1,7 +1,7 @@
 using BatMobile.SDK.Controls.Tooltip;
 using BatMobile.Site;
-using BatMobile.Skeleton.ApplicationServices;
-using SolbeRia.Annotations.Utils;
+using BatMobile.Skeleton;
+using SolbeRia.XForms.SDK.Utils;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 

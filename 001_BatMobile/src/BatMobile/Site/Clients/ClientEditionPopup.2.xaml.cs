@@ -9,8 +9,7 @@ using TemplatedPopupPage = SolbeRia.XForms.SDK.Controls.Popups.TemplatedPopupPag
 
 namespace BatMobile.Site.Clients
 { 
-    [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class ClientEditionPopup : TemplatedPopupPage
+    public partial class ClientEditionPopup : SolbeRia.XForms.SDK.Controls.Popups.TemplatedPopupPage
     {
         /// <summary>
         /// Popup that edits one contact; every entry binds by name to the current BindingContext,

@@ -2,9 +2,8 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using BatMobile.CouchDB.Connection;
-using BatMobile.Utils.Linq;
 using BatMobile.Database;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using BatMobile.Skeleton.Model;
 using BatMobile.Skeleton.Save;
 using Newtonsoft.Json;
@@ -115,7 +114,7 @@ namespace BatMobile.Site.Models
             ChantiersIdsToAdd.Remove(siteId);
         }
 
-        public override string Infos()
+        public string Infos()
         {
             return string.Empty;
         }

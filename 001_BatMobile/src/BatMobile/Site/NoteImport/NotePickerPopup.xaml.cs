@@ -1,8 +1,6 @@
 using BatMobile.SDK.Controls;
 using BatMobile.SDK.Loc;
-using BatMobile.Site.Common.UserSettings;
-using BatMobile.Site.NoteSync.AppSettings;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using Lottie.Forms;
 using SolbeRia.XForms.SDK.Controls.Popups;
 using SolbeRia.XForms.SDK.Utils;
@@ -14,7 +12,7 @@ using TemplatedPopupPage = SolbeRia.XForms.SDK.Controls.Popups.TemplatedPopupPag
 namespace BatMobile.Site.NoteImport
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class NotePickerPopup : TemplatedPopupPage
+    public partial class NotePickerPopup : SolbeRia.XForms.SDK.Controls.Popups.TemplatedPopupPage
     {
         WeakEventHandler<System.EventArgs> _onVMTokensChangedHandler;
 

@@ -1,5 +1,4 @@
-using BatMobile.Skeleton.ApplicationServices;
-using BatMobile.Site.ApplicationServices;
+using BatMobile.Skeleton;
 using Newtonsoft.Json;
 using SolbeRia.PCL.SDK.Authentication;
 using SolbeRia.PCL.SDK.Authentication.Model;
@@ -9,7 +8,6 @@ using System;
 using System.Threading;
 using System.Threading.Tasks;
 using Xamarin.Forms;
-using Utils = BatMobile.Skeleton.ApplicationServices.Utils;
 
 namespace BatMobile.Site.NoteImport
 {

@@ -44,7 +44,6 @@ using Xamarin.Forms;
 using BatMobile.Site.Reserve.OPR;
 using System.Windows.Input;
 using BatMobile.Skeleton;
-using BatMobile.Skeleton.ApplicationServices;
 using BatMobile.Skeleton.Edition;
 using BatMobile.Skeleton.Navigation;
 using BatMobile.Skeleton.Users;
@@ -55,7 +54,6 @@ using Newtonsoft.Json;
 using Rg.Plugins.Popup.Extensions;
 using SkiaSharp;
 using SkiaSharp.Views.Forms;
-using Keyboard = BatMobile.Skeleton.ApplicationServices.Keyboard;
 
 namespace BatMobile.Site.Plan
 {

@@ -7,7 +7,7 @@ using BatMobile.Licenses;
 using BatMobile.Services;
 using BatMobile.Services.Messager;
 using BatMobile.Site.Flags;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using BatMobile.Skeleton.Save;
 using BatMobile.Skeleton.Settings;
 using BatMobile.Skeleton.Spaces;
@@ -17,7 +17,6 @@ using BatMobile.SDK.Utils;
 using BatMobile.Skeleton.Users;
 using Humanizer;
 using SolbeRia.XForms.SDK.Utils;
-using ISettingsContext = BatMobile.Skeleton.Settings.ISettingsContext;
 
 namespace BatMobile.SkeletonImpl.Authentication
 {

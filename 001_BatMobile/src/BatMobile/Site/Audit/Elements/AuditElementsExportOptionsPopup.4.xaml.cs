@@ -8,7 +8,7 @@ using TemplatedPopupPage = SolbeRia.XForms.SDK.Controls.Popups.TemplatedPopupPag
 
 namespace BatMobile.Site.Audit.Elements
 {
-    public partial class AuditElementsExportOptionsPopup : TemplatedPopupPage
+    public partial class AuditElementsExportOptionsPopup : SolbeRia.XForms.SDK.Controls.Popups.TemplatedPopupPage
     {
         private DataTemplate CreateColumnOptionsTemplate()
         {

@@ -9,7 +9,6 @@ using BatMobile.Export.Options;
 using BatMobile.Modules;
 using BatMobile.Services.Messager;
 using BatMobile.Site.Assignation;
-using BatMobile.Site.Decoupage.Service;
 using BatMobile.Site.Decoupage.Tile;
 using BatMobile.Site.Flags;
 using BatMobile.Site.GrillesCotation.Navigation;
@@ -19,7 +18,6 @@ using BatMobile.Site.Reserve.Edition;
 using BatMobile.Site.Reserve.Export.Options;
 using BatMobile.Site.Reserve.Forms.LegacyFields;
 using BatMobile.Skeleton;
-using BatMobile.Skeleton.ApplicationServices;
 using BatMobile.Skeleton.Users;
 using BatMobile.Skeleton.Edition;
 using BatMobile.Skeleton.Navigation;
@@ -37,7 +35,6 @@ using BatMobile.Site.Reserve.OBVOBEX;
 using BatMobile.Site.Decoupage.Model.Infos;
 using BatMobile.Site.Decoupage.Model;
 using SolbeRia.XForms.SDK.Controls.TreeView.Tree;
-using BatMobile.Site.FicheNav;
 
 namespace BatMobile.Site.Decoupage.View
 {

@@ -1,4 +1,3 @@
-using BatMobile.SDK.Loc.Wording;
 using BatMobile.Site.Decoupage.Tile;
 using SolbeRia.XForms.SDK.Controls.TreeView.Tree;
 using Xamarin.Essentials;

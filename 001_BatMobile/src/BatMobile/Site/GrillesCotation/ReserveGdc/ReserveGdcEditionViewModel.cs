@@ -6,7 +6,7 @@ using BatMobile.Site.Reserve;
 using BatMobile.Site.Reserve.Base;
 using BatMobile.Site.Reserve.Edition;
 using BatMobile.Site.Reserve.History;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using BatMobile.Skeleton.Edition;
 using BatMobile.Skeleton.Navigation;
 using BatMobile.Skeleton.Save;
@@ -16,7 +16,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using SolbeRia.XForms.SDK.Utils;
 using Xamarin.Forms;
-using INavigationService = BatMobile.Skeleton.Navigation.INavigationService;
 
 namespace BatMobile.Site.GrillesCotation.ReserveGdc
 {

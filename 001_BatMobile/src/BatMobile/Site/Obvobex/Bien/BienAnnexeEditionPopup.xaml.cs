@@ -13,7 +13,7 @@ using TemplatedPopupPage = SolbeRia.XForms.SDK.Controls.Popups.TemplatedPopupPag
 namespace BatMobile.Site.Obvobex.Bien {
 
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class BienAnnexeEditionPopup : TemplatedPopupPage {
+    public partial class BienAnnexeEditionPopup : SolbeRia.XForms.SDK.Controls.Popups.TemplatedPopupPage {
 
         private TaskCompletionSource<bool> _tcs;
 

@@ -1,18 +1,13 @@
-using BatMobile.Site.Class;
 using BatMobile.Site.Decoupage.Model;
-using BatMobile.Site.Decoupage.Model.Calendar;
-using BatMobile.Site.Decoupage.Model.Data;
 using BatMobile.Site.Decoupage.Model.Infos;
 using Newtonsoft.Json.Linq;
 using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using TermPage = BatMobile.Site.Decoupage.Model.TermPage;
 
 namespace BatMobile.Site.Obvobex.Contacts
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ContactsTabView : Xamarin.Forms.ContentView
     {
         private static DataTemplate CreateClientTemplate()

@@ -1,9 +1,6 @@
 using System;
 using System.Threading.Tasks;
-using BatMobile.Abstractions.Core;
 using BatMobile.SDK.Controls.Tooltip;
-using BatMobile.SDK.Extensions;
-using BatMobile.SDK.Models.Clients;
 using BatMobile.Site.Clients;
 using Humanizer;
 using SolbeRia.XForms.SDK.Utils;

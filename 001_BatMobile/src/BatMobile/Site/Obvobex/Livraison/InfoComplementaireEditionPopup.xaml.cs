@@ -14,7 +14,7 @@ using TemplatedPopupPage = SolbeRia.XForms.SDK.Controls.Popups.TemplatedPopupPag
 namespace BatMobile.Site.Obvobex.Livraison
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class InfoComplementaireEditionPopup : TemplatedPopupPage
+    public partial class InfoComplementaireEditionPopup : SolbeRia.XForms.SDK.Controls.Popups.TemplatedPopupPage
     {
         private TaskCompletionSource<bool> _tcs;
 

@@ -1,6 +1,4 @@
 using BatMobile.SDK.Controls;
-using BatMobile.Site.Obvobex.Generic;
-using Xamarin.CommunityToolkit.Converters;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.Forms.Xaml.Diagnostics;
@@ -10,8 +8,6 @@ namespace BatMobile.Site.Obvobex.Livraison
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class LivraisonTabView : ContentView
     {
-        private ContentView livraisonTab;
-        private StackItemsControl itemsList;
 
         private void __InitComponentRuntime()
         {

@@ -11,7 +11,6 @@ using Xamarin.Forms.Xaml;
 using BatMobile.Site.Decoupage.Model;
 using BatMobile.SDK.Utils;
 using BatMobile.Utils;
-using BatMobile.Site.Obvobex.LotApr.Plan;
 using BatMobile.Site.Obvobex.Synchronization;
 
 namespace BatMobile.Site.Obvobex.Livraison

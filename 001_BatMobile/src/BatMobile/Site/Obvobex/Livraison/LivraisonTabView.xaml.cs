@@ -1,12 +1,5 @@
-using BatMobile.SDK.ConfigAndAccounts;
-using BatMobile.SDK.DependencyInjection;
-using BatMobile.SDK.Log;
-using BatMobile.SDK.Wording;
 using BatMobile.SDK.Loc;
 
-using BatMobile.Site.Resources.Components.Pdf;
-using BatMobile.Site.Resources.Components.Xaml;
-using BatMobile.Site.Obvobex.Livraison.Pdf;
 
 using SelmeRia;
 using SolbeRia.XForms.SDK;
@@ -16,20 +9,13 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.Forms.PancakeView;
 
-using static BatMobile.SDK.Loc.LocalizationExtension;
-using static BatMobile.Site.Obvobex.Livraison.Pdf.LivraisonDelimitationArea;
 
 
 using SolbeRia.Forms.Core;
-using BatMobile.SDK.Api;
 using Humanizer;
 
-using static BatMobile.Site.Obvobex.Livraison.LivraisonOverview;
 using static BatMobile.SDK.Controls.StackItemsControl;
-using BatMobile.Site.Obvobex.Livraison.Exceptions;
 using BatMobile.SDK.Controls;
-using BatMobile.Site.Resources.Components.DataGrid;
-using static BatMobile.SDK.ConfigAndAccounts.ConfigurationManager;
 
 namespace BatMobile.Site.Obvobex.Livraison
 {

@@ -9,7 +9,6 @@ using TemplatedPopupPage = SolbeRia.XForms.SDK.Controls.Popups.TemplatedPopupPag
 
 namespace BatMobile.Skeleton.Synchronization.PreSynchronization
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PreSynchroPopup : TemplatedPopupPage
     {
         /// <summary>

@@ -8,7 +8,6 @@ using GradientStopCollection = Xamarin.Forms.PancakeView.GradientStopCollection;
 
 namespace BatMobile.Skeleton.Synchronization.PreSynchronization
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PreSynchroPopup : TemplatedPopupPage
     {
         public PreSynchroPopup(PreSynchroViewModel vm)

@@ -2,7 +2,6 @@ using System;
 using SolbeRia.Annotations;
 using System.Linq;
 using BatMobile.Skeleton;
-using BatMobile.SDK.Controls.FileView;
 using SolbeRia.Annotations.Tools;
 using SkiaSharp;
 using Xamarin.Essentials;
@@ -13,7 +12,6 @@ using PointF = SkiaSharp.SKPoint;
 
 namespace BatMobile.SDK.Controls.PhotoGallery.Annotation
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AnnotationPopup : PopupPageBase
     {
         public AnnotationPopup()

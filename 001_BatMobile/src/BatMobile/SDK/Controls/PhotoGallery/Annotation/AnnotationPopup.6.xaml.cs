@@ -1,4 +1,3 @@
-using BatMobile.Model;
 using Newtonsoft.Json;
 using Rg.Plugins.Popup.Extensions;
 using SolbeRia.Annotations.Tools;
@@ -8,7 +7,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BatMobile.SDK.Controls.PhotoGallery.Annotation
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class AnnotationPopup : PopupPageBase
 	{
 	}

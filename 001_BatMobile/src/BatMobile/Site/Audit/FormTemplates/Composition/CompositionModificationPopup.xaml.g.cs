@@ -172,5 +172,33 @@ namespace BatMobile.Site.Audit.FormTemplates.Composition
 
             SetValue(TemplatedPopupPage.MainContentProperty, rootLayout);
         }
+
+        private sealed class ElementFormTemplateLoader
+        {
+            internal object[] parentValues;
+            internal CompositionModificationPopup root;
+            internal object LoadDataTemplate() => CreateCompositionItemTemplate().CreateContent();
+        }
+
+        private sealed class ElementGroupTemplateLoader
+        {
+            internal object[] parentValues;
+            internal CompositionModificationPopup root;
+            internal object LoadDataTemplate() => root.CreateGroupItemTemplate().CreateContent();
+        }
+
+        private sealed class GroupTemplateLoader
+        {
+            internal object[] parentValues;
+            internal CompositionModificationPopup root;
+            internal object LoadDataTemplate() => root.CreateItemsControl();
+        }
+
+        private sealed class ItemTemplateLoader
+        {
+            internal object[] parentValues;
+            internal CompositionModificationPopup root;
+            internal object LoadDataTemplate() => root.CreateItemView();
+        }
     }
 }

@@ -5,7 +5,6 @@ using BatMobile.Site.CompteRendu.Models.Customization;
 using SolbeRia.XForms.SDK.Utils;
 using System;
 using System.Threading.Tasks;
-using BatMobile.Site.CompteRendu.Extensions;
 using BatMobile.Utils;
 
 namespace BatMobile.Site.CompteRendu.Models.Elements

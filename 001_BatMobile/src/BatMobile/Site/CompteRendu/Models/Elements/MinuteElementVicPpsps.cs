@@ -1,6 +1,4 @@
 using BatMobile.Site.CompteRendu.Elements;
-using BatMobile.Site.CompteRendu.Extensions;
-using BatMobile.SDK.Construction;
 using BatMobile.Skeleton.Save;
 using SolbeRia.XForms.SDK.Utils;
 using System;

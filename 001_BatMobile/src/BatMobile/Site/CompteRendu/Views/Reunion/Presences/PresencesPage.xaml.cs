@@ -1,7 +1,5 @@
 namespace BatMobile.Site.CompteRendu.Views.Reunion.Presences {
     using Skeleton;
-    using Skeleton.Framework.Pages;
-    using Skeleton.Storage;
     using Site.CompteRendu.Assignation;
     using System;
     using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using BatMobile.Invites.Views;
 using SolbeRia.XForms.SDK.Controls.TreeView;
 using Xamarin.Essentials;
 using Xamarin.Forms;
