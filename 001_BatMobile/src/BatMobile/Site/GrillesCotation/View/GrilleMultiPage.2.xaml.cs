@@ -12,6 +12,7 @@ namespace BatMobile.Site.GrillesCotation.View
     using Xamarin.Forms;
     using Xamarin.Forms.Xaml;
     using Xamarin.Forms.Xaml.Internals;
+    using FontAwesomeTypes = SolbeRia.XForms.SDK.Controls.FontAwesome.FontAwesomeTypes;
 
     public partial class GrilleMultiPage : PageSkeleton, ITrackablePage
     {
