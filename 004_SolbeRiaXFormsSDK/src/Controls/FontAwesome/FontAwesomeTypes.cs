@@ -9,8 +9,8 @@ namespace SolbeRia.XForms.SDK.Controls.FontAwesome
         Light,
         Solid,
         // Other names the app gives the same fonts.
-        FontAwesomeRegular = Regular, Normal = Regular, Fa = Regular, Remove = Regular,
-        Light2 = Light, Thin = Light,
+        FontAwesomeRegular = Regular, Normal = Regular, Fa = Regular, Remove = Regular, Medium = Regular, Warning = Regular,
+        Light2 = Light, Thin = Light, FontAwesomeLight = Light,
         FontAwesomeSolid = Solid
     }
 }
