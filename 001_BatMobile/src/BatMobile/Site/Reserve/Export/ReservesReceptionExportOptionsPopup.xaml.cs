@@ -8,7 +8,6 @@ using PCLStorage;
 using SolbeRia.Annotations;
 using SolbeRia.XForms.SDK.Controls.Popups;
 using SolbeRia.XForms.SDK.Utils;
-using SolbeRia.XForms.SDK.Utils.Interface;
 using Stubble.Core.Builders;
 using System;
 using System.Linq;
@@ -17,6 +16,8 @@ using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.PancakeView;
 using Xamarin.Forms.Xaml;
+using GradientStop = Xamarin.Forms.PancakeView.GradientStop;
+using GradientStopCollection = Xamarin.Forms.PancakeView.GradientStopCollection;
 
 
 namespace BatMobile.Site.Reserve.Export
