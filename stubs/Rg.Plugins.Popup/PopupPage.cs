@@ -52,26 +52,6 @@ namespace Rg.Plugins.Popup.Pages
         /// <summary>Called on a tap outside the content; true closes the popup.</summary>
         protected virtual bool OnBackgroundClicked() => CloseWhenBackgroundIsClicked;
 
-        protected virtual void OnAppearingAnimationBegin() { }
-        protected virtual void OnAppearingAnimationEnd() { }
-        protected virtual void OnDisappearingAnimationBegin() { }
-        protected virtual void OnDisappearingAnimationEnd() { }
-        protected virtual Task OnDisappearingAnimationEndAsync() => Task.CompletedTask;
-
-        /// <summary>Called by PopupNavigation around showing the page (no animation is played here).</summary>
-        internal void SendAppearingAnimation(bool begin)
-        {
-            if (begin) OnAppearingAnimationBegin(); else OnAppearingAnimationEnd();
-        }
-
-        /// <summary>Called by PopupNavigation around removing the page.</summary>
-        internal async Task SendDisappearingAnimation(bool begin)
-        {
-            if (begin) { OnDisappearingAnimationBegin(); return; }
-            OnDisappearingAnimationEnd();
-            await OnDisappearingAnimationEndAsync();
-        }
-
         /// <summary>What the platform calls on a tap outside the content: raises BackgroundClicked and closes the popup when OnBackgroundClicked allows it.</summary>
         public async void SendBackgroundClick()
         {
