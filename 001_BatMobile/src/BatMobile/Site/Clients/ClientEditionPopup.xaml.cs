@@ -9,6 +9,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using BatMobile.Site.Decoupage;
 using SolbeRia.XForms.SDK.Utils;
+using TemplatedPopupPage = SolbeRia.XForms.SDK.Controls.Popups.TemplatedPopupPage;
 
 namespace BatMobile.Site.Clients
 {
