@@ -29,6 +29,7 @@ namespace Rg.Plugins.Popup.Pages
         protected virtual void OnAppearingAnimationBegin() { }
         protected virtual void OnAppearingAnimationEnd() { }
         protected virtual Task OnAppearingAnimationEndAsync() => Task.CompletedTask;
+        protected virtual void OnDisappearingAnimationBegin() { }
         protected virtual void OnDisappearingAnimationEnd() { }
         protected virtual Task OnDisappearingAnimationEndAsync() => Task.CompletedTask;
 
@@ -44,6 +45,7 @@ namespace Rg.Plugins.Popup.Pages
         /// <summary>What PopupNavigation does on a removal.</summary>
         internal async Task DisappearAsync()
         {
+            OnDisappearingAnimationBegin();
             SendDisappearing();
             OnDisappearingAnimationEnd();
             await OnDisappearingAnimationEndAsync();
