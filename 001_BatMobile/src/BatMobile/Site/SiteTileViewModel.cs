@@ -79,7 +79,7 @@ namespace BatMobile.Site
             // announced.
             IsFavorite = !IsFavorite;
 
-            SegmentAnalyticsService.TrackAction(IsFavorite ? TrackingAction.EnFaireFavori : TrackingAction.RetirerFavori);
+            SegmentAnalyticsService.TrackAction(IsFavorite ? TrackingAction.AddFavorite : TrackingAction.RemoveFavorite);
 
             var favoriteChantiers = await FavoriteChantiers.GetCurrentUserFavoriteChantiersAsync();
 

@@ -7,7 +7,7 @@ namespace BatMobile.SDK.ElementsVisualizer
     /// </summary>
     public class VisualizationTemplateSelector
     {
-        public DataTemplateSelector GridTemplate { get; set; }
+        public DataTemplate GridTemplate { get; set; }
 
         public DataTemplateSelector TreeTemplate { get; set; }
     }

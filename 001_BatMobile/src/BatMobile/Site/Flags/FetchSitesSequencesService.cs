@@ -63,7 +63,7 @@ namespace BatMobile.Site.Flags
             var seqHelper = await SerializedSynchroSequences.GetInstanceAsync().NoSync();
             var localSeq = seqHelper.GetSequence(siteId);
             var siteService = new SiteService(siteId);
-            var rowsHandle = await WebServicesService.HandleWebServiceAsync(siteService.GetDocumentsAsync(fromSequence: localSeq, cancellationToken: token), new HandleWebServiceOptions(false));
+            var rowsHandle = await WebServicesService.HandleWebServiceAsync(siteService.GetDocumentsAsync(fromSequence: localSeq, cancellationToken: token), new HandleWebServiceOptions(false, false));
             var rows = rowsHandle.Result;
 
             if (rowsHandle.Status == HandleWebServiceStatus.Success)

@@ -156,7 +156,7 @@ namespace BatMobile.Site.Models
         }
         public override string GetWebServiceRelativeURI()
         {
-            return WSConsts.FAVORITES;
+            return SDK.Utils.UrlBuilder.Combine(WSConsts.SITE_SERVICES, BatMobile.Synchronization.Services.FavoriteChantiersService.FAVORITES);
         }
     }
 }

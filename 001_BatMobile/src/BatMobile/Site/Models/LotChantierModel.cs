@@ -61,7 +61,7 @@ namespace BatMobile.Site.Models
         {
             get
             {
-                return ReserveTypeGroupId.Get<ReserveTypeGroupModel>();
+                return LazySerialization.Get<ReserveTypeGroupModel>(ReserveTypeGroupId);
             }
             set
             {

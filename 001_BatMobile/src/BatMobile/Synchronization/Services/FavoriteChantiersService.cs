@@ -10,7 +10,7 @@ namespace BatMobile.Synchronization.Services
 {
     public class FavoriteChantiersService : ElementsServiceBase
     {
-        protected static readonly string FAVORITES = "favorites";
+        internal static readonly string FAVORITES = "favorites";
         protected static readonly string FAVORITES_CHANTIERS_TAG = "Chantiers";
         protected override string RelativeUrl => UrlBuilder.Combine(new string[] { "/chantierservices/", FAVORITES });
 

@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BatMobile.Site.Decoupage.Tile
 {
-    [XamlFilePath("Site\\Decoupage\\Tile\\TreeDecoupageTileView.xaml")]
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class TreeDecoupageTileView : RoundedButton
     {

@@ -125,7 +125,7 @@ namespace BatMobile.Site.Decoupage.View
 
         private async Task SynchroSiteAsync()
         {
-            await SingleSiteSynchronizationHelper.SynchroSiteAsync(_site, (loading) => IsSynchronizationRunning = loading, RefreshAfterSynchroAsync);
+            await SingleSiteSynchronizationHelper.TrySynchroSiteAsync(_site, (loading) => IsSynchronizationRunning = loading, RefreshAfterSynchroAsync);
         }
 
         private async Task SwitchToReservesAsync()
@@ -207,7 +207,7 @@ namespace BatMobile.Site.Decoupage.View
                 var reserveActionParameters = AppViewModel.Instance.ReturnedDataHistory.GetFrom(_lastRefreshDate).OfType<ReserveActionParameter>();
                 var navigationParameters = AppViewModel.Instance.ReturnedDataHistory.GetFrom(_lastRefreshDate).OfType<GdcNavigationParameter>();
 
-                var reserveActions = reserveActionParameters.SelectMany(a => a.ReserveActions).ToList();
+                var reserveActions = reserveActionParameters.SelectMany(a => a.DocumentActions).ToList();
                 var reserveActionsIds = reserveActions.Select(ract => ract.Id).ToList();
                 var modifiedContainers = reserveActions.Select(a => a.ContainerId).ToList();
 

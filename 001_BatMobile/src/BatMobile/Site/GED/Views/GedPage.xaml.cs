@@ -21,7 +21,7 @@ namespace BatMobile.Site.GED.Views
 		/// <summary>
 		/// No scroll view, since the tile FlowListView scrolls on its own.
 		/// </summary>
-		public GedPage(IPageSkeletonViewModel vm) : base(vm, needsScrollView: false, needsActivityIndicator: true)
+		public GedPage(IPageSkeletonViewModel vm) : base(vm)
 		{
 			if (Session.IsDemoSession)
 			{

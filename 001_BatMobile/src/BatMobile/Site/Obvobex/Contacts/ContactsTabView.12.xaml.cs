@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BatMobile.Site.Obvobex.Contacts
 {
-    [global::Xamarin.Forms.Xaml.XamlFilePath("Site\\Obvobex\\Contacts\\ContactsTabView.xaml")]
     public partial class ContactsTabView : ContentView
     {
 		/// <summary>
