@@ -210,7 +210,7 @@ namespace BatMobile.Site.GED.Views
             CheckInProgress = true;
             // A cache hit is followed by RetrieveFileAsync to get the local path. That call is
             // also what raises the property changes.
-            _docDownloaded = await ResourceBringerService.Instance.CheckFileInCacheAsync(Model.GetAttachmentKey(), ResourceFormat.FileStream);
+            _docDownloaded = await ResourceBringerService.Instance.CheckFileInCacheAsync(Model.GetAttachmentKey(), ResourceFormat.NONE);
             CheckInProgress = false;
             if (_docDownloaded)
             {
@@ -256,7 +256,7 @@ namespace BatMobile.Site.GED.Views
             {
                 DownloadRunning = true;
 
-                BringResourceResult result = await ResourceBringerService.Instance.BringResourceFileAsync(Model.GetAttachmentKey(), Model.GetAttachmentWebServiceRelativeURI(), ResourceOutputFormat.FileSystemPath, BringResourceErrorHandling.ShowsMessages);
+                BringResourceResult result = await ResourceBringerService.Instance.BringResourceFileAsync(Model.GetAttachmentKey(), Model.GetAttachmentWebServiceRelativeURI(), ResourceOutputFormat.ORIGINAL, BringResourceErrorHandling.ShowsMessages);
                 // On failure only DownloadRunning is reset. Error messages are left to the service
                 // through ShowsMessages.
                 if (result.ResourceAvailable)

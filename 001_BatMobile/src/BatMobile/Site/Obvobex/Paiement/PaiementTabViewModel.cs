@@ -303,7 +303,7 @@ namespace BatMobile.Site.Obvobex.Paiement
 						string appelFondsFinalAttachmentKey = new AppelFondsFinalService(source.IdRoot, source.IdParent, source.Id).GetAttachmentKey(action.FileName);
 						await ResourceBringerService.Instance.DeleteFileFromCacheAsync(
 							   appelFondsFinalAttachmentKey,
-							   ResourceFormat.Original);
+							   ResourceFormat.NONE);
 					}
 				}
 
@@ -325,7 +325,7 @@ namespace BatMobile.Site.Obvobex.Paiement
 					string appelFondsFinalAttachmentKey = new AppelFondsFinalService(source.IdRoot, source.IdParent, source.Id).GetAttachmentKey(action.FileName);
 					await ResourceBringerService.Instance.DeleteFileFromCacheAsync(
 						   appelFondsFinalAttachmentKey,
-						   ResourceFormat.Original);
+						   ResourceFormat.NONE);
 				}
 			}
 		}
@@ -339,7 +339,7 @@ namespace BatMobile.Site.Obvobex.Paiement
 				BringResourceResult result = await ResourceBringerService.Instance.BringResourceFileAsync(
 					appelFondsFinalService.GetAttachmentKey(AppelFondsFinal),
 					appelFondsFinalService.GetAttachmentRelativeUrl(AppelFondsFinal),
-					ResourceOutputFormat.FilePath,
+					ResourceOutputFormat.ORIGINAL,
 					BringResourceErrorHandling.ShowsMessages);
 
 				// When the resource cannot be brought, the bringer itself shows messages, so
