@@ -1,4 +1,5 @@
 using BatMobile.Export;
+using BatMobile.Export.Options;
 using BatMobile.SDK.Utils.Tracking;
 using BatMobile.Site.Decoupage.Tile;
 using PCLStorage;
@@ -29,6 +30,28 @@ namespace BatMobile.Site.Decoupage.View
                 TreeTemplate = CreateSectionTreeItemTemplateSelector()
             };
             Content = elementsVisualizer;
+
+            // The toolbar: each item runs the view model's command of that name, and is hidden where the
+            // view model has no such command or refuses it (the section view models differ by module).
+            ToolBarItemsPrimary.Add(CreateToolBarItem("\uF05A", Wording.Skeleton.informations, "ShowSectionInformationCommand"));
+            ToolBarItemsPrimary.Add(CreateToolBarItem("\uF03A", Wording.Business.goToList, "SwitchToElementsCommand"));
+            ToolBarItemsPrimary.Add(CreateToolBarItem("\uF03A", Wording.Business.goToList, "SwitchToReservesCommand"));
+            ToolBarItemsSecondary.Add(CreateToolBarItem("\uF021", Wording.Skeleton.synchronize, "SynchroSiteCommand"));
+            ToolBarItemsSecondary.Add(CreateToolBarItem("\uF029", Wording.Skeleton.qrCodeScanTitle, "ScanCodeCommand"));
+            ToolBarItemsSecondary.Add(CreateToolBarItem("\uF0C0", Wording.Business.coOwnership, "OpenSharedAreasContactsCommand"));
+            ToolBarItemsSecondary.Add(CreateToolBarItem("\uF0AE", Wording.Business.activatedForms, "OpenAuditFormTemplateCompositionCommand"));
+            foreach (var (report, description) in new[] { (Report.RapportReserves, Wording.Business.reportDefects), (Report.FicheReserve, Wording.Business.fiche),
+                (Report.PVReception, Wording.Business.pvReception), (Report.PVReceptionLot, Wording.Business.pvReceptionLot), (Report.PVLivraison, Wording.Business.pvDelivery),
+                (Report.PVAnticipe, Wording.Business.pvAnticipe), (Report.PVCles, Wording.Business.pvKeys), (Report.PVClesPsla, Wording.Business.pvKeys),
+                (Report.PVLivraisonSyndic, Wording.Business.pvDeliveryCommonParts), (Report.PVClesSyndic, Wording.Business.pvKeysCommonParts), (Report.Audit, Wording.Business.report) })
+                ToolBarItemsSecondary.Add(CreateToolBarItem("\uF15C", description, "ExportReportCommand", report));
+        }
+
+        private SkeletonToolBarItem CreateToolBarItem(string icon, string description, string commandName, object parameter = null)
+        {
+            var item = new SkeletonToolBarItem(icon, description, null, SolbeRia.XForms.SDK.Controls.FontAwesome.FontAwesomeTypes.Solid) { HiddenWhenDisabled = true, CommandParameter = parameter };
+            item.SetBinding(SkeletonToolBarItem.CommandProperty, new Binding("BindingContext." + commandName, source: this));
+            return item;
         }
 
         /// <summary>
