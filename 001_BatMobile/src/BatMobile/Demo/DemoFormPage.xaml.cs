@@ -19,6 +19,25 @@ namespace BatMobile.Demo
 	[Xamarin.Forms.Xaml.XamlCompilation(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
  	public partial class DemoFormPage : DisposableView
 	{
+        public DemoFormPage()
+        {
+            InitializeComponent();
+        }
+
+        private void InteractiveScrollView_SwipeChanged(object sender, SolbeRia.XForms.SDK.Controls.Interactive.SwipeEventArgs e)
+        {
+            SwipeChanged?.Invoke(sender, e);
+        }
+
+        public event System.EventHandler<SolbeRia.XForms.SDK.Controls.Interactive.SwipeEventArgs> SwipeChanged;
+
+        public override void Dispose()
+        {
+            // Releases the view tree by dropping template and content.
+            ControlTemplate = null;
+            Content = null;
+        }
+
         /// <summary>
         /// Initializes the component runtime.
         /// </summary>

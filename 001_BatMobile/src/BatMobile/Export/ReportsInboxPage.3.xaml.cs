@@ -2,11 +2,8 @@ namespace BatMobile.Export
 {
     using BatMobile.Export.Jobs;
     using BatMobile.Skeleton.Framework;
-    using SolbeRia.XForms.SDK.Controls.AlphaViews;
     using SolbeRia.XForms.SDK.Controls.Buttons.DropDown;
     using System;
-    using Xamarin.CommunityToolkit.ObjectModel;
-    using Xamarin.CommunityToolkit.UI.Views;
     using Xamarin.Forms;
     using Xamarin.Forms.Xaml;
 
@@ -16,16 +13,10 @@ namespace BatMobile.Export
         {
             this.InitializeComponent();
 
-            // These handlers subscribe to static resources, which keep a reference to this page
-            // for as long as the handlers stay attached.
-            ExportJobViewModel.ExportJobResource.ScheduleFailed   += new EventHandler<ExportJobViewModel>(OnScheduleFailed);
-            ExportJobViewModel.ExportJobResource.ExportJobsLoaded += new EventHandler(OnExportJobsLoaded);
-            // The page's DownloadCommand re-queries CanExecute whenever the shared download
-            // command's availability changes.
-            ExportJobViewModel.ExportJobResource.DownloadCommand.CanExecuteChanged += new EventHandler((_, __) => this.DownloadCommand.ChangeCanExecute());
-            // A change in download status can also change whether downloading is allowed, so the
-            // same re-query runs here.
-            ExportJobDownloadResult.ExportJobDownloadResource.StatusChanged += new EventHandler<EventArgs?>((_, __) => this.DownloadCommand.ChangeCanExecute());
+            // This handler subscribes to a static service, which keeps a reference to this page
+            // for as long as the handler stays attached. A scheduled, failed or downloaded job can
+            // change whether downloading is allowed, so the download command re-queries CanExecute.
+            ExportPipelinesFetchService.Instance.JobChanged += (_, __) => (BindingContext as ReportsInboxViewModel)?.DownloadSelectedJobsCommand?.ChangeCanExecute();
         }
 
         private static DataTemplate CreateExportJobTemplate()

@@ -10,37 +10,6 @@ using SolbeRia.PCL.SDK.Observable;
 
 namespace BatMobile.Modules
 {
-	public partial class MissingModulesInformationsPopup : TemplatedPopupPage
-	{
-		public static Task<bool> OpenPopup(BatMobile.Site.SiteModel site)
-		{
-			var mmipVm = new MissingModulesInformationViewModel(site);
-			var mmip = new MissingModulesInformationsPopup();
-			mmip.BindingContext = mmipVm;
-			// Loading is started without being awaited, so the item count read on the next line
-			// may be taken before any missing module has been added.
-			mmipVm.LoadVMAsync().RunTaskSafeAsync();
-			mmip.TemplateControl.ItemCount = mmipVm.MissingModules.Count;
-			return mmip.TemplateControl.OpenAsPopup();
-		}
-
-		public MissingModulesInformationsPopup()
-		{
-			InitializeComponent();
-			this.TemplateControl.HeaderText = "LicensingModules".Localize();
-			this.TemplateControl.Illustration = PictureProvider.Instance.GetPicture(ApplicationModule.Core.GetSettings().GetImageName());
-			this.TemplateControl.ItemsDataTemplate = new BindableDataTemplate(typeof(MissingModuleInformation), x =>
-			{
-				// Each item built by the template binds to the module at the current iteration
-				// index, so the list must hold at least as many entries as the template control's
-				// item count.
-				x.BindingContext = (this.BindingContext as MissingModulesInformationViewModel).MissingModules[this.TemplateControl.IterationIndex];
-			});
-			this.TemplateControl.EndingMessage.Message = "LicensingModulesErrorJoinUsers".Localize();
-		}
-
-	}
-
 	public class MissingModulesInformationViewModel : ObservableObject
 	{
 		#region Public Properties

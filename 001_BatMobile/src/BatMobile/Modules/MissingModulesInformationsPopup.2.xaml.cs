@@ -32,6 +32,9 @@ namespace BatMobile.Modules
         /// </summary>
         private const string LightBlackTextColorKey = "LightBlackTextColor";
 
+        private MissingModulesInformationsPopup popup;
+        private StackItemsControl modulesList;
+
         #endregion
 
         #region Constructors

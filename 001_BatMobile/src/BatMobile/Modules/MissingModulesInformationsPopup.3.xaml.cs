@@ -1,4 +1,3 @@
-using BatMobile.SDK.Controls;
 using SolbeRia.XForms.SDK.Animations;
 using SolbeRia.XForms.SDK.Controls.Popups;
 using Xamarin.Forms.Xaml;

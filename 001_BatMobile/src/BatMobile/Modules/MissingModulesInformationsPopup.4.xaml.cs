@@ -1,3 +1,4 @@
+using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using SolbeRia.XForms.SDK.Controls.Popups;
@@ -11,7 +12,12 @@ namespace BatMobile.Modules
 {
     public partial class MissingModulesInformationsPopup : TemplatedPopupPage
     {
-        public MissingModulesInformationsPopup() => LoadDataTemplate(() =>
+        /// <summary>
+        /// Runs a template loader and returns the view it builds.
+        /// </summary>
+        private static object LoadDataTemplate(Func<object> loader) => loader();
+
+        private object BuildModulesFrameContent() => LoadDataTemplate(() =>
         {
             // This style has no key, so adding it to the header grid's Resources applies it to
             // every Label in that grid.

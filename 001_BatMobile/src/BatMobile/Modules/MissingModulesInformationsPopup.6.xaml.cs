@@ -8,7 +8,7 @@ namespace BatMobile.Modules
 {
     public partial class MissingModulesInformationsPopup : SolbeRia.XForms.SDK.Controls.Popups.TemplatedPopupPage
     {
-        private object LoadDataTemplate()
+        private object BuildModuleItemView()
         {
             var labelStyle = new Style(typeof(Label))
             {

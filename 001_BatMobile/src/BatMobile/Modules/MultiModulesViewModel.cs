@@ -136,9 +136,10 @@ namespace BatMobile.Modules
 
                         switch (settings.Module)
                         {
-                            // OPR and GED share the defect tile. For OPR it may be replaced below
-                            // by an expandable tile.
+                            // OPR, OBVOBEX and GED share the defect tile. For OPR it may be replaced
+                            // below by an expandable tile.
                             case ApplicationModule.OPR:
+                            case ApplicationModule.OBVOBEX:
                             case ApplicationModule.GED:
                                 moduleTileVM = new ApplicationDefectModuleTileViewModel(settings, _site, _rootZone);
                                 break;

@@ -47,17 +47,17 @@ namespace BatMobile.Modules.Tiles
             {
                 // These three modules share one section page and differ only in the access service
                 // their module supplies.
-                case ApplicationModule.VI:
-                case ApplicationModule.NCF:
-                case ApplicationModule.RA:
+                case ApplicationModule.OPR:
+                case ApplicationModule.OBVOBEX:
+                case ApplicationModule.GDC:
                     {
                         ReserveAccessServiceBase accessService = Model.Module.GetDefectModuleAccessService(new ModuleContext());
                         return new SectionPage(new ReservesSectionViewModel(_site, _rootZone, accessService,
                             new DecoupageTileResolver(_site, accessService)));
                     }
-                // A null page makes OpenAsync skip navigation, so other modules do nothing on tap.
+                // Other modules (GED) open the page of the plain tile.
                 default:
-                    return null;
+                    return base.GetNextPage();
             }
         }
     }

@@ -1,6 +1,6 @@
 using BatMobile.Database.Accessors;
 using BatMobile.Licenses;
-using BatMobile.Sites.Favorite;
+using FavoriteChantiersSynchronizer = BatMobile.Sites.Favorite.FavoriteChantiersSynchronizer;
 using BatMobile.Site;
 using BatMobile.Skeleton.Synchronization.Report;
 using BatMobile.Skeleton.Synchronization.Sites;

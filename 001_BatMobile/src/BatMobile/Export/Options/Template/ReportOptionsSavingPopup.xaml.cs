@@ -2,7 +2,6 @@ using System.Runtime.CompilerServices;
 using Rg.Plugins.Popup.Pages;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using BatMobile.SDK.Controls;
 using SolbeRia.XForms.SDK.Controls.Popups;
 
 namespace BatMobile.Export.Options.Template
