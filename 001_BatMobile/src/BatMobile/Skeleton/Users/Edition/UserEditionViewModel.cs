@@ -28,6 +28,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using SolbeRia.XForms.SDK.Utils;
 
 namespace BatMobile.Skeleton.Users.Edition
 {
@@ -487,7 +488,7 @@ namespace BatMobile.Skeleton.Users.Edition
         /// Back navigation saves when there are valid changes, otherwise it goes through cancel,
         /// which may ask for confirmation.
         /// </summary>
-        public override async Task NavigateBackAsync()
+        public override async Task<bool> NavigateBackAsync()
         {
             if (HasChanged)
             {
@@ -497,6 +498,7 @@ namespace BatMobile.Skeleton.Users.Edition
             {
                 await CancelFormPageAsync();
             }
+            return true;
         }
 
         /// <summary>
