@@ -25,7 +25,7 @@ namespace BatMobile.Modules
             {
                 Setters =
                 {
-                    new Setter { Property = Label.TextColorProperty, Value = Helpers.GetResourceValueForKey<Color>("LightBlackTextColor") },
+                    new Setter { Property = Label.TextColorProperty, Value = AppResource<Color>("LightBlackTextColor") },
                     new Setter { Property = Label.VerticalTextAlignmentProperty, Value = TextAlignment.Center },
                     new Setter { Property = Label.HorizontalTextAlignmentProperty, Value = TextAlignment.Center },
                     new Setter { Property = Label.FontSizeProperty, Value = 10d },
@@ -49,7 +49,7 @@ namespace BatMobile.Modules
             {
                 var separator = new BoxView
                 {
-                    BackgroundColor = Helpers.GetResourceValueForKey<Color>("LightBlackTextColor"),
+                    BackgroundColor = AppResource<Color>("LightBlackTextColor"),
                     WidthRequest = 1
                 };
                 Grid.SetColumn(separator, column);
@@ -88,7 +88,7 @@ namespace BatMobile.Modules
                                 HeaderLabel(6, "missingModulesAccessLicenses"),
                             }
                         },
-                        new BoxView { BackgroundColor = Helpers.GetResourceValueForKey<Color>("LightBlackTextColor"), HeightRequest = 1},
+                        new BoxView { BackgroundColor = AppResource<Color>("LightBlackTextColor"), HeightRequest = 1},
                         new ContentPresenter()
                     }
             };
