@@ -10,7 +10,7 @@ using BatMobile.Site.Decoupage.Tile;
 
 namespace BatMobile.Site.Decoupage.View
 {
-    public class ReserveListToSectionNavPresenter : IReserveListAltViewNavPresenter
+    public class ReserveListToSectionNavPresenter : IReserveListAltViewNavPresenter, IListAltViewNavPresenter
     {
         Decoupage.Model.SectionBaseModel _currentSection;
         IDecoupageResolver<Decoupage.Tile.PartBaseTileVM> _tileFactory;
@@ -23,6 +23,8 @@ namespace BatMobile.Site.Decoupage.View
         public string Icon => ((char)0xF00A).ToString();
         public ICommand SwitchToAltViewCommand { get; private set; }
         public FontAwesomeTypes FontType => FontAwesomeTypes.Solid;
+
+        SolbeRia.XForms.SDK.Controls.FontAwesome.FontAwesomeTypes IListAltViewNavPresenter.FontType => SolbeRia.XForms.SDK.Controls.FontAwesome.FontAwesomeTypes.Solid;
 
 
         public ReserveListToSectionNavPresenter(SiteModel site, IReserveAccessService accessService, IDecoupageResolver<PartBaseTileVM> tileFactory, SectionBaseModel part)
