@@ -1,3 +1,4 @@
+using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using SolbeRia.XForms.SDK.Controls.Popups;
@@ -11,7 +12,12 @@ namespace BatMobile.Modules
 {
     public partial class MissingModulesInformationsPopup : TemplatedPopupPage
     {
-        public MissingModulesInformationsPopup() => LoadDataTemplate(() =>
+        /// <summary>
+        /// Runs a template loader and returns the view it builds.
+        /// </summary>
+        private static object LoadDataTemplate(Func<object> loader) => loader();
+
+        private object BuildModulesFrameContent() => LoadDataTemplate(() =>
         {
             // This style has no key, so adding it to the header grid's Resources applies it to
             // every Label in that grid.
@@ -19,7 +25,7 @@ namespace BatMobile.Modules
             {
                 Setters =
                 {
-                    new Setter { Property = Label.TextColorProperty, Value = Helpers.GetResourceValueForKey<Color>("LightBlackTextColor") },
+                    new Setter { Property = Label.TextColorProperty, Value = AppResource<Color>("LightBlackTextColor") },
                     new Setter { Property = Label.VerticalTextAlignmentProperty, Value = TextAlignment.Center },
                     new Setter { Property = Label.HorizontalTextAlignmentProperty, Value = TextAlignment.Center },
                     new Setter { Property = Label.FontSizeProperty, Value = 10d },
@@ -43,7 +49,7 @@ namespace BatMobile.Modules
             {
                 var separator = new BoxView
                 {
-                    BackgroundColor = Helpers.GetResourceValueForKey<Color>("LightBlackTextColor"),
+                    BackgroundColor = AppResource<Color>("LightBlackTextColor"),
                     WidthRequest = 1
                 };
                 Grid.SetColumn(separator, column);
@@ -82,7 +88,7 @@ namespace BatMobile.Modules
                                 HeaderLabel(6, "missingModulesAccessLicenses"),
                             }
                         },
-                        new BoxView { BackgroundColor = Helpers.GetResourceValueForKey<Color>("LightBlackTextColor"), HeightRequest = 1},
+                        new BoxView { BackgroundColor = AppResource<Color>("LightBlackTextColor"), HeightRequest = 1},
                         new ContentPresenter()
                     }
             };
