@@ -4,7 +4,7 @@ using Xamarin.Essentials;
 namespace SolbeRia.XForms.SDK.Utils
 {
     /// <summary>
-    /// Conversions from device-independent units to the screen's pixels.
+    /// Conversions between device-independent units and the screen's pixels.
     /// </summary>
     public static class DensityHelper
     {
@@ -16,5 +16,9 @@ namespace SolbeRia.XForms.SDK.Utils
         public static int ToPhysicalPixel(this double value) => (int)Math.Round(value * DeviceDisplay.MainDisplayInfo.Density);
 
         public static float ToPhysicalPixel(this float value) => value * DensityAsFloat;
+
+        public static double ToVirtualPixel(this double value) => value / DeviceDisplay.MainDisplayInfo.Density;
+
+        public static float ToVirtualPixel(this float value) => value / DensityAsFloat;
     }
 }
