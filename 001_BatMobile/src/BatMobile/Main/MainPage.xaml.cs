@@ -10,6 +10,7 @@ using BatMobile.SDK.Utils.Tracking;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using FontAwesomeTypes = SolbeRia.XForms.SDK.Controls.FontAwesome.FontAwesomeTypes;
+using SolbeRia.XForms.SDK.Utils;
 
 namespace BatMobile.Main
 {

@@ -34,6 +34,7 @@ using SolbeRia.PCL.SDK.Observable;
 using Xamarin.Forms;
 using static BatMobile.Skeleton.ApplicationServices;
 using Application = Xamarin.Forms.Application;
+using SolbeRia.XForms.SDK.Utils;
 
 #endregion
 

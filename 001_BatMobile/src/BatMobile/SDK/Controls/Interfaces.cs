@@ -1,5 +1,6 @@
 using System;
 using Xamarin.Forms;
+using SolbeRia.XForms.SDK.Controls.Interactive;
 
 namespace BatMobile.SDK.Controls
 {

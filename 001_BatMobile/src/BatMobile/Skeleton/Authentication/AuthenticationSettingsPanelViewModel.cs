@@ -8,6 +8,7 @@ using BatMobile.Services;
 using BatMobile.Skeleton.Synchronization;
 using BatMobile.Support.ServerDiagnostic;
 using BatMobile.Utils;
+using SolbeRia.XForms.SDK.Utils;
 
 namespace BatMobile.Skeleton.Authentication
 {

@@ -1,5 +1,6 @@
 using BatMobile.SDK.Utils;
 using Xamarin.Forms;
+using SolbeRia.XForms.SDK.Utils;
 
 namespace BatMobile.Skeleton.ReleaseNotes
 {

@@ -2,6 +2,7 @@ using BatMobile.SDK.Controls;
 using Rg.Plugins.Popup.Pages;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using SolbeRia.XForms.SDK.Controls.Interactive;
 
 
 namespace BatMobile.Skeleton.ReleaseNotes

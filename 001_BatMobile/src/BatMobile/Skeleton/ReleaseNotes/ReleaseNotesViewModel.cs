@@ -6,6 +6,7 @@ using BatMobile.SDK.Utils;
 using BatMobile.Services;
 using BatMobile.Wording;
 using SolbeRia.PCL.SDK.Observable;
+using SolbeRia.XForms.SDK.Utils;
 
 namespace BatMobile.Skeleton.ReleaseNotes
 {

@@ -5,6 +5,9 @@ using BatMobile.SDK.Controls.Carousel;
 using BatMobile.SDK.Utils;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using SolbeRia.XForms.SDK.Utils;
+using SolbeRia.XForms.SDK.Controls.Interactive;
+using SolbeRia.XForms.SDK.Services;
 
 namespace BatMobile.Skeleton.ReleaseNotes
 {

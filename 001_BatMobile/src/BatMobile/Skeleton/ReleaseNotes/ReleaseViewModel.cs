@@ -6,6 +6,7 @@ using System.Linq;
 using Xamarin.Forms;
 using System.Collections.Generic;
 using System.Reflection;
+using SolbeRia.XForms.SDK.Utils;
 
 namespace BatMobile.Skeleton.ReleaseNotes
 {

@@ -1,6 +1,7 @@
 using BatMobile.SDK.Controls;
 using BatMobile.SDK.Controls.Carousel;
 using Xamarin.Forms.Xaml;
+using SolbeRia.XForms.SDK.Controls.Interactive;
 
 namespace BatMobile.Skeleton.ReleaseNotes
 {

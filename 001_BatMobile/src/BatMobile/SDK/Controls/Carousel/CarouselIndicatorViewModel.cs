@@ -1,6 +1,7 @@
 namespace BatMobile.SDK.Controls.Carousel
 {
     using BatMobile.SDK.Utils;
+    using SolbeRia.XForms.SDK.Utils;
     /// <summary>
     /// One dot's state; every dot gets the same CurrentPosition, and only the dot whose Position
     /// matches reports selected.

@@ -7,6 +7,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using SolbeRia.XForms.SDK.Controls.Interactive;
 
 namespace BatMobile.SDK.Controls.Carousel
 {

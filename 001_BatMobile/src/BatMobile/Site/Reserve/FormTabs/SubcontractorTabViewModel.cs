@@ -10,6 +10,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
+using SolbeRia.XForms.SDK.Utils;
 
 namespace BatMobile.Site.Reserve.FormTabs
 {

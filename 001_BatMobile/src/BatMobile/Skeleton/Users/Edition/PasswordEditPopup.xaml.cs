@@ -7,6 +7,7 @@ using BatMobile.Services;
 using SolbeRia.PCL.SDK.Utils;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using SolbeRia.XForms.SDK.Utils;
 
 namespace BatMobile.Skeleton.Users.Edition
 {

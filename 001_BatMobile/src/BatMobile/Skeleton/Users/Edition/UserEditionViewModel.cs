@@ -28,6 +28,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using SolbeRia.XForms.SDK.Utils;
 
 namespace BatMobile.Skeleton.Users.Edition
 {
