@@ -8,6 +8,7 @@ using Xamarin.Forms.Xaml;
 using SolbeRia.XForms.SDK.Utils;
 using SolbeRia.XForms.SDK.Controls.Interactive;
 using SolbeRia.XForms.SDK.Services;
+using DisposableView = BatMobile.SDK.Controls.Carousel.DisposableView;
 
 namespace BatMobile.Skeleton.ReleaseNotes
 {
