@@ -14,6 +14,6 @@ namespace Xamarin.Essentials
 
     public static class Vibration
     {
-        public static void Vibrate(TimeSpan duration) => throw new FeatureNotSupportedException();
+        public static void Vibrate(TimeSpan duration) => throw new FeatureNotSupportedException("Nothing vibrates on this machine.");
     }
 }

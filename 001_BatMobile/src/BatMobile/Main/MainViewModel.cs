@@ -32,6 +32,7 @@ using BatMobile.SkeletonImpl.Settings;
 using BatMobile.Wording;
 using SolbeRia.PCL.SDK.Observable;
 using Xamarin.Forms;
+using SolbeRia.XForms.SDK.Utils;
 using static BatMobile.Skeleton.ApplicationServices;
 using Application = Xamarin.Forms.Application;
 using SolbeRia.XForms.SDK.Utils;
@@ -500,7 +501,7 @@ namespace BatMobile.Main
             }
         }
 
-        private bool CanOpenSettings()
+        public bool CanOpenSettings()
         {
             return !IsSynchronizationRunning;
         }
@@ -562,9 +563,9 @@ namespace BatMobile.Main
         /// <summary>
         /// Going back from the home page means logging out, with the same guard and confirmation.
         /// </summary>
-        public override async Task NavigateBackAsync()
+        public override async Task<bool> NavigateBackAsync()
         {
-            await LogoutAsync();
+            return await LogoutAsync();
         }
     }
 }

@@ -45,7 +45,7 @@ namespace BatMobile.Site
     /// </summary>
     [Serializable]
     [DatabaseTable(DatabaseTableType.Standard)]
-    public class SiteModel : DocumentBase, IAffectationsSource, ISavable
+    public class SiteModel : ProjectBase, IAffectationsSource, ISavable
     {
         public static readonly string Prefix = "Chantier";
 
@@ -136,7 +136,7 @@ namespace BatMobile.Site
         }
 
         //------ Data verification ------
-        internal async Task<List<ISavable>> CheckProjectConsistencyAsync()
+        internal override async Task<List<ISavable>> CheckProjectConsistencyAsync()
         {
             List<ISavable> toSave = new List<ISavable>();
             // Only BienModel parts not marked ToDelete are checked. The result lists every object
@@ -241,11 +241,11 @@ namespace BatMobile.Site
         /// Derived from the site id rather than stored, so it stays the same for a given site.
         /// </summary>
         [Ignore]
-        private string AffectationId => AffectationModel.GetDocumentId(this.Id);
+        private string AffectationId => Affectations.AffectationModel.GetDocumentId(this.Id);
 
         public async Task<AffectationBase> GetAffectationsAsync()
         {
-            return await LazySerialization.GetOrCreateAsync<AffectationModel>(this.Id, this.AffectationId).NoSync();
+            return await LazySerialization.GetOrCreateAsync<Affectations.AffectationModel>(this.Id, this.AffectationId).NoSync();
         }
 
         [JsonIgnore]

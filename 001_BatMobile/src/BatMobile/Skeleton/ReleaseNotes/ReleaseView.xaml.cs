@@ -5,10 +5,8 @@ using BatMobile.SDK.Controls.Carousel;
 using BatMobile.SDK.Utils;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using SolbeRia.XForms.SDK.Utils;
 using SolbeRia.XForms.SDK.Controls.Interactive;
 using SolbeRia.XForms.SDK.Services;
-using DisposableView = BatMobile.SDK.Controls.Carousel.DisposableView;
 
 namespace BatMobile.Skeleton.ReleaseNotes
 {

@@ -1,6 +1,6 @@
 using BatMobile.Database.Accessors;
 using BatMobile.Licenses;
-using BatMobile.Sites.Favorite;
+using FavoriteChantiersSynchronizer = BatMobile.Sites.Favorite.FavoriteChantiersSynchronizer;
 using BatMobile.Site;
 using BatMobile.Skeleton.Synchronization.Report;
 using BatMobile.Skeleton.Synchronization.Sites;
@@ -12,7 +12,6 @@ using BatMobile.Skeleton.Users;
 using BatMobile.Structure.Models;
 using BatMobile.Structure.Models.Affectations;
 using BatMobile.Utils;
-using CouchDB.Synchronization.StorageAdapters;
 using BatMobile.SDK.Utils;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

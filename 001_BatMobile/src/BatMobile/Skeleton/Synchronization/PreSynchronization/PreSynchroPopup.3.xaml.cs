@@ -9,7 +9,7 @@ using TemplatedPopupPage = SolbeRia.XForms.SDK.Controls.Popups.TemplatedPopupPag
 
 namespace BatMobile.Skeleton.Synchronization.PreSynchronization
 {
-    public partial class PreSynchroPopup : TemplatedPopupPage
+    public partial class PreSynchroPopup
     {
         /// <summary>
         /// Builds the row shown for each item: an outer grid with the sync-state view in an auto

@@ -13,7 +13,7 @@ using TemplatedPopupPage = SolbeRia.XForms.SDK.Controls.Popups.TemplatedPopupPag
 namespace BatMobile.Skeleton.Synchronization.PreSynchronization
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class PreSynchroPopup : TemplatedPopupPage
+    public partial class PreSynchroPopup
     {
         /// <summary>
         /// Self-reference assigned at the start of InitializeComponent, standing in for the x:Name
