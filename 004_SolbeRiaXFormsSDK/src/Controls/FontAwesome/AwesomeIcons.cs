@@ -17,4 +17,12 @@ namespace SolbeRia.XForms.SDK.Controls.FontAwesome
     {
         public const string ArrowLeft = "\uf060";
     }
+
+    /// <summary>
+    /// The font type of the app's main icons.
+    /// </summary>
+    public static class AwesomeType
+    {
+        public const FontAwesomeTypes Primary = FontAwesomeTypes.Regular;
+    }
 }
