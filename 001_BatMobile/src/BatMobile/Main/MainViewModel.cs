@@ -35,6 +35,7 @@ using Xamarin.Forms;
 using SolbeRia.XForms.SDK.Utils;
 using static BatMobile.Skeleton.ApplicationServices;
 using Application = Xamarin.Forms.Application;
+using SolbeRia.XForms.SDK.Utils;
 
 #endregion
 
