@@ -6,7 +6,6 @@ namespace BatMobile.Site.Reserve
     using System.Threading.Tasks;
     using SolbeRia.XForms.SDK.Utils;
     using BatMobile.SDK.Controls.PhotoGallery;
-    using BatMobile.SDK.Enums;
     using BatMobile.Skeleton;
     using BatMobile.Skeleton.Utils;
     using BatMobile.Skeleton.Model;

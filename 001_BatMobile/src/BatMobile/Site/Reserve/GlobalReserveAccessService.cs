@@ -8,7 +8,6 @@ using BatMobile.Site.Reserve.GDC;
 using BatMobile.Site.Reserve.OBVOBEX;
 using BatMobile.Site.Reserve.OPR;
 using BatMobile.Site.Reserve.ReserveModules;
-using BatMobile.Site.Reserve.ReserveModules.Base;
 using BatMobile.Utils;
 using System;
 using System.Collections.Generic;

@@ -6,7 +6,6 @@ using BatMobile.Site.Reserve.Base;
 using BatMobile.Site.Reserve.ReserveModules;
 using BatMobile.Site.Decoupage.Model;
 using Xamarin.Forms;
-using BatMobile.Site.Reserve.Layouts.Base;
 
 namespace BatMobile.Site.Reserve
 {

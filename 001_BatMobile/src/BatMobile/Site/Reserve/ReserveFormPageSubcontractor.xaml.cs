@@ -1,12 +1,8 @@
-using BatMobile.Models;
 using BatMobile.SDK.Controls.TabbedView;
 using BatMobile.SDK.Controls;
 using BatMobile.SDK.Utils.Tracking;
 using BatMobile.Services;
-using BatMobile.Site.Offline;
-using BatMobile.Site.Plans;
 using BatMobile.Site.Reserve.FormTabs;
-using BatMobile.Site.Reserve.PopUps;
 using BatMobile.Skeleton.Framework;
 using BatMobile.Utils;
 using MoreLinq;

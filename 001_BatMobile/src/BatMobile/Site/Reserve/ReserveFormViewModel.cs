@@ -16,7 +16,7 @@ using BatMobile.Site.Reserve.Item;
 using BatMobile.Site.Reserve.Resolver;
 using BatMobile.SDK.Controls.Notification;
 using BatMobile.SDK.Utils;
-using BatMobile.Skeleton.ApplicationServices;
+using static BatMobile.Skeleton.ApplicationServices;
 using BatMobile.Skeleton.Edition;
 using BatMobile.Skeleton.Framework;
 using BatMobile.Skeleton.Navigation;

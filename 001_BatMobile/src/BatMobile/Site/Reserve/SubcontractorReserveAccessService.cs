@@ -5,7 +5,7 @@ using BatMobile.Site.Decoupage.Model;
 using BatMobile.Site.Numerotations;
 using BatMobile.Site.Reserve.Base;
 using BatMobile.Site.Reserve.OPR;
-using BatMobile.Skeleton.ApplicationServices;
+using static BatMobile.Skeleton.ApplicationServices;
 using BatMobile.Skeleton.Users;
 using BatMobile.Utils;
 using System;

@@ -1,5 +1,4 @@
 using BatMobile.Site.GrillesCotation.ReserveGdc;
-using BatMobile.SDK.Controls.Converters;
 using BatMobile.SDK.Controls.Wizard;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

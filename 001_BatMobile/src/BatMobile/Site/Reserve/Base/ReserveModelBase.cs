@@ -23,7 +23,7 @@ using BatMobile.FormTemplates;
 using BatMobile.Site.Numerotations;
 using BatMobile.Site.Decoupage.Model.Infos;
 using BatMobile.Skeleton.Synchronization;
-using BatMobile.Skeleton.ApplicationServices;
+using static BatMobile.Skeleton.ApplicationServices;
 using BatMobile.Skeleton.Sticky;
 using BatMobile.ToolboxFailProof;
 using BatMobile.Utils;

@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 using BatMobile.Database;
 using BatMobile.Services;
 using BatMobile.SDK.Controls.PhotoGallery;
-using BatMobile.Skeleton.ApplicationServices;
+using static BatMobile.Skeleton.ApplicationServices;
 using BatMobile.Site.Decoupage.Model;
 using BatMobile.Site.GrillesCotation;
 using BatMobile.Site.GrillesCotation.PositionnableItem;

@@ -11,7 +11,7 @@ using BatMobile.Site.Decoupage.ViewModels;
 using BatMobile.Site.Reserve.Base;
 using BatMobile.Site.Reserve.OPR;
 using BatMobile.Site.ViewModels;
-using BatMobile.Skeleton.ApplicationServices;
+using static BatMobile.Skeleton.ApplicationServices;
 using BatMobile.Skeleton.Edition;
 using BatMobile.Skeleton.Model;
 using BatMobile.Skeleton.Navigation;

@@ -1,7 +1,6 @@
 using BatMobile.Export.Options;
 using BatMobile.SDK.Controls.Filters;
 using BatMobile.Site.Decoupage.Model;
-using BatMobile.Site.Reserve.Forms.CoreFields.Dates;
 using System;
 using System.Collections.Generic;
 

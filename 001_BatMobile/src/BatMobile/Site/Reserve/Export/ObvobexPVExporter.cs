@@ -1,5 +1,4 @@
 using BatMobile.Export;
-using BatMobile.Export.Exporters;
 using BatMobile.Site.Reserve.Export.Options;
 using System.Collections.Generic;
 

@@ -1,5 +1,4 @@
 using BatMobile.Export.Options;
-using BatMobile.Site.Reserve.Forms.CoreFields.Dates;
 using System;
 
 namespace BatMobile.Site.Reserve.Export

@@ -2,7 +2,6 @@ using BatMobile.Services;
 using SolbeRia.XForms.SDK.Controls.FontAwesome;
 using System;
 using System.Threading.Tasks;
-using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -9,7 +9,7 @@ using BatMobile.Services;
 using BatMobile.Site.Flags;
 using BatMobile.Site.Reserve.Export.Columns;
 using BatMobile.Site.Reserve.Export.Options;
-using BatMobile.Skeleton.ApplicationServices;
+using static BatMobile.Skeleton.ApplicationServices;
 using BatMobile.Skeleton.Save;
 using BatMobile.Skeleton.Utils;
 using SolbeRia.Forms.Core.Fields;

@@ -6,7 +6,7 @@ using BatMobile.Export.Options;
 using BatMobile.SDK.Controls.Filters;
 using BatMobile.SDK.Controls.Notification;
 using BatMobile.SDK.Loc;
-using BatMobile.Skeleton.ApplicationServices;
+using static BatMobile.Skeleton.ApplicationServices;
 using BatMobile.Skeleton.Save;
 using BatMobile.Skeleton.Users;
 using BatMobile.Synchronization.Services.Export;

@@ -7,7 +7,7 @@ using BatMobile.Site.Reserve.Export.Columns;
 using BatMobile.Site.Reserve.Export.Options;
 using BatMobile.Site.Reserve.Export.Queries;
 using BatMobile.Skeleton;
-using BatMobile.Skeleton.ApplicationServices;
+using static BatMobile.Skeleton.ApplicationServices;
 using BatMobile.Skeleton.Users;
 using SolbeRia.XForms.SDK.Controls.Popups;
 

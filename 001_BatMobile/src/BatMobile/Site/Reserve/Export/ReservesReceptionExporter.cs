@@ -1,8 +1,6 @@
 using BatMobile.Export.Options;
-using BatMobile.Reports;
 using BatMobile.Site.Infos;
 using BatMobile.Site.Reserve.Export.Options;
-using BatMobile.Site.Reserve.Export.Queries;
 using System.Linq;
 using System.Threading.Tasks;
 

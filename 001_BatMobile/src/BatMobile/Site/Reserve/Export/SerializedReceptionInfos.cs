@@ -1,4 +1,3 @@
-using BatMobile.Drawing.IO;
 using BatMobile.Export.Options;
 using BatMobile.SDK.Serialization;
 using BatMobile.Site.Infos;

@@ -2,7 +2,6 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
 
-using SolbeRia.XForms.SDK.Extensions;
 
 using BatMobile.Site.Reserve.Edition;
 using BatMobile.Site.Reserve.OBVOBEX;

@@ -1,9 +1,5 @@
-using BatMobile.Datas;
 using BatMobile.Modules;
 using BatMobile.Site.Reserve.OPR;
-using BatMobile.UI;
-using SolbeRia.Common.Extensions;
-using SolbeRia.XForms.Behaviors;
 using SolbeRia.XForms.SDK.Utils;
 using System;
 using System.ComponentModel;

@@ -1,7 +1,7 @@
 using BatMobile.SDK.Controls.PhotoGallery;
 using BatMobile.SDK.Utils;
 using BatMobile.Site.Reserve.Base;
-using BatMobile.Skeleton.ApplicationServices;
+using static BatMobile.Skeleton.ApplicationServices;
 using BatMobile.Skeleton.Save;
 using BatMobile.Wording;
 using SolbeRia.PCL.SDK.Observable;

@@ -12,7 +12,6 @@ using BatMobile.Site.GrillesCotation.ReserveGdc;
 using BatMobile.Site.Numerotations;
 using BatMobile.Site.Reserve.Base;
 using BatMobile.Site.Reserve.Resolver;
-using BatMobile.Skeleton.CommonInterfaces;
 using BatMobile.Skeleton.Save;
 using BatMobile.Utils;
 

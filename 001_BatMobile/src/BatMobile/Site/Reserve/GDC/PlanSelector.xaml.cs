@@ -1,5 +1,4 @@
 using BatMobile.SDK.Controls;
-using SolbeRia.XForms.SDK.Components;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,7 +1,7 @@
 using BatMobile.Site.Assignation;
 using BatMobile.Site.Models;
 using BatMobile.Site.Reserve.Base;
-using BatMobile.Skeleton.ApplicationServices;
+using static BatMobile.Skeleton.ApplicationServices;
 using BatMobile.Skeleton.Users;
 using BatMobile.Skeleton.Utils;
 using BatMobile.Utils;

@@ -1,7 +1,5 @@
 using BatMobile.Site.Models;
 using BatMobile.Site.ViewModels;
-using BatMobile.Skeleton.Extensions;
-using BatMobile.Skeleton.ViewModels.Search;
 using BatMobile.Wording;
 using Xamarin.Forms;
 

@@ -4,7 +4,6 @@ using BatMobile.Site.Decoupage.Model.Infos;
 using BatMobile.Site.Reserve.OPR;
 using BatMobile.Skeleton.Save;
 using BatMobile.Wording;
-using SolbeRia.PCL.SDK.Interfaces.Observable;
 using SolbeRia.PCL.SDK.Observable;
 using System.Collections.Generic;
 using System.Linq;

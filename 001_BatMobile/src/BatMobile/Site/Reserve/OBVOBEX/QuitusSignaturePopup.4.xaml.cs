@@ -1,22 +1,15 @@
 #pragma warning disable RCS1036 // Remove unnecessary blank line.
 using Plugin.Media.Abstractions;
 using Rg.Plugins.Popup.Pages;
-using SolbeRia.Forms.Website;
-using SolbeRia.PCL.Helpers.Xamarin;
 using SolbeRia.XForms.SDK.Controls.Popups;
-using SolbeRia.XForms.SDK.Controls.Texts;
-using SolbeRia.XForms.SDK.Controls.Views;
 using SolbeRia.XForms.SDK.Converters;
-using SolbeRia.XForms.SDK.Monitoring.DataManagement;
 using SkiaSharp;
 using SkiaSharp.Views.Forms;
 using System;
-using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Environment = SolbeRia.XForms.SDK.Environment;
-using SolbeRia.Forms.RestService.GlobalVariables;
 
 namespace BatMobile.Site.Reserve.OBVOBEX
 {

@@ -13,7 +13,7 @@ using BatMobile.Site.Assignation;
 using BatMobile.Site.Models;
 using BatMobile.Site.Reserve.Base;
 using BatMobile.Skeleton;
-using BatMobile.Skeleton.ApplicationServices;
+using static BatMobile.Skeleton.ApplicationServices;
 using BatMobile.Skeleton.Model;
 using BatMobile.Skeleton.Save;
 using BatMobile.Utils;

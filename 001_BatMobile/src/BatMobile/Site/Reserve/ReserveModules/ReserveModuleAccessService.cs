@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using BatMobile.Modules;
 using BatMobile.Site.Numerotations;
 using BatMobile.Site.Reserve.OPR;
-using SolbeRia.PCL.SDK.LocalDatabase.Cyanworks.Models;
 
 namespace BatMobile.Site.Reserve.ReserveModules
 {

@@ -1,4 +1,3 @@
-using SolbeRia.PCL.SDK.LocalDatabase.Cyanworks.Models;
 using Xamarin.Forms;
 
 namespace BatMobile.Site.Reserve.ReserveModules

@@ -1,5 +1,4 @@
 using BatMobile.Modules;
-using SolbeRia.PCL.SDK.LocalDatabase.Cyanworks.Models;
 
 namespace BatMobile.Site.Reserve.ReserveModules
 {

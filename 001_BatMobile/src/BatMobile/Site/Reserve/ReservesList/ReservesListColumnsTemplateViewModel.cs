@@ -1,9 +1,7 @@
 using BatMobile.Site.Reserve.Forms.Values;
-using BatMobile.SDK.Resources;
 using BatMobile.Skeleton.Save;
 using SolbeRia.PCL.SDK.Observable;
 using SolbeRia.XForms.SDK.Utils;
-using SolbeRia.XForms.SDK.Utils.Log;
 using Xamarin.Forms;
 using System;
 using System.Linq;

@@ -1,7 +1,6 @@
 using BatMobile.SDK.Loc;
 using BatMobile.SDK.Utils.Tracking;
 using SolbeRia.XForms.SDK.Controls.FontAwesome;
-using SolbeRia.XForms.SDK.Controls.NavigationBar;
 using SolbeRia.XForms.SDK.Services;
 using System;
 using Xamarin.Forms;

@@ -19,7 +19,7 @@ using BatMobile.Site.Reserve.OPR;
 using BatMobile.SDK.Controls.Columns;
 using BatMobile.SDK.Controls.Filters;
 using BatMobile.SDK.Utils;
-using BatMobile.Skeleton.ApplicationServices;
+using static BatMobile.Skeleton.ApplicationServices;
 using BatMobile.Skeleton.Edition;
 using BatMobile.Skeleton.Framework;
 using BatMobile.Skeleton.Navigation;

@@ -1,4 +1,3 @@
-using SolbeRia.Session;
 
 namespace BatMobile.Site.Reserve.ReservesList
 {

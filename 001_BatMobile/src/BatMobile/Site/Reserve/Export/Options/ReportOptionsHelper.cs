@@ -1,7 +1,7 @@
 using BatMobile.Export.Options;
 using BatMobile.Export.Services;
 using BatMobile.Site.Reserve.Forms.LegacyFields;
-using BatMobile.Skeleton.ApplicationServices;
+using static BatMobile.Skeleton.ApplicationServices;
 using BatMobile.Skeleton.Users;
 using BatMobile.Utils;
 using PCLStorage;

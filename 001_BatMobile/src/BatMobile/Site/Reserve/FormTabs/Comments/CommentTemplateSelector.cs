@@ -1,4 +1,4 @@
-using BatMobile.Skeleton.ApplicationServices;
+using static BatMobile.Skeleton.ApplicationServices;
 using Xamarin.Forms;
 
 namespace BatMobile.Site.Reserve.FormTabs.Comments

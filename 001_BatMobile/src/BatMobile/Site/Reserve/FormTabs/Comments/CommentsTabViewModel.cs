@@ -2,7 +2,7 @@ using BatMobile.Modules;
 using BatMobile.Modules.Rights;
 using BatMobile.Site.Reserve.Base;
 using BatMobile.Site.Reserve.Comments;
-using BatMobile.Skeleton.ApplicationServices;
+using static BatMobile.Skeleton.ApplicationServices;
 using BatMobile.Skeleton.Synchronization;
 using BatMobile.Utils;
 using SolbeRia.PCL.SDK.Observable;

@@ -21,7 +21,7 @@ namespace BatMobile.Site.Reserve.FormTabs.History
 			// unchanged.
 			if (contextModel == null)
 				return;
-			SetBinding(IsEnabledProperty, nameof(contextModel.IsTabEnabled));
+			this.SetBinding(IsEnabledProperty, nameof(contextModel.IsTabEnabled));
             // Runs on every add, remove or reset, so IsHistoryEmpty follows the current count, not
             // the count when the context was set.
             contextModel.HistoryElements.CollectionChanged += (_, __) =>

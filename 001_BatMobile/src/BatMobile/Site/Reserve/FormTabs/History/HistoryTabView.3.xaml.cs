@@ -6,6 +6,8 @@ namespace BatMobile.Site.Reserve.FormTabs.History
 	{
 		private sealed partial class StateHistoryItemTemplate
 		{
+			internal object[] parentValues;
+
 			internal object LoadDataTemplate()
 			{
 				var grid = new Grid { ColumnSpacing = 10d };

@@ -1,23 +1,13 @@
 using BatMobile.Services;
 using BatMobile.Sites;
-using BatMobile.Tools.Controls;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace BatMobile.Site.Reserve.FormTabs.History
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class HistoryTabView : ContentView
     {
-        public HistoryTabView()
-        {
-            Resources = new ResourceDictionary
-            {
-                { "HistoryItemTemplate", CreateHistoryItemTemplate() }
-            };
-        }
-
         private static DataTemplate CreateHistoryItemTemplate()
         {
             // The factory runs once per item, so every row gets its own views bound to that item's

@@ -1,22 +1,12 @@
 using BatMobile.SDK.Loc;
-using BatMobile.SDK.Wording.Model;
-using BatMobile.Site.Vehicle.Model;
-using SolbeRia.Forms.Core.AsyncCollection;
-using SolbeRia.PCL.SDK.Extensions;
 using SolbeRia.XForms.SDK.Controls.Buttons;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace BatMobile.Site.Reserve.FormTabs.History
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class HistoryTabView:ContentView
 	{
-		public HistoryTabView()
-		{
-			InitializeComponent();
-		}
-
 		private DataTemplate CreateModuleMovedTemplate()
 		{
 			return new DataTemplate(() =>

@@ -1,14 +1,10 @@
-using BatMobile.Data;
-using BatMobile.Data.Requests;
 using SolbeRia.XForms.SDK.Utils;
-using SolbeRia.XForms.SDK.Sections;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace BatMobile.Site.Reserve.FormTabs.History
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class HistoryTabView : ContentView
     {
         #region Constructor

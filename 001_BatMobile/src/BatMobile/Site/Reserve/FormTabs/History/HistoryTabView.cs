@@ -5,13 +5,16 @@ using Xamarin.Forms.Xaml;
 
 namespace BatMobile.Site.Reserve.FormTabs.History
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class HistoryTabView : ContentView
     {
-        public HistoryTabView()
-        {
-            InitializeComponent();
-        }
+        private ScrollView histoScrollView;
+        private Frame histoFrame;
+
+        private object LoadStateTemplate() => new StateHistoryItemTemplate { parentValues = new object[] { this } }.LoadDataTemplate();
+        private object LoadModuleTemplate() => CreateModuleMovedTemplate().CreateContent();
+        private object LoadRelanceTemplate() => new HistoryElementTemplate().LoadDataTemplate();
+        // Approvals have no state: the state row leaves its state span empty for them.
+        private object LoadApprovalTemplate() => LoadStateTemplate();
 
         /// <summary>
         /// Builds the tab in code; the scroll view and the sync overlay share the full bounds and

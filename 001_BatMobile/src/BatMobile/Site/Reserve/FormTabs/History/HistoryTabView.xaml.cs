@@ -6,13 +6,6 @@ namespace BatMobile.Site.Reserve.FormTabs.History
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class HistoryTabView : ContentView
     {
-        public HistoryTabView()
-        {
-            // Builds the compiled XAML, so histoScrollView and histoFrame are set before any
-            // ChildAdded handler can run.
-            InitializeComponent();
-        }
-
         void StackLayout_ChildAdded(System.Object sender, Xamarin.Forms.ElementEventArgs e)
         {
             // Runs on each child added to the stack layout, so every new history entry triggers a

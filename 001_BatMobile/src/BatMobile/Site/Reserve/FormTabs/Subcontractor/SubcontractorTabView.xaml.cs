@@ -1,4 +1,3 @@
-using BatMobile.SDK.Converters;
 using BatMobile.SDK.Controls;
 using BatMobile.SDK.Loc;
 using BatMobile.SDK.Utils;

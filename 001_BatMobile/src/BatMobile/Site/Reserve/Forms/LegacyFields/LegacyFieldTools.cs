@@ -1,5 +1,4 @@
 using BatMobile.Referentiel;
-using BatMobile.Referentiel.Models;
 using SolbeRia.Forms.Core.Fields;
 using System.Threading.Tasks;
 

@@ -1,9 +1,7 @@
 using BatMobile.Referentiel;
 using SolbeRia.Forms.Core.Fields;
 using SolbeRia.Forms.Core.Values;
-using BatMobile.Cache;
 using BatMobile.Site.Reserve;
-using BatMobile.Upload;
 
 namespace BatMobile.Site.Reserve.Forms.LegacyFields
 {

@@ -1,6 +1,4 @@
-using BatMobile.Cache;
 using BatMobile.Referentiel;
-using BatMobile.Referentiel.Models;
 using BatMobile.Site.Reserve;
 using BatMobile.Site.Reserve.Base;
 using BatMobile.Site.Reserve.Forms.Values;

@@ -14,7 +14,6 @@ using BatMobile.Site.Reserve.Forms.LegacyFields.Observation;
 using BatMobile.Site.Reserve.Forms.LegacyFields.Priority;
 
 using SolbeRia.Forms.Core;
-using SolbeRia.Forms.Core.Extensions;
 using SolbeRia.Forms.Core.Fields;
 using SolbeRia.Forms.Core.Fields.Custom;
 using SolbeRia.Forms.Core.Fields.Dates;

@@ -11,7 +11,7 @@ using System.Linq;
 using BatMobile.Site.Reserve.Forms;
 using SolbeRia.Forms.Core.Forms;
 using BatMobile.SDK.Controls.StateRadioButtons;
-using BatMobile.Skeleton.ApplicationServices;
+using static BatMobile.Skeleton.ApplicationServices;
 using BatMobile.Site.Suggestions;
 using Xamarin.Forms;
 using BatMobile.Site.Reserve.Forms.LegacyFields.DateButoir;

@@ -5,7 +5,7 @@ using BatMobile.Site.Reserve.Base;
 using BatMobile.Site.Reserve.Forms;
 using BatMobile.Site.Reserve.History;
 using BatMobile.Site.Reserve.Item;
-using BatMobile.Skeleton.ApplicationServices;
+using static BatMobile.Skeleton.ApplicationServices;
 using System;
 using Xamarin.Forms;
 

@@ -1,5 +1,3 @@
-using BatMobile.Site.Reserve.Models;
-using SolbeRia.Annotations.Csharp;
 
 namespace BatMobile.Site.Reserve.Forms.LegacyFields.Fix
 {

@@ -2,7 +2,6 @@ using SolbeRia.Annotations;
 using BatMobile.Site.Reserve.Item;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using SolbeRia.Forms.Core.SuggestionValueProvider;
 using SolbeRia.XForms.SDK;
 using SolbeRia.XForms.SDK.Utils;
 using BatMobile.SDK.Controls;

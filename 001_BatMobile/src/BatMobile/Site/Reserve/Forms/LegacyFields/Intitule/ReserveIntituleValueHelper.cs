@@ -1,5 +1,4 @@
 using BatMobile.Site.Reserve.Base;
-using BatMobile.Site.Reserve.Defects.Intitule;
 using SolbeRia.Forms.Core.Fields;
 using SolbeRia.Forms.Core.Values;
 

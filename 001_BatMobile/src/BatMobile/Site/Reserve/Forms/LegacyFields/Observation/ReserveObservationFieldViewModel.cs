@@ -2,8 +2,6 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using BatMobile.SDK.Controls;
-using BatMobile.Site.Data.SubSitesValues;
-using BatMobile.Site.Reserve.Base.Cloture;
 using BatMobile.Site.ViewModels;
 using SolbeRia.Forms.Core.Fields;
 using SolbeRia.Forms.Core.Values;

@@ -9,7 +9,7 @@ using BatMobile.Site.Models;
 using BatMobile.Site.Reserve.Edition;
 using BatMobile.Site.Reserve.Form.Controls;
 using BatMobile.Site.Reserve.OPR;
-using BatMobile.Skeleton.ApplicationServices;
+using static BatMobile.Skeleton.ApplicationServices;
 using BatMobile.Skeleton.Users;
 using SolbeRia.Forms.Core.Fields;
 using SolbeRia.XForms.SDK.Utils;

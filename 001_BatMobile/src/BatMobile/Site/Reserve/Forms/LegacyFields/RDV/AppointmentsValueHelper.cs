@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using SolbeRia.Forms.Core.Fields;
 using SolbeRia.Forms.Core.Values;
-using SolbeRia.XForms.SDK.Forms;
 using BatMobile.Site.Models;
 
 namespace BatMobile.Site.Reserve.Forms.LegacyFields.RDV
