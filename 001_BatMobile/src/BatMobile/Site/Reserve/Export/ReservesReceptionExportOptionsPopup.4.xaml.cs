@@ -141,6 +141,11 @@ namespace BatMobile.Site.Reserve.Export
             return content;
         }
 
+        /// <summary>
+        /// One signatory row, as the XAML's signatory list declares it.
+        /// </summary>
+        private object CreateSignatoryItemContent() => BindableLayout.GetItemTemplate(signatoriesList).CreateContent();
+
         private object FindResource(string key)
         {
             object value = null;
