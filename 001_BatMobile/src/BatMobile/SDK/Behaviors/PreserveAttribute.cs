@@ -20,5 +20,7 @@ namespace BatMobile.SDK.Behaviors
         public PreserveAttribute()
         {
         }
+
+        public PreserveAttribute(bool allMembers) => AllMembers = allMembers;
     }
 }

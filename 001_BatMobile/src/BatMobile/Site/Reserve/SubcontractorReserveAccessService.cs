@@ -1,6 +1,5 @@
 using BatMobile.Database.Accessors;
 using BatMobile.Modules;
-using BatMobile.Site.Attachments;
 using BatMobile.Site.Decoupage.Model;
 using BatMobile.Site.Numerotations;
 using BatMobile.Site.Reserve.Base;

@@ -5,7 +5,6 @@ using BatMobile.Site.Numerotations;
 using BatMobile.Site.Reserve.Base;
 using BatMobile.Site.Reserve.OPR;
 using BatMobile.Site.Reserve.ReserveModules;
-using BatMobile.Skeleton.ReserveModuleConfigurations;
 using BatMobile.Skeleton.Users;
 using BatMobile.Structure.Models;
 using Microsoft.AppCenter;

@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using BatMobile.SDK.Images;
-using BatMobile.SDK.Resources;
 using BatMobile.SDK.Utils;
 using BatMobile.Site.Reserve.Forms.Values;
 using BatMobile.Site.Reserve.Item;

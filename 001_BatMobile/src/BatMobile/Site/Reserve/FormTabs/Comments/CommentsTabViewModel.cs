@@ -1,5 +1,4 @@
 using BatMobile.Modules;
-using BatMobile.Modules.Rights;
 using BatMobile.Site.Reserve.Base;
 using BatMobile.Site.Reserve.Comments;
 using static BatMobile.Skeleton.ApplicationServices;

@@ -15,7 +15,6 @@ using static BatMobile.Skeleton.ApplicationServices;
 using BatMobile.Site.Suggestions;
 using Xamarin.Forms;
 using BatMobile.Site.Reserve.Forms.LegacyFields.DateButoir;
-using BatMobile.Site.Reserve.Forms.LegacyFields.Commentaire;
 using BatMobile.Site.Reserve.Forms.LegacyFields.Entreprise;
 using BatMobile.Site.Reserve.Forms.LegacyFields.Lot;
 using BatMobile.Site.Reserve.Forms.CoreFields;

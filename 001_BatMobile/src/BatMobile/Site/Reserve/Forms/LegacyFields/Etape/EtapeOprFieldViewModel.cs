@@ -1,5 +1,4 @@
 using System.Threading.Tasks;
-using BatMobile.Core.Languages.Defaults;
 using BatMobile.Modules;
 using BatMobile.Site.Reserve.Base;
 using BatMobile.Site.Reserve.OBVOBEX;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using BatMobile.Site.Reserve.Base;
-using BatMobile.Site.Reserve.Component.Form.Fields;
 using BatMobile.Site.Reserve.Forms.Values;
 using BatMobile.Site.Reserve.Item;
 using SolbeRia.PCL.SDK.Observable;

@@ -1,10 +1,9 @@
-using BatMobile.Repository.Model;
+using BatMobile.SDK.Behaviors;
 using Humanizer;
 using SolbeRia.Annotations;
 using SolbeRia.PCL.ResourceBringer;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using SolbeRia.PCL.SDK.Entities;
 using MoreLinq;
 using System.IO;
 
