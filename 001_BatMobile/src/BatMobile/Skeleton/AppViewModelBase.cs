@@ -2,9 +2,7 @@ using System;
 using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
-using BatMobile.Debugging;
 using BatMobile.Demo;
-using BatMobile.Logging;
 using BatMobile.ResourceNavigation;
 using BatMobile.ResourceNavigation.Navigators;
 using BatMobile.Services;
@@ -15,7 +13,6 @@ using BatMobile.Skeleton.Authentication;
 using BatMobile.Skeleton.Framework;
 using BatMobile.Skeleton.Navigation;
 using BatMobile.Skeleton.Save;
-using BatMobile.Skeleton.Save.FilePlugins;
 using BatMobile.Skeleton.Settings;
 using BatMobile.Skeleton.Spaces;
 using BatMobile.Synchronization.Services;
@@ -45,7 +42,7 @@ namespace BatMobile.Skeleton
         public NavigationHistory ReturnedDataHistory { get; } = new NavigationHistory();
 
 
-        protected BatMobile.ResourceNavigation.Navigators.ResourceNavigator _pendingResourceNavigator;
+        protected BatMobile.ResourceNavigation.ResourceNavigator _pendingResourceNavigator;
 
         protected virtual async Task StartAsync(NavigationPage nav, string appName, string appTitle)
         {

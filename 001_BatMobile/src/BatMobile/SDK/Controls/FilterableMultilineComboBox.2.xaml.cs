@@ -1,6 +1,5 @@
 using System.Linq;
 using BatMobile.SDK.Loc;
-using BatMobile.SDK.Services;
 using Newtonsoft.Json;
 using SolbeRia.XForms.SDK.Controls;
 using SolbeRia.XForms.SDK.Controls.Buttons;
@@ -11,7 +10,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BatMobile.SDK.Controls
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class FilterableMultilineComboBox : FilterableComboBoxBase
     {
         public static readonly BindableProperty LineBreaksDisabledProperty = BindableProperty.Create(

@@ -1,10 +1,10 @@
 using System;
-using BatMobile.SDK.Helpers.Types;
 using SolbeRia.XForms.SDK;
 using SolbeRia.XForms.SDK.Controls.Interactive;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
+using SolbeRia.XForms;
 
 namespace BatMobile.SDK.Controls
 {

@@ -17,6 +17,7 @@ using BatMobile.Site.Reserve.Resolver;
 using BatMobile.SDK.Controls.Notification;
 using BatMobile.SDK.Utils;
 using static BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using BatMobile.Skeleton.Edition;
 using BatMobile.Skeleton.Framework;
 using BatMobile.Skeleton.Navigation;

@@ -4,6 +4,7 @@ using BatMobile.Site.Reserve.Edition;
 using BatMobile.Site.Reserve.OPR;
 using BatMobile.Site.Reserve.Resolver;
 using static BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using BatMobile.Skeleton.Edition;
 using BatMobile.Skeleton.Navigation;
 using BatMobile.Skeleton.ViewModels;

@@ -1,7 +1,6 @@
 using BatMobile.Skeleton.Framework;
 using BatMobile.SDK.Utils;
 using Humanizer;
-using SolbeRia.PCL.SDK.Extensions;
 using SolbeRia.PCL.SDK.Observable;
 using System;
 using System.Collections.Generic;
@@ -11,7 +10,7 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using BatMobile.SDK.Utils.Tracking;
 using Rg.Plugins.Popup.Extensions;
 using static BatMobile.Skeleton.Framework.PageSkeleton;
@@ -20,7 +19,6 @@ using BatMobile.Skeleton.Users;
 
 namespace BatMobile.Site.Plan.PlanInformation
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PlanInformationPage : PageSkeleton, ITrackablePage
     {
     }

@@ -24,6 +24,7 @@ using BatMobile.Site.Numerotations;
 using BatMobile.Site.Decoupage.Model.Infos;
 using BatMobile.Skeleton.Synchronization;
 using static BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using BatMobile.Skeleton.Sticky;
 using BatMobile.ToolboxFailProof;
 using BatMobile.Utils;

@@ -7,6 +7,7 @@ using BatMobile.Database;
 using BatMobile.Services;
 using BatMobile.SDK.Controls.PhotoGallery;
 using static BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using BatMobile.Site.Decoupage.Model;
 using BatMobile.Site.GrillesCotation;
 using BatMobile.Site.GrillesCotation.PositionnableItem;

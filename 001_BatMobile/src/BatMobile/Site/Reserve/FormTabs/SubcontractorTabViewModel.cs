@@ -2,6 +2,7 @@ using BatMobile.SDK.Controls.PhotoGallery;
 using BatMobile.SDK.Utils;
 using BatMobile.Site.Reserve.Base;
 using static BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using BatMobile.Skeleton.Save;
 using BatMobile.Wording;
 using SolbeRia.PCL.SDK.Observable;
@@ -10,6 +11,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
+using SolbeRia.XForms.SDK.Utils;
 
 namespace BatMobile.Site.Reserve.FormTabs
 {

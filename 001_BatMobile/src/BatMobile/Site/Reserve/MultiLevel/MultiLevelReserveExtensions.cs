@@ -2,6 +2,7 @@ using BatMobile.Site.Assignation;
 using BatMobile.Site.Models;
 using BatMobile.Site.Reserve.Base;
 using static BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using BatMobile.Skeleton.Users;
 using BatMobile.Skeleton.Utils;
 using BatMobile.Utils;

@@ -15,6 +15,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using BatMobile.Structure.Models.Affectations;
 using static BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 
 namespace BatMobile.Site.Reserve.OBVOBEX
 {

@@ -20,6 +20,7 @@ using BatMobile.SDK.Controls.Columns;
 using BatMobile.SDK.Controls.Filters;
 using BatMobile.SDK.Utils;
 using static BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using BatMobile.Skeleton.Edition;
 using BatMobile.Skeleton.Framework;
 using BatMobile.Skeleton.Navigation;

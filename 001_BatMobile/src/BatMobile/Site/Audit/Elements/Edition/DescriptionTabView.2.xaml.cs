@@ -1,20 +1,14 @@
-using BatMobile.Services.DM;
-using BatMobile.Services.DM.Audit;
-using BatMobile.SDK.Callbacks;
-using BatMobile.SDK.Controls.DatePicker;
 using BatMobile.Site.Reserve.Forms;
 using BatMobile.Site.Reserve.Forms.CoreFields;
 using BatMobile.Site.Reserve.Forms.LegacyFields.DateButoir;
 using BatMobile.Site.Reserve.Forms.LegacyFields.Entreprise;
 using BatMobile.Site.Reserve.Forms.LegacyFields.Etape;
 using BatMobile.Site.Reserve.Forms.LegacyFields.Intitule;
-using BatMobile.Site.Reserve.Forms.LegacyFields.Intitule.Question;
 using BatMobile.Site.Reserve.Forms.LegacyFields.Localisation;
 using BatMobile.Site.Reserve.Forms.LegacyFields.Lot;
 using BatMobile.Site.Reserve.Forms.LegacyFields.Priority;
 using BatMobile.Site.Reserve.Forms.LegacyFields.Observation;
 using SolbeRia.XForms.SDK.Utils;
-using SolbeRia.Primitives.Xamarin;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.CommunityToolkit.Extensions;
@@ -22,7 +16,6 @@ using Xamarin.Essentials;
 
 namespace BatMobile.Site.Audit.Elements.Edition
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DescriptionTabView : ContentView
     {
         public DescriptionTabView()

@@ -1,4 +1,5 @@
 using static BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using Xamarin.Forms;
 
 namespace BatMobile.Site.Reserve.FormTabs.Comments

@@ -2,6 +2,7 @@ using BatMobile.Modules;
 using BatMobile.Site.Reserve.Base;
 using BatMobile.Site.Reserve.Comments;
 using static BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using BatMobile.Skeleton.Synchronization;
 using BatMobile.Utils;
 using SolbeRia.PCL.SDK.Observable;

@@ -12,6 +12,7 @@ using BatMobile.Site.Reserve.Forms;
 using SolbeRia.Forms.Core.Forms;
 using BatMobile.SDK.Controls.StateRadioButtons;
 using static BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using BatMobile.Site.Suggestions;
 using Xamarin.Forms;
 using BatMobile.Site.Reserve.Forms.LegacyFields.DateButoir;

@@ -6,6 +6,7 @@ using BatMobile.Site.Reserve.Forms;
 using BatMobile.Site.Reserve.History;
 using BatMobile.Site.Reserve.Item;
 using static BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using System;
 using Xamarin.Forms;
 

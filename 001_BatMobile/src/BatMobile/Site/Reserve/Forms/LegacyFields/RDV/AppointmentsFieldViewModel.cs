@@ -10,6 +10,7 @@ using BatMobile.Site.Reserve.Edition;
 using BatMobile.Site.Reserve.Form.Controls;
 using BatMobile.Site.Reserve.OPR;
 using static BatMobile.Skeleton.ApplicationServices;
+using BatMobile.Skeleton;
 using BatMobile.Skeleton.Users;
 using SolbeRia.Forms.Core.Fields;
 using SolbeRia.XForms.SDK.Utils;
