@@ -19,3 +19,24 @@ namespace Rg.Plugins.Popup.Animations
         public bool HasBackgroundAnimation { get; set; } = true;
     }
 }
+
+namespace Rg.Plugins.Popup.Enums
+{
+    public enum MoveAnimationOptions
+    {
+        Center,
+        Left,
+        Right,
+        Top,
+        Bottom
+    }
+}
+
+namespace Rg.Plugins.Popup.Animations
+{
+    public class MoveAnimation : FadeAnimation
+    {
+        public Rg.Plugins.Popup.Enums.MoveAnimationOptions PositionIn { get; set; }
+        public Rg.Plugins.Popup.Enums.MoveAnimationOptions PositionOut { get; set; }
+    }
+}

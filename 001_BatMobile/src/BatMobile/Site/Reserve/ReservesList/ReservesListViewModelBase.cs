@@ -4,10 +4,8 @@ using BatMobile.Export.Options;
 using BatMobile.FormTemplates;
 using BatMobile.Referentiel;
 using BatMobile.Services;
-using BatMobile.Site.Decoupage.Hierarchies;
 using BatMobile.Site.Decoupage.Model;
 using BatMobile.Site.Decoupage.View;
-using BatMobile.Site.Election.ListAccess;
 using BatMobile.Site.GrillesCotation.PositionnableItem;
 using BatMobile.Site.GrillesCotation.ReserveGdc;
 using BatMobile.Site.Reserve.Base;
@@ -16,7 +14,6 @@ using BatMobile.Site.Reserve.GDC;
 using BatMobile.Site.Reserve.OBVOBEX;
 using BatMobile.Site.Reserve.Item;
 using BatMobile.Site.Reserve.OPR;
-using BatMobile.SDK.Controls.Columns;
 using BatMobile.SDK.Controls.Filters;
 using BatMobile.SDK.Utils;
 using static BatMobile.Skeleton.ApplicationServices;
@@ -33,7 +30,6 @@ using SolbeRia.Forms.Core.Fields.Custom;
 using SolbeRia.Forms.Core.Forms;
 using SolbeRia.PCL.SDK.Observable;
 using SolbeRia.PCL.SDK.Utils;
-using SolbeRia.PCL.SDK.Utils.EventArguments.App;
 using SolbeRia.XForms.SDK.Utils;
 using Plugin.Media;
 using System;
@@ -42,7 +38,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Collections.Specialized;
 using Xamarin.Forms;
-using BatMobile.Site.Reserve.Base.ReserveTreatment;
 
 namespace BatMobile.Site.Reserve.ReservesList
 {

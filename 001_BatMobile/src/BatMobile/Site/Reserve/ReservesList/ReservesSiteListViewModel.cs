@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using BatMobile.Extensions;
 using BatMobile.Modules;
 using BatMobile.Skeleton.Edition;
 using BatMobile.Skeleton.Navigation;

@@ -1,14 +1,12 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
-using BatMobile.Base.Services.AppSpecific;
 using BatMobile.Services;
 using BatMobile.Site.Reserve.OPR;
 using SolbeRia.XForms.SDK.Utils;
 using Xamarin.Forms;
 using System.Linq;
 using BatMobile.Site.Models;
-using BatMobile.Site.Services;
 using BatMobile.Wording;
 
 namespace BatMobile.Site.Reserve.Forms.LegacyFields.RDV

@@ -10,9 +10,18 @@ namespace BatMobile.Site.Reserve.Forms.LegacyFields.RDV
     using Xamarin.CommunityToolkit.UI.Views;
     using Xamarin.Forms;
     using Xamarin.Forms.Xaml;
+    using SwipeDirection = Xamarin.Forms.SwipeDirection;
 
     public partial class AppointmentPopup : BatMobile.SDK.Controls.CustomPopupPage
     {
+        private AppointmentPopup @this;
+        private CustomCalendar calendar;
+        private TimePicker lowerTimePicker;
+        private TimePicker upperTimePicker;
+        private ExtendedFrame timeRangeFrame;
+        private RangeSlider periodSlider;
+        private ScrollView scrollView;
+
         /// <summary>
         /// Builds the popup in code: the style, animation and layout tree are set in this order
         /// before Content is assigned, so every binding resolves against the page's BindingContext

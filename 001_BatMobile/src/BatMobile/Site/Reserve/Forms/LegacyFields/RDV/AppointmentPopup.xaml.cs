@@ -9,6 +9,7 @@ using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using SwipeDirection = Xamarin.Forms.SwipeDirection;
 
 namespace BatMobile.Site.Reserve.Forms.LegacyFields.RDV
 {
