@@ -44,6 +44,9 @@ namespace BatMobile.Site.Reserve.Base
     [Serializable]
     public abstract class ReserveModelBase : MultiIllustratedDocumentBase, ICommitPropertyFilter, IUniqueNumber, ISavable, ICopyable<ReserveModelBase>, ISiteFormValues, IAncestorChild
     {
+        /// <summary>Valeurs de State, celles de <see cref="ReserveState"/>.</summary>
+        public const int STATE_PENDING = (int)ReserveState.Pending, STATE_LEVE = (int)ReserveState.Raised, STATE_LIVRE = (int)ReserveState.Corrected, STATE_CLOS = (int)ReserveState.Validated, STATE_ABANDON = (int)ReserveState.Aborted;
+
         /// <summary>
         /// In JSON this is written under the FormValues name without type names. The SQLite blob,
         /// written in BeforeSaving, uses automatic type names instead.

@@ -2,6 +2,7 @@ using BatMobile.Site.Reserve.Base;
 using BatMobile.Site.Reserve.Item;
 using BatMobile.Skeleton.Save;
 using BatMobile.SDK.Utils;
+using SolbeRia.XForms.SDK.Utils;
 using System.Collections.Generic;
 using System.Linq;
 using System;

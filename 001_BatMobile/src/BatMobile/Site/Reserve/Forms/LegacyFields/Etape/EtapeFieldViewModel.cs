@@ -1,13 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using BatMobile.Core.Languages;
-using BatMobile.Core.Languages.Defaults;
-using BatMobile.Forms.LegacyFields.Base;
 using BatMobile.Site.Reserve.Item;
-using BatMobile.Site.VField;
 using BatMobile.Site.ViewModels;
-using BatMobile.Site.ViewModels.FormBase.Localizable;
 using SolbeRia.Forms.Core.Fields;
 using SolbeRia.Forms.Core.Values;
 using SolbeRia.XForms.SDK.Utils;
