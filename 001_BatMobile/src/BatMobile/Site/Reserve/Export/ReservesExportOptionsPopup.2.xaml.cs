@@ -7,7 +7,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BatMobile.Site.Reserve.Export
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ReservesExportOptionsPopup : SolbeRia.XForms.SDK.Controls.Popups.TemplatedPopupPage
     {
         private async Task CloseExportPopupAsync()

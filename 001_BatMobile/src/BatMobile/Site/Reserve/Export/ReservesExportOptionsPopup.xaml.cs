@@ -6,6 +6,8 @@ using SolbeRia.XForms.SDK.Controls.Popups;
 using SolbeRia.XForms.SDK.Utils;
 using Xamarin.Forms;
 using Xamarin.Forms.PancakeView;
+using GradientStop = Xamarin.Forms.PancakeView.GradientStop;
+using GradientStopCollection = Xamarin.Forms.PancakeView.GradientStopCollection;
 using Xamarin.Forms.Xaml;
 
 namespace BatMobile.Site.Reserve.Export

@@ -9,7 +9,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BatMobile.Site.Reserve.Export
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ReservesFicheExportOptionsPopup
     {
 

@@ -10,6 +10,8 @@ using System.Linq;
 using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.PancakeView;
+using GradientStop = Xamarin.Forms.PancakeView.GradientStop;
+using GradientStopCollection = Xamarin.Forms.PancakeView.GradientStopCollection;
 using Xamarin.Forms.Xaml;
 
 namespace BatMobile.Site.Reserve.Export

@@ -8,6 +8,7 @@ using SolbeRia.PCL.SDK.Observable;
 using SolbeRia.XForms.SDK.Controls.Popups;
 using System.Diagnostics.CodeAnalysis;
 using Xamarin.Forms;
+using TemplatedPopupPage = SolbeRia.XForms.SDK.Controls.Popups.TemplatedPopupPage;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.PancakeView;
 using Xamarin.Forms.Xaml;

@@ -4,9 +4,9 @@ using SolbeRia.XForms.SDK;
 using SolbeRia.XForms.SDK.Controls.Popups;
 using BatMobile.SDK.Controls;
 using BatMobile.SDK.Loc;
+using TemplatedPopupPage = SolbeRia.XForms.SDK.Controls.Popups.TemplatedPopupPage;
 
 namespace BatMobile.Site.Reserve.OBVOBEX {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class QuitusSignaturePopup : TemplatedPopupPage {
 
         /// <summary>

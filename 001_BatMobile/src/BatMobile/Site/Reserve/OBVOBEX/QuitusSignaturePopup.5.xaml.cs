@@ -9,7 +9,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BatMobile.Site.Reserve.OBVOBEX
 {
-	[XamlCompilation (XamlCompilationOptions.Compile)]
 	public partial class QuitusSignaturePopup : TemplatedPopupPage
 	{
 		private object GetResource(string key)

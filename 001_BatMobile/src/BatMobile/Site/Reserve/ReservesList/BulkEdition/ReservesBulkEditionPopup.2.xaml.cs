@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BatMobile.Site.Reserve.ReservesList.BulkEdition
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class ReservesBulkEditionPopup
 	{
 		/// <summary>

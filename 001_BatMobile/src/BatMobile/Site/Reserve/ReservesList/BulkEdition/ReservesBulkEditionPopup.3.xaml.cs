@@ -1,6 +1,7 @@
 namespace BatMobile.Site.Reserve.ReservesList.BulkEdition
 {
     using Xamarin.Forms;
+    using TemplatedPopupPage = SolbeRia.XForms.SDK.Controls.Popups.TemplatedPopupPage;
     using Xamarin.Forms.Xaml;
     using SolbeRia.XForms.SDK.Controls.Popups;
     using BatMobile.SDK.Controls;

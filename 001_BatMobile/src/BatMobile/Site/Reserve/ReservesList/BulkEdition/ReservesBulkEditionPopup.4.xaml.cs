@@ -1,6 +1,7 @@
 using BatMobile.SDK.Controls;
 using SolbeRia.XForms.SDK.Controls.Popups;
 using Xamarin.Forms;
+using TemplatedPopupPage = SolbeRia.XForms.SDK.Controls.Popups.TemplatedPopupPage;
 using Xamarin.Forms.Xaml;
 using StackLayout = Xamarin.Forms.StackLayout;
 
@@ -36,16 +37,6 @@ namespace BatMobile.Site.Reserve.ReservesList.BulkEdition
 
                 return layout;
             });
-        }
-
-        private Color GetAppColor()
-        {
-            // A colour defined on this popup takes precedence; otherwise the application-wide
-            // resource is used, which throws if it is also missing.
-            if (Resources.TryGetValue("AppColor", out var color))
-                return (Color)color;
-
-            return (Color)Application.Current.Resources["AppColor"];
         }
 
         #endregion
