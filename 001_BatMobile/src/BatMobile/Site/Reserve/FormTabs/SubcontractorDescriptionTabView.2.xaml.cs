@@ -10,7 +10,6 @@ using BatMobile.Site.Reserve.Edition;
 
 namespace BatMobile.Site.Reserve.FormTabs
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SubcontractorDescriptionTabView : ContentView
     {
         public SubcontractorDescriptionTabView()
@@ -209,7 +208,7 @@ namespace BatMobile.Site.Reserve.FormTabs
 
             var fieldsLayout = new StackLayout();
             fieldsLayout.SetBinding(BindableLayout.ItemsSourceProperty, new Binding("SubcontractorFieldVMs"));
-            var fieldTemplateLoader = new FieldTemplateLoader { root = this };
+            var fieldTemplateLoader = new qs { root = this };
             var fieldTemplate = new DataTemplate(fieldTemplateLoader.LoadDataTemplate);
             BindableLayout.SetItemTemplate(fieldsLayout, fieldTemplate);
             detailsLayout.Children.Add(fieldsLayout);

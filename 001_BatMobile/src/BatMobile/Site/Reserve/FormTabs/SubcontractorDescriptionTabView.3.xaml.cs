@@ -7,6 +7,9 @@ namespace BatMobile.Site.Reserve.FormTabs
 	{
 		private sealed partial class qs
 		{
+			internal object[] parentValues;
+			internal SubcontractorDescriptionTabView root;
+
 			internal object LoadDataTemplate()
 			{
 				var layout = new StackLayout

@@ -6,10 +6,5 @@ namespace BatMobile.Site.Reserve.FormTabs
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SubcontractorDescriptionTabView : ContentView
     {
-		public SubcontractorDescriptionTabView ()
-		{
-			// Builds the layout from compiled XAML; named elements stay null until then.
-			InitializeComponent ();
-		}
 	}
 }

@@ -11,7 +11,6 @@ using BatMobile.Site.Reserve.Forms.Subcontractor;
 
 namespace BatMobile.Site.Reserve.FormTabs.Subcontractor
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class SubcontractorDescriptionTabView : ContentView
 	{
 		// Row of a subcontractor field: its name on the left, its read-only value on the right.
