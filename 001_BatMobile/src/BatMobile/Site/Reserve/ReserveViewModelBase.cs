@@ -37,6 +37,7 @@ namespace BatMobile.Site.Reserve
         public virtual bool IsEditable { get; set; }
 
         public string Title => Wording.Business.reserve;
+        public int Number => Model.Number;
         public string NumberPresentation => $"{Wording.Skeleton.number}{Model.Number}";
         public string ParentName => Model.GetParentProject()?.Label;
         public string EntrepriseName => Model.EntrepriseName;
