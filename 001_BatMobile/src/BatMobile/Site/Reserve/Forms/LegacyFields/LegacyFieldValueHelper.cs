@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using BatMobile.Referentiel;
+using BatMobile.Site.Reserve.Forms.Values;
 using SolbeRia.Forms.Core.Fields;
 using SolbeRia.Forms.Core.Values;
 
@@ -8,9 +9,15 @@ namespace BatMobile.Site.Reserve.Forms.LegacyFields
     public abstract class LegacyFieldValueHelper<T> : IReserveFieldValueHelper<T>
     {
         protected IField _field;
-        public abstract string ValueToString(IFormValues formValues);
+        /// <summary>
+        /// The value's own text unless overridden; an empty text for no value.
+        /// </summary>
+        public virtual string ValueToString(IFormValues formValues) => GetValue(formValues)?.ToString() ?? string.Empty;
         public abstract T GetValue(IFormValues formValues);
-        public abstract void SetValue(IFormValues formValues, T value);
+        /// <summary>
+        /// Read-only fields (the fixed ones) don't override it: their value can't be set.
+        /// </summary>
+        public virtual void SetValue(IFormValues formValues, T value) => throw new System.NotSupportedException();
         public abstract string GetDefaultLabel();
         public abstract IComparer<T> GetValueComparer();
         

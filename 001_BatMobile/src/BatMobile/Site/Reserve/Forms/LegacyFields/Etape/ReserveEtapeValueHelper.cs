@@ -3,7 +3,7 @@ using SolbeRia.Forms.Core.Values;
 
 namespace BatMobile.Site.Reserve.Forms.LegacyFields.Etape
 {
-    public class ReserveEtapeValueHelper : BatMobile.Site.Forms.LegacyFields.Etape.EtapeValueHelper
+    public class ReserveEtapeValueHelper : EtapeValueHelper
     {
         public ReserveEtapeValueHelper(IField field)
             : base(field)
