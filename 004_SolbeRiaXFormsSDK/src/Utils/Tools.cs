@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
@@ -25,14 +26,25 @@ namespace SolbeRia.XForms.SDK.Utils
         public static string GetPropertyName<T>(Expression<Func<T>> property) => ((MemberExpression)property.Body).Member.Name;
 
         /// <summary>
-        /// Compares two texts, a null text being equal to an empty one.
-        /// </summary>
-        /// <summary>
         /// Reads a number written with a point or a comma; a text that is no number (or none) gives
         /// double.MaxValue, so it sorts after every number.
         /// </summary>
         public static double StringToDouble(this string value) => double.TryParse(value?.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out var number) ? number : double.MaxValue;
 
-        public static bool CheckStringsEquality(string first, string second) => string.Equals(first ?? string.Empty, second ?? string.Empty);
+        /// <summary>
+        /// Compares two texts, a null text being equal to an empty one.
+        /// </summary>
+        public static bool CheckStringsEquality(this string first, string second) => string.Equals(first ?? string.Empty, second ?? string.Empty);
+
+        /// <summary>
+        /// A new dictionary holding the same entries (null for none).
+        /// </summary>
+        public static Dictionary<TKey, TValue> CloneDictionnary<TKey, TValue>(this Dictionary<TKey, TValue> dictionary) => dictionary == null ? null : new Dictionary<TKey, TValue>(dictionary);
+
+        /// <summary>
+        /// Same keys with equal values; a null dictionary equals an empty one.
+        /// </summary>
+        public static bool CheckDictionnaryEquality<TKey, TValue>(this Dictionary<TKey, TValue> first, Dictionary<TKey, TValue> second)
+            => (first?.Count ?? 0) == (second?.Count ?? 0) && (first == null || first.All(entry => second.TryGetValue(entry.Key, out var value) && Equals(entry.Value, value)));
     }
 }

@@ -15,6 +15,8 @@ namespace BatMobile.Site.Assignation
 			IdEntreprise = idEntreprise;
 		}
 
+		public TacheEntreprise Clone () => new TacheEntreprise (IdTache, IdEntreprise);
+
 		public override bool Equals (object obj) => obj is TacheEntreprise other && other.IdTache == IdTache && other.IdEntreprise == IdEntreprise;
 
 		public override int GetHashCode () => (IdTache, IdEntreprise).GetHashCode ();
