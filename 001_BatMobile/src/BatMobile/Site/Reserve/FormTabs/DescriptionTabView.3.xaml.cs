@@ -7,7 +7,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BatMobile.Site.Reserve.FormTabs
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DescriptionTabView : ContentView
     {
         /// <summary>

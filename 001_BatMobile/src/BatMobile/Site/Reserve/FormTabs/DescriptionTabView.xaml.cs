@@ -1,7 +1,6 @@
 using System.Threading.Tasks;
 using BatMobile.Site;
 using BatMobile.Site.Reserve;
-using BatMobile.Site.Reserve.ElementForms;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Application = Xamarin.Forms.Application;

@@ -2,6 +2,7 @@ using BatMobile.Database.Accessors;
 using BatMobile.Referentiel;
 using BatMobile.SDK.Controls.Filters;
 using BatMobile.SDK.Controls.Filters.Filter;
+using FilterItem = BatMobile.SDK.Controls.Filters.FilterItem;
 using BatMobile.Site.Forms.Fields.DateButoirs;
 using BatMobile.Site.Models;
 using BatMobile.Site.Reserve.Base;

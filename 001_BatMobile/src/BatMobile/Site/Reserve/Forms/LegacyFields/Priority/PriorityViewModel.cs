@@ -1,5 +1,4 @@
 using BatMobile.Site.Reserve.Base;
-using BatMobile.Site.Reserve.Component.Form.Fields;
 using SolbeRia.XForms.SDK.Utils;
 
 namespace BatMobile.Site.Reserve.Forms.LegacyFields.Priority
