@@ -1,6 +1,10 @@
 // Replaces Xamarin.CommunityToolkit's Expander (package Xamarin.CommunityToolkit): a header that shows or hides the content when tapped.
 using Xamarin.Forms;
 
+// XAML names the toolkit's views by its schema.
+[assembly: XmlnsDefinition("http://xamarin.com/schemas/2020/toolkit", "Xamarin.CommunityToolkit.UI.Views")]
+[assembly: XmlnsDefinition("http://xamarin.com/schemas/2020/toolkit", "Xamarin.CommunityToolkit.Effects")]
+
 namespace Xamarin.CommunityToolkit.UI.Views
 {
     [ContentProperty(nameof(Content))]

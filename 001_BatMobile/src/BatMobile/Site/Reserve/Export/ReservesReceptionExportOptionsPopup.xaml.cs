@@ -23,7 +23,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BatMobile.Site.Reserve.Export
 {
-    [XamlFilePath("Site\\Reserve\\Export\\ReservesReceptionExportOptionsPopup.xaml")]
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ReservesReceptionExportOptionsPopup : TemplatedPopupPage
     {
