@@ -1,0 +1,10 @@
+namespace BatMobile.Site.Reserve.Export.Options
+{
+    /// <summary>
+    /// An item of the report sections list: one section, or a group of sub-sections shown as one
+    /// item.
+    /// </summary>
+    public interface ISectionViewModel
+    {
+    }
+}
