@@ -57,6 +57,7 @@ using SolbeRia.XForms.SDK.Framework;
 using SolbeRia.XForms.SDK.Controls.CheckBox;
 using SolbeRia.Forms.Core.Controls;
 
+using SubcontractorTabViewModel = BatMobile.Site.Reserve.FormTabs.Subcontractor.SubcontractorTabViewModel;
 namespace BatMobile.Site.Reserve
 {
     /// <summary>
@@ -484,7 +485,7 @@ namespace BatMobile.Site.Reserve
             // and counter-defect tabs.
             _reserveVMValuesChangedHandler = new WeakEventHandler<EventArgs>(ReserveValuesChanged);
 
-            HistoryVM = new HistoryTabViewModel(_reserve, createIntance: r => OpenSubReserveAsync(r), isEditable: () => IsEditable);
+            HistoryVM = new HistoryTabViewModel(_reserve, openReserveAction: r => OpenSubReserveAsync(r), canEdit: () => IsEditable);
             // Cross-wiring: removing a relance in the history tab notifies the relances view
             // model, and adding one there notifies the history tab.
             _historyVMRelanceRemovedHandler = new WeakEventHandler<EventArgs>(RelancesVM.RelanceRemoved);

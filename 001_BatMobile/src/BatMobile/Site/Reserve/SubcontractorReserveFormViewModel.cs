@@ -12,7 +12,6 @@ using BatMobile.SDK.Utils;
 using System;
 using System.Threading;
 using System.Threading.Tasks;
-using Wording = BatMobile.Wording.Skeleton;
 using BatMobile.Modules;
 using BatMobile.Site.Plan;
 using BatMobile.Site.Reserve.FormTabs.History;
@@ -20,6 +19,7 @@ using SReserves = BatMobile.Site.Reserve.ReserveModules;
 
 namespace BatMobile.Site.Reserve
 {
+    using Wording = BatMobile.Wording.Skeleton;
     /// <summary>
     /// Defect form for a subcontractor. It has a description tab and a history tab, and asks for
     /// confirmation before unsaved changes are discarded on cancel.

@@ -7,9 +7,9 @@ using SolbeRia.XForms.SDK.Utils;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Wording = BatMobile.Wording.Skeleton;
 namespace BatMobile.Site.Reserve.GDC
 {
+    using Wording = BatMobile.Wording.Skeleton;
     public class PlanSelectorItemViewModel : ObservableObject
     {
         public PlanModel Plan
