@@ -550,7 +550,7 @@ namespace BatMobile.Site.Reserve
         /// <returns>A bool indicating if the current element can create a next one</returns>
         protected bool CanCreateNext()
         {
-            return _reserve.State != ReserveState.Corrigee && _reserve.State != ReserveState.Cloturee && IsEditable;
+            return _reserve.State != ReserveModelBase.STATE_LIVRE && _reserve.State != ReserveModelBase.STATE_CLOS && IsEditable;
         }
 
         private async Task LoadCounterDefectAsync()
@@ -705,10 +705,10 @@ namespace BatMobile.Site.Reserve
             // sets neither flag, so there is no refresh.
             bool stateModified = DescriptionVM.OriginalModel.State != DescriptionVM.Model.State;
             bool previousReserveModified = DescriptionVM.OriginalModel.PreviousReserveId != DescriptionVM.Model.PreviousReserveId;
-            bool stateToCorrectedOrAborted = DescriptionVM.OriginalModel.State != ReserveState.Corrigee && DescriptionVM.OriginalModel.State != ReserveState.Cloturee
-                && (DescriptionVM.Model.State == ReserveState.Corrigee || DescriptionVM.Model.State == ReserveState.Cloturee);
-            bool stateFromCorrectedOrAborted = (DescriptionVM.OriginalModel.State == ReserveState.Corrigee || DescriptionVM.OriginalModel.State == ReserveState.Cloturee)
-                && DescriptionVM.Model.State != ReserveState.Corrigee && DescriptionVM.Model.State != ReserveState.Cloturee;
+            bool stateToCorrectedOrAborted = DescriptionVM.OriginalModel.State != ReserveModelBase.STATE_LIVRE && DescriptionVM.OriginalModel.State != ReserveModelBase.STATE_CLOS
+                && (DescriptionVM.Model.State == ReserveModelBase.STATE_LIVRE || DescriptionVM.Model.State == ReserveModelBase.STATE_CLOS);
+            bool stateFromCorrectedOrAborted = (DescriptionVM.OriginalModel.State == ReserveModelBase.STATE_LIVRE || DescriptionVM.OriginalModel.State == ReserveModelBase.STATE_CLOS)
+                && DescriptionVM.Model.State != ReserveModelBase.STATE_LIVRE && DescriptionVM.Model.State != ReserveModelBase.STATE_CLOS;
             bool mustRefreshNextDefects = stateToCorrectedOrAborted || stateFromCorrectedOrAborted;
             DocumentAction reserveAction = DocumentAction.None;
 

@@ -27,12 +27,12 @@ namespace BatMobile.Site.Reserve.Base
         {
             // The last correction entry is used, so a defect corrected several times reports the
             // most recent date; the result is null if it was never corrected.
-            StateHistoryElement stateHistory = reserve.StateHistory.LastOrDefault(history => history.State == (int)ReserveState.correction);
+            StateHistoryElement stateHistory = reserve.StateHistory.LastOrDefault(history => history.State == (int)ReserveState.Corrected);
             return stateHistory?.Date.ToLocalTime();
         }
         public static System.DateTime? GetValidationDate(this ReserveModelBase reserve)
         {
-            StateHistoryElement stateHistory = reserve.StateHistory.LastOrDefault(history => history.State == (int)ReserveState.validation);
+            StateHistoryElement stateHistory = reserve.StateHistory.LastOrDefault(history => history.State == (int)ReserveState.Validated);
             return stateHistory?.Date.ToLocalTime();
         }
 

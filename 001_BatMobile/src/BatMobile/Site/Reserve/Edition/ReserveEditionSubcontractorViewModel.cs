@@ -261,7 +261,7 @@ namespace BatMobile.Site.Reserve.Edition
         {
             // A client signature sets Corrected, so cancelling from that state also resets the
             // quitus validation before the base cancel runs.
-            if (State == ReserveState.Corrected)
+            if (State == (int)ReserveState.Corrected)
                 QuitusEditionViewModel?.ResetValidation();
             base.CancelCorrection();
         }

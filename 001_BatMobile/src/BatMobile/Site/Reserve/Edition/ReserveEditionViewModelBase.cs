@@ -255,8 +255,8 @@ namespace BatMobile.Site.Reserve.Edition
             }
         }
 
-        public virtual bool CanCorrect => State == ReserveState.Raised;
-        public virtual bool CanCancelCorrection => State == ReserveState.Corrected;
+        public virtual bool CanCorrect => State == (int)ReserveState.Raised;
+        public virtual bool CanCancelCorrection => State == (int)ReserveState.Corrected;
         public virtual bool CanModifySubcontractorInfos => true;
         public virtual bool CanSignSubcontractorQuitus => false;
         public virtual bool OBVOBEXClientInfosEnabled => ReserveExtensions.GetModule(Model).Equals(BatMobile.Modules.ApplicationModule.OBVOBEX);
@@ -315,7 +315,7 @@ namespace BatMobile.Site.Reserve.Edition
         /// </summary>
         private async Task CorrectAsync()
         {
-            if (State == ReserveState.Raised)
+            if (State == (int)ReserveState.Raised)
             {
                 _hasApplyExplicitCorrectionInEdition = true;
                 SetState(ReserveState.Corrected);
@@ -342,7 +342,7 @@ namespace BatMobile.Site.Reserve.Edition
         /// </summary>
         protected virtual void CancelCorrection()
         {
-            if (State == ReserveState.Corrected)
+            if (State == (int)ReserveState.Corrected)
             {
                 _hasApplyExplicitCorrectionInEdition = false;
                 SetState(ReserveState.Raised);
