@@ -134,7 +134,7 @@ namespace BatMobile.Site.Reserve.Edition
                 // Only a confirmed client signature moves the reserve to Corrected. A
                 // subcontractor signature leaves the state unchanged.
                 if(confirmation && mode == QuitusSignatureMode.Client)
-                    State = ReserveState.Corrected;
+                    State = (int)ReserveState.Corrected;
             }
         }
         #endregion

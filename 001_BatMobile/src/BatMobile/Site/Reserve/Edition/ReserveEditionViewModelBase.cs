@@ -318,7 +318,7 @@ namespace BatMobile.Site.Reserve.Edition
             if (State == (int)ReserveState.Raised)
             {
                 _hasApplyExplicitCorrectionInEdition = true;
-                SetState(ReserveState.Corrected);
+                SetState((int)ReserveState.Corrected);
                 await DisplayPopupService.Instance.ShowPopupAsync(new SubcontractorInfosEditor(this));
             }
         }
@@ -345,7 +345,7 @@ namespace BatMobile.Site.Reserve.Edition
             if (State == (int)ReserveState.Corrected)
             {
                 _hasApplyExplicitCorrectionInEdition = false;
-                SetState(ReserveState.Raised);
+                SetState((int)ReserveState.Raised);
                 Model.Approvals.Clear();
             }
         }
