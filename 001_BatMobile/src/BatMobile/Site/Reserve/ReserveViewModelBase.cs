@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using BatMobile.Modules;
 using BatMobile.SDK.Controls.PhotoGallery;
@@ -8,6 +9,7 @@ using BatMobile.Site.Assignation;
 using BatMobile.Site.Models;
 using BatMobile.Site.Reserve.Base;
 using BatMobile.Skeleton.Framework;
+using BatMobile.Skeleton.Navigation;
 using BatMobile.Skeleton.Save;
 using SolbeRia.PCL.SDK.Observable;
 
@@ -29,6 +31,9 @@ namespace BatMobile.Site.Reserve
         }
 
         public ReserveModelBase Model { get; protected set; }
+
+        /// <summary>The reserve's page is known by the reserve's id.</summary>
+        public override string NavigationId => Model?.Id;
 
         public ObservableCollectionExtended<IGalleryPhoto> Photos { get; set; }
         public CollectionViewSource<IGalleryPhoto> NonSTPhotos { get; set; }
@@ -55,6 +60,12 @@ namespace BatMobile.Site.Reserve
         public virtual EntrepriseModel Entreprise { get => Model.Entreprise; set { Model.Entreprise = value; OnPropertyChanged(nameof(Entreprise)); OnPropertyChanged(nameof(EntrepriseName)); } }
         public DateTime DateButoir { get => Model.DateButoir; set { Model.DateButoir = value; OnPropertyChanged(nameof(DateButoir)); OnPropertyChanged(nameof(DateButoirValue)); } }
         public virtual DateButoirModes DateButoirMode { get => Model.DateButoirMode; set { Model.DateButoirMode = value; OnPropertyChanged(nameof(DateButoirMode)); OnPropertyChanged(nameof(DateButoirValue)); } }
+
+        /// <summary>
+        /// The values are read from the model as they are shown, so there is nothing more to load
+        /// here; the reserve view models load what they add.
+        /// </summary>
+        protected override Task LoadVMAsync(INavigationParameter initData, CancellationToken ct = default) => Task.CompletedTask;
 
         /// <summary>
         /// Builds the photos from the model's enclosures on the first call only; later calls keep

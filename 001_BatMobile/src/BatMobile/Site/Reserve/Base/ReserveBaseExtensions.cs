@@ -1,4 +1,3 @@
-using BatMobile.Models;
 using BatMobile.Services;
 using BatMobile.Site.Models;
 using BatMobile.Site.Reserve.History;

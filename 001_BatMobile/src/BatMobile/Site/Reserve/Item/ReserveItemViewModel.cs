@@ -1,5 +1,4 @@
 using BatMobile.Modules;
-using BatMobile.Site.Forms.Controls;
 using BatMobile.Site.Reserve.Base;
 using BatMobile.Site.Reserve.MultiLevel;
 using BatMobile.Site.Reserve.ReservesList;
@@ -12,9 +11,9 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Threading;
 using System.Threading.Tasks;
-using BatMobile.Configurations;
-using BatMobile.Site.Forms.Behaviors;
 using Xamarin.Forms;
+using SolbeRia.XForms;
+using SelectionMode = BatMobile.Site.Reserve.ReservesList.SelectionMode;
 
 namespace BatMobile.Site.Reserve.Item
 {

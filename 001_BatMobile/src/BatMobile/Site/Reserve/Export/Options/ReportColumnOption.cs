@@ -6,7 +6,6 @@ using SolbeRia.Forms.Core.Fields;
 using BatMobile.Site.Reserve.Forms.Values;
 using BatMobile.Skeleton.Utils;
 using MoreLinq;
-using SolbeRia.PCL.Mvvm.Models;
 using System;
 using System.Collections.Generic;
 using System.Linq;
