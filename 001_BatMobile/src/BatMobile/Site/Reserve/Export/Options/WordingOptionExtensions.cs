@@ -15,7 +15,7 @@ namespace BatMobile.Site.Reserve.Export.Options
         {
             switch (wording)
             {
-                case DEFECTS:
+                case Defects:
                     return optionsVM.ElementsDesignation.Trim();
                 default:
                     return string.Empty;
@@ -26,7 +26,7 @@ namespace BatMobile.Site.Reserve.Export.Options
         {
             switch (wording)
             {
-                case DEFECTS:
+                case Defects:
                     // The default is the business wording in lower case.
                     return Wording.Business.reserves.ToLower();
 
@@ -39,7 +39,7 @@ namespace BatMobile.Site.Reserve.Export.Options
         {
             switch (wording)
             {
-                case DEFECTS:
+                case Defects:
                     // This key pairs the wording with its value. Renaming it breaks matching on
                     // the receiving side.
                     return DefectsKey;

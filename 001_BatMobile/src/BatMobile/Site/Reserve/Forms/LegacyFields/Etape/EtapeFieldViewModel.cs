@@ -79,7 +79,7 @@ namespace BatMobile.Site.Reserve.Forms.LegacyFields.Etape
         }
 
         protected virtual EtapeValueHelper GetValueHelper()
-            => new EtapeValueHelper(myb);
+            => new EtapeValueHelper(_field);
 
         protected virtual void UpdateListEtapes()
         {

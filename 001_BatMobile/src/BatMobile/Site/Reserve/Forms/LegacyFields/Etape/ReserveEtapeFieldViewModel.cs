@@ -43,7 +43,7 @@ namespace BatMobile.Site.Reserve.Forms.LegacyFields.Etape
 
         protected override EtapeValueHelper GetValueHelper()
         {
-            return new ReserveEtapeValueHelper(Field);
+            return new ReserveEtapeValueHelper(_field);
         }
 
         /// <summary>

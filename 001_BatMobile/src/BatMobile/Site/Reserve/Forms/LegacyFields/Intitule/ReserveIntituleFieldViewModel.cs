@@ -74,7 +74,7 @@ namespace BatMobile.Site.Reserve.Forms.LegacyFields.Intitule
                 UpdateListIntitules(e.NewItems.Cast<SimpleEmphasizableItem>());
         }
 
-        protected override IntituleValueHelper GetValueHelper() => new ReserveIntituleValueHelper(myb);
+        protected override IntituleValueHelper GetValueHelper() => new ReserveIntituleValueHelper(_field);
 
         protected void UpdateListIntitules(IEnumerable<SimpleEmphasizableItem> items)
         {

@@ -25,7 +25,7 @@ namespace BatMobile.Site.Reserve.Forms.LegacyFields.Localisation {
         /// The helper reads and writes the same Localisation property as this view model, so both
         /// paths stay in step.
         /// </summary>
-        protected override LocalisationValueHelper GetValueHelper() => new ReserveLocalisationValueHelper(myb);
+        protected override LocalisationValueHelper GetValueHelper() => new ReserveLocalisationValueHelper(_field);
 
     }
 

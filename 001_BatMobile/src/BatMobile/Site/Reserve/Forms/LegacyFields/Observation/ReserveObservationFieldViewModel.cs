@@ -30,7 +30,7 @@ namespace BatMobile.Site.Reserve.Forms.LegacyFields.Observation
         {
         }
 
-        protected override ObservationsValueHelper GetValueHelper() => new ReserveObservationsValueHelper(myb);
+        protected override ObservationsValueHelper GetValueHelper() => new ReserveObservationsValueHelper(_field);
 
         public override async Task LoadVMAsync()
         { 
