@@ -9,10 +9,6 @@ namespace Xamarin.Essentials
 
     public static class HapticFeedback
     {
-        public static void Perform(HapticFeedbackType type = HapticFeedbackType.Click) => throw new FeatureNotSupportedException();
-    }
-
-    public class FeatureNotSupportedException : System.NotSupportedException
-    {
+        public static void Perform(HapticFeedbackType type = HapticFeedbackType.Click) => throw new FeatureNotSupportedException("No vibrator on this platform.");
     }
 }

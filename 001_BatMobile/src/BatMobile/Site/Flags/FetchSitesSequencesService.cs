@@ -5,10 +5,8 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using BatMobile.Services;
-using BatMobile.Site.Synchronization;
 using BatMobile.Skeleton.Save;
 using BatMobile.SDK;
-using BatMobile.Site.Synchronization.Services;
 using BatMobile.Skeleton.Synchronization;
 using BatMobile.Skeleton.Synchronization.Dto;
 using BatMobile.Synchronization;
@@ -65,7 +63,7 @@ namespace BatMobile.Site.Flags
             var seqHelper = await SerializedSynchroSequences.GetInstanceAsync().NoSync();
             var localSeq = seqHelper.GetSequence(siteId);
             var siteService = new SiteService(siteId);
-            var rowsHandle = await WebServicesService.HandleWebServiceAsync(siteService.GetDocumentsAsync(sequence: localSeq, token: token), new HandleWebServiceOptions(false));
+            var rowsHandle = await WebServicesService.HandleWebServiceAsync(siteService.GetDocumentsAsync(fromSequence: localSeq, cancellationToken: token), new HandleWebServiceOptions(false));
             var rows = rowsHandle.Result;
 
             if (rowsHandle.Status == HandleWebServiceStatus.Success)

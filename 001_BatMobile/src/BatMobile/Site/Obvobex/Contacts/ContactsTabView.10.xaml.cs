@@ -1,23 +1,14 @@
 using BatMobile.SDK.Behaviors;
 using BatMobile.SDK.Loc;
 using BatMobile.Site.Clients;
-using Xamarin.CommunityToolkit.Behaviors;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using XFSDK.Embedded;
 
 namespace BatMobile.Site.Obvobex.Contacts
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class ContactsTabView : ContentView
 	{
-		public ContactsTabView()
-		{
-            this.InitializeComponent();
-
-            this.Init();
-        }
 
         private void Init()
         {
@@ -52,23 +43,6 @@ namespace BatMobile.Site.Obvobex.Contacts
             {
                 Spacing = 0,
                 Children = { details, separator }
-            };
-        }
-
-        private StackLayout CreateField(string dict, string text, string path, int maxLines = -1)
-        {
-            var title = new Label { Style = this.FindStyle("listTitle") };
-            title.SetBinding(Label.TextProperty, Wording(dict, text));
-
-            // The default of -1 leaves the line count unlimited; the contact field passes 2 to cap
-            // it at two lines.
-            var value = new Label { Style = this.FindStyle("listValue"), MaxLines = maxLines };
-            value.SetBinding(Label.TextProperty, new Binding(path));
-
-            return new StackLayout
-            {
-                Spacing = 0,
-                Children = { title, value }
             };
         }
 

@@ -6,7 +6,6 @@ using BatMobile.SDK.Controls;
 using BatMobile.SDK.Loc;
 using BatMobile.SDK.Utils;
 using Newtonsoft.Json;
-using Rg.Plugins.Popup.Events;
 using SolbeRia.XForms.SDK.Controls.Popups;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -14,7 +13,7 @@ using Xamarin.Forms.Xaml;
 namespace BatMobile.Site.Obvobex.Livraison
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class InfoComplementaireEditionPopup : TemplatedPopupPage
+    public partial class InfoComplementaireEditionPopup : SolbeRia.XForms.SDK.Controls.Popups.TemplatedPopupPage
     {
         private TaskCompletionSource<bool> _tcs;
 

@@ -10,22 +10,15 @@ using Xamarin.Forms;
 
 using BatMobile.Site.CompteRendu.Elements;
 using BatMobile.Site.CompteRendu.Section;
-using BatMobile.Site.CompteRendu.Views.Base;
-using BatMobile.Site.CompteRendu.Views.Pickers;
 using BatMobile.Site.CompteRendu.Views.TreeView.Clipboard;
 using BatMobile.Site.CompteRendu.Views.TreeView.Elements;
 using BatMobile.Site.CompteRendu.Views.TreeView.Elements.PicturesPopup;
-using BatMobile.Site.CompteRendu.Views.TreeView.Pickers;
-using BatMobile.Site.CompteRendu.Views.UI;
-using BatMobile.Site.CompteRendu.Views.UI.Footers;
 using BatMobile.Site.NoteImport;
 using BatMobile.Skeleton.Navigation;
-using BatMobile.Site.CompteRendu.Views.UI.Headers;
 using SolbeRia.XForms.SDK.Utils;
 using SolbeRia.XForms.SDK.Controls.TreeView.Tree;
 using SolbeRia.XForms.SDK.Controls.TreeView;
 using BatMobile.Site.CompteRendu.Views.TreeView.Elements.Edition;
-using BatMobile.Skeleton.Popups;
 using BatMobile.Database.Accessors;
 using BatMobile.Site.CompteRendu.Synchronization;
 using System.Collections.Specialized;
@@ -536,8 +529,8 @@ namespace BatMobile.Site.CompteRendu.Views.TreeView
 
         protected virtual MinuteElementNoteViewModel CreateNote(bool isTask = true)
         {
-            // false creates a DropNote and true creates a Task, matching the two palette items.
-            MinuteNoteType noteType = isTask ? MinuteNoteType.Task : MinuteNoteType.DropNote;
+            // false creates a Note and true creates a Task, matching the two palette items.
+            MinuteNoteType noteType = isTask ? MinuteNoteType.Task : MinuteNoteType.Note;
 
             MinuteElementNoteViewModel noteVM = new MinuteElementNoteViewModel(
                 new MinuteElementNote(
