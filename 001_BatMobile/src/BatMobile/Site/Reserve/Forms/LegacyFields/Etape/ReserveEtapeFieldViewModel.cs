@@ -1,16 +1,12 @@
 using System.Collections.Generic;
 using System.Linq;
-using BatMobile.Forms.Fields;
-using BatMobile.Site.Forms.LegacyFields.Etape;
 using BatMobile.Site.Models;
 using BatMobile.Site.Reserve.Base;
 using BatMobile.Site.Reserve.OBVOBEX;
 using BatMobile.Site.Reserve.ReserveModules;
 using BatMobile.Site.ViewModels;
 using SolbeRia.Forms.Core.Fields;
-using SolbeRia.Forms.Core.Localization;
 using SolbeRia.Forms.Core.Values;
-using SolbeRia.PCL.SDK.Tools;
 using SolbeRia.XForms.SDK.Utils;
 
 namespace BatMobile.Site.Reserve.Forms.LegacyFields.Etape
