@@ -134,7 +134,7 @@ namespace BatMobile.Site.Reserve
         /// the unit square. For example, a mapped point (0.5, 0.5) is inside, while (1.2, 0.3) is
         /// outside. A null matrix throws.
         /// </summary>
-        public static (Point Point, bool IsOutside) TransformedPosition(Point position, SKMatrix? matrix)
+        public static (Point Point, bool IsOutside) TransformedPosition(this Point position, SKMatrix? matrix)
         {
             if (matrix is SKMatrix m)
             {

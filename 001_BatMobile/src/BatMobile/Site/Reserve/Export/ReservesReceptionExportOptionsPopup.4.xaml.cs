@@ -137,7 +137,7 @@ namespace BatMobile.Site.Reserve.Export
             // from the generated layout.
             var nameScope = new NameScope();
             NameScope.SetNameScope(content, nameScope);
-            nameScope.RegisterName("signatoriesList", signatoriesList);
+            ((INameScope)nameScope).RegisterName("signatoriesList", signatoriesList);
 
             return content;
         }

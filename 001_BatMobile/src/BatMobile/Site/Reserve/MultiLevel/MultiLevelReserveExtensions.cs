@@ -158,7 +158,7 @@ namespace BatMobile.Site.Reserve.MultiLevel
                 case 4:
                     return NextContributorState.None;
                 default:
-                    return await reserve.IsReserveToDoAsync() ? NextContributorState.IAmTheNextContributor : NextContributorState.IAmNotTheNextContributor;
+                    return await reserve.IsReserveToDoAsync() ? NextContributorState.MeAndMyCompany : NextContributorState.Other;
             }
         }
 

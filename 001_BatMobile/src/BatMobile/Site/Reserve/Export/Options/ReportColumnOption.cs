@@ -296,7 +296,7 @@ namespace BatMobile.Site.Reserve.Export.Options
 		/// Translates a list column id into the tag the report uses. Ids not listed here pass
 		/// through unchanged.
 		/// </summary>
-		public static string GetReportColumnIdFromVisualColumn(string mobileColumnId)
+		public static string GetReportColumnIdFromVisualColumn(this string mobileColumnId)
 		{
 			switch (mobileColumnId)
 			{
@@ -335,7 +335,7 @@ namespace BatMobile.Site.Reserve.Export.Options
 		/// Gives the display order of columns in the report. The position in this list is the
 		/// index, so inserting an entry shifts every column after it.
 		/// </summary>
-		public static int GetReportColumnIndex(string columnId)
+		public static int GetReportColumnIndex(this string columnId)
 		{
 			var reportColumnIds = new List<string>
 			{

@@ -30,7 +30,7 @@ namespace BatMobile.Site.Reserve.Export.Options
 
 		#region Report Type 
 
-		public static async Task<IEnumerable<ReportType>> GetAvailableTypesAsync(Report report,
+		public static async Task<IEnumerable<ReportType>> GetAvailableTypesAsync(this Report report,
 			ReportRequestSource requestSource,
 			ReserveAccessServiceBase accessService)
 		{

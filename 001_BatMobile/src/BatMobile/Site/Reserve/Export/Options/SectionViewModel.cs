@@ -109,7 +109,7 @@ namespace BatMobile.Site.Reserve.Export.Options
         /// <summary>
         /// Récupère toutes les sections disponibles avec la gestion des sous-sections.
         /// </summary>
-        public static IEnumerable<ISectionViewModel> GetAvailableSectionsViewModel(Report report, IAccessService accessService)
+        public static IEnumerable<ISectionViewModel> GetAvailableSectionsViewModel(this Report report, IAccessService accessService)
         {
             var availableSections = GetAvailableSections(report, accessService);
             var availableSectionsVM = new List<ISectionViewModel>();
