@@ -106,17 +106,17 @@ namespace BatMobile.Site.Reserve.Edition
 		{
 			// Reads false until GetWizardFieldsAsync has filled _enabledFields, because a null
 			// list yields null here.
-			get => _enabledFields?.Find(field => field.Id.Equals("LotFieldId")) != null;
+			get => _enabledFields?.Find(@field => @field.Id.Equals("LotFieldId")) != null;
 		}
 
 		public bool IsEntrepriseEnabled
 		{
-			get => _enabledFields?.Find(field => field.Id.Equals("EntrepriseFieldId")) != null;
+			get => _enabledFields?.Find(@field => @field.Id.Equals("EntrepriseFieldId")) != null;
 		}
 
 		public bool IsIntituleEnabled
 		{
-			get => _enabledFields?.Find(field => field.Id.Equals("IntituleFieldId")) != null;
+			get => _enabledFields?.Find(@field => @field.Id.Equals("IntituleFieldId")) != null;
 		}
 
 		public bool IsLotFirstStep => IsLotEnabled;
@@ -418,7 +418,7 @@ namespace BatMobile.Site.Reserve.Edition
 		{
 			// Opens the full-screen viewer over the whole photo list, starting from the current
 			// item.
-			await ExternalImageViewerService.OpenPieceJointeFullScreen(param, CurrentItemGallery, Photos);
+			await ApplicationServices.ExternalImageViewerService.OpenPieceJointeFullScreen(param, CurrentItemGallery, Photos);
 		}
 
 		#endregion

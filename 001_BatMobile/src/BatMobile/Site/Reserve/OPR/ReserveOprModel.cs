@@ -91,7 +91,7 @@ namespace BatMobile.Site.Reserve.OPR
         /// <inheritdoc />
         [JsonIgnore]
         [Ignore]
-        public override string EtapeValue => IsObvobex && GarantieObvobex != Garanties.Aucune ? Root.Etapes.GetName(GarantieObvobex) : Etape;
+        public override string EtapeValue => IsObvobex && GarantieObvobex != Garanties.None ? Root.Etapes.GetName(GarantieObvobex) : Etape;
 
         #endregion
 
@@ -180,7 +180,7 @@ namespace BatMobile.Site.Reserve.OPR
         {
             // The source's step is reused only when the source carries no warranty and its label
             // still exists in the site's step list. Otherwise the warranty is recomputed.
-            if (from is ReserveOprModel reserve && reserve.GarantieObvobex == Garanties.Aucune && !string.IsNullOrEmpty(reserve.Etape) && Root.Etapes.ListEtapes.Any(etape => string.Equals(etape.Label, reserve.Etape)))
+            if (from is ReserveOprModel reserve && reserve.GarantieObvobex == Garanties.None && !string.IsNullOrEmpty(reserve.Etape) && Root.Etapes.ListEtapes.Any(etape => string.Equals(etape.Label, reserve.Etape)))
             {
                 Etape = from.Etape;
             }
