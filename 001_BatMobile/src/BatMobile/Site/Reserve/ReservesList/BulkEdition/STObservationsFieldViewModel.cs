@@ -1,6 +1,7 @@
 using System.Threading.Tasks;
 using BatMobile.Site.Reserve.Base;
 using BatMobile.Site.Reserve.Forms;
+using BatMobile.Site.Reserve.Item;
 
 namespace BatMobile.Site.Reserve.ReservesList.BulkEdition
 {
