@@ -7,7 +7,6 @@ using static BatMobile.Skeleton.ApplicationServices;
 using BatMobile.Skeleton;
 using BatMobile.Skeleton.Edition;
 using BatMobile.Skeleton.Navigation;
-using BatMobile.Skeleton.ViewModels;
 using BatMobile.SDK.Utils;
 using System;
 using System.Threading;

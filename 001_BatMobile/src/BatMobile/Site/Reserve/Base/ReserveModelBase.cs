@@ -25,8 +25,6 @@ using BatMobile.Site.Decoupage.Model.Infos;
 using BatMobile.Skeleton.Synchronization;
 using static BatMobile.Skeleton.ApplicationServices;
 using BatMobile.Skeleton;
-using BatMobile.Skeleton.Sticky;
-using BatMobile.ToolboxFailProof;
 using BatMobile.Utils;
 using BatMobile.Site.Reserve.Comments;
 using BatMobile.Site.Reserve.History;

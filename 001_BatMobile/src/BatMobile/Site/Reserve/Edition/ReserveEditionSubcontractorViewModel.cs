@@ -30,13 +30,9 @@ using SolbeRia.XForms.SDK.Utils;
 using SolbeRia.Forms.Core.Forms;
 using BatMobile.Referentiel;
 using BatMobile.SDK.Controls.StateRadioButtons;
-using BatMobile.Skeleton.ReserveData;
-using BatMobile.Site.Reserve.Forms.Base;
-using BatMobile.Site.Reserve.Forms.Base.MeasurementTools;
 using BatMobile.Skeleton.Edition;
 using BatMobile.Skeleton.Navigation;
 using BatMobile.Skeleton.Save;
-using BatMobile.Utils.Exceptions;
 
 namespace BatMobile.Site.Reserve.Edition
 {

@@ -21,7 +21,6 @@ using BatMobile.Site.Reserve.OBVOBEX;
 using BatMobile.Site.Reserve.OPR;
 using BatMobile.Site.Reserve.ReservesList;
 using BatMobile.Site.Decoupage.Model;
-using BatMobile.Site.Decoupage.Model.HierarchicalTree;
 using BatMobile.Skeleton.Utils;
 using Humanizer;
 using MoreLinq;

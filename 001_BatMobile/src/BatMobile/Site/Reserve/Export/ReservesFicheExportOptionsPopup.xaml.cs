@@ -1,5 +1,4 @@
 using BatMobile.Export.Options.Template;
-using BatMobile.Reserves.Site.Viewer;
 using BatMobile.Services;
 using PCLStorage;
 using SolbeRia.XForms.SDK.Controls.Buttons;

@@ -1,8 +1,6 @@
 using BatMobile.SDK.Controls;
 using BatMobile.SDK.Loc;
 using BatMobile.SDK.Utils;
-using BatMobile.SDK.ViewModels;
-using BatMobile.SDK.Views.Extensions;
 using BatMobile.Site.ViewModels;
 using SolbeRia.PCL.SDK.Observable;
 using SolbeRia.XForms.SDK.Controls.Popups;

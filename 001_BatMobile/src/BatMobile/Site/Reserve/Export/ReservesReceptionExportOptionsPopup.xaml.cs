@@ -1,14 +1,8 @@
-using BatMobile.Contacts.Business.View;
-using BatMobile.Exporting.Business.ViewModel;
-using BatMobile.Reserve.Business.View;
-using BatMobile.Reserve.Business.ViewModel;
-using BatMobile.Ui.Placemarking.Business.View;
 using Humanizer;
 using PCLStorage;
 using SolbeRia.Annotations;
 using SolbeRia.XForms.SDK.Controls.Popups;
 using SolbeRia.XForms.SDK.Utils;
-using SolbeRia.XForms.SDK.Utils.Interface;
 using Stubble.Core.Builders;
 using System;
 using System.Linq;

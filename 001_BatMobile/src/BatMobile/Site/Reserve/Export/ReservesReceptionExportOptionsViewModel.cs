@@ -1,6 +1,5 @@
 using BatMobile.Database.Accessors;
 using BatMobile.Export.Options;
-using BatMobile.PCL.Services;
 using BatMobile.Referentiel.Contact;
 using BatMobile.SDK.Controls;
 using BatMobile.Site.Assignation;

@@ -5,7 +5,6 @@ using System.Runtime.Serialization;
 using System.Threading.Tasks;
 using BatMobile.Database;
 using BatMobile.SDK.Serialization;
-using BatMobile.Security;
 using BatMobile.Skeleton.Save;
 using BatMobile.Utils;
 using Newtonsoft.Json;

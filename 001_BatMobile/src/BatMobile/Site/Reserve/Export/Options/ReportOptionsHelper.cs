@@ -1,12 +1,10 @@
 using BatMobile.Export.Options;
-using BatMobile.Export.Services;
 using BatMobile.Site.Reserve.Forms.LegacyFields;
 using static BatMobile.Skeleton.ApplicationServices;
 using BatMobile.Skeleton;
 using BatMobile.Skeleton.Users;
 using BatMobile.Utils;
 using PCLStorage;
-using SolbeRia.PCL.Storage;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;

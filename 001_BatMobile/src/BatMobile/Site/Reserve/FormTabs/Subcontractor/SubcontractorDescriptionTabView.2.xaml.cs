@@ -3,7 +3,6 @@ using BatMobile.SDK.Controls.StateRadioButtons;
 using BatMobile.Site.Reserve.Edition;
 using BatMobile.Site.Reserve.Forms.LegacyFields.RDV;
 using BatMobile.Site.Reserve.OBVOBEX;
-using Xamarin.CommunityToolkit.Converters;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -7,7 +7,6 @@ using BatMobile.Services;
 using BatMobile.Site.Decoupage.Model;
 using BatMobile.Site.Models;
 using BatMobile.Site.Reserve.Edition;
-using BatMobile.Site.Reserve.Form.Controls;
 using BatMobile.Site.Reserve.OPR;
 using static BatMobile.Skeleton.ApplicationServices;
 using BatMobile.Skeleton;
