@@ -74,7 +74,7 @@ namespace BatMobile.Site.Reserve.Relance
             SiteModel chantier = await _reserves.First()
                 .GetRootAsync();
 
-            SiteInfos siteInfo = await chantier.GetSiteInfosAsync();
+            Infos.SiteInfosModel siteInfo = await chantier.GetSiteInfosAsync();
 
             EmailTemplateData emailData = await EmailTemplateDataHelper
                 .GetRelanceDataAsync(siteInfo, _reserves).NoSync();

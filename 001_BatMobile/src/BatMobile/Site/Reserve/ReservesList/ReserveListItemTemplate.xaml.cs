@@ -37,7 +37,7 @@ namespace BatMobile.Site.Reserve.ReservesList
             FieldTemplate = new DataTemplate(() =>
             {
                 var templated = new ListItemTemplates.FieldListTemplate();
-                templated.SetBinding(Grid.ColumnProperty, nameof(Models.FieldDisplay.Index));
+                templated.SetBinding(Grid.ColumnProperty, nameof(ReservesListColumnViewModel.Index));
                 templated.SetBinding(ListItemTemplates.FieldListTemplate.ColumnProperty, ".");
                 // Each field view's own context is its column, so the reserve item is taken from
                 // the cell.
