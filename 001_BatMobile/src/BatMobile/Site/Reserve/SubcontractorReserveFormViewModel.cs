@@ -143,7 +143,7 @@ namespace BatMobile.Site.Reserve
             return Task.FromResult(true);
         }
 
-        protected override async Task<(bool success, DocumentAction reserveAction)> ValidateCurrentFormAsync(bool createNext)
+        protected override async Task<(bool success, DocumentAction action)> ValidateCurrentFormAsync(bool createNext)
         {
             bool success = false;
             // Compares the original state with the edited state. For example, Corrected to

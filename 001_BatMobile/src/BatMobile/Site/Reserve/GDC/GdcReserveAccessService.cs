@@ -175,6 +175,14 @@ namespace BatMobile.Site.Reserve.GDC {
         }
 
         /// <summary>
+        /// The id is ignored: numbering uses the site-wide counter.
+        /// </summary>
+        public override async Task<int> GetCurrentNumberAsync ( SiteModel chantier , string id = null ) {
+            Numerotation numerotation = await chantier.GetNumerotationChantierAsync ();
+            return numerotation.GetCurrentNumber ();
+        }
+
+        /// <summary>
         /// The id is ignored. The site counter is saved at once, so the new value persists even if
         /// the caller later fails.
         /// </summary>
