@@ -710,11 +710,11 @@ namespace BatMobile.Site.Reserve
 
                 // The flags combine. A new defect with edits that is saved through the create-next
                 // command gives Create | Update | AddNext.
-                reserveAction |= IsNewReserve ? DocumentAction.Create : DocumentAction.None;
-                reserveAction |= HasChanged ? DocumentAction.Update : DocumentAction.None;
+                reserveAction |= IsNewReserve ? DocumentAction.Added : DocumentAction.None;
+                reserveAction |= HasChanged ? DocumentAction.Modified : DocumentAction.None;
                 reserveAction = createNext ? reserveAction | DocumentAction.AddNext : reserveAction;
                 reserveAction = mustRefreshNextDefects ? reserveAction | DocumentAction.RefreshNext : reserveAction;
-                reserveAction |= stateModified || previousReserveModified ? DocumentAction.StateChanged : DocumentAction.None;
+                reserveAction |= stateModified || previousReserveModified ? DocumentAction.RefreshPendingArrows : DocumentAction.None;
                 if (HasChanged)
                 {
                     SegmentAnalyticsService.TrackAction(TrackingAction.UpdateDefect);

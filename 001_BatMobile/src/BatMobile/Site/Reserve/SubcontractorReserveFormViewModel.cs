@@ -157,7 +157,7 @@ namespace BatMobile.Site.Reserve
             {
                 // Flags combine. A changed form that also crosses the Validated/Aborted boundary
                 // records Edited | RefreshNext.
-                reserveAction |= HasChanged ? DocumentAction.Edited : DocumentAction.None;
+                reserveAction |= HasChanged ? DocumentAction.Modified : DocumentAction.None;
                 reserveAction |= mustRefreshNextDefects ? DocumentAction.RefreshNext : DocumentAction.None;
                 // The history entry is only recorded after the description validates. A failed
                 // validation returns None with success false.

@@ -41,7 +41,7 @@ namespace BatMobile.Site.Reserve.ReservesList
         {
             // Late means an explicit deadline before today's local midnight (as UTC) and a state
             // other than 3 or 4; a deadline today is not late yet.
-            return reserve.DateButoirMode == DateButoirModes.Explicit
+            return reserve.DateButoirMode == DateButoirModes.Date
                && reserve.State != 3
                && reserve.State != 4
                && reserve.DateButoir < DateTools.LocalTodayAtMidnightUtc();

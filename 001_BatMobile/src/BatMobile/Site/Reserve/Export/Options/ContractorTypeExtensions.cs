@@ -13,7 +13,7 @@ namespace BatMobile.Site.Reserve.Export.Options
 				// Any unknown value falls through to the prime contractor label, so this never
 				// returns an empty string.
 				default:
-				case ContractorType.PrimeContractor:
+				case ContractorType.ProjectManager:
 					return Wording.Business.primeContractor;
 			}
 		}

@@ -375,7 +375,7 @@ namespace BatMobile.Site.Reserve.Export.Options
 		/// Builds the columns the user may pick for a given report and access service. The defect
 		/// sheet has a fixed short list. Other reports start from the enum and are then filtered.
 		/// </summary>
-		public static IEnumerable<ReportColumnOption> GetAvailableColumnOptions(Report report, ReserveAccessServiceBase accessService, IFormTemplate template, bool withMultipleSites = false)
+		public static IEnumerable<ReportColumnOption> GetAvailableColumnOptions(this Report report, ReserveAccessServiceBase accessService, IFormTemplate template, bool withMultipleSites = false)
 		{
 			var columns = new List<ReportColumnOption>();
 			if (report == Report.FicheReserve)
@@ -421,7 +421,7 @@ namespace BatMobile.Site.Reserve.Export.Options
 		/// Returns the built-in columns and the field ids separately. The field ids are the
 		/// selected legacy fields followed by the custom form columns.
 		/// </summary>
-		public static async Task<(IEnumerable<ReportColumnOption>, IEnumerable<string>)> GetSelectedColumnOptionsAsync(this ReportOptionsTemplateModel template, Report report, ReserveAccessServiceBase accessService, bool withMultipleSites = false)
+		public static async Task<(IEnumerable<ReportColumnOption> selectedColumns, IEnumerable<string> selectedFields)> GetSelectedColumnOptionsAsync(this ReportOptionsTemplateModel template, Report report, ReserveAccessServiceBase accessService, bool withMultipleSites = false)
 		{
 			var reserveFormTemplate = await ReferentielHelper.Instance.ReserveFormTemplates.GetCurrentFormTemplateAsync();
 			// The available set is recomputed, so a flag saved for a column that is now

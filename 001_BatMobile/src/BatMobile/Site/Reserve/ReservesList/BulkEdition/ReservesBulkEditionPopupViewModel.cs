@@ -167,7 +167,7 @@ namespace BatMobile.Site.Reserve.ReservesList.BulkEdition
 										? ReserveModules.ReserveModules.ObvobexModule.Id 
 										: ReserveModules.ReserveModules.OprModule.Id
 			};
-			_fakeReserveVM = new ReserveItemViewModel(_fakeReserve);
+			_fakeReserveVM = new ReserveItemViewModel(_fakeReserve, _moduleContext);
 
 			// The company and trade list view model is shared by every template field created
 			// below through the factory.
