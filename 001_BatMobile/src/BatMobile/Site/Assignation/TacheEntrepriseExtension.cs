@@ -20,7 +20,7 @@ namespace BatMobile.Site.Assignation
 			return await GetTacheAsync (tache.IdTache);
 		}
 
-		public static async Task<ITacheChantier> GetTacheAsync (string tacheId)
+		public static async Task<ITacheChantier> GetTacheAsync (this string tacheId)
 		{
 			// Ids starting with the work package type name resolve to a work package; every other
 			// id is resolved as a role.

@@ -306,7 +306,7 @@ namespace BatMobile.Site.Reserve
                 // attached.
                 await UnloadAsync();
                 InitNewForm(GetNewEditionVM(reserve));
-                await InitAsync();
+                await InitAsync(null);
                 EditedReserveChanged?.Invoke(this, null);
                 OnPropertyChanged(nameof(DescriptionVM));
                 OnPropertyChanged(nameof(SubcontractorVM));
@@ -617,7 +617,7 @@ namespace BatMobile.Site.Reserve
             {
                 IsLoading = true;
 
-                await DescriptionVM.InitAsync();
+                await DescriptionVM.InitAsync(null);
                 DescriptionVM.IsLoaded = true;
 
                 IsLoading = false;

@@ -762,12 +762,12 @@ namespace BatMobile.Site.Reserve.Edition
 
         protected override async Task OpenPieceJointeFullScreen(object param)
         {
-            await ApplicationServices.ExternalImageViewerService.OpenPieceJointeFullScreen(param, CurrentItemGallery, (IEnumerable<IGalleryPhoto>)NonSTPhotos.View);
+            await Skeleton.ApplicationServices.ExternalImageViewerService.OpenPieceJointeFullScreen(param, CurrentItemGallery, (IEnumerable<IGalleryPhoto>)NonSTPhotos.View);
         }
 
         protected override async Task OpenSTPieceJointeFullScreen(object param)
         {
-            await ApplicationServices.ExternalImageViewerService.OpenPieceJointeFullScreen(param, CurrentSTItemGallery, (IEnumerable<IGalleryPhoto>)STPhotos.View);
+            await Skeleton.ApplicationServices.ExternalImageViewerService.OpenPieceJointeFullScreen(param, CurrentSTItemGallery, (IEnumerable<IGalleryPhoto>)STPhotos.View);
         }
 
         protected async override Task LoadVMAsync(INavigationParameter initData, System.Threading.CancellationToken ct = default)

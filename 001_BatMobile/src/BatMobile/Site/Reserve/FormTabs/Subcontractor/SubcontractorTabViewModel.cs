@@ -24,7 +24,7 @@ namespace BatMobile.Site.Reserve.FormTabs.Subcontractor
 			// later tabs skip InitAsync, and only after it completes.
 			if (!ReserveEditionVM.IsLoaded)
 			{
-				await ReserveEditionVM.InitAsync();
+				await ReserveEditionVM.InitAsync(null);
 				ReserveEditionVM.IsLoaded = true;
 			}
 			// Retrieved after init because it reads ReserveEditionVM.Model, which InitAsync
