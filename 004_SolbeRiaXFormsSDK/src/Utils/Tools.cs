@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Linq.Expressions;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
 
@@ -21,7 +22,17 @@ namespace SolbeRia.XForms.SDK.Utils
         public static bool IndexInRange<T>(this IList<T> list, int index) => index >= 0 && index < list.Count;
 
         /// <summary>
-        /// Name of the property read by the expression, e.g. "Photos" for () => this.Photos.
+        /// Equal strings, a null string counting as empty.
+        /// </summary>
+        public static bool CheckStringsEquality(this string first, string second) => (first ?? string.Empty) == (second ?? string.Empty);
+
+        /// <summary>
+        /// True for an address of the form name@domain.tld.
+        /// </summary>
+        public static bool CheckEmailAddress(string email) => email != null && Regex.IsMatch(email, @"^[^@\s]+@[^@\s]+\.[^@\s]+$");
+
+        /// <summary>
+        /// The name of the property that the expression reads: () => Photos gives "Photos".
         /// </summary>
         public static string GetPropertyName<T>(Expression<Func<T>> property) => ((MemberExpression)property.Body).Member.Name;
 
@@ -30,11 +41,6 @@ namespace SolbeRia.XForms.SDK.Utils
         /// double.MaxValue, so it sorts after every number.
         /// </summary>
         public static double StringToDouble(this string value) => double.TryParse(value?.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out var number) ? number : double.MaxValue;
-
-        /// <summary>
-        /// Compares two texts, a null text being equal to an empty one.
-        /// </summary>
-        public static bool CheckStringsEquality(this string first, string second) => string.Equals(first ?? string.Empty, second ?? string.Empty);
 
         /// <summary>
         /// A new dictionary holding the same entries (null for none).

@@ -28,7 +28,11 @@ namespace BatMobile.Site.Obvobex
         private const string ExportReportCommandPath = "BindingContext.ExportReportCommand";
         private const string ExportIcon = "\uF15C";
 
-        public PlanInformationsPage()
+        private PlanInformationsPage PlanInfosPage;
+        private TabbedView tabs;
+        private TabbedPageItem syntheseTab;
+
+        public PlanInformationsPage(IPageSkeletonViewModel viewModel) : base(viewModel)
         {
 			InitializeComponent();
         }
