@@ -41,8 +41,7 @@ namespace Rg.Plugins.Popup.Services
                 _stack.Add(page);
                 page.SendAppearingAnimation(true);
                 page.SendAppearing();
-                page.SendAppearingAnimation(false);
-                return Task.CompletedTask;
+                return page.SendAppearingAnimation(false);
             }
 
             public Task PopAsync(bool animate = true)

@@ -31,14 +31,17 @@ namespace Rg.Plugins.Popup.Pages
 
         protected virtual void OnAppearingAnimationBegin() { }
         protected virtual void OnAppearingAnimationEnd() { }
+        protected virtual Task OnAppearingAnimationEndAsync() => Task.CompletedTask;
         protected virtual void OnDisappearingAnimationBegin() { }
         protected virtual void OnDisappearingAnimationEnd() { }
         protected virtual Task OnDisappearingAnimationEndAsync() => Task.CompletedTask;
 
         /// <summary>Called by PopupNavigation around showing the page (no animation is played here).</summary>
-        internal void SendAppearingAnimation(bool begin)
+        internal Task SendAppearingAnimation(bool begin)
         {
-            if (begin) OnAppearingAnimationBegin(); else OnAppearingAnimationEnd();
+            if (begin) { OnAppearingAnimationBegin(); return Task.CompletedTask; }
+            OnAppearingAnimationEnd();
+            return OnAppearingAnimationEndAsync();
         }
 
         /// <summary>Called by PopupNavigation around removing the page.</summary>

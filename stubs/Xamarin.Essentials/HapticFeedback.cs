@@ -1,14 +1,19 @@
-// Replaces Xamarin.Essentials' HapticFeedback (package Xamarin.Essentials): no vibrator here, so, like the package on a platform without one, it throws FeatureNotSupportedException.
+// Replaces Xamarin.Essentials' HapticFeedback and Vibration (package Xamarin.Essentials, whose served build throws here): this machine has nothing that vibrates: a haptic feedback does nothing, a vibration is not supported.
+using System;
+
 namespace Xamarin.Essentials
 {
-    public enum HapticFeedbackType
-    {
-        Click,
-        LongPress
-    }
+    public enum HapticFeedbackType { Click, LongPress }
 
     public static class HapticFeedback
     {
-        public static void Perform(HapticFeedbackType type = HapticFeedbackType.Click) => throw new FeatureNotSupportedException("No vibrator on this platform.");
+        public static void Perform(HapticFeedbackType type = HapticFeedbackType.Click)
+        {
+        }
+    }
+
+    public static class Vibration
+    {
+        public static void Vibrate(TimeSpan duration) => throw new FeatureNotSupportedException("Nothing vibrates on this machine.");
     }
 }

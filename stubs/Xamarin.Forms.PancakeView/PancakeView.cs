@@ -1,4 +1,4 @@
-// Replaces Xamarin.Forms.PancakeView's PancakeView (package Xamarin.Forms.PancakeView): a ContentView with gradient, border and corner radius settings (drawn by no renderer here).
+// Replaces Xamarin.Forms.PancakeView's PancakeView (package Xamarin.Forms.PancakeView): a ContentView with gradient, border, corner radius and shadow settings (drawn by no renderer here).
 using System.Collections.ObjectModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -40,8 +40,39 @@ namespace Xamarin.Forms.PancakeView
         object IMarkupExtension.ProvideValue(System.IServiceProvider serviceProvider) => ProvideValue(serviceProvider);
     }
 
+    public class DropShadow : BindableObject
+    {
+        public Color Color { get; set; } = Color.Black;
+        public Point Offset { get; set; } = new Point(0, 0);
+        public float BlurRadius { get; set; } = 10;
+        public float Opacity { get; set; } = 0.4f;
+    }
+
+    public class ShadowMarkupExtension : IMarkupExtension<DropShadow>
+    {
+        public Color Color { get; set; } = Color.Black;
+        public Point Offset { get; set; } = new Point(0, 0);
+        public float BlurRadius { get; set; } = 10;
+        public float Opacity { get; set; } = 0.4f;
+
+        public DropShadow ProvideValue(System.IServiceProvider serviceProvider) => new DropShadow { Color = Color, Offset = Offset, BlurRadius = BlurRadius, Opacity = Opacity };
+        object IMarkupExtension.ProvideValue(System.IServiceProvider serviceProvider) => ProvideValue(serviceProvider);
+    }
+
     public class PancakeView : ContentView
     {
+        public static readonly BindableProperty ShadowProperty = BindableProperty.Create(nameof(Shadow), typeof(DropShadow), typeof(PancakeView));
+
+        public DropShadow Shadow { get => (DropShadow)GetValue(ShadowProperty); set => SetValue(ShadowProperty, value); }
+
+        /// <summary>The border's bindings read the view's binding context.</summary>
+        protected override void OnBindingContextChanged()
+        {
+            base.OnBindingContextChanged();
+            if (Border != null)
+                SetInheritedBindingContext(Border, BindingContext);
+        }
+
         public static readonly BindableProperty BorderProperty = BindableProperty.Create(nameof(Border), typeof(Border), typeof(PancakeView), null);
 
         public Border Border { get => (Border)GetValue(BorderProperty); set => SetValue(BorderProperty, value); }

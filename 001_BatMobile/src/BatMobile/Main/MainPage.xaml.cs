@@ -9,6 +9,8 @@ using BatMobile.SDK.Utils;
 using BatMobile.SDK.Utils.Tracking;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using FontAwesomeTypes = SolbeRia.XForms.SDK.Controls.FontAwesome.FontAwesomeTypes;
+using SolbeRia.XForms.SDK.Utils;
 
 namespace BatMobile.Main
 {

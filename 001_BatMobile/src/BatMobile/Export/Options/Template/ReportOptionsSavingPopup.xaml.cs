@@ -3,6 +3,7 @@ using Rg.Plugins.Popup.Pages;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using SolbeRia.XForms.SDK.Controls.Popups;
+using TemplatedPopupPage = SolbeRia.XForms.SDK.Controls.Popups.TemplatedPopupPage;
 
 namespace BatMobile.Export.Options.Template
 {
