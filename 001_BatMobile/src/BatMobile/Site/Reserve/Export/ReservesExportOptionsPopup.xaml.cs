@@ -9,8 +9,6 @@ using Xamarin.Forms.PancakeView;
 using GradientStop = Xamarin.Forms.PancakeView.GradientStop;
 using GradientStopCollection = Xamarin.Forms.PancakeView.GradientStopCollection;
 using Xamarin.Forms.Xaml;
-using GradientStop = Xamarin.Forms.PancakeView.GradientStop;
-using GradientStopCollection = Xamarin.Forms.PancakeView.GradientStopCollection;
 
 namespace BatMobile.Site.Reserve.Export
 {

@@ -7,7 +7,6 @@ namespace BatMobile.Site.Reserve.ReservesList.BulkEdition
     using BatMobile.SDK.Controls;
     using BatMobile.SDK.Loc;
     using StateRadioButtonsControl = BatMobile.SDK.Controls.StateRadioButtons.StateRadioButtons;
-    using TemplatedPopupPage = SolbeRia.XForms.SDK.Controls.Popups.TemplatedPopupPage;
 
     public partial class ReservesBulkEditionPopup : TemplatedPopupPage
     {

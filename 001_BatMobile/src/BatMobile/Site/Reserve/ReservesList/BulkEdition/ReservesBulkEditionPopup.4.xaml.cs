@@ -4,7 +4,6 @@ using Xamarin.Forms;
 using TemplatedPopupPage = SolbeRia.XForms.SDK.Controls.Popups.TemplatedPopupPage;
 using Xamarin.Forms.Xaml;
 using StackLayout = Xamarin.Forms.StackLayout;
-using TemplatedPopupPage = SolbeRia.XForms.SDK.Controls.Popups.TemplatedPopupPage;
 
 namespace BatMobile.Site.Reserve.ReservesList.BulkEdition
 {
