@@ -30,7 +30,7 @@ namespace Xamarin.Forms.PancakeView
     /// <summary>
     /// Writes a Border inline in XAML.
     /// </summary>
-    public class BorderMarkup : IMarkupExtension<Border>
+    public class BorderMarkupExtension : IMarkupExtension<Border>
     {
         public Color Color { get; set; }
         public int Thickness { get; set; }

@@ -2,13 +2,11 @@ using BatMobile.Services;
 using SolbeRia.XForms.SDK.Controls.FontAwesome;
 using System;
 using System.Threading.Tasks;
-using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace BatMobile.Site.Reserve.Export
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ReservesExportOptionsPopup : SolbeRia.XForms.SDK.Controls.Popups.TemplatedPopupPage
     {
         private async Task CloseExportPopupAsync()

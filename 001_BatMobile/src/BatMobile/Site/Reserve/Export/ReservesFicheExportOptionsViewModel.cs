@@ -2,11 +2,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using BatMobile.Export.Options;
-using BatMobile.Reports;
 using BatMobile.Site.Reserve.Export.Columns;
 using BatMobile.Site.Reserve.Export.Options;
-using BatMobile.Site.Reserve.Export.Queries;
 using BatMobile.Skeleton;
+using static BatMobile.Skeleton.ApplicationServices;
 using BatMobile.Skeleton.Users;
 using SolbeRia.XForms.SDK.Controls.Popups;
 

@@ -5,7 +5,6 @@ using BatMobile.Site.Numerotations;
 using BatMobile.Site.Reserve.Base;
 using BatMobile.Site.Reserve.OPR;
 using BatMobile.Site.Reserve.ReserveModules;
-using BatMobile.Skeleton.ReserveModuleConfigurations;
 using BatMobile.Skeleton.Users;
 using BatMobile.Structure.Models;
 using Microsoft.AppCenter;
@@ -15,6 +14,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using BatMobile.Structure.Models.Affectations;
+using static BatMobile.Skeleton.ApplicationServices;
 using BatMobile.Skeleton;
 
 namespace BatMobile.Site.Reserve.OBVOBEX

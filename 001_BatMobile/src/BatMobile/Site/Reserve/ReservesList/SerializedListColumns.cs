@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Linq;
 using System.Runtime.Serialization;
 using System.Threading.Tasks;
 using BatMobile.Database;
 using BatMobile.SDK.Serialization;
-using BatMobile.Security;
 using BatMobile.Skeleton.Save;
 using BatMobile.Utils;
 using Newtonsoft.Json;

@@ -1,3 +1,4 @@
+using static BatMobile.Skeleton.ApplicationServices;
 using BatMobile.Skeleton;
 using Xamarin.Forms;
 

@@ -1,12 +1,12 @@
 namespace BatMobile.Site.Reserve.ReservesList.BulkEdition
 {
     using Xamarin.Forms;
+    using TemplatedPopupPage = SolbeRia.XForms.SDK.Controls.Popups.TemplatedPopupPage;
     using Xamarin.Forms.Xaml;
     using SolbeRia.XForms.SDK.Controls.Popups;
     using BatMobile.SDK.Controls;
     using BatMobile.SDK.Loc;
     using StateRadioButtonsControl = BatMobile.SDK.Controls.StateRadioButtons.StateRadioButtons;
-    using TemplatedPopupPage = SolbeRia.XForms.SDK.Controls.Popups.TemplatedPopupPage;
 
     public partial class ReservesBulkEditionPopup : TemplatedPopupPage
     {
