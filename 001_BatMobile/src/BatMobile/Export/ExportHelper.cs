@@ -17,6 +17,7 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using BatMobile.Wording;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Export
 {
@@ -29,13 +30,13 @@ namespace BatMobile.Export
         public static bool CanExportReport(Report report, IExportContext context)
         {
             // Demo sessions never export, and the report must exist for the current UI language.
-            var canExportReport = !Session.IsDemoSession &&
+            var canExportReport = !ApplicationServices.Session.IsDemoSession &&
                                   report.IsAvailableForLanguage(DefaultLanguageExtensions.GetDefaultLanguageFromShortString(SDK.Loc.Translator.Language));
             var exportContext = context.GetExportContext(report);
 
             if (report.IsForbiddenForSubcontractor())
             {
-                canExportReport = canExportReport && !Session.CurrentUser.IsSubcontractor();
+                canExportReport = canExportReport && !ApplicationServices.Session.CurrentUser.IsSubcontractor();
             }
 
             if (report.IsObvobexRestricted())

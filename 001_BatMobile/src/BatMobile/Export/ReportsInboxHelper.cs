@@ -13,6 +13,7 @@ using BatMobile.Skeleton;
 using BatMobile.Synchronization.Services.Export;
 using BatMobile.Utils;
 using SolbeRia.XForms.SDK.Utils;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Export
 {

@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Threading.Tasks;
 using BatMobile.Skeleton;
 using BatMobile.Utils;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.FormTemplates
 {

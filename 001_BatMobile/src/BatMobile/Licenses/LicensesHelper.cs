@@ -9,6 +9,7 @@ using BatMobile.Skeleton;
 using BatMobile.Skeleton.Save;
 using BatMobile.Utils;
 using SolbeRia.XForms.SDK.Utils;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Licenses
 {

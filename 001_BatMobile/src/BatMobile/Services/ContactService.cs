@@ -37,11 +37,11 @@ namespace BatMobile.Services
             catch (FeatureNotSupportedException)
             {
                 // Shown when the device has no dialer.
-                await Messager.MessageAsync(Wording.Skeleton.error, Business.phoneCallError, Wording.Skeleton.ok);
+                await ApplicationServices.Messager.MessageAsync(Wording.Skeleton.error, Business.phoneCallError, Wording.Skeleton.ok);
             }
             catch (System.Exception)
             {
-                await Messager.MessageAsync(Wording.Skeleton.error, Business.unexpectedError, Wording.Skeleton.ok);
+                await ApplicationServices.Messager.MessageAsync(Wording.Skeleton.error, Business.unexpectedError, Wording.Skeleton.ok);
             }
         }
 
@@ -62,11 +62,11 @@ namespace BatMobile.Services
             }
             catch (FeatureNotSupportedException)
             {
-                await Messager.MessageAsync(Wording.Skeleton.error, Business.phoneSMSError, Wording.Skeleton.ok);
+                await ApplicationServices.Messager.MessageAsync(Wording.Skeleton.error, Business.phoneSMSError, Wording.Skeleton.ok);
             }
             catch (System.Exception)
             {
-                await Messager.MessageAsync(Wording.Skeleton.error, Business.unexpectedError, Wording.Skeleton.ok);
+                await ApplicationServices.Messager.MessageAsync(Wording.Skeleton.error, Business.unexpectedError, Wording.Skeleton.ok);
             }
         }
 
@@ -106,12 +106,12 @@ namespace BatMobile.Services
             }
             catch (FeatureNotSupportedException)
             {
-                await Messager.MessageAsync(Wording.Skeleton.error,Business.phoneMailError, Wording.Skeleton.ok);
+                await ApplicationServices.Messager.MessageAsync(Wording.Skeleton.error,Business.phoneMailError, Wording.Skeleton.ok);
                 return false;
             }
             catch (Exception e)
             {
-                await Messager.MessageAsync(Wording.Skeleton.error, Business.unexpectedError + ": " + e.Message, Wording.Skeleton.ok);
+                await ApplicationServices.Messager.MessageAsync(Wording.Skeleton.error, Business.unexpectedError + ": " + e.Message, Wording.Skeleton.ok);
                 return false;
             }
         }

@@ -99,7 +99,7 @@ namespace BatMobile.Services
 
         public async Task MessageAsync(string title, string msg, string closeButton)
         {
-            await Messager.MessageAsync(title, msg, closeButton);
+            await ApplicationServices.Messager.MessageAsync(title, msg, closeButton);
         }
 
 

@@ -53,7 +53,7 @@ namespace BatMobile.Services
                 catch (Exception ex)
                 {
                     // Any opening error is shown with its message, not thrown.
-                    await Messager.MessageAsync(Ged.openDocErrorTitle, string.Format(Ged.openDocErrorMsg, ex.Message), Wording.Skeleton.ok);
+                    await ApplicationServices.Messager.MessageAsync(Ged.openDocErrorTitle, string.Format(Ged.openDocErrorMsg, ex.Message), Wording.Skeleton.ok);
                 }
             }
         }

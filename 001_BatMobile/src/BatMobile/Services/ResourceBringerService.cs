@@ -97,7 +97,7 @@ namespace BatMobile.Services
             // as UnknownError.
             if (result == null)
             {
-                await Messager.MessageAsync(Wording.Skeleton.impossibleRecovery, Wording.Skeleton.errorResourceRecovery, Wording.Skeleton.ok);
+                await ApplicationServices.Messager.MessageAsync(Wording.Skeleton.impossibleRecovery, Wording.Skeleton.errorResourceRecovery, Wording.Skeleton.ok);
                 return BringResourceResult.BuildError(ResourceBringerStatus.UnknownError);
             }
 
@@ -113,7 +113,7 @@ namespace BatMobile.Services
 
                         if (errorHandling == BringResourceErrorHandling.ShowsMessages)
                         {
-                            await Messager.MessageAsync(Wording.Skeleton.impossibleRecovery, Wording.Skeleton.errorResourceRecovery + " " + Wording.Skeleton.verifyConnectionRetry, Wording.Skeleton.ok);
+                            await ApplicationServices.Messager.MessageAsync(Wording.Skeleton.impossibleRecovery, Wording.Skeleton.errorResourceRecovery + " " + Wording.Skeleton.verifyConnectionRetry, Wording.Skeleton.ok);
                         }
     
                         break;
@@ -168,7 +168,7 @@ namespace BatMobile.Services
 
                         if (errorHandling == BringResourceErrorHandling.ShowsMessages)
                         {
-                            await Messager.MessageAsync(Wording.Skeleton.impossibleRecovery, $"{Wording.Skeleton.errorResourceRecovery} {Wording.Skeleton.error} : {result.RequestError?.ErrorStatusCode}", Wording.Skeleton.ok);
+                            await ApplicationServices.Messager.MessageAsync(Wording.Skeleton.impossibleRecovery, $"{Wording.Skeleton.errorResourceRecovery} {Wording.Skeleton.error} : {result.RequestError?.ErrorStatusCode}", Wording.Skeleton.ok);
                         }
 
                         break;
@@ -180,7 +180,7 @@ namespace BatMobile.Services
 
                         if (errorHandling == BringResourceErrorHandling.ShowsMessages)
                         {
-                            await Messager.MessageAsync(Wording.Skeleton.impossibleRecovery, Wording.Skeleton.resourceRecoveryCancelled, Wording.Skeleton.ok);
+                            await ApplicationServices.Messager.MessageAsync(Wording.Skeleton.impossibleRecovery, Wording.Skeleton.resourceRecoveryCancelled, Wording.Skeleton.ok);
                         }
 
                         break;
@@ -192,7 +192,7 @@ namespace BatMobile.Services
 
                         if (errorHandling == BringResourceErrorHandling.ShowsMessages)
                         {
-                            await Messager.MessageAsync(Wording.Skeleton.impossibleRecovery, Wording.Skeleton.errorResourceRecovery, Wording.Skeleton.ok);
+                            await ApplicationServices.Messager.MessageAsync(Wording.Skeleton.impossibleRecovery, Wording.Skeleton.errorResourceRecovery, Wording.Skeleton.ok);
                         }
 
                         break;

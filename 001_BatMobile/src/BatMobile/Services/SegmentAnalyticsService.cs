@@ -30,7 +30,7 @@ namespace BatMobile.Services
         /// False with no session or when the user's settings disallow tracking. It is checked on
         /// every call, so a change to the setting applies at once.
         /// </summary>
-        private static bool CanTrack => Session != null && Session.UserSettings.IsTrackingAllowed;
+        private static bool CanTrack => ApplicationServices.Session != null && ApplicationServices.Session.UserSettings.IsTrackingAllowed;
 
         public static string AnonymousId
         {
@@ -65,7 +65,7 @@ namespace BatMobile.Services
         {
             try
             {
-                var currentSession = Session;
+                var currentSession = ApplicationServices.Session;
                 if (currentSession != null && CanTrack)
                 {
                     // The user must be stored before AnonymousId is read below, or the id would be

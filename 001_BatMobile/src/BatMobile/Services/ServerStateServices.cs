@@ -8,6 +8,7 @@ using BatMobile.Utils;
 using System;
 using System.Diagnostics;
 using System.Threading.Tasks;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Services
 {

@@ -43,6 +43,7 @@ using BatMobile.SkeletonImpl.Synchronization;
 using BatMobile.SkeletonImpl.Users;
 using MoreLinq;
 using Xamarin.Forms;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Sites
 {
@@ -821,7 +822,7 @@ namespace BatMobile.Sites
 
         private void InitDebugCommands()
         {
-            OpenReleaseNotesCommand = new MutexAsyncCommand(async () => await Skeleton.ApplicationServices.Session.DisplayReleaseNotes(ReleaseNotesViewModel.LatestInteractiveReleaseNotes));
+            OpenReleaseNotesCommand = new MutexAsyncCommand(async () => await Skeleton.ApplicationServices.DisplayReleaseNotes(ReleaseNotesViewModel.LatestInteractiveReleaseNotes));
             ExportDataFolderCommand = new MutexAsyncCommand(ExportDataFolderAsync);
             DeleteDatabaseCommand = new MutexAsyncCommand(DeleteDatabaseAsync);
             TestMigrationCommand = new MutexAsyncCommand(async () => await GedAttachmentsMigrator.UpdateFilesAttachmentsBlobs());

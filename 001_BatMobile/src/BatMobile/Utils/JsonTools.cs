@@ -2,6 +2,7 @@ using BatMobile.Skeleton;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Threading.Tasks;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Utils
 {

@@ -17,6 +17,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Web;
 using Xamarin.Forms;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.CouchDB.Connection
 {

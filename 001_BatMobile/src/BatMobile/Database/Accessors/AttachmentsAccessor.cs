@@ -7,6 +7,7 @@ using BatMobile.SDK.Serialization;
 using BatMobile.Skeleton;
 using BatMobile.Skeleton.Model;
 using BatMobile.Utils;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Database.Accessors
 {

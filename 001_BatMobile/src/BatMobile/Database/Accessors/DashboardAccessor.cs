@@ -10,6 +10,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Database.Accessors
 {

@@ -7,6 +7,7 @@ using BatMobile.Skeleton;
 using BatMobile.Utils;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Database.Migration
 {

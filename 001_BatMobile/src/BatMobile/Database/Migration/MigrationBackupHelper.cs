@@ -13,6 +13,7 @@ using BatMobile.Skeleton;
 using BatMobile.Support;
 using System.Linq;
 using BatMobile.Wording;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Database.Migration
 {

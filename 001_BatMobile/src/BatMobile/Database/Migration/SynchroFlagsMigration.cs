@@ -3,6 +3,7 @@ using BatMobile.Skeleton;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Database.Migration
 {

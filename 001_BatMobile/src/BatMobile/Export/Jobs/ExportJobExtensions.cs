@@ -13,6 +13,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using BatMobile.Skeleton.Utils;
 using BatMobile.Site.GED.Docs;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Export.Jobs
 {

@@ -23,6 +23,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Report = BatMobile.Export.Options.Report;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Export.Jobs
 {

@@ -26,6 +26,7 @@ using BatMobile.Skeleton;
 using BatMobile.SkeletonImpl.Users;
 using BatMobile.SDK.Search;
 using BatMobile.SDK.Utils;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Export.Jobs
 {

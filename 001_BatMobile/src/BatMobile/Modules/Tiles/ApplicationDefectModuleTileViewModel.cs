@@ -8,6 +8,7 @@ using BatMobile.Skeleton.Framework;
 using System;
 using System.Threading.Tasks;
 using Xamarin.Forms;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Modules.Tiles
 {

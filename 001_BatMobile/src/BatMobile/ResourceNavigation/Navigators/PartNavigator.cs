@@ -21,6 +21,7 @@ using BatMobile.Sites;
 using SolbeRia.PCL.SDK.Utils;
 using SolbeRia.XForms.SDK.Controls.TreeView.Tree;
 using Xamarin.Forms;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.ResourceNavigation.Navigators
 {

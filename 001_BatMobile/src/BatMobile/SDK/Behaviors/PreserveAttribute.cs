@@ -11,7 +11,7 @@ namespace BatMobile.SDK.Behaviors
         public bool AllMembers;
         public bool Conditional;
 
-        public PreserveAttribute(bool allMembers, bool conditional)
+        public PreserveAttribute(bool allMembers, bool conditional = false)
         {
             AllMembers = allMembers;
             Conditional = conditional;

@@ -54,6 +54,7 @@ using Newtonsoft.Json;
 using Rg.Plugins.Popup.Extensions;
 using SkiaSharp;
 using SkiaSharp.Views.Forms;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Site.Plan
 {

@@ -50,6 +50,7 @@ using BatMobile.Site.GrillesCotation;
 using BatMobile.Site.Sites.ImmutablesSite;
 using BatMobile.Site.Reserve.FormTabs.Subcontractor;
 using SolbeRia.Forms.Core.Controls;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Site.Reserve
 {

@@ -15,6 +15,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using ReserveModules = BatMobile.Site.Reserve.ReserveModules;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Site.Reserve
 {

@@ -16,6 +16,7 @@ using BatMobile.Modules;
 using BatMobile.Site.Plan;
 using BatMobile.Site.Reserve.FormTabs.History;
 using SReserves = BatMobile.Site.Reserve.ReserveModules;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Site.Reserve
 {

@@ -58,6 +58,7 @@ namespace BatMobile.Skeleton.Save
             return null;
         }
 
+        [System.Runtime.CompilerServices.OverloadResolutionPriority(1)] // GetAsync<T>(id, null) means the default database
         public static async Task<T> GetAsync<T>(string id, DatabaseManagerBase databaseManager = null) where T : class
                , ISavable, new()
         {

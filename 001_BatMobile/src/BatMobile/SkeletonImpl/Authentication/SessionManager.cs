@@ -17,6 +17,7 @@ using BatMobile.SDK.Utils;
 using BatMobile.Skeleton.Users;
 using Humanizer;
 using SolbeRia.XForms.SDK.Utils;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.SkeletonImpl.Authentication
 {

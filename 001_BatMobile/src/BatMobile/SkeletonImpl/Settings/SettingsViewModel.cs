@@ -7,6 +7,7 @@ using BatMobile.Services;
 using BatMobile.Skeleton.Settings.ReleaseNotes;
 using BatMobile.Skeleton.Settings;
 using Xamarin.Forms;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.SkeletonImpl.Settings
 {

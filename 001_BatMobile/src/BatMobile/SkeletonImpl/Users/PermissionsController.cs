@@ -6,6 +6,7 @@ using BatMobile.Structure.Models;
 using BatMobile.Skeleton.Users;
 using BatMobile.Structure.Models.Affectations;
 using BatMobile.Skeleton;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.SkeletonImpl.Users
 {

@@ -13,6 +13,7 @@ using System.IO;
 using System.Threading.Tasks;
 
 using Xamarin.Forms;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.SkeletonImpl.Users
 {

@@ -1,6 +1,7 @@
 using BatMobile.Skeleton;
 using BatMobile.SkeletonImpl.Users.Edition;
 using SolbeRia.XForms.SDK.Utils;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.SkeletonImpl.Users
 {

@@ -20,6 +20,7 @@ using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Support.ServerDiagnostic
 {

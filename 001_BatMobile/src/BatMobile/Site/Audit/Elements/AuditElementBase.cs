@@ -31,6 +31,7 @@ namespace BatMobile.Site.Audit.Elements
     using SolbeRia.XForms.SDK.Utils;
     using Xamarin.Essentials;
     using Xamarin.Forms;
+    using static BatMobile.Skeleton.ApplicationServices;
 
     /// <summary>
     /// Un élement de l'audit/nonconformité/etc

@@ -12,6 +12,7 @@ using BatMobile.Database.Accessors;
 using BatMobile.SDK.Serialization;
 using BatMobile.Site.Audit.FormTemplates.Composition;
 using BatMobile.Skeleton;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Site.Audit.FormTemplates
 {

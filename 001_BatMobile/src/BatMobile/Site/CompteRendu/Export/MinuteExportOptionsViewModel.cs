@@ -23,6 +23,7 @@ namespace BatMobile.Site.CompteRendu.Export
 {
     using Element = Options.Element;
     using Section = Options.Section;
+    using static BatMobile.Skeleton.ApplicationServices;
 
     /// <summary>
     /// View model behind the meeting-report export popup. The caller shows the popup, calls

@@ -20,6 +20,7 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using Xamarin.Forms;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Site.GrillesCotation.PointsControle
 {
@@ -243,7 +244,7 @@ namespace BatMobile.Site.GrillesCotation.PointsControle
 
         private async Task upr(object param)
         {
-            await ExternalImageViewerService.OpenPieceJointeFullScreen(param, CurrentItemGallery, this.Photos);
+            await ApplicationServices.ExternalImageViewerService.OpenPieceJointeFullScreen(param, CurrentItemGallery, this.Photos);
         }
 
         public MutexAsyncCommand<object> OpenFullScreenCommand { get; protected set; }

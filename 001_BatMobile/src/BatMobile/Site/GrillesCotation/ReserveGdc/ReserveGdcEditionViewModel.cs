@@ -16,6 +16,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using SolbeRia.XForms.SDK.Utils;
 using Xamarin.Forms;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Site.GrillesCotation.ReserveGdc
 {

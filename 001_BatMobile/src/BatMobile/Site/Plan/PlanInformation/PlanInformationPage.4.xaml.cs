@@ -16,6 +16,7 @@ using Rg.Plugins.Popup.Extensions;
 using static BatMobile.Skeleton.Framework.PageSkeleton;
 using BatMobile.Site.Decoupage.Model.Infos;
 using BatMobile.Skeleton.Users;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Site.Plan.PlanInformation
 {

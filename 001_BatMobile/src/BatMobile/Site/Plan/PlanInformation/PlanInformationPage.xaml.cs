@@ -5,6 +5,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using BatMobile.SDK.Controls.FontControls;
 using FontAwesomeTypes = SolbeRia.XForms.SDK.Controls.FontAwesome.FontAwesomeTypes;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Site.Plan.PlanInformation
 {

@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using Newtonsoft.Json;
 using SQLite;
 using System.Linq;
+using System.ComponentModel;
 using SolbeRia.PCL.ResourceBringer;
 using SolbeRia.XForms.SDK.Utils;
 using SolbeRia.Forms.Core.Values;
@@ -31,6 +32,7 @@ using BatMobile.Site.Reserve.Comments;
 using BatMobile.Site.Reserve.History;
 using BatMobile.Site.Reserve.Resolver;
 using BatMobile.Site.Reserve.OPR;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Site.Reserve.Base
 {

@@ -36,6 +36,7 @@ using BatMobile.Skeleton.Edition;
 using BatMobile.Skeleton.Navigation;
 using BatMobile.Skeleton.Save;
 using BatMobile.Utils.Exceptions;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Site.Reserve.Edition
 {
@@ -195,11 +196,11 @@ namespace BatMobile.Site.Reserve.Edition
         }
         protected override async Task OpenPieceJointeFullScreen(object param)
         {
-            await ExternalImageViewerService.OpenPieceJointeFullScreen(param, CurrentItemGallery, Photos);
+            await ApplicationServices.ExternalImageViewerService.OpenPieceJointeFullScreen(param, CurrentItemGallery, Photos);
         }
         protected override async Task OpenSTPieceJointeFullScreen(object param)
         {
-            await ExternalImageViewerService.OpenPieceJointeFullScreen(param, CurrentSTItemGallery, STPhotos.View);
+            await ApplicationServices.ExternalImageViewerService.OpenPieceJointeFullScreen(param, CurrentSTItemGallery, STPhotos.View);
         }
         protected override async Task<(string, Point)> GetPlanCropInfos()
         {

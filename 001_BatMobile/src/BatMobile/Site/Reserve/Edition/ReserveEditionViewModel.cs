@@ -762,12 +762,12 @@ namespace BatMobile.Site.Reserve.Edition
 
         protected override async Task OpenPieceJointeFullScreen(object param)
         {
-            await ExternalImageViewerService.OpenPieceJointeFullScreen(param, CurrentItemGallery, (IEnumerable<IGalleryPhoto>)NonSTPhotos.View);
+            await ApplicationServices.ExternalImageViewerService.OpenPieceJointeFullScreen(param, CurrentItemGallery, (IEnumerable<IGalleryPhoto>)NonSTPhotos.View);
         }
 
         protected override async Task OpenSTPieceJointeFullScreen(object param)
         {
-            await ExternalImageViewerService.OpenPieceJointeFullScreen(param, CurrentSTItemGallery, (IEnumerable<IGalleryPhoto>)STPhotos.View);
+            await ApplicationServices.ExternalImageViewerService.OpenPieceJointeFullScreen(param, CurrentSTItemGallery, (IEnumerable<IGalleryPhoto>)STPhotos.View);
         }
 
         protected async override Task LoadVMAsync(INavigationParameter initData, System.Threading.CancellationToken ct = default)

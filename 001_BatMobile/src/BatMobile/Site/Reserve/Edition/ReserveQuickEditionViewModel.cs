@@ -37,6 +37,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using BatMobile.Referentiel;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Site.Reserve.Edition
 {
@@ -415,7 +416,7 @@ namespace BatMobile.Site.Reserve.Edition
 		{
 			// Opens the full-screen viewer over the whole photo list, starting from the current
 			// item.
-			await ExternalImageViewerService.OpenPieceJointeFullScreen(param, CurrentItemGallery, Photos);
+			await ApplicationServices.ExternalImageViewerService.OpenPieceJointeFullScreen(param, CurrentItemGallery, Photos);
 		}
 
 		#endregion

@@ -24,6 +24,7 @@ using System.Collections.Specialized;
 using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Site.Reserve.Export
 {

@@ -30,6 +30,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using ListFilterDto = BatMobile.Export.Filters.ListFilterDto;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Site.Reserve.Export
 {

@@ -9,6 +9,7 @@ using BatMobile.Site.Reserve.Export.Queries;
 using BatMobile.Skeleton;
 using BatMobile.Skeleton.Users;
 using SolbeRia.XForms.SDK.Controls.Popups;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Site.Reserve.Export
 {

@@ -11,6 +11,7 @@ using System.Threading.Tasks;
 using BatMobile.Site.Reserve.Forms.LegacyFields;
 using BatMobile.Site.Reserve.Forms.LegacyFields.Fix;
 using BatMobile.Site.Reserve.ReserveModules;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Site.Reserve.MultiLevel
 {

@@ -16,6 +16,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using BatMobile.Structure.Models.Affectations;
 using BatMobile.Skeleton;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Site.Reserve.OBVOBEX
 {

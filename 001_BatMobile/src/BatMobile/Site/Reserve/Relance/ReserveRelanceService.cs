@@ -22,6 +22,7 @@ using SolbeRia.PCL.SDK.Utils;
 using Stubble.Core.Builders;
 using Stubble.Core.Settings;
 using Xamarin.Essentials;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Site.Reserve.Relance
 {

@@ -42,6 +42,7 @@ using System.Threading.Tasks;
 using System.Collections.Specialized;
 using Xamarin.Forms;
 using BatMobile.Site.Reserve.Base.ReserveTreatment;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Site.Reserve.ReservesList
 {

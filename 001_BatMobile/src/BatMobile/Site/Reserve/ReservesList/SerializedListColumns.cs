@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;
+using System.ComponentModel;
 using System.Threading.Tasks;
 using BatMobile.Database;
 using BatMobile.SDK.Serialization;

@@ -34,6 +34,7 @@ using Xamarin.Forms;
 namespace BatMobile.SkeletonImpl.Users.Edition
 {
     using Skeleton = BatMobile.Wording.Skeleton;
+    using static BatMobile.Skeleton.ApplicationServices;
 
     /// <summary>
     /// View model d'édition du compte de l'utilisateur

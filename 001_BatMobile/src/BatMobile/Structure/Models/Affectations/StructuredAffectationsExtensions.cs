@@ -7,6 +7,7 @@ using BatMobile.Utils;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Structure.Models.Affectations
 {

@@ -6,6 +6,7 @@ using BatMobile.Export.Options;
 using BatMobile.Export.Jobs;
 using BatMobile.SDK.Utils;
 using Newtonsoft.Json.Linq;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Synchronization.Services.Export
 {

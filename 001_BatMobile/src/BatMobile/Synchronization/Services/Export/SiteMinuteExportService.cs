@@ -8,6 +8,7 @@ using BatMobile.Site.CompteRendu.Export;
 using BatMobile.Skeleton;
 using BatMobile.SDK.Utils;
 using BatMobile.Export.Jobs;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Synchronization.Services.Export
 {

@@ -8,6 +8,7 @@ using BatMobile.Site.CompteRendu.Export;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using System.Collections.Generic;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Synchronization.Services.Export
 {

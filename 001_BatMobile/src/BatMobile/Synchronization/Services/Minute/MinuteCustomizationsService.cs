@@ -3,6 +3,7 @@ using BatMobile.Skeleton;
 using BatMobile.Site.CompteRendu.Models.Customization;
 using BatMobile.SDK.Utils;
 using Newtonsoft.Json.Linq;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Synchronization.Services.Minute
 {

@@ -3,6 +3,7 @@ using BatMobile.Site.CompteRendu.Synchronization;
 using BatMobile.Skeleton;
 using Newtonsoft.Json.Linq;
 using BatMobile.SDK.Utils;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Synchronization.Services.Minute
 {

@@ -4,6 +4,7 @@ using BatMobile.Site.CompteRendu.Synchronization;
 using BatMobile.Skeleton;
 using BatMobile.SDK.Utils;
 using Newtonsoft.Json.Linq;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Synchronization.Services.Minute
 {

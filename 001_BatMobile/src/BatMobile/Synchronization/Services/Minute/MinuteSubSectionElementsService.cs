@@ -3,6 +3,7 @@ using BatMobile.Skeleton;
 using BatMobile.Site.CompteRendu.Synchronization;
 using BatMobile.SDK.Utils;
 using Newtonsoft.Json.Linq;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Synchronization.Services.Minute
 {

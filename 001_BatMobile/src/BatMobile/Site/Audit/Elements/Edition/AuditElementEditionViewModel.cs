@@ -32,6 +32,7 @@ using BatMobile.Site.Reserve.Forms.LegacyFields.Localisation;
 using BatMobile.Site.Reserve.Forms.LegacyFields.Observation;
 using BatMobile.Site.Reserve.Forms.LegacyFields.Intitule;
 using BatMobile.Skeleton.Edition;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Site.Audit.Elements.Edition
 {

@@ -14,6 +14,7 @@ using BatMobile.Skeleton.Navigation;
 using BatMobile.SkeletonImpl.Users;
 using SolbeRia.XForms.SDK.Utils;
 using Wording = BatMobile.Wording.Skeleton;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Site.Audit.Elements.Edition
 {

@@ -9,6 +9,7 @@ using SolbeRia.XForms.SDK.Controls.FontAwesome;
 using SolbeRia.XForms.SDK.Utils;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Site.Audit.Elements.ElementsList
 {
@@ -26,7 +27,7 @@ namespace BatMobile.Site.Audit.Elements.ElementsList
             if (Session.IsDemoSession)
                 ToolBarItemsPrimary.Insert(0,
                                            new SkeletonToolBarItem("\uf059", Wording.Skeleton.contact,
-                                                                   new Command(async () => await Session.DisplayContactPopup())));
+                                                                   new Command(async () => await ApplicationServices.DisplayContactPopup())));
             // Runs after the insert, so XAML toolbar items come after the contact button.
             InitializeComponent();
         }

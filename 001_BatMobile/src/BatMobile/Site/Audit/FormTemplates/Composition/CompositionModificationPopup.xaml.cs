@@ -14,6 +14,7 @@ using SolbeRia.XForms.SDK.Controls.Popups;
 using SolbeRia.XForms.SDK.Utils;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Site.Audit.FormTemplates.Composition
 {

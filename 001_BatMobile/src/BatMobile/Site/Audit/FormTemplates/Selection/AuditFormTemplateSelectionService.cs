@@ -6,6 +6,7 @@ using BatMobile.Wording;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Site.Audit.FormTemplates.Selection
 {

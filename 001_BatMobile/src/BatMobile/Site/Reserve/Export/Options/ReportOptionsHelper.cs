@@ -9,6 +9,7 @@ using SolbeRia.PCL.Storage;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Site.Reserve.Export.Options
 {

@@ -1,5 +1,6 @@
 using BatMobile.Skeleton;
 using Xamarin.Forms;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Site.Reserve.FormTabs.Comments
 {

@@ -12,6 +12,7 @@ using System;
 using System.Collections.Generic;
 using Xamarin.Forms;
 using System.Threading.Tasks;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Site.Reserve.FormTabs.Comments
 {

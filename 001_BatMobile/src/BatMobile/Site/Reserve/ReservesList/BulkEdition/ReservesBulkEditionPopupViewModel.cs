@@ -34,6 +34,7 @@ using BatMobile.Site.Reserve.ReserveModules;
 using BatMobile.Site.Reserve.OPR;
 using BatMobile.Site.Reserve.OBVOBEX;
 using BatMobile.Site.Reserve.GDC;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Site.Reserve.ReservesList.BulkEdition
 {

@@ -8,6 +8,7 @@ using BatMobile.Site.Reserve.Item;
 using BatMobile.Skeleton;
 using System;
 using Xamarin.Forms;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Site.Reserve.ReservesList.BulkEdition
 {

@@ -6,6 +6,7 @@ using BatMobile.SDK.Utils;
 using BatMobile.Export.Jobs;
 using BatMobile.Synchronization.Services.Export;
 using Newtonsoft.Json.Linq;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Synchronization.Services.Audit.Export
 {

@@ -16,6 +16,7 @@ using SolbeRia.XForms.SDK.Utils;
 using SolbeRia.PCL.SDK.Observable;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Site.Reserve.Forms.LegacyFields.RDV
 {

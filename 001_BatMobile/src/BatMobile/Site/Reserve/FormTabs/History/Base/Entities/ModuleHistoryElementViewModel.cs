@@ -7,6 +7,7 @@ using Xamarin.Forms.Xaml;
 using SolbeRia.PCL.SDK.Entities;
 using MoreLinq;
 using System.IO;
+using BatMobile.SDK.Behaviors;
 
 namespace BatMobile.Site.Reserve.FormTabs.History.Base.Entities
 {
