@@ -9,7 +9,7 @@ namespace BatMobile.Utils
         /// <summary>
         /// Doubles single quotes, so O'Brien becomes O''Brien. A null request throws.
         /// </summary>
-        public static string EscapeCharactersForSQL(string request)
+        public static string EscapeCharactersForSQL(this string request)
         {
             return request.Replace("'", "''");
         }

@@ -130,7 +130,7 @@ namespace BatMobile.Skeleton.Framework
 
         protected virtual void OnLoaded() { }
 
-        public async Task InitAsync(INavigationParameter initData)
+        public async Task InitAsync(INavigationParameter initData = null)
         {
             // Each load gets a new token source, replacing the one OnNavigatingAway and
             // CancelNavigationToken cancel.

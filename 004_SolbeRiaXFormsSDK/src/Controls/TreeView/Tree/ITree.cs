@@ -28,7 +28,7 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView.Tree
         /// <summary>
         /// includingThis decides whether this tree appears in the result.
         /// </summary>
-        IEnumerable<INode> GetChildren(bool includingThis);
+        IEnumerable<INode> GetChildren(bool includingThis = false);
 
         IEnumerable<ITree> GetParentsAndSelf();
     }

@@ -370,7 +370,7 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView.Tree
         /// </summary>
         /// <returns>The children.</returns>
         /// <param name="includingThis">If set to <c>true</c> including this.</param>
-        public IEnumerable<INode> GetChildren(bool includingThis)
+        public IEnumerable<INode> GetChildren(bool includingThis = false)
         {
             // All direct children come first, then the descendants of each subtree. Example: root
             // holding tree A (with a1) and leaf B gives A, B, a1.

@@ -7,9 +7,12 @@ namespace BatMobile.SDK.Controls.Filters
 {
     public class StringFilterViewModel : FilterViewModelBase
     {
-        public StringFilterViewModel(string fieldId, string title, bool canBeHidden = true, bool isEnabled = true) : base(fieldId, title, canBeHidden, isEnabled)
+        public StringFilterViewModel(string fieldId, string title, bool canBeHidden = true, bool isEnabled = true, bool isMultiselect = true) : base(fieldId, title, canBeHidden, isEnabled)
         {
+            IsMultiselect = isMultiselect;
         }
+
+        public bool IsMultiselect { get; }
 
         protected override FilterItemViewModel CreateFilter(FilterItem filterItem)
         {
