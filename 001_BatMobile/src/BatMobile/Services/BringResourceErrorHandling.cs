@@ -7,6 +7,9 @@ namespace BatMobile.Services
 	{
 		Nothing,
 		ThrowsException,
-		ShowsMessages
+		ShowsMessages,
+		// Names the photo views use: the error only comes back in the result, the view then shows its default file.
+		Default = Nothing,
+		FallbackToDefaultFile = Nothing
 	}
 }

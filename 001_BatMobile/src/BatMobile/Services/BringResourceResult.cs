@@ -18,7 +18,7 @@ namespace BatMobile.Services
             {
                 ResourceAvailable = true,
                 ResourcePath = path,
-                Status = ResourceBringerStatus.Success
+                Status = ResourceBringerStatus.Available
             };
         }
 

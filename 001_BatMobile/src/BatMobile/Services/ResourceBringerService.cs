@@ -101,11 +101,11 @@ namespace BatMobile.Services
                 return BringResourceResult.BuildError(ResourceBringerStatus.UnknownError);
             }
 
-            if (result.ResourceStatus != ResourceBringerStatus.Success)
+            if (result.ResourceStatus != ResourceBringerStatus.Available)
             {
                 switch (result.ResourceStatus)
                 {
-                    case ResourceBringerStatus.NetworkError:
+                    case ResourceBringerStatus.NoConnection:
                         if (errorHandling == BringResourceErrorHandling.ThrowsException)
                         {
                             throw new ConnectionFailedException();
@@ -172,7 +172,7 @@ namespace BatMobile.Services
                         }
 
                         break;
-                    case ResourceBringerStatus.CanceledError:
+                    case ResourceBringerStatus.Cancelled:
                         if (errorHandling == BringResourceErrorHandling.ThrowsException)
                         {
                             throw new OperationCanceledException();
@@ -207,23 +207,23 @@ namespace BatMobile.Services
         }
 
         /// <summary>
-        /// The format is a combination of flags. By default Instructions is not removed;
-        /// DeleteFileFromCacheAllFormatsAsync covers it.
+        /// By default the file as it was brought is removed, not its converted copies;
+        /// DeleteFileFromCacheAllFormatsAsync covers them.
         /// </summary>
-        public Task DeleteFileFromCacheAsync(string filename, ResourceFormat format = ResourceFormat.Original | ResourceFormat.Thumb | ResourceFormat.Preview)
+        public Task DeleteFileFromCacheAsync(string filename, ResourceFormat format = ResourceFormat.NONE)
         {
             return _resourceBringer.DeleteFileFromCacheAsync(filename, format);
         }
 
         /// <summary>
-        /// Clears the entry for the library's default format, then Instructions and Thumb, one
+        /// Clears the entry for the library's default format, then the PDF and PNG conversions, one
         /// after another.
         /// </summary>
         public async Task DeleteFileFromCacheAllFormatsAsync(string filename)
         {
             await _resourceBringer.DeleteFileFromCacheAsync(filename);
-            await _resourceBringer.DeleteFileFromCacheAsync(filename, ResourceFormat.Instructions);
-            await _resourceBringer.DeleteFileFromCacheAsync(filename, ResourceFormat.Thumb);
+            await _resourceBringer.DeleteFileFromCacheAsync(filename, ResourceFormat.PDF);
+            await _resourceBringer.DeleteFileFromCacheAsync(filename, ResourceFormat.PNG);
         }
 
         public async Task DeleteSiteAttachmentsAsync(string siteId)

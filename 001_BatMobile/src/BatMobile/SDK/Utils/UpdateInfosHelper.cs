@@ -6,8 +6,8 @@ namespace BatMobile.SDK.Utils
     {
         /// <summary>
         /// Track must run before the flags are read. An update is classified by the first raised
-        /// component. A major raise gives MadeMarkedChanges, minor gives MadeIncompatibleChanges,
-        /// and build gives MadeFixes. For example, 2.3.1 to 2.4.0 gives MadeIncompatibleChanges.
+        /// component. A major raise gives Updated | Major, minor gives Updated | Minor,
+        /// and build gives Updated | Patch. For example, 2.3.1 to 2.4.0 gives Updated | Minor.
         /// Downgrades, revision-only changes and unparsable versions give None.
         /// </summary>
         public static UpdateOptions CheckNewVersion()
@@ -25,17 +25,17 @@ namespace BatMobile.SDK.Utils
                 {
                     if (currentVersion.Major > previousVersion.Major)
                     {
-                        return UpdateOptions.MadeMarkedChanges;
+                        return UpdateOptions.Updated | UpdateOptions.Major;
                     }
 
                     if (currentVersion.Major == previousVersion.Major && currentVersion.Minor > previousVersion.Minor)
                     {
-                        return UpdateOptions.MadeIncompatibleChanges;
+                        return UpdateOptions.Updated | UpdateOptions.Minor;
                     }
 
                     if (currentVersion.Major == previousVersion.Major && currentVersion.Minor == previousVersion.Minor && currentVersion.Build > previousVersion.Build)
                     {
-                        return UpdateOptions.MadeFixes;
+                        return UpdateOptions.Updated | UpdateOptions.Patch;
                     }
                 }
             }

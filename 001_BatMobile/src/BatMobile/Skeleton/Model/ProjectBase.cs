@@ -31,7 +31,7 @@ namespace BatMobile.Skeleton.Model
 
        
         /// <summary>
-        /// Returns true at the first document of the project whose flag is not NoAction. Before
+        /// Returns true at the first document of the project whose flag is not None. Before
         /// each document it checks the token, and cancellation throws OperationCanceledException.
         /// </summary>
         public virtual async Task<bool> IsSynchroNeeded(CancellationToken ct)
@@ -41,7 +41,7 @@ namespace BatMobile.Skeleton.Model
             foreach (var savable in savables)
             {
                 ct.ThrowIfCancellationRequested();
-                if (savable.ActionFlag != ActionFlag.NoAction)
+                if (savable.ActionFlag != ActionFlag.None)
                 {
                     return true;
                 }

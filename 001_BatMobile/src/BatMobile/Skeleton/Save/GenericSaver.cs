@@ -85,10 +85,10 @@ namespace BatMobile.Skeleton.Save
                     var syncDoc = item as ISynchronizable;
                     if(syncDoc != null)
                     {
-                        // A document marked ToRemove becomes Removed and every other flag becomes
-                        // Edited. This happens only after a change is found, so an unchanged item
+                        // A document marked ToRemove stays ToRemove and every other flag becomes
+                        // ToUpdate. This happens only after a change is found, so an unchanged item
                         // keeps its flag and last editor.
-                        syncDoc.ActionFlag = syncDoc.ActionFlag == ActionFlag.ToRemove ? ActionFlag.Removed : ActionFlag.Edited;
+                        syncDoc.ActionFlag = syncDoc.ActionFlag == ActionFlag.ToRemove ? ActionFlag.ToRemove : ActionFlag.ToUpdate;
                         syncDoc.LastEditor = ApplicationServices.Session.CurrentUser.UserKey;
                     }
                     await UserSpaceDatabaseManager.Instance.SaveOrUpdateAsync(item).NoSync();
@@ -127,7 +127,7 @@ namespace BatMobile.Skeleton.Save
                         var syncDoc = item as ISynchronizable;
                         if(syncDoc != null)
                         {
-                            syncDoc.ActionFlag = syncDoc.ActionFlag == ActionFlag.ToRemove ? ActionFlag.Removed : ActionFlag.Edited;
+                            syncDoc.ActionFlag = syncDoc.ActionFlag == ActionFlag.ToRemove ? ActionFlag.ToRemove : ActionFlag.ToUpdate;
                             syncDoc.LastEditor = ApplicationServices.Session.CurrentUser.UserKey;
                         }
                     }

@@ -85,9 +85,9 @@ namespace BatMobile.Skeleton.Save
                 var syncDoc = item as ISynchronizable;
                 if (syncDoc != null)
                 {
-                    // Same flag rule as GenericSaver: ToRemove becomes Removed, anything else
-                    // becomes Edited.
-                    syncDoc.ActionFlag = syncDoc.ActionFlag == ActionFlag.ToRemove ? ActionFlag.Removed : ActionFlag.Edited;
+                    // Same flag rule as GenericSaver: ToRemove stays ToRemove, anything else
+                    // becomes ToUpdate.
+                    syncDoc.ActionFlag = syncDoc.ActionFlag == ActionFlag.ToRemove ? ActionFlag.ToRemove : ActionFlag.ToUpdate;
                     syncDoc.LastEditor = ApplicationServices.Session.CurrentUser.UserKey;
                     // After the flag update, the item is serialized again with the serializer's
                     // own settings rather than the TypeNameHandling.All settings used for the

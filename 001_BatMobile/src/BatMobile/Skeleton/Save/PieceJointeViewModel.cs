@@ -157,14 +157,14 @@ namespace BatMobile.Skeleton.Save
             // cleared afterwards, so only that one attempt uses the fallback.
             BringResourceResult result = await ResourceBringerService.Instance.BringResourceFileAsync(_iPicturableDoc.GetAttachmentKey(PJ.FileName),
                                                                                                        _iPicturableDoc.GetAttachmentWebServiceRelativeURI(PJ.FileName),
-                                                                                                       ResourceOutputFormat.FilePath,
+                                                                                                       ResourceOutputFormat.ORIGINAL,
                                                                                                        _wasInConnectionErrorState ? BringResourceErrorHandling.FallbackToDefaultFile : BringResourceErrorHandling.Default);
             PhotoInProgress = false;
             _downloadResult = result.ResourcePath;
             // A network failure sets only InConnectionErrorState and any other unfinished status
             // sets only InErrorState, so the two are never both true.
-            InErrorState = result.Status != ResourceBringerStatus.Completed && result.Status != ResourceBringerStatus.NetworkConnectionFailure;
-            InConnectionErrorState = result.Status == ResourceBringerStatus.NetworkConnectionFailure;
+            InErrorState = result.Status != ResourceBringerStatus.Available && result.Status != ResourceBringerStatus.NoConnection;
+            InConnectionErrorState = result.Status == ResourceBringerStatus.NoConnection;
             _wasInConnectionErrorState = false;
             OnPropertyChanged(nameof(Photo));
         }

@@ -68,7 +68,7 @@ namespace BatMobile.Skeleton.Synchronization
             {
                 Stubs.Add(fileName, new DefaultAttachmentStub()
                 {
-                    ActionFlag = import ? ActionFlag.None : ActionFlag.ToUpload,
+                    ActionFlag = import ? ActionFlag.None : ActionFlag.ToUpdate,
                     FileName = fileName,
                     ContentType = MIME.tryGetMIMEType(System.IO.Path.GetExtension(fileName))
                 });

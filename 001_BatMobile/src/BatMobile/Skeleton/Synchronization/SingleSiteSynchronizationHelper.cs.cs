@@ -23,7 +23,7 @@ namespace BatMobile.Skeleton.Synchronization
             //Synchronize sites meta
             await new SitesSynchronizer().SynchroSitesMetaAsync();
             // The site is read again after the meta sync, which may have removed it. A null site
-            // skips the sync and yields Failed.
+            // skips the sync and yields Deleted.
             Site.SiteModel siteToSynchro = await Database.Accessors.SitesAccessor.GetSiteAsync(site.Id);
             Site.SiteModel siteSynchro;
             if (siteToSynchro != null)
@@ -42,16 +42,16 @@ namespace BatMobile.Skeleton.Synchronization
             }
             else
             {
-                SynchroStatus = SingleSiteSynchroStatus.Failed;
+                SynchroStatus = SingleSiteSynchroStatus.Deleted;
             }
             setLoading(false);
             siteSynchro = (await Database.Accessors.SitesAccessor.GetProjectListAvailableAsync()).FirstOrDefault(s => s.Id.Equals(site.Id));
             if (siteSynchro == null)
             {
                 // Status is a flag set, so Unavailable is added on top of Success, Error or
-                // Failed, and the caller that is navigated back to receives the combination.
+                // Deleted, and the caller that is navigated back to receives the combination.
                 SynchroStatus |= SingleSiteSynchroStatus.Unavailable;
-                await App.Instance.Root.ViewModel.NavigateBackAsync(new SingleSiteSynchroParameter(site, SynchroStatus));
+                await AppViewModel.Instance.NavigateBackAsync(new SingleSiteSynchroParameter(site, SynchroStatus));
             }
             else
                 await refreshAction();

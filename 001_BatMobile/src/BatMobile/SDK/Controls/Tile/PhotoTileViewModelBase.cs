@@ -143,7 +143,7 @@ namespace BatMobile.SDK.Controls.Tile
             var result = await ResourceBringerService.Instance.BringResourceFileAsync(
                     _iIllustratedDoc.GetAttachmentKey(PjVM.PJ.FileName),
                     _iIllustratedDoc.GetAttachmentWebServiceRelativeURI(PjVM.PJ.FileName),
-                    SolbeRia.PCL.ResourceBringer.ResourceOutputFormat.BatmobileInternalPath,
+                    SolbeRia.PCL.ResourceBringer.ResourceOutputFormat.ORIGINAL,
                     BringResourceErrorHandling.Nothing
                 );
 

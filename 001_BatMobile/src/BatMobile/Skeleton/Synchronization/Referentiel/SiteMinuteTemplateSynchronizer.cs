@@ -38,7 +38,7 @@ namespace BatMobile.Skeleton.Synchronization.Referentiel
             // completes at once.
             var tasks = new List<Task>(pictureTemplates.Select(pt =>
                 ResourceBringerService.Instance.BringResourceFileAsync(pt.GetAttachmentKey(pt.Photo.FileName),
-                        pt.GetAttachmentWebServiceRelativeURI(pt.Photo.FileName), ResourceOutputFormat.Share,
+                        pt.GetAttachmentWebServiceRelativeURI(pt.Photo.FileName), ResourceOutputFormat.ORIGINAL,
                         BringResourceErrorHandling.Nothing)));
             await tasks.WhenAll();
         }

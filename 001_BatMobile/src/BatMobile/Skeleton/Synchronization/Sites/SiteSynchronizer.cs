@@ -430,7 +430,7 @@ namespace BatMobile.Skeleton.Synchronization.Sites
                                 // ThrowsException makes a failed download reach the catch, so it
                                 // becomes this plan's error result without stopping the other
                                 // plans.
-                                await ResourceBringerService.Instance.BringResourceFileAsync(currentPlan.GetAttachmentKey(currentPlan.Photo.FileName), currentPlan.GetAttachmentWebServiceRelativeURI(currentPlan.Photo.FileName), ResourceOutputFormat.Stream, BringResourceErrorHandling.ThrowsException).NoSync();
+                                await ResourceBringerService.Instance.BringResourceFileAsync(currentPlan.GetAttachmentKey(currentPlan.Photo.FileName), currentPlan.GetAttachmentWebServiceRelativeURI(currentPlan.Photo.FileName), ResourceOutputFormat.ORIGINAL, BringResourceErrorHandling.ThrowsException).NoSync();
                                 outputQueue.Enqueue(PlanSynchronizationResult.BuildPlanSuccess(currentPlan.Id));
                             }
                             catch (Exception e)

@@ -421,7 +421,7 @@ namespace BatMobile.Skeleton.Users.Edition
             {
                 if (action.Action == GalleryPossibleAction.Added)
                 {
-                    await ResourceBringerService.Instance.DeleteFileFromCacheAsync(_originalUser.GetAttachmentKey(action.FileName), SolbeRia.PCL.ResourceBringer.ResourceFormat.File);
+                    await ResourceBringerService.Instance.DeleteFileFromCacheAsync(_originalUser.GetAttachmentKey(action.FileName), SolbeRia.PCL.ResourceBringer.ResourceFormat.NONE);
                 }
             }
 
@@ -456,7 +456,7 @@ namespace BatMobile.Skeleton.Users.Edition
                     if (action.Action == GalleryPossibleAction.Deleted ||
                         action.Action == GalleryPossibleAction.Modified)
                     {
-                        await ResourceBringerService.Instance.DeleteFileFromCacheAsync(_originalUser.GetAttachmentKey(action.FileName), SolbeRia.PCL.ResourceBringer.ResourceFormat.File);
+                        await ResourceBringerService.Instance.DeleteFileFromCacheAsync(_originalUser.GetAttachmentKey(action.FileName), SolbeRia.PCL.ResourceBringer.ResourceFormat.NONE);
                     }
                 }
 

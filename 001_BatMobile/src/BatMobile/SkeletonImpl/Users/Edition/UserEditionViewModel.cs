@@ -454,7 +454,7 @@ namespace BatMobile.SkeletonImpl.Users.Edition
             {
                 if (gallerysAction.Action == GalleryPossibleAction.Added)
                 {
-                    await ResourceBringerService.Instance.DeleteFileFromCacheAsync(_originalUser.GetAttachmentKey(gallerysAction.FileName), ResourceFormat.SENSITIVE_ANNOTABLE_DOC);
+                    await ResourceBringerService.Instance.DeleteFileFromCacheAsync(_originalUser.GetAttachmentKey(gallerysAction.FileName), ResourceFormat.NONE);
                 }
             }
 
@@ -480,7 +480,7 @@ namespace BatMobile.SkeletonImpl.Users.Edition
                         // cache. Added files are kept because they may be the new picture.
                         if(gallerysAction.Action == GalleryPossibleAction.Deleted || gallerysAction.Action == GalleryPossibleAction.Modified)
                         {
-                            await ResourceBringerService.Instance.DeleteFileFromCacheAsync(_originalUser.GetAttachmentKey(gallerysAction.FileName), ResourceFormat.SENSITIVE_ANNOTABLE_DOC);
+                            await ResourceBringerService.Instance.DeleteFileFromCacheAsync(_originalUser.GetAttachmentKey(gallerysAction.FileName), ResourceFormat.NONE);
                         }
                     }
 
@@ -581,7 +581,7 @@ namespace BatMobile.SkeletonImpl.Users.Edition
                 var photoResource = (await ResourceBringerService.Instance.BringResourceFileAsync(
                                 _clonedUser.GetAttachmentKey(lastPhotoAction.FileName),
                                 _clonedUser.GetAttachmentWebServiceRelativeURI(lastPhotoAction.FileName),
-                                ResourceOutputFormat.Path,
+                                ResourceOutputFormat.ORIGINAL,
                                 BringResourceErrorHandling.Nothing).NoSync());
                 if (photoResource.ResourceAvailable)
                 {
