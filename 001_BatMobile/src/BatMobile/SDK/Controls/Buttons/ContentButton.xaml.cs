@@ -7,6 +7,8 @@ using BatMobile.SDK.Utils;
 using System.Threading.Tasks;
 using System.Collections.Generic;
 using System.Linq;
+using SolbeRia.XForms.SDK.Utils;
+using Colors = SolbeRia.XForms.SDK.Resources.Colors;
 
 namespace BatMobile.SDK.Controls.Buttons
 {

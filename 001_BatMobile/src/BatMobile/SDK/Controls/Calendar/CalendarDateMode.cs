@@ -6,6 +6,10 @@ namespace BatMobile.SDK.Controls.Calendar
     public enum CalendarDateMode
     {
         Day,
-        Week
+        Week,
+        /// <summary>
+        /// Days shown without their year.
+        /// </summary>
+        DaysAndMonth
     }
 }

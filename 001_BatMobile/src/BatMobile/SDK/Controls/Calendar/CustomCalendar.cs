@@ -1017,9 +1017,9 @@ namespace BatMobile.SDK.Controls.Calendar
         }
 
         /// <summary>
-        /// SecondStep means a first date is chosen and the end is still awaited.
+        /// Secondary means a first date is chosen and the end is still awaited.
         /// </summary>
-        protected CalendarSelectionStep GetCalendarSelectionStep() => (SelectedStartDate != null || SelectedEndDate != null) && !IsSelectionCompleted() ? CalendarSelectionStep.SecondStep : CalendarSelectionStep.None;
+        protected CalendarSelectionStep GetCalendarSelectionStep() => (SelectedStartDate != null || SelectedEndDate != null) && !IsSelectionCompleted() ? CalendarSelectionStep.Secondary : CalendarSelectionStep.Primary;
 
         /// <summary>
         /// Only Range mode can be complete. In Week mode both dates must also fall in different
