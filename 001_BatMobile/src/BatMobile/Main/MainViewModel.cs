@@ -28,7 +28,9 @@ using BatMobile.Skeleton.Save;
 using BatMobile.Skeleton.Settings;
 using BatMobile.Skeleton.Synchronization;
 using BatMobile.Skeleton.Synchronization.PreSynchronization;
+using BatMobile.Skeleton.Users;
 using BatMobile.SkeletonImpl.Settings;
+using BatMobile.SkeletonImpl.Synchronization;
 using BatMobile.Wording;
 using SolbeRia.PCL.SDK.Observable;
 using Xamarin.Forms;
@@ -40,10 +42,11 @@ using Application = Xamarin.Forms.Application;
 
 namespace BatMobile.Main
 {
-    public class MainViewModel : PageSkeletonViewModelBase, ISettingsLauncher, IFetchable
+    public class MainViewModel : PageSkeletonViewModelBase, ISettingsLauncher, IFetchable, ISynchronizationContext
     {
         private ObservableCollectionExtended<SiteTileViewModel> _sites;
         private bool _isSynchronizationRunning;
+        private SynchronizationManager _synchronizationManager;
         public MainModel Model { get; private set; }
 
         public ObservableCollectionExtended<SiteTileViewModel> Sites
@@ -136,15 +139,15 @@ namespace BatMobile.Main
 
             if (!Session.CurrentUser.IsSubcontractor())
             {
-                reserveAccessService = new GlobalReserveAccessService();
+                reserveAccessService = new GlobalReserveAccessService(new ModuleContext());
             }
             else
             {
-                reserveAccessService = new SubcontractorReserveAccessService();
+                reserveAccessService = new SubcontractorReserveAccessService(new ModuleContext());
             }
             // The reserves list gets the sites currently in Sites, so an active search filter also
             // narrows the reserves shown.
-            vm = new ReservesListPage(new ReservesSiteListViewModel(reserveAccessService, Sites.Select(s => s.Site).ToList()));
+            vm = new ReservesListPage(new ReservesSiteListViewModel(reserveAccessService, Sites.Select(s => s.Site).ToList(), null));
             await AppViewModel.Instance.NavigateAsync(vm, true, false);
         }
 
@@ -224,7 +227,7 @@ namespace BatMobile.Main
                 var db = await DatabaseManager.Instance;
                 await db.CloseDatabaseAsync();
                 await IOHelper.DeleteFile(Path.Combine(PathFactoryBase.GetUserDirectory(Session.CurrentUser.Username), DatabaseManager.DatabaseName));
-                await Skeleton.ApplicationServices.Messager.MessageAsync("Database supprimée");
+                await Skeleton.ApplicationServices.Messager.MessageAsync(string.Empty, "Database supprimée", Wording.Skeleton.ok);
             }
         }
 
@@ -276,14 +279,14 @@ namespace BatMobile.Main
                         if (!migrationInfo.IsZipCreated)
                         {
                             if (isMajor)
-                                await Skeleton.ApplicationServices.DisplayReleaseNotes(ReleaseNotesViewModel.LatestReleaseNotes);
+                                await Skeleton.ApplicationServices.DisplayReleaseNotes(ReleaseNotesViewModel.LatestInteractiveReleaseNotes);
 
                             MigrationBackupHelper.ZipAndSendLocalFiles();
                         }
                         else if (!migrationInfo.IsZipSent)
                         {
                             if (isMajor)
-                                await Skeleton.ApplicationServices.DisplayReleaseNotes(ReleaseNotesViewModel.LatestReleaseNotes);
+                                await Skeleton.ApplicationServices.DisplayReleaseNotes(ReleaseNotesViewModel.LatestInteractiveReleaseNotes);
 
                             MigrationBackupHelper.SendLocalFiles();
                         }
@@ -291,7 +294,7 @@ namespace BatMobile.Main
                 }
                 else if (isMajor)
                 {
-                    await Skeleton.ApplicationServices.DisplayReleaseNotes(ReleaseNotesViewModel.LatestReleaseNotes);
+                    await Skeleton.ApplicationServices.DisplayReleaseNotes(ReleaseNotesViewModel.LatestInteractiveReleaseNotes);
                 }
 
                 // The loading message shows only while migrator rules run. It is cleared before
@@ -432,6 +435,15 @@ namespace BatMobile.Main
         /// The serialization cache is flushed so GetSites reads fresh data. The fetch cycle is then
         /// restarted with waitingFirst set.
         /// </summary>
+        public bool CanSynchronize() => true;
+
+        /// <summary>
+        /// The synchronization manager changed its running state: this page's flag follows it.
+        /// </summary>
+        public void RefreshAfterSynchronizationRunningChanged() => IsSynchronizationRunning = _synchronizationManager.IsSynchronizationRunning;
+
+        public Task GlobalReloadAsync() => GlobalReload();
+
         public async Task GlobalReload()
         {
             IsLoading = true;
@@ -450,7 +462,7 @@ namespace BatMobile.Main
             await FetchSitesSequencesService.Instance.CancelCurrentFetchCycleAsync();
             if (Skeleton.ApplicationServices.ConnectionHelper.HasInternetConnection)
             {
-                var preSynchroVM = new PreSynchroViewModel(this);
+                var preSynchroVM = new PreSynchroViewModel(_synchronizationManager = new SynchronizationManager(this));
                 await DisplayPopupService.Instance.ShowPopupAsync(new PreSynchroPopup(preSynchroVM));
                 await preSynchroVM.LoadVMAsync();
             }
@@ -486,7 +498,7 @@ namespace BatMobile.Main
         private async Task OpenDashboard()
         {
             var sites = await  Model.GetProjectListAvailableAsync();
-            await AppViewModel.Instance.NavigateAsync(new Dashboard.DashboardPage(new Dashboard.DashboardViewModel(sites)));
+            await AppViewModel.Instance.NavigateAsync(new Dashboard.DashboardPage(new Dashboard.DashboardViewModel(sites, new ModuleContext())));
         }
 
         /// <summary>

@@ -249,7 +249,7 @@ namespace BatMobile.SkeletonImpl.Authentication
         {
             // Popups are closed first so the unavailability message is not hidden behind them.
             await DisplayPopupService.Instance.CloseAllPopupAsync();
-            await Skeleton.ApplicationServices.Messager.MessageAsync(string.Empty, params1: Wording.Business.currentSpaceNotAvailableMessage, actionOk: Wording.Skeleton.ok);
+            await Skeleton.ApplicationServices.Messager.MessageAsync(string.Empty, msg: Wording.Business.currentSpaceNotAvailableMessage, closeButton: Wording.Skeleton.ok);
             await AppViewModel.Instance.Logout();
         }
 

@@ -58,8 +58,8 @@ namespace BatMobile.SkeletonImpl.Synchronization
 
             // The multi-site command only checks for a demo session, while the single-site command
             // also asks the context whether it can synchronize.
-            this.SynchronizeSitesCommand = new MutexAsyncCommand(this.SynchronizeSitesAsync, () => !Session.IsDemoSession);
-            this.SynchronizeSiteCommand = new MutexAsyncCommand(this.SynchronizeSingleSiteAsync, () => !Session.IsDemoSession && this._synchronizationContext.CanSynchronize());
+            this.SynchronizeSitesCommand = new MutexAsyncCommand(this.SynchronizeSitesAsync, () => !Skeleton.ApplicationServices.Session.IsDemoSession);
+            this.SynchronizeSiteCommand = new MutexAsyncCommand(this.SynchronizeSingleSiteAsync, () => !Skeleton.ApplicationServices.Session.IsDemoSession && this._synchronizationContext.CanSynchronize());
         }
 
         private async Task SynchronizeSingleSiteAsync()

@@ -23,7 +23,7 @@ namespace BatMobile.SkeletonImpl.Users
     {
       get
       {
-        return ApplicationRoles.GetAllRoles();
+        return Users.ApplicationRoles.GetAllRoles();
       }
     }
 
@@ -36,7 +36,7 @@ namespace BatMobile.SkeletonImpl.Users
     {
       get
       {
-        return ApplicationRoles.GetAllRoles();
+        return Users.ApplicationRoles.GetAllRoles();
       }
     }
 

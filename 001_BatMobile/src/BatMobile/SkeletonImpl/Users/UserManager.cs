@@ -31,7 +31,7 @@ namespace BatMobile.SkeletonImpl.Users
 
         bool CanEditUser()
         {
-            return Session.Instance?.CurrentUser != null && !Session.IsDemoSession && _userContext.CanEditUser();
+            return Session?.CurrentUser != null && !Session.IsDemoSession && _userContext.CanEditUser();
         }
 
         public async System.Threading.Tasks.Task OpenUserEditionAsync()
@@ -40,7 +40,7 @@ namespace BatMobile.SkeletonImpl.Users
             // through the command.
             if (!CanEditUser()) return;
             
-            UserEditionViewModel viewModel = new UserEditionViewModel(Session.Instance.CurrentUser);
+            UserEditionViewModel viewModel = new UserEditionViewModel(Session.CurrentUser);
             await AppViewModel.Instance.NavigateAsync(new UserEditionPage(viewModel));
         }
     }

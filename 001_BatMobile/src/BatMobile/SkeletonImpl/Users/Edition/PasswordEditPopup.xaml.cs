@@ -25,23 +25,23 @@ namespace BatMobile.SkeletonImpl.Users.Edition
         {
             // Two-way, so each keystroke updates MainPassword on the view model.
             mainPassword.SetBinding(BatMobile.SDK.Controls.ExtendedEntry.TextProperty,
-                (PasswordEditionViewModel x) => x.MainPassword, Xamarin.Forms.BindingMode.TwoWay);
+                nameof(PasswordEditionViewModel.MainPassword), Xamarin.Forms.BindingMode.TwoWay);
 
             // The rule hint under the field shows while MainPasswordErrorMessageVisible is true.
             mainPasswordConditions.SetBinding(Xamarin.Forms.Grid.IsVisibleProperty,
-                (PasswordEditionViewModel x) => x.MainPasswordErrorMessageVisible, Xamarin.Forms.BindingMode.TwoWay);
+                nameof(PasswordEditionViewModel.MainPasswordErrorMessageVisible), Xamarin.Forms.BindingMode.TwoWay);
 
             ConfirmPasswordEntry.SetBinding(BatMobile.SDK.Controls.ExtendedEntry.TextProperty,
-                (PasswordEditionViewModel x) => x.ConfirmationPassword, Xamarin.Forms.BindingMode.TwoWay);
+                nameof(PasswordEditionViewModel.ConfirmationPassword), Xamarin.Forms.BindingMode.TwoWay);
 
             confirmationConditions.SetBinding(Xamarin.Forms.Grid.IsVisibleProperty,
-                (PasswordEditionViewModel x) => x.ConfirmationErrorMessageVisible, Xamarin.Forms.BindingMode.TwoWay);
+                nameof(PasswordEditionViewModel.ConfirmationErrorMessageVisible), Xamarin.Forms.BindingMode.TwoWay);
 
             showHidePasswordButton.SetBinding(SolbeRia.XForms.SDK.Controls.Buttons.ContentButton.CommandProperty,
-               (PasswordEditionViewModel x) => x.CancelCommand, Xamarin.Forms.BindingMode.TwoWay);
+               nameof(PasswordEditionViewModel.CancelCommand), Xamarin.Forms.BindingMode.TwoWay);
 
             showHideConfirmPasswordButton.SetBinding(SolbeRia.XForms.SDK.Controls.Buttons.ContentButton.CommandProperty,
-                (PasswordEditionViewModel x) => x.ValidateCommand, Xamarin.Forms.BindingMode.TwoWay);
+                nameof(PasswordEditionViewModel.ValidateCommand), Xamarin.Forms.BindingMode.TwoWay);
         }
     }
 }

@@ -31,7 +31,7 @@ namespace BatMobile.SkeletonImpl.Users.Edition
         public async Task<string> AskForNewPasswordAsync()
         {
             _passwordEditionTcs = new TaskCompletionSource<string>();
-            _currentPasswordEditionView = new PasswordEditPopup(new PasswordEditionViewModel(this));
+            _currentPasswordEditionView = new PasswordEditPopup { BindingContext = new PasswordEditionViewModel(this) };
             await DisplayPopupService.Instance.ShowPopupAsync(_currentPasswordEditionView);
             // Yields the new password, or null when the user cancelled.
             return await _passwordEditionTcs.Task;

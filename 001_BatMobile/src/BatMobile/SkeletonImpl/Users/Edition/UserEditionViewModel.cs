@@ -269,8 +269,8 @@ namespace BatMobile.SkeletonImpl.Users.Edition
             {
                 // Le mot de passe a été rempli correctement
                 await Services.DisplayPopupService.Instance.MessageAsync(title: Skeleton.information,
-                    message: Skeleton.passwordModificationInfo,
-                    okButton: Skeleton.ok);
+                    msg: Skeleton.passwordModificationInfo,
+                    closeButton: Skeleton.ok);
                 // The password is not shown in the form, so CanValidate has to be raised by hand.
                 OnPropertyChanged("CanValidate");
             }
@@ -404,15 +404,15 @@ namespace BatMobile.SkeletonImpl.Users.Edition
                         // afterwards.
                         await WebServicesService.ManageStatusErrorExceptionAsync(aed1.Infos, new HandleWebServiceOptions(true, true));
                     }
-                    if (ae.StatusCode == 409 && ae.GetApiErrorDto() is ApiErrorDto aed && aed.IsKnownError(CouchDB.Exceptions.ApiKnownError.DuplicateUserMail))
+                    if (ae.StatusCode == System.Net.HttpStatusCode.Conflict && ae.GetApiErrorDto() is ApiErrorDto aed && aed.IsKnownError(CouchDB.Exceptions.ApiKnownError.DuplicateUserMail))
                     {
                         errorMessage = Wording.Business.userEditionMailConflict;
                     }
-                    else if (ae.StatusCode == 400 && ae.GetApiErrorDto() is ApiErrorDto aed2 && aed2.IsKnownError(CouchDB.Exceptions.ApiKnownError.InvalidPasswordBlacklisted))
+                    else if (ae.StatusCode == System.Net.HttpStatusCode.BadRequest && ae.GetApiErrorDto() is ApiErrorDto aed2 && aed2.IsKnownError(CouchDB.Exceptions.ApiKnownError.InvalidPasswordBlacklisted))
                     {
                         errorMessage = Wording.Business.passwordEditionNotPossibleBlacklist;
                     }
-                    else if (ae.StatusCode == 401)
+                    else if (ae.StatusCode == System.Net.HttpStatusCode.Unauthorized)
                     {
                         errorMessage = Skeleton.userEditionBadLogin;
                     }
@@ -440,8 +440,8 @@ namespace BatMobile.SkeletonImpl.Users.Edition
             if (CheckUserChanged())
             {
                 bool result = await Messager.MessageAsync(title: Skeleton.confirm,
-                    message: Skeleton.cancelNavFormCancelModif,
-                    okButton: Skeleton.yes,
+                    msg: Skeleton.cancelNavFormCancelModif,
+                    acceptButton: Skeleton.yes,
                     cancelButton: Skeleton.no);
                 if (!result)
                 {
@@ -518,7 +518,7 @@ namespace BatMobile.SkeletonImpl.Users.Edition
                     // Notification de confirmation
                     if (jsonChanged || photoChanged || passwordChanged)
                     {
-                        await NotificationPopup.LaunchNewNotificationAsync(message: Skeleton.modificationsSaved,
+                        await NotificationPopup.LaunchNewNotificationAsync(text: Skeleton.modificationsSaved,
                                                  mode: NotificationMode.Success);
                     }
                 }
@@ -626,8 +626,8 @@ namespace BatMobile.SkeletonImpl.Users.Edition
         protected virtual async Task DeleteEnclosure(IGalleryPhoto item)
         {
             bool result = await Messager.MessageAsync(title: Skeleton.imageCancelTitle,
-                    message: Skeleton.imageCancelMsg,
-                    okButton: Skeleton.ok,
+                    msg: Skeleton.imageCancelMsg,
+                    acceptButton: Skeleton.ok,
                     cancelButton: Skeleton.cancel);
 
             if (result && item is PieceJointeViewModel itemPJ)
