@@ -8,6 +8,7 @@ using BatMobile.ResourceNavigation.Navigators;
 using BatMobile.Services;
 using BatMobile.SDK.Loc;
 using BatMobile.SDK.Utils;
+using BatMobile.Utils;
 using BatMobile.Site.CompteRendu.Views.TreeView.Clipboard;
 using BatMobile.Skeleton.Authentication;
 using BatMobile.Skeleton.Framework;

@@ -25,7 +25,7 @@ namespace BatMobile.Skeleton
             try
             {
                 string exceptionMessage = null;
-                switch (await VersionController.SynchronizationVersionController.CanISynchronize(AppInfo.Version))
+                switch (await Synchronization.VersionController.SynchronizationVersionController.CanISynchronize(AppInfo.Version))
                 {
                     case -1:
                         exceptionMessage = Wording.Skeleton.syncVersionTooOld;
@@ -44,7 +44,7 @@ namespace BatMobile.Skeleton
                         return null;
                 }
 
-                throw new VersionException(exceptionMessage);
+                throw new Exception(exceptionMessage);
             }
             catch (Exception e)
             {

@@ -302,7 +302,7 @@ namespace BatMobile.Skeleton.Authentication
             else if (result.AuthenticationResult.HasFlag(AuthenticationResult.LocalSuccess))
             {
                 var raw = await LazySerialization.GetAsync<SerializedServerState>(SerializedServerState.ID);
-                ServerState state = raw;
+                SerializedServerState state = raw;
                 // A missing server state counts as not off, so offline login is still allowed.
                 bool offState = state?.Status == ServerStateStatus.Off;
 

@@ -41,7 +41,7 @@ namespace BatMobile.Skeleton.Authentication
                     // The message comes from the persisted server state; when none is stored it is
                     // empty.
                     var raw = await LazySerialization.GetAsync<SerializedServerState>(SerializedServerState.ID);
-                    ServerState state = raw;
+                    SerializedServerState state = raw;
                     return state?.Info ?? string.Empty;
                 case AuthenticationResult.ExpiredSession:
                     return Wording.Skeleton.expiredSession;

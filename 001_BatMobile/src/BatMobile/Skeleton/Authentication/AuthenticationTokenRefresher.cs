@@ -35,7 +35,7 @@ namespace BatMobile.Skeleton.Authentication
         public static async Task<HandleWebServiceStatus> ExplicitRefreshAsync()
         {
             // Returns the status from HandleWebServiceAsync instead of the refreshed tokens.
-            WebServiceTaskResult result = await WebServicesService.HandleWebServiceAsync(OAuth2Helper.UpdateTokens(true));
+            HandleWebServiceResult result = await WebServicesService.HandleWebServiceAsync(OAuth2Helper.UpdateTokens(true));
             return result.Status;
         }
     }

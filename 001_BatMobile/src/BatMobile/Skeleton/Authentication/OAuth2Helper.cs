@@ -30,7 +30,7 @@ namespace BatMobile.Skeleton.Authentication
             return result;   
         }
 
-        public static async Task UpdateTokens(bool showRelogPopup) 
+        public static async Task UpdateTokens(bool showRelogPopup = true) 
         { 
             // The refresh token is read before waiting for the lock so that, once inside, a caller
             // can tell whether another caller already refreshed while it waited.

@@ -7,6 +7,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using SolbeRia.XForms.SDK.Controls.Interactive;
 using SolbeRia.XForms.SDK.Services;
+using SolbeRia.XForms.SDK.Utils;
 
 namespace BatMobile.Skeleton.ReleaseNotes
 {

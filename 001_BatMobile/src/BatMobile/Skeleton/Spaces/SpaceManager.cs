@@ -111,7 +111,7 @@ namespace BatMobile.Skeleton.Spaces
 
             // A failed token refresh skips the selection entirely and returns Cancel with no space
             // and no space list.
-            return new SpaceSelectionResult(SpaceSelectionState.Cancel, null);
+            return new SpaceSelectionResult(SpaceSelectionState.Cancel, null, null);
         }
 
         public static async Task ShowMessageForLicencesAdministrationForNonMigratedOrganizationAsync(UserDto user,

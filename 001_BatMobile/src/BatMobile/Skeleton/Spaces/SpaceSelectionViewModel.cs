@@ -87,7 +87,7 @@ namespace BatMobile.Skeleton.Spaces
             IsLoading = true;
             var info = await WebServicesService.HandleWebServiceAsync(SpaceManager.GetSpacesSelectionInfosAsync(), null);
             // On a failed request or null result the current list and count are kept unchanged.
-            if (info.Status == WebServicesService.WebServiceRequestStatus.Ok && info.Result != null)
+            if (info.Status == HandleWebServiceStatus.Success && info.Result != null)
             {
                 // Only BELNEREL spaces are listed after a refresh, while the constructor shows
                 // every space it is given.

@@ -185,7 +185,7 @@ namespace BatMobile.Skeleton.Users
         /// </summary>
         public string GetAttachmentWebServiceRelativeURI(string attachmentId)
         {
-            return new Synchronization.Services.Users.CurrentUserPictureService().GetRelativeUrl();
+            return new BatMobile.Synchronization.Services.Users.CurrentUserPictureService().GetRelativeUrl();
         }
     }
 }

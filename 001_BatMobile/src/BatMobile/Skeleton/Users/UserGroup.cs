@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using BatMobile.Database;
 using BatMobile.Skeleton.Model;
 using BatMobile.Utils;
-using MoreLinq;
 using Newtonsoft.Json;
 using SQLite;
 

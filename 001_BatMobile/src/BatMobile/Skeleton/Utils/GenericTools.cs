@@ -29,7 +29,7 @@ namespace BatMobile.Skeleton.Utils
 			if (pageController == null) return null;
 			foreach (Xamarin.Forms.Element x in pageController.InternalChildren)
 			{
-				T element = x.FindByName<T>(name);
+				T element = Xamarin.Forms.NameScopeExtensions.FindByName<T>(x, name);
 				if (element != null) return element;
 			}
 			return null;
