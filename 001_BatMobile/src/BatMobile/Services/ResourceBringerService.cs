@@ -97,15 +97,15 @@ namespace BatMobile.Services
             // as UnknownError.
             if (result == null)
             {
-                await Messager.MessageAsync(Wording.Skeleton.impossibleRecovery, Wording.Skeleton.errorResourceRecovery, Wording.Skeleton.ok);
+                await ApplicationServices.Messager.MessageAsync(Wording.Skeleton.impossibleRecovery, Wording.Skeleton.errorResourceRecovery, Wording.Skeleton.ok);
                 return BringResourceResult.BuildError(ResourceBringerStatus.UnknownError);
             }
 
-            if (result.ResourceStatus != ResourceBringerStatus.Success)
+            if (result.ResourceStatus != ResourceBringerStatus.Available)
             {
                 switch (result.ResourceStatus)
                 {
-                    case ResourceBringerStatus.NetworkError:
+                    case ResourceBringerStatus.NoConnection:
                         if (errorHandling == BringResourceErrorHandling.ThrowsException)
                         {
                             throw new ConnectionFailedException();
@@ -113,7 +113,7 @@ namespace BatMobile.Services
 
                         if (errorHandling == BringResourceErrorHandling.ShowsMessages)
                         {
-                            await Messager.MessageAsync(Wording.Skeleton.impossibleRecovery, Wording.Skeleton.errorResourceRecovery + " " + Wording.Skeleton.verifyConnectionRetry, Wording.Skeleton.ok);
+                            await ApplicationServices.Messager.MessageAsync(Wording.Skeleton.impossibleRecovery, Wording.Skeleton.errorResourceRecovery + " " + Wording.Skeleton.verifyConnectionRetry, Wording.Skeleton.ok);
                         }
     
                         break;
@@ -168,11 +168,11 @@ namespace BatMobile.Services
 
                         if (errorHandling == BringResourceErrorHandling.ShowsMessages)
                         {
-                            await Messager.MessageAsync(Wording.Skeleton.impossibleRecovery, $"{Wording.Skeleton.errorResourceRecovery} {Wording.Skeleton.error} : {result.RequestError?.ErrorStatusCode}", Wording.Skeleton.ok);
+                            await ApplicationServices.Messager.MessageAsync(Wording.Skeleton.impossibleRecovery, $"{Wording.Skeleton.errorResourceRecovery} {Wording.Skeleton.error} : {result.RequestError?.ErrorStatusCode}", Wording.Skeleton.ok);
                         }
 
                         break;
-                    case ResourceBringerStatus.CanceledError:
+                    case ResourceBringerStatus.Cancelled:
                         if (errorHandling == BringResourceErrorHandling.ThrowsException)
                         {
                             throw new OperationCanceledException();
@@ -180,7 +180,7 @@ namespace BatMobile.Services
 
                         if (errorHandling == BringResourceErrorHandling.ShowsMessages)
                         {
-                            await Messager.MessageAsync(Wording.Skeleton.impossibleRecovery, Wording.Skeleton.resourceRecoveryCancelled, Wording.Skeleton.ok);
+                            await ApplicationServices.Messager.MessageAsync(Wording.Skeleton.impossibleRecovery, Wording.Skeleton.resourceRecoveryCancelled, Wording.Skeleton.ok);
                         }
 
                         break;
@@ -192,7 +192,7 @@ namespace BatMobile.Services
 
                         if (errorHandling == BringResourceErrorHandling.ShowsMessages)
                         {
-                            await Messager.MessageAsync(Wording.Skeleton.impossibleRecovery, Wording.Skeleton.errorResourceRecovery, Wording.Skeleton.ok);
+                            await ApplicationServices.Messager.MessageAsync(Wording.Skeleton.impossibleRecovery, Wording.Skeleton.errorResourceRecovery, Wording.Skeleton.ok);
                         }
 
                         break;
@@ -207,23 +207,23 @@ namespace BatMobile.Services
         }
 
         /// <summary>
-        /// The format is a combination of flags. By default Instructions is not removed;
-        /// DeleteFileFromCacheAllFormatsAsync covers it.
+        /// By default the file as it was brought is removed, not its converted copies;
+        /// DeleteFileFromCacheAllFormatsAsync covers them.
         /// </summary>
-        public Task DeleteFileFromCacheAsync(string filename, ResourceFormat format = ResourceFormat.Original | ResourceFormat.Thumb | ResourceFormat.Preview)
+        public Task DeleteFileFromCacheAsync(string filename, ResourceFormat format = ResourceFormat.NONE)
         {
             return _resourceBringer.DeleteFileFromCacheAsync(filename, format);
         }
 
         /// <summary>
-        /// Clears the entry for the library's default format, then Instructions and Thumb, one
+        /// Clears the entry for the library's default format, then the PDF and PNG conversions, one
         /// after another.
         /// </summary>
         public async Task DeleteFileFromCacheAllFormatsAsync(string filename)
         {
             await _resourceBringer.DeleteFileFromCacheAsync(filename);
-            await _resourceBringer.DeleteFileFromCacheAsync(filename, ResourceFormat.Instructions);
-            await _resourceBringer.DeleteFileFromCacheAsync(filename, ResourceFormat.Thumb);
+            await _resourceBringer.DeleteFileFromCacheAsync(filename, ResourceFormat.PDF);
+            await _resourceBringer.DeleteFileFromCacheAsync(filename, ResourceFormat.PNG);
         }
 
         public async Task DeleteSiteAttachmentsAsync(string siteId)

@@ -8,6 +8,7 @@ using PCLStorage;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Site.Reserve.Export.Options
 {

@@ -1,6 +1,7 @@
 using static BatMobile.Skeleton.ApplicationServices;
 using BatMobile.Skeleton;
 using Xamarin.Forms;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Site.Reserve.FormTabs.Comments
 {

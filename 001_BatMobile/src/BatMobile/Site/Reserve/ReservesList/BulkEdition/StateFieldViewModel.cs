@@ -9,6 +9,7 @@ using static BatMobile.Skeleton.ApplicationServices;
 using BatMobile.Skeleton;
 using System;
 using Xamarin.Forms;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Site.Reserve.ReservesList.BulkEdition
 {
