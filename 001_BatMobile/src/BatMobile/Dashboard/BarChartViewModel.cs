@@ -12,6 +12,7 @@ using Xamarin.Forms;
 using MoreLinq;
 using Humanizer;
 using BatMobile.Wording;
+using BatMobile.Site.Reserve.Base;
 
 namespace BatMobile.Dashboard
 {
@@ -103,19 +104,19 @@ namespace BatMobile.Dashboard
                 }
                 switch (countsItem.State)
                 {
-                    case (int)RaisedFlagStatus.RAISED:
+                    case (int)ReserveState.Raised:
                         item.RaisedCount = countsItem.Count;
                         break;
-                    case (int)RaisedFlagStatus.CORRECTED:
+                    case (int)ReserveState.Corrected:
                         item.CorrectedCount = countsItem.Count;
                         break;
-                    case (int)RaisedFlagStatus.VALIDATED:
+                    case (int)ReserveState.Validated:
                         item.ValidatedCount = countsItem.Count;
                         break;
-                    case (int)RaisedFlagStatus.PENDING:
+                    case (int)ReserveState.Pending:
                         item.PendingCount = countsItem.Count;
                         break;
-                    case (int)RaisedFlagStatus.ABORTED:
+                    case (int)ReserveState.Aborted:
                         item.AbortedCount = countsItem.Count;
                         break;
                 }

@@ -360,7 +360,7 @@ namespace BatMobile.Dashboard
 		{
 			return new List<FilterItem>
 				{
-					new FilterItem { Label = Business.pending, Value = ((int)ReserveState.Open).ToString() },
+					new FilterItem { Label = Business.pending, Value = ((int)ReserveState.Pending).ToString() },
 					new FilterItem { Label = Business.raised, Value = ((int)ReserveState.Raised).ToString() },
 					new FilterItem { Label = Business.corrected, Value = ((int)ReserveState.Corrected).ToString() },
 					new FilterItem { Label = Business.validated, Value = ((int)ReserveState.Validated).ToString() },

@@ -149,7 +149,7 @@ namespace BatMobile.Sites
                     var index = ElementsVisualizationManager.Levels.IndexOf(levelToStop);
                     // Keeps every level up to and including the target. For example, with 4 levels
                     // and the target at index 1, SkipLast(4 - 1 - 1 = 2) keeps levels 0 and 1.
-                    List<BreadcrumbLevel> playList = ElementsVisualizationManager.Levels.SkipLast(ElementsVisualizationManager.Levels.Count - index - 1).ToList();
+                    List<BreadcrumbLevel> playList = Enumerable.SkipLast(ElementsVisualizationManager.Levels, ElementsVisualizationManager.Levels.Count - index - 1).ToList();
                     ElementsVisualizationManager.Levels.Clear();
                     ElementsVisualizationManager.Levels.AddRange(playList);
                 }

@@ -38,6 +38,7 @@ using BatMobile.Site.Suggestions;
 using BatMobile.Site.Infos;
 using BatMobile.Site.Reserve;
 using BatMobile.Site.Affectations;
+using AffectationModel = BatMobile.Site.Affectations.AffectationModel;
 
 namespace BatMobile.Database.Accessors
 {

@@ -325,7 +325,7 @@ namespace BatMobile.Database.Migration
                     if (doc != null)
                     {
                         if (doc is SiteModel site)
-                            (await SerializedSiteStates.GetInstanceAsync().NoSync()).SetState(site.Id, SerializedSiteStates.SynchronizationState.Synchronized);
+                            (await SerializedSiteStates.GetInstanceAsync().NoSync()).SetState(site.Id, SynchronizationState.Synchronized);
                         _docs.Enqueue(doc);
                     }
                     UpdateProgress();
@@ -393,7 +393,7 @@ namespace BatMobile.Database.Migration
             await DisplayPopupService.Instance.CloseAllPopupAsync().NoSync();
             var updateOptions = UpdateInfosHelper.CheckNewVersion();
             if (updateOptions.HasFlag(UpdateOptions.Major) || updateOptions.HasFlag(UpdateOptions.Minor) || updateOptions.HasFlag(UpdateOptions.FirstLaunchEver))
-                await Skeleton.ApplicationServices.DisplayReleaseNotes(ReleaseNotesViewModel.LatestReleaseNotes).NoSync();
+                await Skeleton.ApplicationServices.DisplayReleaseNotes(ReleaseNotesViewModel.LatestInteractiveReleaseNotes).NoSync();
             var migrationInfo = await LazySerialization.GetOrCreateAsync<MigrationInfo>(MigrationInfo.MigrationInfoId).NoSync();
             if (migrationInfo.HasMigrationSucceeded)
                 await _mainVM.InitAsync().NoSync();

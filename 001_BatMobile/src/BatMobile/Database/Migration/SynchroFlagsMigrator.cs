@@ -30,7 +30,7 @@ namespace BatMobile.Database.Migration
                 {
                     await
                         LocalAncestorSynchronizationStateHelper.UpdateStateAsync(siteId,
-                            hasAnyModifiedDescendantwithPriority: siteIds.Contains(siteId)).NoSync();
+                            toBePushed: siteIds.Contains(siteId)).NoSync();
                         // Runs after the site's state is written.
                         await sitesViewModel.UpdateSiteStatusAsync(siteId);
                 }

@@ -20,7 +20,7 @@ namespace BatMobile.Skeleton.Model {
     /// two blob columns.
     /// </summary>
     [Serializable]
-    public abstract class MultiIllustratedDocumentBase : DocumentBase, IIllustrated, IPicturable {
+    public abstract class MultiIllustratedDocumentBase : DocumentBase, IIllustrated, IPicturable, IMultiIllustratedDocument {
         /// <summary>
         /// Written in BeforeSaving and read back in Initialize. JsonIgnore keeps it out of the JSON
         /// payload.

@@ -18,7 +18,7 @@ namespace BatMobile.Skeleton.Model {
     /// Document holding a single photo. Construction, deserialization and Initialize all replace a
     /// null Photo with an empty PieceJointe.
     /// </summary>
-    public abstract class SingleIllustratedDocumentBase : DocumentBase, IIllustrated, IPicturable {
+    public abstract class SingleIllustratedDocumentBase : DocumentBase, IIllustrated, IPicturable, ISingleIllustratedDocument {
         [JsonIgnore, Column("PhotoBlob")]
         private string PhotoBlob { get; set; }
 
