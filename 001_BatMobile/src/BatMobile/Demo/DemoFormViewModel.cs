@@ -278,12 +278,12 @@ namespace BatMobile.Demo
                         name: Name,
                         firstName: FirstName,
                         company: Company,
-                        lang: Translator.Language,
+                        language: Translator.Language,
                         mail: Email,
                         telephone: PhoneNumber,
                         country: Country,
                         countryCode: string.IsNullOrEmpty(CountryCode) ? "+33" : CountryCode,
-                        from: (ApplicationServices.AppName + " " + AppInfo.VersionString + " " + DeviceInfo.Platform.ToString()),
+                        source: (ApplicationServices.AppName + " " + AppInfo.VersionString + " " + DeviceInfo.Platform.ToString()),
                         isAgree: IsAgree,
                         isSent: false
                     ));

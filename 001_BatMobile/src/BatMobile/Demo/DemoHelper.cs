@@ -145,7 +145,7 @@ namespace BatMobile.Demo
                             if (zipEntry.IsFile) {
                                 // Files are overwritten so leftovers from an earlier extraction
                                 // are replaced.
-                                IFile outPutFile = await IOHelper.CreateFile(zipPath, overwriteIfPresent: true);
+                                IFile outPutFile = await IOHelper.CreateFile(zipPath, overwriteExisting: true);
                                 using (Stream zipEntryStream = zf.GetInputStream(zipEntry))
                                 using (Stream outPutFileStream = await outPutFile.OpenAsync(PCLStorage.FileAccess.ReadAndWrite)) {
                                     await zipEntryStream.CopyToAsync(outPutFileStream);

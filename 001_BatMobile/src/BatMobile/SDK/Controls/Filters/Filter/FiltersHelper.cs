@@ -127,7 +127,7 @@ namespace BatMobile.SDK.Controls.Filters.Filter
             return funcs;
         }
 
-        public static IEnumerable<T> ApplyFiltersToElements<T>(IEnumerable<T> elements, IEnumerable<FilterViewModelBase> filters)
+        public static IEnumerable<T> ApplyFiltersToElements<T>(this IEnumerable<T> elements, IEnumerable<FilterViewModelBase> filters)
         {
             var filtersFuncs = ComputeFilterFuncs(filters);
 
