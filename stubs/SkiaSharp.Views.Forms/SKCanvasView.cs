@@ -81,5 +81,7 @@ namespace SkiaSharp.Views.Forms
     {
         public static SKColor ToSKColor(this Color color) =>
             new SKColor((byte)(color.R * 255), (byte)(color.G * 255), (byte)(color.B * 255), (byte)(color.A * 255));
+
+        public static SKPoint ToSKPoint(this Point point) => new SKPoint((float)point.X, (float)point.Y);
     }
 }

@@ -80,7 +80,7 @@ namespace BatMobile.SDK.Controls
         {
             // Only a right swipe closes the drawer, matching its right-side slide animation. Other
             // directions are ignored.
-            if (e.Direction == SwipeDirection.Right)
+            if (e.Direction == Xamarin.Forms.SwipeDirection.Right)
             {
                 await CloseDrawer();
             }

@@ -7,7 +7,7 @@ namespace BatMobile.SDK.Utils
     /// </summary>
     public interface IDownloader
     {
-        Task Download(string fileName, string url, int downloadNotificationId);
+        Task Download(string fileName, string url, int downloadNotificationId = 0);
         Task OpenDownloadUriAsync(string downloadUri);
     }
 }

@@ -36,9 +36,9 @@ namespace BatMobile.Services.Messager
 
         public Command CloseCommand { get; set; }
 
-        public string Confirm { get; private set; } = Skeleton.yes;
+        public string Confirm { get; private set; } = Wording.Skeleton.yes;
 
-        public string Cancel { get; private set; } = Skeleton.no;
+        public string Cancel { get; private set; } = Wording.Skeleton.no;
 
         MessagePopup(MessageType type, string title, Option option = default, Toggle toggle = null)
         {

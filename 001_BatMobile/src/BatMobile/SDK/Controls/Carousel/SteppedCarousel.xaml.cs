@@ -176,7 +176,7 @@ namespace BatMobile.SDK.Controls.Carousel
 
         private void InteractiveStackLayout_SwipeChanged(object sender, SwipeEventArgs e)
         {
-            this.SwipeDirection(e.Direction);
+            this.SwipeDirection((SwipeDirection)e.Direction);
         }
 
         /// <summary>

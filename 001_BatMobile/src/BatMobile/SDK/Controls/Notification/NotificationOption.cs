@@ -11,7 +11,7 @@ namespace BatMobile.SDK.Controls.Notification
         /// Icon is a single glyph from an icon font.
         /// </summary>
         private static readonly string DefaultIcon = '\uf013'.ToString();
-        private static readonly string DefaultTitle = Skeleton.options;
+        private static readonly string DefaultTitle = Wording.Skeleton.options;
 
         public string Icon { get; set; }
         public string Title { get; set; }

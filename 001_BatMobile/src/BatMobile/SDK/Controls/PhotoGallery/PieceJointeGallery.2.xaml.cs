@@ -2,6 +2,7 @@ using SolbeRia.XForms.SDK.Controls;
 using SolbeRia.XForms.SDK.Controls.Buttons;
 using SolbeRia.XForms.SDK.Controls.FontAwesome;
 using Xamarin.Forms;
+using BatMobile.SDK.Converters;
 
 namespace BatMobile.SDK.Controls.PhotoGallery
 {

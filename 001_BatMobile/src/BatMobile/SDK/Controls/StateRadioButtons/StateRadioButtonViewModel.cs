@@ -1,6 +1,8 @@
 using SolbeRia.XForms.SDK.Utils;
 using System;
 using BatMobile.Site.Reserve.Base;
+using BatMobile.Site.Reserve;
+using BatMobile.Site.Reserve.Item;
 using Xamarin.Forms;
 
 namespace BatMobile.SDK.Controls.StateRadioButtons
@@ -32,20 +34,20 @@ namespace BatMobile.SDK.Controls.StateRadioButtons
             }
         }
 
-        public Color BorderColor => IsSelected ? CorrespondingState.GetStateColor() : Color.Transparent;
+        public Color BorderColor => IsSelected ? (Color)new ReserveStateToColorConverter().Convert(CorrespondingState, typeof(Color), null, null) : Color.Transparent;
 
         public Color BackgroundColor
         {
             get
             {
-                var color = CorrespondingState.GetStateColor();
+                var color = (Color)new ReserveStateToColorConverter().Convert(CorrespondingState, typeof(Color), null, null);
                 // An unselected button keeps the state's RGB at 10% alpha, so opaque (1, 0, 0)
                 // becomes (1, 0, 0, 0.1).
                 return IsSelected ? color : new Color(color.R, color.G, color.B, _notSelectedColorOpacity);
             }
         }
 
-        public string Text => CorrespondingState.ValueToString();
+        public string Text => CorrespondingState.GetEtatFromValue();
 
         public bool IsSelected
         {
