@@ -86,7 +86,7 @@ namespace BatMobile.SDK.Controls
 			ExpandedList.RowHeight = 30;
 			ExpandedList.SeparatorColor = Color.LightGray;
 			ExpandedList.SeparatorVisibility = SeparatorVisibility.Default;
-			ExpandedList.ItemTemplate = new DataTemplate(LoadItemTemplate);
+			ExpandedList.ItemTemplate = LoadDataTemplate();
 			expansionStack.Children.Add(ExpandedList);
 
 			var noSuggestionLabel = new Label();

@@ -29,9 +29,9 @@ namespace BatMobile.SDK.Controls
         /// <summary>
         /// Shows the combo box's current display string in the editor.
         /// </summary>
-        internal override void InitControl()
+        internal void InitControl()
         {
-            MainEntry.Text = ComboBox.DisplayString;
+            MainEntry.Text = Text;
         }
 
         /// <summary>
@@ -88,7 +88,7 @@ namespace BatMobile.SDK.Controls
                 RowHeight = 30,
                 SeparatorColor = Color.LightGray,
                 SeparatorVisibility = SeparatorVisibility.Default,
-                ItemTemplate = new DataTemplate(LoadItemTemplate)
+                ItemTemplate = CreateExpandedListItemTemplate()
             };
             ExpandedList.SetBinding(VisualElement.IsVisibleProperty, new Binding("HasAnyInternalItem", source: this));
             ExpandedList.SetBinding(ListView.ItemsSourceProperty, new Binding("InternalItems", source: this));

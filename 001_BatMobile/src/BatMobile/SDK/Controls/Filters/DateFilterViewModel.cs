@@ -259,6 +259,10 @@ namespace BatMobile.SDK.Controls.Filters
 
     public class DateFilterViewModel : FilterViewModelBase
     {
+        public DateFilterViewModel(string filterId, string title, bool canBeHidden = true, bool isEnabled = true) : base(filterId, title, canBeHidden, isEnabled)
+        {
+        }
+
         public Func<Task<(DateTime? FromDate, DateTime? ToDate)>> GetDateDataAsync { get; set; }
 
         protected DateTime? _loadedFromDate;

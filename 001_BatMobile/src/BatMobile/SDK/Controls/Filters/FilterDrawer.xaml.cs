@@ -32,8 +32,8 @@ namespace BatMobile.SDK.Controls.Filters
             DrawerWidth = new OnIdiom<double> {Phone = 280, Tablet = 400};
             BackgroundColor = Color.Transparent;
 
-            var dateFilterItemTemplate = new DataTemplate(typeof(DateFilterItemTemplate));
-            var stringFilterItemTemplate = new DataTemplate(typeof(StringFilterItemTemplate));
+            var dateFilterItemTemplate = CreateFilterItemTemplate();
+            var stringFilterItemTemplate = VisualLabelItemTemplate;
             var filterItemTemplateSelector = new FilterItemTemplateSelector
             {
                 DateItemTemplate = dateFilterItemTemplate,
@@ -43,10 +43,10 @@ namespace BatMobile.SDK.Controls.Filters
             Resources = new ResourceDictionary
             {
                 new Style(typeof(Label)) {Setters = {new Setter {Property = Label.TextColorProperty, Value = Color.White}}},
-                {"filterItemTemplate", new DataTemplate(typeof(FilterItemTemplate))},
+                {"filterItemTemplate", LabelItemTemplate},
                 {"stringFilterItemTemplate", stringFilterItemTemplate},
                 {"dateFilterItemTemplate", dateFilterItemTemplate},
-                {"rangeFilterItemTemplate", new DataTemplate(typeof(RangeFilterItemTemplate))},
+                {"rangeFilterItemTemplate", new DataTemplate(LoadDataTemplate)},
                 {"filterItemTemplateSelector", filterItemTemplateSelector}
             };
 
