@@ -1,6 +1,7 @@
 using BatMobile.Site.Reserve.Base;
 using BatMobile.Site.Reserve.Item;
 using SolbeRia.XForms.SDK.Controls.FontAwesome;
+using Xamarin.CommunityToolkit.Converters;
 using Xamarin.Forms;
 
 namespace BatMobile.Site.Stats.Avancement
