@@ -26,6 +26,9 @@ namespace Rg.Plugins.Popup.Pages
         public bool IsAnimationEnabled { get => (bool)GetValue(IsAnimationEnabledProperty); set => SetValue(IsAnimationEnabledProperty, value); }
         public IPopupAnimation Animation { get => (IPopupAnimation)GetValue(AnimationProperty); set => SetValue(AnimationProperty, value); }
 
+        /// <summary>Called on a tap outside the content; true closes the popup.</summary>
+        protected virtual bool OnBackgroundClicked() => CloseWhenBackgroundIsClicked;
+
         protected virtual void OnAppearingAnimationBegin() { }
         protected virtual void OnAppearingAnimationEnd() { }
         protected virtual Task OnAppearingAnimationEndAsync() => Task.CompletedTask;
@@ -33,26 +36,21 @@ namespace Rg.Plugins.Popup.Pages
         protected virtual void OnDisappearingAnimationEnd() { }
         protected virtual Task OnDisappearingAnimationEndAsync() => Task.CompletedTask;
 
-        /// <summary>What PopupNavigation does on a push: the page appears, no platform animates it here.</summary>
-        internal async Task AppearAsync()
+        /// <summary>Called by PopupNavigation around showing the page (no animation is played here).</summary>
+        internal Task SendAppearingAnimation(bool begin)
         {
-            OnAppearingAnimationBegin();
-            SendAppearing();
+            if (begin) { OnAppearingAnimationBegin(); return Task.CompletedTask; }
             OnAppearingAnimationEnd();
-            await OnAppearingAnimationEndAsync();
+            return OnAppearingAnimationEndAsync();
         }
 
-        /// <summary>What PopupNavigation does on a removal.</summary>
-        internal async Task DisappearAsync()
+        /// <summary>Called by PopupNavigation around removing the page.</summary>
+        internal async Task SendDisappearingAnimation(bool begin)
         {
-            OnDisappearingAnimationBegin();
-            SendDisappearing();
+            if (begin) { OnDisappearingAnimationBegin(); return; }
             OnDisappearingAnimationEnd();
             await OnDisappearingAnimationEndAsync();
         }
-
-        /// <summary>Called on a tap outside the content; true closes the popup.</summary>
-        protected virtual bool OnBackgroundClicked() => CloseWhenBackgroundIsClicked;
 
         /// <summary>What the platform calls on a tap outside the content: raises BackgroundClicked and closes the popup when OnBackgroundClicked allows it.</summary>
         public async void SendBackgroundClick()

@@ -25,9 +25,19 @@ namespace SolbeRia.XForms.SDK.Utils
         public static bool IndexInRange<T>(this IList<T> list, int index) => index >= 0 && index < list.Count;
 
         /// <summary>
-        /// Null and empty strings are equal.
+        /// Equal strings, a null string counting as empty.
         /// </summary>
-        public static bool CheckStringsEquality(this string s1, string s2) => string.IsNullOrEmpty(s1) ? string.IsNullOrEmpty(s2) : s1 == s2;
+        public static bool CheckStringsEquality(this string first, string second) => (first ?? string.Empty) == (second ?? string.Empty);
+
+        /// <summary>
+        /// True for an address of the form name@domain.tld.
+        /// </summary>
+        public static bool CheckEmailAddress(string email) => email != null && Regex.IsMatch(email, @"^[^@\s]+@[^@\s]+\.[^@\s]+$");
+
+        /// <summary>
+        /// The name of the property that the expression reads: () => Photos gives "Photos".
+        /// </summary>
+        public static string GetPropertyName<T>(Expression<Func<T>> property) => ((MemberExpression)property.Body).Member.Name;
 
         /// <summary>
         /// Reads the number that starts the string ("2", "10 bis", "3,5"), so "2" ranks before "10";
@@ -40,9 +50,6 @@ namespace SolbeRia.XForms.SDK.Utils
         }
 
         public static string RemoveDiacritics(this string s) => StringUtils.RemoveDiacritics(s);
-
-        public static bool CheckEmailAddress(string email)
-            => !string.IsNullOrWhiteSpace(email) && Regex.IsMatch(email, @"^[^@\s]+@[^@\s]+\.[^@\s]+$");
 
         /// <summary>
         /// The classes of the assembly, the ones it can't load left out.
@@ -58,8 +65,6 @@ namespace SolbeRia.XForms.SDK.Utils
                 return e.Types.Where(t => t != null);
             }
         }
-
-        public static string GetPropertyName<T>(Expression<Func<T>> property) => ((MemberExpression)property.Body).Member.Name;
 
         public static Dictionary<TKey, TValue> CloneDictionnary<TKey, TValue>(this Dictionary<TKey, TValue> source)
             => source == null ? null : new Dictionary<TKey, TValue>(source);

@@ -37,6 +37,7 @@ using Xamarin.Forms;
 using SolbeRia.XForms.SDK.Utils;
 using static BatMobile.Skeleton.ApplicationServices;
 using Application = Xamarin.Forms.Application;
+using SolbeRia.XForms.SDK.Utils;
 
 #endregion
 

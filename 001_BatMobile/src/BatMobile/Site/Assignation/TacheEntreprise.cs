@@ -23,6 +23,8 @@ namespace BatMobile.Site.Assignation
 			IdEntreprise = idEntreprise;
 		}
 
+		public TacheEntreprise Clone() => new TacheEntreprise(IdTache, IdEntreprise);
+
 		public bool Equals(TacheEntreprise other) => other != null && IdTache == other.IdTache && IdEntreprise == other.IdEntreprise;
 
 		public override bool Equals(object obj) => Equals(obj as TacheEntreprise);

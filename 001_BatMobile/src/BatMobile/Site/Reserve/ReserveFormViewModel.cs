@@ -1,33 +1,27 @@
 using BatMobile.Export;
 using BatMobile.Export.Options;
-using BatMobile.Database.Annotations;
 using BatMobile.Services;
-using BatMobile.SDK.Services.Rights;
 using BatMobile.SDK.Utils.Tracking;
 using BatMobile.Services.Messager;
 using BatMobile.Site.Reserve.Base;
 using BatMobile.Site.Reserve.Edition;
 using BatMobile.Site.Reserve.Export;
 using BatMobile.Site.Reserve.Export.Options;
-using BatMobile.Site.Reserve.Extensions;
 using BatMobile.Site.Reserve.FormTabs;
 using BatMobile.Site.Reserve.FormTabs.History;
 using BatMobile.Site.Reserve.Item;
 using BatMobile.Site.Reserve.Resolver;
 using BatMobile.SDK.Controls.Notification;
 using BatMobile.SDK.Utils;
+using static BatMobile.Skeleton.ApplicationServices;
 using BatMobile.Skeleton;
 using BatMobile.Skeleton.Edition;
 using BatMobile.Skeleton.Framework;
 using BatMobile.Skeleton.Navigation;
-using BatMobile.Skeleton.Framework.Resources;
-using BatMobile.Skeleton.Misc;
 using BatMobile.Skeleton.Model;
 using BatMobile.Skeleton.Synchronization;
 using BatMobile.Skeleton.Users;
 using BatMobile.Wording;
-using SolbeRia.PCL.SDK.Annotations;
-using SolbeRia.PCL.SDK.Services;
 using SolbeRia.XForms.SDK.Utils;
 using Xamarin.Forms;
 using System;
@@ -41,17 +35,14 @@ using BatMobile.Site.Reserve.Comments;
 using BatMobile.Site.Reserve;
 using BatMobile.Modules;
 using BatMobile.Site.Reserve.Relance;
-using BatMobile.SDK.Misc;
 using BatMobile.Site.Reserve.OPR;
 using BatMobile.Site.Plan;
 using BatMobile.Site.GrillesCotation.ReserveGdc;
 using BatMobile.Site.GrillesCotation.PositionnableItem;
 using BatMobile.Site.GrillesCotation;
-using BatMobile.Site.Sites.ImmutablesSite;
 using BatMobile.Site.Reserve.FormTabs.Subcontractor;
-using SolbeRia.Forms.Core.Controls;
-using static BatMobile.Skeleton.ApplicationServices;
 
+using SubcontractorTabViewModel = BatMobile.Site.Reserve.FormTabs.Subcontractor.SubcontractorTabViewModel;
 namespace BatMobile.Site.Reserve
 {
     /// <summary>
@@ -315,7 +306,7 @@ namespace BatMobile.Site.Reserve
                 // attached.
                 await UnloadAsync();
                 InitNewForm(GetNewEditionVM(reserve));
-                await InitAsync();
+                await InitAsync(null);
                 EditedReserveChanged?.Invoke(this, null);
                 OnPropertyChanged(nameof(DescriptionVM));
                 OnPropertyChanged(nameof(SubcontractorVM));
@@ -479,7 +470,7 @@ namespace BatMobile.Site.Reserve
             // and counter-defect tabs.
             _reserveVMValuesChangedHandler = new WeakEventHandler<EventArgs>(ReserveValuesChanged);
 
-            HistoryVM = new HistoryTabViewModel(_reserve, createIntance: r => OpenSubReserveAsync(r), isEditable: () => IsEditable);
+            HistoryVM = new HistoryTabViewModel(_reserve, openReserveAction: r => OpenSubReserveAsync(r), canEdit: () => IsEditable);
             // Cross-wiring: removing a relance in the history tab notifies the relances view
             // model, and adding one there notifies the history tab.
             _historyVMRelanceRemovedHandler = new WeakEventHandler<EventArgs>(RelancesVM.RelanceRemoved);
@@ -544,7 +535,7 @@ namespace BatMobile.Site.Reserve
         /// <returns>A bool indicating if the current element can create a next one</returns>
         protected bool CanCreateNext()
         {
-            return _reserve.State != ReserveState.Corrigee && _reserve.State != ReserveState.Cloturee && IsEditable;
+            return _reserve.State != ReserveModelBase.STATE_LIVRE && _reserve.State != ReserveModelBase.STATE_CLOS && IsEditable;
         }
 
         private async Task LoadCounterDefectAsync()
@@ -626,7 +617,7 @@ namespace BatMobile.Site.Reserve
             {
                 IsLoading = true;
 
-                await DescriptionVM.InitAsync();
+                await DescriptionVM.InitAsync(null);
                 DescriptionVM.IsLoaded = true;
 
                 IsLoading = false;
@@ -699,10 +690,10 @@ namespace BatMobile.Site.Reserve
             // sets neither flag, so there is no refresh.
             bool stateModified = DescriptionVM.OriginalModel.State != DescriptionVM.Model.State;
             bool previousReserveModified = DescriptionVM.OriginalModel.PreviousReserveId != DescriptionVM.Model.PreviousReserveId;
-            bool stateToCorrectedOrAborted = DescriptionVM.OriginalModel.State != ReserveState.Corrigee && DescriptionVM.OriginalModel.State != ReserveState.Cloturee
-                && (DescriptionVM.Model.State == ReserveState.Corrigee || DescriptionVM.Model.State == ReserveState.Cloturee);
-            bool stateFromCorrectedOrAborted = (DescriptionVM.OriginalModel.State == ReserveState.Corrigee || DescriptionVM.OriginalModel.State == ReserveState.Cloturee)
-                && DescriptionVM.Model.State != ReserveState.Corrigee && DescriptionVM.Model.State != ReserveState.Cloturee;
+            bool stateToCorrectedOrAborted = DescriptionVM.OriginalModel.State != ReserveModelBase.STATE_LIVRE && DescriptionVM.OriginalModel.State != ReserveModelBase.STATE_CLOS
+                && (DescriptionVM.Model.State == ReserveModelBase.STATE_LIVRE || DescriptionVM.Model.State == ReserveModelBase.STATE_CLOS);
+            bool stateFromCorrectedOrAborted = (DescriptionVM.OriginalModel.State == ReserveModelBase.STATE_LIVRE || DescriptionVM.OriginalModel.State == ReserveModelBase.STATE_CLOS)
+                && DescriptionVM.Model.State != ReserveModelBase.STATE_LIVRE && DescriptionVM.Model.State != ReserveModelBase.STATE_CLOS;
             bool mustRefreshNextDefects = stateToCorrectedOrAborted || stateFromCorrectedOrAborted;
             DocumentAction reserveAction = DocumentAction.None;
 
@@ -719,11 +710,11 @@ namespace BatMobile.Site.Reserve
 
                 // The flags combine. A new defect with edits that is saved through the create-next
                 // command gives Create | Update | AddNext.
-                reserveAction |= IsNewReserve ? DocumentAction.Create : DocumentAction.None;
-                reserveAction |= HasChanged ? DocumentAction.Update : DocumentAction.None;
+                reserveAction |= IsNewReserve ? DocumentAction.Added : DocumentAction.None;
+                reserveAction |= HasChanged ? DocumentAction.Modified : DocumentAction.None;
                 reserveAction = createNext ? reserveAction | DocumentAction.AddNext : reserveAction;
                 reserveAction = mustRefreshNextDefects ? reserveAction | DocumentAction.RefreshNext : reserveAction;
-                reserveAction |= stateModified || previousReserveModified ? DocumentAction.StateChanged : DocumentAction.None;
+                reserveAction |= stateModified || previousReserveModified ? DocumentAction.RefreshPendingArrows : DocumentAction.None;
                 if (HasChanged)
                 {
                     SegmentAnalyticsService.TrackAction(TrackingAction.UpdateDefect);

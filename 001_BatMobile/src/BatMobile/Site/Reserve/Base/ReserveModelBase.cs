@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.IO;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
@@ -24,9 +25,8 @@ using BatMobile.FormTemplates;
 using BatMobile.Site.Numerotations;
 using BatMobile.Site.Decoupage.Model.Infos;
 using BatMobile.Skeleton.Synchronization;
+using static BatMobile.Skeleton.ApplicationServices;
 using BatMobile.Skeleton;
-using BatMobile.Skeleton.Sticky;
-using BatMobile.ToolboxFailProof;
 using BatMobile.Utils;
 using BatMobile.Site.Reserve.Comments;
 using BatMobile.Site.Reserve.History;
@@ -45,6 +45,9 @@ namespace BatMobile.Site.Reserve.Base
     [Serializable]
     public abstract class ReserveModelBase : MultiIllustratedDocumentBase, ICommitPropertyFilter, IUniqueNumber, ISavable, ICopyable<ReserveModelBase>, ISiteFormValues, IAncestorChild
     {
+        /// <summary>Valeurs de State, celles de <see cref="ReserveState"/>.</summary>
+        public const int STATE_PENDING = (int)ReserveState.Pending, STATE_LEVE = (int)ReserveState.Raised, STATE_LIVRE = (int)ReserveState.Corrected, STATE_CLOS = (int)ReserveState.Validated, STATE_ABANDON = (int)ReserveState.Aborted;
+
         /// <summary>
         /// In JSON this is written under the FormValues name without type names. The SQLite blob,
         /// written in BeforeSaving, uses automatic type names instead.

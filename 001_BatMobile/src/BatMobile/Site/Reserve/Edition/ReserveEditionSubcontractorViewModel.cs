@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using BatMobile.Database;
 using BatMobile.Services;
 using BatMobile.SDK.Controls.PhotoGallery;
+using static BatMobile.Skeleton.ApplicationServices;
 using BatMobile.Skeleton;
 using BatMobile.Site.Decoupage.Model;
 using BatMobile.Site.GrillesCotation;
@@ -29,14 +30,9 @@ using SolbeRia.XForms.SDK.Utils;
 using SolbeRia.Forms.Core.Forms;
 using BatMobile.Referentiel;
 using BatMobile.SDK.Controls.StateRadioButtons;
-using BatMobile.Skeleton.ReserveData;
-using BatMobile.Site.Reserve.Forms.Base;
-using BatMobile.Site.Reserve.Forms.Base.MeasurementTools;
 using BatMobile.Skeleton.Edition;
 using BatMobile.Skeleton.Navigation;
 using BatMobile.Skeleton.Save;
-using BatMobile.Utils.Exceptions;
-using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Site.Reserve.Edition
 {
@@ -134,7 +130,7 @@ namespace BatMobile.Site.Reserve.Edition
                 // Only a confirmed client signature moves the reserve to Corrected. A
                 // subcontractor signature leaves the state unchanged.
                 if(confirmation && mode == QuitusSignatureMode.Client)
-                    State = ReserveState.Corrected;
+                    State = (int)ReserveState.Corrected;
             }
         }
         #endregion
@@ -261,7 +257,7 @@ namespace BatMobile.Site.Reserve.Edition
         {
             // A client signature sets Corrected, so cancelling from that state also resets the
             // quitus validation before the base cancel runs.
-            if (State == ReserveState.Corrected)
+            if (State == (int)ReserveState.Corrected)
                 QuitusEditionViewModel?.ResetValidation();
             base.CancelCorrection();
         }

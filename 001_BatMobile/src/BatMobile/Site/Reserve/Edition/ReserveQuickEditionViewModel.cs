@@ -1,22 +1,20 @@
 using BatMobile.Modules;
 using BatMobile.SDK.Controls;
 using BatMobile.SDK.Controls.PhotoGallery;
-using BatMobile.SDK.Data;
 using BatMobile.SDK.Serialization;
 using BatMobile.SDK.Utils;
 using BatMobile.Services;
 using BatMobile.Site.Assignation;
 using BatMobile.Site.Decoupage.Model;
-using BatMobile.Site.Decoupage.ViewModels;
 using BatMobile.Site.Reserve.Base;
 using BatMobile.Site.Reserve.OPR;
 using BatMobile.Site.ViewModels;
+using static BatMobile.Skeleton.ApplicationServices;
 using BatMobile.Skeleton;
 using BatMobile.Skeleton.Edition;
 using BatMobile.Skeleton.Model;
 using BatMobile.Skeleton.Navigation;
 using BatMobile.Skeleton.Save;
-using BatMobile.Skeleton.Validation;
 using SolbeRia.PCL.ResourceBringer;
 using SolbeRia.Forms.Core;
 using SolbeRia.Forms.Core.Fields;
@@ -104,17 +102,17 @@ namespace BatMobile.Site.Reserve.Edition
 		{
 			// Reads false until GetWizardFieldsAsync has filled _enabledFields, because a null
 			// list yields null here.
-			get => _enabledFields?.Find(field => field.Id.Equals("LotFieldId")) != null;
+			get => _enabledFields?.Find(@field => @field.Id.Equals("LotFieldId")) != null;
 		}
 
 		public bool IsEntrepriseEnabled
 		{
-			get => _enabledFields?.Find(field => field.Id.Equals("EntrepriseFieldId")) != null;
+			get => _enabledFields?.Find(@field => @field.Id.Equals("EntrepriseFieldId")) != null;
 		}
 
 		public bool IsIntituleEnabled
 		{
-			get => _enabledFields?.Find(field => field.Id.Equals("IntituleFieldId")) != null;
+			get => _enabledFields?.Find(@field => @field.Id.Equals("IntituleFieldId")) != null;
 		}
 
 		public bool IsLotFirstStep => IsLotEnabled;

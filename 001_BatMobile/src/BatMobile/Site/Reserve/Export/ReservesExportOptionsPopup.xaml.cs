@@ -6,9 +6,9 @@ using SolbeRia.XForms.SDK.Controls.Popups;
 using SolbeRia.XForms.SDK.Utils;
 using Xamarin.Forms;
 using Xamarin.Forms.PancakeView;
-using Xamarin.Forms.Xaml;
 using GradientStop = Xamarin.Forms.PancakeView.GradientStop;
 using GradientStopCollection = Xamarin.Forms.PancakeView.GradientStopCollection;
+using Xamarin.Forms.Xaml;
 
 namespace BatMobile.Site.Reserve.Export
 {

@@ -1,6 +1,7 @@
 using BatMobile.SDK.Controls.PhotoGallery;
 using BatMobile.SDK.Utils;
 using BatMobile.Site.Reserve.Base;
+using static BatMobile.Skeleton.ApplicationServices;
 using BatMobile.Skeleton;
 using BatMobile.Skeleton.Save;
 using BatMobile.Wording;

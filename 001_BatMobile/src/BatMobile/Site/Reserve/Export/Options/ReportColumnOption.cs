@@ -6,7 +6,6 @@ using SolbeRia.Forms.Core.Fields;
 using BatMobile.Site.Reserve.Forms.Values;
 using BatMobile.Skeleton.Utils;
 using MoreLinq;
-using SolbeRia.PCL.Mvvm.Models;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -297,7 +296,7 @@ namespace BatMobile.Site.Reserve.Export.Options
 		/// Translates a list column id into the tag the report uses. Ids not listed here pass
 		/// through unchanged.
 		/// </summary>
-		public static string GetReportColumnIdFromVisualColumn(string mobileColumnId)
+		public static string GetReportColumnIdFromVisualColumn(this string mobileColumnId)
 		{
 			switch (mobileColumnId)
 			{
@@ -336,7 +335,7 @@ namespace BatMobile.Site.Reserve.Export.Options
 		/// Gives the display order of columns in the report. The position in this list is the
 		/// index, so inserting an entry shifts every column after it.
 		/// </summary>
-		public static int GetReportColumnIndex(string columnId)
+		public static int GetReportColumnIndex(this string columnId)
 		{
 			var reportColumnIds = new List<string>
 			{
@@ -376,7 +375,7 @@ namespace BatMobile.Site.Reserve.Export.Options
 		/// Builds the columns the user may pick for a given report and access service. The defect
 		/// sheet has a fixed short list. Other reports start from the enum and are then filtered.
 		/// </summary>
-		public static IEnumerable<ReportColumnOption> GetAvailableColumnOptions(Report report, ReserveAccessServiceBase accessService, IFormTemplate template, bool withMultipleSites = false)
+		public static IEnumerable<ReportColumnOption> GetAvailableColumnOptions(this Report report, ReserveAccessServiceBase accessService, IFormTemplate template, bool withMultipleSites = false)
 		{
 			var columns = new List<ReportColumnOption>();
 			if (report == Report.FicheReserve)
@@ -422,7 +421,7 @@ namespace BatMobile.Site.Reserve.Export.Options
 		/// Returns the built-in columns and the field ids separately. The field ids are the
 		/// selected legacy fields followed by the custom form columns.
 		/// </summary>
-		public static async Task<(IEnumerable<ReportColumnOption>, IEnumerable<string>)> GetSelectedColumnOptionsAsync(this ReportOptionsTemplateModel template, Report report, ReserveAccessServiceBase accessService, bool withMultipleSites = false)
+		public static async Task<(IEnumerable<ReportColumnOption> selectedColumns, IEnumerable<string> selectedFields)> GetSelectedColumnOptionsAsync(this ReportOptionsTemplateModel template, Report report, ReserveAccessServiceBase accessService, bool withMultipleSites = false)
 		{
 			var reserveFormTemplate = await ReferentielHelper.Instance.ReserveFormTemplates.GetCurrentFormTemplateAsync();
 			// The available set is recomputed, so a flag saved for a column that is now

@@ -1,5 +1,3 @@
-using BatMobile.Data;
-using BatMobile.Data.Requests;
 using SolbeRia.XForms.SDK.Utils;
 using System;
 using Xamarin.Forms;
@@ -7,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BatMobile.Site.Reserve.FormTabs.History
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class HistoryTabView : ContentView
     {
         #region Constructor

@@ -2,8 +2,6 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using BatMobile.SDK.Controls;
-using BatMobile.Site.Data.SubSitesValues;
-using BatMobile.Site.Reserve.Base.Cloture;
 using BatMobile.Site.ViewModels;
 using SolbeRia.Forms.Core.Fields;
 using SolbeRia.Forms.Core.Values;
@@ -32,7 +30,7 @@ namespace BatMobile.Site.Reserve.Forms.LegacyFields.Observation
         {
         }
 
-        protected override ObservationsValueHelper GetValueHelper() => new ReserveObservationsValueHelper(myb);
+        protected override ObservationsValueHelper GetValueHelper() => new ReserveObservationsValueHelper(_field);
 
         public override async Task LoadVMAsync()
         { 
