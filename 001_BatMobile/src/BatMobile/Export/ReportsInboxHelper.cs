@@ -71,7 +71,7 @@ namespace BatMobile.Export
         /// the Reports viewer page for the geographical area of interest will be opened instead</summary>
         /// <param name="siteContext">site identifier</param>
         public static Task OpenReportsInboxAsync(string siteContext)
-            => AppViewModel.Instance.NavigateAsync(new ReportsInboxPage(new ReportsInboxViewModel(siteContext)), viaModal: true);
+            => AppViewModel.Instance.NavigateAsync(new ReportsInboxPage(new ReportsInboxViewModel(siteContext)));
         
         /// <summary>
         /// Returns CriticalError when the web call fails critically, Error when no pipeline list

@@ -6,11 +6,15 @@ namespace BatMobile.Export
     using System;
     using Xamarin.Forms;
     using Xamarin.Forms.Xaml;
+    using XFG = SolbeRia.XForms.SDK.Utils;
 
     public partial class ReportsInboxPage : PageSkeleton
     {
-        public ReportsInboxPage()
+        public ReportsInboxPage(ReportsInboxViewModel viewModel) : base(viewModel, false, false)
         {
+            // Assigned before InitializeComponent so XAML bindings to this command find it already
+            // set.
+            OpenItemOptionsCommand = new XFG.MutexAsyncCommand<object>(OpenItemActionsAsync);
             this.InitializeComponent();
 
             // This handler subscribes to a static service, which keeps a reference to this page

@@ -14,14 +14,6 @@ namespace BatMobile.Export
     {
         public XFG.MutexAsyncCommand<object> OpenItemOptionsCommand { get; set; }
 
-        public ReportsInboxPage(ReportsInboxViewModel viewModel) : base(viewModel, false, false)
-        {
-            // Assigned before InitializeComponent so XAML bindings to this command find it already
-            // set.
-            OpenItemOptionsCommand = new XFG.MutexAsyncCommand<object>(OpenItemActionsAsync);
-            InitializeComponent();
-        }
-
         private async Task OpenItemActionsAsync(object element)
         {
             // Any other argument is ignored and no popup opens.

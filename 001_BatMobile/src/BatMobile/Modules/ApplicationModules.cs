@@ -13,6 +13,7 @@ using BatMobile.SDK.Serialization;
 using Newtonsoft.Json;
 using System.Threading.Tasks;
 using Nito.AsyncEx;
+using BatMobile.Licenses;
 
 namespace BatMobile.Modules
 {

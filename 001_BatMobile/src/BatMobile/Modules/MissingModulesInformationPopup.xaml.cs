@@ -136,8 +136,8 @@ namespace BatMobile.Modules
 			EnabledByProfiles = await Module.IsEnabledByProfilesAsync(site, null);
 			// This field has no setter raising notifications, so EnabledByBOLicensesOnly is raised
 			// explicitly after both licence checks.
-			_enabledByLicensesWithBO = await Module.IsEnabledByLicensesAsync(site, null, includeBackOfficeLicenses: true);
-			EnabledByLicenses = await Module.IsEnabledByLicensesAsync(site, null, includeBackOfficeLicenses: false);
+			_enabledByLicensesWithBO = await Module.IsEnabledByLicensesAsync(site, null, acceptBackOfficeLicences: true);
+			EnabledByLicenses = await Module.IsEnabledByLicensesAsync(site, null, acceptBackOfficeLicences: false);
 			OnPropertyChanged(nameof(EnabledByBOLicensesOnly));
 		}
 

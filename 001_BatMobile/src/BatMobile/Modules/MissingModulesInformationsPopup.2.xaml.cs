@@ -10,6 +10,7 @@ using BatMobile.Resources;
 using BatMobile.SDK.Loc;
 using StackItemsControl = BatMobile.SDK.Controls.StackItemsControl;
 using HyperlinkSpan = BatMobile.SDK.Controls.HyperlinkSpan;
+using Style = Xamarin.Forms.Style;
 
 namespace BatMobile.Modules
 {

@@ -152,7 +152,7 @@ namespace BatMobile.Modules
                                 break;
 
                             default:
-                                moduleTileVM = new ApplicationModuleTileViewModel(settings, _site);
+                                moduleTileVM = new Tiles.ApplicationModuleTileViewModel(settings, _site);
                                 break;
                         }
 

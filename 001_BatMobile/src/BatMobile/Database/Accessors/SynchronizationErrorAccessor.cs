@@ -17,7 +17,7 @@ namespace BatMobile.Database.Accessors
             return await LazySerialization.GetBulkAsync<SynchronizationError>(ids).NoSync();
         }
 
-        public static async Task DeleteSynchronizationErrorManyAsync(IEnumerable<SynchronizationError> notes)
+        public static async Task DeleteSynchronizationErrorManyAsync(this IEnumerable<SynchronizationError> notes)
         {
             // A null or empty list skips both the cache and the database.
             if (notes?.Any() == true)

@@ -106,7 +106,7 @@ namespace BatMobile.Export.Inbox
                     GetSourceString = (p) => (p as ExportPipelineViewModelBase).Model.IdRoot
                 },
 
-                new DateFilterViewModel( ExportDateFilterId, Wording.Business.exportDate, initialIsExpanded: true )
+                new DateFilterViewModel( ExportDateFilterId, Wording.Business.exportDate )
                 {
                     GetDataAsync = async () => GetExportDateItems(),
                     GetDateDataAsync = async () => {

@@ -230,7 +230,7 @@ namespace BatMobile.Export.Jobs
                     case ReportType.Full:
                         // When the Type tag does not parse, the Full label falls back to the
                         // Reserves report.
-                        return ReportType.Full.ValueToString(reportComputed ? report : Report.Reserves);
+                        return ReportType.Full.ValueToString(reportComputed ? report : Report.RapportReserves);
                     case ReportType.LotRoleGroup:
                         // As in the mail senders, a lot name is preferred over a role name.
                         string lotId = this.GetTagFromContainer(ExportTag.Lot);

@@ -82,7 +82,7 @@ namespace BatMobile.Export.Jobs
         /// Files several jobs at once, grouping them by site so each site gets a single request,
         /// then shows one notification per result state with its count.
         /// </summary>
-        public static async Task<HandleWebServiceStatus> AddJobsToGedAsync(IEnumerable<ExportJob> jobs)
+        public static async Task<HandleWebServiceStatus> AddJobsToGedAsync(this IEnumerable<ExportJob> jobs)
         {
             var jobsBySite = new Dictionary<string, List<string>>();
             foreach (var job in jobs)
@@ -183,7 +183,7 @@ namespace BatMobile.Export.Jobs
                 await AppViewModel.Instance.MessageAsync(string.Empty, Wording.Skeleton.noInternetConnectionRetry, Wording.Skeleton.ok);
         }
 
-        public static async Task DownloadJobsDocumentAsync(IEnumerable<ExportJob> jobs)
+        public static async Task DownloadJobsDocumentAsync(this IEnumerable<ExportJob> jobs)
         {
             if (ConnectionHelper.HasInternetConnection)
             {

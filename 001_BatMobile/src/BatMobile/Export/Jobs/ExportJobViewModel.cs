@@ -57,7 +57,7 @@ namespace BatMobile.Export.Jobs
 
         public bool IsInError { get => Status == ExportStatus.Failed; }
 
-        public bool IsAnalysing { get => Status == ExportStatus.Analyzing && !IsTimedOut; }
+        public bool IsAnalysing { get => Status == ExportStatus.Analysing && !IsTimedOut; }
 
         public bool IsPendingOrRunning { get => (Status == ExportStatus.Pending || Status == ExportStatus.Running) && !IsTimedOut; }
 

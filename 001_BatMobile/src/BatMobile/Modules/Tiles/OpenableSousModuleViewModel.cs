@@ -58,7 +58,7 @@ namespace BatMobile.Modules.Tiles
 
                 // The audit must be loaded before the access service is built, because that
                 // service needs the current audit's id for this site and module.
-                Audit.Audit audit = await AuditAccessor.GetCurrentAuditAsync (this._site.Id, this.Model.Id);
+                Audit audit = await AuditAccessor.GetCurrentAuditAsync (this._site.Id, this.Model.Id);
                 
                 AuditAccessService auditAccessService = new AuditAccessService (auditModule, new ModuleContext (), this._site.Id, audit.Id);
 

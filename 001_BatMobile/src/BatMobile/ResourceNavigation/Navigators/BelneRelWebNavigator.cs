@@ -17,13 +17,13 @@ namespace BatMobile.ResourceNavigation.Navigators
         /// </summary>
         public static string AuditCompositionWebUrl =>
             UrlBuilder.Combine(
-                (ApplicationServices.ServerMetadata ?? new Skeleton.Synchronization.DefaultServerMetadata()).BelneRelWebUrl,
+                (ApplicationServices.ServerMetadata ?? new BatMobile.Skeleton.Synchronization.DefaultServerMetadata()).BelneRelWebUrl,
                 "audit-form-designer/audit-form-templates"
             );
 
         public static string NotificationsUrl =>
             UrlBuilder.Combine(
-                (ApplicationServices.ServerMetadata ?? new Skeleton.Synchronization.DefaultServerMetadata()).BelneRelWebUrl,
+                (ApplicationServices.ServerMetadata ?? new BatMobile.Skeleton.Synchronization.DefaultServerMetadata()).BelneRelWebUrl,
                 Business.urlNotifications
             );
 
@@ -33,7 +33,7 @@ namespace BatMobile.ResourceNavigation.Navigators
         /// </summary>
         public static string SiteDocumentNewSignature =>
             UrlBuilder.Combine(
-                (ApplicationServices.ServerMetadata ?? new Skeleton.Synchronization.DefaultServerMetadata()).BelneRelWebUrl,
+                (ApplicationServices.ServerMetadata ?? new BatMobile.Skeleton.Synchronization.DefaultServerMetadata()).BelneRelWebUrl,
                 "site",
                 "{0}",
                 "documents",

@@ -22,6 +22,7 @@ using SolbeRia.PCL.SDK.Utils;
 using SolbeRia.XForms.SDK.Controls.TreeView.Tree;
 using Xamarin.Forms;
 using static BatMobile.Skeleton.ApplicationServices;
+using ApplicationModuleTileViewModel = BatMobile.Modules.Tiles.ApplicationModuleTileViewModel;
 
 namespace BatMobile.ResourceNavigation.Navigators
 {

@@ -485,7 +485,7 @@ namespace BatMobile.SDK.Utils
             return folders;
         }
 
-        public static string GetReadableFromSize(long length)
+        public static string GetReadableFromSize(this long length)
         {
             List<string> formats = new() { Ged.KB, Ged.MB, Ged.GB };
             // Integer division truncates to whole kilobytes first, so anything under 1024 bytes

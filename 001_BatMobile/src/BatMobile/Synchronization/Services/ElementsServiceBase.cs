@@ -134,7 +134,7 @@ namespace BatMobile.Synchronization.Services
             return rows;
         }
 
-        protected ElementsServiceBase() : base(null, config: null)
+        protected ElementsServiceBase() : base(null, clientConfig: null)
         {
         }
     }

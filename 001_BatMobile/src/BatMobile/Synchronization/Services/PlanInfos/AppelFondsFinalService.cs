@@ -84,7 +84,7 @@ namespace BatMobile.Synchronization.Services.PlanInfos
             {
                 // Only the last queued upload is sent, since each one replaces the same document.
                 string fileName = planInfosChanges.AppelFondsFinalChanges.Last(c => c.Value == HttpMethod.Put).Key;
-                var result = await ResourceBringerService.Instance.BringResourceFileAsync(GetAttachmentKey(fileName), GetAttachmentRelativeUrl(fileName), ResourceOutputFormat.FsPath, BringResourceErrorHandling.Nothing);
+                var result = await ResourceBringerService.Instance.BringResourceFileAsync(GetAttachmentKey(fileName), GetAttachmentRelativeUrl(fileName), ResourceOutputFormat.ORIGINAL, BringResourceErrorHandling.Nothing);
                 // If the file cannot be obtained the pending uploads are kept for a later attempt.
                 if (result.ResourceAvailable)
                 {

@@ -18,7 +18,7 @@ namespace BatMobile.Synchronization.Services.Referentiel
     /// <summary>
     /// Reads the space's reference data from /referentielservices/v2/referentiel.
     /// </summary>
-    public class ReferentielService : SpacedService
+    public class ReferentielService : ElementsServiceBase
     {
         protected override string RelativeUrl => UrlBuilder.Combine("/referentielservices/", "v2", "referentiel");
 
