@@ -161,6 +161,15 @@ namespace BatMobile.Site
         }
 
         /// <summary>
+        /// Refreshes what a tile built for the given visualization mode shows from the stored data:
+        /// its favourite state.
+        /// </summary>
+        public async Task RefreshWithParamsAsync(SDK.ElementsVisualizer.VisualizationMode mode)
+        {
+            await LoadFavoriteStateAsync();
+        }
+
+        /// <summary>
         /// Always joined by one space, so an empty secondary description leaves a trailing space.
         /// </summary>
         public override string GetGlobalDescription()

@@ -71,5 +71,47 @@ namespace BatMobile.Sites
         {
             return new DataTemplate(() => new SiteTreeTileView());
         }
+
+        private SitesPage MPage;
+        private TabbedPageItem allSitesTab;
+        private TabbedPageItem favoriteSitesTab;
+
+        private sealed class SiteGridTemplateLoader
+        {
+            internal object[] parentValues;
+            internal SitesPage root;
+            internal object LoadDataTemplate() => root.CreateSiteTileTemplate().CreateContent();
+        }
+
+        private sealed class SiteGroupGridTemplateLoader
+        {
+            internal object[] parentValues;
+            internal SitesPage root;
+            internal object LoadDataTemplate() => root.CreateSiteGroupTileTemplate().CreateContent();
+        }
+
+        private sealed class SiteGroupTreeTemplateLoader
+        {
+            internal object[] parentValues;
+            internal SitesPage root;
+            internal object LoadDataTemplate() => root.CreateSiteGroupTreeTileTemplate().CreateContent();
+        }
+
+        private sealed class SiteTreeTemplateLoader
+        {
+            internal object[] parentValues;
+            internal SitesPage root;
+            internal object LoadDataTemplate() => root.CreateSiteTreeTileTemplate().CreateContent();
+        }
+
+        /// <summary>
+        /// Favourite sites show the same tile as the sites grid.
+        /// </summary>
+        private sealed class FavoriteSiteTemplateLoader
+        {
+            internal object[] parentValues;
+            internal SitesPage root;
+            internal object LoadDataTemplate() => root.CreateSiteTileTemplate().CreateContent();
+        }
     }
 }

@@ -39,8 +39,8 @@ namespace BatMobile.Sites
 
 			BackgroundColor = Color.Transparent;
 			SetValue(PageSkeleton.IsSearchableProperty, true);
-			SetBinding(TitleProperty, "SessionManager.CurrentSpaceName");
-			SetBinding(PageSkeleton.SubtitleProperty, "SessionManager.CurrentOrganizationName");
+			this.SetBinding(TitleProperty, "SessionManager.CurrentSpaceName");
+			this.SetBinding(PageSkeleton.SubtitleProperty, "SessionManager.CurrentOrganizationName");
 			SetBinding(PageSkeleton.TitleCommandProperty, new Binding("BindingContext.SessionManager.SwitchSpaceCommand", source: MPage));
 
 			var reserveListItem = new SkeletonToolBarItem();

@@ -32,7 +32,7 @@ namespace BatMobile.Sites
         /// Adds siteGroup's children to tree: accessible subgroups first, then sites, each sorted
         /// by title, with each subgroup expanded recursively into a closed branch.
         /// </summary>
-        public async Task BuildTreeNavigationRecursivelyAsync<T1, T2>(SiteGroup siteGroup, Tree<TileViewModel> tree, Func<SiteGroup, Task<T1>> createNewSiteGroupVMAsync, Func<SiteModel, Task<T2>> createNewSiteVMAsync, CancellationToken ct)
+        public async Task BuildTreeNavigationRecursivelyAsync<T1, T2>(SiteGroup siteGroup, Tree<TileViewModel> tree, Func<SiteGroup, Task<T1>> createNewSiteGroupVMAsync, Func<SiteModel, Task<T2>> createNewSiteVMAsync, CancellationToken ct = default)
             where T1 : TileViewModel, ISiteGroupViewModel
             where T2 : TileViewModel
         {

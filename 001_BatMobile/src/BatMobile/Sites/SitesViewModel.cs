@@ -261,7 +261,7 @@ namespace BatMobile.Sites
             });
             // The reserve access service depends on the user type.
             IReserveAccessService reserveAccessService = !Session.CurrentUser.IsSubcontractor() ? new GlobalReserveAccessService(new ModuleContext()) : new SubcontractorGlobalReserveAccessService(new ModuleContext());
-            ReservesSiteListViewModel vm = new ReservesSiteListViewModel(reserveAccessService, availableSites.ToList());
+            ReservesSiteListViewModel vm = new ReservesSiteListViewModel(reserveAccessService, availableSites.ToList(), null);
             ReservesListPage page = new ReservesListPage(vm);
             await AppViewModel.Instance.NavigateAsync(page);
         }
@@ -447,6 +447,14 @@ namespace BatMobile.Sites
             }
             // The update of the last use date is only awaited when a manager exists.
             await SynchronizationManager?.UpdateLastUseDateAsync();
+        }
+
+        /// <summary>
+        /// Stops the background fetch cycle that LaunchFetchSitesSequencesCycle started for this page.
+        /// </summary>
+        private void CancelBackgroundTaskMessage()
+        {
+            _ = FetchSitesSequencesService.Instance.CancelCurrentFetchCycleAsync();
         }
 
         protected void RefreshEmptyAlerts()

@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using SolbeRia.XForms.SDK.Utils;
 
 namespace BatMobile.SDK.Controls.Tile
@@ -91,6 +92,11 @@ namespace BatMobile.SDK.Controls.Tile
             _photoCanBeRetrieved = true;
             OnPropertyChanged("Photo");
         }
+
+        /// <summary>
+        /// Releases what the tile holds when its page is unloaded. Nothing by default.
+        /// </summary>
+        public virtual Task UnloadAsync() => Task.CompletedTask;
 
         /// <summary>
         /// Gets the global description of the tile. Used for search purpose.
