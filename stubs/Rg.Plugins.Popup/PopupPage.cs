@@ -31,6 +31,7 @@ namespace Rg.Plugins.Popup.Pages
 
         protected virtual void OnAppearingAnimationBegin() { }
         protected virtual void OnAppearingAnimationEnd() { }
+        protected virtual Task OnAppearingAnimationEndAsync() => Task.CompletedTask;
         protected virtual void OnDisappearingAnimationBegin() { }
         protected virtual void OnDisappearingAnimationEnd() { }
         protected virtual Task OnDisappearingAnimationEndAsync() => Task.CompletedTask;
@@ -38,7 +39,7 @@ namespace Rg.Plugins.Popup.Pages
         /// <summary>Called by PopupNavigation around showing the page (no animation is played here).</summary>
         internal void SendAppearingAnimation(bool begin)
         {
-            if (begin) OnAppearingAnimationBegin(); else OnAppearingAnimationEnd();
+            if (begin) OnAppearingAnimationBegin(); else { OnAppearingAnimationEnd(); OnAppearingAnimationEndAsync(); }
         }
 
         /// <summary>Called by PopupNavigation around removing the page.</summary>
