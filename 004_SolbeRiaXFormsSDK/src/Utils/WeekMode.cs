@@ -8,26 +8,26 @@ namespace SolbeRia.XForms.SDK.Utils
     public enum WeekMode
     {
         /// <summary>
-        /// Calendar is the first member, so it is the default value.
+        /// Working is the first member, so it is the default value.
         /// </summary>
-        Calendar, Worked, Business,
-        // The names the app's minutes give the same modes, then its delay modes, where every day counts.
-        SundayTosunday = Calendar, Working = Worked, SundayTosaturday = Business, OneHour, Immediate, EndOfWeek
+        Working, SundayTosaturday, SundayTosunday,
+        // The minutes' delay modes, where every day counts; then GanttDiagram's name for Working.
+        OneHour, Immediate, EndOfWeek, Worked = Working
     }
 
     public static class WeekModeExtensions
     {
         /// <summary>
-        /// Every day counts in Calendar mode; Worked counts Monday to Friday and Business Monday
-        /// to Saturday, public holidays excepted.
+        /// Every day counts in SundayTosunday mode; Working counts Monday to Friday and SundayTosaturday
+        /// Monday to Saturday, public holidays excepted.
         /// </summary>
         public static bool IsWorkDay(DateTime date, WeekMode weekMode, PublicHolidayBase holidayChecker)
         {
             switch (weekMode)
             {
-                case WeekMode.Worked:
+                case WeekMode.Working:
                     return date.DayOfWeek != DayOfWeek.Saturday && date.DayOfWeek != DayOfWeek.Sunday && !holidayChecker.IsPublicHoliday(date);
-                case WeekMode.Business:
+                case WeekMode.SundayTosaturday:
                     return date.DayOfWeek != DayOfWeek.Sunday && !holidayChecker.IsPublicHoliday(date);
                 default:
                     return true;
