@@ -7,6 +7,10 @@ namespace BatMobile.Services
 	{
 		Success,
 		Error,
-		CriticalError
+		CriticalError,
+		/// <summary>
+		/// The server answered with its status error (its state shown to the user).
+		/// </summary>
+		StatusException
 	}
 }

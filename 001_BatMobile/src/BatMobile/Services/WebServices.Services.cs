@@ -96,7 +96,7 @@ namespace BatMobile.Services
                     await AppViewModel.Instance.MessageAsync(string.Empty, message, Wording.ok);
                 }
 
-                return GetHandleResultFromService<T>(serviceTask, HandleWebServiceStatus.Error, apiException);
+                return GetHandleResultFromService<T>(serviceTask, aed != null && apiException.IsStatusErrorException() ? HandleWebServiceStatus.StatusException : HandleWebServiceStatus.Error, apiException);
             }
             catch (Exception exception)
             {

@@ -53,6 +53,11 @@ namespace BatMobile.Skeleton
             set;
         }
 
+        /// <summary>
+        /// The signed-in user's settings.
+        /// </summary>
+        public static Users.UserSettings UserSettings => Session?.UserSettings;
+
         public static ServerMetadata ServerMetadata
         {
             get;

@@ -101,6 +101,8 @@ namespace BatMobile.Site.Assignation
 
 		public IntervenantModel(string idRoot, string id) : base(idRoot, id) { }
 
+		public async Task<RoleChantierModel> GetRoleAsync() => RoleId == null ? null : await LazySerialization.GetAsync<RoleChantierModel>(RoleId);
+
 		public override string GetSerialTypeName() => "Intervenant";
 	}
 }

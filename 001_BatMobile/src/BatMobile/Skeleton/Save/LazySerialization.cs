@@ -58,7 +58,7 @@ namespace BatMobile.Skeleton.Save
             return null;
         }
 
-        public static async Task<T> GetAsync<T>(string id, DatabaseManagerBase databaseManager = null) where T : class
+        public static async Task<T> GetAsync<T>(this string id, DatabaseManagerBase databaseManager = null) where T : class
                , ISavable, new()
         {
             if(string.IsNullOrEmpty(id))
@@ -125,7 +125,7 @@ namespace BatMobile.Skeleton.Save
         /// ids. Ids found nowhere are simply absent. A duplicated id is removed from remainingIds
         /// only once per cache hit.
         /// </summary>
-        public static async Task<IEnumerable<T>> GetBulkAsync<T>(IEnumerable<string> ids)
+        public static async Task<IEnumerable<T>> GetBulkAsync<T>(this IEnumerable<string> ids)
                where T : class, ISavable, new()
         {
             var res = new List<T>();

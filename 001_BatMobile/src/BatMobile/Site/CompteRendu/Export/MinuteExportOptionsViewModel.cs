@@ -18,6 +18,7 @@ using BatMobile.Skeleton.Save;
 using BatMobile.Site.Flags;
 using BatMobile.Skeleton.Utils;
 using BatMobile.Site.CompteRendu.Export.Options;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Site.CompteRendu.Export
 {
@@ -428,9 +429,9 @@ namespace BatMobile.Site.CompteRendu.Export
         private async Task LoadWarningSectionAsync()
         {
             LocalAncestorSynchronizationState siteState = await LocalAncestorSynchronizationStateHelper.GetStateAsync(_siteMinute.IdRoot);
-            // Every state other than Synchronized shows the warning, including partial or unknown
+            // Every state other than UpToDate shows the warning, including partial or unknown
             // states.
-            IsSynchroWarningRelevant = siteState.AncestorState != LocalAncestorSynchronizationState.SynchronizationState.Synchronized;
+            IsSynchroWarningRelevant = siteState.AncestorState != AncestorSynchronizationState.UpToDate;
         }
 
         /// <summary>

@@ -27,6 +27,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Site.CompteRendu.Views.MinuteMenu
 {

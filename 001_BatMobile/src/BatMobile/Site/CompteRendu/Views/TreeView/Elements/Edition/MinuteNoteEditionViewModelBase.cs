@@ -21,6 +21,7 @@ using BatMobile.Skeleton.Save;
 using BatMobile.Utils;
 using Xamarin.Forms;
 using BatMobile.SDK.Controls.PhotoGallery;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Site.CompteRendu.Views.TreeView.Elements.Edition
 {

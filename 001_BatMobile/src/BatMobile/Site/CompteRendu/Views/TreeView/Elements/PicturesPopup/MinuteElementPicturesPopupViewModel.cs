@@ -9,6 +9,7 @@ using BatMobile.Services;
 using Plugin.Media.Abstractions;
 using SolbeRia.XForms.SDK.Utils;
 using Xamarin.Forms;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Site.CompteRendu.Views.TreeView.Elements.PicturesPopup {
 	public class MinuteElementPicturesPopupViewModel : ObservableObject {
