@@ -59,7 +59,7 @@ namespace BatMobile.Skeleton.Save
         }
 
         [System.Runtime.CompilerServices.OverloadResolutionPriority(1)] // GetAsync<T>(id, null) means the default database
-        public static async Task<T> GetAsync<T>(this string id, DatabaseManagerBase databaseManager = null) where T : class
+        public static async Task<T> GetAsync<T>(string id, DatabaseManagerBase databaseManager = null) where T : class
                , ISavable, new()
         {
             if(string.IsNullOrEmpty(id))
@@ -126,7 +126,7 @@ namespace BatMobile.Skeleton.Save
         /// ids. Ids found nowhere are simply absent. A duplicated id is removed from remainingIds
         /// only once per cache hit.
         /// </summary>
-        public static async Task<IEnumerable<T>> GetBulkAsync<T>(this IEnumerable<string> ids)
+        public static async Task<IEnumerable<T>> GetBulkAsync<T>(IEnumerable<string> ids)
                where T : class, ISavable, new()
         {
             var res = new List<T>();

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Threading.Tasks;
 using BatMobile.Utils;
 
@@ -5,6 +6,16 @@ namespace BatMobile.Skeleton.Save
 {
     public static class SavableExtensions
     {
+        /// <summary>
+        /// The object stored under this id (see LazySerialization.GetAsync).
+        /// </summary>
+        public static Task<T> GetAsync<T>(this string id) where T : class, ISavable, new() => LazySerialization.GetAsync<T>(id);
+
+        /// <summary>
+        /// The objects stored under these ids (see LazySerialization.GetBulkAsync).
+        /// </summary>
+        public static Task<IEnumerable<T>> GetBulkAsync<T>(this IEnumerable<string> ids) where T : class, ISavable, new() => LazySerialization.GetBulkAsync<T>(ids);
+
         public static async Task SaveAsync(this ISavable savable)
         {
             // Null, empty or whitespace Id makes the save a silent no-op; no error is raised.

@@ -18,7 +18,6 @@ using BatMobile.Skeleton.Save;
 using BatMobile.Site.Flags;
 using BatMobile.Skeleton.Utils;
 using BatMobile.Site.CompteRendu.Export.Options;
-using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Site.CompteRendu.Export
 {

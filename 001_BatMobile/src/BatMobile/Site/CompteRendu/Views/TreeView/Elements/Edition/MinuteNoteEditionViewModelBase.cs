@@ -21,7 +21,6 @@ using BatMobile.Skeleton.Save;
 using BatMobile.Utils;
 using Xamarin.Forms;
 using BatMobile.SDK.Controls.PhotoGallery;
-using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Site.CompteRendu.Views.TreeView.Elements.Edition
 {
@@ -72,7 +71,7 @@ namespace BatMobile.Site.CompteRendu.Views.TreeView.Elements.Edition
 			_picturesCollectionChangedHandler = new SDKUtils.WeakEventHandler<NotifyCollectionChangedEventArgs>(OnPicturesCollectionChanged);
             Pictures.CollectionChanged += _picturesCollectionChangedHandler.Handler;
 
-            OpenFullScreenCommand = new SDKUtils.MutexAsyncCommand<object>(async (p) => await ExternalImageViewerService.OpenPieceJointeFullScreen(p, CurrentItemGallery, Pictures));
+            OpenFullScreenCommand = new SDKUtils.MutexAsyncCommand<object>(async (p) => await ApplicationServices.ExternalImageViewerService.OpenPieceJointeFullScreen(p, CurrentItemGallery, Pictures));
 			DeletePhotoCommand = new SDKUtils.MutexAsyncCommand<IGalleryPhoto>(DeleteEnclosure);
 			AddPhotoCommand = new SDKUtils.MutexAsyncCommand<UpdateEnclosuresInfos>(async (uei) => await AddEnclosure(uei));
 			AnnotatePhotoCommand = new SDKUtils.MutexAsyncCommand<UpdateEnclosuresInfos>(async (uei) => await AnnotateEnclosure(uei));

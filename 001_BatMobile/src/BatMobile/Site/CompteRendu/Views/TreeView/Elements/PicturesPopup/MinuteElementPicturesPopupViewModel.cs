@@ -9,7 +9,6 @@ using BatMobile.Services;
 using Plugin.Media.Abstractions;
 using SolbeRia.XForms.SDK.Utils;
 using Xamarin.Forms;
-using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Site.CompteRendu.Views.TreeView.Elements.PicturesPopup {
 	public class MinuteElementPicturesPopupViewModel : ObservableObject {
@@ -22,7 +21,7 @@ namespace BatMobile.Site.CompteRendu.Views.TreeView.Elements.PicturesPopup {
 			_element = element;
 			Pictures = new ObservableCollection<IGalleryPhoto>();
 			OpenFullScreenCommand = new MutexAsyncCommand<object>(async (param) => {
-				await ExternalImageViewerService.OpenPieceJointeFullScreen(param, Pictures);
+				await ApplicationServices.ExternalImageViewerService.OpenPieceJointeFullScreen(param, Pictures);
 			});
 		}
 
