@@ -77,7 +77,7 @@ namespace BatMobile.Site.CompteRendu.Templates
         {
             // Requires Photo to be set, because its FileName builds both the cache key and the
             // download URI.
-            var resourceFile = await ResourceBringerService.Instance.BringResourceFileAsync(GetAttachmentKey(this.Photo.FileName), GetAttachmentWebServiceRelativeURI(this.Photo.FileName), ResourceOutputFormat.StreamReadOnly, BringResourceErrorHandling.Nothing).NoSync();
+            var resourceFile = await ResourceBringerService.Instance.BringResourceFileAsync(GetAttachmentKey(this.Photo.FileName), GetAttachmentWebServiceRelativeURI(this.Photo.FileName), ResourceOutputFormat.ORIGINAL, BringResourceErrorHandling.Nothing).NoSync();
 
             if (!resourceFile.ResourceAvailable)
                 return null;

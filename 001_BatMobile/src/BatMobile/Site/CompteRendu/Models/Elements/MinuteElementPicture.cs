@@ -132,7 +132,7 @@ namespace BatMobile.Site.CompteRendu.Models.Elements
             var resourceFile = await ResourceBringerService.Instance.BringResourceFileAsync(
                 GetAttachmentKey(Photo.FileName),
                 GetAttachmentWebServiceRelativeURI(Photo.FileName),
-                ResourceOutputFormat.FilePath,
+                ResourceOutputFormat.ORIGINAL,
                 BringResourceErrorHandling.Nothing
             ).NoSync();
 

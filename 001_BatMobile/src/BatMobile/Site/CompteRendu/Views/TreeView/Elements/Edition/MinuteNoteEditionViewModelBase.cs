@@ -268,7 +268,7 @@ namespace BatMobile.Site.CompteRendu.Views.TreeView.Elements.Edition
                 {
                     // May download the plan image; errors are shown to the user by the service
                     // rather than thrown here.
-                    var bringResourceResult = await ResourceBringerService.Instance.BringResourceFileAsync(plan.GetAttachmentKey(plan.Photo.FileName), plan.GetAttachmentWebServiceRelativeURI(plan.Photo.FileName), SolbeRia.PCL.ResourceBringer.ResourceOutputFormat.Original, BringResourceErrorHandling.ShowsMessages).NoSync();
+                    var bringResourceResult = await ResourceBringerService.Instance.BringResourceFileAsync(plan.GetAttachmentKey(plan.Photo.FileName), plan.GetAttachmentWebServiceRelativeURI(plan.Photo.FileName), SolbeRia.PCL.ResourceBringer.ResourceOutputFormat.ORIGINAL, BringResourceErrorHandling.ShowsMessages).NoSync();
                     if (bringResourceResult.ResourceAvailable)
                     {
                         return (bringResourceResult.ResourcePath, Point.Zero);
