@@ -16,5 +16,12 @@ namespace BatMobile.Export.Options
             GridUnitType = gridUnitType;
             Value = value;
         }
+
+        /// <summary>
+        /// A share of the table's width: columns of value 1 share it evenly.
+        /// </summary>
+        public ReportGridLength(double value) : this(value, ReportGridUnitType.Star)
+        {
+        }
     }
 }

@@ -130,7 +130,10 @@ namespace BatMobile.Skeleton.Framework
 
         public Command GoHomeCommand { get; set; }
 
-        public PageSkeleton(IPageSkeletonViewModel viewModel, bool useFormsNavigationBar = false, bool canGoHome = true)
+        /// <summary>
+        /// With constructView false, the page builds its own view, then calls InitializeViewComponents.
+        /// </summary>
+        public PageSkeleton(IPageSkeletonViewModel viewModel, bool useFormsNavigationBar = false, bool canGoHome = true, bool constructView = true)
         {
             _toolBarItemsSecondaryCollectionChangedHandler = new WeakEventHandler<NotifyCollectionChangedEventArgs>(OnToolBarItemsSecondaryChanged);
             _toolItemIsVisibleChanged = new WeakEventHandler<EventArgs>(ToolItem_IsVisibleChanged);
@@ -163,6 +166,14 @@ namespace BatMobile.Skeleton.Framework
             }
 
             OpenSecondaryItemsCommand = new Command(async () => await OpenSecondaryPanel());
+            if (constructView)
+            {
+                InitializeViewComponents();
+            }
+        }
+
+        protected void InitializeViewComponents()
+        {
             // Set before InitializeComponent so the XAML bindings resolve against the view model
             // from the start.
             BindingContext = ViewModel;

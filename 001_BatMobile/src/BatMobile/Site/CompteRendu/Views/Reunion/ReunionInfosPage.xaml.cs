@@ -25,7 +25,7 @@ namespace BatMobile.Site.CompteRendu.Views.Reunion {
             this.InitializeViewComponents();
         }
 
-        public new ReunionInfosViewModel VM => base.VM as ReunionInfosViewModel;
+        public new ReunionInfosViewModel VM => base.ViewModel as ReunionInfosViewModel;
     }
 
     /// <summary>
@@ -285,7 +285,7 @@ namespace BatMobile.Site.CompteRendu.Views.Reunion {
         /// </summary>
         private bool _save = true;
 
-        public ReunionInfosViewModel(SiteMinuteViewModel minuteVM) : base(asyncLoading: true) {
+        public ReunionInfosViewModel(SiteMinuteViewModel minuteVM) : base() {
             this.MinuteVM = minuteVM;
             // Clone first so edits never touch the shared infos until BeforeNavigateBackAsync
             // copies them back.

@@ -229,7 +229,7 @@ namespace BatMobile.Site.CompteRendu.Views.TreeView
         public event EventHandler ItemAddedAtRootEnd;
 
         public MinuteTreeViewModelBase(MinuteSubSectionWithElements subSection, MinuteMultiSection section, SiteMinuteViewModel minuteVM)
-            : base(hasLoadingIndicator: true)
+            : base()
         {
             // Handlers are wrapped as weak so tree and element events do not keep this view model
             // alive after the page goes away.

@@ -809,7 +809,7 @@ namespace BatMobile.Site.CompteRendu.Views.TreeView
                             // The parent and index are stored, and the insertion itself happens in
                             // AddNoteFromImportAsync once a note is picked.
                             _importInsertionData = (correspondingNode.Parent, nodeIndex + 1);
-                            await PickNoteAsync(forInsertion: true);
+                            await PickNoteAsync(pickForInsertion: true);
                             break;
 
                         case TreeViewInsertionType.NoteLibreInside:
@@ -818,7 +818,7 @@ namespace BatMobile.Site.CompteRendu.Views.TreeView
                                 // For inside insertions, the index is the current child count, so
                                 // the note is appended as the last child.
                                 _importInsertionData = (correspondingNode as ITree, (correspondingNode as ITree).Items.Count);
-                                await PickNoteAsync(forInsertion: true);
+                                await PickNoteAsync(pickForInsertion: true);
                             }
                             break;
 

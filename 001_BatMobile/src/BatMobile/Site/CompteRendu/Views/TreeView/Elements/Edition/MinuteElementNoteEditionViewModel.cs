@@ -622,14 +622,14 @@ namespace BatMobile.Site.CompteRendu.Views.TreeView.Elements.Edition
         {
             // The popup caps the value at 100, and setting it also marks the completion as filled
             // in.
-            Completion = await new NumberEditionViewModel(Completion, max: 100, suffix: "%").EditNumberAsync();
+            Completion = await new NumberEditionViewModel(Completion, maximalValue: 100, unit: "%").EditNumberAsync();
         }
 
         private async Task EditReminderAsync()
         {
             // The edited value is truncated to int. A negative result is ignored by the Reminder
             // setter.
-            Reminder = (int)await new NumberEditionViewModel(Reminder, max: 100).EditNumberAsync();
+            Reminder = (int)await new NumberEditionViewModel(Reminder, maximalValue: 100).EditNumberAsync();
         }
 
         #endregion
@@ -647,7 +647,7 @@ namespace BatMobile.Site.CompteRendu.Views.TreeView.Elements.Edition
             {
                 SecondaryOptions.Add(new DropDownItem(Business.delete, DeleteNoteCommand) { Icon = "\uF2ED" });
             }
-            SecondaryOptions.Add(new DropDownItem(Skeleton.copy, CopyNoteCommand) { Icon = "\uF24D" });
+            SecondaryOptions.Add(new DropDownItem(Wording.Skeleton.copy, CopyNoteCommand) { Icon = "\uF24D" });
             // The label and icon describe the mode this entry switches to, which is the opposite
             // of the current one.
             SecondaryOptions.Add(new DropDownItem(DatesAsWeek ? Minutes.switchToDaysMode : Minutes.switchToWeeksMode, SwitchDatesModeCommand) { Icon = DatesAsWeek ? "\uF783" : "\uF784" });

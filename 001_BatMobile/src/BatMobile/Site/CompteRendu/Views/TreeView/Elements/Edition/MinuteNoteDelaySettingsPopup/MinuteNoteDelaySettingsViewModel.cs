@@ -179,7 +179,7 @@ namespace BatMobile.Site.CompteRendu.Views.TreeView.Elements.Edition.MinuteNoteD
                 SelectMode(ModesList.FirstOrDefault(mode => mode.Mode == DelayComputationMode.Custom));
             }
 
-            DateTime? pickerRes = await CalendarServices.PickDateAsync(DateAsWeek? CalendarDateMode.Week : CalendarDateMode.Full, EditableDelayReferenceDate);
+            DateTime? pickerRes = await CalendarServices.PickDateAsync(DateAsWeek? CalendarDateMode.Week : CalendarDateMode.Day, EditableDelayReferenceDate);
             // A null result means the picker was dismissed, so the previous date is kept.
             EditableDelayReferenceDate = pickerRes ?? EditableDelayReferenceDate;
         }
