@@ -32,14 +32,16 @@ namespace Rg.Plugins.Popup.Services
 
             public IReadOnlyList<PopupPage> PopupStack => _stack.ToList();
 
-            public async Task PushAsync(PopupPage page, bool animate = true)
+            public Task PushAsync(PopupPage page, bool animate = true)
             {
                 if (_stack.Contains(page))
                     throw new InvalidOperationException("The page has been pushed already. Pop or remove the page before to push it again");
                 if (page.Parent == null && Application.Current != null)
                     page.Parent = Application.Current;
                 _stack.Add(page);
-                await page.AppearAsync();
+                page.SendAppearingAnimation(true);
+                page.SendAppearing();
+                return page.SendAppearingAnimation(false);
             }
 
             public Task PopAsync(bool animate = true)
@@ -61,7 +63,9 @@ namespace Rg.Plugins.Popup.Services
             {
                 if (!_stack.Remove(page))
                     throw new InvalidOperationException("The page has not been pushed yet or has been removed already");
-                await page.DisappearAsync();
+                await page.SendDisappearingAnimation(true);
+                page.SendDisappearing();
+                await page.SendDisappearingAnimation(false);
                 if (page.Parent == Application.Current)
                     page.Parent = null;
             }

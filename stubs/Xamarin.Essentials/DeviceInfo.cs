@@ -1,8 +1,6 @@
-// Replaces Xamarin.Essentials' DeviceInfo, AppInfo, FileSystem and VersionTracking (package Xamarin.Essentials, whose served build throws here): this machine and the running app, as the platform (here the start) describes them.
+// Replaces Xamarin.Essentials' DeviceInfo, AppInfo and FileSystem (package Xamarin.Essentials, whose served build throws here): this machine and the running app, as the platform (here the start) describes them.
 using System;
-using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Reflection;
 using Xamarin.Forms;
 
@@ -59,34 +57,5 @@ namespace Xamarin.Essentials
 
         /// <summary>Set by the platform; the user's application data folder until then.</summary>
         public static string AppDataDirectory { get; set; } = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
-    }
-
-    /// <summary>
-    /// Keeps the versions the app has run as, one a line, in the app data folder.
-    /// </summary>
-    public static class VersionTracking
-    {
-        private static List<string> _versions;
-
-        private static string FilePath => Path.Combine(FileSystem.AppDataDirectory, "VersionTracking.txt");
-
-        public static bool IsFirstLaunchEver { get; private set; }
-        public static bool IsFirstLaunchForCurrentVersion { get; private set; }
-        public static string CurrentVersion => AppInfo.VersionString;
-        public static string PreviousVersion => _versions?.LastOrDefault(v => v != CurrentVersion);
-
-        public static void Track()
-        {
-            if (_versions != null)
-                return;
-            _versions = File.Exists(FilePath) ? File.ReadAllLines(FilePath).ToList() : new List<string>();
-            IsFirstLaunchEver = _versions.Count == 0;
-            IsFirstLaunchForCurrentVersion = !_versions.Contains(CurrentVersion);
-            if (IsFirstLaunchForCurrentVersion)
-            {
-                Directory.CreateDirectory(FileSystem.AppDataDirectory);
-                File.WriteAllLines(FilePath, _versions.Concat(new[] { CurrentVersion }));
-            }
-        }
     }
 }

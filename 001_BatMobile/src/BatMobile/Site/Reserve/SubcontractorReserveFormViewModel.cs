@@ -3,15 +3,14 @@ using BatMobile.Site.Reserve.Base;
 using BatMobile.Site.Reserve.Edition;
 using BatMobile.Site.Reserve.OPR;
 using BatMobile.Site.Reserve.Resolver;
+using static BatMobile.Skeleton.ApplicationServices;
 using BatMobile.Skeleton;
 using BatMobile.Skeleton.Edition;
 using BatMobile.Skeleton.Navigation;
-using BatMobile.Skeleton.ViewModels;
 using BatMobile.SDK.Utils;
 using System;
 using System.Threading;
 using System.Threading.Tasks;
-using Wording = BatMobile.Wording.Skeleton;
 using BatMobile.Modules;
 using BatMobile.Site.Plan;
 using BatMobile.Site.Reserve.FormTabs.History;
@@ -20,6 +19,7 @@ using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Site.Reserve
 {
+    using Wording = BatMobile.Wording.Skeleton;
     /// <summary>
     /// Defect form for a subcontractor. It has a description tab and a history tab, and asks for
     /// confirmation before unsaved changes are discarded on cancel.
@@ -144,7 +144,7 @@ namespace BatMobile.Site.Reserve
             return Task.FromResult(true);
         }
 
-        protected override async Task<(bool success, DocumentAction reserveAction)> ValidateCurrentFormAsync(bool createNext)
+        protected override async Task<(bool success, DocumentAction action)> ValidateCurrentFormAsync(bool createNext)
         {
             bool success = false;
             // Compares the original state with the edited state. For example, Corrected to
@@ -158,7 +158,7 @@ namespace BatMobile.Site.Reserve
             {
                 // Flags combine. A changed form that also crosses the Validated/Aborted boundary
                 // records Edited | RefreshNext.
-                reserveAction |= HasChanged ? DocumentAction.Edited : DocumentAction.None;
+                reserveAction |= HasChanged ? DocumentAction.Modified : DocumentAction.None;
                 reserveAction |= mustRefreshNextDefects ? DocumentAction.RefreshNext : DocumentAction.None;
                 // The history entry is only recorded after the description validates. A failed
                 // validation returns None with success false.

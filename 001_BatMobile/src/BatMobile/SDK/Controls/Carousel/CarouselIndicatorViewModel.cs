@@ -2,6 +2,7 @@ using SolbeRia.XForms.SDK.Utils;
 namespace BatMobile.SDK.Controls.Carousel
 {
     using BatMobile.SDK.Utils;
+    using SolbeRia.XForms.SDK.Utils;
     /// <summary>
     /// One dot's state; every dot gets the same CurrentPosition, and only the dot whose Position
     /// matches reports selected.

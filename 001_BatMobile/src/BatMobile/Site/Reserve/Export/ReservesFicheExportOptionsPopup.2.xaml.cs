@@ -3,14 +3,12 @@ using BatMobile.Services;
 using SolbeRia.XForms.SDK.Controls.Buttons;
 using SolbeRia.XForms.SDK.Controls.FontAwesome;
 using System.Threading.Tasks;
-using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.PancakeView;
 using Xamarin.Forms.Xaml;
 
 namespace BatMobile.Site.Reserve.Export
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ReservesFicheExportOptionsPopup
     {
 

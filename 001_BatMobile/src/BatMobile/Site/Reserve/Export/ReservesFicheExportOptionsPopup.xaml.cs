@@ -1,5 +1,4 @@
 using BatMobile.Export.Options.Template;
-using BatMobile.Reserves.Site.Viewer;
 using BatMobile.Services;
 using PCLStorage;
 using SolbeRia.XForms.SDK.Controls.Buttons;
@@ -10,9 +9,9 @@ using System.Linq;
 using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.PancakeView;
-using Xamarin.Forms.Xaml;
 using GradientStop = Xamarin.Forms.PancakeView.GradientStop;
 using GradientStopCollection = Xamarin.Forms.PancakeView.GradientStopCollection;
+using Xamarin.Forms.Xaml;
 
 namespace BatMobile.Site.Reserve.Export
 {

@@ -1,17 +1,15 @@
 using BatMobile.SDK.Controls;
 using BatMobile.SDK.Loc;
 using BatMobile.SDK.Utils;
-using BatMobile.SDK.ViewModels;
-using BatMobile.SDK.Views.Extensions;
 using BatMobile.Site.ViewModels;
 using SolbeRia.PCL.SDK.Observable;
 using SolbeRia.XForms.SDK.Controls.Popups;
 using System.Diagnostics.CodeAnalysis;
 using Xamarin.Forms;
+using TemplatedPopupPage = SolbeRia.XForms.SDK.Controls.Popups.TemplatedPopupPage;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.PancakeView;
 using Xamarin.Forms.Xaml;
-using TemplatedPopupPage = SolbeRia.XForms.SDK.Controls.Popups.TemplatedPopupPage;
 
 namespace BatMobile.Site.Reserve.Export
 {
@@ -137,10 +135,15 @@ namespace BatMobile.Site.Reserve.Export
             // from the generated layout.
             var nameScope = new NameScope();
             NameScope.SetNameScope(content, nameScope);
-            nameScope.RegisterName("signatoriesList", signatoriesList);
+            ((INameScope)nameScope).RegisterName("signatoriesList", signatoriesList);
 
             return content;
         }
+
+        /// <summary>
+        /// One signatory row, as the XAML's signatory list declares it.
+        /// </summary>
+        private object CreateSignatoryItemContent() => BindableLayout.GetItemTemplate(signatoriesList).CreateContent();
 
         private object FindResource(string key)
         {

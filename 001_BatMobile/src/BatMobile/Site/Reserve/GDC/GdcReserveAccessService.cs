@@ -12,7 +12,6 @@ using BatMobile.Site.GrillesCotation.ReserveGdc;
 using BatMobile.Site.Numerotations;
 using BatMobile.Site.Reserve.Base;
 using BatMobile.Site.Reserve.Resolver;
-using BatMobile.Skeleton.CommonInterfaces;
 using BatMobile.Skeleton.Save;
 using BatMobile.Utils;
 
@@ -173,6 +172,14 @@ namespace BatMobile.Site.Reserve.GDC {
             return new List<ItemsToNumber> {
                 new ItemsToNumber ( null , null , reserves.Where ( reserve => reserve.Suffixe.Equals ( Numerotation.TemporarySuffixe ) && reserve.ActionFlag == CouchDB.Document.ActionFlag.ToUpdate ) )
             };
+        }
+
+        /// <summary>
+        /// The id is ignored: numbering uses the site-wide counter.
+        /// </summary>
+        public override async Task<int> GetCurrentNumberAsync ( SiteModel chantier , string id = null ) {
+            Numerotation numerotation = await chantier.GetNumerotationChantierAsync ();
+            return numerotation.GetCurrentNumber ();
         }
 
         /// <summary>

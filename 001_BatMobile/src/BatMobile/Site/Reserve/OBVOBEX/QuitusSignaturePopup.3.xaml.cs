@@ -7,7 +7,6 @@ using BatMobile.SDK.Loc;
 using TemplatedPopupPage = SolbeRia.XForms.SDK.Controls.Popups.TemplatedPopupPage;
 
 namespace BatMobile.Site.Reserve.OBVOBEX {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class QuitusSignaturePopup : TemplatedPopupPage {
 
         /// <summary>

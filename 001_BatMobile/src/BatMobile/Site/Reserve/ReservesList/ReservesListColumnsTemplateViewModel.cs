@@ -1,5 +1,4 @@
 using BatMobile.Site.Reserve.Forms.Values;
-using BatMobile.SDK.Resources;
 using BatMobile.Skeleton.Save;
 using SolbeRia.PCL.SDK.Observable;
 using SolbeRia.XForms.SDK.Utils;

@@ -1,11 +1,10 @@
 using BatMobile.Export.Options;
-using BatMobile.Export.Services;
 using BatMobile.Site.Reserve.Forms.LegacyFields;
+using static BatMobile.Skeleton.ApplicationServices;
 using BatMobile.Skeleton;
 using BatMobile.Skeleton.Users;
 using BatMobile.Utils;
 using PCLStorage;
-using SolbeRia.PCL.Storage;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -30,7 +29,7 @@ namespace BatMobile.Site.Reserve.Export.Options
 
 		#region Report Type 
 
-		public static async Task<IEnumerable<ReportType>> GetAvailableTypesAsync(Report report,
+		public static async Task<IEnumerable<ReportType>> GetAvailableTypesAsync(this Report report,
 			ReportRequestSource requestSource,
 			ReserveAccessServiceBase accessService)
 		{

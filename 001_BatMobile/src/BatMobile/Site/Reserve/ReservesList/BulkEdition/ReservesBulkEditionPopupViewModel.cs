@@ -11,11 +11,11 @@ using System.Linq;
 using BatMobile.Site.Reserve.Forms;
 using SolbeRia.Forms.Core.Forms;
 using BatMobile.SDK.Controls.StateRadioButtons;
+using static BatMobile.Skeleton.ApplicationServices;
 using BatMobile.Skeleton;
 using BatMobile.Site.Suggestions;
 using Xamarin.Forms;
 using BatMobile.Site.Reserve.Forms.LegacyFields.DateButoir;
-using BatMobile.Site.Reserve.Forms.LegacyFields.Commentaire;
 using BatMobile.Site.Reserve.Forms.LegacyFields.Entreprise;
 using BatMobile.Site.Reserve.Forms.LegacyFields.Lot;
 using BatMobile.Site.Reserve.Forms.CoreFields;
@@ -168,7 +168,7 @@ namespace BatMobile.Site.Reserve.ReservesList.BulkEdition
 										? ReserveModules.ReserveModules.ObvobexModule.Id 
 										: ReserveModules.ReserveModules.OprModule.Id
 			};
-			_fakeReserveVM = new ReserveItemViewModel(_fakeReserve);
+			_fakeReserveVM = new ReserveItemViewModel(_fakeReserve, _moduleContext);
 
 			// The company and trade list view model is shared by every template field created
 			// below through the factory.
