@@ -7,7 +7,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BatMobile.Site.CompteRendu.Views.TreeView.Elements.Edition
 {
-	[XamlFilePath("Site\\CompteRendu\\Views\\TreeView\\Elements\\Edition\\Title\\MinuteElementTitleEditionPopup.xaml")]
 	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class MinuteElementTitleEditionPopup : MinuteElementEditionPopupBase
 	{
