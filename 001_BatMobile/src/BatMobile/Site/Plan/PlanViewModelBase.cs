@@ -230,7 +230,7 @@ namespace BatMobile.Site.Plan
 
         #region Public Commands
 
-        public MutexAsyncCommand SwitchToElementsCommand { get; private set; }
+        public MutexAsyncCommand SwitchToElementsCommand { get; set; }
         public Command SwitchToNextPlanCommand { get; set; }
         public Command SwitchToPreviousPlanCommand { get; set; }
         public Command DownloadAgainCommand { get; set; }

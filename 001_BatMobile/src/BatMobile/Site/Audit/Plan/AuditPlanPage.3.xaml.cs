@@ -10,6 +10,8 @@ namespace BatMobile.Site.Audit.Plan
     {
         private sealed partial class ElementOutOfPlanTemplate
         {
+            internal AuditPlanPage root;
+
             /// <summary>
             /// Builds the item view; each binding without a source resolves against the item's
             /// BindingContext.

@@ -91,7 +91,7 @@ namespace BatMobile.Site.Audit.Plan
 
                 // Binds to the page content rather than the item, so padding is shared by every
                 // button and follows changes on the page, not on each view model.
-                buttonButton.SetBinding(Layout.PaddingProperty, new Binding("AuditButtonsPadding", source: PageContent));
+                buttonButton.SetBinding(Xamarin.Forms.Layout.PaddingProperty, new Binding("AuditButtonsPadding", source: PageContent));
                 buttonButton.SetBinding(SolbeRia.XForms.SDK.Controls.Buttons.ContentButton.CommandProperty, new Binding(nameof(AuditToolButtonViewModel.Command)));
                 // Uses the page content's BindingContext, not the item's, so all buttons enable or
                 // disable together from the profile's edit right.

@@ -27,6 +27,8 @@ namespace BatMobile.Site.Audit.Plan
 					new Command(async () => await ApplicationServices.DisplayContactPopup()),
 					FontAwesomeTypes.Solid));
 			InitializeComponent();
+			BindableLayout.SetItemTemplate(auditButtonsStack, LoadDataTemplate());
+			BindableLayout.SetItemTemplate(outOfPlanStack, new DataTemplate(() => new ElementOutOfPlanTemplate { root = this }.LoadDataTemplate()));
 			auditLayer.TooltipSizeChanged += AuditLayer_TooltipSizeChanged;
 			auditLayer.MatrixChanged += AuditLayer_MatrixChanged;
 		}

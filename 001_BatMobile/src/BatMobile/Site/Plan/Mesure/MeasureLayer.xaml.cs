@@ -31,6 +31,7 @@ namespace BatMobile.Site.Plan.Mesure
         {
             TestTouchCommand = new Command<TestTouchArgs>(TestTouchLocation);
             InitializeComponent();
+            BindableLayout.SetItemTemplate(unitsStack, CreateUnitTemplate());
         }
 
         void OnRedrawRequested(object sender, EventArgs e)

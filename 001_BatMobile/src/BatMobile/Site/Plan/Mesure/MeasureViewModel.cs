@@ -53,23 +53,23 @@ namespace BatMobile.Site.Plan.Mesure
         public event EventHandler RedrawRequested;
 
         // Commands
-        public MutexAsyncCommand CloseCommand { get; protected set; }
+        public MutexAsyncCommand CloseCommand { get; set; }
 
-        public Command UndoActionCommand { get; protected set; }
+        public Command UndoActionCommand { get; set; }
 
-        public Command ClearCommand { get; protected set; }
+        public Command ClearCommand { get; set; }
 
-        public Command SwitchUnitSelectorCommand { get; protected set; }
+        public Command SwitchUnitSelectorCommand { get; set; }
 
-        public MutexAsyncCommand ShowHelpPopupCommand { get; protected set; }
+        public MutexAsyncCommand ShowHelpPopupCommand { get; set; }
 
         public Command<MeasureUnitViewModel> SelectCurrentUnit { get; protected set; }
 
-        public Command EditScaleCommand { get; protected set; }
+        public Command EditScaleCommand { get; set; }
 
-        public MutexAsyncCommand ValidateScaleCommand { get; protected set; }
+        public MutexAsyncCommand ValidateScaleCommand { get; set; }
 
-        public ObservableCollection<MeasureUnitViewModel> MeasureUnits { get; protected set; }
+        public ObservableCollection<MeasureUnitViewModel> MeasureUnits { get; set; }
 
         private MeasureUnitViewModel _currentUnit;
         public MeasureUnitViewModel CurrentUnit
