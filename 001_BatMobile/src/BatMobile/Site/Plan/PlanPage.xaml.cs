@@ -20,6 +20,11 @@ namespace BatMobile.Site.Plan {
 
         public bool TrackOnce => false;
 
+        public PlanPage(PlanViewModel viewModel) : base(viewModel) {
+            InitializeComponent();
+            BindableLayout.SetItemTemplate(offPlanStack, CreateReserveItemTemplate());
+        }
+
         private async void QuickCreation_OnTaken(object sender, EventArgs e) {
             if (this.BindingContext is PlanViewModel planVm) {
                 // A failed or cancelled capture is handled and the camera reopens until the entry

@@ -92,6 +92,11 @@ namespace BatMobile.Site.Audit.Elements
             {
                 internal object[] parentValues;
                 internal AuditElementsExportOptionsPopup root;
+
+                /// <summary>
+                /// Each form of the list shows its column options, as the column options template builds them.
+                /// </summary>
+                internal object LoadDataTemplate() => root.CreateColumnOptionsTemplate().CreateContent();
             }
         }
     }

@@ -20,9 +20,10 @@ namespace BatMobile.Site.Audit.Elements
         public AuditElementsExportOptionsPopup(AuditElementsExportOptionsViewModel vm)
         {
             BindingContext = vm;
-            CloseCommand = new MutexAsyncCommand(() => ClosePopupService.Instance.ClosePopupPageAsync(this));
+            CloseCommand = new MutexAsyncCommand(() => DisplayPopupService.Instance.ClosePopupAsync(this));
             OpenTemplateActionsCommand = new MutexAsyncCommand(OpenTemplateActionsAsync);
             InitializeComponent();
+            formsHolder.Content = (View)new FormListTemplate { root = this, parentValues = new object[0] }.LoadDataTemplate();
         }
 
         private async Task OpenTemplateActionsAsync()
