@@ -13,6 +13,8 @@ namespace BatMobile.Site.GrillesCotation.View {
 	public partial class CheckListPage : ContentView {
 
 		private sealed partial class bfa {
+			internal object[] parentValues;
+			internal CheckListPage root;
 
 			/// <summary>
 			/// Builds one checklist row by hand. The returned Grid is a fresh tree per item, so
@@ -73,7 +75,7 @@ namespace BatMobile.Site.GrillesCotation.View {
 				var unfoldButton = new ContentButton();
 				Grid.SetRow(unfoldButton, 0);
 				Grid.SetColumn(unfoldButton, 0);
-				unfoldButton.SetValue(Layout.PaddingProperty, new Thickness(0d, 0d, 4d, 0d));
+				unfoldButton.SetValue(Xamarin.Forms.Layout.PaddingProperty, new Thickness(0d, 0d, 4d, 0d));
 				unfoldButton.SetBinding(ContentButton.CommandProperty, new Binding("UnfoldCommand", BindingMode.OneTime));
 				unfoldButton.ClickedBackgroundColor = (Color)FindResource("AppColorLum030Op040");
 

@@ -13,6 +13,9 @@ namespace BatMobile.Site.GrillesCotation.View
         {
             internal sealed partial class bfb
             {
+                internal object[] parentValues;
+                internal CheckListPage root;
+
                 internal object LoadDataTemplate()
                 {
                     // Each templated button gets its own name scope, so the name "draggable" never

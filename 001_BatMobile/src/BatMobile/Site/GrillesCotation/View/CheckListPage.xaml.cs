@@ -15,7 +15,7 @@ namespace BatMobile.Site.GrillesCotation.View
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CheckListPage : ContentView
     {
-        private CheckListPage Page;
+        private ContentView Page;
         private ContentButton conformeButtonBulk;
         private ContentButton nonconformeButtonBulk;
         private ContentButton indisponibleButtonBulk;
@@ -79,9 +79,9 @@ namespace BatMobile.Site.GrillesCotation.View
             conformeButtonStyle.Setters.Add(new Setter { Property = OpacityProperty, Value = 0.2 });
             conformeButtonStyle.Setters.Add(new Setter { Property = MarginProperty, Value = new Thickness(2d, 0d) });
 
-            var pieceTemplate = new DataTemplate(LoadPieceTemplate);
-            var souspieceTemplate = new DataTemplate(LoadSousPieceTemplate);
-            var pointcontroleTemplate = new DataTemplate(LoadPointControleTemplate);
+            var pieceTemplate = new DataTemplate(LoadDataTemplate);
+            var souspieceTemplate = CreateSousPieceHeaderTemplate();
+            var pointcontroleTemplate = new DataTemplate(new bfa { root = this, parentValues = new object[] { this } }.LoadDataTemplate);
 
             var listDataTemplateSelector = new ChecklistDataTemplateSelector
             {

@@ -15,6 +15,13 @@ namespace BatMobile.Site.GrillesCotation.View
 
     public partial class GrilleMultiPage : PageSkeleton, ITrackablePage
     {
+        private GrilleMultiPage thisPage;
+        private AbsoluteLayout MainLayout;
+        private Grid mainGrid;
+        private Grid viewGrid;
+        private ContentButton buttonChecklist;
+        private ContentButton buttonPlans;
+
         /// <summary>
         /// Builds the page in code; layout and toolbar bindings resolve against the BindingContext,
         /// while toolbar commands bind through source: this so they still find it from outside the
