@@ -26,28 +26,33 @@ namespace Rg.Plugins.Popup.Pages
         public bool IsAnimationEnabled { get => (bool)GetValue(IsAnimationEnabledProperty); set => SetValue(IsAnimationEnabledProperty, value); }
         public IPopupAnimation Animation { get => (IPopupAnimation)GetValue(AnimationProperty); set => SetValue(AnimationProperty, value); }
 
-        /// <summary>Called on a tap outside the content; true closes the popup.</summary>
-        protected virtual bool OnBackgroundClicked() => CloseWhenBackgroundIsClicked;
-
         protected virtual void OnAppearingAnimationBegin() { }
         protected virtual void OnAppearingAnimationEnd() { }
+        protected virtual Task OnAppearingAnimationEndAsync() => Task.CompletedTask;
         protected virtual void OnDisappearingAnimationBegin() { }
         protected virtual void OnDisappearingAnimationEnd() { }
         protected virtual Task OnDisappearingAnimationEndAsync() => Task.CompletedTask;
 
-        /// <summary>Called by PopupNavigation around showing the page (no animation is played here).</summary>
-        internal void SendAppearingAnimation(bool begin)
+        /// <summary>What PopupNavigation does on a push: the page appears, no platform animates it here.</summary>
+        internal async Task AppearAsync()
         {
-            if (begin) OnAppearingAnimationBegin(); else OnAppearingAnimationEnd();
+            OnAppearingAnimationBegin();
+            SendAppearing();
+            OnAppearingAnimationEnd();
+            await OnAppearingAnimationEndAsync();
         }
 
-        /// <summary>Called by PopupNavigation around removing the page.</summary>
-        internal async Task SendDisappearingAnimation(bool begin)
+        /// <summary>What PopupNavigation does on a removal.</summary>
+        internal async Task DisappearAsync()
         {
-            if (begin) { OnDisappearingAnimationBegin(); return; }
+            OnDisappearingAnimationBegin();
+            SendDisappearing();
             OnDisappearingAnimationEnd();
             await OnDisappearingAnimationEndAsync();
         }
+
+        /// <summary>Called on a tap outside the content; true closes the popup.</summary>
+        protected virtual bool OnBackgroundClicked() => CloseWhenBackgroundIsClicked;
 
         /// <summary>What the platform calls on a tap outside the content: raises BackgroundClicked and closes the popup when OnBackgroundClicked allows it.</summary>
         public async void SendBackgroundClick()

@@ -5,6 +5,7 @@ using SolbeRia.XForms.SDK.Controls.Popups;
 using BatMobile.Referentiel.Contact;
 using BatMobile.SDK.Controls;
 using BatMobile.Site.Clients;
+using TemplatedPopupPage = SolbeRia.XForms.SDK.Controls.Popups.TemplatedPopupPage;
 
 namespace BatMobile.Site.Clients
 { 

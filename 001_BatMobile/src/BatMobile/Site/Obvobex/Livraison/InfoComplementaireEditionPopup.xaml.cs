@@ -9,6 +9,7 @@ using Newtonsoft.Json;
 using SolbeRia.XForms.SDK.Controls.Popups;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using TemplatedPopupPage = SolbeRia.XForms.SDK.Controls.Popups.TemplatedPopupPage;
 
 namespace BatMobile.Site.Obvobex.Livraison
 {

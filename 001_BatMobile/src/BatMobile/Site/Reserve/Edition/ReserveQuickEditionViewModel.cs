@@ -22,7 +22,6 @@ using SolbeRia.Forms.Core;
 using SolbeRia.Forms.Core.Fields;
 using SolbeRia.Forms.Core.Forms;
 using SolbeRia.PCL.SDK.Observable;
-using SolbeRia.XForms.SDK.ImageHandling;
 using SolbeRia.XForms.SDK.Utils;
 using BatMobile.Site.Suggestions;
 using MoreLinq;
@@ -31,7 +30,6 @@ using Newtonsoft.Json;
 using PCLStorage;
 using Plugin.Media;
 using Plugin.Media.Abstractions;
-using Rg.Plugins.Popup.IoC;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -39,6 +37,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using BatMobile.Referentiel;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Site.Reserve.Edition
 {
@@ -417,7 +416,7 @@ namespace BatMobile.Site.Reserve.Edition
 		{
 			// Opens the full-screen viewer over the whole photo list, starting from the current
 			// item.
-			await ExternalImageViewerService.OpenPieceJointeFullScreen(param, CurrentItemGallery, Photos);
+			await ApplicationServices.ExternalImageViewerService.OpenPieceJointeFullScreen(param, CurrentItemGallery, Photos);
 		}
 
 		#endregion
