@@ -3,6 +3,7 @@ using System;
 
 namespace BatMobile.Site.Plan.Mesure
 {
+    using Skeleton = BatMobile.Wording.Skeleton;
 	public static class MeasureUnitExtension
 	{
 		/// <summary>

@@ -13,11 +13,11 @@ using BatMobile.Skeleton.Model;
 using BatMobile.Skeleton.Navigation;
 using BatMobile.SkeletonImpl.Users;
 using SolbeRia.XForms.SDK.Utils;
-using Wording = BatMobile.Wording.Skeleton;
 using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Site.Audit.Elements.Edition
 {
+    using Wording = BatMobile.Wording.Skeleton;
 	/// <summary>
 	/// Edit form for one audit item: steps through a sequence of items, deletes, cancels or saves,
 	/// and records each outcome in a shared action history.

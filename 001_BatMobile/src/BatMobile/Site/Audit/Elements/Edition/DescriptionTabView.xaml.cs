@@ -11,6 +11,9 @@ namespace BatMobile.Site.Audit.Elements.Edition
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DescriptionTabView : ContentView
     {
+        private DescriptionTabView ResPage;
+        private Grid mainGrid;
+
         #region Methods
         /// <summary>
         /// Builds the whole tab in code: resources first, because the fields control takes the
@@ -47,29 +50,29 @@ namespace BatMobile.Site.Audit.Elements.Edition
             labelStyle.Setters.Add(new Setter { Property = Label.FontAttributesProperty, Value = FontAttributes.Bold });
             resources.Add(labelStyle);
 
-            var entrepriseTemplate = new DataTemplate(LoadEntrepriseTemplate);
+            var entrepriseTemplate = EntrepriseTemplate;
             resources.Add("entrepriseTemplate", entrepriseTemplate);
-            var lotTemplate = new DataTemplate(LoadLotTemplate);
+            var lotTemplate = LotTemplate;
             resources.Add("lotTemplate", lotTemplate);
-            var etapeTemplate = new DataTemplate(LoadEtapeTemplate);
+            var etapeTemplate = EtapeTemplate;
             resources.Add("etapeTemplate", etapeTemplate);
-            var localisationTemplate = new DataTemplate(LoadLocalisationTemplate);
+            var localisationTemplate = LocalisationTemplate;
             resources.Add("localisationTemplate", localisationTemplate);
-            var intituleTemplate = new DataTemplate(LoadIntituleTemplate);
+            var intituleTemplate = CreateIntituleFieldTemplate();
             resources.Add("intituleTemplate", intituleTemplate);
-            var observationTemplate = new DataTemplate(LoadObservationTemplate);
+            var observationTemplate = CreateObservationFieldTemplate();
             resources.Add("observationTemplate", observationTemplate);
-            var dateButoirTemplate = new DataTemplate(LoadDateButoirTemplate);
+            var dateButoirTemplate = CreateDateButoirFieldTemplate();
             resources.Add("dateButoirTemplate", dateButoirTemplate);
-            var priorityTemplate = new DataTemplate(LoadPriorityTemplate);
+            var priorityTemplate = CreatePriorityFieldTemplate();
             resources.Add("priorityTemplate", priorityTemplate);
-            var dateTemplate = new DataTemplate(LoadDateTemplate);
+            var dateTemplate = DateFieldDataTemplate;
             resources.Add("dateTemplate", dateTemplate);
-            var openStringListTemplate = new DataTemplate(LoadOpenStringListTemplate);
+            var openStringListTemplate = OpenStringListFieldDataTemplate;
             resources.Add("openStringListTemplate", openStringListTemplate);
-            var multipleStringListTemplate = new DataTemplate(LoadMultipleStringListTemplate);
+            var multipleStringListTemplate = MultipleStringListFieldDataTemplate;
             resources.Add("multipleStringListTemplate", multipleStringListTemplate);
-            var stringListFieldTemplate = new DataTemplate(LoadStringListFieldTemplate);
+            var stringListFieldTemplate = StringListFieldDataTemplate;
             resources.Add("stringListFieldTemplate", stringListFieldTemplate);
 
             var fieldsTemplateSelector = new FieldsTemplateSelector {
@@ -97,7 +100,7 @@ namespace BatMobile.Site.Audit.Elements.Edition
             statusSelector.SetBinding(VisualElement.IsEnabledProperty, "ElementFormViewModel.IsEditable");
             statusSelector.HorizontalOptions = LayoutOptions.Center;
             statusSelector.SetValue(FlexLayout.JustifyContentProperty, FlexJustify.Center);
-            statusSelector.SetValue(BatMobile.SDK.Controls.Selector.ItemTemplateProperty, new DataTemplate(LoadColorStatusTemplate));
+            statusSelector.SetValue(BatMobile.SDK.Controls.Selector.ItemTemplateProperty, CreateShapeItemTemplate());
 
             var statusLabel = new Label {
                 HorizontalOptions = LayoutOptions.FillAndExpand,

@@ -8,10 +8,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using Wording = BatMobile.Wording.Skeleton;
 
 namespace BatMobile.Site.Audit.FormTemplates.Composition
 {
+    using Wording = BatMobile.Wording.Skeleton;
 	using Skeleton.Framework;
 	using Skeleton.Navigation;
 	using Xamarin.Forms;
