@@ -104,7 +104,7 @@ namespace BatMobile.SDK.Utils
         /// <summary>
         /// Detect intersecting segments
         /// </summary>
-        public static bool IsPolygonValid(IEnumerable<Point> surfacePoints, bool isPolyline = false)
+        public static bool IsPolygonValid(this IEnumerable<Point> surfacePoints, bool isPolyline = false)
         {
             // Fewer than 3 points cannot enclose an area, so they are invalid even as a polyline.
             if (surfacePoints.Count() < 3)
@@ -132,7 +132,7 @@ namespace BatMobile.SDK.Utils
         /// angle is in radians and the rotation is about the origin. Both results are computed
         /// before assigning, because Y needs the original X.
         /// </summary>
-        public static void RotatePoint(ref SKPoint point, double angle)
+        public static void RotatePoint(this ref SKPoint point, double angle)
         {
             var xxx = (float)(point.X * Math.Cos(angle) - point.Y * Math.Sin(angle));
             var yyy = (float)(point.X * Math.Sin(angle) + point.Y * Math.Cos(angle));
@@ -161,7 +161,7 @@ namespace BatMobile.SDK.Utils
         /// <summary>
         /// Clamps each axis to [0,1] on its own. Example: (1.3, -0.2) becomes (1, 0).
         /// </summary>
-        public static Point GetBoundedPoint(Point location)
+        public static Point GetBoundedPoint(this Point location)
         {
             var position = CheckPositionOverflow(location);
             var newX = location.X;
@@ -191,7 +191,7 @@ namespace BatMobile.SDK.Utils
         /// (Top/Left) or the max edge lands on 1. If the shape is larger than 1 on an axis, it
         /// still overflows on that axis.
         /// </summary>
-        public static IEnumerable<Point> GetBoundedPoints(IEnumerable<Point> points, double xShift, double yShift)
+        public static IEnumerable<Point> GetBoundedPoints(this IEnumerable<Point> points, double xShift, double yShift)
         {
             var boundedPoints = points.Select(p => new Point(p.X + xShift, p.Y + yShift)).ToList();
 

@@ -15,7 +15,7 @@ namespace BatMobile.SDK.Utils
         /// square. Points exactly on 0 or 1 count as inside. A null matrix throws instead of
         /// returning a flag.
         /// </summary>
-        public static (Point, bool) TransformedPosition(Point position, SKMatrix? matrix)
+        public static (Point, bool) TransformedPosition(this Point position, SKMatrix? matrix)
         {
             if (matrix != null)
             {

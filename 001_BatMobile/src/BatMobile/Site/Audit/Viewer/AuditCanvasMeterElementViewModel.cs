@@ -52,7 +52,7 @@ namespace BatMobile.Site.Audit.Viewer
 				ComputeDistance(false);
 				PastillePoint =
 					PointTools.TransformedPosition(new Point(itemVM.PositionX, itemVM.PositionY), alignementMatrix)
-						.coordinate;
+						.Item1;
 				ComputeMatrixedPastillePoint();
 			}
 		}

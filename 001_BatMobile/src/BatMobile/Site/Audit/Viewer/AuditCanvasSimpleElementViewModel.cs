@@ -36,7 +36,7 @@ namespace BatMobile.Site.Audit.Viewer
 		protected override void InitPoints()
 		{
 			Points.Add(PointTools.TransformedPosition(new Point(ItemVM.PositionX, ItemVM.PositionY), _alignementMatrix)
-				.coordinate);
+				.Item1);
 			SetMatrixedPoints();
 		}
 

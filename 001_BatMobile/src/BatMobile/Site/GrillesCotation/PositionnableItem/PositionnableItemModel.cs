@@ -123,7 +123,7 @@ namespace BatMobile.Site.GrillesCotation.PositionnableItem
             IsOutOfPlan = !position.HasValue;
             if (position.HasValue)
             {
-                (Point inversedPos, bool _) = position.Value.TransformedPosition(matrix.Inverted());
+                (Point inversedPos, bool _) = PointTools.TransformedPosition(position.Value, matrix.Inverted());
                 PositionX = inversedPos.X;
                 PositionY = inversedPos.Y;
 
@@ -145,7 +145,7 @@ namespace BatMobile.Site.GrillesCotation.PositionnableItem
         {
             PlanModel plan = await LazySerialization.GetAsync<PlanModel>(IdPlan).NoSync();
             SKMatrix matrix = plan?.ReservesPlan?.TransformationMatrix ?? SKMatrix.MakeIdentity();
-            return new Point(PositionX, PositionY).TransformedPosition(matrix).position;
+            return PointTools.TransformedPosition(new Point(PositionX, PositionY), matrix).Item1;
         }
 
         public async Task<bool> GetIsOutOfPlanAsync()
@@ -154,7 +154,7 @@ namespace BatMobile.Site.GrillesCotation.PositionnableItem
             SKMatrix matrix = plan?.ReservesPlan?.TransformationMatrix ?? SKMatrix.MakeIdentity();
             // Out of plan if the flag is set or if the transform reports the point outside the
             // plan.
-            return new Point(PositionX, PositionY).TransformedPosition(matrix).isOutOfPlan || IsOutOfPlan;
+            return PointTools.TransformedPosition(new Point(PositionX, PositionY), matrix).Item2 || IsOutOfPlan;
         }
 
         #endregion

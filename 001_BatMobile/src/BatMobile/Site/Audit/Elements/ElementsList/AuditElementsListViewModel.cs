@@ -553,7 +553,7 @@ namespace BatMobile.Site.Audit.Elements.ElementsList
                                             // and only then converted with ActualPlanScale. The
                                             // identity matrix is used when the plan has no matrix,
                                             // which leaves the points unchanged.
-                                            var points = mae.Points.Select(pt => pt.TransformedPosition(planMatrix).touchPoint).ToList();
+                                            var points = mae.Points.Select(pt => pt.TransformedPosition(planMatrix).Item1).ToList();
 
                                             switch (aelivm.Model)
                                             {

@@ -27,6 +27,17 @@ namespace BatMobile.Site.Audit.Elements.ElementsList.Columns
 
         public AuditElementsListViewModel AuditElementsListViewModel { get; set; }
 
+        /// <summary>
+        /// A column of the audit elements list; its action filters the list on it. Without a definition the
+        /// column takes a star width.
+        /// </summary>
+        public AuditDataListColumn(string id, string title, AuditElementsListViewModel auditElementsListViewModel, ColumnDefinition definition = null)
+            : base(id, title, definition ?? new ColumnDefinition())
+        {
+            AuditElementsListViewModel = auditElementsListViewModel;
+            Action = OnColumnAction;
+        }
+
         private Task FilterColumnAsync(object context)
         {
             // With no list view model this returns a null Task, so awaiting it throws.
