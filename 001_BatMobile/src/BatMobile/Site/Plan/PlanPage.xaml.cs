@@ -20,7 +20,8 @@ namespace BatMobile.Site.Plan {
 
         public bool TrackOnce => false;
 
-        public PlanPage(PlanViewModel viewModel) : base(viewModel) {
+        public PlanPage(IPageSkeletonViewModel vm) : base(vm)
+        {
             InitializeComponent();
             BindableLayout.SetItemTemplate(offPlanStack, CreateReserveItemTemplate());
         }
