@@ -1,5 +1,5 @@
 using BatMobile.SDK.Controls.Buttons;
-using BatMobile.SDK.Controls.FontControls;
+using SolbeRia.XForms.SDK.Controls.FontAwesome;
 using BatMobile.SDK.Loc;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
@@ -11,6 +11,9 @@ namespace BatMobile.Site.Plan.PlanInformation
 	{
 		private sealed partial class ClientContactTemplate
 		{
+			internal object[] parentValues;
+			internal PlanInformationPage root;
+
 			internal object LoadDataTemplate()
 			{
 				var card = new Frame();

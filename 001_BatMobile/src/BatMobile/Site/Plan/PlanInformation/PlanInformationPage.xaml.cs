@@ -10,7 +10,6 @@ using static BatMobile.Skeleton.ApplicationServices;
 namespace BatMobile.Site.Plan.PlanInformation
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    [XamlFilePath("Site\\Plan\\PlanInformation\\PlanInformationPage.xaml")]
     public partial class PlanInformationPage : PageSkeleton, ITrackablePage
     {
         public PlanInformationPage(IPageSkeletonViewModel vm, bool canGoHome = true) : base(vm, false, canGoHome, false)
