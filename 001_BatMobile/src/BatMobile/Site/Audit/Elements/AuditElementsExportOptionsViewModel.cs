@@ -18,6 +18,8 @@ using BatMobile.Site.Audit.FormTemplates;
 using BatMobile.Site.Flags;
 using BatMobile.Site.Reserve.Export.Options;
 using OrganizationViewModel = BatMobile.Site.Audit.Elements.Options.OrganizationViewModel;
+using Organization = BatMobile.Site.Audit.Elements.Options.Organization;
+using FieldColumnOptionViewModel = BatMobile.Site.Audit.Elements.Options.FieldColumnOptionViewModel;
 using BatMobile.Skeleton;
 using BatMobile.Skeleton.Save;
 using BatMobile.Skeleton.Utils;
@@ -355,7 +357,7 @@ namespace BatMobile.Site.Audit.Elements
             SwitchCanSkipEmptyColumnsCommand = new Command(() => CanSkipEmptyColumns = !CanSkipEmptyColumns);
             // The CanExport lambda is re-evaluated only when ChangeCanExecute is called from the
             // name, date or watched collection changes.
-            ExportCommand = new MutexAsyncCommand(async () => { await FinalizeOptionsProcessAsync(canExport: true); }, canExecuteFunc: () => CanExport);
+            ExportCommand = new MutexAsyncCommand(async () => { await FinalizeOptionsProcessAsync(canExport: true); }, canExecute: () => CanExport);
             CancelExportCommand = new MutexAsyncCommand(async () => { await FinalizeOptionsProcessAsync(); });
             CloseSynchroWarningCommand = new Command(() => CloseWarnings(synchroWarning: true));
             CloseFiltersWarningCommand = new Command(() => CloseWarnings(filtersWarning: true));
@@ -409,7 +411,7 @@ namespace BatMobile.Site.Audit.Elements
                 {
                     // The list is rebuilt and re-added so the new template takes its place in name
                     // order.
-                    var templates = Templates.Append(target).OrderBy(t => t.Name).ToList();
+                    var templates = Enumerable.Append(Templates, target).OrderBy(t => t.Name).ToList();
                     Templates.Clear();
                     Templates.AddRange(templates);
                 }
@@ -441,7 +443,7 @@ namespace BatMobile.Site.Audit.Elements
             // SelectedPhotosCount always comes from PhotosCounts, whose entries are digit strings,
             // unless a template load left it null.
             template.SelectedPhotosCount = int.Parse(SelectedPhotosCount);
-            template.ImportOptionInTemplate(SelectedSections);
+            SectionExtensions.ImportOptionInTemplate(template, SelectedSections);
             template.SelectedSplitOption = (int) SelectedSplitOption.SplitOption;
             template.SelectedCompression = (int) SelectedCompression.Compression;
             template.SelectedTableOrientation = (int) SelectedTableOrientation.TableOrientation;
@@ -687,7 +689,7 @@ namespace BatMobile.Site.Audit.Elements
             // Each distinct form id is fetched; DistinctBy on the next line guards against two ids
             // resolving to the same template id.
             var forms = await formIds.SelectAsync(fi => AuditFormTemplateAccessor.GetAuditFormTemplateAsync(fi));
-            var formVMs = forms.DistinctBy(f => f.Id).Select(f => new AuditFormTemplateColumnsViewModel(f)).ToList();
+            var formVMs = MoreEnumerable.DistinctBy(forms, f => f.Id).Select(f => new AuditFormTemplateColumnsViewModel(f)).ToList();
             await formVMs.ForEachAsync(f => f.LoadVMAsync());
             Forms.AddRange(formVMs.OrderBy(f => f.Label));
             // Column changes on any form affect CanExport, so each form's selection is watched

@@ -84,12 +84,12 @@ namespace BatMobile.Site.Audit.Viewer
 
 						break;
 					}
-					case AuditShape.Rectangle:
-					case AuditShape.RoundedIsoscelesTriangle:
-					case AuditShape.Lozenge:
-					case AuditShape.Star:
-					case AuditShape.Losange:
-					case AuditShape.Triangle:
+					case AuditShape.Square:
+					case AuditShape.Diamond:
+					case AuditShape.Hexagon:
+					case AuditShape.Hexagon2:
+					case AuditShape.Parallelogram:
+					case AuditShape.Pentagon:
 					{
 						var (points, angle) = item.DrawingData;
 

@@ -146,7 +146,7 @@ namespace BatMobile.Site.Audit.Elements.Options
             return availableColumns;
         }
 
-        public static void ImportOptionInTemplate(AuditReportOptionsTemplateModel template, IEnumerable<Export.Options.AuditFormTemplateColumnsViewModel> options)
+        public static void ImportOptionInTemplate(this AuditReportOptionsTemplateModel template, IEnumerable<Export.Options.AuditFormTemplateColumnsViewModel> options)
         {
             // This rebuilds the template from scratch; forms not in the options list lose their
             // saved columns.
