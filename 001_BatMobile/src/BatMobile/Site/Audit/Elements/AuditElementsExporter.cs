@@ -11,6 +11,7 @@ using BatMobile.Services;
 using BatMobile.Site.Audit.Elements.Export.Columns;
 using BatMobile.Site.Audit.Elements.Export.Options;
 using BatMobile.Site.Audit.Elements.Options;
+using AuditColumnOptions = BatMobile.Site.Audit.Elements.Options.ColumnOptionExtensions;
 using BatMobile.Site.Audit.FormTemplates;
 using BatMobile.Site.Reserve.Base;
 using BatMobile.Site.Reserve.Export.Filters;
@@ -53,10 +54,10 @@ namespace BatMobile.Site.Audit.Elements
 
 		private string GetSort()
 		{
-            var sortColumnId = (_exportContext as FilteredAuditElementsExportContext)?.GetSortedColumnId().GetReportColumnIdFromVisualColumn();
+            var sortColumnId = (_exportContext as FilteredAuditElementsExportContext)?.GetSortedColumnId() is string sortedId ? AuditColumnOptions.GetReportColumnIdFromVisualColumn(sortedId) : null;
             // Sorting by the plan list column is not passed to the report. It falls back to the
             // Number column, which is also the default when no sort is available.
-            if(string.Equals(sortColumnId, "PlanListId".GetReportColumnIdFromVisualColumn()))
+            if(string.Equals(sortColumnId, AuditColumnOptions.GetReportColumnIdFromVisualColumn("PlanListId")))
             {
                 sortColumnId = null;
             }
@@ -68,7 +69,7 @@ namespace BatMobile.Site.Audit.Elements
             // Only filters that are active or click-selected are sent. A filter type with no
             // report equivalent maps to null and is dropped. Keys are converted to report column
             // ids.
-            var sortColumnTag = (_exportContext as FilteredAuditElementsExportContext)?.GetFilters().Where(f => f.IsFiltered || f.ClickSelected).Select(f => (filterTag: f.FilterId.GetReportColumnIdFromVisualColumn(), filterDto: GetReportFilterFromListFilter(f))).Where(tup => tup.filterDto != null);
+            var sortColumnTag = (_exportContext as FilteredAuditElementsExportContext)?.GetFilters().Where(f => f.IsFiltered || f.ClickSelected).Select(f => (filterTag: AuditColumnOptions.GetReportColumnIdFromVisualColumn(f.FilterId), filterDto: GetReportFilterFromListFilter(f))).Where(tup => tup.filterDto != null);
 			
 			// When the context is not a FilteredAuditElementsExportContext, this is an empty
 			// dictionary rather than null, so the later steps can look up and add keys.

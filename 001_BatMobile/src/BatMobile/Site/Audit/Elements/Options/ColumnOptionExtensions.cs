@@ -70,7 +70,7 @@ namespace BatMobile.Site.Audit.Elements.Options
         /// This maps list column Ids to report column tags; any other Id, such as a form field Id,
         /// passes through unchanged.
         /// </summary>
-        public static string GetReportColumnIdFromVisualColumn(string mobileColumnId)
+        public static string GetReportColumnIdFromVisualColumn(this string mobileColumnId)
         {
             switch (mobileColumnId)
             {
@@ -100,7 +100,7 @@ namespace BatMobile.Site.Audit.Elements.Options
         /// <summary>
         /// This gives the fixed position of a column in the report order.
         /// </summary>
-        public static int GetReportColumnIndex(string columnId)
+        public static int GetReportColumnIndex(this string columnId)
         {
             List<string> list = new List<string>
             {
