@@ -17,4 +17,9 @@ namespace SolbeRia.XForms.SDK.Controls.FontAwesome
     {
         public const string ArrowLeft = "\uf060";
     }
+
+    public static class FontAwesomeIcons
+    {
+        public const char Map = '\uf279';
+    }
 }

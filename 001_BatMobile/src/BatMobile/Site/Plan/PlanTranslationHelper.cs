@@ -2,6 +2,7 @@ using System;
 using System.Threading;
 using System.Threading.Tasks;
 using SolbeRia.XForms.PdfViewer;
+using SolbeRia.XForms;
 using Xamarin.Forms;
 
 namespace BatMobile.Site.Plan

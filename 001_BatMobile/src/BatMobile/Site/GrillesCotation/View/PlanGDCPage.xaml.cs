@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using Xamarin.Forms.Xaml;
 
 using SolbeRia.XForms.SDK;
+using SolbeRia.XForms;
 using SolbeRia.XForms.SDK.Controls.DragAndDrop.Effects;
 
 using BatMobile.Site.GrillesCotation.ReserveGdc;

@@ -9,6 +9,7 @@ using BatMobile.SDK;
 using BatMobile.SDK.Controls;
 using BatMobile.SDK.Controls.PhotoGallery.Annotation;
 using BatMobile.SDK.Effects.TouchTracking;
+using SolbeRia.XForms.SDK.Utils;
 
 namespace BatMobile.Site.Plan.Mesure
 {
