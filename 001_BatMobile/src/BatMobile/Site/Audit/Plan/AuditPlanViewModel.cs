@@ -605,14 +605,14 @@ namespace BatMobile.Site.Audit.Plan
         }
 
         /// <summary>
-        /// For FormAction.Add no sibling list is passed. Otherwise the form gets the current
+        /// For FormAction.Creation no sibling list is passed. Otherwise the form gets the current
         /// source, kept in its visualization order, or ordered by Number when no filter, search or
         /// sort is active.
         /// </summary>
         public Task OpenElementInFormAsync(AuditElementBase element, FormAction action = FormAction.Edition)
         {
             IEnumerable<AuditElementItemViewModel> aeivms = null;
-            if (action != FormAction.Add)
+            if (action != FormAction.Creation)
             {
                 if (_auditElementsListSwitcher.IsChangingVisualization)
                 {

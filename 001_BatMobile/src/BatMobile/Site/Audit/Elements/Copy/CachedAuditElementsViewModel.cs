@@ -109,7 +109,7 @@ namespace BatMobile.Site.Audit.Elements.Copy
 		/// Reloads the set, shows the selector popup and waits for the user's choice of element and
 		/// form type.
 		/// </summary>
-		public async Task<(AuditElementItemViewModel, AuditFormType)> LaunchElementsCacheSelector ()
+		public async Task<(AuditElementItemViewModel element, AuditFormType auditType)> LaunchElementsCacheSelector ()
 		{
 			await RefreshAsync ();
 			var selector = new AuditElementsCacheSelector (this);

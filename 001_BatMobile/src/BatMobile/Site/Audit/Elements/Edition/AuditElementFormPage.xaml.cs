@@ -12,7 +12,7 @@ namespace BatMobile.Site.Audit.Elements.Edition
     {
         private readonly WeakEventHandler<EventArgs> _editedAuditElementHandler;
 
-        public AuditElementFormPage(AuditElementFormViewModel vm) : base(vm: vm, addCancelGesture: false, addNavBarMessageView: false)
+        public AuditElementFormPage(AuditElementFormViewModel vm) : base(vm)
         {
             // Weak handler so the view model's event does not hold this page alive.
             _editedAuditElementHandler = new WeakEventHandler<EventArgs>(EditedAuditElementChanged);
