@@ -80,7 +80,7 @@ namespace BatMobile.Site.Audit.FormTemplates.Composition
             var editOnlineButton = new ContentButton();
             editOnlineButton.SetValue(View.VerticalOptionsProperty, LayoutOptions.Center);
             editOnlineButton.SetValue(View.HorizontalOptionsProperty, LayoutOptions.Start);
-            editOnlineButton.SetValue(Layout.PaddingProperty, new Thickness(8d, 0d));
+            editOnlineButton.SetValue(Xamarin.Forms.Layout.PaddingProperty, new Thickness(8d, 0d));
             editOnlineButton.ClickedTextColor = (Color)Application.Current.Resources["AppColorLum030"];
             editOnlineButton.SetBinding(ContentButton.CommandProperty, new Binding("OpenFormsEditionCommand"));
 
@@ -147,7 +147,7 @@ namespace BatMobile.Site.Audit.FormTemplates.Composition
             itemsControl.SetValue(ScrollView.VerticalScrollBarVisibilityProperty, ScrollBarVisibility.Never);
             itemsControl.SetBinding(ItemsControl.ItemsSourceProperty, new Binding("RootItems"));
             itemsControl.SetValue(ItemsControl.SpacingProperty, 10d);
-            itemsControl.SetValue(Layout.PaddingProperty, new Thickness(10d, 5d, 10d, 10d));
+            itemsControl.SetValue(Xamarin.Forms.Layout.PaddingProperty, new Thickness(10d, 5d, 10d, 10d));
 
             var itemTemplate = new DataTemplate();
             var itemTemplateLoader = new ItemTemplateLoader();
