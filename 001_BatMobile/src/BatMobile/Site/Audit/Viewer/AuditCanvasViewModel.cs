@@ -786,7 +786,7 @@ namespace BatMobile.Site.Audit.Viewer
             if (SelectedShape == null) return;
             // The pastille position is saved first, and the points are reset, before the creation
             // or edition branch runs.
-            await SelectedShape.Model.SetPositionAsync(SelectedShape.PastillePoint, resetPoints: true);
+            await SelectedShape.Model.SetPositionAsync(SelectedShape.PastillePoint, true);
             if (IsCreating)
             {
                 await ValidateCreationAsync();
@@ -816,7 +816,7 @@ namespace BatMobile.Site.Audit.Viewer
             }
             else
             {
-                SegmentAnalyticsService.TrackAuditItemCreation(_isCreatingFromLongTap ? AuditElementCreationType.LongPress : AuditElementCreationType.DragDrop, _shapeToCreate.Model.GetFormTypeFromElement());
+                SegmentAnalyticsService.TrackAuditItemCreation(_isCreatingFromLongTap ? AuditElementCreationType.LongPress : AuditElementCreationType.Toolbar, _shapeToCreate.Model.GetFormTypeFromElement());
 
                 // Creation is closed and the shape deselected before the form opens, so the canvas
                 // is no longer in creation while the form is shown.
@@ -877,7 +877,7 @@ namespace BatMobile.Site.Audit.Viewer
             // ExitEdition runs first so the canvas is left before the form opens; the form then
             // works on the off-plan element.
             ExitEdition();
-            SegmentAnalyticsService.TrackAuditItemCreation(_isCreatingFromLongTap ? AuditElementCreationType.LongPress : AuditElementCreationType.DragDrop, _shapeToCreate.Model.GetFormTypeFromElement());
+            SegmentAnalyticsService.TrackAuditItemCreation(_isCreatingFromLongTap ? AuditElementCreationType.LongPress : AuditElementCreationType.Toolbar, _shapeToCreate.Model.GetFormTypeFromElement());
             await _planVM.OpenElementInFormAsync(_shapeToCreate.Model, FormAction.Creation);
         }
 
@@ -910,7 +910,7 @@ namespace BatMobile.Site.Audit.Viewer
                         break;
                     case var _:
                         var relativePosition = _pdfInfosExporter.TransformToDocumentPosition(position.X, position.Y);
-                        await itemVM.Model.SetPositionAsync(relativePosition, resetPoints: true);
+                        await itemVM.Model.SetPositionAsync(relativePosition, true);
                         break;
                 }
                 await itemVM.Model.Save();

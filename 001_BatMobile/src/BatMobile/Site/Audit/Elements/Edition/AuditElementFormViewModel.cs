@@ -232,7 +232,7 @@ namespace BatMobile.Site.Audit.Elements.Edition
 				await DescriptionVM.ValidateFormAsync();
 				// A created item is recorded as Modified combined with Created; an edited one only
 				// as Modified.
-				elementAction |= _formAction == FormAction.Creation ? DocumentAction.Created : 0;
+				elementAction |= _formAction == FormAction.Creation ? DocumentAction.Added : 0;
 				ActionsLocalHistory.Add(GetCurrentElementActionItem(elementAction));
 
 				if (_formAction == FormAction.Creation)
