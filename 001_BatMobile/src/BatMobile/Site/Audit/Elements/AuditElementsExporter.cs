@@ -116,7 +116,7 @@ namespace BatMobile.Site.Audit.Elements
                     else
 					    return new DateFilterDto(dateVM.FromDate ?? default, dateVM.ToDate ?? default);
 				case StringFilterViewModel stringVM:
-					var filterDto = new ListFilterDto(stringVM.FilterId, stringVM.VisibleFilterItems.Where(vfi => vfi.IsChecked).Select(vfi => vfi.Value));
+					var filterDto = new ListFilterDto(stringVM.VisibleFilterItems.Where(vfi => vfi.IsChecked).Select(vfi => vfi.Value));
 					// Checking an empty entry in the list means "no value". Both the empty string
 					// and null are added so the report matches items whichever way the blank is
 					// stored. Each is added only once.
@@ -389,7 +389,7 @@ namespace BatMobile.Site.Audit.Elements
 					_auditElementsExportOptionsVM.Unload();
 					_auditElementsExportOptionsVM = null;
 					// The notification stays up for 10 seconds.
-					await NotificationPopup.LaunchNewNotificationAsync(BatMobile.Wording.Skeleton.exportRequestSent, NotificationMode.Success, millisecondsToWait: 10000);
+					await NotificationPopup.LaunchNewNotificationAsync(BatMobile.Wording.Skeleton.exportRequestSent, NotificationMode.Success, duration: 10000);
 				}
 
 				if (exportStatus == HandleWebServiceStatus.NewOnlineVersion || exportStatus == HandleWebServiceStatus.CriticalError)
