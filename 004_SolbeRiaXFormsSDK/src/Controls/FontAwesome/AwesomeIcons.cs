@@ -22,4 +22,12 @@ namespace SolbeRia.XForms.SDK.Controls.FontAwesome
     {
         public const char Map = '\uf279';
     }
+
+    /// <summary>
+    /// The font type of the app's main icons.
+    /// </summary>
+    public static class AwesomeType
+    {
+        public const FontAwesomeTypes Primary = FontAwesomeTypes.Regular;
+    }
 }

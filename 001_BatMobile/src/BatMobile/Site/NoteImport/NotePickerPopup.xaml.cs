@@ -8,7 +8,6 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using static BatMobile.Skeleton.ApplicationServices;
-using TemplatedPopupPage = SolbeRia.XForms.SDK.Controls.Popups.TemplatedPopupPage;
 
 namespace BatMobile.Site.NoteImport
 {

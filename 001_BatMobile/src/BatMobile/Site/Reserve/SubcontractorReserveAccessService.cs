@@ -1,10 +1,10 @@
 using BatMobile.Database.Accessors;
 using BatMobile.Modules;
-using BatMobile.Site.Attachments;
 using BatMobile.Site.Decoupage.Model;
 using BatMobile.Site.Numerotations;
 using BatMobile.Site.Reserve.Base;
 using BatMobile.Site.Reserve.OPR;
+using static BatMobile.Skeleton.ApplicationServices;
 using BatMobile.Skeleton;
 using BatMobile.Skeleton.Users;
 using BatMobile.Utils;

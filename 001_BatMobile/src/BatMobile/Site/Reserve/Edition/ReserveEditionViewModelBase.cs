@@ -4,7 +4,6 @@ using BatMobile.SDK.Controls.StateRadioButtons;
 using BatMobile.Services;
 using BatMobile.Site.Decoupage.Model;
 using BatMobile.Site.Reserve.Base;
-using BatMobile.Site.Reserve.CommonResolver;
 using BatMobile.Site.Reserve.Forms;
 using BatMobile.Site.Reserve.FormTabs;
 using BatMobile.Site.Reserve.FormTabs.Subcontractor;
@@ -18,8 +17,6 @@ using BatMobile.Skeleton.Navigation;
 using BatMobile.Skeleton.Save;
 using BatMobile.SkeletonImpl.Users;
 using SolbeRia.PCL.SDK.Observable;
-using SolbeRia.PCL.SDK.PCLStorage;
-using SolbeRia.PCL.SDK.Xamarin.Essentials;
 using SolbeRia.XForms.SDK.Utils;
 using System;
 using System.Collections.Generic;
@@ -258,8 +255,8 @@ namespace BatMobile.Site.Reserve.Edition
             }
         }
 
-        public virtual bool CanCorrect => State == ReserveState.Raised;
-        public virtual bool CanCancelCorrection => State == ReserveState.Corrected;
+        public virtual bool CanCorrect => State == (int)ReserveState.Raised;
+        public virtual bool CanCancelCorrection => State == (int)ReserveState.Corrected;
         public virtual bool CanModifySubcontractorInfos => true;
         public virtual bool CanSignSubcontractorQuitus => false;
         public virtual bool OBVOBEXClientInfosEnabled => ReserveExtensions.GetModule(Model).Equals(BatMobile.Modules.ApplicationModule.OBVOBEX);
@@ -318,10 +315,10 @@ namespace BatMobile.Site.Reserve.Edition
         /// </summary>
         private async Task CorrectAsync()
         {
-            if (State == ReserveState.Raised)
+            if (State == (int)ReserveState.Raised)
             {
                 _hasApplyExplicitCorrectionInEdition = true;
-                SetState(ReserveState.Corrected);
+                SetState((int)ReserveState.Corrected);
                 await DisplayPopupService.Instance.ShowPopupAsync(new SubcontractorInfosEditor(this));
             }
         }
@@ -345,10 +342,10 @@ namespace BatMobile.Site.Reserve.Edition
         /// </summary>
         protected virtual void CancelCorrection()
         {
-            if (State == ReserveState.Corrected)
+            if (State == (int)ReserveState.Corrected)
             {
                 _hasApplyExplicitCorrectionInEdition = false;
-                SetState(ReserveState.Raised);
+                SetState((int)ReserveState.Raised);
                 Model.Approvals.Clear();
             }
         }

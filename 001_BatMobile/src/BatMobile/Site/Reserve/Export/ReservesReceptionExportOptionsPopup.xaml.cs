@@ -1,8 +1,3 @@
-using BatMobile.Contacts.Business.View;
-using BatMobile.Exporting.Business.ViewModel;
-using BatMobile.Reserve.Business.View;
-using BatMobile.Reserve.Business.ViewModel;
-using BatMobile.Ui.Placemarking.Business.View;
 using Humanizer;
 using PCLStorage;
 using SolbeRia.Annotations;
@@ -15,14 +10,13 @@ using System.Threading.Tasks;
 using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.PancakeView;
-using Xamarin.Forms.Xaml;
 using GradientStop = Xamarin.Forms.PancakeView.GradientStop;
 using GradientStopCollection = Xamarin.Forms.PancakeView.GradientStopCollection;
+using Xamarin.Forms.Xaml;
 
 
 namespace BatMobile.Site.Reserve.Export
 {
-    [XamlFilePath("Site\\Reserve\\Export\\ReservesReceptionExportOptionsPopup.xaml")]
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ReservesReceptionExportOptionsPopup : TemplatedPopupPage
     {

@@ -1,6 +1,7 @@
 using BatMobile.Site.Assignation;
 using BatMobile.Site.Models;
 using BatMobile.Site.Reserve.Base;
+using static BatMobile.Skeleton.ApplicationServices;
 using BatMobile.Skeleton;
 using BatMobile.Skeleton.Users;
 using BatMobile.Skeleton.Utils;
@@ -158,7 +159,7 @@ namespace BatMobile.Site.Reserve.MultiLevel
                 case 4:
                     return NextContributorState.None;
                 default:
-                    return await reserve.IsReserveToDoAsync() ? NextContributorState.IAmTheNextContributor : NextContributorState.IAmNotTheNextContributor;
+                    return await reserve.IsReserveToDoAsync() ? NextContributorState.MeAndMyCompany : NextContributorState.Other;
             }
         }
 

@@ -13,6 +13,7 @@ using BatMobile.Site.Assignation;
 using BatMobile.Site.Models;
 using BatMobile.Site.Reserve.Base;
 using BatMobile.Skeleton;
+using static BatMobile.Skeleton.ApplicationServices;
 using BatMobile.Skeleton.Model;
 using BatMobile.Skeleton.Save;
 using BatMobile.Utils;
@@ -74,7 +75,7 @@ namespace BatMobile.Site.Reserve.Relance
             SiteModel chantier = await _reserves.First()
                 .GetRootAsync();
 
-            SiteInfos siteInfo = await chantier.GetSiteInfosAsync();
+            Infos.SiteInfosModel siteInfo = await chantier.GetSiteInfosAsync();
 
             EmailTemplateData emailData = await EmailTemplateDataHelper
                 .GetRelanceDataAsync(siteInfo, _reserves).NoSync();

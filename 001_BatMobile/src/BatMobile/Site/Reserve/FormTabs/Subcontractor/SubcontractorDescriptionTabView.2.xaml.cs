@@ -3,13 +3,11 @@ using BatMobile.SDK.Controls.StateRadioButtons;
 using BatMobile.Site.Reserve.Edition;
 using BatMobile.Site.Reserve.Forms.LegacyFields.RDV;
 using BatMobile.Site.Reserve.OBVOBEX;
-using Xamarin.CommunityToolkit.Converters;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace BatMobile.Site.Reserve.FormTabs.Subcontractor
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SubcontractorDescriptionTabView : ContentView
     {
         /// <summary>

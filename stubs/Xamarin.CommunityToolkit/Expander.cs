@@ -1,4 +1,4 @@
-// Replaces Xamarin.CommunityToolkit's Expander and CameraView (package Xamarin.CommunityToolkit): the expander shows its content while expanded; the camera's picture comes from the platform.
+// Replaces Xamarin.CommunityToolkit's Expander (package Xamarin.CommunityToolkit): shows its content under the header while expanded.
 using System;
 using Xamarin.Forms;
 
@@ -61,46 +61,5 @@ namespace Xamarin.CommunityToolkit.UI.Views
             if (IsExpanded && _content != null)
                 _layout.Children.Add(_content);
         }
-    }
-
-    public enum CameraOptions { Default, Back, Front, External }
-
-    public enum CameraFlashMode { Off, On, Auto, Torch }
-
-    public enum CameraCaptureMode { Default, Photo, Video }
-
-    public class MediaCapturedEventArgs : EventArgs
-    {
-        public MediaCapturedEventArgs(ImageSource image, double rotation)
-        {
-            Image = image;
-            Rotation = rotation;
-        }
-
-        public ImageSource Image { get; }
-        public double Rotation { get; }
-    }
-
-    public class CameraView : View
-    {
-        public static readonly BindableProperty CameraOptionsProperty = BindableProperty.Create(nameof(CameraOptions), typeof(CameraOptions), typeof(CameraView), CameraOptions.Default);
-        public static readonly BindableProperty FlashModeProperty = BindableProperty.Create(nameof(FlashMode), typeof(CameraFlashMode), typeof(CameraView), CameraFlashMode.Off);
-        public static readonly BindableProperty CaptureModeProperty = BindableProperty.Create(nameof(CaptureMode), typeof(CameraCaptureMode), typeof(CameraView), CameraCaptureMode.Default);
-        public static readonly BindableProperty ZoomProperty = BindableProperty.Create(nameof(Zoom), typeof(double), typeof(CameraView), 1d);
-
-        public CameraOptions CameraOptions { get => (CameraOptions)GetValue(CameraOptionsProperty); set => SetValue(CameraOptionsProperty, value); }
-        public CameraFlashMode FlashMode { get => (CameraFlashMode)GetValue(FlashModeProperty); set => SetValue(FlashModeProperty, value); }
-        public CameraCaptureMode CaptureMode { get => (CameraCaptureMode)GetValue(CaptureModeProperty); set => SetValue(CaptureModeProperty, value); }
-        public double Zoom { get => (double)GetValue(ZoomProperty); set => SetValue(ZoomProperty, value); }
-
-        public event EventHandler<MediaCapturedEventArgs> MediaCaptured;
-
-        /// <summary>Raised by Shutter: the platform takes the picture and hands it back through RaiseMediaCaptured.</summary>
-        public event EventHandler ShutterClicked;
-
-        public void Shutter() => ShutterClicked?.Invoke(this, EventArgs.Empty);
-
-        /// <summary>What the platform calls with the picture taken.</summary>
-        public void RaiseMediaCaptured(MediaCapturedEventArgs args) => MediaCaptured?.Invoke(this, args);
     }
 }
