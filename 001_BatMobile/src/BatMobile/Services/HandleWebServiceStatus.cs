@@ -8,6 +8,10 @@ namespace BatMobile.Services
 		Success,
 		Error,
 		CriticalError,
-		NewOnlineVersion
+		NewOnlineVersion,
+		/// <summary>
+		/// The server answered with its status error (its state shown to the user).
+		/// </summary>
+		StatusException
 	}
 }

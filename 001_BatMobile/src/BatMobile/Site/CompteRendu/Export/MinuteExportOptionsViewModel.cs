@@ -429,9 +429,9 @@ namespace BatMobile.Site.CompteRendu.Export
         private async Task LoadWarningSectionAsync()
         {
             LocalAncestorSynchronizationState siteState = await LocalAncestorSynchronizationStateHelper.GetStateAsync(_siteMinute.IdRoot);
-            // Every state other than Synchronized shows the warning, including partial or unknown
+            // Every state other than UpToDate shows the warning, including partial or unknown
             // states.
-            IsSynchroWarningRelevant = siteState.AncestorState != LocalAncestorSynchronizationState.SynchronizationState.Synchronized;
+            IsSynchroWarningRelevant = siteState.AncestorState != AncestorSynchronizationState.UpToDate;
         }
 
         /// <summary>

@@ -21,7 +21,7 @@ namespace BatMobile.Site.CompteRendu.Views.TreeView.Elements.PicturesPopup {
 			_element = element;
 			Pictures = new ObservableCollection<IGalleryPhoto>();
 			OpenFullScreenCommand = new MutexAsyncCommand<object>(async (param) => {
-				await ExternalImageViewerService.OpenPieceJointeFullScreen(param, Pictures);
+				await ApplicationServices.ExternalImageViewerService.OpenPieceJointeFullScreen(param, Pictures);
 			});
 		}
 
