@@ -29,7 +29,7 @@ namespace BatMobile.Site.Plan
 			{
 				var button = new ExtendedButton();
 
-				button.SetValue(ExtendedButton.DragModeProperty, DragMode.Drag);
+				button.SetValue(ExtendedButton.DragModeProperty, DragMode.Simple);
 				button.SetBinding(ExtendedButton.DragContextProperty, new Binding("."));
 				button.SetValue(ExtendedButton.LongPressPositioningEnabledProperty, false);
 

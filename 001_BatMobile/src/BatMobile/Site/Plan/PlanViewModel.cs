@@ -596,7 +596,7 @@ namespace BatMobile.Site.Plan
                     // The analytics type is read from IsOutOfPlan before the position changes. An
                     // off-plan reserve dropped on the plan is tracked as a drag-drop onto the
                     // drawing.
-                    SegmentAnalyticsService.TrackMoveDefect(resModel.IsOutOfPlan ? DefectMoveType.DragDropOnDrawing : DefectMoveType.OnDrawing);
+                    SegmentAnalyticsService.TrackMoveDefect(resModel.IsOutOfPlan ? DefectMoveType.DragDropToDrawing : DefectMoveType.ToDrawing);
                 }
                 // The tap is converted to document coordinates, where the plan spans 0 to 1 on
                 // both axes. Without an exporter the position falls back to Point.Zero, which lies

@@ -29,7 +29,7 @@ namespace BatMobile.Site.GrillesCotation.View
                         draggable.StyleId = "draggable";
                     }
 
-                    draggable.SetValue(ExtendedButton.DragModeProperty, DragMode.Layout);
+                    draggable.SetValue(ExtendedButton.DragModeProperty, BatMobile.SDK.Controls.Buttons.DragMode.Simple);
                     draggable.SetValue(ExtendedButton.LongPressPositioningEnabledProperty, false);
 
                     // Resolves the element registered as "Page" in the name scopes of the

@@ -1,5 +1,7 @@
 using BatMobile.SDK.Controls.Buttons;
-using SolbeRia.XForms.SDK.Controls.FontAwesome;
+using BatMobile.SDK.Controls.FontControls;
+using AwesomeLabel = SolbeRia.XForms.SDK.Controls.FontAwesome.AwesomeLabel;
+using FontAwesomeTypes = SolbeRia.XForms.SDK.Controls.FontAwesome.FontAwesomeTypes;
 using BatMobile.SDK.Loc;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;

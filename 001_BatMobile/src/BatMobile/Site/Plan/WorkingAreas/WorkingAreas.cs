@@ -53,7 +53,7 @@ namespace BatMobile.Site.Plan.WorkingAreas
             // unchanged; points that land on the same position merge in the set.
             return new WorkingArea()
             {
-                Points = new HashSet<Point>(area.Points.Select(p => p.TransformedPosition(matrix).point)),
+                Points = new HashSet<Point>(area.Points.Select(p => p.TransformedPosition(matrix).Point)),
             };
         }
 
