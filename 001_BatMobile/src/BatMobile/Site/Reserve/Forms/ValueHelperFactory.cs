@@ -73,7 +73,7 @@ namespace BatMobile.Site.Reserve.Forms
         }
         
         
-        public static IReserveFieldValueHelper GetHelper(IField field)
+        public static IReserveFieldValueHelper GetHelper(this IField field)
         {
             // A null field is not a CustomField, so it goes to GetFormsHelper and ends in its
             // ArgumentException.

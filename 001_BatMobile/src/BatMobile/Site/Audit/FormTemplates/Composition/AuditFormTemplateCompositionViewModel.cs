@@ -1,3 +1,4 @@
+using BatMobile.FormTemplates.Audit;
 using BatMobile.Modules;
 using BatMobile.Site.Audit.FormTemplates.Selection;
 using BatMobile.SkeletonImpl.Users;

@@ -34,7 +34,7 @@ namespace BatMobile.Site.Audit.Elements.Export.Columns
                                     column.GetColumnLengthForExport(),
                                     isNeeded,
                                     column.GetColumnFont(),
-                                    justification: column.GetJustificationForExport().ToString());
+                                    cellsHorizontalAlignment: column.GetJustificationForExport().ToString());
         }
 
         public static ColumnOption CreateFromFieldColumn(IField field, bool isNeeded)
@@ -88,7 +88,7 @@ namespace BatMobile.Site.Audit.Elements.Export.Columns
                                     field.Id,
                                     new ReportGridLength(minimumWidth, unitType),
                                     isNeeded,
-                                    justification: justification.ToString());
+                                    cellsHorizontalAlignment: justification.ToString());
         }
     }
 }
