@@ -45,7 +45,7 @@ namespace BatMobile.Site.GrillesCotation.PointsControle
         /// null. For example, (Conforme, SansObjet) gives SansObjet, and (null, Conforme) gives
         /// Conforme.
         /// </summary>
-        public static ConformeValue? GetMainConformity(ConformeValue? conformity1, ConformeValue? conformity2)
+        public static ConformeValue? GetMainConformity(this ConformeValue? conformity1, ConformeValue? conformity2)
         {
             if (conformity1 == ConformeValue.NonConforme || conformity2 == ConformeValue.NonConforme)
                 return ConformeValue.NonConforme;
