@@ -1,7 +1,6 @@
 using BatMobile.SDK.Controls.Buttons;
 using BatMobile.SDK.Controls.FontControls;
 using AwesomeLabel = SolbeRia.XForms.SDK.Controls.FontAwesome.AwesomeLabel;
-using FontAwesomeTypes = SolbeRia.XForms.SDK.Controls.FontAwesome.FontAwesomeTypes;
 using BatMobile.SDK.Loc;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
@@ -56,7 +55,7 @@ namespace BatMobile.Site.Plan.PlanInformation
 				{
 					Margin = new Thickness(10),
 					Text = "\uF1AE",
-					AwesomeType = FontAwesomeTypes.Solid,
+					AwesomeType = SolbeRia.XForms.SDK.Controls.FontAwesome.FontAwesomeTypes.Solid,
 					TextColor = Color.Black,
 					VerticalOptions = LayoutOptions.Center
 				};
