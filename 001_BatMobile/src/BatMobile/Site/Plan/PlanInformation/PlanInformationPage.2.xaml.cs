@@ -14,7 +14,7 @@ namespace BatMobile.Site.Plan.PlanInformation
 	    /// Code-behind holds no logic; the XAML binds to PlanInformationViewModel, which must be
 	    /// set as BindingContext.
 	    /// </summary>
-	    public PlanInformationPage()
+	    public PlanInformationPage() : base(null)
 		{
 		    // Required before any named XAML element is used.
 		    InitializeComponent();
