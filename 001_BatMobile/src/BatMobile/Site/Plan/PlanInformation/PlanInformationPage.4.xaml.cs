@@ -15,6 +15,7 @@ using BatMobile.SDK.Utils.Tracking;
 using Rg.Plugins.Popup.Extensions;
 using static BatMobile.Skeleton.Framework.PageSkeleton;
 using BatMobile.Site.Decoupage.Model.Infos;
+using BatMobile.Site.Affectations;
 using BatMobile.Skeleton.Users;
 using static BatMobile.Skeleton.ApplicationServices;
 
@@ -234,17 +235,17 @@ namespace BatMobile.Site.Plan.PlanInformation
         /// </summary>
         protected IEnumerable<ClientViewModel> GetClients()
         {
-            var lContacts = _planInfos.GetContacts();
+            var lContacts = _planInfos.GetAllContacts();
             var list = new List<ClientViewModel>();
             if (lContacts.ContainsKey(ContactStatus.Gestionnaire))
                 list.AddRange(lContacts[ContactStatus.Gestionnaire].Select(
-                    gest => new GestionnaireViewModel(gest as Gestionnaire) { Status = ContactStatus.Gestionnaire }));
+                    gest => new GestionnaireViewModel(gest as Gestionnaire, null, null) { Status = ContactStatus.Gestionnaire }));
             if (lContacts.ContainsKey(ContactStatus.Proprietaire))
                 list.AddRange(lContacts[ContactStatus.Proprietaire].Select(
-                    prop => new ClientViewModel(prop) { Status = ContactStatus.Proprietaire }));
+                    prop => new ClientViewModel(prop as Client, null, null) { Status = ContactStatus.Proprietaire }));
             if (lContacts.ContainsKey(ContactStatus.Locataire))
                 list.AddRange(lContacts[ContactStatus.Locataire].Select(
-                    loc => new ClientViewModel(loc) { Status = ContactStatus.Locataire }));
+                    loc => new ClientViewModel(loc as Client, null, null) { Status = ContactStatus.Locataire }));
             return list;
         }
         /// <summary>
