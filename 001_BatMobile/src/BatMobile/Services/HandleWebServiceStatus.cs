@@ -8,6 +8,7 @@ namespace BatMobile.Services
 		Success,
 		Error,
 		CriticalError,
+		NewOnlineVersion,
 		/// <summary>
 		/// The server answered with its status error (its state shown to the user).
 		/// </summary>

@@ -13,11 +13,11 @@ using BatMobile.Skeleton.Model;
 using BatMobile.Skeleton.Navigation;
 using BatMobile.SkeletonImpl.Users;
 using SolbeRia.XForms.SDK.Utils;
-using Wording = BatMobile.Wording.Skeleton;
 using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Site.Audit.Elements.Edition
 {
+    using Wording = BatMobile.Wording.Skeleton;
 	/// <summary>
 	/// Edit form for one audit item: steps through a sequence of items, deletes, cancels or saves,
 	/// and records each outcome in a shared action history.
@@ -232,7 +232,7 @@ namespace BatMobile.Site.Audit.Elements.Edition
 				await DescriptionVM.ValidateFormAsync();
 				// A created item is recorded as Modified combined with Created; an edited one only
 				// as Modified.
-				elementAction |= _formAction == FormAction.Creation ? DocumentAction.Created : 0;
+				elementAction |= _formAction == FormAction.Creation ? DocumentAction.Added : 0;
 				ActionsLocalHistory.Add(GetCurrentElementActionItem(elementAction));
 
 				if (_formAction == FormAction.Creation)
