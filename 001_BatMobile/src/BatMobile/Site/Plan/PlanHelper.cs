@@ -26,7 +26,7 @@ namespace BatMobile.Site.Plan
             if (plan?.Photo == null)
                 return null;
             var result = await ResourceBringerService.Instance.BringResourceFileAsync(plan.GetAttachmentKey(plan.Photo.FileName),
-                plan.GetAttachmentWebServiceRelativeURI(plan.Photo.FileName), ResourceOutputFormat.AbsoluteFilePath, BringResourceErrorHandling.ThrowsException).NoSync();
+                plan.GetAttachmentWebServiceRelativeURI(plan.Photo.FileName), ResourceOutputFormat.ORIGINAL, BringResourceErrorHandling.ThrowsException).NoSync();
             return result.ResourceAvailable ? File.OpenRead(result.ResourcePath) : null;
         }
 

@@ -3,6 +3,7 @@ using BatMobile.Site.Decoupage.Model;
 using BatMobile.Site.GrillesCotation.ReserveGdc;
 using BatMobile.Site.Reserve;
 using BatMobile.Site.Reserve.Base;
+using BatMobile.Site.Reserve.Item;
 using BatMobile.Skeleton.Save;
 using SolbeRia.XForms.PdfViewer;
 using SolbeRia.XForms.SDK.Utils;

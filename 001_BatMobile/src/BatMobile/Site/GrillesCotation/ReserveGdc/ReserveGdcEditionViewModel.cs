@@ -306,8 +306,8 @@ namespace BatMobile.Site.GrillesCotation.ReserveGdc
             }
             else if (hasStateChanged || hasPreviousReserveChanged)
             {
-                // Only a terminated state records the previous reserve id in its history entry.
-                if (OriginalModel.State == (int)ReserveState.Terminated)
+                // Only a pending state records the previous reserve id in its history entry.
+                if (OriginalModel.State == (int)ReserveState.Pending)
                 {
                     OriginalModel.StateHistory.Add(new StateHistoryElement(Skeleton.ApplicationServices.Session.CurrentUser.UserKey, DateTime.UtcNow, OriginalModel.State, OriginalModel.PreviousReserveId));
                 }
@@ -323,7 +323,7 @@ namespace BatMobile.Site.GrillesCotation.ReserveGdc
                 // served again.
                 if (action.Action == SDK.Controls.PhotoGallery.GalleryPossibleAction.Deleted || action.Action == SDK.Controls.PhotoGallery.GalleryPossibleAction.Modified)
                 {
-                    await Services.ResourceBringerService.Instance.DeleteFileFromCacheAsync(Model.GetAttachmentKey(action.FileName), SolbeRia.PCL.ResourceBringer.ResourceFormat.FromInternet);
+                    await Services.ResourceBringerService.Instance.DeleteFileFromCacheAsync(Model.GetAttachmentKey(action.FileName), SolbeRia.PCL.ResourceBringer.ResourceFormat.JPG);
                 }
             }
 

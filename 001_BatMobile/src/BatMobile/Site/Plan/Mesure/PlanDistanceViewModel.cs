@@ -4,7 +4,7 @@ using BatMobile.Services;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
-using BatMobile.Skeleton.ReleaseNotes;
+using SolbeRia.XForms.SDK.Controls.ReleaseNotes;
 using BatMobile.Skeleton.ReleaseNotes.IllustratedHelpPopup;
 using BatMobile.Site.Decoupage.Model;
 using Newtonsoft.Json;

@@ -192,7 +192,7 @@ namespace BatMobile.Site.Plan.Mesure
         /// </summary>
         public async Task InitPlanSource()
         {
-            _planImage = SKBitmap.Decode((await ResourceBringerService.Instance.BringResourceFileAsync(_planModel.GetAttachmentKey(_planModel.Photo.FileName), _planModel.GetAttachmentWebServiceRelativeURI(_planModel.Photo.FileName), ResourceOutputFormat.Path, BringResourceErrorHandling.ShowsMessages)).ResourcePath);
+            _planImage = SKBitmap.Decode((await ResourceBringerService.Instance.BringResourceFileAsync(_planModel.GetAttachmentKey(_planModel.Photo.FileName), _planModel.GetAttachmentWebServiceRelativeURI(_planModel.Photo.FileName), ResourceOutputFormat.IMAGE, BringResourceErrorHandling.ShowsMessages)).ResourcePath);
             ImageContainer = new SKImageContainer(_planImage);
 
             // This is done to clone plan image after reset/make undo on image container

@@ -6,7 +6,7 @@ using SkiaSharp;
 using BatMobile.SkeletonImpl.Users;
 using BatMobile.Skeleton.Users;
 using BatMobile.Site.Decoupage.Model;
-using BatMobile.Skeleton.ReleaseNotes;
+using SolbeRia.XForms.SDK.Controls.ReleaseNotes;
 using BatMobile.Services;
 using BatMobile.Skeleton.ReleaseNotes.IllustratedHelpPopup;
 

@@ -15,6 +15,7 @@ using BatMobile.SDK.Utils.Tracking;
 using Rg.Plugins.Popup.Extensions;
 using static BatMobile.Skeleton.Framework.PageSkeleton;
 using BatMobile.Site.Decoupage.Model.Infos;
+using BatMobile.Site.Clients;
 using BatMobile.Site.Affectations;
 using BatMobile.Skeleton.Users;
 using static BatMobile.Skeleton.ApplicationServices;
@@ -111,7 +112,7 @@ namespace BatMobile.Site.Plan.PlanInformation
             }
         }
 
-        public ObservableCollectionExtended<ClientViewModel> Contacts { get; set; }
+        public ObservableCollectionExtended<ClientFinalViewModelBase> Contacts { get; set; }
 
         public string LabelContact
         {
@@ -136,7 +137,7 @@ namespace BatMobile.Site.Plan.PlanInformation
         public PlanInformationViewModel(Decoupage.Model.PlanModel plan) : base(true)
         {
             _plan = plan;
-            Contacts = new ObservableCollectionExtended<ClientViewModel>();
+            Contacts = new ObservableCollectionExtended<ClientFinalViewModelBase>();
             // The command is enabled only while the address summary is non-empty. Address is still
             // unset here, so the command starts disabled until the Address setter refreshes it.
             OpenGPSCommand = new Command(OpenGPSAsync, () => { return !string.IsNullOrEmpty(Address?.Resume); });
@@ -213,7 +214,7 @@ namespace BatMobile.Site.Plan.PlanInformation
             SetType(_planInfos);
             var site = await GetRootAsync(_planInfos);
             Address = site?.SiteInfos?.Address;
-            IEnumerable<ClientViewModel> contacts = new List<ClientViewModel>();
+            IEnumerable<ClientFinalViewModelBase> contacts = new List<ClientFinalViewModelBase>();
 
             // Contacts are shown only when the user has the contacts right on the site's
             // affectations, or is a subcontractor.
@@ -233,10 +234,10 @@ namespace BatMobile.Site.Plan.PlanInformation
         /// <summary>
         /// Order is managers, then owners, then tenants. A status with no entry is skipped.
         /// </summary>
-        protected IEnumerable<ClientViewModel> GetClients()
+        protected IEnumerable<ClientFinalViewModelBase> GetClients()
         {
             var lContacts = _planInfos.GetAllContacts();
-            var list = new List<ClientViewModel>();
+            var list = new List<ClientFinalViewModelBase>();
             if (lContacts.ContainsKey(ContactStatus.Gestionnaire))
                 list.AddRange(lContacts[ContactStatus.Gestionnaire].Select(
                     gest => new GestionnaireViewModel(gest as Gestionnaire, null, null) { Status = ContactStatus.Gestionnaire }));

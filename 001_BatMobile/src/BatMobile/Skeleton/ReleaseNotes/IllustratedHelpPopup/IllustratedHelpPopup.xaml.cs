@@ -20,12 +20,12 @@ namespace BatMobile.Skeleton.ReleaseNotes.IllustratedHelpPopup
 
     public class IllustratedHelpViewModel : ObservableObject
     {
-        public IllustratedHelpViewModel(ReleaseViewModel releaseVM)
+        public IllustratedHelpViewModel(SolbeRia.XForms.SDK.Controls.ReleaseNotes.ReleaseViewModel releaseVM)
         {
             ReleaseViewModel = releaseVM;
         }
 
-        public ReleaseViewModel ReleaseViewModel { get; private set; }
+        public SolbeRia.XForms.SDK.Controls.ReleaseNotes.ReleaseViewModel ReleaseViewModel { get; private set; }
 
         /// <summary>
         /// Reads through ReleaseViewModel, so releaseVM must not be null.

@@ -325,7 +325,7 @@ namespace BatMobile.Site.Audit.Elements.Edition
                 // now referenced by the saved element.
                 if (action.Action == GalleryPossibleAction.Deleted || action.Action == GalleryPossibleAction.Modified)
                 {
-                    await ResourceBringerService.Instance.DeleteFileFromCacheAsync(Model.GetAttachmentKey(action.FileName), ResourceFormat.Photo);
+                    await ResourceBringerService.Instance.DeleteFileFromCacheAsync(Model.GetAttachmentKey(action.FileName), ResourceFormat.JPG);
                 }
             }
             await _originalModel.Save();
@@ -340,7 +340,7 @@ namespace BatMobile.Site.Audit.Elements.Edition
             {
                 if (action.Action == GalleryPossibleAction.Added)
                 {
-                    await ResourceBringerService.Instance.DeleteFileFromCacheAsync(Model.GetAttachmentKey(action.FileName), ResourceFormat.Photo);
+                    await ResourceBringerService.Instance.DeleteFileFromCacheAsync(Model.GetAttachmentKey(action.FileName), ResourceFormat.JPG);
                 }
             }
         }
@@ -370,7 +370,7 @@ namespace BatMobile.Site.Audit.Elements.Edition
         {
             if (await Model.GetParentPlanAsync() is PlanModel plan && Model is IPositionnable2D element)
             {
-                var result = await ResourceBringerService.Instance.BringResourceFileAsync(plan.GetAttachmentKey(plan.Photo.FileName), plan.GetAttachmentWebServiceRelativeURI(plan.Photo.FileName), ResourceOutputFormat.FilePath, BringResourceErrorHandling.ShowsMessages);
+                var result = await ResourceBringerService.Instance.BringResourceFileAsync(plan.GetAttachmentKey(plan.Photo.FileName), plan.GetAttachmentWebServiceRelativeURI(plan.Photo.FileName), ResourceOutputFormat.IMAGE, BringResourceErrorHandling.ShowsMessages);
                 if (result.ResourceAvailable)
                 {
                     return (result.ResourcePath, await element.GetPositionAsync());
