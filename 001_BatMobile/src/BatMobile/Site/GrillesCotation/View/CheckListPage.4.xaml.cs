@@ -8,6 +8,11 @@ namespace BatMobile.Site.GrillesCotation.View
 {
 	public partial class CheckListPage : ContentView
 	{
+		public CheckListPage ()
+		{
+			InitializeComponent();
+		}
+
 		/// <summary>
 		/// Local resources win over application-wide ones. If neither has the key, the application
 		/// dictionary indexer throws rather than returning null.
