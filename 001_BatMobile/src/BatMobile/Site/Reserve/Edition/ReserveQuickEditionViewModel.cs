@@ -35,6 +35,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using BatMobile.Referentiel;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Site.Reserve.Edition
 {

@@ -8,6 +8,7 @@ using BatMobile.Skeleton;
 using static BatMobile.Skeleton.ApplicationServices;
 using BatMobile.Skeleton.Users;
 using SolbeRia.XForms.SDK.Controls.Popups;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Site.Reserve.Export
 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Runtime.Serialization;
+using System.ComponentModel;
 using System.Threading.Tasks;
 using BatMobile.Database;
 using BatMobile.SDK.Serialization;

@@ -6,6 +6,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using MoreLinq;
 using System.IO;
+using BatMobile.SDK.Behaviors;
 
 namespace BatMobile.Site.Reserve.FormTabs.History.Base.Entities
 {
