@@ -7,6 +7,7 @@ namespace BatMobile.Services
 	{
 		Success,
 		Error,
-		CriticalError
+		CriticalError,
+		NoInternet
 	}
 }

@@ -761,7 +761,7 @@ namespace BatMobile.Site.Reserve.Base
             // Blobs are rebuilt even when CanSave refuses the save. LastEditionDate is stamped in
             // UTC only when the save goes ahead.
             await BeforeSaving(SerializerProvider.GetSerializer()).NoSync();
-            if (await this.CanSave().NoSync())
+            if (await GenericSaver.CanSave(this).NoSync())
             {
                 LastEditionDate = DateTime.UtcNow;
                 await base.Save().NoSync();
@@ -911,7 +911,7 @@ namespace BatMobile.Site.Reserve.Base
                 // Files are read through the key and URI of the source, and the copies are stored
                 // under this object's attachment key.
                 var resourceFile = await ResourceBringerService.Instance.BringResourceFileAsync(src.GetAttachmentKey(photo.FileName), src.GetAttachmentWebServiceRelativeURI(photo.FileName),
-                    ResourceOutputFormat.AbsoluteFilePath, BringResourceErrorHandling.Nothing).NoSync();
+                    ResourceOutputFormat.ORIGINAL, BringResourceErrorHandling.Nothing).NoSync();
 
                 if (!resourceFile.ResourceAvailable)
                 {

@@ -15,6 +15,12 @@ namespace BatMobile.Site.Reserve.Base
 		/// </summary>
 		Aborted = 4,
 
+		/// <summary>
+		/// Processed in a later or an earlier report.
+		/// </summary>
+		ProcessedInFuturRapport = 5,
+		ProcessedInPreviousRapport = 6,
+
 		Pending = -1
 	}
 }

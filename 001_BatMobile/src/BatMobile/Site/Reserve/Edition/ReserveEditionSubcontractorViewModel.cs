@@ -290,7 +290,7 @@ namespace BatMobile.Site.Reserve.Edition
                 // photos keep theirs. CancelAsync does the opposite and drops only the added ones.
                 if (action.Action == GalleryPossibleAction.Deleted || action.Action == GalleryPossibleAction.Modified)
                 {
-                    await ResourceBringerService.Instance.DeleteFileFromCacheAsync(Model.GetAttachmentKey(action.FileName), ResourceFormat.ResizedJpeg1280As80);
+                    await ResourceBringerService.Instance.DeleteFileFromCacheAsync(Model.GetAttachmentKey(action.FileName), ResourceFormat.JPG);
                 }
             }
             if (AppointmentsSubcontractorFieldViewModel != null)
@@ -328,7 +328,7 @@ namespace BatMobile.Site.Reserve.Edition
             foreach (var action in PhotosHistory)//On supprime toutes les photos ajoutées
             {
                 if(action.Action == GalleryPossibleAction.Added)
-                    await ResourceBringerService.Instance.DeleteFileFromCacheAsync(Model.GetAttachmentKey(action.FileName), ResourceFormat.ResizedJpeg1280As80);
+                    await ResourceBringerService.Instance.DeleteFileFromCacheAsync(Model.GetAttachmentKey(action.FileName), ResourceFormat.JPG);
             }
 
         }

@@ -471,7 +471,7 @@ namespace BatMobile.Site.Reserve.Edition
             {
                 var result = await ResourceBringerService.Instance.BringResourceFileAsync(
                     Plan.GetAttachmentKey(Plan.Photo.FileName),
-                    Plan.GetAttachmentWebServiceRelativeURI(Plan.Photo.FileName));
+                    Plan.GetAttachmentWebServiceRelativeURI(Plan.Photo.FileName), SolbeRia.PCL.ResourceBringer.ResourceOutputFormat.ORIGINAL);
 
 
                 if (result.ResourceAvailable)

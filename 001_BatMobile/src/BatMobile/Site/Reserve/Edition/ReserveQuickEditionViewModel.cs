@@ -304,7 +304,7 @@ namespace BatMobile.Site.Reserve.Edition
 			if (_plan != null)
 			{
 				BringResourceResult result = await ResourceBringerService.Instance.BringResourceFileAsync(_plan.GetAttachmentKey(_plan.Photo.FileName),
-					_plan.GetAttachmentWebServiceRelativeURI(_plan.Photo.FileName), ResourceOutputFormat.RealPath, BringResourceErrorHandling.ShowsMessages);
+					_plan.GetAttachmentWebServiceRelativeURI(_plan.Photo.FileName), ResourceOutputFormat.ORIGINAL, BringResourceErrorHandling.ShowsMessages);
 				if (result.ResourceAvailable)
 				{
 					return (result.ResourcePath, await GetCurrentCenteredPointAsync());

@@ -602,7 +602,7 @@ namespace BatMobile.Site.Reserve.Export
                 // warning shows if any site is not fully saved.
                 var states = await Task.WhenAll(_exportContext.Site.AsEnumerable().Select(site => LocalAncestorSynchronizationStateHelper.GetStateAsync(site.Id)));
 
-                IsSynchroWarningRelevant = states.Any(state => state != null && state.AncestorState != LocalAncestorSynchronizationState.SavedState.Saved);
+                IsSynchroWarningRelevant = states.Any(state => state != null && state.AncestorState != AncestorSynchronizationState.UpToDate);
             }
 
             // Only a FilteredExportContext with at least one active filter raises the filters

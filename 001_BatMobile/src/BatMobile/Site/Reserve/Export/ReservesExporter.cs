@@ -38,8 +38,8 @@ namespace BatMobile.Site.Reserve.Export
     {
         protected ReservesExportContext _exportContext = null;
         protected ReservesExportOptionsViewModel _reservesExportOptionsVM = null;
-        protected Report _report = null;
-        protected ReportRequestSource _reportRequestSource = null;
+        protected Report _report;
+        protected ReportRequestSource _reportRequestSource;
 
         public ReservesExporter(Report report, ReportRequestSource requestSource, ReservesExportContext context)
         {

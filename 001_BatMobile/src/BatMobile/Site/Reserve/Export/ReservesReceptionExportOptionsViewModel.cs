@@ -85,7 +85,7 @@ namespace BatMobile.Site.Reserve.Export
                 LoadEntrepriseSignatorySuggestionsAsync();
 
                 // Status is rebuilt from the reserves of the new trade and contractor, which
-                // resets the selected status to Accepted or NoReserves.
+                // resets the selected status to AcceptedWithDefects or Accepted.
                 LoadAcceptanceStatus();
             }
         }
@@ -342,10 +342,10 @@ namespace BatMobile.Site.Reserve.Export
 
             AcceptanceStatus.Clear();
             AcceptanceStatus.AddRange(AcceptanceStatusExtensions.GetAvailableStatus(_report).Select(rc => new AcceptanceStatusViewModel(rc, _contextReservesCount)));
-            // With no reserves the default status is NoReserves, otherwise it is Accepted. The
-            // selection is null if the report does not offer that status.
-            SelectedAcceptanceStatus = AcceptanceStatus.FirstOrDefault(a => a.Choice == (_contextReservesCount > 0 ? AcceptanceStatusChoice.Accepted
-                                                                                                                   : AcceptanceStatusChoice.NoReserves));
+            // With no reserves the default status is Accepted (no defect), otherwise it is
+            // AcceptedWithDefects. The selection is null if the report does not offer that status.
+            SelectedAcceptanceStatus = AcceptanceStatus.FirstOrDefault(a => a.Choice == (_contextReservesCount > 0 ? AcceptanceStatusChoice.AcceptedWithDefects
+                                                                                                                   : AcceptanceStatusChoice.Accepted));
         }
         #endregion
 

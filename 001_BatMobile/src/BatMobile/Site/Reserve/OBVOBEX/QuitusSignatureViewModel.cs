@@ -68,9 +68,9 @@ namespace BatMobile.Site.Reserve.OBVOBEX
             _mode = mode;
             _reserve = reserve;
             _pathsCollectionChangedHandler = new WeakEventHandler<NotifyCollectionChangedEventArgs>(PathsCollectionChanged);
-            // Client mode starts at the client signature step; every other mode starts at the
-            // provider step.
-            _currentStep = _mode == QuitusSignatureMode.Client ? ClientSignatureStep.Signature : ClientSignatureStep.PreterveSignature;
+            // Client mode starts at the client information step; every other mode starts at the
+            // signature step.
+            _currentStep = _mode == QuitusSignatureMode.Client ? ClientSignatureStep.Info : ClientSignatureStep.Signature;
 
             Horodatage = DateTime.Now;
             CompletedPaths = new ObservableCollection<SKPath>();

@@ -114,7 +114,7 @@ namespace BatMobile.Site.Reserve.Relance
                         ResourceBringerService.Instance.BringResourceFileAsync(
                             reserve.GetAttachmentKey(pj.FileName),
                             reserve.GetAttachmentWebServiceRelativeURI(pj.FileName),
-                            ResourceOutputFormat.AsResourceFilePath,
+                            ResourceOutputFormat.ORIGINAL,
                             BringResourceErrorHandling.ThrowsException);
 
                     if (result.ResourceAvailable)

@@ -8,11 +8,11 @@ namespace BatMobile.Site.Reserve.Export.Options
 	{
 
 		/// <summary>
-		/// A null or unparsable value falls back to Synthese instead of failing deserialization.
+		/// A null or unparsable value falls back to RapportReserves instead of failing deserialization.
 		/// </summary>
 		public override Report ReadJson(JsonReader reader, Type objectType, Report existingValue, bool hasExistingValue, JsonSerializer serializer)
 		{
-			return reader.Value != null && Enum.TryParse(reader.Value.ToString(), out Report report) ? report : Report.Synthese;
+			return reader.Value != null && Enum.TryParse(reader.Value.ToString(), out Report report) ? report : Report.RapportReserves;
 		}
 
 		/// <summary>

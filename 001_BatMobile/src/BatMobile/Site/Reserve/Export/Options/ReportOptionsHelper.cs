@@ -37,8 +37,8 @@ namespace BatMobile.Site.Reserve.Export.Options
 			if (report == Report.FicheReserve)
 			{
 				// For the defect sheet, the type list is replaced rather than extended. A request
-				// coming from a defect gets Avenant, and any other request gets BySection.
-				reportTypes = new List<ReportType> { (requestSource == ReportRequestSource.Defect) ? ReportType.Avenant : ReportType.BySection }.ToList();
+				// coming from a defect gets Single, and any other request gets Full.
+				reportTypes = new List<ReportType> { (requestSource == ReportRequestSource.Defect) ? ReportType.Single : ReportType.Full }.ToList();
 				if (!Session.CurrentUser.IsSubcontractor())
 				{
 					// Both types are inserted at position 0, so the final order is

@@ -190,7 +190,7 @@ namespace BatMobile.Site.Reserve.FormTabs.Comments
 
             BringResourceResult downloadResult = await ResourceBringerService.Instance.BringResourceFileAsync(User.GetAttachmentKey(User.GetPictureIdentifier()),
                                                                                                              User.GetAttachmentWebServiceRelativeURI(User.GetPictureIdentifier()),
-                                                                                                             ResourceOutputFormat.Image,
+                                                                                                             ResourceOutputFormat.IMAGE,
                                                                                                              BringResourceErrorHandling.Nothing);
 
             if (downloadResult.ResourceAvailable)

@@ -172,7 +172,7 @@ namespace BatMobile.Site.Reserve.FormTabs.History
 
             // With no error handling requested, a failed download shows only as an unavailable
             // resource.
-            BringResourceResult                 downloadResult          = await ResourceBringerService.Instance.BringResourceFileAsync(User.GetAttachmentKey(User.GetPictureIdentifier()), User.GetAttachmentWebServiceRelativeURI(User.GetPictureIdentifier()), SolbeRia.PCL.ResourceBringer.ResourceOutputFormat.ByteArray, BringResourceErrorHandling.Nothing);
+            BringResourceResult                 downloadResult          = await ResourceBringerService.Instance.BringResourceFileAsync(User.GetAttachmentKey(User.GetPictureIdentifier()), User.GetAttachmentWebServiceRelativeURI(User.GetPictureIdentifier()), SolbeRia.PCL.ResourceBringer.ResourceOutputFormat.IMAGE, BringResourceErrorHandling.Nothing);
             // On failure, Avatar keeps its empty value and IsAvatarLoaded stays false.
             if (downloadResult.ResourceAvailable)
             {
