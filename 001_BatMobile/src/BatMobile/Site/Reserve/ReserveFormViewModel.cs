@@ -240,7 +240,7 @@ namespace BatMobile.Site.Reserve
             DeleteCommand = new MutexAsyncCommand(DeleteAsync, () => IsDeletable);
             SendRelanceCommand = new MutexAsyncCommand(SendRelanceAsync, () => CanEdit && RelancesVM.CanSendRelance);
 
-            ExportReserveReportCommand = new MutexAsyncCommand<Report>(LaunchReserveExportAsync, r => r.CanExportReport(this));
+            ExportReserveReportCommand = new MutexAsyncCommand<Report>(LaunchReserveExportAsync, r => ExportHelper.CanExportReport(r, this));
         }
 
         #endregion

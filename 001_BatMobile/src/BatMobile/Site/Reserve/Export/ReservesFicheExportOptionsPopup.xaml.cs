@@ -26,7 +26,7 @@ namespace BatMobile.Site.Reserve.Export
 
             CloseCommand = new MutexAsyncCommand(async () =>
             {
-                await DisplayPopupService.Instance.DropPopupAsync();
+                await DisplayPopupService.Instance.CloseTopPopupAsync();
             });
 
             OpenTemplateActionsCommand = new MutexAsyncCommand(OpenTemplateActionsAsync);

@@ -47,12 +47,9 @@ namespace BatMobile.Site.Reserve.Export
             BindingContext = vm;
             CloseCommand = new MutexAsyncCommand(async () => {
                 await Task.Delay(100);
-                // On close, the chosen signatories and data flags are copied back to the linked
-                // reception view model.
-                vm.LinkedReceptionViewModel.SetExportOptions(vm.GetSignatoriesToExport(),
-                                                        vm.ExportData_WithReceptionData,
-                                                        vm.ExportData_WithReceptionPlan,
-                                                        vm.ExportData_WithAdvancement);
+                // Closing ends the process as the cancel button does; the view model keeps the
+                // chosen options.
+                vm.EndProcessCommand.Execute(false);
             });
             InitializeComponent();
         }

@@ -386,8 +386,8 @@ namespace BatMobile.Site.Reserve.Export
             // Exclude reserves already processed
             // Ideally we could take in account reserves that are 'levees de réserve' but
             // there is no VisitReserveContext in database if it is not processed in _report
-            _reserves = reserves.Where(r => r.State != ReserveState.ProcessedInFuturRapport
-                                         && r.State != ReserveState.ProcessedInPreviousRapport)
+            _reserves = reserves.Where(r => r.State != (int)ReserveState.ProcessedInFuturRapport
+                                         && r.State != (int)ReserveState.ProcessedInPreviousRapport)
                                 .ToList();
 
             // This count covers every open reserve; LoadAcceptanceStatus narrows it once a trade

@@ -19,7 +19,7 @@ namespace BatMobile.Site.Reserve.Forms
                 return LegacyFieldViewModelFactory.CreateViewModel(customField, chantier, reserve, listVMELR);
             }
 
-            return FieldViewModelFactory.CreateViewModel(field, reserve, chantier);
+            return FieldViewModelFactory.CreateCoreFieldViewModel(field, reserve, chantier);
         }
     }
 }

@@ -96,7 +96,7 @@ namespace BatMobile.Site.Reserve.GDC
         public async Task InitAsync()
         {
             // Appends without clearing, so a second call duplicates the items.
-            Plans.AddRange((await this._planIds.GetBulkAsync<PlanModel>()).Select(plan =>
+            Plans.AddRange((await LazySerialization.GetBulkAsync<PlanModel>(this._planIds)).Select(plan =>
                 new PlanSelectorItemViewModel(plan)));
         }
     }

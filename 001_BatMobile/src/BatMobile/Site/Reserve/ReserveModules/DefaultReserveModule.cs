@@ -13,8 +13,8 @@ namespace BatMobile.Site.Reserve.ReserveModules
         public DefaultReserveModule() { }
 
         public DefaultReserveModule(ApplicationModule module) : base(
-            name: null,
-            color: null,
+            idRoot: null,
+            idReserveModules: null,
             id: $"{nameof(ReserveModule)}_{module}")
         {
             Module = module;

@@ -492,7 +492,7 @@ namespace BatMobile.Site.Reserve.ReservesList
         public IEnumerable<ReserveItemViewModel> ApplyFiltersToReserves(IEnumerable<ReserveItemViewModel> source, IEnumerable<FilterViewModelBase> filters)
         {
             // Whatever filters apply, the result is always ordered by Number and materialized.
-            return source.ApplyFiltersToElements(filters)
+            return FiltersHelper.ApplyFiltersToElements(source, filters)
                 .OrderBy(r => r.Number)
                 .ToList();
         }

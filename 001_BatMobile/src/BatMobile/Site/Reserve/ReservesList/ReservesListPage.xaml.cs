@@ -44,7 +44,7 @@ namespace BatMobile.Site.Reserve.ReservesList
                 // InitializeComponent runs.
                 ToolBarItemsPrimary.Insert(0,
                     new SkeletonToolBarItem('\uF059'.ToString(), Wording.Skeleton.contact,
-                    new Command(async () => await ApplicationServices.DisplayContactPopup()), typeTemplate: FontAwesomeTypes.Solid));
+                    new Command(async () => await ApplicationServices.DisplayContactPopup()), awType: FontAwesomeTypes.Solid));
             }
 
             this.InitializeComponent();

@@ -3,6 +3,7 @@ using BatMobile.SDK.Controls.StateRadioButtons;
 using BatMobile.Site.Reserve.Edition;
 using BatMobile.Site.Reserve.Forms.LegacyFields.RDV;
 using BatMobile.Site.Reserve.OBVOBEX;
+using Xamarin.CommunityToolkit.Converters;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -25,7 +26,7 @@ namespace BatMobile.Site.Reserve.FormTabs.Subcontractor
         private void BuildLayout()
         {
             var stateButtons = new StateRadioButtons();
-            stateButtons.SetBinding(StateRadioButtons.ItemsSourceProperty, nameof(ReserveEditionSubcontractorViewModel.StateValues));
+            stateButtons.SetBinding(StateRadioButtons.StateValuesProperty, nameof(ReserveEditionSubcontractorViewModel.StateValues));
             // TwoWay so that picking a radio button writes the chosen state back to the view
             // model.
             stateButtons.SetBinding(StateRadioButtons.SelectedStateProperty, nameof(ReserveEditionSubcontractorViewModel.State), BindingMode.TwoWay);
@@ -53,7 +54,7 @@ namespace BatMobile.Site.Reserve.FormTabs.Subcontractor
                 nameof(QuitusSignatureEditionViewModel.ShowClientSignature),
                 nameof(QuitusSignatureEditionViewModel.ClientSignature)));
 
-            var appointmentsView = new AppointmentsSubcontractorFieldView();
+            var appointmentsView = new AppointmentsFieldTemplate();
             // The appointments view gets its own BindingContext, so its inner bindings resolve
             // against the appointments view model, not this tab's view model.
             appointmentsView.SetBinding(BindingContextProperty, nameof(ReserveEditionSubcontractorViewModel.AppointmentsSubcontractorFieldViewModel));
@@ -65,13 +66,13 @@ namespace BatMobile.Site.Reserve.FormTabs.Subcontractor
             // TwoWay so that text typed in the editor flows back into the comment property.
             commentEditor.SetBinding(Editor.TextProperty, nameof(ReserveEditionSubcontractorViewModel.SousTraitantCommentaire), BindingMode.TwoWay);
 
-            var photoGallery = new PhotoGalleryView();
-            photoGallery.SetBinding(PhotoGalleryView.GetPlanCropInfosActionProperty, nameof(ReserveEditionSubcontractorViewModel.GetPlanCropInfosAction));
-            photoGallery.SetBinding(PhotoGalleryView.DeletePhotoCommandProperty, nameof(ReserveEditionSubcontractorViewModel.DeletePhotoCommand));
-            photoGallery.SetBinding(PhotoGalleryView.AddPhotoCommandProperty, nameof(ReserveEditionSubcontractorViewModel.AddPhotoCommand));
-            photoGallery.SetBinding(PhotoGalleryView.AnnotatePhotoCommandProperty, nameof(ReserveEditionSubcontractorViewModel.AnnotatePhotoCommand));
-            photoGallery.SetBinding(PhotoGalleryView.OpenFullScreenCommandProperty, nameof(ReserveEditionSubcontractorViewModel.OpenFullScreenCommand));
-            photoGallery.SetBinding(PhotoGalleryView.IsEditableProperty, nameof(ReserveEditionSubcontractorViewModel.IsEditable));
+            var photoGallery = new PieceJointeGallery();
+            photoGallery.SetBinding(PieceJointeGallery.GetPlanCropInfosActionProperty, nameof(ReserveEditionSubcontractorViewModel.GetPlanCropInfosAction));
+            photoGallery.SetBinding(PieceJointeGallery.DeleteItemCommandProperty, nameof(ReserveEditionSubcontractorViewModel.DeletePhotoCommand));
+            photoGallery.SetBinding(PieceJointeGallery.AddItemCommandProperty, nameof(ReserveEditionSubcontractorViewModel.AddPhotoCommand));
+            photoGallery.SetBinding(PieceJointeGallery.AnnotateItemCommandProperty, nameof(ReserveEditionSubcontractorViewModel.AnnotatePhotoCommand));
+            photoGallery.SetBinding(PieceJointeGallery.OpenItemCommandProperty, nameof(ReserveEditionSubcontractorViewModel.OpenFullScreenCommand));
+            photoGallery.SetBinding(PieceJointeGallery.IsGalleryEnabledProperty, nameof(ReserveEditionSubcontractorViewModel.IsEditable));
 
             // Children are stacked in display order, and the whole tab scrolls as one unit.
             Content = new ScrollView

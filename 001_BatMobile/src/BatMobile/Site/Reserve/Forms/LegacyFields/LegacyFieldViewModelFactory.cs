@@ -34,7 +34,7 @@ namespace BatMobile.Site.Reserve.Forms.LegacyFields
                     return new ObservationFieldViewModel(field, chantier, reserve);
 
                 case "IntituleFieldId":
-                    return new IntituleFieldViewModel(field, chantier, reserve, listVMELR);
+                    return new ReserveIntituleFieldViewModel(field, chantier, reserve, listVMELR);
 
                 case "DateButoirFieldId":
                     return new DateButoirFieldViewModel(field, chantier, reserve);

@@ -158,7 +158,7 @@ namespace BatMobile.Site.Reserve.Forms.LegacyFields.RDV
                     eventDescription,
                     siteInfos.Address.ToString());
 
-                if (eventData.Created)
+                if (eventData.Sucess)
                 {
                     // The event is shown right after creation on iOS only.
                     if (Device.RuntimePlatform == Device.iOS)
@@ -169,7 +169,7 @@ namespace BatMobile.Site.Reserve.Forms.LegacyFields.RDV
                 else
                 {
                     await NotificationPopup.LaunchNewNotificationAsync(
-                        string.IsNullOrEmpty(eventData.Error) ? Wording.Business.eventCalendarError : eventData.Error,
+                        string.IsNullOrEmpty(eventData.Message) ? Wording.Business.eventCalendarError : eventData.Message,
                         NotificationMode.Failure);
                 }
             }
