@@ -216,7 +216,7 @@ namespace BatMobile.Site.Reserve.Forms.LegacyFields.RDV
                 Content = cancelLabel
             };
             cancelButton.SetValue(RoundedButton.PaddingProperty, new Thickness(25, 10, 25, 10));
-            cancelButton.SetValue(RoundedButton.RadiusProperty, new CornerRadius(5));
+            cancelButton.SetValue(RoundedButton.RadiusProperty, 5f);
             cancelButton.SetValue(ContentButton.ClickedTextColorProperty, FindResource<Color>("AppColorLum030"));
             cancelButton.SetBinding(ContentButton.CommandProperty, new Binding("ClosePopupCommand", source: this));
 
@@ -237,7 +237,7 @@ namespace BatMobile.Site.Reserve.Forms.LegacyFields.RDV
                 BackgroundColor = FindResource<Color>("AppColorLum030"),
                 Content = validateLabel
             };
-            validateButton.SetValue(RoundedButton.RadiusProperty, new CornerRadius(5));
+            validateButton.SetValue(RoundedButton.RadiusProperty, 5f);
             validateButton.SetValue(RoundedButton.PaddingProperty, new Thickness(25, 10, 25, 10));
             validateButton.SetBinding(ContentButton.CommandProperty, "ValidateCommand");
 
