@@ -32,6 +32,11 @@ namespace BatMobile.Site.Reserve.OBVOBEX
 			return ((IMarkupExtension<Color>)extension).ProvideValue(null);
 		}
 				
+		/// <summary>
+		/// The signature band of the signature step: a new drawing zone, time stamp and reset button.
+		/// </summary>
+		public View SignatureBand => LoadDataTemplate();
+
 		private View LoadDataTemplate()
 		{
 			var quitusLabel = new Label
