@@ -12,6 +12,7 @@ namespace BatMobile.Services
 		/// <summary>
 		/// The server answered with its status error (its state shown to the user).
 		/// </summary>
-		StatusException
+		StatusException,
+		NoInternet
 	}
 }

@@ -85,7 +85,7 @@ namespace BatMobile.Site.Reserve.Export
                 LoadEntrepriseSignatorySuggestionsAsync();
 
                 // Status is rebuilt from the reserves of the new trade and contractor, which
-                // resets the selected status to Accepted or NoReserves.
+                // resets the selected status to AcceptedWithDefects or Accepted.
                 LoadAcceptanceStatus();
             }
         }
@@ -342,10 +342,10 @@ namespace BatMobile.Site.Reserve.Export
 
             AcceptanceStatus.Clear();
             AcceptanceStatus.AddRange(AcceptanceStatusExtensions.GetAvailableStatus(_report).Select(rc => new AcceptanceStatusViewModel(rc, _contextReservesCount)));
-            // With no reserves the default status is NoReserves, otherwise it is Accepted. The
-            // selection is null if the report does not offer that status.
-            SelectedAcceptanceStatus = AcceptanceStatus.FirstOrDefault(a => a.Choice == (_contextReservesCount > 0 ? AcceptanceStatusChoice.Accepted
-                                                                                                                   : AcceptanceStatusChoice.NoReserves));
+            // With no reserves the default status is Accepted (no defect), otherwise it is
+            // AcceptedWithDefects. The selection is null if the report does not offer that status.
+            SelectedAcceptanceStatus = AcceptanceStatus.FirstOrDefault(a => a.Choice == (_contextReservesCount > 0 ? AcceptanceStatusChoice.AcceptedWithDefects
+                                                                                                                   : AcceptanceStatusChoice.Accepted));
         }
         #endregion
 
@@ -386,8 +386,8 @@ namespace BatMobile.Site.Reserve.Export
             // Exclude reserves already processed
             // Ideally we could take in account reserves that are 'levees de réserve' but
             // there is no VisitReserveContext in database if it is not processed in _report
-            _reserves = reserves.Where(r => r.State != ReserveState.ProcessedInFuturRapport
-                                         && r.State != ReserveState.ProcessedInPreviousRapport)
+            _reserves = reserves.Where(r => r.State != (int)ReserveState.ProcessedInFuturRapport
+                                         && r.State != (int)ReserveState.ProcessedInPreviousRapport)
                                 .ToList();
 
             // This count covers every open reserve; LoadAcceptanceStatus narrows it once a trade
