@@ -569,7 +569,7 @@ namespace BatMobile.Main
 
         public async Task OpenUserEditionAsync()
         {
-            await AppViewModel.Instance.NavigateAsync(new Skeleton.Users.Edition.UserEditionPage(new Skeleton.Users.Edition.UserEditionViewModel(Skeleton.ApplicationServices.Session.CurrentUser)));
+            await AppViewModel.Instance.NavigateAsync(new SkeletonImpl.Users.Edition.UserEditionPage(new SkeletonImpl.Users.Edition.UserEditionViewModel(Skeleton.ApplicationServices.Session.CurrentUser)));
         }
 
         /// <summary>

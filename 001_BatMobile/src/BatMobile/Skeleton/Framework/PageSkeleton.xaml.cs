@@ -130,8 +130,9 @@ namespace BatMobile.Skeleton.Framework
 
         public Command GoHomeCommand { get; set; }
 
-        public PageSkeleton(IPageSkeletonViewModel viewModel, bool useFormsNavigationBar = false, bool canGoHome = true)
+        public PageSkeleton(IPageSkeletonViewModel viewModel, bool useFormsNavigationBar = false, bool canGoHome = true, bool isSearchable = false)
         {
+            IsSearchable = isSearchable;
             _toolBarItemsSecondaryCollectionChangedHandler = new WeakEventHandler<NotifyCollectionChangedEventArgs>(OnToolBarItemsSecondaryChanged);
             _toolItemIsVisibleChanged = new WeakEventHandler<EventArgs>(ToolItem_IsVisibleChanged);
 

@@ -189,7 +189,7 @@ namespace BatMobile.Skeleton.Framework
             // Setting IsLoading back to false fires OnLoaded before the navigation call below.
             IsLoading = false;
 
-            return await Skeleton.AppViewModel.Instance.NavigateBackAsync(returnedData);
+            return await AppViewModel.Instance.NavigateBackAsync(returnedData);
         }
 
         public virtual bool CanGoBack() => AppViewModel.Instance.CanGoBack();

@@ -7,7 +7,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using SolbeRia.XForms.SDK.Controls.Interactive;
 using SolbeRia.XForms.SDK.Services;
-using SolbeRia.XForms.SDK.Utils;
 
 namespace BatMobile.Skeleton.ReleaseNotes
 {
@@ -19,7 +18,7 @@ namespace BatMobile.Skeleton.ReleaseNotes
 
         public ReleaseView()
         {
-            ApplicationServices.ConnectionHelper.ConnectionChanged += new WeakEventHandler<ConnectionChangedEventArgs>(ConnectionHelper_ConnectionChanged).Handler;
+            ApplicationServices.ConnectionHelper.ConnectionChanged += new SolbeRia.XForms.SDK.Utils.WeakEventHandler<ConnectionChangedEventArgs>(ConnectionHelper_ConnectionChanged).Handler;
 
             InitializeComponent();
         }

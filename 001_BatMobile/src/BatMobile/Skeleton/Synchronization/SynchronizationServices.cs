@@ -67,7 +67,7 @@ namespace BatMobile.Skeleton.Synchronization
             // Synchronisation du référentiel
             await new ReferentielSynchronizer().SynchronizeAsync().NoSync();
             // Synchronisation des données d'entrée de chantier
-            await new FavoriteChantiersSynchronizer().SynchronizeAsync().NoSync();
+            await new BatMobile.Sites.Favorite.FavoriteChantiersSynchronizer().SynchronizeAsync().NoSync();
 
             // Finalisation Progression Referentiel synchro
             referentielProgressionVM.ProgressionState = SynchroItemProgressionState.Completed;

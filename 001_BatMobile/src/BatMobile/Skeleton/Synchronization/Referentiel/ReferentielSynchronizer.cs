@@ -37,7 +37,7 @@ namespace BatMobile.Skeleton.Synchronization.Referentiel
                 if (doc is DocumentBase serializableDoc)
                     if (serializableDoc.ActionFlag == ActionFlag.ToUpdate)
                     {
-                        await DocumentBaseSynchronizationHelper.CommitDocumentAsync(doc, rotm => rotm.Revision).NoSync();
+                        await DocumentBaseSynchronizationHelper.CommitDocumentAsync<ReportOptionsTemplateModel>(doc, rotm => rotm.Revision).NoSync();
                     }
             }
         }
@@ -51,7 +51,7 @@ namespace BatMobile.Skeleton.Synchronization.Referentiel
                 if (doc is DocumentBase serializableDoc)
                     if (serializableDoc.ActionFlag == ActionFlag.ToUpdate)
                     {
-                        await DocumentBaseSynchronizationHelper.CommitDocumentAsync(doc, rotm => rotm.Revision).NoSync();
+                        await DocumentBaseSynchronizationHelper.CommitDocumentAsync<SiteMinuteReportOptionsTemplate>(doc, rotm => rotm.Revision).NoSync();
                     }
             }
         }
@@ -65,7 +65,7 @@ namespace BatMobile.Skeleton.Synchronization.Referentiel
                 if (doc is DocumentBase serializableDoc)
                     if (serializableDoc.ActionFlag == ActionFlag.ToUpdate)
                     {
-                        await DocumentBaseSynchronizationHelper.CommitDocumentAsync(doc, rotm => rotm.Revision).NoSync();
+                        await DocumentBaseSynchronizationHelper.CommitDocumentAsync<AuditReportOptionsTemplateModel>(doc, rotm => rotm.Revision).NoSync();
                     }
             }
         }

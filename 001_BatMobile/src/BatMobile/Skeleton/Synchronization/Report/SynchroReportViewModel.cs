@@ -128,7 +128,7 @@ namespace BatMobile.Skeleton.Synchronization.Report
 
             if (genericException != null)
             {
-                this.GenericError = ErrorItemViewModel.BuildErrorVMFromException(genericException);
+                this.GenericError = ErrorItemViewModel.BuildErrorVMFromException(genericException, string.Empty);
             }
 
             // Failures are grouped by site id and only the first is kept, so each failed site

@@ -1,4 +1,5 @@
 using SolbeRia.XForms.SDK.Controls.Popups;
+using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace BatMobile.SkeletonImpl.Users.Edition
