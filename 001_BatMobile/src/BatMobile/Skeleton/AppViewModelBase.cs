@@ -477,6 +477,11 @@ namespace BatMobile.Skeleton
             return (Color?)Xamarin.Forms.Application.Current.Resources["DefaultAppColor"];
         }
 
+        /// <summary>
+        /// The background picture that fits the screen: the landscape one when wider than high.
+        /// </summary>
+        public string GetOrientedBackground(double width, double height) => width > height ? "background_landscape.png" : "background_portrait.png";
+
         public void SetBackgroundColor(Color? backgroundColor)
         {
             // A null colour leaves the bar and app colour unchanged.

@@ -8,5 +8,7 @@ namespace BatMobile.Skeleton.Authentication
     public interface IAuthenticationLauncher
     {
         Task Launch(Session session);
+
+        string GetOrientedBackground(double width, double height);
     }
 }

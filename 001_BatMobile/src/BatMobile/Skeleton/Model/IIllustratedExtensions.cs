@@ -13,7 +13,7 @@ using System.Threading.Tasks;
 
 namespace BatMobile.Skeleton.Model
 {
-    public static class IIllustratedExtensions
+    public static partial class IIllustratedExtensions
     {
         /// <summary>
         /// Takes cares deleting from the local cache stored files whose attachment was deleted
