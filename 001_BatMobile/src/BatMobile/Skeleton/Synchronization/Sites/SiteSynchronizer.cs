@@ -480,7 +480,7 @@ namespace BatMobile.Skeleton.Synchronization.Sites
                     //Get oldDoc
                     var oldDoc = await LazySerialization.GetAsync<MyBaseDoc>(row.Doc.Id, null).NoSync();
                     // 0 means there is no local copy yet.
-                    var oldRev = oldDoc !=null ? DocumentBase.ParseRevisionString(oldDoc.Rev) : 0;
+                    var oldRev = oldDoc !=null ? ICouchDbDocumentExtension.ParseRevisionString(oldDoc.Rev) : 0;
 
                     itemsToSave.Add(row.Doc);
 

@@ -9,6 +9,9 @@ namespace BatMobile.SDK.Controls.PhotoGallery.Annotation
     {
         private sealed partial class ToolTemplate
         {
+            // The elements above the template, searched for resources before the application (none when built in code).
+            internal object[] parentValues;
+
             /// <summary>
             /// Builds one tool button per data item. The bindings resolve against that item's
             /// Command, Value, IsSelected and Icon, so it must expose those properties.

@@ -64,6 +64,9 @@ namespace BatMobile.SDK.Controls.PhotoGallery.Annotation
 
 		private sealed partial class dzr
 		{
+			// The elements above the template, searched for resources before the application (none when built in code).
+			internal object[] parentValues;
+
 			/// <summary>
 			/// Builds the item template: a round button bound to the item's Command, holding a
 			/// framed icon label bound to the item's Icon.

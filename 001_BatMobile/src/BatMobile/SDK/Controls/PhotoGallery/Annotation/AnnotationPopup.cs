@@ -9,6 +9,9 @@ namespace BatMobile.SDK.Controls.PhotoGallery.Annotation
 	{
 		private sealed partial class ToolButtonTemplate
 		{
+			// The elements above the template, searched for resources before the application (none when built in code).
+			internal object[] parentValues;
+
 			/// <summary>
 			/// Builds one tool button: a ContentButton wrapping a Frame that holds the tool's icon
 			/// label. Bindings resolve against each tool item's Command, IsSelected and Icon.
