@@ -8,7 +8,5 @@ namespace BatMobile.Skeleton.Authentication
     public interface IAuthenticationLauncher
     {
         Task Launch(Session session);
-
-        string GetOrientedBackground(double width, double height);
     }
 }

@@ -10,7 +10,6 @@ using Point = Xamarin.Forms.Point;
 
 namespace BatMobile.SDK.Controls.PhotoGallery.Annotation
 {
-	[Xamarin.Forms.Xaml.XamlFilePathAttribute("SDK\\Controls\\PhotoGallery\\Annotation\\AnnotationPopup.xaml")]
 	public partial class AnnotationPopup : PopupPageBase
 	{
 		#region fields
@@ -87,7 +86,7 @@ namespace BatMobile.SDK.Controls.PhotoGallery.Annotation
 				contentButton.SetValue(View.VerticalOptionsProperty, LayoutOptions.CenterAndExpand);
 
 				buttonFrame.BackgroundColor = (Color)FindResource("BackgroundSelectionComponentGray", buttonFrame, contentButton);
-				buttonFrame.SetValue(Layout.PaddingProperty, new Thickness(5.0));
+				buttonFrame.SetValue(Xamarin.Forms.Layout.PaddingProperty, new Thickness(5.0));
 
 				textLabel.SetValue(Grid.RowProperty, 0);
 				textLabel.SetValue(AwesomeLabel.AwesomeTypeProperty, FontAwesomeTypes.Solid);
