@@ -7,6 +7,11 @@ namespace BatMobile.Services
 	{
 		Success,
 		Error,
-		CriticalError
+		CriticalError,
+		NewOnlineVersion,
+		/// <summary>
+		/// The server answered with its status error (its state shown to the user).
+		/// </summary>
+		StatusException
 	}
 }

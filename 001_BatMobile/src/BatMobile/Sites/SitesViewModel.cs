@@ -149,7 +149,7 @@ namespace BatMobile.Sites
                     var index = ElementsVisualizationManager.Levels.IndexOf(levelToStop);
                     // Keeps every level up to and including the target. For example, with 4 levels
                     // and the target at index 1, SkipLast(4 - 1 - 1 = 2) keeps levels 0 and 1.
-                    List<BreadcrumbLevel> playList = ElementsVisualizationManager.Levels.SkipLast(ElementsVisualizationManager.Levels.Count - index - 1).ToList();
+                    List<BreadcrumbLevel> playList = Enumerable.SkipLast(ElementsVisualizationManager.Levels, ElementsVisualizationManager.Levels.Count - index - 1).ToList();
                     ElementsVisualizationManager.Levels.Clear();
                     ElementsVisualizationManager.Levels.AddRange(playList);
                 }
@@ -261,7 +261,7 @@ namespace BatMobile.Sites
             });
             // The reserve access service depends on the user type.
             IReserveAccessService reserveAccessService = !Session.CurrentUser.IsSubcontractor() ? new GlobalReserveAccessService(new ModuleContext()) : new SubcontractorGlobalReserveAccessService(new ModuleContext());
-            ReservesSiteListViewModel vm = new ReservesSiteListViewModel(reserveAccessService, availableSites.ToList());
+            ReservesSiteListViewModel vm = new ReservesSiteListViewModel(reserveAccessService, availableSites.ToList(), null);
             ReservesListPage page = new ReservesListPage(vm);
             await AppViewModel.Instance.NavigateAsync(page);
         }
@@ -447,6 +447,14 @@ namespace BatMobile.Sites
             }
             // The update of the last use date is only awaited when a manager exists.
             await SynchronizationManager?.UpdateLastUseDateAsync();
+        }
+
+        /// <summary>
+        /// Stops the background fetch cycle that LaunchFetchSitesSequencesCycle started for this page.
+        /// </summary>
+        private void CancelBackgroundTaskMessage()
+        {
+            _ = FetchSitesSequencesService.Instance.CancelCurrentFetchCycleAsync();
         }
 
         protected void RefreshEmptyAlerts()

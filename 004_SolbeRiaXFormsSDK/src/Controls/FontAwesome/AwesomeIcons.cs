@@ -18,6 +18,11 @@ namespace SolbeRia.XForms.SDK.Controls.FontAwesome
         public const string ArrowLeft = "\uf060";
     }
 
+    public static class FontAwesomeIcons
+    {
+        public const char Map = '\uf279';
+    }
+
     /// <summary>
     /// The font type of the app's main icons.
     /// </summary>

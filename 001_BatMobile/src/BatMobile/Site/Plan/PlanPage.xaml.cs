@@ -23,6 +23,7 @@ namespace BatMobile.Site.Plan {
         public PlanPage(IPageSkeletonViewModel vm) : base(vm)
         {
             InitializeComponent();
+            BindableLayout.SetItemTemplate(offPlanStack, CreateReserveItemTemplate());
         }
 
         private async void QuickCreation_OnTaken(object sender, EventArgs e) {

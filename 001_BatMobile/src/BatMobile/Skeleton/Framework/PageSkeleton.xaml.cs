@@ -130,9 +130,11 @@ namespace BatMobile.Skeleton.Framework
 
         public Command GoHomeCommand { get; set; }
 
-        public PageSkeleton(IPageSkeletonViewModel viewModel, bool useFormsNavigationBar = false, bool canGoHome = true, bool isSearchable = false)
+        /// <summary>
+        /// With constructView false, the page builds its own view, then calls InitializeViewComponents.
+        /// </summary>
+        public PageSkeleton(IPageSkeletonViewModel viewModel, bool useFormsNavigationBar = false, bool canGoHome = true, bool constructView = true)
         {
-            IsSearchable = isSearchable;
             _toolBarItemsSecondaryCollectionChangedHandler = new WeakEventHandler<NotifyCollectionChangedEventArgs>(OnToolBarItemsSecondaryChanged);
             _toolItemIsVisibleChanged = new WeakEventHandler<EventArgs>(ToolItem_IsVisibleChanged);
 
@@ -164,6 +166,14 @@ namespace BatMobile.Skeleton.Framework
             }
 
             OpenSecondaryItemsCommand = new Command(async () => await OpenSecondaryPanel());
+            if (constructView)
+            {
+                InitializeViewComponents();
+            }
+        }
+
+        protected void InitializeViewComponents()
+        {
             // Set before InitializeComponent so the XAML bindings resolve against the view model
             // from the start.
             BindingContext = ViewModel;

@@ -11,6 +11,7 @@ using BatMobile.Services;
 using BatMobile.Site.Audit.Elements.Export.Columns;
 using BatMobile.Site.Audit.Elements.Export.Options;
 using BatMobile.Site.Audit.Elements.Options;
+using AuditColumnOptions = BatMobile.Site.Audit.Elements.Options.ColumnOptionExtensions;
 using BatMobile.Site.Audit.FormTemplates;
 using BatMobile.Site.Reserve.Base;
 using BatMobile.Site.Reserve.Export.Filters;
@@ -53,10 +54,10 @@ namespace BatMobile.Site.Audit.Elements
 
 		private string GetSort()
 		{
-            var sortColumnId = (_exportContext as FilteredAuditElementsExportContext)?.GetSortedColumnId().GetReportColumnIdFromVisualColumn();
+            var sortColumnId = (_exportContext as FilteredAuditElementsExportContext)?.GetSortedColumnId() is string sortedId ? AuditColumnOptions.GetReportColumnIdFromVisualColumn(sortedId) : null;
             // Sorting by the plan list column is not passed to the report. It falls back to the
             // Number column, which is also the default when no sort is available.
-            if(string.Equals(sortColumnId, "PlanListId".GetReportColumnIdFromVisualColumn()))
+            if(string.Equals(sortColumnId, AuditColumnOptions.GetReportColumnIdFromVisualColumn("PlanListId")))
             {
                 sortColumnId = null;
             }
@@ -68,7 +69,7 @@ namespace BatMobile.Site.Audit.Elements
             // Only filters that are active or click-selected are sent. A filter type with no
             // report equivalent maps to null and is dropped. Keys are converted to report column
             // ids.
-            var sortColumnTag = (_exportContext as FilteredAuditElementsExportContext)?.GetFilters().Where(f => f.IsFiltered || f.ClickSelected).Select(f => (filterTag: f.FilterId.GetReportColumnIdFromVisualColumn(), filterDto: GetReportFilterFromListFilter(f))).Where(tup => tup.filterDto != null);
+            var sortColumnTag = (_exportContext as FilteredAuditElementsExportContext)?.GetFilters().Where(f => f.IsFiltered || f.ClickSelected).Select(f => (filterTag: AuditColumnOptions.GetReportColumnIdFromVisualColumn(f.FilterId), filterDto: GetReportFilterFromListFilter(f))).Where(tup => tup.filterDto != null);
 			
 			// When the context is not a FilteredAuditElementsExportContext, this is an empty
 			// dictionary rather than null, so the later steps can look up and add keys.
@@ -115,7 +116,7 @@ namespace BatMobile.Site.Audit.Elements
                     else
 					    return new DateFilterDto(dateVM.FromDate ?? default, dateVM.ToDate ?? default);
 				case StringFilterViewModel stringVM:
-					var filterDto = new ListFilterDto(stringVM.FilterId, stringVM.VisibleFilterItems.Where(vfi => vfi.IsChecked).Select(vfi => vfi.Value));
+					var filterDto = new ListFilterDto(stringVM.VisibleFilterItems.Where(vfi => vfi.IsChecked).Select(vfi => vfi.Value));
 					// Checking an empty entry in the list means "no value". Both the empty string
 					// and null are added so the report matches items whichever way the blank is
 					// stored. Each is added only once.
@@ -388,7 +389,7 @@ namespace BatMobile.Site.Audit.Elements
 					_auditElementsExportOptionsVM.Unload();
 					_auditElementsExportOptionsVM = null;
 					// The notification stays up for 10 seconds.
-					await NotificationPopup.LaunchNewNotificationAsync(BatMobile.Wording.Skeleton.exportRequestSent, NotificationMode.Success, millisecondsToWait: 10000);
+					await NotificationPopup.LaunchNewNotificationAsync(BatMobile.Wording.Skeleton.exportRequestSent, NotificationMode.Success, duration: 10000);
 				}
 
 				if (exportStatus == HandleWebServiceStatus.NewOnlineVersion || exportStatus == HandleWebServiceStatus.CriticalError)

@@ -1,5 +1,6 @@
 using BatMobile.SDK.Controls.Buttons;
 using BatMobile.SDK.Controls.FontControls;
+using AwesomeLabel = SolbeRia.XForms.SDK.Controls.FontAwesome.AwesomeLabel;
 using BatMobile.SDK.Loc;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
@@ -11,6 +12,9 @@ namespace BatMobile.Site.Plan.PlanInformation
 	{
 		private sealed partial class ClientContactTemplate
 		{
+			internal object[] parentValues;
+			internal PlanInformationPage root;
+
 			internal object LoadDataTemplate()
 			{
 				var card = new Frame();
@@ -51,7 +55,7 @@ namespace BatMobile.Site.Plan.PlanInformation
 				{
 					Margin = new Thickness(10),
 					Text = "\uF1AE",
-					AwesomeType = FontAwesomeTypes.Solid,
+					AwesomeType = SolbeRia.XForms.SDK.Controls.FontAwesome.FontAwesomeTypes.Solid,
 					TextColor = Color.Black,
 					VerticalOptions = LayoutOptions.Center
 				};

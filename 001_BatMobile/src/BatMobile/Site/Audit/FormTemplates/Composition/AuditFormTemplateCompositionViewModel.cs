@@ -1,3 +1,4 @@
+using BatMobile.FormTemplates.Audit;
 using BatMobile.Modules;
 using BatMobile.Site.Audit.FormTemplates.Selection;
 using BatMobile.SkeletonImpl.Users;
@@ -8,10 +9,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using Wording = BatMobile.Wording.Skeleton;
 
 namespace BatMobile.Site.Audit.FormTemplates.Composition
 {
+    using Wording = BatMobile.Wording.Skeleton;
 	using Skeleton.Framework;
 	using Skeleton.Navigation;
 	using Xamarin.Forms;

@@ -28,6 +28,7 @@ using SolbeRia.XForms.SDK.Controls.Gantt;
 using SolbeRia.XForms.SDK.Controls.TreeView.Tree;
 using SolbeRia.XForms.SDK.Utils;
 using Xamarin.Forms;
+using static BatMobile.Skeleton.ApplicationServices;
 
 namespace BatMobile.Site.CompteRendu.Views.TreeView
 {
@@ -228,7 +229,7 @@ namespace BatMobile.Site.CompteRendu.Views.TreeView
         public event EventHandler ItemAddedAtRootEnd;
 
         public MinuteTreeViewModelBase(MinuteSubSectionWithElements subSection, MinuteMultiSection section, SiteMinuteViewModel minuteVM)
-            : base(hasLoadingIndicator: true)
+            : base()
         {
             // Handlers are wrapped as weak so tree and element events do not keep this view model
             // alive after the page goes away.
