@@ -35,7 +35,7 @@ namespace BatMobile.SDK.Controls.Tooltip
             _mainView = new PancakeView()
             {
                 BackgroundColor = Color.White,
-                Border = new Border()
+                Border = new Xamarin.Forms.PancakeView.Border()
                 {
                     Color = Color.LightGray,
                     Thickness = 1
