@@ -1,10 +1,18 @@
 using System;
 using System.Globalization;
 using System.Linq;
+using SolbeRia.PCL.SDK.Converters;
 using Xamarin.Forms;
 
 namespace BatMobile.SDK.Converters
 {
+    /// <summary>
+    /// The app's name for the SDK's boolean negation.
+    /// </summary>
+    public class NegateBooleanConverter : InverseBooleanConverter
+    {
+    }
+
     /// <summary>
     /// An integer resource (e.g. GlobalCornerRadius) as the float a Frame's CornerRadius takes.
     /// </summary>
