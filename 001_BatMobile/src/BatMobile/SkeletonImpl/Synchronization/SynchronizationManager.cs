@@ -47,6 +47,20 @@ namespace BatMobile.SkeletonImpl.Synchronization
         /// </summary>
         public MutexAsyncCommand SynchronizeSiteCommand { get; set; }
 
+        /// <summary>
+        /// When the sites page using this manager was last left.
+        /// </summary>
+        public DateTime LastUseDate { get; private set; }
+
+        /// <summary>
+        /// Records now as the last use date.
+        /// </summary>
+        public Task UpdateLastUseDateAsync()
+        {
+            LastUseDate = DateTime.Now;
+            return Task.CompletedTask;
+        }
+
         public SynchronizationManager(ISynchronizationContext synchronizationContext)
         {
             if (synchronizationContext == null)
