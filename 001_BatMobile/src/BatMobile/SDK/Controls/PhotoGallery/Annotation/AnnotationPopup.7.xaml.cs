@@ -10,7 +10,6 @@ using Point = Xamarin.Forms.Point;
 
 namespace BatMobile.SDK.Controls.PhotoGallery.Annotation
 {
-	[Xamarin.Forms.Xaml.XamlFilePathAttribute("SDK\\Controls\\PhotoGallery\\Annotation\\AnnotationPopup.xaml")]
 	public partial class AnnotationPopup : PopupPageBase
 	{
 		#region fields
@@ -64,6 +63,9 @@ namespace BatMobile.SDK.Controls.PhotoGallery.Annotation
 
 		private sealed partial class dzr
 		{
+			// The elements above the template, searched for resources before the application (none when built in code).
+			internal object[] parentValues;
+
 			/// <summary>
 			/// Builds the item template: a round button bound to the item's Command, holding a
 			/// framed icon label bound to the item's Icon.
@@ -84,7 +86,7 @@ namespace BatMobile.SDK.Controls.PhotoGallery.Annotation
 				contentButton.SetValue(View.VerticalOptionsProperty, LayoutOptions.CenterAndExpand);
 
 				buttonFrame.BackgroundColor = (Color)FindResource("BackgroundSelectionComponentGray", buttonFrame, contentButton);
-				buttonFrame.SetValue(Layout.PaddingProperty, new Thickness(5.0));
+				buttonFrame.SetValue(Xamarin.Forms.Layout.PaddingProperty, new Thickness(5.0));
 
 				textLabel.SetValue(Grid.RowProperty, 0);
 				textLabel.SetValue(AwesomeLabel.AwesomeTypeProperty, FontAwesomeTypes.Solid);
