@@ -29,7 +29,7 @@ namespace BatMobile.Skeleton.Framework
         /// </summary>
         public static readonly BindableProperty NavigationBackActionProperty =
             BindableProperty.Create(
-            nameof(NavigationAction), typeof(NavigationBackAction), typeof(PageSkeleton),
+            nameof(NavigationBackAction), typeof(NavigationBackAction), typeof(PageSkeleton),
             NavigationBackAction.Back, propertyChanged: NavigationBackActionChanged);
 
         public static readonly BindableProperty StandaloneItemsVisibleProperty =
@@ -64,7 +64,7 @@ namespace BatMobile.Skeleton.Framework
             set => SetValue(IsSearchableProperty, value);
         }
 
-        public NavigationBackAction NavigationAction
+        public NavigationBackAction NavigationBackAction
         {
             get { return (NavigationBackAction)GetValue(NavigationBackActionProperty); }
             set { SetValue(NavigationBackActionProperty, value); }
@@ -119,7 +119,7 @@ namespace BatMobile.Skeleton.Framework
         }
         public string NavigationBackActionIcon
         {
-            get => NavigationAction.GetIcon();
+            get => NavigationBackAction.GetIcon();
         }
 
         public ICommand OpenSecondaryItemsCommand
