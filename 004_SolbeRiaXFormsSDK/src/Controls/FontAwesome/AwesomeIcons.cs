@@ -21,6 +21,7 @@ namespace SolbeRia.XForms.SDK.Controls.FontAwesome
     public static class FontAwesomeIcons
     {
         public const char Map = '\uf279';
+        public const string AddressCard = "\uf2bb";
     }
 
     /// <summary>
