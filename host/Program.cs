@@ -1,15 +1,88 @@
 using System;
+using System.Globalization;
+using System.IO;
+using System.Threading;
+using System.Threading.Tasks;
 using BatMobile.Host.Platform;
+using BatMobile.SDK.Loc;
+using BatMobile.SDK.Utils;
+using BatMobile.Services;
+using Plugin.LocalNotification;
+using Plugin.LocalNotification.AndroidOption;
+using SelmeRia;
+using SelmeRia.Droid;
+using SolbeRia.XForms.PdfViewer.Droid;
 using Xamarin.Forms;
 
 namespace BatMobile.Host
 {
+    /// <summary>
+    /// Does on this machine what Android does on a phone: MainActivity's start, then the app.
+    /// </summary>
     public static class Program
     {
+        /// <summary>
+        /// Starts the app and prints each page that it shows until stopped: Ctrl+C, the end of the
+        /// standard input, or after --exit-after SECONDS.
+        /// </summary>
         public static void Main(string[] args)
         {
             HostForms.Init();
-            HostForms.MainLoop.Invoke(() => Console.WriteLine($"platform: {Device.RuntimePlatform}"));
+            HostForms.MainLoop.Invoke(() => Start(Console.Out));
+            using (var stop = new ManualResetEventSlim())
+            {
+                Console.CancelKeyPress += (s, e) =>
+                {
+                    e.Cancel = true;
+                    stop.Set();
+                };
+                if (args.Length == 2 && args[0] == "--exit-after")
+                {
+                    stop.Wait(TimeSpan.FromSeconds(double.Parse(args[1], CultureInfo.InvariantCulture)));
+                    return;
+                }
+                Task.Run(() =>
+                {
+                    while (Console.In.Read() >= 0)
+                    {
+                    }
+                    stop.Set();
+                });
+                stop.Wait();
+            }
+        }
+
+        /// <summary>
+        /// The portable part of MainActivity.OnCreate, in its order, then the app is started and
+        /// shown. Runs on the main thread, after HostForms.Init.
+        /// </summary>
+        public static App Start(TextWriter output)
+        {
+            if (Environment.GetEnvironmentVariable("PCLSTORAGE_LOCALSTORAGE") == null)
+            {
+                Environment.SetEnvironmentVariable("PCLSTORAGE_LOCALSTORAGE", Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "BatMobile"));
+            }
+            HostServices.Register();
+            Global.Init(Android.App.Application.Context);
+            Lormevik.InitalizeEngine(Android.App.Application.Context);
+            LocalNotificationCenter.CreateNotificationChannel(new NotificationChannelRequest
+            {
+                Id = DownloadService.DownloadNotificationChannelId,
+                EnableSound = false,
+                ShowBadge = true
+            });
+            Translator.SetLanguage(new PlatformCulture(CultureInfo.CurrentCulture.Name));
+
+            var app = new App();
+            PdfViewHandler.Init(app);
+            app.PageAppearing += (s, page) =>
+            {
+                if (!(page is NavigationPage))
+                    output.WriteLine($"page: {page.GetType().Name} \"{page.Title}\"");
+            };
+            app.SendStart();
+            HostPages.Show(app);
+            return app;
         }
     }
 }

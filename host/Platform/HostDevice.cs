@@ -1,5 +1,6 @@
 // Stand-in for Android's device information (what Forms.Init sets on a phone): a phone screen in
 // portrait, and the system resources (styles) that Application asks DependencyService for.
+using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 
@@ -21,7 +22,8 @@ namespace BatMobile.Host.Platform
 
     /// <summary>
     /// Does, on this machine, what Forms.Init does on Android: platform services on a main loop,
-    /// device information, the phone idiom and the system resources.
+    /// device information (also given to Xamarin.Essentials, as its Platform.Init does), the phone
+    /// idiom and the system resources.
     /// </summary>
     public static class HostForms
     {
@@ -36,6 +38,7 @@ namespace BatMobile.Host.Platform
             MainLoop = new MainLoop();
             Device.PlatformServices = new HostPlatformServices(MainLoop);
             Device.Info = new HostDeviceInfo();
+            DeviceDisplay.MainDisplayInfo = new DisplayInfo(Device.Info.PixelScreenSize.Width, Device.Info.PixelScreenSize.Height, Device.Info.ScalingFactor, DisplayOrientation.Portrait);
             Device.SetIdiom(TargetIdiom.Phone);
             DependencyService.Register<ISystemResourcesProvider, HostSystemResources>();
         }

@@ -11,6 +11,20 @@ namespace Plugin.LocalNotification
     public static class LocalNotificationCenter
     {
         public static NotificationServiceImpl Current { get; } = new NotificationServiceImpl();
+
+        private static readonly Dictionary<string, NotificationChannelRequest> Channels = new Dictionary<string, NotificationChannelRequest>();
+
+        /// <summary>
+        /// Creates the channel (Android's), or updates the one with that id.
+        /// </summary>
+        public static bool CreateNotificationChannel(NotificationChannelRequest request)
+        {
+            lock (Channels)
+            {
+                Channels[request.Id] = request;
+            }
+            return true;
+        }
     }
 
     /// <summary>
@@ -65,6 +79,13 @@ namespace Plugin.LocalNotification.AndroidOption
     public class AndroidOptions
     {
         public string ChannelId { get; set; }
+    }
+
+    public class NotificationChannelRequest
+    {
+        public string Id { get; set; }
+        public bool EnableSound { get; set; }
+        public bool ShowBadge { get; set; }
     }
 }
 
