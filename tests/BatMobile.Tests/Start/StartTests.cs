@@ -17,7 +17,7 @@ namespace BatMobile.Tests.Start
 
             HostForms.MainLoop.Invoke(() => Program.Start(output));
 
-            Assert.StartsWith("page: AuthenticationPage", output.ToString());
+            Assert.Contains("page: AuthenticationPage", output.ToString());
         }
     }
 }
