@@ -1,7 +1,5 @@
 // Stand-in for the [assembly: Dependency] attributes of the Android head (002, 005), which are gone:
 // each platform service that the shared code gets from DependencyService is registered here.
-using BatMobile.Licenses;
-using BatMobile.SDK.Licenses;
 using BatMobile.SDK.Utils;
 using BatMobile.Services;
 using BatMobile.Services.DeviceInfos;
@@ -32,7 +30,6 @@ namespace BatMobile.Host.Platform
             DependencyService.Register<ISystemSettingsService, HostSystemSettingsService>();
             DependencyService.Register<IReadImagesVideoPermission, HostReadImagesVideoPermission>();
             DependencyService.Register<IDeviceInfos, HostDeviceInfos>();
-            DependencyService.Register<ILicensesManager, LicensesManager>();
             DependencyService.Register<IDocumentSizeGetter, PdfViewHandler>();
         }
     }
