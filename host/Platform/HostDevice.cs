@@ -6,7 +6,7 @@ using Xamarin.Forms.Internals;
 
 namespace BatMobile.Host.Platform
 {
-    public class HostDeviceInfo : DeviceInfo
+    public class HostDeviceInfo : Xamarin.Forms.Internals.DeviceInfo
     {
         public override Size PixelScreenSize => new Size(1080, 2340);
 
