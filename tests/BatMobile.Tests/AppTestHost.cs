@@ -1,0 +1,39 @@
+using System;
+using System.IO;
+using System.Threading.Tasks;
+using BatMobile.Host.Platform;
+
+namespace BatMobile.Tests
+{
+    /// <summary>
+    /// Starts the platform as the host does (Forms on a main loop, the platform services, app storage in a
+    /// folder of its own) and runs test code on the main thread.
+    /// </summary>
+    public static class AppTestHost
+    {
+        private static bool _started;
+
+        public static void Init()
+        {
+            if (_started)
+            {
+                return;
+            }
+            _started = true;
+            Environment.SetEnvironmentVariable("PCLSTORAGE_LOCALSTORAGE", Path.Combine(Path.GetTempPath(), "BatMobile.Tests", Guid.NewGuid().ToString("N")));
+            HostForms.Init();
+            HostForms.MainLoop.Invoke(HostServices.Register);
+        }
+
+        /// <summary>Runs <paramref name="test"/> on the main thread and waits for its end.</summary>
+        public static T Run<T>(Func<Task<T>> test)
+        {
+            Init();
+            Task<T> task = null;
+            HostForms.MainLoop.Invoke(() => task = test());
+            return task.GetAwaiter().GetResult();
+        }
+
+        public static void Run(Func<Task> test) => Run(async () => { await test(); return true; });
+    }
+}
