@@ -1,0 +1,79 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using BatMobile.FormTemplates;
+using SolbeRia.Forms.Core.Fields.Custom;
+using System.Threading.Tasks;
+using BatMobile.Database;
+using BatMobile.Host;
+using BatMobile.Modules;
+using BatMobile.Site;
+using BatMobile.Site.Decoupage.Model;
+using BatMobile.Site.Reserve.OPR;
+using BatMobile.Skeleton;
+using BatMobile.Skeleton.Authentication;
+using BatMobile.Skeleton.Spaces;
+using BatMobile.Skeleton.Users;
+using Xamarin.Forms;
+
+namespace BatMobile.Tests.Reserves
+{
+    /// <summary>
+    /// A signed-in user of a space with its own database (as the sign-in opens it), and a site whose root zone holds one plan.
+    /// </summary>
+    public class ReserveSite
+    {
+        public UserDto User;
+        public SiteModel Site;
+        public PlanModel Plan;
+        public OprReserveAccessService Service;
+
+        public static async Task<ReserveSite> CreateAsync(ApplicationStatus status = ApplicationStatus.Administrator)
+        {
+            if (Application.Current == null)
+            {
+                Program.Start(TextWriter.Null);
+            }
+            while (GlobalDatabaseManager.Instance == null || ApplicationServices.Messager == null)
+            {
+                await Task.Delay(10);
+            }
+            var s = new ReserveSite();
+            string id = Guid.NewGuid().ToString("N");
+            s.User = new UserDto { Id = id, Username = id, UserKey = id, FirstName = "Jean", LastName = "Test",
+                TypeBySpace = new Dictionary<string, ApplicationStatus> { ["space"] = status } };
+            await UserSpaceDatabaseManager.InitDatabaseAsync(id, "space");
+            await s.User.SaveForImport();
+            ApplicationServices.Session = await Session.GetNewSessionAsync(s.User, new SpaceDto { SourceId = "space" });
+
+            s.Site = new SiteModel("site" + id);
+            ZoneModel root = await s.Site.GetRootZoneAsync();
+            s.Plan = new PlanModel(s.Site.Id, "plan" + id) { Label = "P1" };
+            await s.Site.SaveForImport();
+            await root.SaveForImport();
+            await s.Plan.SaveForImport();
+            // The space's reserve form, as the reference data sync brings it.
+            var form = new ReserveFormTemplate { Id = "ReserveFormTemplate_Reserve" };
+            typeof(ReserveFormTemplate).GetProperty("Fields", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form,
+                new[] { "IntituleFieldId", "ObservationFieldId", "PriorityFieldId" }.Select(f => new CustomField { Id = f, IsEnabled = true }).ToArray());
+            await form.SaveForImport();
+            s.Service = new OprReserveAccessService(new ModuleContext());
+            return s;
+        }
+
+        /// <summary>Waits for what a command started without awaiting it (a few seconds at most).</summary>
+        public static async Task Until(Func<bool> done)
+        {
+            for (int i = 0; i < 500 && !done(); i++)
+            {
+                await Task.Delay(10);
+            }
+            if (!done())
+            {
+                throw new TimeoutException();
+            }
+        }
+    }
+}
