@@ -63,6 +63,17 @@ namespace BatMobile.Tests.Reserves
             return s;
         }
 
+        /// <summary>A reserve on the plan, saved with its first history as AddQuickCreation saves it.</summary>
+        public async Task<ReserveOprModel> AddReserveAsync(string title, Point? position)
+        {
+            var reserve = await Service.CreateTypedReserveAsync(Site, Plan.Id);
+            reserve.Intitule = title;
+            await reserve.SetPositionAsync(position);
+            reserve.AddFirstHistoElements();
+            await reserve.Save();
+            return reserve;
+        }
+
         /// <summary>Waits for what a command started without awaiting it (a few seconds at most).</summary>
         public static async Task Until(Func<bool> done)
         {
