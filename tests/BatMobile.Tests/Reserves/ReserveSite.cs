@@ -11,6 +11,7 @@ using BatMobile.Host;
 using BatMobile.Modules;
 using BatMobile.Site;
 using BatMobile.Site.Decoupage.Model;
+using BatMobile.Site.Decoupage.Model.Infos;
 using BatMobile.Site.Reserve.OPR;
 using BatMobile.Skeleton;
 using BatMobile.Skeleton.Authentication;
@@ -50,7 +51,7 @@ namespace BatMobile.Tests.Reserves
 
             s.Site = new SiteModel("site" + id);
             ZoneModel root = await s.Site.GetRootZoneAsync();
-            s.Plan = new PlanModel(s.Site.Id, "plan" + id) { Label = "P1" };
+            s.Plan = new PlanModel(s.Site.Id, "plan" + id) { Label = "P1", Predecessor = root, PlanScales = new PlanScales() };
             await s.Site.SaveForImport();
             await root.SaveForImport();
             await s.Plan.SaveForImport();
