@@ -1,7 +1,7 @@
 using System.Linq;
 using BatMobile.Database.Accessors;
 using BatMobile.Site.Plan;
-using BatMobile.Site.Reserve.Base;
+using BatMobile.Site.Reserve.OPR;
 using Xamarin.Forms;
 using Xunit;
 
@@ -19,7 +19,7 @@ namespace BatMobile.Tests.Reserves
             vm.AddQuickCreationCommand.Execute(null);
             await ReserveSite.Until(() => !vm.CreationWizardOpened);
 
-            var saved = (await ReservesAccessor.GetReservesOprBySiteAsync(s.Site)).Single();
+            var saved = await ReserveSite.StoredAsync<ReserveOprModel>((await ReservesAccessor.GetReservesOprBySiteAsync(s.Site)).Single().Id);
             Assert.Equal(s.Plan.Id, saved.IdPlan);
             Assert.Single(saved.StateHistory);
         });

@@ -22,7 +22,7 @@ namespace BatMobile.Tests.Reserves
             form.DescriptionVM.SetStateCommand.Execute(ReserveModelBase.STATE_CLOS);
             Assert.True(await form.ValidateFormPageAsync(false));
 
-            var saved = await LazySerialization.GetAsync<ReserveOprModel>(reserve.Id);
+            var saved = await ReserveSite.StoredAsync<ReserveOprModel>(reserve.Id);
             Assert.Equal(ReserveModelBase.STATE_CLOS, saved.State);
             Assert.Equal(new[] { ReserveModelBase.STATE_LEVE, ReserveModelBase.STATE_CLOS }, saved.OrderedStateHistory.Select(h => h.State));
         });

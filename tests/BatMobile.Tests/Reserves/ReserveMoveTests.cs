@@ -21,7 +21,7 @@ namespace BatMobile.Tests.Reserves
             await vm.InitAsync();
             await vm.DisplayElementsAsync(CancellationToken.None);
             var pin = vm.OffPlanReserves.Single();
-            Func<System.Threading.Tasks.Task<ReserveOprModel>> stored = () => LazySerialization.GetAsync<ReserveOprModel>(reserve.Id);
+            Func<System.Threading.Tasks.Task<ReserveOprModel>> stored = () => ReserveSite.StoredAsync<ReserveOprModel>(reserve.Id);
 
             vm.PositionReserveOnPlanCommand.Execute(new DroppableEffectArgs(null, pin, new Point(10, 10), null));
             await ReserveSite.Until(() => vm.LocalizedReserves.Contains(pin));

@@ -15,6 +15,7 @@ using BatMobile.Site.Decoupage.Model.Infos;
 using BatMobile.Site.Reserve.OPR;
 using BatMobile.Skeleton;
 using BatMobile.Skeleton.Authentication;
+using BatMobile.Skeleton.Save;
 using BatMobile.Skeleton.Spaces;
 using BatMobile.Skeleton.Users;
 using Xamarin.Forms;
@@ -73,6 +74,13 @@ namespace BatMobile.Tests.Reserves
             reserve.AddFirstHistoElements();
             await reserve.Save();
             return reserve;
+        }
+
+        /// <summary>What the database holds (not the loaded copy).</summary>
+        public static Task<T> StoredAsync<T>(string id) where T : class, ISavable, new()
+        {
+            SerializationCache.Instance.RemoveObject(id);
+            return LazySerialization.GetAsync<T>(id);
         }
 
         /// <summary>Waits for what a command started without awaiting it (a few seconds at most).</summary>
