@@ -1,6 +1,7 @@
 // Replaces Rg.Plugins.Popup's PopupPage (package Rg.Plugins.Popup): a page shown above the others through PopupNavigation.
 using System;
 using System.Threading.Tasks;
+using System.Windows.Input;
 using Rg.Plugins.Popup.Interfaces.Animations;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
@@ -17,6 +18,7 @@ namespace Rg.Plugins.Popup.Pages
         public static readonly BindableProperty BackgroundInputTransparentProperty = BindableProperty.Create(nameof(BackgroundInputTransparent), typeof(bool), typeof(PopupPage), false);
         public static readonly BindableProperty IsAnimationEnabledProperty = BindableProperty.Create(nameof(IsAnimationEnabled), typeof(bool), typeof(PopupPage), true);
         public static readonly BindableProperty AnimationProperty = BindableProperty.Create(nameof(Animation), typeof(IPopupAnimation), typeof(PopupPage));
+        public static readonly BindableProperty BackgroundClickedCommandProperty = BindableProperty.Create(nameof(BackgroundClickedCommand), typeof(ICommand), typeof(PopupPage));
 
         public event EventHandler BackgroundClicked;
 
@@ -25,6 +27,7 @@ namespace Rg.Plugins.Popup.Pages
         public bool BackgroundInputTransparent { get => (bool)GetValue(BackgroundInputTransparentProperty); set => SetValue(BackgroundInputTransparentProperty, value); }
         public bool IsAnimationEnabled { get => (bool)GetValue(IsAnimationEnabledProperty); set => SetValue(IsAnimationEnabledProperty, value); }
         public IPopupAnimation Animation { get => (IPopupAnimation)GetValue(AnimationProperty); set => SetValue(AnimationProperty, value); }
+        public ICommand BackgroundClickedCommand { get => (ICommand)GetValue(BackgroundClickedCommandProperty); set => SetValue(BackgroundClickedCommandProperty, value); }
 
         /// <summary>Called on a tap outside the content; true closes the popup.</summary>
         protected virtual bool OnBackgroundClicked() => CloseWhenBackgroundIsClicked;
@@ -52,10 +55,12 @@ namespace Rg.Plugins.Popup.Pages
             await OnDisappearingAnimationEndAsync();
         }
 
-        /// <summary>What the platform calls on a tap outside the content: raises BackgroundClicked and closes the popup when OnBackgroundClicked allows it.</summary>
+        /// <summary>What the platform calls on a tap outside the content: raises BackgroundClicked, runs BackgroundClickedCommand and closes the popup when OnBackgroundClicked allows it.</summary>
         public async void SendBackgroundClick()
         {
             BackgroundClicked?.Invoke(this, EventArgs.Empty);
+            if (BackgroundClickedCommand?.CanExecute(null) == true)
+                BackgroundClickedCommand.Execute(null);
             if (OnBackgroundClicked())
                 await PopupNavigation.Instance.RemovePageAsync(this);
         }
