@@ -19,6 +19,7 @@ using BatMobile.Skeleton.Save;
 using BatMobile.Skeleton.Spaces;
 using BatMobile.Skeleton.Users;
 using Xamarin.Forms;
+using Xamarin.Forms.Internals;
 
 namespace BatMobile.Tests.Reserves
 {
@@ -74,6 +75,28 @@ namespace BatMobile.Tests.Reserves
             reserve.AddFirstHistoElements();
             await reserve.Save();
             return reserve;
+        }
+
+        /// <summary>The user's answer to the app's next questions (DisplayAlert), and the questions asked.</summary>
+        public static bool Reply;
+        public static readonly List<string> Asked = new List<string>();
+        private static bool _answering;
+
+        public static void Answer(bool reply)
+        {
+            Reply = reply;
+            Asked.Clear();
+            // The page is on screen (as a renderer marks it), so its alerts reach the screen.
+            BatMobile.AppViewModel.Instance.Nav.CurrentPage.IsPlatformEnabled = true;
+            if (!_answering)
+            {
+                _answering = true;
+                MessagingCenter.Subscribe<Page, AlertArguments>(typeof(ReserveSite), "Xamarin.SendAlert", (p, a) =>
+                {
+                    Asked.Add(a.Message);
+                    a.SetResult(Reply);
+                });
+            }
         }
 
         /// <summary>What the database holds (not the loaded copy).</summary>
