@@ -79,15 +79,18 @@ namespace BatMobile.Tests.Reserves
 
         /// <summary>The user's answer to the app's next questions (DisplayAlert), and the questions asked.</summary>
         public static bool Reply;
+        public static string Choice;
         public static readonly List<string> Asked = new List<string>();
         private static bool _answering;
 
-        public static void Answer(bool reply)
+        public static void Answer(bool reply, string choice = null)
         {
             Reply = reply;
+            Choice = choice;
             Asked.Clear();
             // The page is on screen (as a renderer marks it), so its alerts reach the screen.
             BatMobile.AppViewModel.Instance.Nav.CurrentPage.IsPlatformEnabled = true;
+            Application.Current.MainPage.IsPlatformEnabled = true;
             if (!_answering)
             {
                 _answering = true;
@@ -96,6 +99,7 @@ namespace BatMobile.Tests.Reserves
                     Asked.Add(a.Message);
                     a.SetResult(Reply);
                 });
+                MessagingCenter.Subscribe<Page, ActionSheetArguments>(typeof(ReserveSite), "Xamarin.ShowActionSheet", (p, a) => a.SetResult(Choice));
             }
         }
 
