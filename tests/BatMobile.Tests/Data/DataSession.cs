@@ -1,0 +1,88 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Text;
+using System.Threading.Tasks;
+using BatMobile.Database;
+using BatMobile.Host;
+using BatMobile.Skeleton;
+using BatMobile.Skeleton.Authentication;
+using BatMobile.Skeleton.Spaces;
+using BatMobile.Skeleton.Users;
+using Newtonsoft.Json.Linq;
+using SolbeRia.PCL.SDK.Authentication.Model;
+using SolbeRia.PCL.SDK.Authentication;
+using Xamarin.Forms;
+
+namespace BatMobile.Tests.Data
+{
+    /// <summary>
+    /// The started app with a signed-in user of a space and its own database (as the sign-in opens it), and a local
+    /// listener on 127.0.0.1 that the app's settings point at, answering by <see cref="Answer"/> and keeping each request.
+    /// </summary>
+    public sealed class DataSession : IDisposable
+    {
+        public UserDto User;
+        public readonly ConcurrentQueue<string> Requests = new ConcurrentQueue<string>();
+        /// <summary>Status and body for (method, path and query, body); null gives the default: empty rows or {}.</summary>
+        public Func<string, string, string, (int, string)?> Answer = (m, u, b) => null;
+        private readonly HttpListener _listener = new HttpListener();
+
+        public static async Task<DataSession> CreateAsync(ApplicationStatus status = ApplicationStatus.Administrator)
+        {
+            if (Application.Current == null)
+            {
+                Program.Start(TextWriter.Null);
+            }
+            while (GlobalDatabaseManager.Instance == null || ApplicationServices.Messager == null)
+            {
+                await Task.Delay(10);
+            }
+            var s = new DataSession();
+            string id = Guid.NewGuid().ToString("N");
+            s.User = new UserDto { Id = id, Username = id, UserKey = id, FirstName = "Jean", LastName = "Test",
+                TypeBySpace = new Dictionary<string, ApplicationStatus> { ["space"] = status } };
+            await UserSpaceDatabaseManager.InitDatabaseAsync(id, "space");
+            await s.User.SaveForImport();
+            ApplicationServices.Session = await Session.GetNewSessionAsync(s.User, new SpaceDto { SourceId = "space" });
+            s.Listen();
+            return s;
+        }
+
+        private void Listen()
+        {
+            var socket = new TcpListener(IPAddress.Loopback, 0);
+            socket.Start();
+            string host = $"http://127.0.0.1:{((IPEndPoint)socket.LocalEndpoint).Port}";
+            socket.Stop();
+            var settings = (JObject)typeof(AppSettingsManager).GetField("_settings", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(AppSettingsManager.Settings);
+            settings["DefaultHostApi"] = host;
+            settings["MicroServicesDefaultHostApi"] = host;
+            OAuth2Service.Instance.Tokens = new Tokens("access", "refresh");
+            _listener.Prefixes.Add(host + "/");
+            _listener.Start();
+            Task.Run(async () =>
+            {
+                while (_listener.IsListening)
+                {
+                    var context = await _listener.GetContextAsync();
+                    string body = new StreamReader(context.Request.InputStream).ReadToEnd();
+                    string url = context.Request.Url.PathAndQuery;
+                    Requests.Enqueue($"{context.Request.HttpMethod} {url} {body}");
+                    var (code, text) = Answer(context.Request.HttpMethod, url, body)
+                        ?? (200, context.Request.QueryString["includedoc"] != null ? "{\"rows\":[]}" : "{}");
+                    context.Response.StatusCode = code;
+                    var bytes = Encoding.UTF8.GetBytes(text);
+                    await context.Response.OutputStream.WriteAsync(bytes, 0, bytes.Length);
+                    context.Response.Close();
+                }
+            });
+        }
+
+        public void Dispose() => _listener.Close();
+    }
+}

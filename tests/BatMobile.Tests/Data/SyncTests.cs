@@ -1,0 +1,69 @@
+using System.Linq;
+using System.Threading;
+using BatMobile.Site;
+using BatMobile.Site.Decoupage.Model;
+using BatMobile.Site.GrillesCotation.PositionnableItem;
+using BatMobile.Sites.Favorite;
+using BatMobile.CouchDB.Document;
+using BatMobile.Skeleton.Save;
+using BatMobile.Skeleton.Synchronization;
+using BatMobile.Skeleton.Synchronization.Progression;
+using BatMobile.Skeleton.Synchronization.Sites;
+using Xunit;
+
+namespace BatMobile.Tests.Data
+{
+    public class SyncTests
+    {
+        [Fact(Skip = "sqlite-net-pcl 1.11 does not map non-public columns: IdRoot is missing, so the site queries fail (no such column)")]
+        public void SiteSync_PushesLocalChanges_PullsDocumentsAndSequence_PurgesWhatTheServerLacks() => AppTestHost.Run(async () =>
+        {
+            using var s = await DataSession.CreateAsync();
+            var site = new SiteModel("site1");
+            await site.SaveForImport();
+            await (await site.GetRootZoneAsync()).SaveForImport();
+            var poi = new PositionnableItemModel(site.Id, null, "poi1", "plan1", null);
+            await poi.Save();
+            string rows = "{\"rows\":[{\"id\":\"poi1\",\"key\":[\"poi1\",4]},{\"id\":\"plan1\",\"key\":[\"plan1\",7],\"doc\":"
+                + "{\"$type\":\"PlanModel\",\"_id\":\"plan1\",\"_rev\":\"2-b\",\"IdRoot\":\"site1\",\"Label\":\"P1\"}}]}";
+            s.Answer = (method, url, body) =>
+                url.StartsWith("/webservices/chantierservices/site1/pois/create") ? (200, "{\"id\":\"poi1\",\"rev\":\"1-a\",\"status\":200}")
+                : url.StartsWith("/webservices/chantierservices/site1?") ? (200, rows)
+                : url.StartsWith("/webservices/chantierservices/site1/remoteinfos") ? (200, "{\"chantierId\":\"site1\",\"nbNc\":0}")
+                : null;
+
+            var result = await new SiteSynchronizer(new SiteSynchroProgressionViewModel(site), SynchronizationOptions.ReadWrite)
+                .SynchronizeSiteAsync(site, new SynchronizationParameters(), CancellationToken.None);
+
+            Assert.True(result.IsSuccessfull(), result.Exception?.ToString());
+            Assert.Contains(s.Requests, r => r.StartsWith("POST /webservices/chantierservices/site1/pois/create") && r.Contains("\"PositionX\""));
+            SerializationCache.Instance.Flush();
+            Assert.Equal("1-a", (await LazySerialization.GetAsync<PositionnableItemModel>("poi1")).Revision);
+            Assert.Equal("P1", (await LazySerialization.GetAsync<PlanModel>("plan1")).Label);
+            Assert.Equal(8, (await SerializedSynchroSequences.GetInstanceAsync()).GetSequence("site1"));
+            Assert.Null(await LazySerialization.GetAsync<ZoneModel>(site.RootZoneId));
+            Assert.Equal(SynchronizationState.Synchronized, (await SerializedSiteStates.GetInstanceAsync()).GetState("site1"));
+        });
+
+        [Fact]
+        public void Favourite_IsSavedForPush_ThenSentAndReplacedByTheServerCopy() => AppTestHost.Run(async () =>
+        {
+            using var s = await DataSession.CreateAsync();
+            var site = new SiteModel("site2");
+            await new SiteTileViewModel(site).SwitchSiteFavoriteCommand.ExecuteAsync();
+            var local = await FavoriteChantiers.GetCurrentUserFavoriteChantiersAsync();
+            Assert.Equal(ActionFlag.ToUpdate, local.ActionFlag);
+            Assert.Equal(new[] { "site2" }, local.ChantiersIdsToAdd);
+
+            s.Answer = (method, url, body) => method == "GET" && url.StartsWith("/webservices/chantierservices/favorites?")
+                ? (200, "{\"$type\":\"FavoriteChantiers\",\"_id\":\"FavoriteChantiers_" + s.User.UserKey + "\",\"Chantiers\":[\"site2\"]}") : null;
+            await new BatMobile.Sites.Favorite.FavoriteChantiersSynchronizer().SynchronizeAsync();
+
+            Assert.Contains(s.Requests, r => r.StartsWith("POST /webservices/chantierservices/favorites/add?") && r.Contains("\"Chantiers\"") && r.Contains("\"site2\""));
+            Assert.DoesNotContain(s.Requests, r => r.Contains("favorites/remove"));
+            local = await FavoriteChantiers.GetCurrentUserFavoriteChantiersAsync();
+            Assert.Equal((ActionFlag.None, 0), (local.ActionFlag, local.ChantiersIdsToAdd.Count));
+            Assert.Equal(new[] { "site2" }, local.ActualFavorites);
+        });
+    }
+}
