@@ -48,7 +48,7 @@ namespace BatMobile.Tests.Data
                 TypeBySpace = new Dictionary<string, ApplicationStatus> { ["space"] = status } };
             await UserSpaceDatabaseManager.InitDatabaseAsync(id, "space");
             await s.User.SaveForImport();
-            ApplicationServices.Session = await Session.GetNewSessionAsync(s.User, new SpaceDto { SourceId = "space" });
+            ApplicationServices.Session = await Session.GetNewSessionAsync(s.User, new SpaceDto { SourceId = "space", Organization = new OrganizationDto { Id = "org" } });
             s.Listen();
             return s;
         }
