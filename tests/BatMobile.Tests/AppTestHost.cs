@@ -25,6 +25,24 @@ namespace BatMobile.Tests
             HostForms.MainLoop.Invoke(HostServices.Register);
         }
 
+        /// <summary>What the started app printed: each page it showed.</summary>
+        public static readonly StringWriter AppOutput = new StringWriter();
+
+        /// <summary>
+        /// Starts the app as the host does, once for all tests (the app keeps its navigation in statics).
+        /// </summary>
+        public static void StartApp()
+        {
+            Init();
+            HostForms.MainLoop.Invoke(() =>
+            {
+                if (Xamarin.Forms.Application.Current == null)
+                {
+                    BatMobile.Host.Program.Start(AppOutput);
+                }
+            });
+        }
+
         /// <summary>Runs <paramref name="test"/> on the main thread and waits for its end.</summary>
         public static T Run<T>(Func<Task<T>> test)
         {

@@ -34,10 +34,7 @@ namespace BatMobile.Tests.Data
 
         public static async Task<DataSession> CreateAsync(ApplicationStatus status = ApplicationStatus.Administrator)
         {
-            if (Application.Current == null)
-            {
-                Program.Start(TextWriter.Null);
-            }
+            AppTestHost.StartApp();
             while (GlobalDatabaseManager.Instance == null || ApplicationServices.Messager == null)
             {
                 await Task.Delay(10);

@@ -1,7 +1,3 @@
-using System;
-using System.IO;
-using BatMobile.Host;
-using BatMobile.Host.Platform;
 using Xunit;
 
 namespace BatMobile.Tests.Start
@@ -11,13 +7,9 @@ namespace BatMobile.Tests.Start
         [Fact]
         public void Start_ShowsTheSignInPage()
         {
-            Environment.SetEnvironmentVariable("PCLSTORAGE_LOCALSTORAGE", Path.Combine(Path.GetTempPath(), "BatMobile.Tests.Start"));
-            var output = new StringWriter();
-            HostForms.Init();
+            AppTestHost.StartApp();
 
-            HostForms.MainLoop.Invoke(() => Program.Start(output));
-
-            Assert.Contains("page: AuthenticationPage", output.ToString());
+            Assert.Contains("page: AuthenticationPage", AppTestHost.AppOutput.ToString());
         }
     }
 }

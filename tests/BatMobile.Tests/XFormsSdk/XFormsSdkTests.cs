@@ -98,7 +98,7 @@ namespace BatMobile.Tests.XFormsSdk
             await menu.Close();
             Assert.Equal("two", picker.SelectedItem);
             Assert.Equal("two", picker.SelectedItemLabel);
-            Assert.Empty(PopupNavigation.Instance.PopupStack);
+            Assert.Empty(PopupNavigation.Instance.PopupStack.OfType<DropDownPopupMenu>());
             Assert.False(picker.IsOpen);
         }
 
