@@ -28,14 +28,15 @@ namespace BatMobile.FormTemplates
         #region FormTemplate pass through
 
         [JsonProperty]
-        protected string Name
+        public string Name
         {
             get => _formTemplate.Name;
             set => _formTemplate.Name = value;
         }
 
+        [JsonIgnore]
         [Column("FieldsBlob")]
-        protected string FieldsBlob { get; set; }
+        public string FieldsBlob { get; set; }
 
         /// <summary>
         /// Replace makes JSON assign a new field list rather than add to the existing one. SQLite

@@ -25,7 +25,7 @@ namespace BatMobile.Licenses
         /// table mapping and rebuilt from it in Initialize.
         /// </summary>
         [JsonIgnore, Column("Modules")]
-        protected string _modulesBlob { get; set; }
+        public string _modulesBlob { get; set; }
 
         /// <summary>
         /// The "modules" payload is read without type names; BeforeSaving writes the local blob

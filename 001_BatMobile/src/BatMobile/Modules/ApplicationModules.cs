@@ -224,7 +224,7 @@ namespace BatMobile.Modules
 
         #region Module state serialization
         [JsonIgnore] [Column("ModuleStatesBlob")]
-        private string ModuleStatesBlob { get; set; }
+        public string ModuleStatesBlob { get; set; }
 
         [JsonProperty("ModuleStates"), Ignore]
         protected HashSet<ModuleSettings> _moduleStates { get; set; }//Used for serialization.

@@ -179,7 +179,7 @@ namespace BatMobile.Site
         }
 
         [JsonProperty("LotsId")]
-        private string LotsId { get; set; }
+        public string LotsId { get; set; }
 
         public async Task<IEnumerable<LotChantierModel>> GetLotsAsync()
         {
@@ -217,7 +217,7 @@ namespace BatMobile.Site
         public string IntervenantsId { get; set; }
 
         [JsonProperty("PrestatairesId")]
-        private string PrestatairesId { get; set; }
+        public string PrestatairesId { get; set; }
 
         /// <summary>
         /// The company list is built once per instance and cached. Later calls return the same list
@@ -263,7 +263,7 @@ namespace BatMobile.Site
         /// </summary>
         [JsonIgnore]
         [Column("DeprecatedListFolderGedBlob")]
-        private string DeprecatedListFolderGedBlob { get; set; }
+        public string DeprecatedListFolderGedBlob { get; set; }
 
         [JsonProperty("ListFolderGed")]
         [Ignore]

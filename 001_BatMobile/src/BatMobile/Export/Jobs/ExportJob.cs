@@ -36,7 +36,7 @@ namespace BatMobile.Export.Jobs
         /// </summary>
         [JsonIgnore]
         [Column(nameof(TagsBlob))]
-        private string TagsBlob { get; set; }
+        public string TagsBlob { get; set; }
 
         /// <summary>
         /// Used to proceed with an Export.
@@ -80,7 +80,7 @@ namespace BatMobile.Export.Jobs
         /// </summary>
         [JsonIgnore]
         [Column(nameof(FollowUpBlob))]
-        private string FollowUpBlob { get; set; }
+        public string FollowUpBlob { get; set; }
 
         /// <summary>
         /// Embedded list of messages for user.
@@ -94,7 +94,7 @@ namespace BatMobile.Export.Jobs
         /// </summary>
         [JsonIgnore]
         [Column(nameof(DependenciesBlob))]
-        private string DependenciesBlob { get; set; }
+        public string DependenciesBlob { get; set; }
 
         /// <summary>
         /// Embedded list of dependencies for user download.

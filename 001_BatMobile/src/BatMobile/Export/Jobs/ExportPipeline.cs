@@ -33,7 +33,7 @@ namespace BatMobile.Export.Jobs
         /// </summary>
         [JsonIgnore]
         [Column("OptionsBlob")]
-        protected string OptionsBlob { get; set; }
+        public string OptionsBlob { get; set; }
 
         [JsonProperty("Options")]
         [Ignore]
@@ -41,7 +41,7 @@ namespace BatMobile.Export.Jobs
 
         [JsonIgnore]
         [Column("TagsBlob")]
-        protected string TagsBlob { get; set; }
+        public string TagsBlob { get; set; }
 
         /// <summary>
         /// Auto type name handling keeps the concrete types of the tag values through

@@ -30,7 +30,7 @@ namespace BatMobile.FormTemplates.Audit
         /// </summary>
         [JsonIgnore]
         [Column("FieldsBlob")]
-        protected string FieldsBlob { get; set; }
+        public string FieldsBlob { get; set; }
 
         [JsonProperty(ObjectCreationHandling = ObjectCreationHandling.Replace)]
         [Ignore]
@@ -62,7 +62,7 @@ namespace BatMobile.FormTemplates.Audit
 
         [JsonIgnore]
         [Column("ColorsStatusBlob")]
-        protected string ColorsStatusBlob { get; set; }
+        public string ColorsStatusBlob { get; set; }
 
         [JsonProperty("ColorsStatus")]
         [Ignore]
@@ -74,7 +74,7 @@ namespace BatMobile.FormTemplates.Audit
 
         [JsonIgnore]
         [Column("AuditFormTypesBlob")]
-        protected string AuditFormTypesBlob { get; set; }
+        public string AuditFormTypesBlob { get; set; }
 
         [JsonProperty("AuditFormTypes")]
         [Ignore]

@@ -28,7 +28,7 @@ namespace BatMobile.FormTemplates.Audit
         /// </summary>
         [JsonIgnore]
         [Column("ChildrenIdsBlob")]
-        string ChildrenIdsBlob { get; set; }
+        public string ChildrenIdsBlob { get; set; }
 
         [JsonProperty("ChildrenIds")]
         [Ignore]

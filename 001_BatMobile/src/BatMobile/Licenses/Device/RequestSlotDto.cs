@@ -25,15 +25,15 @@ namespace BatMobile.Licenses.Device
         public string Id { get => ID; set{ } }
 
         [JsonIgnore, Column("DeviceBlob")]
-        private string DeviceBlob { get; set; }
+        public string DeviceBlob { get; set; }
         [JsonProperty("device"),Ignore]
         public DeviceDto Device { get; set; }
         [JsonIgnore, Column("BrowserBlob") ]
-        private string BrowserBlob { get; set; }
+        public string BrowserBlob { get; set; }
         [JsonProperty("browser"), Ignore]
         public BrowserDto Browser { get; set; }
         [JsonIgnore, Column("ApplicationBlob")]
-        private string ApplicationBlob { get; set; }
+        public string ApplicationBlob { get; set; }
         [JsonProperty("application"), Ignore]
         public ApplicationDto Application { get; set; }
 

@@ -20,7 +20,7 @@ namespace BatMobile.Licenses.Dto
         /// Only this string column is stored; Projects is rebuilt from it in Initialize.
         /// </summary>
         [JsonIgnore, Column("ProjectsBlob")]
-        private string _projectsBlob { get; set; }
+        public string _projectsBlob { get; set; }
 
         public async Task BeforeSaving(SDK.Serialization.ISerializer serializer)
         {

@@ -39,7 +39,7 @@ namespace BatMobile.Site.Affectations
 		/// </summary>
 		[JsonIgnore]
 		[Column("AffectationsBlob")]
-		private string AffectationsBlob { get; set; }
+		public string AffectationsBlob { get; set; }
 
 		/// <summary>
 		/// Serialized to JSON directly but ignored by SQLite, which stores AffectationsBlob
@@ -51,7 +51,7 @@ namespace BatMobile.Site.Affectations
 
 		[JsonIgnore]
 		[Column("GroupAffectationsBlob")]
-		private string GroupAffectationsBlob { get; set; }
+		public string GroupAffectationsBlob { get; set; }
 
 		[JsonProperty("GroupAffectations")]
 		[Ignore]

@@ -26,10 +26,10 @@ namespace BatMobile.Site.Assignation
 		public string IdRoot { get; set; }
 
 		[JsonIgnore, Column(nameof(UsersAssignationsBlob))]
-		private string UsersAssignationsBlob { get; set; }
+		public string UsersAssignationsBlob { get; set; }
 
 		[JsonIgnore, Column(nameof(EntreprisesAssignationsBlob))]
-		private string EntreprisesAssignationsBlob { get; set; }
+		public string EntreprisesAssignationsBlob { get; set; }
 
 		/// <summary>
 		/// User key to the pairs the user is assigned to.

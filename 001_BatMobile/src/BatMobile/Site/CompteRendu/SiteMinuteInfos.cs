@@ -95,7 +95,7 @@ namespace BatMobile.Site.CompteRendu
         /// </summary>
         [JsonIgnore]
         [Column(nameof(RolesMetadataBlob))]
-        private string RolesMetadataBlob { get; set; }
+        public string RolesMetadataBlob { get; set; }
 
         /// <summary>
         /// Présence des rôles.
@@ -109,7 +109,7 @@ namespace BatMobile.Site.CompteRendu
         /// </summary>
         [JsonIgnore]
         [Column(nameof(LotsMetadataBlob))]
-        private string LotsMetadataBlob { get; set; }
+        public string LotsMetadataBlob { get; set; }
 
         /// <summary>
         /// Mise à jour des lots.

@@ -64,7 +64,7 @@ namespace BatMobile.Site.GrillesCotation
 
         [JsonProperty("IdRoot")]
         [Column("IdRoot")]
-        protected string IdRoot { get; set; }
+        public string IdRoot { get; set; }
 
 
         /// <summary>
@@ -73,7 +73,7 @@ namespace BatMobile.Site.GrillesCotation
         /// </summary>
         [JsonIgnore]
         [Column("PiecesCompositionBlob")]
-        private string PiecesCompositionBlob { get; set; }
+        public string PiecesCompositionBlob { get; set; }
 
         [JsonProperty("PiecesComposition")]
         [Ignore]
@@ -81,15 +81,15 @@ namespace BatMobile.Site.GrillesCotation
 
         [JsonProperty("IdBien")]
         [Column("IdBien")]
-        public string IdBien { get; protected set; }
+        public string IdBien { get; set; }
 
         [JsonProperty("IdGrille")]
         [Column("IdGrille")]
-        public string IdGrille { get; protected set; }
+        public string IdGrille { get; set; }
 
         [JsonIgnore]
         [Column("PieceChantierIdsBlob")]
-        private string PieceChantierIdsBlob { get; set; }
+        public string PieceChantierIdsBlob { get; set; }
 
         [JsonProperty("PieceIds")]
         [Ignore]
@@ -97,7 +97,7 @@ namespace BatMobile.Site.GrillesCotation
 
         [JsonIgnore]
         [Column("DeletedPieceChantierIdsBlob")]
-        private string DeletedPieceChantierIdsBlob { get; set; }
+        public string DeletedPieceChantierIdsBlob { get; set; }
 
         [JsonProperty("DeletedPieceIds")]
         [Ignore]

@@ -29,7 +29,7 @@ namespace BatMobile.Site.Infos
 
         [JsonIgnore]
         [Column( "AddressBlob" )]
-        private string AddressBlob { get; set; }
+        public string AddressBlob { get; set; }
 
         /// <summary>
         /// JSON carries the address inline under "AddressChantier". The database keeps it only in

@@ -17,7 +17,7 @@ namespace BatMobile.Site.Infos
         /// </summary>
         [JsonProperty("Name")]
         [Column("Name")]
-        protected virtual string Name { get; set; }
+        public virtual string Name { get; set; }
 
         [JsonProperty("IdRoot")]
         [Column("IdRoot")]

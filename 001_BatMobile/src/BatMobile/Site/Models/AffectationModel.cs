@@ -44,7 +44,7 @@ namespace BatMobile.Site.Models
         /// </summary>
         [Column("AffectationsBlob")]
         [JsonIgnore]
-        private string AffectationsBlob { get; set; }
+        public string AffectationsBlob { get; set; }
 
         [SQLite.Ignore]
         [JsonProperty("Affectations")]
@@ -61,7 +61,7 @@ namespace BatMobile.Site.Models
 
         [Column("GroupAffectationsBlob")]
         [JsonIgnore]
-        private string GroupAffectationsBlob { get; set; }
+        public string GroupAffectationsBlob { get; set; }
 
         [SQLite.Ignore]
         [JsonProperty("GroupAffectations")]

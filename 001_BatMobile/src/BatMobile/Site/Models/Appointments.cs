@@ -31,7 +31,7 @@ namespace BatMobile.Site.Models
 
         [JsonProperty("IdRoot")]
         [Column("IdRoot")]
-        protected string IdRoot { get; set; }
+        public string IdRoot { get; set; }
         
         /// <summary>
         /// The list is not a database column, so it is serialized here in BeforeSaving and read
@@ -39,7 +39,7 @@ namespace BatMobile.Site.Models
         /// </summary>
         [JsonIgnore]
         [Column("ListAppointmentBlob")]
-        private string ListAppointmentBlob { get; set; }
+        public string ListAppointmentBlob { get; set; }
 
         [JsonProperty("ListAppointment")]
         [Ignore]
@@ -47,7 +47,7 @@ namespace BatMobile.Site.Models
         
         [JsonProperty("ContainerId")]
         [Column("ContainerId")]
-        public string ContainerId { get; protected set; }
+        public string ContainerId { get; set; }
 
         public string Comment { get; set; }
 

@@ -22,7 +22,7 @@ namespace BatMobile.Site.Models
         /// </summary>
         [JsonIgnore]
         [Column("AdresseBlob")]
-        string AdresseBlob { get; set; }
+        public string AdresseBlob { get; set; }
 
         [JsonProperty("Adresse")]
         [Ignore]
@@ -37,7 +37,7 @@ namespace BatMobile.Site.Models
 
         [JsonIgnore]
         [Column("PhotoBlob")]
-        string PhotoBlob { get; set; }
+        public string PhotoBlob { get; set; }
 
         [JsonProperty("Photo")]
         [Ignore]

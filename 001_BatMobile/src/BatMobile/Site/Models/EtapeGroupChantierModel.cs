@@ -21,7 +21,7 @@ namespace BatMobile.Site.Models
     {
         [JsonProperty("IdRoot")]
         [Column("IdRoot")]
-        string IdRoot { get; set; }
+        public string IdRoot { get; set; }
 
         [JsonProperty("Nom")]
         public string Nom { get; set; }
@@ -36,7 +36,7 @@ namespace BatMobile.Site.Models
 
         [JsonIgnore]
         [Column("EtapesBlob")]
-        string EtapesBlob { get; set; }
+        public string EtapesBlob { get; set; }
 
         [JsonIgnore]
         [Ignore]
@@ -48,7 +48,7 @@ namespace BatMobile.Site.Models
 
         [JsonIgnore]
         [Column("EtapesObvobexBlob")]
-        string EtapesObvobexBlob { get; set; }
+        public string EtapesObvobexBlob { get; set; }
 
         [JsonIgnore]
         [Ignore]
@@ -56,7 +56,7 @@ namespace BatMobile.Site.Models
 
         [JsonIgnore]
         [Column("SerializableGarantiesBlob")]
-        string SerializableGarantiesBlob { get; set; }
+        public string SerializableGarantiesBlob { get; set; }
 
         /// <summary>
         /// Wire and blob form of the custom warranty names, as key/value pairs.

@@ -19,7 +19,7 @@ namespace BatMobile.Site.Models
 
         [JsonProperty( "IdRoot" )]
         [Column( "IdRoot" )]
-        private string IdRoot { get; set; }
+        public string IdRoot { get; set; }
 
         [JsonProperty( "Nom" )]
         public string Nom { get; set; }
@@ -34,7 +34,7 @@ namespace BatMobile.Site.Models
 
         [JsonIgnore]
         [Column( "LocalisationsBlob" )]
-        private string LocalisationsBlob { get; set; }
+        public string LocalisationsBlob { get; set; }
 
         [JsonIgnore]
         public IEnumerable<Localisation> ListLocalisations => _localisations;

@@ -22,7 +22,7 @@ namespace BatMobile.Site.Models
 
         [JsonProperty( "IdRoot" )]
         [Column( "IdRoot" )]
-        public string IdRoot { get; protected set; }
+        public string IdRoot { get; set; }
 
         /// <summary>
         /// Only the id is persisted, in both JSON and the column; protected so derived lots can set
@@ -30,7 +30,7 @@ namespace BatMobile.Site.Models
         /// </summary>
         [JsonProperty( "ReserveTypeGroupId" )]
         [Column( "ReserveTypeGroupId" )]
-        protected string ReserveTypeGroupId { get; set; }
+        public string ReserveTypeGroupId { get; set; }
 
         [JsonProperty( "Num" )]
         public string Num { get; set; }

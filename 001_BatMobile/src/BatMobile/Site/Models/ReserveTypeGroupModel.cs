@@ -28,7 +28,7 @@ namespace BatMobile.Site.Models
 
         [JsonIgnore]
         [Column( "ReserveTypesBlob" )]
-        private string ReserveTypesBlob { get; set; }
+        public string ReserveTypesBlob { get; set; }
 
         [JsonIgnore]
         public IEnumerable<ReserveType> ListReservesType => _reservesType;

@@ -17,7 +17,7 @@ namespace BatMobile.Site.Models
 
         [JsonProperty( "IdRoot" )]
         [Column( "IdRoot" )]
-        public string IdRoot { get; private set; }
+        public string IdRoot { get; set; }
 
         [JsonProperty( "Num" )]
         public string Num { get; set; }

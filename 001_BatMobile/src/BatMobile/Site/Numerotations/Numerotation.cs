@@ -37,7 +37,7 @@ namespace BatMobile.Site.Numerotations
         /// </summary>
         [JsonProperty("nbNc")]
         [Column("NbReserve")]
-        protected int NbReserve { get; set; }
+        public int NbReserve { get; set; }
 
         public int Offset { get; set; }
 
@@ -47,7 +47,7 @@ namespace BatMobile.Site.Numerotations
         /// </summary>
         [Newtonsoft.Json.JsonIgnore]
         [Column("CountersBlob")]
-        private string CountersBlob { get; set; }
+        public string CountersBlob { get; set; }
 
         [JsonProperty("plansInfos")]
         [Ignore]

@@ -19,7 +19,7 @@ namespace BatMobile.Site.Plan
         public static string Prefix = nameof(LocalizedAreas);
 
         [JsonIgnore, Column(nameof(AreasBlob))]
-        private string AreasBlob { get; set; }
+        public string AreasBlob { get; set; }
 
         [JsonProperty("LocalizedAreas")]
         [Ignore]
@@ -27,11 +27,11 @@ namespace BatMobile.Site.Plan
 
         [JsonProperty(PropertyName = nameof(IdRoot))]
         [Column(nameof(IdRoot))]
-        protected string IdRoot { get; set; }
+        public string IdRoot { get; set; }
 
         [JsonProperty(PropertyName = nameof(IdPlan))]
         [Column(nameof(IdPlan))]
-        protected string IdPlan { get; set; }
+        public string IdPlan { get; set; }
 
         public LocalizedAreas() : base()
         {

@@ -56,7 +56,7 @@ namespace BatMobile.Site.Reserve
 
 		[Column("IdRoot")]
 		[JsonProperty("IdRoot")]
-		protected string IdRoot { get; set; }
+		public string IdRoot { get; set; }
 
 		public string IdPlan { get; set; }
 
@@ -74,7 +74,7 @@ namespace BatMobile.Site.Reserve
 		/// </summary>
 		[Column("QuestionsReponsesBlob")]
 		[JsonIgnore]
-		private string QuestionsReponsesBlob { get; set; }
+		public string QuestionsReponsesBlob { get; set; }
 
 		[Ignore]
         [JsonProperty("QuestionsReponses", TypeNameHandling = TypeNameHandling.None)]

@@ -27,26 +27,26 @@ namespace BatMobile.Site.Suggestions
 
         [Column("LocalisationSuggestionsBlob")]
         [JsonIgnore]
-        string LocalisationSuggestionsBlob { get; set; }
+        public string LocalisationSuggestionsBlob { get; set; }
 
         [Column("ObservationsSuggestionsBlob")]
         [JsonIgnore]
-        string ObservationsSuggestionsBlob { get; set; }
+        public string ObservationsSuggestionsBlob { get; set; }
 
         [Column("PlanLocalisationSuggestionsBlob")]
         [JsonIgnore]
-        string PlanLocalisationSuggestionsBlob { get; set; }
+        public string PlanLocalisationSuggestionsBlob { get; set; }
 
         [Column("ReserveFormsSuggestionsBlob")]
         [JsonIgnore]
-        string ReserveFormsSuggestionsBlob { get; set; }
+        public string ReserveFormsSuggestionsBlob { get; set; }
 
         [JsonProperty("chantierId")]
         public string ChantierId { get; set; }
 
         [Column("SerializableSuggestionsBlob")]
         [JsonIgnore]
-        string SerializableSuggestionsBlob { get; set; }
+        public string SerializableSuggestionsBlob { get; set; }
 
         /// <summary>
         /// This dictionary reaches JSON and the database only through SerializableSuggestions.
@@ -114,7 +114,7 @@ namespace BatMobile.Site.Suggestions
 
         [Column("AuditFormSuggestionsBlob")]
         [JsonIgnore]
-        string AuditFormSuggestionsBlob { get; set; }
+        public string AuditFormSuggestionsBlob { get; set; }
         
         [JsonProperty(
             "AuditFormSuggestions",

@@ -66,15 +66,15 @@ namespace BatMobile.Sites.Favorite
         /// </summary>
         [JsonIgnore]
         [Column("ChantiersIdsBlob")]
-        private string ChantiersIdsBlob { get; set; }
+        public string ChantiersIdsBlob { get; set; }
 
         [JsonIgnore]
         [Column("ChantiersIdsToRemoveBlob")]
-        private string ChantiersIdsToRemoveBlob { get; set; }
+        public string ChantiersIdsToRemoveBlob { get; set; }
 
         [JsonIgnore]
         [Column("ChantiersIdsToAddBlob")]
-        private string ChantiersIdsToAddBlob { get; set; }
+        public string ChantiersIdsToAddBlob { get; set; }
 
         #endregion
 

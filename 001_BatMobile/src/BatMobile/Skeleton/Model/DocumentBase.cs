@@ -290,7 +290,7 @@ namespace BatMobile.Skeleton.Model
         /// </summary>
         [JsonIgnore]
         [Column("IdsBlob")]
-        private string IdsBlob { get; set; }
+        public string IdsBlob { get; set; }
 
         [JsonProperty("Ids")]
         [Ignore]

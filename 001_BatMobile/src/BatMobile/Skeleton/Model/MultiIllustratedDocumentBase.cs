@@ -26,14 +26,14 @@ namespace BatMobile.Skeleton.Model {
         /// payload.
         /// </summary>
         [JsonIgnore, Column("PhotosBlob")]
-        private string PhotosBlob { get; set; }
+        public string PhotosBlob { get; set; }
 
         [JsonProperty]
         [Ignore]
         public virtual List<PieceJointe> Photos { get; protected set; }
 
         [JsonIgnore, Column("AttachmentsBlob")]
-        private string AttachmentsBlob { get; set; }
+        public string AttachmentsBlob { get; set; }
 
         [Ignore]
         public JObject AttachmentsDto { get; set; }

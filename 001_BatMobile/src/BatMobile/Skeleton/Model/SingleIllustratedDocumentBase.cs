@@ -20,14 +20,14 @@ namespace BatMobile.Skeleton.Model {
     /// </summary>
     public abstract class SingleIllustratedDocumentBase : DocumentBase, IIllustrated, IPicturable, ISingleIllustratedDocument {
         [JsonIgnore, Column("PhotoBlob")]
-        private string PhotoBlob { get; set; }
+        public string PhotoBlob { get; set; }
 
         [JsonProperty]
         [Ignore]
         public virtual PieceJointe Photo { get; protected set; }
 
         [JsonIgnore, Column("AttachmentsBlob")]
-        private string AttachmentsBlob { get; set; }
+        public string AttachmentsBlob { get; set; }
 
         [Ignore]
         public JObject AttachmentsDto { get; set; }

@@ -29,11 +29,13 @@ namespace BatMobile.Skeleton.Synchronization
         protected ConcurrentDictionary<string, SynchronizationState> _sitesStates;
         protected ConcurrentDictionary<string, string> _sitesSynchroVersions;
 
+        [JsonIgnore]
         [Column("SitesStatesBlob")]
-        private string SitesStatesBlob { get; set; }
+        public string SitesStatesBlob { get; set; }
 
+        [JsonIgnore]
         [Column("SitesSynchroVersionsBlob"), DefaultValue("{}")]
-        private string SitesSynchroVersionsBlob { get; set; }
+        public string SitesSynchroVersionsBlob { get; set; }
 
         [PrimaryKey]
         public string Id { get => ID; set { } }

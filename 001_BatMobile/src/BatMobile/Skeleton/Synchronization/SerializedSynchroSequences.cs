@@ -25,8 +25,9 @@ namespace BatMobile.Skeleton.Synchronization
 
         protected ConcurrentDictionary<string, int> _sequences;
 
+        [JsonIgnore]
         [Column("SequencesBlob")]
-        private string SequencesBlob { get; set; }
+        public string SequencesBlob { get; set; }
 
         [PrimaryKey]
         public virtual string Id

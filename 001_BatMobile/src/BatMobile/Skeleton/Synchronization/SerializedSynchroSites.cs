@@ -13,8 +13,9 @@ namespace BatMobile.Skeleton.Synchronization {
     [DatabaseTable(DatabaseTableType.Standard)]
     public class SerializedSynchroSites : ISavable
     {
+        [JsonIgnore]
         [Column("SynchronizedSitesBlob")]
-        private string SynchronizedSitesBlob { get; set; }
+        public string SynchronizedSitesBlob { get; set; }
         
         /// <summary>
         /// Not mapped to a column; persisted only through SynchronizedSitesBlob in BeforeSaving.

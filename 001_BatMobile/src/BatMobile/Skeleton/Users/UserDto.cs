@@ -57,7 +57,7 @@ namespace BatMobile.Skeleton.Users
         /// </summary>
         [JsonIgnore]
         [Column("SpaceIdsBlob")]
-        private string SpaceIdsBlob { get; set; }
+        public string SpaceIdsBlob { get; set; }
 
         [JsonProperty("spaceIds")]
         [Ignore]
@@ -68,7 +68,7 @@ namespace BatMobile.Skeleton.Users
         /// </summary>
         [JsonIgnore]
         [Column("TypeBySpaceBlob")]
-        private string TypeBySpaceBlob { get; set; }
+        public string TypeBySpaceBlob { get; set; }
 
         [JsonProperty("typeBySpace")]
         [Ignore]
@@ -79,7 +79,7 @@ namespace BatMobile.Skeleton.Users
         /// </summary>
         [JsonIgnore]
         [Column("EntrepriseBySpaceBlob")]
-        private string EntrepriseBySpaceBlob { get; set; }
+        public string EntrepriseBySpaceBlob { get; set; }
 
         [JsonProperty("entrepriseBySpace")]
         [Ignore]

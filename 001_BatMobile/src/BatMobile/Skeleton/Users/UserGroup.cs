@@ -42,7 +42,7 @@ namespace BatMobile.Skeleton.Users
 		/// </summary>
 		[JsonIgnore]
 		[Column("UserIdsBlob")]
-		private string UserIdsBlob { get; set; }
+		public string UserIdsBlob { get; set; }
 
 		/// <summary>
 		/// The application profil id.

@@ -192,15 +192,15 @@ namespace BatMobile.Skeleton.Users
 
 		[SQLite.Column("RolesBlob")]
 		[Newtonsoft.Json.JsonIgnore]
-		string RolesBlob { get; set; }
+		public string RolesBlob { get; set; }
 
 		[SQLite.Column("ApplicationRolesBlob")]
 		[Newtonsoft.Json.JsonIgnore]
-		string ApplicationRolesBlob { get; set; }
+		public string ApplicationRolesBlob { get; set; }
 
 		[SQLite.Column("DatabasesBlob")]
 		[Newtonsoft.Json.JsonIgnore]
-		string DatabasesBlob { get; set; }
+		public string DatabasesBlob { get; set; }
 
 		public override async System.Threading.Tasks.Task BeforeSaving(SDK.Serialization.ISerializer serializer)
 		{

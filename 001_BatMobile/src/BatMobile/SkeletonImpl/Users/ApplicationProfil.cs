@@ -33,7 +33,7 @@ namespace BatMobile.SkeletonImpl.Users
 
         [JsonIgnore]
         [Column("RightsBlob")]
-        private string RightsBlob
+        public string RightsBlob
         {
             get;
             set;

@@ -29,7 +29,7 @@ namespace BatMobile.Referentiel.GrillesCotation.Pieces
 		/// </summary>
 		[Column("IdRoot")]
 		[JsonProperty("IdRoot")]
-		protected string IdRoot { get; set; }
+		public string IdRoot { get; set; }
 
 		public string Nom { get; set; }
 		public double Ponderation { get; set; }
@@ -41,7 +41,7 @@ namespace BatMobile.Referentiel.GrillesCotation.Pieces
 		/// </summary>
 		[JsonIgnore]
 		[Column("SousPiecesBlob")]
-		private string SousPiecesBlob { get; set; }
+		public string SousPiecesBlob { get; set; }
 
 		[Ignore]
 		[JsonProperty("SousPieces")]

@@ -46,7 +46,7 @@ namespace BatMobile.Site.Audit.Elements
         /// </summary>
         [JsonProperty("IdRoot")]
         [Column("IdRoot")]
-        public string IdRoot { get; protected set; }
+        public string IdRoot { get; set; }
 
         /// <summary>
         /// Synchronous lazy lookup by IdRoot. GetRootAsync is the non-blocking form.
@@ -148,7 +148,7 @@ namespace BatMobile.Site.Audit.Elements
         /// </summary>
         [JsonIgnore]
         [Column("FormValuesBlob")]
-        private string FormValuesBlob { get; set; }
+        public string FormValuesBlob { get; set; }
 
         // NOTE : Gestion du FormValues avec interface IDictionary
 

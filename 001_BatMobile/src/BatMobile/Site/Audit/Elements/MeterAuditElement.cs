@@ -24,7 +24,7 @@ namespace BatMobile.Site.Audit.Elements
         /// </summary>
         [JsonIgnore]
         [Column("PointsBlob")]
-        protected string PointsBlob { get; set; }
+        public string PointsBlob { get; set; }
 
         /// <summary>
         /// Kept out of the table but still serialized to JSON under the name "Points".

@@ -26,7 +26,7 @@ namespace BatMobile.Site.Clients.SharedAreas
 
         [JsonIgnore]
         [Column(nameof(PropertyManagementCompaniesBlob))]
-        private string PropertyManagementCompaniesBlob { get; set; }
+        public string PropertyManagementCompaniesBlob { get; set; }
 
         [JsonProperty]
         [Ignore]
@@ -34,7 +34,7 @@ namespace BatMobile.Site.Clients.SharedAreas
 
         [JsonIgnore]
         [Column(nameof(CoOwnershipBoardMembersBlob))]
-        private string CoOwnershipBoardMembersBlob { get; set; }
+        public string CoOwnershipBoardMembersBlob { get; set; }
 
         [JsonProperty]
         [Ignore]
@@ -42,7 +42,7 @@ namespace BatMobile.Site.Clients.SharedAreas
 
         [JsonIgnore]
         [Column(nameof(ProjectManagerClientsBlob))]
-        private string ProjectManagerClientsBlob { get; set; }
+        public string ProjectManagerClientsBlob { get; set; }
 
         [JsonProperty]
         [Ignore]

@@ -31,15 +31,15 @@ namespace BatMobile.Site.Clients.SharedAreas
 
         [JsonIgnore]
         [Column(nameof(PropertyManagementCompaniesChangesBlob))]
-        private string PropertyManagementCompaniesChangesBlob { get; set; }
+        public string PropertyManagementCompaniesChangesBlob { get; set; }
 
         [JsonIgnore]
         [Column(nameof(CoOwnershipBoardMembersChangesBlob))]
-        private string CoOwnershipBoardMembersChangesBlob { get; set; }
+        public string CoOwnershipBoardMembersChangesBlob { get; set; }
 
         [JsonIgnore]
         [Column(nameof(ProjectManagerClientsChangesBlob))]
-        private string ProjectManagerClientsChangesBlob { get; set; }
+        public string ProjectManagerClientsChangesBlob { get; set; }
 
         [JsonProperty]
         [Ignore]

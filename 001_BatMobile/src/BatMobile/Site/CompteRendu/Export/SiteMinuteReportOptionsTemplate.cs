@@ -54,7 +54,7 @@ namespace BatMobile.Site.CompteRendu.Export
         /// </summary>
         [JsonIgnore]
         [Column(nameof(RolesPresencesColumnOptionsBlob))]
-        string RolesPresencesColumnOptionsBlob { get; set; }
+        public string RolesPresencesColumnOptionsBlob { get; set; }
         /// <summary>
         /// The Ignore attribute keeps SQLite from trying to map a List column; the value reaches
         /// the database only through the blob filled in BeforeSaving.
@@ -64,31 +64,31 @@ namespace BatMobile.Site.CompteRendu.Export
         public List<string> RolesPresencesColumnOptions { get; set; }
         [JsonIgnore]
         [Column(nameof(LotsPresencesColumnOptionsBlob))]
-        string LotsPresencesColumnOptionsBlob { get; set; }
+        public string LotsPresencesColumnOptionsBlob { get; set; }
         [JsonProperty(nameof(LotsPresencesColumnOptions))]
         [Ignore]
         public List<string> LotsPresencesColumnOptions { get; set; }
         [JsonIgnore]
         [Column(nameof(GeneralNotesColumnOptionsBlob))]
-        string GeneralNotesColumnOptionsBlob { get; set; }
+        public string GeneralNotesColumnOptionsBlob { get; set; }
         [JsonProperty(nameof(GeneralNotesColumnOptions))]
         [Ignore]
         public List<string> GeneralNotesColumnOptions { get; set; }
         [JsonIgnore]
         [Column(nameof(RolesNotesColumnOptionsBlob))]
-        string RolesNotesColumnOptionsBlob { get; set; }
+        public string RolesNotesColumnOptionsBlob { get; set; }
         [JsonProperty(nameof(RolesNotesColumnOptions))]
         [Ignore]
         public List<string> RolesNotesColumnOptions { get; set; }
         [JsonIgnore]
         [Column(nameof(LotsNotesColumnOptionsBlob))]
-        string LotsNotesColumnOptionsBlob { get; set; }
+        public string LotsNotesColumnOptionsBlob { get; set; }
         [JsonProperty(nameof(LotsNotesColumnOptions))]
         [Ignore]
         public List<string> LotsNotesColumnOptions { get; set; }
         [JsonIgnore]
         [Column(nameof(AttachmentsNotesColumnOptionsBlob))]
-        string AttachmentsNotesColumnOptionsBlob { get; set; }
+        public string AttachmentsNotesColumnOptionsBlob { get; set; }
         [JsonProperty(nameof(AttachmentsNotesColumnOptions))]
         [Ignore]
         public List<string> AttachmentsNotesColumnOptions { get; set; }

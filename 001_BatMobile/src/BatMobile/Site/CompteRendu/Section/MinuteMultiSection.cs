@@ -24,7 +24,7 @@ namespace BatMobile.Site.CompteRendu.Section
         /// </summary>
         [JsonIgnore]
         [Column("SubSectionsBlob")]
-        protected string SubSectionsBlob { get; set; }
+        public string SubSectionsBlob { get; set; }
 
         /// <summary>
         /// Kept out of the table by Ignore; JSON carries it directly while the database carries it

@@ -37,7 +37,7 @@ namespace BatMobile.Site.CompteRendu.Synchronization
 
         [JsonIgnore]
         [Column(nameof(EditedMetadataBlob))]
-        private string EditedMetadataBlob { get; set; }
+        public string EditedMetadataBlob { get; set; }
 
         /// <summary>
         /// Elements are written to JSON without type names; the local blob keeps them through
@@ -49,7 +49,7 @@ namespace BatMobile.Site.CompteRendu.Synchronization
 
         [JsonIgnore]
         [Column(nameof(RemovedMetadataBlob))]
-        private string RemovedMetadataBlob { get; set; }
+        public string RemovedMetadataBlob { get; set; }
 
         [JsonProperty(nameof(RemovedMetadata), TypeNameHandling = TypeNameHandling.None)]
         [Ignore]

@@ -55,7 +55,7 @@ namespace BatMobile.Site.CompteRendu.Synchronization
         public string Name { get; set; }
 
         [JsonIgnore, Column(nameof(EditedSubSectionsBlob))]
-        private string EditedSubSectionsBlob { get; set; }
+        public string EditedSubSectionsBlob { get; set; }
 
         /// <summary>
         /// Edited subsections that already exists online (aside for new ones using Local added changes or sections in Local Removed change).
@@ -64,7 +64,7 @@ namespace BatMobile.Site.CompteRendu.Synchronization
         public List<MinuteSubSectionContentDto> EditedSubSections { get; set; }
 
         [JsonIgnore, Column(nameof(EditedStructureBlob))]
-        private string EditedStructureBlob { get; set; }
+        public string EditedStructureBlob { get; set; }
 
         /// <summary>
         /// Edited subsections structure that already exists online (aside for new ones using Local added changes or sections in Local Removed change).
@@ -73,7 +73,7 @@ namespace BatMobile.Site.CompteRendu.Synchronization
         public List<MinuteSubSectionStructureDto> EditedStructure { get; set; }
 
         [JsonIgnore, Column(nameof(LocalEditedSubSectionsBlob))]
-        private string LocalEditedSubSectionsBlob { get; set; }
+        public string LocalEditedSubSectionsBlob { get; set; }
 
         /// <summary>
         /// Edited subsections already created online.
@@ -82,13 +82,13 @@ namespace BatMobile.Site.CompteRendu.Synchronization
         public List<string> LocalEditedSubSections { get; set; }
 
         [JsonIgnore, Column(nameof(LocalAddedSubSectionsBlob))]
-        private string LocalAddedSubSectionsBlob { get; set; }
+        public string LocalAddedSubSectionsBlob { get; set; }
 
         [JsonIgnore, Ignore]
         public List<string> LocalAddedSubSections { get; set; }
 
         [JsonIgnore, Column(nameof(LocalRemovedSubSectionsBlob))]
-        private string LocalRemovedSubSectionsBlob { get; set; }
+        public string LocalRemovedSubSectionsBlob { get; set; }
 
         /// <summary>
         /// Subsections that existed online and has been deleted locally.

@@ -57,25 +57,25 @@ namespace BatMobile.Site.CompteRendu.Synchronization
         public string Id { get; set; }
 
         [JsonIgnore, Column(nameof(EditedElementsBlob))]
-        private string EditedElementsBlob { get; set; }
+        public string EditedElementsBlob { get; set; }
 
         [JsonProperty("EditedElements", TypeNameHandling = TypeNameHandling.None), Ignore]
         public List<MinuteElementBase> EditedElements { get; set; }
 
         [JsonIgnore, Column(nameof(RemovedElementsBlob))]
-        private string RemovedElementsBlob { get; set; }
+        public string RemovedElementsBlob { get; set; }
 
         [JsonProperty("RemovedElements", TypeNameHandling = TypeNameHandling.None), Ignore]
         public List<MinuteElementBase> RemovedElements { get; set; }
 
         [JsonIgnore, Column(nameof(LocalEditedElementsBlob))]
-        private string LocalEditedElementsBlob { get; set; }
+        public string LocalEditedElementsBlob { get; set; }
 
         [JsonProperty("LocalEditedElements", TypeNameHandling = TypeNameHandling.None), Ignore]
         public List<string> LocalEditedElements { get; set; }
 
         [JsonIgnore, Column(nameof(LocalAddedElementsBlob))]
-        private string LocalAddedElementsBlob { get; set; }
+        public string LocalAddedElementsBlob { get; set; }
 
         [JsonProperty("LocalAddedElements", TypeNameHandling = TypeNameHandling.None), Ignore]
         public List<string> LocalAddedElements { get; set; }

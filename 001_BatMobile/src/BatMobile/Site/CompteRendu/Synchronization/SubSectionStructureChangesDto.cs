@@ -53,7 +53,7 @@ namespace BatMobile.Site.CompteRendu.Synchronization
         public string Id { get; set; }
 
         [JsonIgnore, Column(nameof(EditedElementsBlob))]
-        private string EditedElementsBlob { get; set; }
+        public string EditedElementsBlob { get; set; }
 
         [JsonProperty("EditedElements", TypeNameHandling = TypeNameHandling.None), Ignore]
         public List<ElementStructureChangeDto> EditedElements { get; set; }

@@ -35,7 +35,7 @@ namespace BatMobile.Site.CompteRendu.Templates
         /// </summary>
         [JsonIgnore]
         [Column(nameof(AllowedUsersBlob))]
-        private string AllowedUsersBlob { get; set; }
+        public string AllowedUsersBlob { get; set; }
 
         [Ignore]
         [JsonProperty(nameof(AllowedUsers))]

@@ -49,7 +49,7 @@ namespace BatMobile.Site.Decoupage.Model
 
         [JsonProperty("NavigationBackupId")]
         [Column("NavigationBackupId")]
-        protected string NavigationBackupId { get; set; }
+        public string NavigationBackupId { get; set; }
 
         /// <summary>
         /// The JSON name "GdcId" is kept so existing documents still map to this property.

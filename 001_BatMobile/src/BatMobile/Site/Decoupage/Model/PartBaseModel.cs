@@ -27,13 +27,13 @@ namespace BatMobile.Site.Decoupage.Model
 
         [JsonProperty(nameof(IdRoot))]
         [Column(nameof(IdRoot))]
-        public string IdRoot { get; protected set; }
+        public string IdRoot { get; set; }
 
         public string Label { get; set; }
 
         [JsonProperty(nameof(PredecessorId))]
         [Column(nameof(PredecessorId))]
-        public string PredecessorId { get; protected set; }
+        public string PredecessorId { get; set; }
 
         /// <summary>
         /// Le parent de ce noeud. Pas de getter car la propriété doit être lue depuis la base de données.

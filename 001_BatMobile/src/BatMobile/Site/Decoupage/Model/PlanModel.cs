@@ -41,7 +41,7 @@ namespace BatMobile.Site.Decoupage.Model
         /// </summary>
         [JsonIgnore]
         [SQLite.Column("ReservesPlanBlob")]
-        private string ReservesPlanBlob { get; set; }
+        public string ReservesPlanBlob { get; set; }
         [JsonProperty(nameof(ReservesPlan))]
         [SQLite.Ignore]
         public ReservesPlan ReservesPlan { get; set; }
@@ -52,7 +52,7 @@ namespace BatMobile.Site.Decoupage.Model
         /// </summary>
         [JsonIgnore]
         [SQLite.Column("PlanScalesBlob")]
-        private string PlanScalesBlob { get; set; }
+        public string PlanScalesBlob { get; set; }
         [JsonIgnore]
         [SQLite.Ignore]
         public PlanScales PlanScales { get; set; }

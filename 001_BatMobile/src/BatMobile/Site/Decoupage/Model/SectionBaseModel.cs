@@ -23,7 +23,7 @@ namespace BatMobile.Site.Decoupage.Model
         /// </summary>
         [JsonIgnore]
         [Column(nameof(ChildrenIdsBlobs))]
-        private string ChildrenIdsBlobs { get; set; }
+        public string ChildrenIdsBlobs { get; set; }
 
         [JsonProperty(nameof(ChildrenIds))]
         [Ignore]

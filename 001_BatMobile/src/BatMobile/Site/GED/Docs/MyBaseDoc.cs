@@ -65,7 +65,7 @@ namespace BatMobile.Site.GED.Docs
         public string Type { get; set; }
 
         [JsonIgnore, Column("FilesAttachmentsBlob")]
-        private string FilesAttachmentsBlob { get; set; }
+        public string FilesAttachmentsBlob { get; set; }
 
         [JsonProperty("files"), Ignore]
         private JObject FilesDto { get; set; }

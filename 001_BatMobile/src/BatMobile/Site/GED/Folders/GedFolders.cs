@@ -35,7 +35,7 @@ namespace BatMobile.Site.GED.Folders
         /// SQLite and carried only in JSON.
         /// </summary>
         [JsonIgnore, Column("FolderListBlob")]
-        private string FolderListBlob { get; set; }
+        public string FolderListBlob { get; set; }
 
         [JsonProperty("FolderList"), Ignore]
         protected List<Folder> FolderList { get; set; }

@@ -25,7 +25,7 @@ namespace BatMobile.Site.GrillesCotation.Navigation
         /// </summary>
         [JsonIgnore]
         [Column("GrillesNavigationBackupBlob")]
-        string GrillesNavigationBackupBlob { get; set; }
+        public string GrillesNavigationBackupBlob { get; set; }
 
         [JsonProperty("GrillesNavigationBackup")]
         [Ignore]
@@ -33,15 +33,15 @@ namespace BatMobile.Site.GrillesCotation.Navigation
 
         [JsonProperty("IdRoot")]
         [Column("IdRoot")]
-        protected string IdRoot { get; set; }
+        public string IdRoot { get; set; }
 
         [JsonProperty("IdBien")]
         [Column("IdBien")]
-        protected string IdBien { get; set; }
+        public string IdBien { get; set; }
 
         [JsonProperty("LastGrilleId")]
         [Column("LastGrilleId")]
-        protected string LastGrilleId { get; set; }
+        public string LastGrilleId { get; set; }
 
         [PrimaryKey]
         public string Id { get; set; }

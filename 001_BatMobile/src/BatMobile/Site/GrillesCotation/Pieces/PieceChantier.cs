@@ -29,7 +29,7 @@ namespace BatMobile.Site.GrillesCotation.Pieces
     {
         [JsonIgnore]
         [Column("PointsControleBlob")]
-        string PointsControleBlob { get; set; }
+        public string PointsControleBlob { get; set; }
 
         [JsonProperty("PointsControle")]
         [Ignore]
@@ -39,15 +39,15 @@ namespace BatMobile.Site.GrillesCotation.Pieces
 
         [JsonProperty("IdBien")]
         [Column("IdBien")]
-        public string IdBien { get; protected set; }
+        public string IdBien { get; set; }
 
         [JsonProperty("IdGrille")]
         [Column("IdGrille")]
-        public string IdGrille { get; protected set; }
+        public string IdGrille { get; set; }
 
         [JsonProperty("PieceId")]
         [Column("PieceId")]
-        public string PieceId { get; protected set; }
+        public string PieceId { get; set; }
 
         public async Task<Piece> GetPieceAsync()
             => await LazySerialization.GetAsync<Piece>(PieceId).NoSync();

@@ -39,15 +39,15 @@ namespace BatMobile.Site.GrillesCotation.PositionnableItem
 
         [JsonProperty("IdRoot")]
         [Column(nameof(IdRoot))]
-        public string IdRoot { get; protected set; }
+        public string IdRoot { get; set; }
 
         [JsonProperty("IdPlan")]
         [Column(nameof(IdPlan))]
-        public string IdPlan { get; protected set; }
+        public string IdPlan { get; set; }
 
         [JsonProperty("IdReserve")]
         [Column(nameof(IdReserve))]
-        public string IdReserve { get; protected set; }
+        public string IdReserve { get; set; }
 
         /// <summary>
         /// Position de l'item en x 

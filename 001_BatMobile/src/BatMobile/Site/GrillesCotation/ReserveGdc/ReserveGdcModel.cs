@@ -20,7 +20,7 @@ namespace BatMobile.Site.GrillesCotation.ReserveGdc
     public class ReserveGdcModel : ReserveModelBase
     {
         [JsonProperty, Column("IdBien")]
-        public string IdBien { get; protected set; }
+        public string IdBien { get; set; }
 
         [JsonProperty]
         public string PointControleId { get; set; } = null;

@@ -24,7 +24,7 @@ namespace BatMobile.Site.GrillesCotation.Settings
         public static string Prefix = "GrilleCotationSettings";
         
         [JsonProperty, Column("IdRoot")]
-        protected string IdRoot { get; set; }
+        public string IdRoot { get; set; }
 
         /// <summary>
         /// Single id read from the JSON key "GrilleId". Convert adds it to the set, so data
@@ -37,7 +37,7 @@ namespace BatMobile.Site.GrillesCotation.Settings
         /// Column form of _grilleIds. BeforeSaving writes it and Initialize reads it back.
         /// </summary>
         [JsonIgnore, Column("GrillesIdsBlob")]
-        private string GrillesIdsBlob { get; set; }
+        public string GrillesIdsBlob { get; set; }
 
         [JsonProperty("GrilleIds")]
         [Ignore]

@@ -48,7 +48,7 @@ namespace BatMobile.Site.Obvobex.ClientsAffectations
 		/// </summary>
 		[Column(nameof(AffectationsBlob))]
 		[JsonIgnore]
-		private string AffectationsBlob { get; set; }
+		public string AffectationsBlob { get; set; }
 
 		[Ignore]
 		[JsonProperty]

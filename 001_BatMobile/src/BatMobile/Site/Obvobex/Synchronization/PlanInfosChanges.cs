@@ -43,7 +43,7 @@ namespace BatMobile.Site.Obvobex.Synchronization
         /// </summary>
         [JsonIgnore]
         [Column(nameof(InfosChangesBlob))]
-        string InfosChangesBlob { get; set; }
+        public string InfosChangesBlob { get; set; }
         
         /// <summary>
         /// Values are of mixed types; type names are left out of the JSON form, so after a round
@@ -56,7 +56,7 @@ namespace BatMobile.Site.Obvobex.Synchronization
         
         [JsonIgnore]
         [Column(nameof(AppelFondsFinalChangesBlob))]
-        string AppelFondsFinalChangesBlob { get; set; }
+        public string AppelFondsFinalChangesBlob { get; set; }
         
         [JsonProperty]
         [Ignore]
@@ -65,7 +65,7 @@ namespace BatMobile.Site.Obvobex.Synchronization
         
         [JsonIgnore]
         [Column(nameof(BiensAnnexesChangesBlob))]
-        string BiensAnnexesChangesBlob { get; set; }
+        public string BiensAnnexesChangesBlob { get; set; }
         
         [JsonProperty]
         [Ignore]
@@ -74,7 +74,7 @@ namespace BatMobile.Site.Obvobex.Synchronization
         
         [JsonIgnore]
         [Column(nameof(InfosComplementairesChangesBlob))]
-        string InfosComplementairesChangesBlob { get; set; }
+        public string InfosComplementairesChangesBlob { get; set; }
         
         [JsonProperty]
         [Ignore]
@@ -83,7 +83,7 @@ namespace BatMobile.Site.Obvobex.Synchronization
         
         [JsonIgnore]
         [Column(nameof(ElementRemisChangesBlob))]
-        string ElementRemisChangesBlob { get; set; }
+        public string ElementRemisChangesBlob { get; set; }
         
         [JsonProperty]
         [Ignore]
@@ -92,15 +92,15 @@ namespace BatMobile.Site.Obvobex.Synchronization
         
         [JsonIgnore]
         [Column(nameof(ProprietairesChangesBlob))]
-        string ProprietairesChangesBlob { get; set; }
+        public string ProprietairesChangesBlob { get; set; }
         
         [JsonIgnore]
         [Column(nameof(LocatairesChangesBlob))]
-        string LocatairesChangesBlob { get; set; }
+        public string LocatairesChangesBlob { get; set; }
         
         [JsonIgnore]
         [Column(nameof(GestionnairesChangesBlob))]
-        string GestionnairesChangesBlob { get; set; }
+        public string GestionnairesChangesBlob { get; set; }
         
         [JsonProperty]
         [Ignore]

@@ -21,7 +21,7 @@ namespace BatMobile.Site.Plan.WorkingAreas
     public class WorkingAreas : DocumentBase
     {
         [JsonIgnore,SQLite.Column(nameof(AreasBlob))]
-        private string AreasBlob { get; set; }
+        public string AreasBlob { get; set; }
 
         [JsonProperty("WorkingAreas")]
         [SQLite.Ignore]
@@ -29,11 +29,11 @@ namespace BatMobile.Site.Plan.WorkingAreas
 
         [JsonProperty(PropertyName = nameof(IdRoot))]
         [SQLite.Column(nameof(IdRoot))]
-        protected string IdRoot { get; set; }
+        public string IdRoot { get; set; }
 
         [JsonProperty(PropertyName = nameof(IdPlan))]
         [SQLite.Column(nameof(IdPlan))]
-        protected string IdPlan { get; set; }
+        public string IdPlan { get; set; }
 
         public WorkingAreas() : base()
         {

@@ -89,7 +89,7 @@ namespace BatMobile.Site.Reserve.Base
         /// <returns>L'objet parent de ReserveModelBase</returns>
         [JsonProperty(nameof(IdRoot))]
         [Column(nameof(IdRoot))]
-        public string IdRoot { get; protected set; }
+        public string IdRoot { get; set; }
 
         /// <summary>Renvoie le site auquel est rattaché de l'objet</summary>
         /// <returns>L'objet parent de ReserveModelBase</returns>
@@ -141,7 +141,7 @@ namespace BatMobile.Site.Reserve.Base
 
         /// <seealso cref="FormValues"/>
         [JsonIgnore, Column(nameof(FormValuesBlob))]
-        private string FormValuesBlob { get; set; }
+        public string FormValuesBlob { get; set; }
 
         /// <summary>Dictionnaire des valeurs du formulaire</summary>
         /// <returns></returns>
@@ -152,7 +152,7 @@ namespace BatMobile.Site.Reserve.Base
         /// <returns></returns>
         [JsonProperty(nameof(State))]
         [Column(nameof(State))]
-        protected int _state { get; set; }
+        public int _state { get; set; }
 
         /// <summary>Etat de la réserve</summary>
         /// <returns></returns>
@@ -438,22 +438,22 @@ namespace BatMobile.Site.Reserve.Base
         /// <summary>Blob de l'historique des statuts</summary>
         /// <returns></returns>
         [JsonIgnore, Column(nameof(StateHistoryBlob)), DefaultValue("")]
-        protected string StateHistoryBlob { get; set; }
+        public string StateHistoryBlob { get; set; }
 
         /// <summary>Blob de la liste des modules attribués à l'objet</summary>
         /// <returns></returns>
         [JsonIgnore, Column(nameof(ModuleHistoryBlob)), DefaultValue("")]
-        protected string ModuleHistoryBlob { get; set; }
+        public string ModuleHistoryBlob { get; set; }
 
         /// <summary>Blob de l'historique des relances</summary>
         /// <returns></returns>
         [JsonIgnore, Column(nameof(RelanceHistoryBlob)), DefaultValue("")]
-        protected string RelanceHistoryBlob { get; set; }
+        public string RelanceHistoryBlob { get; set; }
 
         /// <summary>Blob de l'historique des maitres d'oeuvre</summary>
         /// <returns></returns>
         [JsonIgnore, Column(nameof(ApprovalHistoryBlob)), DefaultValue("")]
-        protected string ApprovalHistoryBlob { get; set; }
+        public string ApprovalHistoryBlob { get; set; }
 
         /// <summary>Historique des statuts de l'objet</summary>
         /// <returns></returns>
@@ -503,7 +503,7 @@ namespace BatMobile.Site.Reserve.Base
         /// <summary>Blob des tâches émétrice</summary>
         /// <returns></returns>
         [JsonIgnore, Column(nameof(IssuerAssignationsBlob)), DefaultValue("[]")]
-        private string IssuerAssignationsBlob { get; set; }
+        public string IssuerAssignationsBlob { get; set; }
 
         /// <summary>Les tâches émétrices de l'objet</summary>
         /// <returns></returns>
@@ -513,7 +513,7 @@ namespace BatMobile.Site.Reserve.Base
         /// <summary>Blob des tâches assignées</summary>
         /// <returns></returns>
         [JsonIgnore, Column(nameof(AssignationsBlob)), DefaultValue("[]")]
-        private string AssignationsBlob { get; set; }
+        public string AssignationsBlob { get; set; }
 
         /// <summary>Les tâches assignées de l'objet</summary>
         /// <returns></returns>
@@ -523,7 +523,7 @@ namespace BatMobile.Site.Reserve.Base
         /// <summary>Blob des approbations</summary>
         /// <returns></returns>
         [JsonIgnore, Column(nameof(ApprovalsBlob)), DefaultValue("[]")]
-        private string ApprovalsBlob { get; set; }
+        public string ApprovalsBlob { get; set; }
 
         /// <summary>
         /// Les approbations de l'objet

@@ -35,15 +35,15 @@ namespace BatMobile.Site.Reserve.Comments
 
         [Column("IdRoot")]
         [JsonProperty("IdRoot")]
-        protected string IdRoot { get; set;}
+        public string IdRoot { get; set;}
 
         [Column("IdAbstractProject")]
         [JsonProperty("IdAbstractProject")]
-        public string IdAbstractProject { get; protected set; }
+        public string IdAbstractProject { get; set; }
 
         [Column("CommentsBlob")]
         [JsonIgnore]
-        private string CommentsBlob { get; set; }
+        public string CommentsBlob { get; set; }
 
         [Ignore]
         public List<Comment> Comments { get; set; }

@@ -51,7 +51,7 @@ namespace BatMobile.Site.Reserve.Copy
 		/// Item sérialisé / désérialisé pour stocker les réserves.
 		/// </summary>
 		[JsonIgnore, Column("ReservesBlob")]
-		private string ReservesBlob { get; set; }
+		public string ReservesBlob { get; set; }
 
 		/// <summary>
 		/// Id de la Racine du chantier pour laquelle les réserves ont été générés 

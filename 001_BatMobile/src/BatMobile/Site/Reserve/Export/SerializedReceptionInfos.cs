@@ -35,7 +35,7 @@ namespace BatMobile.Site.Reserve.Export
         /// </summary>
         [JsonIgnore]
         [Column(nameof(SignatoriesBlob))]
-        private string SignatoriesBlob { get; set; }
+        public string SignatoriesBlob { get; set; }
 
         [JsonProperty(nameof(Signatories))]
         [Ignore]

@@ -61,7 +61,7 @@ namespace BatMobile.Site.Reserve.OPR
             // OBVOBEX status is not stored on its own. It is read from the module id, so changing
             // ReserveModuleId changes IsObvobex.
             get => string.Equals(ReserveModules.ReserveModules.ObvobexModule.Id, ReserveModuleId);
-            protected set
+            set
             {
                 // The setter only has an effect while no module is set. Once a module id exists,
                 // assigning IsObvobex (as Clone does) leaves it unchanged.

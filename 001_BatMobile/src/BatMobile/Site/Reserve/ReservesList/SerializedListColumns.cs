@@ -46,7 +46,7 @@ namespace BatMobile.Site.Reserve.ReservesList
 
         [JsonIgnore]
         [Column("SavedColumnsBlob")]
-        private string SavedColumnsBlob
+        public string SavedColumnsBlob
         {
             get;
             set;
@@ -58,7 +58,7 @@ namespace BatMobile.Site.Reserve.ReservesList
         
         public static readonly string ID = "SerializedColumnsTemplate";
 
-        [Column("IsDefault"), DefaultValue(true)] public bool IsDefault { get; protected set; }
+        [Column("IsDefault"), DefaultValue(true)] public bool IsDefault { get; set; }
 
         [JsonIgnore]
         [Ignore]

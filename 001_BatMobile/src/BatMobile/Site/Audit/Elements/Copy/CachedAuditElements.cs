@@ -31,7 +31,7 @@ namespace BatMobile.Site.Audit.Elements.Copy
 
 		[Column ("AuditElementsBlob")]
 		[JsonIgnore]
-		string AuditElementsBlob { get; set; }
+		public string AuditElementsBlob { get; set; }
 
 		[JsonProperty ("AuditElements")]
 		[Ignore]

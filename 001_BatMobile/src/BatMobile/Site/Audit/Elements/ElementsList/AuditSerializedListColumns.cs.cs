@@ -27,7 +27,7 @@ namespace BatMobile.Site.Audit.Elements.ElementsList
         /// BeforeSaving and read back in Initialize.
         /// </summary>
         [SQLite.Column("SavedColumnsBlob"), JsonIgnore]
-        private string SavedColumnsBlob { get; set; }
+        public string SavedColumnsBlob { get; set; }
 
         [JsonProperty(PropertyName = "SavedColumnTemplate"), Ignore]
         protected List<string> _savedColumns { get; set; }

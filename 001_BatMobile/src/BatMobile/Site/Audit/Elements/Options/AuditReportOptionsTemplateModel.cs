@@ -22,7 +22,7 @@ namespace BatMobile.Site.Audit.Elements.Options
         /// column.
         /// </summary>
         [Column("AuditFormColumnsBlob"), JsonIgnore]
-        private string AuditFormColumnsBlob { get; set; }
+        public string AuditFormColumnsBlob { get; set; }
 
         /// <summary>
         /// Keys are audit form template Ids and values are ordered column tags or field Ids, as

@@ -22,7 +22,7 @@ namespace BatMobile.Site.Audit.FormTemplates.Composition
 		public string IdRoot { get; set; }
 
 		[JsonIgnore, Column("AuditFormsBlob")]
-		string AuditFormsBlob { get; set; }
+		public string AuditFormsBlob { get; set; }
 
 		[JsonProperty("AuditForms", TypeNameHandling = TypeNameHandling.None), Ignore]
 		protected Dictionary<string, List<string>> AuditForms { get; set; }

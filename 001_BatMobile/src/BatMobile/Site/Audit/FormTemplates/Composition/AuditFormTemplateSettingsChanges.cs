@@ -20,13 +20,13 @@ namespace BatMobile.Site.Audit.FormTemplates.Composition
 		public string Id { get; set; }
 
 		[JsonIgnore, Column("AddedAuditFormsBlob")]
-		string AddedAuditFormsBlob { get; set; }
+		public string AddedAuditFormsBlob { get; set; }
 
 		[JsonProperty("AddedAuditForms", TypeNameHandling = TypeNameHandling.None), Ignore]
 		public Dictionary<string, List<string>> AddedAuditForms { get; set; }
 
 		[JsonIgnore, Column("RemovedAuditFormsBlob")]
-		string RemovedAuditFormsBlob { get; set; }
+		public string RemovedAuditFormsBlob { get; set; }
 
 		[JsonProperty("RemovedAuditForms", TypeNameHandling = TypeNameHandling.None), Ignore]
 		public Dictionary<string, List<string>> RemovedAuditForms { get; set; }

@@ -18,7 +18,7 @@ namespace BatMobile.Site.CompteRendu.Models.Section
         /// </summary>
         [JsonIgnore]
         [SQLite.Column("SubSectionBlob")]
-        private string SubSectionBlob { get; set; }
+        public string SubSectionBlob { get; set; }
 
         /// <summary>
         /// Read-only and virtual so that subclasses supply the fixed id of their single

@@ -44,11 +44,11 @@ namespace BatMobile.Site.Decoupage.Model.Infos
         /// </summary>
         [JsonProperty]
         [Column(nameof(IdRoot))]
-        public string IdRoot { get; protected set; }
+        public string IdRoot { get; set; }
 
         [JsonProperty]
         [Column(nameof(IdParent))]
-        public string IdParent { get; protected set; }
+        public string IdParent { get; set; }
 
         public DateTime? DateReception { get; set; }
         public DateModes DateReceptionMode { get; set; }
@@ -94,7 +94,7 @@ namespace BatMobile.Site.Decoupage.Model.Infos
 
         [JsonIgnore]
         [Column(nameof(AdditionalNumerosBlob))]
-        private string AdditionalNumerosBlob { get; set; }
+        public string AdditionalNumerosBlob { get; set; }
 
         [JsonProperty("AdditionalNumeros")]
         [Ignore]
@@ -102,11 +102,11 @@ namespace BatMobile.Site.Decoupage.Model.Infos
 
         [JsonIgnore]
         [Column("ObsoleteProprietaireBlob")]
-        string ObsoleteProprietaireBlob { get; set; }
+        public string ObsoleteProprietaireBlob { get; set; }
 
         [JsonIgnore]
         [Column(nameof(AdditionalProprietairesBlob))]
-        string AdditionalProprietairesBlob { get; set; }
+        public string AdditionalProprietairesBlob { get; set; }
 
         [JsonProperty("Proprietaire")]
         [Ignore]
@@ -129,7 +129,7 @@ namespace BatMobile.Site.Decoupage.Model.Infos
 
         [JsonIgnore]
         [Column("ObsoleteLocataireBlob")]
-        string ObsoleteLocataireBlob { get; set; }
+        public string ObsoleteLocataireBlob { get; set; }
 
         [JsonProperty("Locataire")]
         [Ignore]
@@ -137,7 +137,7 @@ namespace BatMobile.Site.Decoupage.Model.Infos
 
         [JsonIgnore]
         [Column(nameof(AdditionalLocatairesBlob))]
-        string AdditionalLocatairesBlob { get; set; }
+        public string AdditionalLocatairesBlob { get; set; }
 
         [JsonProperty("AdditionalLocataires")]
         [Ignore]
@@ -145,7 +145,7 @@ namespace BatMobile.Site.Decoupage.Model.Infos
 
         [JsonIgnore]
         [Column(nameof(AdditionalGestionnairesBiensBlob))]
-        string AdditionalGestionnairesBiensBlob { get; set; }
+        public string AdditionalGestionnairesBiensBlob { get; set; }
 
         [JsonProperty("AdditionalGestionnairesBiens")]
         [Ignore]
@@ -154,7 +154,7 @@ namespace BatMobile.Site.Decoupage.Model.Infos
         [JsonIgnore]
         [Column(nameof(AdditionalElementRemisBlob))]
         [DefaultValue("[]")]
-        private string AdditionalElementRemisBlob { get; set; }
+        public string AdditionalElementRemisBlob { get; set; }
 
         [JsonProperty("DoorKeys")]
         public string ObsoleteDoorKeys { get; set; }
@@ -208,7 +208,7 @@ namespace BatMobile.Site.Decoupage.Model.Infos
         public string ObservationsPaiement { get; set; }
         [JsonIgnore]
         [Column(nameof(AppelFondsFinalBlob))]
-        private string AppelFondsFinalBlob { get; set; }
+        public string AppelFondsFinalBlob { get; set; }
 
         [JsonProperty,Ignore]
         public PieceJointe AppelFondsFinal { get; set; }
@@ -216,7 +216,7 @@ namespace BatMobile.Site.Decoupage.Model.Infos
         [JsonIgnore]
         [Column("AdditionalInfoComplementairesBlob")]
         [DefaultValue("[]")]
-        string AdditionalInfoComplementairesBlob { get; set; }
+        public string AdditionalInfoComplementairesBlob { get; set; }
 
         public bool IsAssisted { get; set; }
         public string AssistantName { get; set; }

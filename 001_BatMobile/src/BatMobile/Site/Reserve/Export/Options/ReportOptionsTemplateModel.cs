@@ -107,7 +107,7 @@ namespace BatMobile.Site.Reserve.Export.Options
         /// </summary>
         [JsonIgnore]
         [Column("FormColumnsBlob")]
-        string FormColumnsBlob { get; set; }
+        public string FormColumnsBlob { get; set; }
         [JsonProperty("FormColumns")]
         [Ignore]
         public List<string> FormColumns { get; set; }
@@ -139,7 +139,7 @@ namespace BatMobile.Site.Reserve.Export.Options
         // Filters
         [JsonIgnore]
         [Column("SerializableFilterStatesBlob")]
-        string SerializableFilterStatesBlob { get; set; }
+        public string SerializableFilterStatesBlob { get; set; }
         /// <summary>
         /// JSON and database form of FilterStates as a list of key/value pairs. An empty dictionary
         /// is written as null, and a null value leaves FilterStates as it was.

@@ -33,7 +33,7 @@ namespace BatMobile.Site.Reserve.Forms.LegacyFields.RDV
         /// </summary>
         [JsonIgnore]
         [Column("AddedAppointmentsBlob")]
-        string AddedAppointmentsBlob { get; set; }
+        public string AddedAppointmentsBlob { get; set; }
 
         [Ignore]
         [JsonProperty("AddedAppointments", TypeNameHandling = TypeNameHandling.None)]
@@ -41,7 +41,7 @@ namespace BatMobile.Site.Reserve.Forms.LegacyFields.RDV
 
         [JsonIgnore]
         [Column("RemovedAppointmentsBlob")]
-        string RemovedAppointmentsBlob { get; set; }
+        public string RemovedAppointmentsBlob { get; set; }
 
         [Ignore]
         [JsonProperty("RemovedAppointments", TypeNameHandling = TypeNameHandling.None)]
@@ -49,7 +49,7 @@ namespace BatMobile.Site.Reserve.Forms.LegacyFields.RDV
 
         [JsonIgnore]
         [Column("UpdatedAppointmentsBlob")]
-        string UpdatedAppointmentsBlob { get; set; }
+        public string UpdatedAppointmentsBlob { get; set; }
 
         [Ignore]
         [JsonProperty("UpdatedAppointments", TypeNameHandling = TypeNameHandling.None)]
