@@ -754,6 +754,12 @@ namespace BatMobile.Wording {
             }
         }
         
+        public static string editionTitle {
+            get {
+                return ResourceManager.GetString("editionTitle", resourceCulture);
+            }
+        }
+        
         public static string email {
             get {
                 return ResourceManager.GetString("email", resourceCulture);

@@ -79,5 +79,26 @@ namespace BatMobile.Site.Reserve.ReservesList.BulkEdition {
         private static DataTemplate CreateStringListFieldTemplate() {
             return new DataTemplate(() => new StringListFieldTemplate());
         }
+
+        /// <summary>
+        /// Gives the XAML's field template selector the templates built here; runs after InitializeComponent.
+        /// </summary>
+        private void SetFieldsTemplates() {
+            var selector = (BulkEditionFieldsTemplateSelector)Resources["fieldsTemplateSelector"];
+            selector.DateButoirTemplate = CreateDateButoirFieldTemplate();
+            selector.DateTemplate = CreateDateFieldTemplate();
+            selector.EntrepriseTemplate = CreateEntrepriseFieldTemplate();
+            selector.EtapeTemplate = CreateEtapeFieldTemplate();
+            selector.IntituleTemplate = CreateIntituleFieldTemplate();
+            selector.LocalisationTemplate = CreateLocalisationFieldTemplate();
+            selector.LotTemplate = CreateLotFieldTemplate();
+            selector.ModuleTemplate = CreateModuleFieldTemplate();
+            selector.ObservationTemplate = CreateObservationFieldTemplate();
+            selector.PriorityTemplate = CreatePriorityFieldTemplate();
+            selector.OpenStringListTemplate = CreateOpenStringListFieldTemplate();
+            selector.StringListTemplate = CreateStringListFieldTemplate();
+            selector.StateTemplate = CreateStateFieldTemplate();
+            selector.STObservationsTemplate = CreateObservationsFieldTemplate();
+        }
     }
 }

@@ -13,6 +13,7 @@ namespace BatMobile.Site.Reserve.ReservesList.BulkEdition
             // view model.
             BindingContext = vm;
             InitializeComponent();
+            SetFieldsTemplates();
         }
     }
 }
