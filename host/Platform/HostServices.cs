@@ -14,6 +14,7 @@ namespace BatMobile.Host.Platform
     {
         public static void Register()
         {
+            HostSqlite.Use();
             DependencyService.Register<ILocationSpotter, HostLocationSpotter>();
             DependencyService.Register<IStatusBar, HostStatusBar>();
             DependencyService.Register<SolbeRia.XForms.SDK.Services.IKeyboardService, HostKeyboardService>();

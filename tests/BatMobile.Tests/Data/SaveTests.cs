@@ -29,7 +29,7 @@ namespace BatMobile.Tests.Data
 
         /// <summary>sqlite-net-pcl 1.11 maps only properties with a public getter and setter: the blob columns and
         /// the IdRoot-like ones (private or protected setters) are not stored, so a reload loses them.</summary>
-        [Fact(Skip = "sqlite-net-pcl 1.11 does not map non-public columns (IdRoot, *Blob): reported to the lead")]
+        [Fact]
         public void SavedDocument_ReloadsWithItsColumns_AndAnUnchangedSaveWritesNothing() => AppTestHost.Run(async () =>
         {
             using var s = await DataSession.CreateAsync();

@@ -15,7 +15,7 @@ namespace BatMobile.Tests.Data
 {
     public class SyncTests
     {
-        [Fact(Skip = "sqlite-net-pcl 1.11 does not map non-public columns: IdRoot is missing, so the site queries fail (no such column)")]
+        [Fact]
         public void SiteSync_PushesLocalChanges_PullsDocumentsAndSequence_PurgesWhatTheServerLacks() => AppTestHost.Run(async () =>
         {
             using var s = await DataSession.CreateAsync();
