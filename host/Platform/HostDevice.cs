@@ -39,6 +39,8 @@ namespace BatMobile.Host.Platform
             Device.PlatformServices = new HostPlatformServices(MainLoop);
             Device.Info = new HostDeviceInfo();
             DeviceDisplay.MainDisplayInfo = new DisplayInfo(Device.Info.PixelScreenSize.Width, Device.Info.PixelScreenSize.Height, Device.Info.ScalingFactor, DisplayOrientation.Portrait);
+            // The phone runs Android 13.
+            Xamarin.Essentials.DeviceInfo.Version = new System.Version(13, 0);
             Device.SetIdiom(TargetIdiom.Phone);
             DependencyService.Register<ISystemResourcesProvider, HostSystemResources>();
         }
