@@ -35,10 +35,7 @@ namespace BatMobile.Tests.Reserves
 
         public static async Task<ReserveSite> CreateAsync(ApplicationStatus status = ApplicationStatus.Administrator)
         {
-            if (Application.Current == null)
-            {
-                Program.Start(TextWriter.Null);
-            }
+            AppTestHost.StartApp();
             while (GlobalDatabaseManager.Instance == null || ApplicationServices.Messager == null)
             {
                 await Task.Delay(10);
