@@ -34,20 +34,28 @@ namespace BatMobile.Tests.Data
 
         public static async Task<DataSession> CreateAsync(ApplicationStatus status = ApplicationStatus.Administrator)
         {
+            var s = new DataSession { User = await SignInAsync(status) };
+            s.Listen();
+            return s;
+        }
+
+        /// <summary>
+        /// Starts the app, then opens a new user's database of the space "space" and its session, as the sign-in does.
+        /// </summary>
+        public static async Task<UserDto> SignInAsync(ApplicationStatus status)
+        {
             AppTestHost.StartApp();
             while (GlobalDatabaseManager.Instance == null || ApplicationServices.Messager == null)
             {
                 await Task.Delay(10);
             }
-            var s = new DataSession();
             string id = Guid.NewGuid().ToString("N");
-            s.User = new UserDto { Id = id, Username = id, UserKey = id, FirstName = "Jean", LastName = "Test",
+            var user = new UserDto { Id = id, Username = id, UserKey = id, FirstName = "Jean", LastName = "Test",
                 TypeBySpace = new Dictionary<string, ApplicationStatus> { ["space"] = status } };
             await UserSpaceDatabaseManager.InitDatabaseAsync(id, "space");
-            await s.User.SaveForImport();
-            ApplicationServices.Session = await Session.GetNewSessionAsync(s.User, new SpaceDto { SourceId = "space", Organization = new OrganizationDto { Id = "org" } });
-            s.Listen();
-            return s;
+            await user.SaveForImport();
+            ApplicationServices.Session = await Session.GetNewSessionAsync(user, new SpaceDto { SourceId = "space", Organization = new OrganizationDto { Id = "org" } });
+            return user;
         }
 
         private void Listen()

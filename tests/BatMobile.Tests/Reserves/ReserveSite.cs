@@ -21,6 +21,8 @@ using BatMobile.Skeleton.Users;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 
+using BatMobile.Tests.Data;
+
 namespace BatMobile.Tests.Reserves
 {
     /// <summary>
@@ -35,18 +37,8 @@ namespace BatMobile.Tests.Reserves
 
         public static async Task<ReserveSite> CreateAsync(ApplicationStatus status = ApplicationStatus.Administrator)
         {
-            AppTestHost.StartApp();
-            while (GlobalDatabaseManager.Instance == null || ApplicationServices.Messager == null)
-            {
-                await Task.Delay(10);
-            }
-            var s = new ReserveSite();
-            string id = Guid.NewGuid().ToString("N");
-            s.User = new UserDto { Id = id, Username = id, UserKey = id, FirstName = "Jean", LastName = "Test",
-                TypeBySpace = new Dictionary<string, ApplicationStatus> { ["space"] = status } };
-            await UserSpaceDatabaseManager.InitDatabaseAsync(id, "space");
-            await s.User.SaveForImport();
-            ApplicationServices.Session = await Session.GetNewSessionAsync(s.User, new SpaceDto { SourceId = "space" });
+            var s = new ReserveSite { User = await DataSession.SignInAsync(status) };
+            string id = s.User.Id;
 
             s.Site = new SiteModel("site" + id);
             ZoneModel root = await s.Site.GetRootZoneAsync();
