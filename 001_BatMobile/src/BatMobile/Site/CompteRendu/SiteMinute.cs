@@ -35,7 +35,7 @@ namespace BatMobile.Site.CompteRendu
         /// </summary>
         [JsonProperty(nameof(IdRoot))]
         [Column(nameof(IdRoot))]
-        public string IdRoot { get; protected set; }
+        public string IdRoot { get; set; }
 
         /// <summary>
         /// Identifiant des informations du compte rendu du chantier.

@@ -17,7 +17,7 @@ namespace BatMobile.Site.CompteRendu.Section
     {
         [JsonProperty("IdRoot")]
         [Column("IdRoot")]
-        public string IdRoot { get; protected set; }
+        public string IdRoot { get; set; }
 
         public string SiteMinuteId { get; set; }
 

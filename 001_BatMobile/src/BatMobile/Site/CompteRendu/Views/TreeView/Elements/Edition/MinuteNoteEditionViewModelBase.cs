@@ -47,7 +47,7 @@ namespace BatMobile.Site.CompteRendu.Views.TreeView.Elements.Edition
 
 		protected string _popupSubtitle;
 		protected SDKUtils.WeakEventHandler<NotifyCollectionChangedEventArgs> _picturesCollectionChangedHandler;
-		protected List<MinuteElementGalleryAction> _photosHistory;
+		protected List<MinuteElementGalleryAction> _photosHistory = new List<MinuteElementGalleryAction>();
         #endregion
 
         #region Constructors

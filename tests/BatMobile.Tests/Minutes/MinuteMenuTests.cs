@@ -1,0 +1,90 @@
+using System.Linq;
+using System.Threading.Tasks;
+using BatMobile.Database.Accessors;
+using BatMobile.SDK.Controls.Notification;
+using BatMobile.Services.Messager;
+using BatMobile.Site;
+using BatMobile.Site.CompteRendu;
+using BatMobile.Site.CompteRendu.Elements;
+using BatMobile.Site.CompteRendu.Helpers;
+using BatMobile.Site.CompteRendu.Models.Archive;
+using BatMobile.Site.CompteRendu.Section;
+using BatMobile.Site.CompteRendu.Views.MinuteMenu;
+using BatMobile.Skeleton.Save;
+using Xunit;
+
+namespace BatMobile.Tests.Minutes
+{
+    public class MinuteMenuTests
+    {
+        internal static async Task<(SiteModel site, SiteMinute minute, MinuteMenuViewModel menu)> OpenMinuteAsync()
+        {
+            var site = await MinutesSpace.SignInAsync();
+            var minute = await MinuteCreationHelper.CreateNewMinuteAsync(site.Id, "Weekly", null);
+            var minuteVM = new SiteMinuteViewModel(minute, null, true);
+            await minuteVM.LoadVMAsync();
+            var menu = new MinuteMenuViewModel(minuteVM, site);
+            await AppViewModel.Instance.NavigateAsync(new MinuteMenuPage(menu));
+            await MinutesSpace.Until(() => !menu.IsLoading);
+            return (site, minute, menu);
+        }
+
+        internal static async Task AnswerAsync(bool confirm)
+        {
+            var popup = await MinutesSpace.PopupAsync<MessagePopup>();
+            (confirm ? popup.ConfirmCommand : popup.CancelCommand).Execute(null);
+            await MinutesSpace.Until(() => !Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Contains(popup));
+        }
+
+        /// <summary>
+        /// H4. Validating archives the minute as it was, moves its infos to the next meeting (number + 1, date of the
+        /// next meeting, next meeting a week later) and, when the user does not keep them, removes the tasks done.
+        /// </summary>
+        [Fact]
+        public void Validate_ArchivesRollsTheInfosForward_AndRemovesTasksDone() => AppTestHost.Run(async () =>
+        {
+            var (site, minute, menu) = await OpenMinuteAsync();
+            var infos = menu.MinuteVM.MinuteInfos;
+            var progress = (MinuteSubSectionWithElements)(await minute.GetGeneralNotesAsync()).GetSubSection(MinuteCreationHelper.ProgressSubSectionId);
+            var done = new MinuteElementNote(IdFactory.CreateId(typeof(MinuteElementNote)), 1, infos.Date) { State = MinuteNoteState.Done };
+            var open = new MinuteElementNote(IdFactory.CreateId(typeof(MinuteElementNote)), 1, infos.Date);
+            progress.Elements.AddRange(new[] { done, open });
+            progress.Structure["Root"] = new System.Collections.Generic.List<string> { done.Id, open.Id };
+            var (date, next) = (infos.Date, infos.NextDate);
+
+            var validating = menu.ValidateMinuteCommand.ExecuteAsync();
+            await AnswerAsync(true);
+            await AnswerAsync(false);
+            await MinutesSpace.Within(validating);
+
+            var archive = Assert.Single(await MinutesAccessor.GetArchivedMinuteDataBySiteAsync<ArchivedSiteMinuteInfos>(site.Id));
+            Assert.Equal((1, date), (archive.ReportNumber, archive.Date));
+            var saved = await MinutesAccessor.GetMinutesInfosAsync(minute.Id);
+            Assert.Equal((2, next, next.AddDays(7)), (saved.ReportNumber, saved.Date, saved.NextDate));
+            Assert.Equal(new[] { open.Id }, progress.Structure["Root"]);
+            Assert.Contains(Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack, p => p is NotificationPopup);
+        });
+
+        /// <summary>
+        /// H5 (menu delete): after confirmation the app goes back; a minute the server knows stays, marked removed for
+        /// the next sync, one never synced is removed locally.
+        /// </summary>
+        [Theory]
+        [InlineData("1-server", true)]
+        [InlineData(null, false)]
+        public void Delete_GoesBack_AndRemovesOrMarksTheMinute(string revision, bool kept) => AppTestHost.Run(async () =>
+        {
+            var (site, minute, menu) = await OpenMinuteAsync();
+            minute.Revision = revision;
+
+            var deleting = menu.DeleteMinuteCommand.ExecuteAsync();
+            await AnswerAsync(true);
+            await MinutesSpace.Within(deleting);
+
+            var stored = await MinutesAccessor.GetMinutesBySiteAsync(site.Id);
+            Assert.Equal(kept, stored.Any(m => m.Id == minute.Id && m.ToDelete));
+            Assert.Equal(kept, stored.Any());
+            Assert.IsNotType<MinuteMenuPage>(AppViewModel.Instance.Nav.CurrentPage);
+        });
+    }
+}
