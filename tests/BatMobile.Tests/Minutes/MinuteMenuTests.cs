@@ -86,5 +86,20 @@ namespace BatMobile.Tests.Minutes
             Assert.Equal(kept, stored.Any());
             Assert.IsNotType<MinuteMenuPage>(AppViewModel.Instance.Nav.CurrentPage);
         });
+
+        /// <summary>H5 (history): a minute never synced has nothing on the server: the user is told and nothing is sent.</summary>
+        [Fact]
+        public void History_OfANeverSyncedMinute_IsRefused() => AppTestHost.Run(async () =>
+        {
+            var (site, minute, menu) = await OpenMinuteAsync();
+            Assert.True(Skeleton.ApplicationServices.ConnectionHelper.HasInternetConnection);
+
+            var exporting = menu.ExportHistoryCommand.ExecuteAsync();
+            await AnswerAsync(true);
+            await MinutesSpace.Within(exporting);
+
+            var told = await MinutesSpace.PopupAsync<MessagePopup>();
+            Assert.Equal(Wording.Minutes.generateOnNewReportError, ((Xamarin.Forms.Label)told.FindByName("mainText")).FormattedText.ToString());
+        });
     }
 }
