@@ -1,0 +1,132 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Text;
+using System.Threading.Tasks;
+using BatMobile.Database;
+using BatMobile.Host;
+using BatMobile.SDK.Utils.Security;
+using BatMobile.Services.Messager;
+using BatMobile.Skeleton;
+using BatMobile.Skeleton.Authentication;
+using BatMobile.Skeleton.Spaces;
+using BatMobile.Skeleton.Users;
+using Newtonsoft.Json.Linq;
+using Rg.Plugins.Popup.Services;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+
+namespace BatMobile.Tests.Framework
+{
+    /// <summary>
+    /// The app started once as the host does, with what the host has no screen for: alerts are
+    /// answered (and kept), message popups are read and closed, a server is a local listener.
+    /// </summary>
+    public static class FrameworkApp
+    {
+        public static readonly List<AlertArguments> Alerts = new List<AlertArguments>();
+        public static bool AlertAnswer = true;
+        private static readonly object Subscriber = new object();
+
+        public static NavigationPage Nav => AppViewModel.Instance.Nav;
+
+        /// <summary>Starts the app once (the host's start) and waits for the sign-in page to be loaded.</summary>
+        public static async Task<AuthenticationPageViewModel> SignInPageAsync()
+        {
+            if (Application.Current == null)
+            {
+                Xamarin.Essentials.DeviceInfo.Version = new Version(11, 0);
+                MessagingCenter.Subscribe<Page, AlertArguments>(Subscriber, Page.AlertSignalName, (p, a) => { Alerts.Add(a); a.SetResult(AlertAnswer); });
+                Program.Start(TextWriter.Null).PageAppearing += (s, p) => Enable(p);
+            }
+            if (ApplicationServices.Session != null)
+            {
+                await AppViewModel.Instance.Logout();
+                await Until(() => Nav.CurrentPage is AuthenticationPage);
+            }
+            Enable(Nav.CurrentPage);
+            var vm = (AuthenticationPageViewModel)((AuthenticationPage)Nav.RootPage).ViewModel;
+            await Until(() => !vm.IsHardLoading);
+            return vm;
+        }
+
+        /// <summary>The host renders no page: one marked as shown on the platform gets its alerts sent.</summary>
+        public static void Enable(Page page) => page.IsPlatformEnabled = true;
+
+        public static async Task Until(Func<bool> condition)
+        {
+            for (int i = 0; i < 200 && !condition(); i++)
+                await Task.Delay(25);
+            if (!condition())
+                throw new TimeoutException();
+        }
+
+        /// <summary>The message popup on top, once shown.</summary>
+        public static async Task<MessagePopup> MessageAsync()
+        {
+            await Until(() => PopupNavigation.Instance.PopupStack.LastOrDefault() is MessagePopup);
+            return (MessagePopup)PopupNavigation.Instance.PopupStack.Last();
+        }
+
+        /// <summary>Points the app's servers (the embedded settings) at <paramref name="host"/>.</summary>
+        public static void PointServersAt(string host)
+        {
+            var settings = (JObject)typeof(AppSettingsManager).GetField("_settings", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(AppSettingsManager.Settings);
+            settings["DefaultHostApi"] = host;
+            settings["MicroServicesDefaultHostApi"] = host;
+        }
+
+        public static int FreePort()
+        {
+            var socket = new TcpListener(IPAddress.Loopback, 0);
+            socket.Start();
+            int port = ((IPEndPoint)socket.LocalEndpoint).Port;
+            socket.Stop();
+            return port;
+        }
+
+        /// <summary>A local server answering each request with (status, body); it keeps what it was asked.</summary>
+        public static HttpListener Serve(Func<HttpListenerRequest, string, (int, string)> answer, List<string> asked)
+        {
+            var listener = new HttpListener();
+            string host = $"http://127.0.0.1:{FreePort()}/";
+            listener.Prefixes.Add(host);
+            listener.Start();
+            PointServersAt(host.TrimEnd('/'));
+            Task.Run(async () =>
+            {
+                while (listener.IsListening)
+                {
+                    var context = await listener.GetContextAsync();
+                    string body = new StreamReader(context.Request.InputStream).ReadToEnd();
+                    lock (asked) asked.Add($"{context.Request.HttpMethod} {context.Request.Url.AbsolutePath}");
+                    var (status, reply) = answer(context.Request, body);
+                    context.Response.StatusCode = status;
+                    context.Response.ContentType = "application/json";
+                    var bytes = Encoding.UTF8.GetBytes(reply);
+                    await context.Response.OutputStream.WriteAsync(bytes, 0, bytes.Length);
+                    context.Response.Close();
+                }
+            });
+            return listener;
+        }
+
+        /// <summary>
+        /// What an earlier online sign-in leaves: the remembered connection and the user's local database.
+        /// </summary>
+        public static async Task RememberUserAsync(string userId = "u1", string space = "s1")
+        {
+            await UserSpaceDatabaseManager.InitDatabaseAsync(userId, space);
+            await new UserDto { Id = userId, Username = "bob", UserKey = "k-" + userId, IsEnabled = true }.SaveForImport();
+            await UserSpaceDatabaseManager.Instance.CloseDatabaseAsync();
+            var token = new EncryptedString();
+            token.Encrypt("refresh-1");
+            ApplicationServices.UserConnection.SetInfos(userId, "bob", new SpaceDto { Id = space, SourceId = space, Name = "Space " + space }, token, Color.Default);
+            await ApplicationServices.UserConnection.Save();
+        }
+    }
+}
