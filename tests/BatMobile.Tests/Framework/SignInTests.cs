@@ -1,4 +1,7 @@
+using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
+using BatMobile.Skeleton.Authentication;
 using BatMobile.Database;
 using BatMobile.Sites;
 using BatMobile.Skeleton;
@@ -21,6 +24,32 @@ namespace BatMobile.Tests.Framework
             Assert.IsType<SitesPage>(Nav.CurrentPage);
             Assert.Equal(("u1", "s1"), (ApplicationServices.Session.CurrentUser.Id, ApplicationServices.Session.Space.SourceId));
             Assert.Equal("u1", UserSpaceDatabaseManager.Instance.Infos.User);
+        });
+
+        [Fact]
+        public void SeatRefusedByTheLicencesService_RefusesTheSignIn_NoOfflineFallback() => AppTestHost.Run(async () =>
+        {
+            var vm = await SignInPageAsync();
+            await RememberUserAsync();
+            var asked = new List<string>();
+            using (Serve((request, body) =>
+            {
+                string path = request.Url.AbsolutePath;
+                if (path.EndsWith("/direct-grant/refresh")) return (200, "{\"access_token\":\"a1\",\"refresh_token\":\"r2\"}");
+                if (path.EndsWith("/meta")) return (200, "{}");
+                if (path.EndsWith("/currentuser")) return (200, "{\"id\":\"u1\",\"username\":\"bob\",\"userKey\":\"k-u1\"}");
+                if (path.EndsWith("/requestslot")) return (200, "{\"isAuthorized\":false}");
+                return (404, "{}");
+            }, asked))
+            {
+                Alerts.Clear();
+                await vm.InitAsync();
+            }
+
+            Assert.Contains(asked, a => a.StartsWith("PUT /microservice-licenses/mydevices/") && a.EndsWith("/requestslot"));
+            Assert.IsType<AuthenticationPage>(Nav.CurrentPage);
+            Assert.Null(ApplicationServices.Session);
+            Assert.Equal(Wording.Business.authErrorNoSlotAvailable, Alerts.Single().Message);
         });
     }
 }

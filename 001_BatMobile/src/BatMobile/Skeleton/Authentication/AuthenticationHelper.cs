@@ -131,7 +131,6 @@ namespace BatMobile.Skeleton.Authentication
                return new AuthenticationInfos(AuthenticationResult.Fail, null);
 
             ApplicationServices.ServerMetadata = await new ServerMetaService(new DefaultNoAuthClientConfig()).GetServerMetaAsync().NoSync();
-            await ApplicationServices.ServerMetadata.SaveForImport().NoSync();
 
             user = await new CurrentUserService().GetCurrentUserAsync().NoSync();
             if (user.IsClientFinal())
@@ -146,6 +145,11 @@ namespace BatMobile.Skeleton.Authentication
             SpaceSelectionResult spaceSelection = await SpaceManager.SelectSpaceAsync(user, space).NoSync();
             if (spaceSelection.State != SpaceSelectionState.Selected)
                return new AuthenticationInfos(AuthenticationResult.Cancel, user);
+
+            // Kept in the user's database of this space, where an offline sign-in reads them back.
+            await UserSpaceDatabaseManager.InitDatabaseAsync(user.Id, spaceSelection.Space.SourceId).NoSync();
+            await user.SaveForImport().NoSync();
+            await ApplicationServices.ServerMetadata.SaveForImport().NoSync();
 
             return new AuthenticationInfos(AuthenticationResult.Success, user, spaceSelection.Space, tokens.RefreshToken, tokens.AccessToken);
          }
