@@ -24,24 +24,28 @@ namespace BatMobile.Tests.Framework
 {
     /// <summary>
     /// The app started once as the host does, with what the host has no screen for: alerts are
-    /// answered (and kept), message popups are read and closed, a server is a local listener.
+    /// answered (and kept), the start's warning popup is closed, a server is a local listener.
     /// </summary>
     public static class FrameworkApp
     {
         public static readonly List<AlertArguments> Alerts = new List<AlertArguments>();
         public static bool AlertAnswer = true;
         private static readonly object Subscriber = new object();
+        private static bool _hooked;
 
         public static NavigationPage Nav => AppViewModel.Instance.Nav;
 
         /// <summary>Starts the app once (the host's start) and waits for the sign-in page to be loaded.</summary>
         public static async Task<AuthenticationPageViewModel> SignInPageAsync()
         {
-            if (Application.Current == null)
+            if (!_hooked)
             {
+                _hooked = true;
                 Xamarin.Essentials.DeviceInfo.Version = new Version(11, 0);
                 MessagingCenter.Subscribe<Page, AlertArguments>(Subscriber, Page.AlertSignalName, (p, a) => { Alerts.Add(a); a.SetResult(AlertAnswer); });
-                Program.Start(TextWriter.Null).PageAppearing += (s, p) => Enable(p);
+                if (Nav == null)
+                    Program.Start(TextWriter.Null);
+                Nav.Pushed += (s, e) => Enable(e.Page);
             }
             if (ApplicationServices.Session != null)
             {
@@ -50,9 +54,24 @@ namespace BatMobile.Tests.Framework
             }
             Enable(Nav.CurrentPage);
             var vm = (AuthenticationPageViewModel)((AuthenticationPage)Nav.RootPage).ViewModel;
-            await Until(() => !vm.IsHardLoading);
+            // A start before this one may still show its warning (Android below 7.1): it is closed.
+            MessagePopup closed = null;
+            await Until(() =>
+            {
+                if (vm.IsHardLoading && PopupNavigation.Instance.PopupStack.LastOrDefault() is MessagePopup warning && warning != closed)
+                    (closed = warning).CloseCommand.Execute(null);
+                return !vm.IsHardLoading;
+            });
             return vm;
         }
+
+        /// <summary>Leaves the sign-in page as a new start finds it: not yet shown.</summary>
+        public static void Leave() => AppTestHost.Run(async () =>
+        {
+            await SignInPageAsync();
+            Nav.SendDisappearing();
+            Nav.CurrentPage.SendDisappearing();
+        });
 
         /// <summary>The host renders no page: one marked as shown on the platform gets its alerts sent.</summary>
         public static void Enable(Page page) => page.IsPlatformEnabled = true;
@@ -65,20 +84,15 @@ namespace BatMobile.Tests.Framework
                 throw new TimeoutException();
         }
 
-        /// <summary>The message popup on top, once shown.</summary>
-        public static async Task<MessagePopup> MessageAsync()
-        {
-            await Until(() => PopupNavigation.Instance.PopupStack.LastOrDefault() is MessagePopup);
-            return (MessagePopup)PopupNavigation.Instance.PopupStack.Last();
-        }
-
         /// <summary>Points the app's servers (the embedded settings) at <paramref name="host"/>.</summary>
         public static void PointServersAt(string host)
         {
-            var settings = (JObject)typeof(AppSettingsManager).GetField("_settings", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(AppSettingsManager.Settings);
-            settings["DefaultHostApi"] = host;
-            settings["MicroServicesDefaultHostApi"] = host;
+            SettingsJson["DefaultHostApi"] = host;
+            SettingsJson["MicroServicesDefaultHostApi"] = host;
         }
+
+        /// <summary>The settings as read from the embedded appsettings json.</summary>
+        public static JObject SettingsJson => (JObject)typeof(AppSettingsManager).GetField("_settings", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(AppSettingsManager.Settings);
 
         public static int FreePort()
         {

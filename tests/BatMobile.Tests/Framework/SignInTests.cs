@@ -10,8 +10,10 @@ using static BatMobile.Tests.Framework.FrameworkApp;
 
 namespace BatMobile.Tests.Framework
 {
-    public class SignInTests
+    public class SignInTests : System.IDisposable
     {
+        public void Dispose() => Leave();
+
         [Fact]
         public void OfflineAutoSignIn_LaunchesTheSitesPageOnTheLocalDatabase() => AppTestHost.Run(async () =>
         {
