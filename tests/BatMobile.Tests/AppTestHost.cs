@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
 using BatMobile.Host.Platform;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
 
 namespace BatMobile.Tests
 {
@@ -25,6 +28,11 @@ namespace BatMobile.Tests
             HostForms.MainLoop.Invoke(HostServices.Register);
         }
 
+        /// <summary>The user's answer to the app's questions (DisplayAlert) and action sheets; the questions asked.</summary>
+        public static bool AlertAnswer = true;
+        public static string ActionSheetChoice;
+        public static readonly List<AlertArguments> Alerts = new List<AlertArguments>();
+
         /// <summary>What the started app printed: each page it showed.</summary>
         public static readonly StringWriter AppOutput = new StringWriter();
 
@@ -36,8 +44,11 @@ namespace BatMobile.Tests
             Init();
             HostForms.MainLoop.Invoke(() =>
             {
-                if (Xamarin.Forms.Application.Current == null)
+                if (Application.Current == null)
                 {
+                    // The host has no screen for alerts: the test answers them.
+                    MessagingCenter.Subscribe<Page, AlertArguments>(Alerts, Page.AlertSignalName, (p, a) => { Alerts.Add(a); a.SetResult(AlertAnswer); });
+                    MessagingCenter.Subscribe<Page, ActionSheetArguments>(Alerts, Page.ActionSheetSignalName, (p, a) => a.SetResult(ActionSheetChoice));
                     BatMobile.Host.Program.Start(AppOutput);
                 }
             });

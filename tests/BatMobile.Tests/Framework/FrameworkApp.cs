@@ -28,9 +28,6 @@ namespace BatMobile.Tests.Framework
     /// </summary>
     public static class FrameworkApp
     {
-        public static readonly List<AlertArguments> Alerts = new List<AlertArguments>();
-        public static bool AlertAnswer = true;
-        private static readonly object Subscriber = new object();
         private static bool _hooked;
 
         public static NavigationPage Nav => AppViewModel.Instance.Nav;
@@ -41,10 +38,7 @@ namespace BatMobile.Tests.Framework
             if (!_hooked)
             {
                 _hooked = true;
-                Xamarin.Essentials.DeviceInfo.Version = new Version(11, 0);
-                MessagingCenter.Subscribe<Page, AlertArguments>(Subscriber, Page.AlertSignalName, (p, a) => { Alerts.Add(a); a.SetResult(AlertAnswer); });
-                if (Nav == null)
-                    Program.Start(TextWriter.Null);
+                AppTestHost.StartApp();
                 Nav.Pushed += (s, e) => Enable(e.Page);
             }
             if (ApplicationServices.Session != null)

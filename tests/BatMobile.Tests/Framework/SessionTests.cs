@@ -10,6 +10,7 @@ using BatMobile.SDK.Utils;
 using BatMobile.SkeletonImpl.Settings;
 using SolbeRia.XForms.SDK.Utils;
 using Xunit;
+using static BatMobile.Tests.AppTestHost;
 using static BatMobile.Tests.Framework.FrameworkApp;
 
 namespace BatMobile.Tests.Framework

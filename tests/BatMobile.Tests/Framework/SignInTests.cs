@@ -6,6 +6,7 @@ using BatMobile.Database;
 using BatMobile.Sites;
 using BatMobile.Skeleton;
 using Xunit;
+using static BatMobile.Tests.AppTestHost;
 using static BatMobile.Tests.Framework.FrameworkApp;
 
 namespace BatMobile.Tests.Framework

@@ -66,30 +66,17 @@ namespace BatMobile.Tests.Reserves
             return reserve;
         }
 
-        /// <summary>The user's answer to the app's next questions (DisplayAlert), and the questions asked.</summary>
-        public static bool Reply;
-        public static string Choice;
-        public static readonly List<string> Asked = new List<string>();
-        private static bool _answering;
+        /// <summary>The questions asked since the last <see cref="Answer"/>.</summary>
+        public static IEnumerable<string> Asked => AppTestHost.Alerts.Select(a => a.Message);
 
         public static void Answer(bool reply, string choice = null)
         {
-            Reply = reply;
-            Choice = choice;
-            Asked.Clear();
+            AppTestHost.AlertAnswer = reply;
+            AppTestHost.ActionSheetChoice = choice;
+            AppTestHost.Alerts.Clear();
             // The page is on screen (as a renderer marks it), so its alerts reach the screen.
             BatMobile.AppViewModel.Instance.Nav.CurrentPage.IsPlatformEnabled = true;
             Application.Current.MainPage.IsPlatformEnabled = true;
-            if (!_answering)
-            {
-                _answering = true;
-                MessagingCenter.Subscribe<Page, AlertArguments>(typeof(ReserveSite), "Xamarin.SendAlert", (p, a) =>
-                {
-                    Asked.Add(a.Message);
-                    a.SetResult(Reply);
-                });
-                MessagingCenter.Subscribe<Page, ActionSheetArguments>(typeof(ReserveSite), "Xamarin.ShowActionSheet", (p, a) => a.SetResult(Choice));
-            }
         }
 
         /// <summary>What the database holds (not the loaded copy).</summary>

@@ -25,7 +25,7 @@ namespace BatMobile.Tests.Reserves
 
             await vm.ValidateAsync();
 
-            Assert.Single(ReserveSite.Asked);
+            Assert.Single(ReserveSite.Asked, q => q == Wording.Business.defectsModificationConfirm);
             foreach (var r in reserves)
             {
                 Assert.Equal(expected, (await ReserveSite.StoredAsync<ReserveOprModel>(r.Id)).State);
