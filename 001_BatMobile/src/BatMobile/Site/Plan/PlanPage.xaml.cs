@@ -25,5 +25,16 @@ namespace BatMobile.Site.Plan {
             InitializeComponent();
             BindableLayout.SetItemTemplate(offPlanStack, CreateReserveItemTemplate());
         }
+
+        /// <summary>
+        /// The pins are drawn once the plan is rendered, as on the audit plan.
+        /// </summary>
+        async void DocumentView_DocumentRendered(object sender, EventArgs e)
+        {
+            if (ViewModel is PlanViewModel planVM)
+            {
+                await planVM.DisplayElementsAsync(System.Threading.CancellationToken.None);
+            }
+        }
     }
 }
