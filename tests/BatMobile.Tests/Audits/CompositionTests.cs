@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using BatMobile.Database.Accessors;
 using BatMobile.FormTemplates.Audit;
 using BatMobile.Site.Audit;
-using BatMobile.Site.Audit.FormTemplates;
 using BatMobile.Site.Audit.FormTemplates.Composition;
 using BatMobile.Site.Audit.FormTemplates.Selection;
 using BatMobile.Skeleton.Save;
@@ -27,8 +26,6 @@ namespace BatMobile.Tests.Audits
             var leaks = new AuditFormTemplate(IdFactory.CreateId(typeof(AuditFormTemplate))) { Name = "Leaks" };
             await cracks.SaveForImport();
             await leaks.SaveForImport();
-            // The default template comes with the reference data (its resource is not in the app here).
-            await new AuditFormTemplate(AuditFormTemplateAccessor.DefaultAuditFormTemplateId) { Name = "Default" }.SaveForImport();
             var settings = new AuditFormTemplateSettings(site.Id, IdFactory.CreateId(typeof(AuditFormTemplateSettings)));
             await settings.UpdateFormsAsync(module.Id, new[] { cracks.Id });
             await settings.SaveForImport();
