@@ -19,6 +19,8 @@ using BatMobile.Site.Audit.Elements.Edition;
 using BatMobile.Site.Audit.FormTemplates;
 using BatMobile.FormTemplates.Audit;
 using BatMobile.Site.Audit.Plan;
+using BatMobile.Skeleton.Edition;
+using BatMobile.Skeleton.Model;
 using BatMobile.Site.Plan.Mesure;
 
 using System.Collections.ObjectModel;
@@ -285,6 +287,7 @@ namespace BatMobile.Site.Audit.Viewer
 			
 			OpenElementFormCommand = new MutexAsyncCommand(async () => await OpenElementFormAsync());
             CopyElementCommand = new MutexAsyncCommand(CopyElement);
+            DeleteShapeCommand = new Command(async () => await DeleteSelectedShapeAsync());
 
 			// Undo callback: each history state is applied back onto the currently selected shape,
 			// so history only makes sense while that shape stays selected.
@@ -328,6 +331,23 @@ namespace BatMobile.Site.Audit.Viewer
             SegmentAnalyticsService.TrackAuditItemCopy(auditItemVMSelected.Model.GetFormTypeFromElement());
 
             HideTooltip();
+        }
+
+        /// <summary>
+        /// Deletes the selected element once confirmed, as its form's delete does, then takes it off
+        /// the plan the way the form's return does.
+        /// </summary>
+        private async Task DeleteSelectedShapeAsync()
+        {
+            var element = SelectedShape?.Model ?? SelectedShapeOffPlan?.Model;
+            if (element == null || !await AppViewModel.Instance.MessageAsync(Wording.Skeleton.removeReserveTitle, string.Format(Wording.Skeleton.removeFormMsg, element.Number), Wording.Skeleton.ok, Wording.Skeleton.cancel)) return;
+            SegmentAnalyticsService.TrackAction(TrackingAction.DeleteAuditItem);
+            await element.DeleteAsync();
+            await element.SaveForRemove();
+            HideTooltip();
+            var rAct = new DocumentActionParameter<AuditElementBase>(new List<DocumentActionItem<AuditElementBase>> { new DocumentActionItem<AuditElementBase>(element, element.IdPlan, DocumentAction.Deleted) });
+            AppViewModel.Instance.ReturnedDataHistory.Add(rAct);
+            await _planVM.ReverseInitAsync(rAct);
         }
 
 		private async Task OpenElementFormAsync(AuditElementBase element = null)
