@@ -1,0 +1,140 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Text;
+using System.Threading.Tasks;
+using BatMobile.Database;
+using BatMobile.Host;
+using BatMobile.SDK.Utils.Security;
+using BatMobile.Services.Messager;
+using BatMobile.Skeleton;
+using BatMobile.Skeleton.Authentication;
+using BatMobile.Skeleton.Spaces;
+using BatMobile.Skeleton.Users;
+using Newtonsoft.Json.Linq;
+using Rg.Plugins.Popup.Services;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+
+namespace BatMobile.Tests.Framework
+{
+    /// <summary>
+    /// The app started once as the host does, with what the host has no screen for: alerts are
+    /// answered (and kept), the start's warning popup is closed, a server is a local listener.
+    /// </summary>
+    public static class FrameworkApp
+    {
+        private static bool _hooked;
+
+        public static NavigationPage Nav => AppViewModel.Instance.Nav;
+
+        /// <summary>Starts the app once (the host's start) and waits for the sign-in page to be loaded.</summary>
+        public static async Task<AuthenticationPageViewModel> SignInPageAsync()
+        {
+            if (!_hooked)
+            {
+                _hooked = true;
+                AppTestHost.StartApp();
+                Nav.Pushed += (s, e) => Enable(e.Page);
+            }
+            if (ApplicationServices.Session != null)
+            {
+                await AppViewModel.Instance.Logout();
+                await Until(() => Nav.CurrentPage is AuthenticationPage);
+            }
+            Enable(Nav.CurrentPage);
+            var vm = (AuthenticationPageViewModel)((AuthenticationPage)Nav.RootPage).ViewModel;
+            // A start before this one may still show its warning (Android below 7.1): it is closed.
+            MessagePopup closed = null;
+            await Until(() =>
+            {
+                if (vm.IsHardLoading && PopupNavigation.Instance.PopupStack.LastOrDefault() is MessagePopup warning && warning != closed)
+                    (closed = warning).CloseCommand.Execute(null);
+                return !vm.IsHardLoading;
+            });
+            return vm;
+        }
+
+        /// <summary>Leaves the sign-in page as a new start finds it: not yet shown.</summary>
+        public static void Leave() => AppTestHost.Run(async () =>
+        {
+            await SignInPageAsync();
+            Nav.SendDisappearing();
+            Nav.CurrentPage.SendDisappearing();
+        });
+
+        /// <summary>The host renders no page: one marked as shown on the platform gets its alerts sent.</summary>
+        public static void Enable(Page page) => page.IsPlatformEnabled = true;
+
+        public static async Task Until(Func<bool> condition)
+        {
+            for (int i = 0; i < 200 && !condition(); i++)
+                await Task.Delay(25);
+            if (!condition())
+                throw new TimeoutException();
+        }
+
+        /// <summary>Points the app's servers (the embedded settings) at <paramref name="host"/>.</summary>
+        public static void PointServersAt(string host)
+        {
+            SettingsJson["DefaultHostApi"] = host;
+            SettingsJson["MicroServicesDefaultHostApi"] = host;
+        }
+
+        /// <summary>The settings as read from the embedded appsettings json.</summary>
+        public static JObject SettingsJson => (JObject)typeof(AppSettingsManager).GetField("_settings", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(AppSettingsManager.Settings);
+
+        public static int FreePort()
+        {
+            var socket = new TcpListener(IPAddress.Loopback, 0);
+            socket.Start();
+            int port = ((IPEndPoint)socket.LocalEndpoint).Port;
+            socket.Stop();
+            return port;
+        }
+
+        /// <summary>A local server answering each request with (status, body); it keeps what it was asked.</summary>
+        public static HttpListener Serve(Func<HttpListenerRequest, string, (int, string)> answer, List<string> asked)
+        {
+            var listener = new HttpListener();
+            string host = $"http://127.0.0.1:{FreePort()}/";
+            listener.Prefixes.Add(host);
+            listener.Start();
+            PointServersAt(host.TrimEnd('/'));
+            Task.Run(async () =>
+            {
+                while (listener.IsListening)
+                {
+                    var context = await listener.GetContextAsync();
+                    string body = new StreamReader(context.Request.InputStream).ReadToEnd();
+                    lock (asked) asked.Add($"{context.Request.HttpMethod} {context.Request.Url.AbsolutePath}");
+                    var (status, reply) = answer(context.Request, body);
+                    context.Response.StatusCode = status;
+                    context.Response.ContentType = "application/json";
+                    var bytes = Encoding.UTF8.GetBytes(reply);
+                    await context.Response.OutputStream.WriteAsync(bytes, 0, bytes.Length);
+                    context.Response.Close();
+                }
+            });
+            return listener;
+        }
+
+        /// <summary>
+        /// What an earlier online sign-in leaves: the remembered connection and the user's local database.
+        /// </summary>
+        public static async Task RememberUserAsync(string userId = "u1", string space = "s1")
+        {
+            await UserSpaceDatabaseManager.InitDatabaseAsync(userId, space);
+            await new UserDto { Id = userId, Username = "bob", UserKey = "k-" + userId, IsEnabled = true }.SaveForImport();
+            await UserSpaceDatabaseManager.Instance.CloseDatabaseAsync();
+            var token = new EncryptedString();
+            token.Encrypt("refresh-1");
+            ApplicationServices.UserConnection.SetInfos(userId, "bob", new SpaceDto { Id = space, SourceId = space, Name = "Space " + space }, token, Color.Default);
+            await ApplicationServices.UserConnection.Save();
+        }
+    }
+}
