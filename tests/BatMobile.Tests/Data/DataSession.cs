@@ -27,6 +27,7 @@ namespace BatMobile.Tests.Data
     public sealed class DataSession : IDisposable
     {
         public UserDto User;
+        public string Host;
         public readonly ConcurrentQueue<string> Requests = new ConcurrentQueue<string>();
         /// <summary>Status and body for (method, path and query, body); null gives the default: empty rows or {}.</summary>
         public Func<string, string, string, (int, string)?> Answer = (m, u, b) => null;
@@ -54,12 +55,14 @@ namespace BatMobile.Tests.Data
         {
             var socket = new TcpListener(IPAddress.Loopback, 0);
             socket.Start();
-            string host = $"http://127.0.0.1:{((IPEndPoint)socket.LocalEndpoint).Port}";
+            string host = Host = $"http://127.0.0.1:{((IPEndPoint)socket.LocalEndpoint).Port}";
             socket.Stop();
             var settings = (JObject)typeof(AppSettingsManager).GetField("_settings", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(AppSettingsManager.Settings);
             settings["DefaultHostApi"] = host;
             settings["MicroServicesDefaultHostApi"] = host;
+            OAuth2Service.Instance.Init(host, "webservices", "auth", "refresh", "exchange");
             OAuth2Service.Instance.Tokens = new Tokens("access", "refresh");
+            BatMobile.Services.ResourceBringerService.Instance.InitServicesCredentials(new BatMobile.CouchDB.Connection.DefaultOAuth2ClientConfig(), host + "/webservices/");
             _listener.Prefixes.Add(host + "/");
             _listener.Start();
             Task.Run(async () =>
@@ -71,7 +74,8 @@ namespace BatMobile.Tests.Data
                     string url = context.Request.Url.PathAndQuery;
                     Requests.Enqueue($"{context.Request.HttpMethod} {url} {body}");
                     var (code, text) = Answer(context.Request.HttpMethod, url, body)
-                        ?? (200, context.Request.QueryString["includedoc"] != null ? "{\"rows\":[]}" : "{}");
+                        ?? (200, context.Request.QueryString["includedoc"] != null ? "{\"rows\":[]}"
+                            : url.EndsWith("/refresh") ? "{\"access_token\":\"access\",\"refresh_token\":\"refresh\"}" : "{}");
                     context.Response.StatusCode = code;
                     var bytes = Encoding.UTF8.GetBytes(text);
                     await context.Response.OutputStream.WriteAsync(bytes, 0, bytes.Length);

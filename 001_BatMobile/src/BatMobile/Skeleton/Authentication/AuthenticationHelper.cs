@@ -129,6 +129,7 @@ namespace BatMobile.Skeleton.Authentication
             Tokens tokens = await TrySignInAsync(username, password).NoSync();
             if (tokens == null)
                return new AuthenticationInfos(AuthenticationResult.Fail, null);
+            ResourceBringerService.Instance.InitServicesCredentials(new DefaultOAuth2ClientConfig(), serverSettings.DefaultHostApi + "/" + serverSettings.DefaultWebServiceName + "/");
 
             ApplicationServices.ServerMetadata = await new ServerMetaService(new DefaultNoAuthClientConfig()).GetServerMetaAsync().NoSync();
             await ApplicationServices.ServerMetadata.SaveForImport().NoSync();
