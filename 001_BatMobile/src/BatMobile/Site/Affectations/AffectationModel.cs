@@ -11,6 +11,7 @@ namespace BatMobile.Site.Affectations
     [Serializable]
     public partial class AffectationModel
     {
+        [SQLite.Ignore]
         public List<object> MemberKeys { get; set; }
     }
 }
