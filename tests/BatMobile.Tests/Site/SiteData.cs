@@ -1,0 +1,89 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading.Tasks;
+using BatMobile.Database;
+using BatMobile.Host;
+using BatMobile.Licenses;
+using BatMobile.Site;
+using BatMobile.Site.Decoupage.Model;
+using BatMobile.Skeleton;
+using BatMobile.Skeleton.Authentication;
+using BatMobile.Skeleton.Save;
+using BatMobile.Skeleton.Spaces;
+using BatMobile.Skeleton.Users;
+using Newtonsoft.Json;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+
+namespace BatMobile.Tests.Site
+{
+    /// <summary>
+    /// A user signed in on a space with its own database (as the sign-in opens it), on the sites page, with a site and its
+    /// root zone stored as a sync leaves them. The alerts the app shows are kept and answered "yes".
+    /// </summary>
+    public class SiteData
+    {
+        public static readonly List<string> Alerts = new List<string>();
+        private static bool _listening;
+
+        public UserDto User;
+        public SiteModel Site;
+        public ZoneModel Root;
+
+        public static Page CurrentPage => AppViewModel.Instance.Nav.CurrentPage;
+
+        /// <param name="licencesJson">the organisation's licences as the licences service sends them, or null (legacy)</param>
+        public static async Task<SiteData> CreateAsync(ApplicationStatus status = ApplicationStatus.Administrator, string licencesJson = null)
+        {
+            if (Application.Current == null)
+            {
+                Program.Start(TextWriter.Null);
+            }
+            await Until(() => GlobalDatabaseManager.Instance != null && ApplicationServices.Messager != null);
+            if (!_listening)
+            {
+                _listening = true;
+                // As Android's renderers do for the pages on screen, so that their alerts are sent.
+                Application.Current.PageAppearing += (s, p) => p.IsPlatformEnabled = true;
+                SiteData.CurrentPage.IsPlatformEnabled = true;
+                MessagingCenter.Subscribe<Page, AlertArguments>(Alerts, Page.AlertSignalName, (p, a) => { Alerts.Add(a.Message); a.SetResult(true); });
+            }
+            Alerts.Clear();
+
+            var d = new SiteData();
+            string id = Guid.NewGuid().ToString("N");
+            d.User = JsonConvert.DeserializeObject<UserDto>($"{{'id':'{id}','username':'{id}','userKey':'{id}','enabled':true,'typeBySpace':{{'space':{(int)status}}}}}");
+            await UserSpaceDatabaseManager.InitDatabaseAsync(id, "space");
+            await d.User.SaveForImport();
+            if (licencesJson != null)
+            {
+                await GenericSaver.SaveOrUpdateBulkForImport(JsonConvert.DeserializeObject<List<OrganizationLicencesDto>>(licencesJson));
+            }
+            var space = new SpaceDto { SourceId = "space", Organization = new OrganizationDto { Id = "org" } };
+            await AppViewModel.Instance.Nav.PopToRootAsync();
+            await AppViewModel.Instance.Launch(await Session.GetNewSessionAsync(d.User, space));
+
+            d.Site = new SiteModel("site" + id);
+            d.Site.SiteInfos.Name = "Site A";
+            d.Root = await d.Site.GetRootZoneAsync();
+            await d.Site.SaveForImport();
+            await d.Site.SiteInfos.SaveForImport();
+            await d.Root.SaveForImport();
+            return d;
+        }
+
+        /// <summary>Waits (at most 5 s) for what the app does in the background.</summary>
+        public static async Task Until(Func<bool> condition)
+        {
+            for (int i = 0; i < 500 && !condition(); i++)
+            {
+                await Task.Delay(10);
+            }
+            if (!condition())
+            {
+                throw new TimeoutException();
+            }
+        }
+    }
+}
