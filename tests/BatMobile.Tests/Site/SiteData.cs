@@ -33,7 +33,7 @@ namespace BatMobile.Tests.Site
 
         public static Page CurrentPage => AppViewModel.Instance.Nav.CurrentPage;
 
-        /// <param name="licencesJson">the organisation's licences as the licences service sends them, or null (legacy)</param>
+        /// <param name="licencesJson">the organisation's licences as the licences service sends them (SITE: the site's id), or null (legacy)</param>
         public static async Task<SiteData> CreateAsync(ApplicationStatus status = ApplicationStatus.Administrator, string licencesJson = null)
         {
             if (Application.Current == null)
@@ -54,11 +54,13 @@ namespace BatMobile.Tests.Site
             var d = new SiteData();
             string id = Guid.NewGuid().ToString("N");
             d.User = JsonConvert.DeserializeObject<UserDto>($"{{'id':'{id}','username':'{id}','userKey':'{id}','enabled':true,'typeBySpace':{{'space':{(int)status}}}}}");
+            // As a sign-out leaves the caches, then the sign-in opens the user's database.
+            SerializationCache.Instance.Flush();
             await UserSpaceDatabaseManager.InitDatabaseAsync(id, "space");
             await d.User.SaveForImport();
             if (licencesJson != null)
             {
-                await GenericSaver.SaveOrUpdateBulkForImport(JsonConvert.DeserializeObject<List<OrganizationLicencesDto>>(licencesJson));
+                await GenericSaver.SaveOrUpdateBulkForImport(JsonConvert.DeserializeObject<List<OrganizationLicencesDto>>(licencesJson.Replace("SITE", "site" + id)));
             }
             var space = new SpaceDto { SourceId = "space", Organization = new OrganizationDto { Id = "org" } };
             await AppViewModel.Instance.Nav.PopToRootAsync();

@@ -1,0 +1,55 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using BatMobile.Modules;
+using ApplicationModuleTileViewModel = BatMobile.Modules.Tiles.ApplicationModuleTileViewModel;
+using BatMobile.Site.Decoupage.View;
+using BatMobile.Site.Reserve.OBVOBEX;
+using Xunit;
+
+namespace BatMobile.Tests.Site
+{
+    public class ModuleTilesTests
+    {
+        private static async Task<MultiModulesViewModel> OpenSiteHomeAsync(SiteData d)
+        {
+            await new BatMobile.Site.SiteTileViewModel(d.Site).OpenSiteAsync();
+            var vm = (MultiModulesViewModel)((MultiModulesPage)SiteData.CurrentPage).ViewModel;
+            await SiteData.Until(() => !vm.IsLoading);
+            return vm;
+        }
+
+        [Fact]
+        public void Tiles_OnlyModulesActivatedAndLicensedForTheSite() => AppTestHost.Run(async () =>
+        {
+            string soon = DateTime.UtcNow.AddDays(2).ToString("o"), past = DateTime.UtcNow.AddDays(-2).ToString("o");
+            var d = await SiteData.CreateAsync(licencesJson: "[{'id':'org','modules':[{'name':'OPR','type':'A'},{'name':'Audit','type':'A'},"
+                + $"{{'name':'CR','type':'DA','end':'{past}'}},{{'name':'GED','type':'A','BO':true}},{{'name':'OBVOBEX','type':'C','projects':[{{'projectId':'other','end':'{soon}'}}]}},"
+                + "{'name':'GDC','type':'C','projects':[{'projectId':'SITE','end':'" + soon + "'}]}]}]");
+            var modules = await ApplicationModules.GetInstanceAsync();
+            modules.SetSettings(new ModuleSettings(ApplicationModule.Audit) { State = ModuleState.Disabled });
+            await modules.SaveForImport();
+
+            var vm = await OpenSiteHomeAsync(d);
+
+            Assert.Equal(new[] { ApplicationModule.GDC, ApplicationModule.OPR }, vm.Modules.Select(m => m.Model.Module));
+            Assert.True(vm.ModulesMissing);
+        });
+
+        [Fact]
+        public void DefectModuleTile_OpensTheRootSectionWithTheModuleAccessService() => AppTestHost.Run(async () =>
+        {
+            var d = await SiteData.CreateAsync();
+            var vm = await OpenSiteHomeAsync(d);
+
+            await ((ApplicationModuleTileViewModel)vm.Modules.Single(m => m.Model.Module == ApplicationModule.GDC)).OpenCommand.ExecuteAsync();
+            Assert.Equal(Wording.Business.noGrilleCotationChantier, Assert.Single(SiteData.Alerts));
+            Assert.Same(vm, ((MultiModulesPage)SiteData.CurrentPage).ViewModel);
+
+            await ((ApplicationModuleTileViewModel)vm.Modules.Single(m => m.Model.Module == ApplicationModule.OBVOBEX)).OpenCommand.ExecuteAsync();
+            var section = Assert.IsType<ReservesSectionViewModel>(Assert.IsType<SectionPage>(SiteData.CurrentPage).ViewModel);
+            Assert.IsType<ObvobexReserveAccessService>(section.ReserveAccessService);
+            Assert.Same(d.Root, section.Model);
+        });
+    }
+}
