@@ -9,7 +9,7 @@ using Xunit;
 
 namespace BatMobile.Tests.Site
 {
-    public class ModuleTilesTests
+    public class ModuleTilesTests : SiteTestsBase
     {
         private static async Task<MultiModulesViewModel> OpenSiteHomeAsync(SiteData d)
         {

@@ -19,6 +19,14 @@ using Xamarin.Forms.Internals;
 namespace BatMobile.Tests.Site
 {
     /// <summary>
+    /// Leaves the app back on its sign-in page, as the other tests find it.
+    /// </summary>
+    public abstract class SiteTestsBase : IDisposable
+    {
+        public void Dispose() => AppTestHost.Run(() => AppViewModel.Instance.Nav.PopToRootAsync());
+    }
+
+    /// <summary>
     /// A user signed in on a space with its own database (as the sign-in opens it), on the sites page, with a site and its
     /// root zone stored as a sync leaves them. The alerts the app shows are kept and answered "yes".
     /// </summary>
@@ -73,6 +81,16 @@ namespace BatMobile.Tests.Site
             await d.Site.SiteInfos.SaveForImport();
             await d.Root.SaveForImport();
             return d;
+        }
+
+        /// <summary>Stores a part of the site's breakdown under <paramref name="parent"/>, as a sync leaves it.</summary>
+        public async Task<T> AddPartAsync<T>(SectionBaseModel parent, string label) where T : PartBaseModel
+        {
+            var part = (T)Activator.CreateInstance(typeof(T), Site.Id, IdFactory.CreateId(typeof(T)));
+            part.Label = label;
+            part.Predecessor = parent;
+            await part.SaveForImport();
+            return part;
         }
 
         /// <summary>Waits (at most 5 s) for what the app does in the background.</summary>
