@@ -15,7 +15,7 @@ namespace BatMobile.Tests.Site
     {
         // The served sqlite-net (1.11) maps only properties with a public get and set: PartBaseModel.IdRoot/PredecessorId
         // (protected set) and every private [Column] blob get no column, so the breakdown can't be read back from the database.
-        [Fact(Skip = "blocked: the user database has no PredecessorId/IdRoot columns (sqlite-net 1.11 maps public get/set only)")]
+        [Fact]
         public void Section_ListsSortsSearchesAndOpensItsParts() => AppTestHost.Run(async () =>
         {
             var d = await SiteData.CreateAsync();
