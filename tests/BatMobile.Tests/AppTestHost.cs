@@ -64,5 +64,18 @@ namespace BatMobile.Tests
         }
 
         public static void Run(Func<Task> test) => Run(async () => { await test(); return true; });
+
+        /// <summary>Waits (at most 5 s) for what the app does in the background.</summary>
+        public static async Task Until(Func<bool> condition)
+        {
+            for (int i = 0; i < 500 && !condition(); i++)
+            {
+                await Task.Delay(10);
+            }
+            if (!condition())
+            {
+                throw new TimeoutException();
+            }
+        }
     }
 }

@@ -44,13 +44,13 @@ namespace BatMobile.Tests.Framework
             if (ApplicationServices.Session != null)
             {
                 await AppViewModel.Instance.Logout();
-                await Until(() => Nav.CurrentPage is AuthenticationPage);
+                await AppTestHost.Until(() => Nav.CurrentPage is AuthenticationPage);
             }
             Enable(Nav.CurrentPage);
             var vm = (AuthenticationPageViewModel)((AuthenticationPage)Nav.RootPage).ViewModel;
             // A start before this one may still show its warning (Android below 7.1): it is closed.
             MessagePopup closed = null;
-            await Until(() =>
+            await AppTestHost.Until(() =>
             {
                 if (vm.IsHardLoading && PopupNavigation.Instance.PopupStack.LastOrDefault() is MessagePopup warning && warning != closed)
                     (closed = warning).CloseCommand.Execute(null);
@@ -69,14 +69,6 @@ namespace BatMobile.Tests.Framework
 
         /// <summary>The host renders no page: one marked as shown on the platform gets its alerts sent.</summary>
         public static void Enable(Page page) => page.IsPlatformEnabled = true;
-
-        public static async Task Until(Func<bool> condition)
-        {
-            for (int i = 0; i < 200 && !condition(); i++)
-                await Task.Delay(25);
-            if (!condition())
-                throw new TimeoutException();
-        }
 
         /// <summary>Points the app's servers (the embedded settings) at <paramref name="host"/>.</summary>
         public static void PointServersAt(string host)

@@ -41,7 +41,7 @@ namespace BatMobile.Tests.Framework
 
             AlertAnswer = true;
             Assert.True(await sites.NavigateBackAsync());
-            await Until(() => Nav.CurrentPage is AuthenticationPage);
+            await AppTestHost.Until(() => Nav.CurrentPage is AuthenticationPage);
 
             Assert.Equal(new[] { "logoutTitle", "logoutTitle" }, Alerts.Select(a => a.Title));
             Assert.Null(ApplicationServices.Session);

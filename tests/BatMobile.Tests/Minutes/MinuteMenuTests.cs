@@ -25,7 +25,7 @@ namespace BatMobile.Tests.Minutes
             await minuteVM.LoadVMAsync();
             var menu = new MinuteMenuViewModel(minuteVM, site);
             await AppViewModel.Instance.NavigateAsync(new MinuteMenuPage(menu));
-            await MinutesSpace.Until(() => !menu.IsLoading);
+            await AppTestHost.Until(() => !menu.IsLoading);
             return (site, minute, menu);
         }
 
@@ -33,7 +33,7 @@ namespace BatMobile.Tests.Minutes
         {
             var popup = await MinutesSpace.PopupAsync<MessagePopup>();
             (confirm ? popup.ConfirmCommand : popup.CancelCommand).Execute(null);
-            await MinutesSpace.Until(() => !Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Contains(popup));
+            await AppTestHost.Until(() => !Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Contains(popup));
         }
 
         /// <summary>

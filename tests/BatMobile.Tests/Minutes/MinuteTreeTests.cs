@@ -29,7 +29,7 @@ namespace BatMobile.Tests.Minutes
             var progress = menu.Sections.OfType<MinuteMultiSectionViewModel>().SelectMany(s => s.SubSections).Single(s => s.SubSection.Id == MinuteCreationHelper.ProgressSubSectionId);
             await menu.OpenSubSectionCommand.ExecuteAsync(progress);
             var tree = (NotesMinuteTreeViewModel)((PageSkeleton)AppViewModel.Instance.Nav.CurrentPage).ViewModel;
-            await MinutesSpace.Until(() => !tree.IsLoading);
+            await AppTestHost.Until(() => !tree.IsLoading);
 
             var adding = tree.AddRootTitleCommand.ExecuteAsync();
             var titleEditor = (MinuteElementTitleEditionViewModel)(await MinutesSpace.PopupAsync<MinuteElementTitleEditionPopup>()).BindingContext;
@@ -49,7 +49,7 @@ namespace BatMobile.Tests.Minutes
             title.Add(task);
 
             var subSection = (MinuteSubSectionWithElements)(await minute.GetGeneralNotesAsync()).GetSubSection(MinuteCreationHelper.ProgressSubSectionId);
-            await MinutesSpace.Until(() => subSection.Structure.TryGetValue(title.Data.Element.Id, out var children) && children.SequenceEqual(new[] { task.Data.Element.Id }));
+            await AppTestHost.Until(() => subSection.Structure.TryGetValue(title.Data.Element.Id, out var children) && children.SequenceEqual(new[] { task.Data.Element.Id }));
             Assert.Equal(new[] { title.Data.Element.Id }, subSection.Structure["Root"]);
             Assert.Equal(2, subSection.Elements.Count);
             Assert.Equal(CouchDB.Document.ActionFlag.ToUpdate, (await minute.GetGeneralNotesAsync()).ActionFlag);

@@ -45,7 +45,7 @@ namespace BatMobile.Tests.Minutes
 
             var list = new MinutesListViewModel(site);
             await AppViewModel.Instance.NavigateAsync(new MinutesListPage(list));
-            await MinutesSpace.Until(() => !list.IsLoading);
+            await AppTestHost.Until(() => !list.IsLoading);
             Assert.True(list.CanProfileEdit);
             var item = Assert.Single(list.Minutes);
             Assert.Equal(("Weekly", template.Id), (item.Name, item.SiteMinute.SiteMinuteTemplateId));

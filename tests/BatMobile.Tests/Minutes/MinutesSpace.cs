@@ -27,7 +27,7 @@ namespace BatMobile.Tests.Minutes
         {
             AppTestHost.StartApp();
             // The sign-in page loads (it warns about the Android version first: closed as the user does).
-            await Until(() =>
+            await AppTestHost.Until(() =>
             {
                 PopupNavigation.Instance.PopupStack.OfType<MessagePopup>().FirstOrDefault()?.CloseCommand.Execute(null);
                 return AppViewModel.Instance.Nav?.RootPage is PageSkeleton root && !((PageSkeletonViewModelBase)root.ViewModel).IsHardLoading;
@@ -53,7 +53,7 @@ namespace BatMobile.Tests.Minutes
         /// <summary>Waits (a few seconds at most) for the popup of type T that the app shows.</summary>
         public static async Task<T> PopupAsync<T>() where T : PopupPage
         {
-            await Until(() => PopupNavigation.Instance.PopupStack.OfType<T>().Any());
+            await AppTestHost.Until(() => PopupNavigation.Instance.PopupStack.OfType<T>().Any());
             return PopupNavigation.Instance.PopupStack.OfType<T>().Last();
         }
 
@@ -63,16 +63,6 @@ namespace BatMobile.Tests.Minutes
             if (await Task.WhenAny(task, Task.Delay(5000)) != task)
                 throw new TimeoutException();
             await task;
-        }
-
-        public static async Task Until(Func<bool> condition)
-        {
-            for (int i = 0; !condition(); i++)
-            {
-                if (i == 500)
-                    throw new TimeoutException();
-                await Task.Delay(10);
-            }
         }
     }
 }

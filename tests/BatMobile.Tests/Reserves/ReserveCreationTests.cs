@@ -15,9 +15,9 @@ namespace BatMobile.Tests.Reserves
             var s = await ReserveSite.CreateAsync();
             var vm = new PlanViewModel(s.Site, s.Plan, s.Service);
             vm.PlanTappedCommand.Execute(new Point(0.5, 0.25));
-            await ReserveSite.Until(() => vm.CreationWizardOpened);
+            await AppTestHost.Until(() => vm.CreationWizardOpened);
             vm.AddQuickCreationCommand.Execute(null);
-            await ReserveSite.Until(() => !vm.CreationWizardOpened);
+            await AppTestHost.Until(() => !vm.CreationWizardOpened);
 
             var saved = await ReserveSite.StoredAsync<ReserveOprModel>((await ReservesAccessor.GetReservesOprBySiteAsync(s.Site)).Single().Id);
             Assert.Equal(s.Plan.Id, saved.IdPlan);

@@ -24,12 +24,12 @@ namespace BatMobile.Tests.Reserves
             Func<System.Threading.Tasks.Task<ReserveOprModel>> stored = () => ReserveSite.StoredAsync<ReserveOprModel>(reserve.Id);
 
             vm.PositionReserveOnPlanCommand.Execute(new DroppableEffectArgs(null, pin, new Point(10, 10), null));
-            await ReserveSite.Until(() => vm.LocalizedReserves.Contains(pin));
+            await AppTestHost.Until(() => vm.LocalizedReserves.Contains(pin));
             Assert.Empty(vm.OffPlanReserves);
             Assert.False((await stored()).IsOutOfPlan);
 
             vm.SetReserveOutOfPlanCommand.Execute(new DroppableEffectArgs(null, pin, Point.Zero, null));
-            await ReserveSite.Until(() => vm.OffPlanReserves.Contains(pin));
+            await AppTestHost.Until(() => vm.OffPlanReserves.Contains(pin));
             Assert.Empty(vm.LocalizedReserves);
             Assert.True((await stored()).IsOutOfPlan);
         });

@@ -85,18 +85,5 @@ namespace BatMobile.Tests.Reserves
             SerializationCache.Instance.RemoveObject(id);
             return LazySerialization.GetAsync<T>(id);
         }
-
-        /// <summary>Waits for what a command started without awaiting it (a few seconds at most).</summary>
-        public static async Task Until(Func<bool> done)
-        {
-            for (int i = 0; i < 500 && !done(); i++)
-            {
-                await Task.Delay(10);
-            }
-            if (!done())
-            {
-                throw new TimeoutException();
-            }
-        }
     }
 }

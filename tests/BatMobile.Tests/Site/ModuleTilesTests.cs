@@ -15,7 +15,7 @@ namespace BatMobile.Tests.Site
         {
             await new BatMobile.Site.SiteTileViewModel(d.Site).OpenSiteAsync();
             var vm = (MultiModulesViewModel)((MultiModulesPage)SiteData.CurrentPage).ViewModel;
-            await SiteData.Until(() => !vm.IsLoading);
+            await AppTestHost.Until(() => !vm.IsLoading);
             return vm;
         }
 

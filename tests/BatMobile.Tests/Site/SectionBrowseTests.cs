@@ -27,7 +27,7 @@ namespace BatMobile.Tests.Site
             await AppViewModel.Instance.NavigateAsync(new SectionPage(new ReservesSectionViewModel(d.Site, d.Root, service, new DecoupageTileResolver(d.Site, service))));
             var vm = (ReservesSectionViewModel)((SectionPage)SiteData.CurrentPage).ViewModel;
             var grid = vm.ElementsVisualizationManager;
-            await SiteData.Until(() => !vm.IsLoading && grid.Elements.Count == 3);
+            await AppTestHost.Until(() => !vm.IsLoading && grid.Elements.Count == 3);
 
             Assert.Equal(new[] { "Lot A", "Plan C", "Zone B" }, grid.Elements.Select(t => t.Title));
             Assert.False(vm.IsNotRoot);
@@ -42,7 +42,7 @@ namespace BatMobile.Tests.Site
 
             await grid.Elements.Single().OpenCommand.ExecuteAsync();
             var inner = (ReservesSectionViewModel)((SectionPage)SiteData.CurrentPage).ViewModel;
-            await SiteData.Until(() => !inner.IsLoading && inner.ElementsVisualizationManager.Elements.Any());
+            await AppTestHost.Until(() => !inner.IsLoading && inner.ElementsVisualizationManager.Elements.Any());
             Assert.Same(zone, inner.Model);
             Assert.Equal("Lot D", inner.ElementsVisualizationManager.Elements.Single().Title);
             Assert.Equal("Zone B", inner.ElementsVisualizationManager.Levels.Single().Name);

@@ -48,7 +48,7 @@ namespace BatMobile.Tests.Site
             {
                 Program.Start(TextWriter.Null);
             }
-            await Until(() => GlobalDatabaseManager.Instance != null && ApplicationServices.Messager != null);
+            await AppTestHost.Until(() => GlobalDatabaseManager.Instance != null && ApplicationServices.Messager != null);
             if (!_listening)
             {
                 _listening = true;
@@ -91,19 +91,6 @@ namespace BatMobile.Tests.Site
             part.Predecessor = parent;
             await part.SaveForImport();
             return part;
-        }
-
-        /// <summary>Waits (at most 5 s) for what the app does in the background.</summary>
-        public static async Task Until(Func<bool> condition)
-        {
-            for (int i = 0; i < 500 && !condition(); i++)
-            {
-                await Task.Delay(10);
-            }
-            if (!condition())
-            {
-                throw new TimeoutException();
-            }
         }
     }
 }

@@ -22,7 +22,7 @@ namespace BatMobile.Tests.Site
             await new SiteTileViewModel(d.Site).OpenSiteAsync();
 
             var vm = Assert.IsType<MultiModulesViewModel>(Assert.IsType<MultiModulesPage>(SiteData.CurrentPage).ViewModel);
-            await SiteData.Until(() => !vm.IsLoading);
+            await AppTestHost.Until(() => !vm.IsLoading);
             Assert.Equal(new[] { ApplicationModule.GDC, ApplicationModule.OPR, ApplicationModule.Audit, ApplicationModule.OBVOBEX, ApplicationModule.CR, ApplicationModule.GED },
                 vm.Modules.Select(m => m.Model.Module));
             Assert.False(vm.ModulesMissing);
