@@ -2,7 +2,18 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using BatMobile.Database;
 using BatMobile.Host.Platform;
+using BatMobile.SDK.Utils.Security;
+using BatMobile.Services.Messager;
+using BatMobile.Skeleton;
+using BatMobile.Skeleton.Authentication;
+using BatMobile.Skeleton.Spaces;
+using BatMobile.Skeleton.Users;
+using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 
@@ -50,6 +61,9 @@ namespace BatMobile.Tests
                     MessagingCenter.Subscribe<Page, AlertArguments>(Alerts, Page.AlertSignalName, (p, a) => { Alerts.Add(a); a.SetResult(AlertAnswer); });
                     MessagingCenter.Subscribe<Page, ActionSheetArguments>(Alerts, Page.ActionSheetSignalName, (p, a) => a.SetResult(ActionSheetChoice));
                     BatMobile.Host.Program.Start(AppOutput);
+                    // As Android's renderers do for the pages on screen, so that their alerts are sent.
+                    Application.Current.PageAppearing += (s, p) => p.IsPlatformEnabled = true;
+                    Application.Current.MainPage.IsPlatformEnabled = true;
                 }
             });
         }
@@ -76,6 +90,50 @@ namespace BatMobile.Tests
             {
                 throw new TimeoutException();
             }
+        }
+
+        /// <summary>
+        /// Signs <paramref name="user"/> in on <paramref name="space"/> the way the app does without a server: an earlier
+        /// online sign-in left the remembered connection and the user's database (with what <paramref name="stored"/>
+        /// saves in it), the server can't be reached, the sign-in page signs in offline and shows the sites page.
+        /// </summary>
+        public static async Task SignInAsync(UserDto user, SpaceDto space, Func<Task> stored = null)
+        {
+            StartApp();
+            await Until(() => AppViewModel.Instance?.Nav?.RootPage is AuthenticationPage);
+            var nav = AppViewModel.Instance.Nav;
+            if (ApplicationServices.Session != null)
+            {
+                await AppViewModel.Instance.Logout();
+                await Until(() => nav.CurrentPage is AuthenticationPage);
+            }
+            var vm = (AuthenticationPageViewModel)((AuthenticationPage)nav.RootPage).ViewModel;
+            // The start's warning (Android below 7.1) is closed.
+            await Until(() =>
+            {
+                PopupNavigation.Instance.PopupStack.OfType<MessagePopup>().FirstOrDefault()?.CloseCommand.Execute(null);
+                return !vm.IsHardLoading;
+            });
+            await UserSpaceDatabaseManager.InitDatabaseAsync(user.Id, space.SourceId);
+            await user.SaveForImport();
+            if (stored != null)
+            {
+                await stored();
+            }
+            await UserSpaceDatabaseManager.Instance.CloseDatabaseAsync();
+            var token = new EncryptedString();
+            token.Encrypt("refresh");
+            ApplicationServices.UserConnection.SetInfos(user.Id, user.Username, space, token, Color.Default);
+            await ApplicationServices.UserConnection.Save();
+            var socket = new TcpListener(IPAddress.Loopback, 0);
+            socket.Start();
+            string closed = $"http://127.0.0.1:{((IPEndPoint)socket.LocalEndpoint).Port}";
+            socket.Stop();
+            var settings = (Newtonsoft.Json.Linq.JObject)typeof(AppSettingsManager).GetField("_settings", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(AppSettingsManager.Settings);
+            settings["DefaultHostApi"] = closed;
+            settings["MicroServicesDefaultHostApi"] = closed;
+            await vm.InitAsync();
+            await Until(() => ApplicationServices.Session?.CurrentUser.Id == user.Id && nav.CurrentPage is BatMobile.Sites.SitesPage);
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using BatMobile.Database;
 using BatMobile.Host;
@@ -19,11 +20,15 @@ using Xamarin.Forms.Internals;
 namespace BatMobile.Tests.Site
 {
     /// <summary>
-    /// Leaves the app back on its sign-in page, as the other tests find it.
+    /// Signs out: the app goes back to its sign-in page, as the other tests find it.
     /// </summary>
     public abstract class SiteTestsBase : IDisposable
     {
-        public void Dispose() => AppTestHost.Run(() => AppViewModel.Instance.Nav.PopToRootAsync());
+        public void Dispose() => AppTestHost.Run(async () =>
+        {
+            await AppViewModel.Instance.Logout();
+            await AppTestHost.Until(() => AppViewModel.Instance.Nav.CurrentPage is BatMobile.Skeleton.Authentication.AuthenticationPage);
+        });
     }
 
     /// <summary>
@@ -32,8 +37,7 @@ namespace BatMobile.Tests.Site
     /// </summary>
     public class SiteData
     {
-        public static readonly List<string> Alerts = new List<string>();
-        private static bool _listening;
+        public static List<string> Alerts => AppTestHost.Alerts.Select(a => a.Message).ToList();
 
         public UserDto User;
         public SiteModel Site;
@@ -44,42 +48,24 @@ namespace BatMobile.Tests.Site
         /// <param name="licencesJson">the organisation's licences as the licences service sends them (SITE: the site's id), or null (legacy)</param>
         public static async Task<SiteData> CreateAsync(ApplicationStatus status = ApplicationStatus.Administrator, string licencesJson = null)
         {
-            if (Application.Current == null)
-            {
-                Program.Start(TextWriter.Null);
-            }
-            await AppTestHost.Until(() => GlobalDatabaseManager.Instance != null && ApplicationServices.Messager != null);
-            if (!_listening)
-            {
-                _listening = true;
-                // As Android's renderers do for the pages on screen, so that their alerts are sent.
-                Application.Current.PageAppearing += (s, p) => p.IsPlatformEnabled = true;
-                SiteData.CurrentPage.IsPlatformEnabled = true;
-                MessagingCenter.Subscribe<Page, AlertArguments>(Alerts, Page.AlertSignalName, (p, a) => { Alerts.Add(a.Message); a.SetResult(true); });
-            }
-            Alerts.Clear();
-
             var d = new SiteData();
             string id = Guid.NewGuid().ToString("N");
             d.User = JsonConvert.DeserializeObject<UserDto>($"{{'id':'{id}','username':'{id}','userKey':'{id}','enabled':true,'typeBySpace':{{'space':{(int)status}}}}}");
-            // As a sign-out leaves the caches, then the sign-in opens the user's database.
-            SerializationCache.Instance.Flush();
-            await UserSpaceDatabaseManager.InitDatabaseAsync(id, "space");
-            await d.User.SaveForImport();
-            if (licencesJson != null)
-            {
-                await GenericSaver.SaveOrUpdateBulkForImport(JsonConvert.DeserializeObject<List<OrganizationLicencesDto>>(licencesJson.Replace("SITE", "site" + id)));
-            }
             var space = new SpaceDto { SourceId = "space", Organization = new OrganizationDto { Id = "org" } };
-            await AppViewModel.Instance.Nav.PopToRootAsync();
-            await AppViewModel.Instance.Launch(await Session.GetNewSessionAsync(d.User, space));
-
-            d.Site = new SiteModel("site" + id);
-            d.Site.SiteInfos.Name = "Site A";
-            d.Root = await d.Site.GetRootZoneAsync();
-            await d.Site.SaveForImport();
-            await d.Site.SiteInfos.SaveForImport();
-            await d.Root.SaveForImport();
+            await AppTestHost.SignInAsync(d.User, space, async () =>
+            {
+                if (licencesJson != null)
+                {
+                    await GenericSaver.SaveOrUpdateBulkForImport(JsonConvert.DeserializeObject<List<OrganizationLicencesDto>>(licencesJson.Replace("SITE", "site" + id)));
+                }
+                d.Site = new SiteModel("site" + id);
+                d.Site.SiteInfos.Name = "Site A";
+                d.Root = await d.Site.GetRootZoneAsync();
+                await d.Site.SaveForImport();
+                await d.Site.SiteInfos.SaveForImport();
+                await d.Root.SaveForImport();
+            });
+            AppTestHost.Alerts.Clear();
             return d;
         }
 
