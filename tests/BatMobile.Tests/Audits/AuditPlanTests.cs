@@ -16,14 +16,13 @@ using Xunit;
 
 namespace BatMobile.Tests.Audits
 {
-    public class AuditPlanTests
+    public class AuditPlanTests : Site.SiteTestsBase
     {
         /// <summary>G1: an element pasted on the audit layer at a plan point is saved there, on the plan, for its audit.</summary>
         [Fact]
         public void ElementPlacedOnTheAuditLayerIsSavedAtItsPoint() => AppTestHost.Run(async () =>
         {
-            var (session, site, _, plan) = await SiteData.OpenAsync();
-            using var _ = session;
+            var (site, _, plan) = await SiteData.OpenAsync();
             var module = new AuditModule(site.Id, AuditModule.GetDefaultAuditModuleId(site.Id)) { IsDefault = true };
             var template = new AuditFormTemplate(IdFactory.CreateId(typeof(AuditFormTemplate))) { Name = "Cracks", Color = "#FF0000" };
             await template.SaveForImport();
@@ -47,8 +46,7 @@ namespace BatMobile.Tests.Audits
         [Fact]
         public void SurfaceStaysAValidPolygonWithinThePlan() => AppTestHost.Run(async () =>
         {
-            var (session, site, _, plan) = await SiteData.OpenAsync();
-            using var _ = session;
+            var (site, _, plan) = await SiteData.OpenAsync();
             var service = new AuditAccessService(new AuditModule(site.Id, "AuditModule_1"), null, site.Id, "audit1");
             var element = (SurfaceAuditElement)await service.CreateElementAsync(AuditFormType.Surface, plan.Id, "template");
             var item = new AuditSurfaceElementItemViewModel(element);

@@ -12,14 +12,13 @@ using Xunit;
 
 namespace BatMobile.Tests.Audits
 {
-    public class CompositionTests
+    public class CompositionTests : Site.SiteTestsBase
     {
         /// <summary>G2: the forms ticked in the composition popup become the site's active audit forms.</summary>
         [Fact]
         public void ChosenFormsAreSavedAsTheSiteComposition() => AppTestHost.Run(async () =>
         {
-            var (session, site, _, _) = await SiteData.OpenAsync();
-            using var _ = session;
+            var (site, _, _) = await SiteData.OpenAsync();
             var module = new AuditModule(site.Id, AuditModule.GetDefaultAuditModuleId(site.Id)) { IsDefault = true };
             await module.SaveForImport();
             var cracks = new AuditFormTemplate(IdFactory.CreateId(typeof(AuditFormTemplate))) { Name = "Cracks" };

@@ -11,7 +11,6 @@ using BatMobile.Site.Plan.Mesure;
 using BatMobile.Site.Reserve.OPR;
 using BatMobile.Skeleton.Model;
 using BatMobile.Skeleton.Save;
-using BatMobile.Tests.Data;
 using SkiaSharp;
 using SolbeRia.XForms.PdfViewer;
 using SolbeRia.XForms.SDK.Utils;
@@ -20,12 +19,12 @@ using Xunit;
 
 namespace BatMobile.Tests.Audits
 {
-    public class PlanTests
+    public class PlanTests : Site.SiteTestsBase
     {
         /// <summary>The plan as a sync leaves it: its PDF in the resource cache, saved, then read back from the database.</summary>
-        static async Task<(DataSession, SiteModel, PlanViewModel, OprReserveAccessService)> OpenPlanAsync(params Point?[] reserves)
+        static async Task<(SiteModel, PlanViewModel, OprReserveAccessService)> OpenPlanAsync(params Point?[] reserves)
         {
-            var (session, site, _, plan) = await SiteData.OpenAsync();
+            var (site, _, plan) = await SiteData.OpenAsync();
             plan.ReservesPlan.Photo = await PieceJointe.Create(new MemoryStream(Encoding.ASCII.GetBytes("%PDF-1.4")), "plan.pdf", plan.GetAttachmentKey("plan.pdf"));
             await plan.SaveForImport();
             var service = new OprReserveAccessService(new ModuleContext());
@@ -40,15 +39,14 @@ namespace BatMobile.Tests.Audits
             // What the page's PDF view hands over: a 1000 x 500 document drawn at that size.
             vm.PDFInfosExporter = new PdfInfosExporter(() => default, () => 1, () => default, () => new Size(1000, 500), () => new Size(1000, 500), () => null);
             await vm.InitAsync(null);
-            return (session, site, vm, service);
+            return (site, vm, service);
         }
 
         /// <summary>C2: the plan opens with its PDF, its reserves on the plan as pins and the others off the plan.</summary>
         [Fact]
         public void PlanShowsItsPinsAndOffPlanReserves() => AppTestHost.Run(async () =>
         {
-            var (session, _, vm, _) = await OpenPlanAsync(new Point(0.25, 0.5), null);
-            using var _ = session;
+            var (_, vm, _) = await OpenPlanAsync(new Point(0.25, 0.5), null);
             await vm.DisplayElementsAsync(CancellationToken.None);
 
             Assert.False(vm.PlanError);
@@ -62,13 +60,11 @@ namespace BatMobile.Tests.Audits
         [Fact]
         public void MeasuresFollowTheScaleSavedOnThePlan() => AppTestHost.Run(async () =>
         {
-            var (session, _, vm, _) = await OpenPlanAsync();
-            using var _ = session;
+            var (_, vm, _) = await OpenPlanAsync();
             var measure = vm.MeasureViewModel;
             measure.SetMatrix(new PlanTransformationMatrix { Width = 1000, Height = 500 });
-            // The plan has no scale: measure mode asks to set one (an alert no platform answers here); the user edits it.
-            var asking = vm.OpenMeasureModeCommand.ExecuteAsync(MeasureType.Polyline);
-            measure.EditScaleCommand.Execute(null);
+            // The plan has no scale: measure mode asks to set one; the user says yes and edits it.
+            await vm.OpenMeasureModeCommand.ExecuteAsync(MeasureType.Polyline);
             Assert.True(measure.IsInEditScaleMode);
             // The scale line spans 200 px of the plan; the user says it is 4 m long.
             measure.EditPlanScaleViewModel.ScaleValue = 4;
