@@ -146,9 +146,11 @@ namespace BatMobile.Modules
 
                             case ApplicationModule.GDC:
                                 // Completion is computed later through this delegate, against the
-                                // current root zone and the load's cancellation token.
+                                // current root zone and the current load's cancellation token (the
+                                // first load's one is cancelled once a page is pushed, so the
+                                // recompute on return never ran).
                                 moduleTileVM = new ApplicationModuleCompletableTileViewModel(settings, _site, _rootZone,
-                                    async () => await _rootZone.ComputeCompletionAsync(ct));
+                                    async () => await _rootZone.ComputeCompletionAsync(_navigationToken.Token));
                                 break;
 
                             default:

@@ -1,0 +1,105 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using BatMobile.Database.Accessors;
+using BatMobile.Modules;
+using BatMobile.Modules.Tiles;
+using BatMobile.Referentiel.GrillesCotation;
+using BatMobile.Referentiel.GrillesCotation.Pieces;
+using BatMobile.Site.Decoupage.Model;
+using BatMobile.Site.Decoupage.Tile;
+using BatMobile.Site.Decoupage.View;
+using BatMobile.Site.GrillesCotation;
+using BatMobile.Site.GrillesCotation.PointsControle;
+using BatMobile.Site.GrillesCotation.View;
+using BatMobile.Skeleton;
+using BatMobile.Skeleton.Save;
+using Xunit;
+
+namespace BatMobile.Tests.Audits
+{
+    public class GridTests : Site.SiteTestsBase
+    {
+        /// <summary>A signed-in site with a unit "Lot A" and the site's grid of <paramref name="rooms"/>, as a sync leaves them.</summary>
+        static async Task<(Site.SiteData, BienModel, Piece[])> StoreGridAsync(Func<GrilleCotation, Piece[]> rooms)
+        {
+            var d = await Site.SiteData.CreateAsync();
+            var bien = await d.AddPartAsync<BienModel>(d.Root, "Lot A");
+            var grille = new GrilleCotation(IdFactory.CreateId(typeof(GrilleCotation))) { Nom = "Finishes" };
+            var pieces = rooms(grille);
+            await grille.SaveForImport();
+            foreach (var room in pieces)
+                await room.SaveForImport();
+            var settings = await d.Site.GetGrilleCotationSettingsAsync();
+            settings.AddGrille(grille);
+            await settings.SaveForImport();
+            return (d, bien, pieces);
+        }
+
+        /// <summary>A room of the grid; each sub-room is its weight followed by its points' weights.</summary>
+        static Piece Room(GrilleCotation grille, double weight, params double[][] sousPieces)
+        {
+            var piece = new Piece(grille.Id, IdFactory.CreateId(typeof(Piece))) { Nom = "Room " + weight, Ponderation = weight };
+            foreach (var weights in sousPieces)
+            {
+                var sousPiece = piece.AddSousPiece();
+                sousPiece.Ponderation = weights[0];
+                foreach (var w in weights.Skip(1))
+                    sousPiece.AddPointControle().Ponderation = w;
+            }
+            return piece;
+        }
+
+        /// <summary>F1: GDC tile → section → unit tile: all points set conform, one then not conform, one N/A; saved; back home the GDC tile shows 50 %.</summary>
+        [Fact]
+        public void ChecklistIsSavedAndTheTileShowsItsCompletion() => AppTestHost.Run(async () =>
+        {
+            var (d, bien, rooms) = await StoreGridAsync(g => new[] { Room(g, 1, new double[] { 1, 1, 1, 1 }) });
+            var room = rooms[0];
+            await new BatMobile.Site.SiteTileViewModel(d.Site).OpenSiteAsync();
+            var home = (MultiModulesViewModel)((MultiModulesPage)Site.SiteData.CurrentPage).ViewModel;
+            await AppTestHost.Until(() => !home.IsLoading);
+            var tile = home.Modules.OfType<ApplicationModuleCompletableTileViewModel>().Single(m => m.Model.Module == ApplicationModule.GDC);
+            await tile.OpenCommand.ExecuteAsync();
+            var section = (ReservesSectionViewModel)((SectionPage)Site.SiteData.CurrentPage).ViewModel;
+            await AppTestHost.Until(() => !section.IsLoading && section.ElementsVisualizationManager.Elements.Any());
+            await section.ElementsVisualizationManager.Elements.OfType<BienTileVM>().Single().OpenCommand.ExecuteAsync();
+            var vm = (BienViewModel)((GrilleMultiPage)Site.SiteData.CurrentPage).ViewModel;
+            await AppTestHost.Until(() => !vm.IsLoading && vm.SelectedGrilleChantier?.GetAllPointControle().Count() == 3);
+
+            await vm.CheckAllSelectedPointsControleCommand.ExecuteAsync(ConformeValue.Conforme);
+            var ptcs = vm.SelectedGrilleChantier.GetAllPointControle().ToList();
+            ptcs.Single(p => p.PointControleChantier.PointControleId == room.PointsControle[1].Id).ChangeConformeValCommand.Execute(ConformeValue.NonConforme);
+            ptcs.Single(p => p.PointControleChantier.PointControleId == room.PointsControle[2].Id).ChangeConformeValCommand.Execute(ConformeValue.SansObjet);
+            await vm.SaveChecklistCommand.ExecuteAsync();
+
+            var saved = Assert.Single(await GrillesAccessor.GetGrillesChantierByBienAsync(bien.Id));
+            Assert.Equal(room.IdRoot, saved.IdGrille);
+            var savedPoints = await Assert.Single(await saved.GetAllPiecesChantierAsync()).GetAllPointsControleChantierAsync();
+            Assert.Equal(new ConformeValue?[] { ConformeValue.Conforme, ConformeValue.NonConforme, ConformeValue.SansObjet },
+                room.PointsControle.Select(p => savedPoints.Single(s => s.PointControleId == p.Id).Conforme));
+            // Back to the site's home: the tile's completion is computed again (the N/A point is left out).
+            await vm.NavigateBackAsync();
+            await AppViewModel.Instance.NavigateBackAsync();
+            await AppTestHost.Until(() => Site.SiteData.CurrentPage is MultiModulesPage && tile.Completion == $"{50.0:0.0}%");
+        });
+
+        /// <summary>F1 rule: completion weighs points, sub-rooms and rooms; a sub-room or room whose points are all N/A is left out.</summary>
+        [Fact]
+        public void CompletionIsWeightedAndLeavesOutWhatIsNotApplicable() => AppTestHost.Run(async () =>
+        {
+            var (d, bien, rooms) = await StoreGridAsync(g => new[] { Room(g, 1, new double[] { 1, 1 }), Room(g, 3, new double[] { 2, 1, 3 }, new double[] { 1, 1 }) });
+            var vm = new BienViewModel(d.Site, bien, ApplicationModule.GDC.GetDefectModuleAccessService(new ModuleContext()));
+            await vm.InitAsync();
+            var values = rooms.SelectMany(r => r.PointsControle).Select(p => p.Id)
+                .Zip(new ConformeValue?[] { ConformeValue.SansObjet, ConformeValue.Conforme, ConformeValue.NonConforme, ConformeValue.SansObjet })
+                .ToDictionary(p => p.First, p => p.Second);
+            foreach (var ptc in vm.SelectedGrilleChantier.GetAllPointControle())
+                ptc.SetConformite(values[ptc.PointControleChantier.PointControleId]);
+            await vm.SaveChecklistCommand.ExecuteAsync();
+
+            // Sub-room 1: (1 x 1 + 3 x 0) / 4; sub-room 2 and the first room count for nothing.
+            Assert.Equal(0.25, await bien.ComputeCompletionBienAsync());
+        });
+    }
+}
