@@ -133,7 +133,20 @@ namespace BatMobile.Tests
             settings["DefaultHostApi"] = closed;
             settings["MicroServicesDefaultHostApi"] = closed;
             await vm.InitAsync();
-            await Until(() => ApplicationServices.Session?.CurrentUser.Id == user.Id && nav.CurrentPage is BatMobile.Sites.SitesPage);
+            // The sites page's load begins the session (its migrations write to the database): it is waited for.
+            await Until(() => ApplicationServices.Session?.CurrentUser.Id == user.Id && nav.CurrentPage is BatMobile.Sites.SitesPage sites && !sites.ViewModel.IsLoading);
+        }
+
+        /// <summary>
+        /// Signs out as the app does, once the pages are loaded: a sign-out closes the database under the writes of a
+        /// load still running.
+        /// </summary>
+        public static async Task SignOutAsync()
+        {
+            var nav = AppViewModel.Instance.Nav;
+            await Until(() => nav.Navigation.NavigationStack.OfType<BatMobile.Skeleton.Framework.PageSkeleton>().All(p => p.ViewModel?.IsLoading != true));
+            await AppViewModel.Instance.Logout();
+            await Until(() => nav.CurrentPage is AuthenticationPage);
         }
     }
 }

@@ -24,11 +24,7 @@ namespace BatMobile.Tests.Site
     /// </summary>
     public abstract class SiteTestsBase : IDisposable
     {
-        public void Dispose() => AppTestHost.Run(async () =>
-        {
-            await AppViewModel.Instance.Logout();
-            await AppTestHost.Until(() => AppViewModel.Instance.Nav.CurrentPage is BatMobile.Skeleton.Authentication.AuthenticationPage);
-        });
+        public void Dispose() => AppTestHost.Run(AppTestHost.SignOutAsync);
     }
 
     /// <summary>
