@@ -13,6 +13,7 @@ using BatMobile.Skeleton;
 using BatMobile.Skeleton.Authentication;
 using BatMobile.Skeleton.Spaces;
 using BatMobile.Skeleton.Users;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using SolbeRia.PCL.SDK.Authentication.Model;
 using SolbeRia.PCL.SDK.Authentication;
@@ -33,30 +34,23 @@ namespace BatMobile.Tests.Data
         public Func<string, string, string, (int, string)?> Answer = (m, u, b) => null;
         private readonly HttpListener _listener = new HttpListener();
 
-        public static async Task<DataSession> CreateAsync(ApplicationStatus status = ApplicationStatus.Administrator)
+        public static async Task<DataSession> CreateAsync(ApplicationStatus status = ApplicationStatus.Administrator, Func<Task> stored = null)
         {
-            var s = new DataSession { User = await SignInAsync(status) };
+            var s = new DataSession { User = await SignInAsync(status, stored) };
             s.Listen();
             return s;
         }
 
         /// <summary>
-        /// Starts the app, then opens a new user's database of the space "space" and its session, as the sign-in does.
+        /// Signs a new user of the space "space" in, the app's own offline way (<see cref="AppTestHost.SignInAsync"/>), with
+        /// what <paramref name="stored"/> saves in the user's database before; the app shows the sites page.
         /// </summary>
-        public static async Task<UserDto> SignInAsync(ApplicationStatus status)
+        public static async Task<UserDto> SignInAsync(ApplicationStatus status, Func<Task> stored = null)
         {
-            AppTestHost.StartApp();
-            while (GlobalDatabaseManager.Instance == null || ApplicationServices.Messager == null)
-            {
-                await Task.Delay(10);
-            }
             string id = Guid.NewGuid().ToString("N");
-            var user = new UserDto { Id = id, Username = id, UserKey = id, FirstName = "Jean", LastName = "Test",
-                TypeBySpace = new Dictionary<string, ApplicationStatus> { ["space"] = status } };
-            await UserSpaceDatabaseManager.InitDatabaseAsync(id, "space");
-            await user.SaveForImport();
-            ApplicationServices.Session = await Session.GetNewSessionAsync(user, new SpaceDto { SourceId = "space", Organization = new OrganizationDto { Id = "org" } });
-            return user;
+            var user = JsonConvert.DeserializeObject<UserDto>($"{{'id':'{id}','username':'{id}','userKey':'{id}','firstName':'Jean','lastName':'Test','enabled':true,'typeBySpace':{{'space':{(int)status}}}}}");
+            await AppTestHost.SignInAsync(user, new SpaceDto { SourceId = "space", Organization = new OrganizationDto { Id = "org" } }, stored);
+            return ApplicationServices.Session.CurrentUser;
         }
 
         private void Listen()
@@ -93,5 +87,21 @@ namespace BatMobile.Tests.Data
         }
 
         public void Dispose() => _listener.Close();
+    }
+
+    /// <summary>
+    /// Signs out after each test: the app goes back to its sign-in page, as the next test finds it.
+    /// </summary>
+    public abstract class DataTestsBase : IDisposable
+    {
+        public void Dispose() => AppTestHost.Run(async () =>
+        {
+            if (ApplicationServices.Session == null)
+            {
+                return;
+            }
+            await AppViewModel.Instance.Logout();
+            await AppTestHost.Until(() => AppViewModel.Instance.Nav.CurrentPage is AuthenticationPage);
+        });
     }
 }

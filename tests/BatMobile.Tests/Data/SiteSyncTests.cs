@@ -14,7 +14,7 @@ using Xunit;
 
 namespace BatMobile.Tests.Data
 {
-    public class SiteSyncTests
+    public class SiteSyncTests : DataTestsBase
     {
         private static async Task<T> PopupAsync<T>(Task running = null)
         {
@@ -36,7 +36,6 @@ namespace BatMobile.Tests.Data
             await site.SaveForImport();
             var zone = await site.GetRootZoneAsync();
             await zone.SaveForImport();
-            await AppViewModel.Instance.Launch(ApplicationServices.Session);
             // The sites page loads the site tree in the background; the site home reads it.
             await SitesStructureManager.LocalInstance.InitializeAsync(true);
             var vm = new MultiModulesViewModel(site, zone);
