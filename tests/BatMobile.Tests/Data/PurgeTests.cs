@@ -1,0 +1,50 @@
+using System.Linq;
+using BatMobile.Database.Accessors;
+using BatMobile.SDK.Controls.Tile;
+using BatMobile.Site;
+using BatMobile.Sites;
+using BatMobile.Skeleton.Framework;
+using BatMobile.Skeleton.Save;
+using BatMobile.Skeleton.Synchronization.PreSynchronization;
+using SolbeRia.XForms.SDK.Controls.TreeView.Tree;
+using Newtonsoft.Json;
+using Rg.Plugins.Popup.Services;
+using Xunit;
+
+namespace BatMobile.Tests.Data
+{
+    public class PurgeTests : DataTestsBase
+    {
+        /// <summary>B2: the sync of the sites asks the server for the user's sites (chantierservices/infos); a local site it no
+        /// longer returns is purged, and the pre-sync tree offers only the sites returned.</summary>
+        [Fact]
+        public void SitesSync_PurgesTheSitesTheServerNoLongerReturns() => AppTestHost.Run(async () =>
+        {
+            using var s = await DataSession.CreateAsync(stored: async () =>
+            {
+                foreach (var id in new[] { "kept", "gone" })
+                {
+                    await new SiteModel(id).SaveForImport();
+                }
+            });
+            s.Answer = (method, url, body) =>
+                url.Contains("/currentuser") ? (200, JsonConvert.SerializeObject(s.User))
+                : url.StartsWith("/webservices/chantierservices/infos") ? (200, "{\"rows\":[{\"id\":\"kept\",\"key\":[\"kept\",1],\"doc\":{\"$type\":\"SiteModel\",\"_id\":\"kept\"}}]}")
+                : url.StartsWith("/webservices/structureservices") ? (200, "{\"_id\":\"SitesStructure\"}")
+                : null;
+            var sites = (SitesViewModel)((IPageSkeleton)AppViewModel.Instance.Nav.CurrentPage).ViewModel;
+
+            await sites.SynchronizationManager.SynchronizeSitesCommand.ExecuteAsync();
+
+            var popup = PopupNavigation.Instance.PopupStack.OfType<PreSynchroPopup>().Single();
+            var vm = (PreSynchroViewModel)popup.BindingContext;
+            await AppTestHost.Until(() => !vm.IsLoading);
+            Assert.Contains(s.Requests, r => r.StartsWith("GET /webservices/chantierservices/infos"));
+            SerializationCache.Instance.Flush();
+            Assert.Null(await SitesAccessor.GetSiteAsync("gone"));
+            Assert.Equal(new[] { "kept" }, (await SitesAccessor.GetSitesAsync()).Select(site => site.Id));
+            Assert.Equal(new[] { "kept" }, vm.PreSynchroPartsTree.OfType<INode<TileViewModel>>().Select(n => ((PreSynchroSiteViewModel)n.Data).Site.Id));
+            await BatMobile.Services.DisplayPopupService.Instance.CloseAllPopupAsync();
+        });
+    }
+}
