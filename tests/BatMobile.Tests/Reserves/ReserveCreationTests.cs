@@ -7,7 +7,7 @@ using Xunit;
 
 namespace BatMobile.Tests.Reserves
 {
-    public class ReserveCreationTests
+    public class ReserveCreationTests : ReserveSite.Tests
     {
         [Fact]
         public void QuickCreation_SavesTheReserveOnThePlanWithItsFirstHistory() => AppTestHost.Run(async () =>

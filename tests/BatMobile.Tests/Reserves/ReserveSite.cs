@@ -21,8 +21,6 @@ using BatMobile.Skeleton.Users;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 
-using BatMobile.Tests.Data;
-
 namespace BatMobile.Tests.Reserves
 {
     /// <summary>
@@ -30,6 +28,17 @@ namespace BatMobile.Tests.Reserves
     /// </summary>
     public class ReserveSite
     {
+        /// <summary>Signs out after each test: the app goes back to its sign-in page.</summary>
+        public abstract class Tests : IDisposable
+        {
+            public void Dispose() => AppTestHost.Run(async () =>
+            {
+                await BatMobile.AppViewModel.Instance.Logout();
+                await AppTestHost.Until(() => BatMobile.AppViewModel.Instance.Nav.CurrentPage is AuthenticationPage);
+            });
+        }
+
+
         public UserDto User;
         public SiteModel Site;
         public PlanModel Plan;
@@ -37,20 +46,24 @@ namespace BatMobile.Tests.Reserves
 
         public static async Task<ReserveSite> CreateAsync(ApplicationStatus status = ApplicationStatus.Administrator)
         {
-            var s = new ReserveSite { User = await DataSession.SignInAsync(status) };
-            string id = s.User.Id;
-
-            s.Site = new SiteModel("site" + id);
-            ZoneModel root = await s.Site.GetRootZoneAsync();
-            s.Plan = new PlanModel(s.Site.Id, "plan" + id) { Label = "P1", Predecessor = root, PlanScales = new PlanScales() };
-            await s.Site.SaveForImport();
-            await root.SaveForImport();
-            await s.Plan.SaveForImport();
-            // The space's reserve form, as the reference data sync brings it.
-            var form = new ReserveFormTemplate { Id = "ReserveFormTemplate_Reserve" };
-            typeof(ReserveFormTemplate).GetProperty("Fields", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form,
-                new[] { "IntituleFieldId", "ObservationFieldId", "PriorityFieldId" }.Select(f => new CustomField { Id = f, IsEnabled = true }).ToArray());
-            await form.SaveForImport();
+            var s = new ReserveSite();
+            string id = Guid.NewGuid().ToString("N");
+            s.User = Newtonsoft.Json.JsonConvert.DeserializeObject<UserDto>($"{{'id':'{id}','username':'{id}','userKey':'{id}','firstName':'Jean','lastName':'Test','enabled':true,'typeBySpace':{{'space':{(int)status}}}}}");
+            await AppTestHost.SignInAsync(s.User, new SpaceDto { SourceId = "space", Organization = new OrganizationDto { Id = "org" } }, async () =>
+            {
+                s.Site = new SiteModel("site" + id);
+                ZoneModel root = await s.Site.GetRootZoneAsync();
+                s.Plan = new PlanModel(s.Site.Id, "plan" + id) { Label = "P1", Predecessor = root, PlanScales = new PlanScales() };
+                await s.Site.SaveForImport();
+                await root.SaveForImport();
+                await s.Plan.SaveForImport();
+                // The space's reserve form, as the reference data sync brings it.
+                var form = new ReserveFormTemplate { Id = "ReserveFormTemplate_Reserve" };
+                typeof(ReserveFormTemplate).GetProperty("Fields", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form,
+                    new[] { "IntituleFieldId", "ObservationFieldId", "PriorityFieldId" }.Select(f => new CustomField { Id = f, IsEnabled = true }).ToArray());
+                await form.SaveForImport();
+            });
+            AppTestHost.Alerts.Clear();
             s.Service = new OprReserveAccessService(new ModuleContext());
             return s;
         }

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace BatMobile.Tests.Reserves
 {
-    public class ReservesBulkEditionTests
+    public class ReservesBulkEditionTests : ReserveSite.Tests
     {
         [Theory]
         [InlineData(true, ReserveModelBase.STATE_CLOS)]

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace BatMobile.Tests.Reserves
 {
-    public class ReservesListTests
+    public class ReservesListTests : ReserveSite.Tests
     {
         [Fact]
         public void Search_ShowsOnlyTheMatchingReserves() => AppTestHost.Run(async () =>
