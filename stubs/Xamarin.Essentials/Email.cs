@@ -1,5 +1,5 @@
 // Replaces Xamarin.Essentials' Email (package Xamarin.Essentials, whose served build throws here): this machine has
-// no mail composer, so composing is not supported, as on a device without one.
+// no mail app, so the mail that its composer would open is printed.
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -39,6 +39,9 @@ namespace Xamarin.Essentials
     public static class Email
     {
         public static Task ComposeAsync(EmailMessage message)
-            => throw new FeatureNotSupportedException("No mail composer on this machine.");
+        {
+            Console.WriteLine($"mail: to {string.Join(", ", message.To)}; {message.Subject}; {message.Attachments?.Count ?? 0} attachment(s)");
+            return Task.CompletedTask;
+        }
     }
 }

@@ -1,0 +1,74 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using BatMobile.Referentiel.Contact;
+using BatMobile.Site.Assignation;
+using BatMobile.Site.Models;
+using BatMobile.Site.Reserve.OPR;
+using BatMobile.Site.Reserve.Relance;
+using BatMobile.Site.Reserve.ReservesList;
+using BatMobile.Skeleton.Save;
+using Rg.Plugins.Popup.Services;
+using Xunit;
+
+namespace BatMobile.Tests.Reserves
+{
+    public class ReserveReminderTests : ReserveSite.Tests
+    {
+        /// <summary>A reserve of company <paramref name="name"/>, assigned to the site's lot with a contact, as a sync leaves them.</summary>
+        private static async Task<ReserveOprModel> ReserveOfAsync(ReserveSite s, string name)
+        {
+            await new EntrepriseModel(null, "ent" + name) { Nom = name, Email = name + "@company" }.SaveForImport();
+            await new Contact("contact" + name) { Email = name + "@contact" }.SaveForImport();
+            await new PrestataireModel(s.Site.Id, "presta" + name) { EntrepriseId = "ent" + name, LotId = "lot", ContactId = "contact" + name }.SaveForImport();
+            var reserve = await s.AddReserveAsync("Fissure " + name, null);
+            reserve.EntrepriseId = "ent" + name;
+            reserve.LotId = "lot";
+            await reserve.Save();
+            return reserve;
+        }
+
+        [Theory]
+        [InlineData(1)]
+        [InlineData(2)]
+        public void ListReminder_MailsEachCompanyAndItsContactThenKeepsTheReminderOnEachReserve(int companies) => AppTestHost.Run(async () =>
+        {
+            var s = await ReserveSite.CreateAsync();
+            var reserves = new[] { await ReserveOfAsync(s, "A"), await ReserveOfAsync(s, companies == 1 ? "A" : "B") };
+            var vm = new ReservesListViewModel(s.Service, s.Site, s.Plan, null, null);
+            await vm.InitAsync();
+            var mails = new StringWriter();
+            var console = Console.Out;
+            Console.SetOut(mails);
+            try
+            {
+                await vm.ToggleSelectionModeCommand.ExecuteAsync(SelectionMode.Relance);
+                vm.DisplayedReserves.ToList().ForEach(r => r.SelectedForAction = true);
+                await vm.ConfirmSelectionCommand.ExecuteAsync();
+                if (companies > 1)
+                {
+                    // One row per company, prepared at once; each is sent by a tap.
+                    var items = ((RelanceMultipleViewModel)PopupNavigation.Instance.PopupStack.OfType<RelanceMultiplePopup>().Single().BindingContext).RelanceItems;
+                    await AppTestHost.Until(() => items.All(i => i.RelanceState == RelanceMultipleItemState.Prepared));
+                    foreach (var item in items)
+                    {
+                        await item.SendRelanceCommand.ExecuteAsync();
+                    }
+                }
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+
+            var sent = companies == 1 ? new[] { "A@contact, A@company" } : new[] { "A@contact, A@company", "B@contact, B@company" };
+            Assert.Equal(sent, mails.ToString().Split('\n').Where(l => l.StartsWith("mail: to ")).Select(l => l.Substring(9).Split(';')[0]));
+            Assert.False(vm.IsReminderModeActive);
+            foreach (var r in reserves)
+            {
+                Assert.Equal(s.User.UserKey, (await ReserveSite.StoredAsync<ReserveOprModel>(r.Id)).RelanceHistory.Single().Value);
+            }
+        });
+    }
+}
