@@ -1,0 +1,55 @@
+using System;
+using System.Linq;
+using BatMobile.Modules;
+using BatMobile.Site.Clients;
+using BatMobile.Site.Decoupage.Model.Infos;
+using BatMobile.Site.Reserve;
+using BatMobile.Site.Reserve.FormTabs;
+using BatMobile.Site.Reserve.OBVOBEX;
+using BatMobile.Site.Reserve.OPR;
+using BatMobile.Skeleton.Save;
+using Rg.Plugins.Popup.Services;
+using SkiaSharp;
+using Xunit;
+
+namespace BatMobile.Tests.Reserves
+{
+    public class QuitusSignatureTests : ReserveSite.Tests
+    {
+        [Fact]
+        public void ClientQuitus_StoresTheClientsSignatureImageOnTheClientReserve() => AppTestHost.Run(async () =>
+        {
+            var s = await ReserveSite.CreateAsync();
+            var infos = new PlanInfos(s.Site.Id, s.Plan.Id, PlanInfos.Prefix + s.Plan.Id);
+            infos.AdditionalProprietaires.Add(new Client("client") { Nom = "Durand", Prenom = "Anne" });
+            await infos.SaveForImport();
+            var reserve = await s.AddReserveAsync("Fissure", null);
+            reserve.ReserveModuleId = BatMobile.Site.Reserve.ReserveModules.ReserveModules.ObvobexModule.Id;
+            var tab = new ClientReserveTabViewModel(reserve, null, new ObvobexReserveAccessService(new ModuleContext()));
+
+            var signing = tab.SignCommand.ExecuteAsync();
+            await AppTestHost.Until(() => PopupNavigation.Instance.PopupStack.OfType<QuitusSignaturePopup>().Any());
+            var vm = (QuitusClientSignatureViewModel)PopupNavigation.Instance.PopupStack.OfType<QuitusSignaturePopup>().Single().ViewModel;
+            Assert.False(vm.ConfirmCommand.CanExecute(null));
+            vm.SelectedContact = (ClientViewModel)vm.AvailableContacts.Single();
+            await vm.ConfirmCommand.ExecuteAsync();
+            // The signature step: nothing drawn, nothing to confirm.
+            Assert.False(vm.ConfirmCommand.CanExecute(null));
+            vm.UpdateDrawingSize(250, 345);
+            var stroke = new SKPath();
+            stroke.MoveTo(10, 10);
+            stroke.LineTo(200, 300);
+            vm.CompletedPaths.Add(stroke);
+            await vm.ConfirmCommand.ExecuteAsync();
+            await signing;
+            await tab.ValidateAsync();
+
+            Assert.Empty(PopupNavigation.Instance.PopupStack);
+            var stored = await ReserveSite.StoredAsync<ClientReserve>(ClientReserve.Prefix + reserve.Id);
+            Assert.True(stored.HasQuitus);
+            Assert.Contains("Anne Durand", stored.QuitusIdentite);
+            var image = SKBitmap.Decode(Convert.FromBase64String(stored.Signature));
+            Assert.Equal((500, 375), (image.Width, image.Height));
+        });
+    }
+}
