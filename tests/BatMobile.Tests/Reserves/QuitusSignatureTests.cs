@@ -44,7 +44,7 @@ namespace BatMobile.Tests.Reserves
             await signing;
             await tab.ValidateAsync();
 
-            Assert.Empty(PopupNavigation.Instance.PopupStack);
+            Assert.Empty(PopupNavigation.Instance.PopupStack.OfType<QuitusSignaturePopup>());
             var stored = await ReserveSite.StoredAsync<ClientReserve>(ClientReserve.Prefix + reserve.Id);
             Assert.True(stored.HasQuitus);
             Assert.Contains("Anne Durand", stored.QuitusIdentite);

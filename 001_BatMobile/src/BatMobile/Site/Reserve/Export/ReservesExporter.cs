@@ -434,11 +434,12 @@ namespace BatMobile.Site.Reserve.Export
                 {
                     await _reservesExportOptionsVM.CloseCurrentOptionsPopupAsync();
                     _reservesExportOptionsVM.Unload();
-                    // The view model is set to null but the loop goes on to WaitForNewResultAsync,
-                    // which runs on the unloaded instance held before the assignment.
+                    // The view model is set to null, so the loop ends here (the while's next
+                    // WaitForNewResultAsync would read the null field).
                     _reservesExportOptionsVM = null;
 
                     await NotificationPopup.LaunchNewNotificationAsync(Wording.Skeleton.exportRequestSent, NotificationMode.Success, 10000);
+                    break;
                 }
 
                 // With no connection or a critical error the loop stops, and the popup is not

@@ -1,0 +1,84 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using BatMobile.Export.Jobs;
+using BatMobile.Export.Options;
+using BatMobile.SDK.Controls.Notification;
+using BatMobile.Site.Reserve.Export;
+using BatMobile.Site.Reserve.Export.Jobs;
+using BatMobile.Site.Reserve.ReservesList;
+using BatMobile.Skeleton;
+using BatMobile.Tests.Framework;
+using Rg.Plugins.Popup.Services;
+using SolbeRia.PCL.SDK.Authentication;
+using SolbeRia.PCL.SDK.Authentication.Model;
+using SolbeRia.XForms.SDK.Services;
+using Xunit;
+
+namespace BatMobile.Tests.Reserves
+{
+    public class ReservesExportTests : ReserveSite.Tests
+    {
+        private static async Task<ReservesListViewModel> ListAsync()
+        {
+            var s = await ReserveSite.CreateAsync();
+            await s.AddReserveAsync("Fissure", null);
+            var vm = new ReservesListViewModel(s.Service, s.Site, s.Plan, null, null);
+            await vm.InitAsync();
+            return vm;
+        }
+
+        /// <summary>Per report: OBVOBEX and audit reports are refused on an OPR list.</summary>
+        [Theory]
+        [InlineData(Report.RapportReserves, true)]
+        [InlineData(Report.PVLivraison, false)]
+        [InlineData(Report.Audit, false)]
+        public void Report_IsOfferedOnlyWhereItsModuleAllows(Report report, bool offered) => AppTestHost.Run(async () =>
+            Assert.Equal(offered, (await ListAsync()).ExportReservesReportCommand.CanExecute(report)));
+
+        [Fact]
+        public void Offline_TheRequestIsRefusedWithAMessage() => AppTestHost.Run(async () =>
+        {
+            var vm = await ListAsync();
+            var connection = ApplicationServices.ConnectionHelper;
+            // Not started: no network access known.
+            ApplicationServices.ConnectionHelper = new ConnectivityService();
+            ReserveSite.Answer(true);
+            try
+            {
+                await vm.ExportReservesReportCommand.ExecuteAsync(Report.RapportReserves);
+            }
+            finally
+            {
+                ApplicationServices.ConnectionHelper = connection;
+            }
+            Assert.Equal(Wording.Skeleton.serviceAccessConnection + " " + Wording.Skeleton.verifyConnectionRetry, ReserveSite.Asked.Single());
+            Assert.Empty(PopupNavigation.Instance.PopupStack.OfType<ReservesExportOptionsPopup>());
+        });
+
+        [Fact]
+        public void Online_SendsTheRequestAndKeepsItsPipelineAndJobs() => AppTestHost.Run(async () =>
+        {
+            var vm = await ListAsync();
+            var asked = new List<string>();
+            using var server = FrameworkApp.Serve((r, body) => (200, r.Url.AbsolutePath.EndsWith("/refresh") ? "{\"access_token\":\"a\",\"refresh_token\":\"r\"}"
+                : "{\"_id\":\"pipe1\",\"Name\":\"Reserves\",\"IdRoot\":\"" + vm.Site.Id + "\",\"Options\":{\"$type\":\"ReserveExportsOptions\"},\"Jobs\":[{\"_id\":\"job1\",\"ancestorId\":\"pipe1\",\"Name\":\"Report\",\"ExportStatus\":1}]}"), asked);
+            string host = (string)FrameworkApp.SettingsJson["DefaultHostApi"];
+            OAuth2Service.Instance.Init(host, "webservices", "auth", "refresh", "exchange");
+            OAuth2Service.Instance.Tokens = new Tokens("access", "refresh");
+            // As an online sign-in leaves them.
+            BatMobile.Services.ResourceBringerService.Instance.InitServicesCredentials(new BatMobile.CouchDB.Connection.DefaultOAuth2ClientConfig(), host + "/webservices/");
+
+            var export = vm.ExportReservesReportCommand.ExecuteAsync(Report.RapportReserves);
+            await AppTestHost.Until(() => PopupNavigation.Instance.PopupStack.OfType<ReservesExportOptionsPopup>().Any());
+            var options = (ReservesExportOptionsViewModel)PopupNavigation.Instance.PopupStack.OfType<ReservesExportOptionsPopup>().Single().BindingContext;
+            await options.ExportCommand.ExecuteAsync();
+            await export;
+
+            Assert.Contains(asked, a => a.StartsWith("POST ") && a.Contains("/exportservices/reserves/" + vm.Site.Id));
+            Assert.NotNull(await ReserveSite.StoredAsync<ReservesExportPipeline>("pipe1"));
+            Assert.NotNull(await ReserveSite.StoredAsync<ExportJob>("job1"));
+            Assert.Equal(Wording.Skeleton.exportRequestSent, PopupNavigation.Instance.PopupStack.OfType<NotificationPopup>().Single().Notification.Text);
+        });
+    }
+}
