@@ -38,9 +38,9 @@ namespace BatMobile.Site.NoteImport
 				if (!ConnectionHelper.HasInternetConnection) return false;
 
 				var filename = uri.Segments.Last();
-				// The file name is the last path segment; the client base is scheme and host, and
-				// the rest of the path minus the file name becomes the relative path.
-				var noteService = new NoteService(new SpecificOAuth2ClientConfig(uri.Scheme + "://" + uri.Host, uri.AbsolutePath.Replace(filename, string.Empty).Trim('/'), dto.AccessToken));
+				// The file name is the last path segment; the client base is scheme and host (with its
+				// port: Host alone dropped it), and the rest of the path minus the file name becomes the relative path.
+				var noteService = new NoteService(new SpecificOAuth2ClientConfig(uri.Scheme + "://" + uri.Authority, uri.AbsolutePath.Replace(filename, string.Empty).Trim('/'), dto.AccessToken));
 
 				using (var data = await noteService.GetNoteResponseAsync(filename))
 				using (var st = await data.Content.ReadAsStreamAsync())

@@ -1,0 +1,47 @@
+using System.Collections.Generic;
+using System.Linq;
+using BatMobile.Database.Accessors;
+using BatMobile.SDK.Controls;
+using BatMobile.Site.NoteImport;
+using BatMobile.Site.Plan;
+using BatMobile.Site.Reserve.OPR;
+using BatMobile.Tests.Framework;
+using Rg.Plugins.Popup.Services;
+using Xamarin.Forms;
+using Xunit;
+
+namespace BatMobile.Tests.Reserves
+{
+    public class NoteImportTests : ReserveSite.Tests
+    {
+        // The sign-in was offline, so the token exchange for the notes web app fails and the page opens without a token.
+        [Fact]
+        public void PickedNote_FillsTheNewReserveWithItsTextsAndPictures() => AppTestHost.Run(async () =>
+        {
+            var s = await ReserveSite.CreateAsync();
+            var asked = new List<string>();
+            using var server = FrameworkApp.Serve((r, b) => (200, "picture"), asked);
+            string notes = server.Prefixes.Single() + "notes";
+            FrameworkApp.SettingsJson["NotesServicesDefaultHostApi"] = notes;
+            NotePickerPopup.BrowsedToSite = false;
+            var vm = new PlanViewModel(s.Site, s.Plan, s.Service);
+            await vm.InitAsync();
+
+            vm.PickNoteCommand.Execute(null);
+            ExtendedWebView web = null;
+            await AppTestHost.Until(() => (web = PopupNavigation.Instance.PopupStack.OfType<NotePickerPopup>().SingleOrDefault()?.FindByName<ExtendedWebView>("webView"))?.Source != null);
+            Assert.StartsWith($"{notes}?selectionmode=true&sourceId=space&chantierId={s.Site.Id}&language=", ((UrlWebViewSource)web.Source).Url);
+            web.InvokeAction("{'accessToken':'A','note':{'title':'Fissure','content':[{'insert':'mur nord\\n'},{'insert':{'image':'" + server.Prefixes.Single() + "notes/img/p1.jpg'}}]}}");
+            await AppTestHost.Until(() => vm.IsInAddMode);
+            vm.PlanTappedCommand.Execute(new Point(0.5, 0.25));
+            await AppTestHost.Until(() => vm.CreationWizardOpened);
+            vm.AddQuickCreationCommand.Execute(null);
+            await AppTestHost.Until(() => !vm.CreationWizardOpened);
+
+            var saved = await ReserveSite.StoredAsync<ReserveOprModel>((await ReservesAccessor.GetReservesOprBySiteAsync(s.Site)).Single().Id);
+            Assert.Equal(("Fissure", "Fissure\nmur nord"), (saved.Intitule, saved.Observations));
+            Assert.Equal("p1.jpg", saved.Photos.Single().FileName);
+            Assert.Contains("GET /notes/img/p1.jpg", asked);
+        });
+    }
+}
