@@ -15,7 +15,7 @@ using Xunit;
 
 namespace BatMobile.Tests.Minutes
 {
-    public class MinuteMenuTests
+    public class MinuteMenuTests : MinutesTestsBase
     {
         internal static async Task<(SiteModel site, SiteMinute minute, MinuteMenuViewModel menu)> OpenMinuteAsync()
         {

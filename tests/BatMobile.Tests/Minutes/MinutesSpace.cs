@@ -17,36 +17,30 @@ using Xamarin.Forms;
 
 namespace BatMobile.Tests.Minutes
 {
+    /// <summary>Signs out after each test: the app goes back to its sign-in page, as the other tests find it.</summary>
+    public abstract class MinutesTestsBase : IDisposable
+    {
+        public void Dispose() => AppTestHost.Run(async () =>
+        {
+            if (ApplicationServices.Session == null)
+                return;
+            await AppViewModel.Instance.Logout();
+            await AppTestHost.Until(() => AppViewModel.Instance.Nav.CurrentPage is AuthenticationPage);
+        });
+    }
+
     /// <summary>
-    /// Starts the app, then signs a user into a space of their own as the sign-in does (the user and space
-    /// database, the session, the launch), and gives a site of that space.
+    /// Signs a new user into a space of their own the app's offline way (a site of that space stored as a sync
+    /// leaves it), and waits on the sites page.
     /// </summary>
     internal static class MinutesSpace
     {
         public static async Task<SiteModel> SignInAsync(ApplicationStatus status = ApplicationStatus.Administrator)
         {
-            AppTestHost.StartApp();
-            // The sign-in page loads (it warns about the Android version first: closed as the user does).
-            await AppTestHost.Until(() =>
-            {
-                PopupNavigation.Instance.PopupStack.OfType<MessagePopup>().FirstOrDefault()?.CloseCommand.Execute(null);
-                return AppViewModel.Instance.Nav?.RootPage is PageSkeleton root && !((PageSkeletonViewModelBase)root.ViewModel).IsHardLoading;
-            });
             var space = new SpaceDto { Id = Guid.NewGuid().ToString("N"), SourceId = Guid.NewGuid().ToString("N") };
             var user = new UserDto { Id = Guid.NewGuid().ToString("N"), Username = "user", UserKey = "user", TypeBySpace = new Dictionary<string, ApplicationStatus> { [space.SourceId] = status } };
-            await UserSpaceDatabaseManager.InitDatabaseAsync(user.Id, space.SourceId);
-            await user.SaveForImport();
-            var session = await Session.GetNewSessionAsync(user, space);
-            if (AppViewModel.Instance.Nav.Navigation.NavigationStack.Count == 1)
-                await AppViewModel.Instance.Launch(session);
-            // Back on the sites page, without popups, as a new user would be.
-            while (AppViewModel.Instance.Nav.Navigation.NavigationStack.Count > 2)
-                await AppViewModel.Instance.Nav.Navigation.PopAsync();
-            if (PopupNavigation.Instance.PopupStack.Any())
-                await PopupNavigation.Instance.PopAllAsync();
-            ApplicationServices.Session = session;
-            var site = new SiteModel(SiteModel.Prefix + Guid.NewGuid().ToString("N"));
-            await site.SaveForImport();
+            SiteModel site = null;
+            await AppTestHost.SignInAsync(user, space, () => (site = new SiteModel(SiteModel.Prefix + Guid.NewGuid().ToString("N"))).SaveForImport());
             return site;
         }
 
