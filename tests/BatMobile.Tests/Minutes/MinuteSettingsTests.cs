@@ -1,0 +1,85 @@
+using System.Linq;
+using System.Threading.Tasks;
+using BatMobile.Database.Accessors;
+using BatMobile.SDK.Controls.TabbedView;
+using BatMobile.Site.CompteRendu.Models.Section;
+using BatMobile.Site.CompteRendu.Section;
+using BatMobile.Site.CompteRendu.Synchronization;
+using BatMobile.Site.CompteRendu.Views.MinuteMenu;
+using BatMobile.Site.CompteRendu.Views.Sections;
+using BatMobile.Site.CompteRendu.Views.Settings;
+using BatMobile.Site.CompteRendu.Views.Settings.Tabs.General;
+using BatMobile.Skeleton.Save;
+using Xunit;
+
+namespace BatMobile.Tests.Minutes
+{
+    public class MinuteSettingsTests : MinutesTestsBase
+    {
+        /// <summary>Names a sub-section in the popup the general tab opens, as the user does.</summary>
+        private static async Task NameAsync(Task editing, string name)
+        {
+            var popup = await MinutesSpace.PopupAsync<MinuteGeneralSectionEditionPopup>();
+            var vm = (MinuteGeneralSectionEditionPopupViewModel)popup.BindingContext;
+            vm.Name = name;
+            await vm.ValidateCommand.ExecuteAsync(popup);
+            await MinutesSpace.Within(editing);
+        }
+
+        /// <summary>
+        /// H3. In the settings page the user adds a general sub-section, renames one, hides one, deletes one, hides the
+        /// attachments section and picks a border colour, a delay mode and a penalty: going back saves them all (the
+        /// sync records too) and the menu no longer lists the hidden section.
+        /// </summary>
+        [Fact]
+        public void EditEachTab_ThenGoBack_SavesTheSettings() => AppTestHost.Run(async () =>
+        {
+            var (site, minute, menu) = await MinuteMenuTests.OpenMinuteAsync();
+            var general = await minute.GetGeneralNotesAsync();
+            general.SubSections.Add(new MinuteSubSectionWithElements("Old", "Old"));
+            await general.SaveForImport();
+            await menu.OpenSettingsCommand.ExecuteAsync();
+            var page = (MinuteSettingsPage)AppViewModel.Instance.Nav.CurrentPage;
+            var settings = (MinuteSettingsViewModel)page.ViewModel;
+            var customizing = settings.MinuteCustomizingSettingsViewModel;
+            await AppTestHost.Until(() => customizing.PenaltiesSettingsList.Any());
+            var tabs = (TabbedView)page.FindByName("tabbedView");
+            tabs.CurrentTab = (TabbedPageItem)page.FindByName("sectionsView");
+            var sectionsTab = settings.MinuteSectionsSettingsViewModel;
+            await AppTestHost.Until(() => sectionsTab.Sections.Any());
+            sectionsTab.SwitchVisibilityCommand.Execute(sectionsTab.Sections.Single(s => s.Section is AttachmentsNotes));
+            tabs.CurrentTab = (TabbedPageItem)page.FindByName("generalView");
+            var generalTab = settings.MinuteGeneralSettingsViewModel;
+            await AppTestHost.Until(() => generalTab.SubSections.Any());
+            MinuteSubSectionViewModel Sub(string id) => generalTab.SubSections.Single(s => s.SubSection.Id == id);
+
+            await NameAsync(generalTab.CreateSousSectionCommmand.ExecuteAsync(), "Meeting");
+            await NameAsync(generalTab.EditSectionCommand.ExecuteAsync(Sub("TceSubSection")), "Finishes");
+            generalTab.SwitchVisibilityCommand.Execute(Sub("ShsSubSection"));
+            await MinutesSpace.Within(generalTab.DeleteSectionCommmand.ExecuteAsync(Sub("Old")));
+            customizing.SelectBorderColorCommand.Execute(customizing.NewElementsBackgroundColorsList[2]);
+            customizing.SelectDelayModeCommand.Execute(customizing.DelayModesList.Last());
+            bool penalty = !customizing.PenaltiesSettingsList[0].IsSelected;
+            customizing.PenaltiesSettingsList[0].SwitchSelectionCommand.Execute(customizing.PenaltiesSettingsList[0]);
+            Assert.True(settings.HasChanged);
+            await MinutesSpace.Within(settings.NavigateBackAsync());
+
+            string added = generalTab.SubSections.Last().SubSection.Id;
+            general = await minute.GetGeneralNotesAsync();
+            Assert.Equal(new[] { "PhotosSubSection:True", "TceSubSection:True", "ShsSubSection:False", "PpspsSubSection:True", "WeatherSubSection:True", "ProgressSubSection:True", added + ":True" },
+                general.SubSections.Select(s => $"{s.Id}:{s.IsVisible}"));
+            Assert.Equal((null, "Finishes", "Meeting"), (general.SubSections[0].Name, general.SubSections[1].Name, general.SubSections[6].Name));
+            var dto = await MinutesAccessor.GetOrCreateMinuteSectionDtoForSectionAsync(minute.Id, general.Id, null, true);
+            Assert.Equal(new[] { added }, dto.LocalAddedSubSections);
+            Assert.Equal("Old", dto.LocalRemovedSubSections.Single().Id);
+            MinuteSubSectionContentDto Sent(string id) => dto.EditedSubSections.Single(s => s.Id == id);
+            Assert.Equal(("Finishes", false, "Meeting"), (Sent("TceSubSection").Name, Sent("ShsSubSection").IsVisible, Sent(added).Name));
+            var customization = await MinutesAccessor.GetMinuteCustomizationAsync(minute.Id);
+            Assert.Equal(("#FFFBEDD3", customizing.DelayModesList.Last().DelayMode, penalty),
+                (customization.NewElementsBackgroundColor, customization.DelayMode, customization.RolesCompaniesPenalties));
+            Assert.False((await minute.GetAttachmentsNotesAsync()).IsVisible);
+            await AppTestHost.Until(() => AppViewModel.Instance.Nav.CurrentPage is MinuteMenuPage && !menu.IsLoading);
+            Assert.DoesNotContain(menu.Sections, s => s.Section is AttachmentsNotes);
+        });
+    }
+}
