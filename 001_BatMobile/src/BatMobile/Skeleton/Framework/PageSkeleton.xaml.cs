@@ -178,8 +178,6 @@ namespace BatMobile.Skeleton.Framework
             // from the start.
             BindingContext = ViewModel;
             InitializeComponent();
-            // The XAML sets its own BindingContext (SkeletonNavBarModel) and replaced the view model: given back.
-            BindingContext = ViewModel;
         }
 
         private static void StandaloneItemsVisibleChanged(BindableObject bindable, object oldValue, object newValue)

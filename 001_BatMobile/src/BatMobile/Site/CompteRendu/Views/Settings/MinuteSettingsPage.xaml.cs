@@ -24,7 +24,8 @@ namespace BatMobile.Site.CompteRendu.Views.Settings
         /// </summary>
         async void TabbedView_TabChanged(object sender, EventArgs e)
         {
-            var viewModel = BindingContext;
+            // The view model (PageSkeleton's XAML replaces the BindingContext with its SkeletonNavBarModel).
+            var viewModel = ViewModel;
 
             // reload MinuteSettingsViewModel
             if (viewModel is MinuteSettingsViewModel settingsVM)
