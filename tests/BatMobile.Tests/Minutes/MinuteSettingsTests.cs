@@ -10,6 +10,7 @@ using BatMobile.Site.CompteRendu.Views.Sections;
 using BatMobile.Site.CompteRendu.Views.Settings;
 using BatMobile.Site.CompteRendu.Views.Settings.Tabs.General;
 using BatMobile.Skeleton.Save;
+using BatMobile.Utils;
 using Xunit;
 
 namespace BatMobile.Tests.Minutes
@@ -29,7 +30,7 @@ namespace BatMobile.Tests.Minutes
         /// <summary>
         /// H3. In the settings page the user adds a general sub-section, renames one, hides one, deletes one, hides the
         /// attachments section and picks a border colour, a delay mode and a penalty: going back saves them all (the
-        /// sync records too) and the menu no longer lists the hidden section.
+        /// sync records too, read from the database) and the menu no longer lists the hidden section.
         /// </summary>
         [Fact]
         public void EditEachTab_ThenGoBack_SavesTheSettings() => AppTestHost.Run(async () =>
@@ -65,6 +66,7 @@ namespace BatMobile.Tests.Minutes
             await MinutesSpace.Within(settings.NavigateBackAsync());
 
             string added = generalTab.SubSections.Last().SubSection.Id;
+            SerializationCache.Instance.Flush();
             general = await minute.GetGeneralNotesAsync();
             Assert.Equal(new[] { "PhotosSubSection:True", "TceSubSection:True", "ShsSubSection:False", "PpspsSubSection:True", "WeatherSubSection:True", "ProgressSubSection:True", added + ":True" },
                 general.SubSections.Select(s => $"{s.Id}:{s.IsVisible}"));
@@ -80,6 +82,28 @@ namespace BatMobile.Tests.Minutes
             Assert.False((await minute.GetAttachmentsNotesAsync()).IsVisible);
             await AppTestHost.Until(() => AppViewModel.Instance.Nav.CurrentPage is MinuteMenuPage && !menu.IsLoading);
             Assert.DoesNotContain(menu.Sections, s => s.Section is AttachmentsNotes);
+        });
+
+        /// <summary>
+        /// H3 rule: cancelling with changes asks first; once confirmed the page closes and nothing is saved (the edited
+        /// copy stays in the serialization cache, see the report: the stored document is read).
+        /// </summary>
+        [Fact]
+        public void Cancel_AfterConfirmation_LeavesWithoutSaving() => AppTestHost.Run(async () =>
+        {
+            var (site, minute, menu) = await MinuteMenuTests.OpenMinuteAsync();
+            await menu.OpenSettingsCommand.ExecuteAsync();
+            var settings = (MinuteSettingsViewModel)((MinuteSettingsPage)AppViewModel.Instance.Nav.CurrentPage).ViewModel;
+            var customizing = settings.MinuteCustomizingSettingsViewModel;
+            await AppTestHost.Until(() => customizing.PenaltiesSettingsList.Any());
+            customizing.SelectBorderColorCommand.Execute(customizing.NewElementsBackgroundColorsList[2]);
+
+            await MinutesSpace.Within(settings.CancelCommand.ExecuteAsync());
+
+            Assert.Contains(AppTestHost.Alerts, a => a.Message == Wording.Skeleton.cancelNavFormCancelModif);
+            Assert.IsType<MinuteMenuPage>(AppViewModel.Instance.Nav.CurrentPage);
+            SerializationCache.Instance.Flush();
+            Assert.Null((await MinutesAccessor.GetMinuteCustomizationAsync(minute.Id))?.NewElementsBackgroundColor);
         });
     }
 }
