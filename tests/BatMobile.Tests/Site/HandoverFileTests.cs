@@ -1,0 +1,83 @@
+using System.Linq;
+using System.Threading.Tasks;
+using BatMobile.CouchDB.Document;
+using BatMobile.Licenses.Dto;
+using BatMobile.Modules;
+using BatMobile.ObvobexClient;
+using BatMobile.Site.Decoupage.Model;
+using BatMobile.Site.Decoupage.Model.Infos;
+using BatMobile.Site.Decoupage.View;
+using BatMobile.Site.Obvobex;
+using BatMobile.Site.Obvobex.Livraison;
+using BatMobile.Skeleton.Save;
+using Newtonsoft.Json;
+using Xunit;
+using ApplicationModuleTileViewModel = BatMobile.Modules.Tiles.ApplicationModuleTileViewModel;
+
+namespace BatMobile.Tests.Site
+{
+    public class HandoverFileTests : SiteTestsBase
+    {
+        /// <summary>Site home → OBVOBEX tile → info button of the plan's tile: the handover file, loaded.</summary>
+        public static async Task<PlanInfosEditionViewModel> OpenHandoverFileAsync(SiteData d)
+        {
+            await new BatMobile.Site.SiteTileViewModel(d.Site).OpenSiteAsync();
+            var home = (MultiModulesViewModel)((MultiModulesPage)SiteData.CurrentPage).ViewModel;
+            await AppTestHost.Until(() => !home.IsLoading);
+            await ((ApplicationModuleTileViewModel)home.Modules.Single(m => m.Model.Module == ApplicationModule.OBVOBEX)).OpenCommand.ExecuteAsync();
+            var section = (ReservesSectionViewModel)((SectionPage)SiteData.CurrentPage).ViewModel;
+            await AppTestHost.Until(() => !section.IsLoading && section.ElementsVisualizationManager.Elements.Count == 1);
+            await section.ShowTileInformationCommand.ExecuteAsync(section.ElementsVisualizationManager.Elements.Single());
+            var vm = Assert.IsType<PlanInfosEditionViewModel>(Assert.IsType<PlanInformationsPage>(SiteData.CurrentPage).ViewModel);
+            await AppTestHost.Until(() => vm.SyntheseTabVM.IsLoaded && !vm.IsLoading);
+            return vm;
+        }
+
+        [Fact]
+        public void HandoverFile_StatusEdited_IsSavedForTheSyncWithTheSuggestions() => AppTestHost.Run(async () =>
+        {
+            var d = await SiteData.CreateAsync();
+            var plan = await d.AddPartAsync<PlanModel>(d.Root, "Lot 12");
+            var infos = await plan.GetPlanInfosAsync();
+            infos.AdditionalInfoComplementaires.Add(new InfoComplementaire { Intitule = "Cave 3" });
+            await infos.SaveForImport();
+            var vm = await OpenHandoverFileAsync(d);
+
+            vm.StatutTabVM.SwitchIsReceivedCommand.Execute(null);
+            Assert.True(vm.HasChanged);
+            await vm.GoBackCommand.ExecuteAsync();
+
+            Assert.IsType<SectionPage>(SiteData.CurrentPage);
+            var saved = await plan.GetPlanInfosAsync();
+            Assert.True(saved.IsReceived);
+            Assert.Equal(ActionFlag.ToUpdate, saved.ActionFlag);
+            Assert.Equal(true, (await saved.GetPlanInfosChangesAsync()).InfosChanges["Receptionne"]);
+            Assert.Equal("Cave 3", (await BatMobile.Suggestions.Suggestions.GetOrCreateCurrentSuggestionsAsync()).IntituleInfosSuggestions.Single());
+        });
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void ClientPortalToggle_ShownOnlyWithTheSitesObvobexLicence(bool licensed) => AppTestHost.Run(async () =>
+        {
+            var d = await SiteData.CreateAsync();
+            var plan = await d.AddPartAsync<PlanModel>(d.Root, "Lot 12");
+            var infos = await plan.GetPlanInfosAsync();
+            infos.AdditionalProprietaires.Add(new Client("c1") { Prenom = "Ann", Nom = "Lee", Email = "ann@example.com" });
+            await infos.SaveForImport();
+            await new ObvobexModuleMetadata { IsEnabled = true, Status = ObvobexClientStatus.On }.SaveForImport();
+            // The licences service refuses: no OBVOBEX licence is stored, unless an earlier sync left one for the site.
+            if (licensed)
+            {
+                await GenericSaver.SaveOrUpdateBulkForImport(JsonConvert.DeserializeObject<OrganizationObvobexLicencesDto[]>($"[{{'id':'org','projects':[{{'id':'{d.Site.Id}'}}]}}]"));
+            }
+            var vm = await OpenHandoverFileAsync(d);
+
+            await vm.SelectTabCommand.ExecuteAsync(vm.ContactsTabVM);
+
+            var owner = Assert.Single(vm.ContactsTabVM.ProprietairesVM.Proprietaires);
+            Assert.Equal(licensed, owner.ClientAffectationsVM.IsObvobexClientEnabled);
+            Assert.False(owner.ClientAffectationsVM.HasObvobexClientAccess);
+        });
+    }
+}
