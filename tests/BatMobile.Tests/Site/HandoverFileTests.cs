@@ -18,15 +18,22 @@ namespace BatMobile.Tests.Site
 {
     public class HandoverFileTests : SiteTestsBase
     {
-        /// <summary>Site home → OBVOBEX tile → info button of the plan's tile: the handover file, loaded.</summary>
-        public static async Task<PlanInfosEditionViewModel> OpenHandoverFileAsync(SiteData d)
+        /// <summary>Site home → OBVOBEX tile: the root section, loaded with <paramref name="parts"/> tiles.</summary>
+        public static async Task<ReservesSectionViewModel> OpenObvobexSectionAsync(SiteData d, int parts = 1)
         {
             await new BatMobile.Site.SiteTileViewModel(d.Site).OpenSiteAsync();
             var home = (MultiModulesViewModel)((MultiModulesPage)SiteData.CurrentPage).ViewModel;
             await AppTestHost.Until(() => !home.IsLoading);
             await ((ApplicationModuleTileViewModel)home.Modules.Single(m => m.Model.Module == ApplicationModule.OBVOBEX)).OpenCommand.ExecuteAsync();
             var section = (ReservesSectionViewModel)((SectionPage)SiteData.CurrentPage).ViewModel;
-            await AppTestHost.Until(() => !section.IsLoading && section.ElementsVisualizationManager.Elements.Count == 1);
+            await AppTestHost.Until(() => !section.IsLoading && section.ElementsVisualizationManager.Elements.Count == parts);
+            return section;
+        }
+
+        /// <summary>... then the info button of the plan's tile: the handover file, loaded.</summary>
+        public static async Task<PlanInfosEditionViewModel> OpenHandoverFileAsync(SiteData d)
+        {
+            var section = await OpenObvobexSectionAsync(d);
             await section.ShowTileInformationCommand.ExecuteAsync(section.ElementsVisualizationManager.Elements.Single());
             var vm = Assert.IsType<PlanInfosEditionViewModel>(Assert.IsType<PlanInformationsPage>(SiteData.CurrentPage).ViewModel);
             await AppTestHost.Until(() => vm.SyntheseTabVM.IsLoaded && !vm.IsLoading);
