@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using BatMobile.Modules;
 using BatMobile.SDK.Utils;
@@ -46,18 +45,7 @@ namespace BatMobile.Tests.Site
             Assert.Equal(ContactStatus.Proprietaire, Assert.Single(vm.Contacts).Status);
             Assert.Equal(Wording.Business.contacts, vm.LabelContact);
 
-            var opened = new StringWriter();
-            var console = Console.Out;
-            Console.SetOut(opened);
-            try
-            {
-                vm.OpenGPSCommand.Execute(null);
-            }
-            finally
-            {
-                Console.SetOut(console);
-            }
-            Assert.Equal($"open: {new Uri("http://maps.google.com/maps?q=1 rue Haute\n69001 Lyon")}\n", opened.ToString());
+            Assert.Equal($"open: {new Uri("http://maps.google.com/maps?q=1 rue Haute\n69001 Lyon")}\n", await SiteData.OpenedByAsync(async () => vm.OpenGPSCommand.Execute(null)));
         });
     }
 }
