@@ -24,11 +24,7 @@ namespace BatMobile.Tests.Site
     /// </summary>
     public abstract class SiteTestsBase : IDisposable
     {
-        public void Dispose() => AppTestHost.Run(async () =>
-        {
-            await AppViewModel.Instance.Logout();
-            await AppTestHost.Until(() => AppViewModel.Instance.Nav.CurrentPage is BatMobile.Skeleton.Authentication.AuthenticationPage);
-        });
+        public void Dispose() => AppTestHost.Run(AppTestHost.SignOutAsync);
     }
 
     /// <summary>
@@ -44,6 +40,16 @@ namespace BatMobile.Tests.Site
         public ZoneModel Root;
 
         public static Page CurrentPage => AppViewModel.Instance.Nav.CurrentPage;
+
+        /// <summary>What the host's stand-ins printed as opened (maps, documents) while <paramref name="action"/> ran.</summary>
+        public static async Task<string> OpenedByAsync(Func<Task> action)
+        {
+            var opened = new StringWriter();
+            var console = Console.Out;
+            Console.SetOut(opened);
+            try { await action(); } finally { Console.SetOut(console); }
+            return opened.ToString();
+        }
 
         /// <param name="licencesJson">the organisation's licences as the licences service sends them (SITE: the site's id), or null (legacy)</param>
         public static async Task<SiteData> CreateAsync(ApplicationStatus status = ApplicationStatus.Administrator, string licencesJson = null)
