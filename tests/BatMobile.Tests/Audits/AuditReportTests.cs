@@ -75,6 +75,7 @@ namespace BatMobile.Tests.Audits
             await options.ExportCommand.ExecuteAsync();
             // The options popup stays open (and the export waits for it) unless the request succeeds.
             await AppTestHost.Until(() => exporting.IsCompleted);
+            Assert.False(list.IsLoading);
 
             Assert.Contains($"PUT /webservices/exportservices/audit/{d.Site.Id}/{module.Id}", asked);
             Assert.Equal(new[] { forms[1].Id }, ((JObject)JObject.Parse(sent)["ExportOptions"]["Columns"]).Properties().Select(p => p.Name));

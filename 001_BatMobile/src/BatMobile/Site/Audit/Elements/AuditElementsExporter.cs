@@ -387,9 +387,12 @@ namespace BatMobile.Site.Audit.Elements
 				{
 					await _auditElementsExportOptionsVM.CloseCurrentOptionsPopupAsync();
 					_auditElementsExportOptionsVM.Unload();
+					// The view model is set to null, so the loop ends here (the while's next
+					// WaitForNewResultAsync would read the null field).
 					_auditElementsExportOptionsVM = null;
 					// The notification stays up for 10 seconds.
 					await NotificationPopup.LaunchNewNotificationAsync(BatMobile.Wording.Skeleton.exportRequestSent, NotificationMode.Success, duration: 10000);
+					break;
 				}
 
 				if (exportStatus == HandleWebServiceStatus.NewOnlineVersion || exportStatus == HandleWebServiceStatus.CriticalError)
