@@ -143,10 +143,20 @@ namespace BatMobile.Tests
         /// </summary>
         public static async Task SignOutAsync()
         {
+            if (ApplicationServices.Session == null)
+            {
+                return;
+            }
             var nav = AppViewModel.Instance.Nav;
             await Until(() => nav.Navigation.NavigationStack.OfType<BatMobile.Skeleton.Framework.PageSkeleton>().All(p => p.ViewModel?.IsLoading != true));
             await AppViewModel.Instance.Logout();
             await Until(() => nav.CurrentPage is AuthenticationPage);
         }
+    }
+
+    /// <summary>Tests of a signed-in app: each signs out after it (<see cref="AppTestHost.SignOutAsync"/>).</summary>
+    public abstract class SignedInTests : IDisposable
+    {
+        public void Dispose() => AppTestHost.Run(AppTestHost.SignOutAsync);
     }
 }

@@ -21,7 +21,7 @@ using Xunit;
 namespace BatMobile.Tests.Data
 {
     /// <summary>The sites page's views across the sites under the current group (B5, B6).</summary>
-    public class CrossSiteTests : DataTestsBase
+    public class CrossSiteTests : SignedInTests
     {
         static object Current => ((BatMobile.Skeleton.Framework.IPageSkeleton)AppViewModel.Instance.Nav.CurrentPage).ViewModel;
 

@@ -88,20 +88,4 @@ namespace BatMobile.Tests.Data
 
         public void Dispose() => _listener.Close();
     }
-
-    /// <summary>
-    /// Signs out after each test: the app goes back to its sign-in page, as the next test finds it.
-    /// </summary>
-    public abstract class DataTestsBase : IDisposable
-    {
-        public void Dispose() => AppTestHost.Run(async () =>
-        {
-            if (ApplicationServices.Session == null)
-            {
-                return;
-            }
-            await AppViewModel.Instance.Logout();
-            await AppTestHost.Until(() => AppViewModel.Instance.Nav.CurrentPage is AuthenticationPage);
-        });
-    }
 }

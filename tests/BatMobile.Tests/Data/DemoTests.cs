@@ -12,7 +12,7 @@ using Xunit;
 
 namespace BatMobile.Tests.Data
 {
-    public class DemoTests : DataTestsBase
+    public class DemoTests : SignedInTests
     {
         /// <summary>K: "demo" on the sign-in page unzips the bundled demo database into the demo folder, opens it in a demo
         /// session on the sites page and shows the demo popup; sync is off in demo.</summary>

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace BatMobile.Tests.Data
 {
-    public class ModulesTests : DataTestsBase
+    public class ModulesTests : SignedInTests
     {
         [Theory]
         [InlineData("batmobile://chantier_r1/part1", "chantier_r1", "part1")]

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace BatMobile.Tests.Data
 {
-    public class ReportsTests : DataTestsBase
+    public class ReportsTests : SignedInTests
     {
         /// <summary>B7: the inbox shows the pipelines and jobs the server lists; a download writes the file and notifies.</summary>
         [Fact]

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace BatMobile.Tests.Data
 {
-    public class SaveTests : DataTestsBase
+    public class SaveTests : SignedInTests
     {
         [Fact]
         public void Save_MarksChangedDocumentsForPush_SaveForImportDoesNot() => AppTestHost.Run(async () =>

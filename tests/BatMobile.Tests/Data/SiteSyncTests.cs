@@ -14,7 +14,7 @@ using Xunit;
 
 namespace BatMobile.Tests.Data
 {
-    public class SiteSyncTests : DataTestsBase
+    public class SiteSyncTests : SignedInTests
     {
         private static async Task<T> PopupAsync<T>(Task running = null)
         {
@@ -32,6 +32,8 @@ namespace BatMobile.Tests.Data
         public void SyncOfASiteNoLongerListed_PurgesIt_AndGoesBackToTheSitesWithTheError() => AppTestHost.Run(async () =>
         {
             using var s = await DataSession.CreateAsync();
+            // The sites page reloads after the error and asks for the space's colour.
+            s.Answer = (m, u, b) => u.Contains("/applicationtemplate") ? (200, "{\"CustomTileColor\":\"#336699\"}") : null;
             var site = new SiteModel("site4");
             await site.SaveForImport();
             var zone = await site.GetRootZoneAsync();
@@ -52,8 +54,9 @@ namespace BatMobile.Tests.Data
             Assert.Null(await LazySerialization.GetAsync<ZoneModel>(site.RootZoneId));
             var popup = await PopupAsync<SingleSiteSynchroErrorPopup>();
             Assert.Equal((SingleSiteSynchroStatus.Deleted | SingleSiteSynchroStatus.Unavailable).GetMessage(site.SiteInfos.Name), popup?.StatusText);
-            Assert.IsType<SitesPage>(AppViewModel.Instance.GetCurrentRealPage());
+            var sites = Assert.IsType<SitesPage>(AppViewModel.Instance.GetCurrentRealPage());
             await BatMobile.Services.DisplayPopupService.Instance.CloseAllPopupAsync();
+            await AppTestHost.Until(() => !sites.ViewModel.IsLoading);
         });
     }
 }

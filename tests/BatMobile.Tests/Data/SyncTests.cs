@@ -13,7 +13,7 @@ using Xunit;
 
 namespace BatMobile.Tests.Data
 {
-    public class SyncTests : DataTestsBase
+    public class SyncTests : SignedInTests
     {
         [Fact]
         public void SiteSync_PushesLocalChanges_PullsDocumentsAndSequence_PurgesWhatTheServerLacks() => AppTestHost.Run(async () =>

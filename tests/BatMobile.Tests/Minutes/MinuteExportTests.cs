@@ -10,7 +10,7 @@ using Xunit;
 
 namespace BatMobile.Tests.Minutes
 {
-    public class MinuteExportTests : MinutesTestsBase
+    public class MinuteExportTests : SignedInTests
     {
         /// <summary>
         /// H5. For a synced minute, the report options popup opens; exporting sends the chosen options to the export

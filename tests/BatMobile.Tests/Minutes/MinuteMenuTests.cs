@@ -15,7 +15,7 @@ using Xunit;
 
 namespace BatMobile.Tests.Minutes
 {
-    public class MinuteMenuTests : MinutesTestsBase
+    public class MinuteMenuTests : SignedInTests
     {
         internal static async Task<(SiteModel site, SiteMinute minute, MinuteMenuViewModel menu)> OpenMinuteAsync()
         {

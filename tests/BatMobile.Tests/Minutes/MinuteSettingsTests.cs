@@ -15,7 +15,7 @@ using Xunit;
 
 namespace BatMobile.Tests.Minutes
 {
-    public class MinuteSettingsTests : MinutesTestsBase
+    public class MinuteSettingsTests : SignedInTests
     {
         /// <summary>Names a sub-section in the popup the general tab opens, as the user does.</summary>
         private static async Task NameAsync(Task editing, string name)

@@ -16,7 +16,7 @@ using Xunit;
 
 namespace BatMobile.Tests.Minutes
 {
-    public class MinuteTreeTests : MinutesTestsBase
+    public class MinuteTreeTests : SignedInTests
     {
         /// <summary>
         /// H2. From the menu, the progress notes open in the tree; a title and a task are written through their

@@ -14,7 +14,7 @@ using Xunit;
 
 namespace BatMobile.Tests.Minutes
 {
-    public class MinutesListTests : MinutesTestsBase
+    public class MinutesListTests : SignedInTests
     {
         /// <summary>
         /// H1. The "+" popup (a TemplatedPopupPage) can't be built here (see the report), so the minute is created by

@@ -28,18 +28,6 @@ using Xamarin.Forms;
 
 namespace BatMobile.Tests.Minutes
 {
-    /// <summary>Signs out after each test: the app goes back to its sign-in page, as the other tests find it.</summary>
-    public abstract class MinutesTestsBase : IDisposable
-    {
-        public void Dispose() => AppTestHost.Run(async () =>
-        {
-            if (ApplicationServices.Session == null)
-                return;
-            await AppViewModel.Instance.Logout();
-            await AppTestHost.Until(() => AppViewModel.Instance.Nav.CurrentPage is AuthenticationPage);
-        });
-    }
-
     /// <summary>
     /// Signs a new user into a space of their own the app's offline way (a site of that space stored as a sync
     /// leaves it), and waits on the sites page.

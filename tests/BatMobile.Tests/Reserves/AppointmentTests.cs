@@ -14,7 +14,7 @@ using Xunit;
 
 namespace BatMobile.Tests.Reserves
 {
-    public class AppointmentTests : ReserveSite.Tests
+    public class AppointmentTests : SignedInTests
     {
         [Fact]
         public void ProposedThenRescheduledAndAccepted_IsSavedAndAddedToTheCalendar() => AppTestHost.Run(async () =>

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace BatMobile.Tests.Reserves
 {
-    public class NoteImportTests : ReserveSite.Tests
+    public class NoteImportTests : SignedInTests
     {
         // The sign-in was offline, so the token exchange for the notes web app fails and the page opens without a token.
         [Fact]

@@ -14,7 +14,7 @@ using Xunit;
 
 namespace BatMobile.Tests.Reserves
 {
-    public class QuitusSignatureTests : ReserveSite.Tests
+    public class QuitusSignatureTests : SignedInTests
     {
         [Fact]
         public void ClientQuitus_StoresTheClientsSignatureImageOnTheClientReserve() => AppTestHost.Run(async () =>

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace BatMobile.Tests.Reserves
 {
-    public class ReserveCopyTests : ReserveSite.Tests
+    public class ReserveCopyTests : SignedInTests
     {
         // The paste half (long tap "paste", then ReservesCacheSelector) needs that popup's XAML, which
         // loads only once compiled by XamlC.

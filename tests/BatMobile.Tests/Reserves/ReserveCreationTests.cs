@@ -7,7 +7,7 @@ using Xunit;
 
 namespace BatMobile.Tests.Reserves
 {
-    public class ReserveCreationTests : ReserveSite.Tests
+    public class ReserveCreationTests : SignedInTests
     {
         [Fact]
         public void QuickCreation_SavesTheReserveOnThePlanWithItsFirstHistory() => AppTestHost.Run(async () =>

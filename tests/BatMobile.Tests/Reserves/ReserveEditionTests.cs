@@ -9,7 +9,7 @@ using Xunit;
 
 namespace BatMobile.Tests.Reserves
 {
-    public class ReserveEditionTests : ReserveSite.Tests
+    public class ReserveEditionTests : SignedInTests
     {
         [Fact]
         public void Validating_SavesTheNewStateAndAddsItToTheHistory() => AppTestHost.Run(async () =>

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace BatMobile.Tests.Reserves
 {
-    public class ReserveMoveTests : ReserveSite.Tests
+    public class ReserveMoveTests : SignedInTests
     {
         [Fact]
         public void DroppingAPinOnThenOffThePlan_SavesEachPosition() => AppTestHost.Run(async () =>

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace BatMobile.Tests.Reserves
 {
-    public class ReservePasteTests : ReserveSite.Tests
+    public class ReservePasteTests : SignedInTests
     {
         // The built PlanPage binds no long tap (its XAML has none; PlanPage.4's handlers are another version's quick
         // creation), so the paste runs through the command the long tap calls, LongTapPositionActionsCommand.

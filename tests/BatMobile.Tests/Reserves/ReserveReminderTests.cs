@@ -14,7 +14,7 @@ using Xunit;
 
 namespace BatMobile.Tests.Reserves
 {
-    public class ReserveReminderTests : ReserveSite.Tests
+    public class ReserveReminderTests : SignedInTests
     {
         /// <summary>A reserve of company <paramref name="name"/>, assigned to the site's lot with a contact, as a sync leaves them.</summary>
         private static async Task<ReserveOprModel> ReserveOfAsync(ReserveSite s, string name)

@@ -28,17 +28,6 @@ namespace BatMobile.Tests.Reserves
     /// </summary>
     public class ReserveSite
     {
-        /// <summary>Signs out after each test: the app goes back to its sign-in page.</summary>
-        public abstract class Tests : IDisposable
-        {
-            public void Dispose() => AppTestHost.Run(async () =>
-            {
-                await BatMobile.AppViewModel.Instance.Logout();
-                await AppTestHost.Until(() => BatMobile.AppViewModel.Instance.Nav.CurrentPage is AuthenticationPage);
-            });
-        }
-
-
         public UserDto User;
         public SiteModel Site;
         public PlanModel Plan;

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace BatMobile.Tests.Reserves
 {
-    public class ReservesBulkEditionTests : ReserveSite.Tests
+    public class ReservesBulkEditionTests : SignedInTests
     {
         [Theory]
         [InlineData(true, ReserveModelBase.STATE_CLOS)]

@@ -17,7 +17,7 @@ using Xunit;
 
 namespace BatMobile.Tests.Reserves
 {
-    public class ReservesExportTests : ReserveSite.Tests
+    public class ReservesExportTests : SignedInTests
     {
         private static async Task<ReservesListViewModel> ListAsync()
         {

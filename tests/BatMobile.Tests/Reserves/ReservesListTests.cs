@@ -4,7 +4,7 @@ using Xunit;
 
 namespace BatMobile.Tests.Reserves
 {
-    public class ReservesListTests : ReserveSite.Tests
+    public class ReservesListTests : SignedInTests
     {
         [Fact]
         public void Search_ShowsOnlyTheMatchingReserves() => AppTestHost.Run(async () =>

@@ -17,7 +17,7 @@ using Xunit;
 
 namespace BatMobile.Tests.Reserves
 {
-    public class SubcontractorReserveTests : ReserveSite.Tests
+    public class SubcontractorReserveTests : SignedInTests
     {
         private static Xamarin.Forms.Page CurrentPage => AppViewModel.Instance.Nav.CurrentPage;
 

@@ -14,7 +14,7 @@ using ApplicationModuleTileViewModel = BatMobile.Modules.Tiles.ApplicationModule
 
 namespace BatMobile.Tests.Site
 {
-    public class GedTests : SiteTestsBase
+    public class GedTests : SignedInTests
     {
         [Fact]
         public void Ged_BrowsesFolders_DownloadsAndOpensADocument_DownloadAllFetchesTheRest() => AppTestHost.Run(async () =>

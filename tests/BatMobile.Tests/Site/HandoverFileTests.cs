@@ -16,7 +16,7 @@ using ApplicationModuleTileViewModel = BatMobile.Modules.Tiles.ApplicationModule
 
 namespace BatMobile.Tests.Site
 {
-    public class HandoverFileTests : SiteTestsBase
+    public class HandoverFileTests : SignedInTests
     {
         /// <summary>Site home → OBVOBEX tile: the root section, loaded with <paramref name="parts"/> tiles.</summary>
         public static async Task<ReservesSectionViewModel> OpenObvobexSectionAsync(SiteData d, int parts = 1)

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace BatMobile.Tests.Site
 {
-    public class ModuleTilesTests : SiteTestsBase
+    public class ModuleTilesTests : SignedInTests
     {
         private static async Task<MultiModulesViewModel> OpenSiteHomeAsync(SiteData d)
         {

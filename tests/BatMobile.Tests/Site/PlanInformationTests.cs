@@ -12,7 +12,7 @@ using Xunit;
 
 namespace BatMobile.Tests.Site
 {
-    public class PlanInformationTests : SiteTestsBase
+    public class PlanInformationTests : SignedInTests
     {
         [Fact]
         public void InfoButton_ShowsTypeStatesAndContacts_AndTheAddressOpensTheMaps() => AppTestHost.Run(async () =>

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace BatMobile.Tests.Site
 {
-    public class SectionBrowseTests : SiteTestsBase
+    public class SectionBrowseTests : SignedInTests
     {
         // The served sqlite-net (1.11) maps only properties with a public get and set: PartBaseModel.IdRoot/PredecessorId
         // (protected set) and every private [Column] blob get no column, so the breakdown can't be read back from the database.

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace BatMobile.Tests.Site
 {
-    public class SharedAreasContactsTests : SiteTestsBase
+    public class SharedAreasContactsTests : SignedInTests
     {
         [Fact]
         public void SharedAreasContacts_MemberAdded_IsSavedAndQueuedForTheSync() => AppTestHost.Run(async () =>

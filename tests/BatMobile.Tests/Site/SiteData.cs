@@ -8,6 +8,7 @@ using BatMobile.Host;
 using BatMobile.Licenses;
 using BatMobile.Site;
 using BatMobile.Site.Decoupage.Model;
+using BatMobile.Site.Decoupage.Model.Infos;
 using BatMobile.Skeleton;
 using BatMobile.Skeleton.Authentication;
 using BatMobile.Skeleton.Save;
@@ -19,14 +20,6 @@ using Xamarin.Forms.Internals;
 
 namespace BatMobile.Tests.Site
 {
-    /// <summary>
-    /// Signs out: the app goes back to its sign-in page, as the other tests find it.
-    /// </summary>
-    public abstract class SiteTestsBase : IDisposable
-    {
-        public void Dispose() => AppTestHost.Run(AppTestHost.SignOutAsync);
-    }
-
     /// <summary>
     /// A user signed in on a space with its own database (as the sign-in opens it), on the sites page, with a site and its
     /// root zone stored as a sync leaves them. The alerts the app shows are kept and answered "yes".
@@ -81,6 +74,12 @@ namespace BatMobile.Tests.Site
             var part = (T)Activator.CreateInstance(typeof(T), Site.Id, IdFactory.CreateId(typeof(T)));
             part.Label = label;
             part.Predecessor = parent;
+            if (part is PlanModel plan)
+            {
+                // A plan from the server comes with its reserves plan (the picture and scale).
+                plan.ReservesPlan = new ReservesPlan(Site.Id, plan.Id);
+                plan.PlanScales = new PlanScales();
+            }
             await part.SaveForImport();
             return part;
         }

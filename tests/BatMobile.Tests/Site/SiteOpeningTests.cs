@@ -9,7 +9,7 @@ using Xunit;
 
 namespace BatMobile.Tests.Site
 {
-    public class SiteOpeningTests : SiteTestsBase
+    public class SiteOpeningTests : SignedInTests
     {
         private const string StLicence = "[{'id':'org','modules':[{'name':'ST','type':'A'}]}]";
         private const string CrLicence = "[{'id':'org','modules':[{'name':'CR','type':'A'}]}]";

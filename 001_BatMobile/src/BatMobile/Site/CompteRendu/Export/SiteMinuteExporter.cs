@@ -259,10 +259,11 @@ namespace BatMobile.Site.CompteRendu.Export
 				if ( exportStatus == HandleWebServiceStatus.Success )
 				{
 					// On success the popup is closed and unloaded before the notification, and the
-					// loop waits for the next result.
+					// loop ends (the closed popup gives no further result).
 					await _minuteExportOptionsVM.CloseCurrentOptionsPopupAsync();
 					_minuteExportOptionsVM.Unload();
 					await ExportHelper.NotifyExportSuccessAsync();
+					break;
 				}
 
 				// These failures leave the loop at once; other failing statuses keep the popup
