@@ -16,7 +16,7 @@ using Xunit;
 
 namespace BatMobile.Tests.Audits
 {
-    public class AuditPlanTests : Site.SiteTestsBase
+    public class AuditPlanTests : SignedInTests
     {
         /// <summary>G1: an element pasted on the audit layer at a plan point is saved there, on the plan, for its audit.</summary>
         [Fact]

@@ -22,7 +22,7 @@ using Xunit;
 
 namespace BatMobile.Tests.Audits
 {
-    public class AuditReportTests : Site.SiteTestsBase
+    public class AuditReportTests : SignedInTests
     {
         /// <summary>G3: audit tile → section → list: a search keeps one element; the report asked for sends its options (the shown form's columns) and the pipeline lands in the inbox.</summary>
         [Fact]

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace BatMobile.Tests.Audits
 {
-    public class CompositionTests : Site.SiteTestsBase
+    public class CompositionTests : SignedInTests
     {
         /// <summary>G2: the forms ticked in the composition popup become the site's active audit forms.</summary>
         [Fact]

@@ -18,7 +18,7 @@ using Xunit;
 
 namespace BatMobile.Tests.Audits
 {
-    public class GridTests : Site.SiteTestsBase
+    public class GridTests : SignedInTests
     {
         /// <summary>A signed-in site with a unit "Lot A" and the site's grid of <paramref name="rooms"/>, as a sync leaves them.</summary>
         static async Task<(Site.SiteData, BienModel, Piece[])> StoreGridAsync(Func<GrilleCotation, Piece[]> rooms)

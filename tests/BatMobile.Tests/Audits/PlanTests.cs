@@ -19,7 +19,7 @@ using Xunit;
 
 namespace BatMobile.Tests.Audits
 {
-    public class PlanTests : Site.SiteTestsBase
+    public class PlanTests : SignedInTests
     {
         /// <summary>The plan as a sync leaves it: its PDF in the resource cache, saved, then read back from the database.</summary>
         static async Task<(SiteModel, PlanViewModel, OprReserveAccessService)> OpenPlanAsync(params Point?[] reserves)

@@ -7,7 +7,7 @@ namespace BatMobile.Tests.Audits
 {
     /// <summary>
     /// A user signed in the app's own way (<see cref="Site.SiteData"/>) with one site, as a sync leaves it: the site, its
-    /// root zone and a plan in that zone. Tests sign out after each test (<see cref="Site.SiteTestsBase"/>).
+    /// root zone and a plan in that zone. Tests sign out after each test (<see cref="SignedInTests"/>).
     /// </summary>
     internal static class SiteData
     {
