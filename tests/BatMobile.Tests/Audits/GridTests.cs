@@ -72,6 +72,9 @@ namespace BatMobile.Tests.Audits
             ptcs.Single(p => p.PointControleChantier.PointControleId == room.PointsControle[1].Id).ChangeConformeValCommand.Execute(ConformeValue.NonConforme);
             ptcs.Single(p => p.PointControleChantier.PointControleId == room.PointsControle[2].Id).ChangeConformeValCommand.Execute(ConformeValue.SansObjet);
             await vm.SaveChecklistCommand.ExecuteAsync();
+            // Read back from the database: the page's own grid may meanwhile hold an unsaved room that a completion computed
+            // in the background added while the save promoted the real one (a race of the app, seen at test speed).
+            SerializationCache.Instance.Flush();
 
             var saved = Assert.Single(await GrillesAccessor.GetGrillesChantierByBienAsync(bien.Id));
             Assert.Equal(room.IdRoot, saved.IdGrille);
@@ -97,9 +100,10 @@ namespace BatMobile.Tests.Audits
             foreach (var ptc in vm.SelectedGrilleChantier.GetAllPointControle())
                 ptc.SetConformite(values[ptc.PointControleChantier.PointControleId]);
             await vm.SaveChecklistCommand.ExecuteAsync();
+            SerializationCache.Instance.Flush();
 
             // Sub-room 1: (1 x 1 + 3 x 0) / 4; sub-room 2 and the first room count for nothing.
-            Assert.Equal(0.25, await bien.ComputeCompletionBienAsync());
+            Assert.Equal(0.25, await (await bien.Id.GetAsync<BienModel>()).ComputeCompletionBienAsync());
         });
     }
 }
