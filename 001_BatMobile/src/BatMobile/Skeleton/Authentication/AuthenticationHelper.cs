@@ -122,6 +122,8 @@ namespace BatMobile.Skeleton.Authentication
          ServerSettings serverSettings = new ServerSettings();
          OAuth2Service.Instance.Init(serverSettings.DefaultHostApi, serverSettings.DefaultWebServiceName,
                                      WSConsts.OAUTH2_LOGIN, WSConsts.OAUTH2_REFRESH, WSConsts.OAUTH2_EXCHANGE);
+         // Set before the sign-in, as OAuth2's server is: an offline sign-in downloads and refreshes through them later.
+         ResourceBringerService.Instance.InitServicesCredentials(new DefaultOAuth2ClientConfig(), serverSettings.DefaultHostApi + "/" + serverSettings.DefaultWebServiceName + "/");
          UserDto user = null;
 
          try
@@ -129,7 +131,6 @@ namespace BatMobile.Skeleton.Authentication
             Tokens tokens = await TrySignInAsync(username, password).NoSync();
             if (tokens == null)
                return new AuthenticationInfos(AuthenticationResult.Fail, null);
-            ResourceBringerService.Instance.InitServicesCredentials(new DefaultOAuth2ClientConfig(), serverSettings.DefaultHostApi + "/" + serverSettings.DefaultWebServiceName + "/");
 
             ApplicationServices.ServerMetadata = await new ServerMetaService(new DefaultNoAuthClientConfig()).GetServerMetaAsync().NoSync();
 
