@@ -14,11 +14,14 @@ using BatMobile.Services.Messager;
 using BatMobile.Skeleton;
 using BatMobile.Skeleton.Authentication;
 using BatMobile.Skeleton.Spaces;
+using BatMobile.Skeleton.Synchronization;
 using BatMobile.Skeleton.Users;
 using Newtonsoft.Json.Linq;
+using SolbeRia.PCL.SDK.Authentication;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
+using static BatMobile.Tests.AppTestHost;
 
 namespace BatMobile.Tests.Framework
 {
@@ -113,6 +116,41 @@ namespace BatMobile.Tests.Framework
                 }
             });
             return listener;
+        }
+
+        /// <summary>Signs bob in on the space s1 the app's own offline way and gives the sites page.</summary>
+        public static async Task<BatMobile.Sites.SitesPage> SignedInAsync()
+        {
+            var space = new SpaceDto { Id = "s1", SourceId = "s1", Name = "Space s1", Organization = new OrganizationDto { Id = "org" } };
+            await AppTestHost.SignInAsync(new UserDto { Id = "u1", Username = "bob", UserKey = "k-u1", FirstName = "Bob", IsEnabled = true }, space);
+            Alerts.Clear();
+            return (BatMobile.Sites.SitesPage)Nav.CurrentPage;
+        }
+
+        /// <summary>The server is back as a local listener (<see cref="Serve"/>), with the tokens a sign-in on it left.</summary>
+        public static HttpListener ServeOnline(Func<HttpListenerRequest, string, (int, string)> answer, List<string> asked)
+        {
+            var listener = Serve(answer, asked);
+            OAuth2Service.Instance.Host = new ServerSettings().DefaultHostApi;
+            OAuth2Service.Instance.Tokens = new SolbeRia.PCL.SDK.Authentication.Model.Tokens("refresh");
+            return listener;
+        }
+
+        /// <summary>What the platform was asked to open (the host prints "open: ...") while <paramref name="act"/> ran.</summary>
+        public static async Task<string> OpenedAsync(Func<Task> act)
+        {
+            var opened = new StringWriter();
+            var console = Console.Out;
+            Console.SetOut(opened);
+            try
+            {
+                await act();
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            return opened.ToString();
         }
 
         /// <summary>

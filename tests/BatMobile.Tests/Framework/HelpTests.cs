@@ -1,0 +1,56 @@
+using System.Collections.Generic;
+using System.Linq;
+using BatMobile.Skeleton;
+using BatMobile.Support.ServerDiagnostic;
+using Rg.Plugins.Popup.Services;
+using Xunit;
+using static BatMobile.Tests.AppTestHost;
+using static BatMobile.Tests.Framework.FrameworkApp;
+
+namespace BatMobile.Tests.Framework
+{
+    public class HelpTests : System.IDisposable
+    {
+        public void Dispose() => Leave();
+
+        [Fact]
+        public void Help_ContactPopup_OpensTheSitesAndDialer_MailsHaveNoComposer_DiagnosisReportsServerAndUser() => AppTestHost.Run(async () =>
+        {
+            var vm = await SignInPageAsync();
+            await vm.OpenHelpPopupCommand.ExecuteAsync();
+            var contact = (ContactPopupViewModel)((ContactPopup)PopupNavigation.Instance.PopupStack.Single()).BindingContext;
+            Alerts.Clear();
+            string opened = await OpenedAsync(async () =>
+            {
+                foreach (var action in contact.ContactActions.Take(4))
+                    await action.Command.ExecuteAsync();
+            });
+            Assert.Equal("open: http://127.0.0.1:8080/support/home\nopen: http://127.0.0.1:8080/\nopen: tel:+33000000000\n", opened);
+            Assert.Equal(Wording.Business.phoneMailError, Alerts.Single().Message);
+
+            await contact.ContactActions.Last().Command.ExecuteAsync();
+            var diagnostic = (ServerDiagnosticViewModel)PopupNavigation.Instance.PopupStack.Last().BindingContext;
+            (diagnostic.CurrentUsername, diagnostic.CurrentPassword) = ("bob", "pw");
+            var asked = new List<string>();
+            using (Serve((request, body) => request.Url.AbsolutePath.EndsWith("/meta") ? (200, "{}")
+                : request.Url.AbsolutePath.EndsWith("/currentuser") ? (200, "{\"id\":\"u1\",\"username\":\"bob\"}")
+                : (200, "{\"access_token\":\"a1\",\"refresh_token\":\"r1\"}"), asked))
+            {
+                await diagnostic.LaunchDiagnosticCommand.ExecuteAsync();
+            }
+            Assert.Contains("\n\nSuccess:\n", diagnostic.Response);
+            Assert.Contains("User authentication successful (bob).", diagnostic.Response);
+
+            // The server is gone and no password is typed: both are told in the report, which is still sent.
+            diagnostic.CurrentPassword = "";
+            await diagnostic.LaunchDiagnosticCommand.ExecuteAsync();
+            Assert.DoesNotContain("Success", diagnostic.Response);
+            Assert.Contains("Can't check user:\nLogin or password missing.", diagnostic.Response);
+            await diagnostic.SendDiagnosticCommand.ExecuteAsync();
+            Assert.Equal(Wording.Business.phoneMailError, Alerts.Last().Message);
+
+            await contact.ClosePopupCommand.ExecuteAsync();
+            Assert.Empty(PopupNavigation.Instance.PopupStack);
+        });
+    }
+}
