@@ -122,17 +122,19 @@ namespace BatMobile.Tests.Framework
         public static async Task<BatMobile.Sites.SitesPage> SignedInAsync()
         {
             var space = new SpaceDto { Id = "s1", SourceId = "s1", Name = "Space s1", Organization = new OrganizationDto { Id = "org" } };
-            await AppTestHost.SignInAsync(new UserDto { Id = "u1", Username = "bob", UserKey = "k-u1", FirstName = "Bob", IsEnabled = true }, space);
+            await AppTestHost.SignInAsync(new UserDto { Id = "u1", Username = "bob", UserKey = "k-u1", FirstName = "Bob", IsEnabled = true,
+                TypeBySpace = new Dictionary<string, ApplicationStatus> { ["s1"] = ApplicationStatus.Administrator } }, space);
             Alerts.Clear();
             return (BatMobile.Sites.SitesPage)Nav.CurrentPage;
         }
 
-        /// <summary>The server is back as a local listener (<see cref="Serve"/>), with the tokens a sign-in on it left.</summary>
+        /// <summary>The server is back as a local listener (<see cref="Serve"/>), with the tokens and services an online sign-in on it left.</summary>
         public static HttpListener ServeOnline(Func<HttpListenerRequest, string, (int, string)> answer, List<string> asked)
         {
             var listener = Serve(answer, asked);
             OAuth2Service.Instance.Host = new ServerSettings().DefaultHostApi;
             OAuth2Service.Instance.Tokens = new SolbeRia.PCL.SDK.Authentication.Model.Tokens("refresh");
+            BatMobile.Services.ResourceBringerService.Instance.InitServicesCredentials(new BatMobile.CouchDB.Connection.DefaultOAuth2ClientConfig(), OAuth2Service.Instance.Host + "/webservices/");
             return listener;
         }
 

@@ -1,0 +1,67 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using BatMobile.SDK.Controls.Notification;
+using BatMobile.Services;
+using BatMobile.Sites;
+using BatMobile.Skeleton.Settings;
+using BatMobile.SkeletonImpl.Settings;
+using BatMobile.Support;
+using Rg.Plugins.Popup.Services;
+using Xunit;
+using static BatMobile.Tests.Framework.FrameworkApp;
+
+namespace BatMobile.Tests.Framework
+{
+    public class SupportTransferTests : System.IDisposable
+    {
+        public void Dispose() => Leave();
+
+        [Fact]
+        public void SendMyData_ZipsTheUserFolder_AndPutsItInTheTypedFolder_ARefusalIsShown() => AppTestHost.Run(async () =>
+        {
+            var page = await SignedInAsync();
+            var asked = new List<string>();
+            string auth = null;
+            var zips = new List<bool>();
+            int status = 403;
+            string cloud = SupportUploadService._uploadBaseUrl;
+            // The support cloud is a local listener (the service's upload address), never the host the code names.
+            using (var listener = Serve((request, body) =>
+            {
+                auth = request.Headers["Authorization"];
+                zips.Add(body.StartsWith("PK"));
+                return (status, "");
+            }, asked))
+            {
+                SupportUploadService._uploadBaseUrl = listener.Prefixes.Single() + "webdav/";
+                try
+                {
+                    await ((SitesViewModel)page.ViewModel).SettingsManager.OpenSettingsAsync();
+                    var settings = (SettingsViewModel)((SettingsPage)Nav.CurrentPage).ViewModel;
+                    await AppTestHost.Until(() => !settings.IsActionRunning);
+                    await settings.OpenTransfertPopupCommand.ExecuteAsync("folder-1");
+                    var popup = (SupportTransfertPopup)PopupNavigation.Instance.PopupStack.Last();
+                    var vm = (SupportTransfertViewModel)popup.BindingContext;
+                    Assert.Equal("folder-1", vm.Id);
+
+                    await vm.UploadUserDataCommand.ExecuteAsync(popup);
+                    Assert.Equal(Wording.Business.uploadUserDataError, vm.ErrorMessage);
+                    status = 201;
+                    await vm.UploadUserDataCommand.ExecuteAsync(popup);
+                    Assert.Equal("", vm.ErrorMessage);
+                    Assert.DoesNotContain(popup, PopupNavigation.Instance.PopupStack);
+                    await AppTestHost.Until(() => PopupNavigation.Instance.PopupStack.OfType<NotificationPopup>().Any(n => n.Notification.Text == Wording.Business.uploadDataUserOver));
+                    await DisplayPopupService.Instance.CloseAllPopupAsync();
+                }
+                finally
+                {
+                    SupportUploadService._uploadBaseUrl = cloud;
+                }
+            }
+            Assert.Equal(new[] { "PUT /webdav/u1_databases0.zip", "PUT /webdav/u1_databases0.zip" }, asked);
+            Assert.Equal("Basic " + System.Convert.ToBase64String(Encoding.UTF8.GetBytes("folder-1:")), auth);
+            Assert.Equal(new[] { true, true }, zips);
+        });
+    }
+}
