@@ -123,7 +123,7 @@ namespace BatMobile.Tests.Framework
         {
             var space = new SpaceDto { Id = "s1", SourceId = "s1", Name = "Space s1", Organization = new OrganizationDto { Id = "org" } };
             await AppTestHost.SignInAsync(new UserDto { Id = "u1", Username = "bob", UserKey = "k-u1", FirstName = "Bob", IsEnabled = true,
-                TypeBySpace = new Dictionary<string, ApplicationStatus> { ["s1"] = ApplicationStatus.Administrator } }, space);
+                SpaceIds = new List<string> { "s1" }, TypeBySpace = new Dictionary<string, ApplicationStatus> { ["s1"] = ApplicationStatus.Administrator } }, space);
             Alerts.Clear();
             return (BatMobile.Sites.SitesPage)Nav.CurrentPage;
         }
