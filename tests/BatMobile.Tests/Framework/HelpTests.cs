@@ -14,7 +14,7 @@ namespace BatMobile.Tests.Framework
         public void Dispose() => Leave();
 
         [Fact]
-        public void Help_ContactPopup_OpensTheSitesAndDialer_MailsHaveNoComposer_DiagnosisReportsServerAndUser() => AppTestHost.Run(async () =>
+        public void Help_ContactPopup_OpensTheSitesMailAndDialer_DiagnosisReportsServerAndUser() => AppTestHost.Run(async () =>
         {
             var vm = await SignInPageAsync();
             await vm.OpenHelpPopupCommand.ExecuteAsync();
@@ -25,8 +25,11 @@ namespace BatMobile.Tests.Framework
                 foreach (var action in contact.ContactActions.Take(4))
                     await action.Command.ExecuteAsync();
             });
-            Assert.Equal("open: http://127.0.0.1:8080/support/home\nopen: http://127.0.0.1:8080/\nopen: tel:+33000000000\n", opened);
-            Assert.Equal(Wording.Business.phoneMailError, Alerts.Single().Message);
+            var lines = opened.Split('\n');
+            Assert.Equal(new[] { "open: http://127.0.0.1:8080/support/home", "open: http://127.0.0.1:8080/" }, lines.Take(2));
+            Assert.StartsWith("mail: to contact@localhost;", lines[2]);
+            Assert.Equal("open: tel:+33000000000", lines[3]);
+            Assert.Empty(Alerts);
 
             await contact.ContactActions.Last().Command.ExecuteAsync();
             var diagnostic = (ServerDiagnosticViewModel)PopupNavigation.Instance.PopupStack.Last().BindingContext;
@@ -46,8 +49,8 @@ namespace BatMobile.Tests.Framework
             await diagnostic.LaunchDiagnosticCommand.ExecuteAsync();
             Assert.DoesNotContain("Success", diagnostic.Response);
             Assert.Contains("Can't check user:\nLogin or password missing.", diagnostic.Response);
-            await diagnostic.SendDiagnosticCommand.ExecuteAsync();
-            Assert.Equal(Wording.Business.phoneMailError, Alerts.Last().Message);
+            Assert.StartsWith("mail: to ", await OpenedAsync(() => diagnostic.SendDiagnosticCommand.ExecuteAsync()));
+            Assert.Empty(Alerts);
 
             await contact.ClosePopupCommand.ExecuteAsync();
             Assert.Empty(PopupNavigation.Instance.PopupStack);
