@@ -161,7 +161,8 @@ namespace BatMobile.Tests.Framework
         public static async Task RememberUserAsync(string userId = "u1", string space = "s1")
         {
             await UserSpaceDatabaseManager.InitDatabaseAsync(userId, space);
-            await new UserDto { Id = userId, Username = "bob", UserKey = "k-" + userId, IsEnabled = true }.SaveForImport();
+            await new UserDto { Id = userId, Username = "bob", UserKey = "k-" + userId, IsEnabled = true,
+                SpaceIds = new List<string> { space }, TypeBySpace = new Dictionary<string, ApplicationStatus> { [space] = ApplicationStatus.Administrator } }.SaveForImport();
             await UserSpaceDatabaseManager.Instance.CloseDatabaseAsync();
             var token = new EncryptedString();
             token.Encrypt("refresh-1");

@@ -11,10 +11,10 @@ namespace BatMobile.SDK.Behaviors
     public class SeparatorVisibilityBehavior : Behavior<View>
     {
         public static readonly BindableProperty SourceProperty =
-            BindableProperty.Create(nameof(Source), typeof(System.Collections.IEnumerable), typeof(SeparatorVisibilityBehavior), null, BindingMode.OneWayToSource, propertyChanged: OnSourceChanged);
+            BindableProperty.Create(nameof(Source), typeof(System.Collections.IEnumerable), typeof(SeparatorVisibilityBehavior), null, BindingMode.OneWay, propertyChanged: OnSourceChanged);
 
         public static readonly BindableProperty ItemProperty =
-            BindableProperty.Create(nameof(Item), typeof(object), typeof(SeparatorVisibilityBehavior), null, BindingMode.OneWayToSource, propertyChanged: OnItemChanged);
+            BindableProperty.Create(nameof(Item), typeof(object), typeof(SeparatorVisibilityBehavior), null, BindingMode.OneWay, propertyChanged: OnItemChanged);
 
         private VisualElement _visualElement;
 

@@ -175,9 +175,10 @@ namespace BatMobile.Skeleton.Framework
         protected void InitializeViewComponents()
         {
             // Set before InitializeComponent so the XAML bindings resolve against the view model
-            // from the start.
+            // from the start, and again after it: the XAML sets its navigation bar model.
             BindingContext = ViewModel;
             InitializeComponent();
+            BindingContext = ViewModel;
         }
 
         private static void StandaloneItemsVisibleChanged(BindableObject bindable, object oldValue, object newValue)

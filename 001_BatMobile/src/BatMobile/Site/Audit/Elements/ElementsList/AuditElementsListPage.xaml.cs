@@ -30,8 +30,6 @@ namespace BatMobile.Site.Audit.Elements.ElementsList
                                                                    new Command(async () => await ApplicationServices.DisplayContactPopup())));
             // Runs after the insert, so XAML toolbar items come after the contact button.
             InitializeComponent();
-            // The list binds to the view model (PageSkeleton's XAML had replaced the BindingContext with its SkeletonNavBarModel).
-            BindingContext = ViewModel;
         }
     }
 }

@@ -24,8 +24,7 @@ namespace BatMobile.Site.CompteRendu.Views.Settings
         /// </summary>
         async void TabbedView_TabChanged(object sender, EventArgs e)
         {
-            // The view model (PageSkeleton's XAML replaces the BindingContext with its SkeletonNavBarModel).
-            var viewModel = ViewModel;
+            var viewModel = BindingContext;
 
             // reload MinuteSettingsViewModel
             if (viewModel is MinuteSettingsViewModel settingsVM)
