@@ -39,8 +39,7 @@ namespace BatMobile.Site.Obvobex.ElementRemis
             => DefaultSuggestionKeys.Select(sugg => Wording.Business.ResourceManager.GetString(sugg, new CultureInfo(Translator.Language)))
                                     .ToList();
 
-        // Mended: the field was never assigned, so reading it (the suggestions, the save) threw; the keys are those of the
-        // default handed-over items that PlanInfos creates.
+        // The keys of the default handed-over items that PlanInfos creates.
         public readonly IEnumerable<string> DefaultSuggestionKeys = new List<string> { nameof(Wording.Business.landingDoorKeys),
             nameof(Wording.Business.letterBoxKeys), nameof(Wording.Business.badges), nameof(Wording.Business.garageKeys), nameof(Wording.Business.remoteControl) };
 
