@@ -5,15 +5,22 @@ using System.Threading.Tasks;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
+using System.Text;
 using BatMobile.Database;
+using BatMobile.CouchDB.Connection;
 using BatMobile.Host.Platform;
+using BatMobile.Services;
 using BatMobile.SDK.Utils.Security;
 using BatMobile.Services.Messager;
 using BatMobile.Skeleton;
 using BatMobile.Skeleton.Authentication;
 using BatMobile.Skeleton.Spaces;
 using BatMobile.Skeleton.Users;
+using Newtonsoft.Json.Linq;
 using Rg.Plugins.Popup.Services;
+using SolbeRia.PCL.SDK.Authentication;
+using SolbeRia.PCL.SDK.Authentication.Model;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 
@@ -125,16 +132,89 @@ namespace BatMobile.Tests
             token.Encrypt("refresh");
             ApplicationServices.UserConnection.SetInfos(user.Id, user.Username, space, token, Color.Default);
             await ApplicationServices.UserConnection.Save();
-            var socket = new TcpListener(IPAddress.Loopback, 0);
-            socket.Start();
-            string closed = $"http://127.0.0.1:{((IPEndPoint)socket.LocalEndpoint).Port}";
-            socket.Stop();
-            var settings = (Newtonsoft.Json.Linq.JObject)typeof(AppSettingsManager).GetField("_settings", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(AppSettingsManager.Settings);
-            settings["DefaultHostApi"] = closed;
-            settings["MicroServicesDefaultHostApi"] = closed;
+            PointServersAt(FreeHost());
             await vm.InitAsync();
             // The sites page's load begins the session (its migrations write to the database): it is waited for.
             await Until(() => ApplicationServices.Session?.CurrentUser.Id == user.Id && nav.CurrentPage is BatMobile.Sites.SitesPage sites && !sites.ViewModel.IsLoading);
+        }
+
+        /// <summary>
+        /// What the host printed while <paramref name="act"/> ran: what the platform was asked to open ("open: ...") or
+        /// to mail ("mail: ...").
+        /// </summary>
+        public static async Task<string> OpenedAsync(Func<Task> act)
+        {
+            var opened = new StringWriter();
+            var console = Console.Out;
+            Console.SetOut(opened);
+            try
+            {
+                await act();
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            return opened.ToString();
+        }
+
+        /// <summary>"http://127.0.0.1:port" on a port where nothing listens.</summary>
+        public static string FreeHost()
+        {
+            var socket = new TcpListener(IPAddress.Loopback, 0);
+            socket.Start();
+            int port = ((IPEndPoint)socket.LocalEndpoint).Port;
+            socket.Stop();
+            return $"http://127.0.0.1:{port}";
+        }
+
+        /// <summary>The settings as read from the embedded appsettings json.</summary>
+        public static JObject SettingsJson => (JObject)typeof(AppSettingsManager).GetField("_settings", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(AppSettingsManager.Settings);
+
+        /// <summary>Points the app's servers (the embedded settings) at <paramref name="host"/>.</summary>
+        public static void PointServersAt(string host)
+        {
+            SettingsJson["DefaultHostApi"] = host;
+            SettingsJson["MicroServicesDefaultHostApi"] = host;
+        }
+
+        /// <summary>
+        /// A local server on a free port, which the app's servers are pointed at, answering each request and its body
+        /// with (status, body).
+        /// </summary>
+        public static HttpListener Serve(Func<HttpListenerRequest, string, (int, string)> answer)
+        {
+            string host = FreeHost();
+            var listener = new HttpListener();
+            listener.Prefixes.Add(host + "/");
+            listener.Start();
+            PointServersAt(host);
+            Task.Run(async () =>
+            {
+                while (listener.IsListening)
+                {
+                    var context = await listener.GetContextAsync();
+                    string body = new StreamReader(context.Request.InputStream).ReadToEnd();
+                    var (status, reply) = answer(context.Request, body);
+                    context.Response.StatusCode = status;
+                    context.Response.ContentType = "application/json";
+                    var bytes = Encoding.UTF8.GetBytes(reply);
+                    await context.Response.OutputStream.WriteAsync(bytes, 0, bytes.Length);
+                    context.Response.Close();
+                }
+            });
+            return listener;
+        }
+
+        /// <summary>
+        /// What an online sign-in on <paramref name="host"/> leaves (the offline one sets no tokens): the sign-in service,
+        /// its tokens and the downloads' credentials.
+        /// </summary>
+        public static void SignedInOnlineAt(string host)
+        {
+            OAuth2Service.Instance.Init(host, "webservices", "auth", "refresh", "exchange");
+            OAuth2Service.Instance.Tokens = new Tokens("access", "refresh");
+            ResourceBringerService.Instance.InitServicesCredentials(new DefaultOAuth2ClientConfig(), host + "/webservices/");
         }
 
         /// <summary>

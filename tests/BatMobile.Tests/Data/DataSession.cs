@@ -1,11 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.IO;
 using System.Net;
-using System.Net.Sockets;
-using System.Reflection;
-using System.Text;
 using System.Threading.Tasks;
 using BatMobile.Database;
 using BatMobile.Host;
@@ -14,9 +10,6 @@ using BatMobile.Skeleton.Authentication;
 using BatMobile.Skeleton.Spaces;
 using BatMobile.Skeleton.Users;
 using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
-using SolbeRia.PCL.SDK.Authentication.Model;
-using SolbeRia.PCL.SDK.Authentication;
 using Xamarin.Forms;
 
 namespace BatMobile.Tests.Data
@@ -32,7 +25,7 @@ namespace BatMobile.Tests.Data
         public readonly ConcurrentQueue<string> Requests = new ConcurrentQueue<string>();
         /// <summary>Status and body for (method, path and query, body); null gives the default: empty rows or {}.</summary>
         public Func<string, string, string, (int, string)?> Answer = (m, u, b) => null;
-        private readonly HttpListener _listener = new HttpListener();
+        private HttpListener _listener;
 
         public static async Task<DataSession> CreateAsync(ApplicationStatus status = ApplicationStatus.Administrator, Func<Task> stored = null)
         {
@@ -55,35 +48,16 @@ namespace BatMobile.Tests.Data
 
         private void Listen()
         {
-            var socket = new TcpListener(IPAddress.Loopback, 0);
-            socket.Start();
-            string host = Host = $"http://127.0.0.1:{((IPEndPoint)socket.LocalEndpoint).Port}";
-            socket.Stop();
-            var settings = (JObject)typeof(AppSettingsManager).GetField("_settings", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(AppSettingsManager.Settings);
-            settings["DefaultHostApi"] = host;
-            settings["MicroServicesDefaultHostApi"] = host;
-            OAuth2Service.Instance.Init(host, "webservices", "auth", "refresh", "exchange");
-            OAuth2Service.Instance.Tokens = new Tokens("access", "refresh");
-            BatMobile.Services.ResourceBringerService.Instance.InitServicesCredentials(new BatMobile.CouchDB.Connection.DefaultOAuth2ClientConfig(), host + "/webservices/");
-            _listener.Prefixes.Add(host + "/");
-            _listener.Start();
-            Task.Run(async () =>
+            _listener = AppTestHost.Serve((request, body) =>
             {
-                while (_listener.IsListening)
-                {
-                    var context = await _listener.GetContextAsync();
-                    string body = new StreamReader(context.Request.InputStream).ReadToEnd();
-                    string url = context.Request.Url.PathAndQuery;
-                    Requests.Enqueue($"{context.Request.HttpMethod} {url} {body}");
-                    var (code, text) = Answer(context.Request.HttpMethod, url, body)
-                        ?? (200, context.Request.QueryString["includedoc"] != null ? "{\"rows\":[]}"
-                            : url.EndsWith("/refresh") ? "{\"access_token\":\"access\",\"refresh_token\":\"refresh\"}" : "{}");
-                    context.Response.StatusCode = code;
-                    var bytes = Encoding.UTF8.GetBytes(text);
-                    await context.Response.OutputStream.WriteAsync(bytes, 0, bytes.Length);
-                    context.Response.Close();
-                }
+                string url = request.Url.PathAndQuery;
+                Requests.Enqueue($"{request.HttpMethod} {url} {body}");
+                return Answer(request.HttpMethod, url, body)
+                    ?? (200, request.QueryString["includedoc"] != null ? "{\"rows\":[]}"
+                        : url.EndsWith("/refresh") ? "{\"access_token\":\"access\",\"refresh_token\":\"refresh\"}" : "{}");
             });
+            Host = (string)AppTestHost.SettingsJson["DefaultHostApi"];
+            AppTestHost.SignedInOnlineAt(Host);
         }
 
         public void Dispose() => _listener.Close();

@@ -3,9 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
-using System.Reflection;
-using System.Text;
 using System.Threading.Tasks;
 using BatMobile.Database;
 using BatMobile.Host;
@@ -16,7 +13,6 @@ using BatMobile.Skeleton.Authentication;
 using BatMobile.Skeleton.Spaces;
 using BatMobile.Skeleton.Synchronization;
 using BatMobile.Skeleton.Users;
-using Newtonsoft.Json.Linq;
 using SolbeRia.PCL.SDK.Authentication;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
@@ -73,50 +69,12 @@ namespace BatMobile.Tests.Framework
         /// <summary>The host renders no page: one marked as shown on the platform gets its alerts sent.</summary>
         public static void Enable(Page page) => page.IsPlatformEnabled = true;
 
-        /// <summary>Points the app's servers (the embedded settings) at <paramref name="host"/>.</summary>
-        public static void PointServersAt(string host)
-        {
-            SettingsJson["DefaultHostApi"] = host;
-            SettingsJson["MicroServicesDefaultHostApi"] = host;
-        }
-
-        /// <summary>The settings as read from the embedded appsettings json.</summary>
-        public static JObject SettingsJson => (JObject)typeof(AppSettingsManager).GetField("_settings", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(AppSettingsManager.Settings);
-
-        public static int FreePort()
-        {
-            var socket = new TcpListener(IPAddress.Loopback, 0);
-            socket.Start();
-            int port = ((IPEndPoint)socket.LocalEndpoint).Port;
-            socket.Stop();
-            return port;
-        }
-
         /// <summary>A local server answering each request with (status, body); it keeps what it was asked.</summary>
-        public static HttpListener Serve(Func<HttpListenerRequest, string, (int, string)> answer, List<string> asked)
+        public static HttpListener Serve(Func<HttpListenerRequest, string, (int, string)> answer, List<string> asked) => AppTestHost.Serve((request, body) =>
         {
-            var listener = new HttpListener();
-            string host = $"http://127.0.0.1:{FreePort()}/";
-            listener.Prefixes.Add(host);
-            listener.Start();
-            PointServersAt(host.TrimEnd('/'));
-            Task.Run(async () =>
-            {
-                while (listener.IsListening)
-                {
-                    var context = await listener.GetContextAsync();
-                    string body = new StreamReader(context.Request.InputStream).ReadToEnd();
-                    lock (asked) asked.Add($"{context.Request.HttpMethod} {context.Request.Url.AbsolutePath}");
-                    var (status, reply) = answer(context.Request, body);
-                    context.Response.StatusCode = status;
-                    context.Response.ContentType = "application/json";
-                    var bytes = Encoding.UTF8.GetBytes(reply);
-                    await context.Response.OutputStream.WriteAsync(bytes, 0, bytes.Length);
-                    context.Response.Close();
-                }
-            });
-            return listener;
-        }
+            lock (asked) asked.Add($"{request.HttpMethod} {request.Url.AbsolutePath}");
+            return answer(request, body);
+        });
 
         /// <summary>Signs bob in on the space s1 the app's own offline way and gives the sites page.</summary>
         public static async Task<BatMobile.Sites.SitesPage> SignedInAsync()
@@ -138,22 +96,6 @@ namespace BatMobile.Tests.Framework
             return listener;
         }
 
-        /// <summary>What the platform was asked to open (the host prints "open: ...") while <paramref name="act"/> ran.</summary>
-        public static async Task<string> OpenedAsync(Func<Task> act)
-        {
-            var opened = new StringWriter();
-            var console = Console.Out;
-            Console.SetOut(opened);
-            try
-            {
-                await act();
-            }
-            finally
-            {
-                Console.SetOut(console);
-            }
-            return opened.ToString();
-        }
 
         /// <summary>
         /// What an earlier online sign-in leaves: the remembered connection and the user's local database.

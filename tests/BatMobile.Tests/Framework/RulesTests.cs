@@ -5,6 +5,7 @@ using BatMobile.Services.Messager;
 using Newtonsoft.Json.Linq;
 using Rg.Plugins.Popup.Services;
 using Xunit;
+using static BatMobile.Tests.AppTestHost;
 using static BatMobile.Tests.Framework.FrameworkApp;
 
 namespace BatMobile.Tests.Framework

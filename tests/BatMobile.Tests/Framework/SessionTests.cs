@@ -23,7 +23,7 @@ namespace BatMobile.Tests.Framework
         private static async Task<SitesViewModel> SignedInAsync()
         {
             var vm = await SignInPageAsync();
-            PointServersAt($"http://127.0.0.1:{FreePort()}");
+            PointServersAt(FreeHost());
             await RememberUserAsync();
             await vm.InitAsync();
             return (SitesViewModel)((SitesPage)Nav.CurrentPage).ViewModel;

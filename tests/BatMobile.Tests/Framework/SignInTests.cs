@@ -19,7 +19,7 @@ namespace BatMobile.Tests.Framework
         public void OfflineAutoSignIn_LaunchesTheSitesPageOnTheLocalDatabase() => AppTestHost.Run(async () =>
         {
             var vm = await SignInPageAsync();
-            PointServersAt($"http://127.0.0.1:{FreePort()}");
+            PointServersAt(FreeHost());
             await RememberUserAsync();
 
             await vm.InitAsync();

@@ -1,14 +1,9 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.IO;
 using System.Net;
-using System.Net.Sockets;
-using System.Reflection;
-using System.Text;
 using System.Linq;
 using System.Threading.Tasks;
-using BatMobile.CouchDB.Connection;
 using BatMobile.Database;
 using BatMobile.Services;
 using BatMobile.Skeleton;
@@ -19,11 +14,8 @@ using BatMobile.Skeleton.Framework;
 using BatMobile.Skeleton.Save;
 using BatMobile.Skeleton.Spaces;
 using BatMobile.Skeleton.Users;
-using Newtonsoft.Json.Linq;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
-using SolbeRia.PCL.SDK.Authentication;
-using SolbeRia.PCL.SDK.Authentication.Model;
 using Xamarin.Forms;
 
 namespace BatMobile.Tests.Minutes
@@ -49,30 +41,12 @@ namespace BatMobile.Tests.Minutes
         /// </summary>
         public static HttpListener Serve(Func<string, string, string> answer, ConcurrentQueue<string> asked)
         {
-            var socket = new TcpListener(IPAddress.Loopback, 0);
-            socket.Start();
-            string host = $"http://127.0.0.1:{((IPEndPoint)socket.LocalEndpoint).Port}";
-            socket.Stop();
-            var settings = (JObject)typeof(AppSettingsManager).GetField("_settings", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(AppSettingsManager.Settings);
-            settings["DefaultHostApi"] = settings["MicroServicesDefaultHostApi"] = host;
-            OAuth2Service.Instance.Init(host, "webservices", "auth", "refresh", "exchange");
-            OAuth2Service.Instance.Tokens = new Tokens("access", "refresh");
-            ResourceBringerService.Instance.InitServicesCredentials(new DefaultOAuth2ClientConfig(), host + "/webservices/");
-            var listener = new HttpListener();
-            listener.Prefixes.Add(host + "/");
-            listener.Start();
-            Task.Run(async () =>
+            var listener = AppTestHost.Serve((request, body) =>
             {
-                while (listener.IsListening)
-                {
-                    var context = await listener.GetContextAsync();
-                    string body = new StreamReader(context.Request.InputStream).ReadToEnd();
-                    asked.Enqueue($"{context.Request.HttpMethod} {context.Request.Url.PathAndQuery} {body}");
-                    var bytes = Encoding.UTF8.GetBytes(answer(context.Request.Url.AbsolutePath, body));
-                    await context.Response.OutputStream.WriteAsync(bytes, 0, bytes.Length);
-                    context.Response.Close();
-                }
+                asked.Enqueue($"{request.HttpMethod} {request.Url.PathAndQuery} {body}");
+                return (200, answer(request.Url.AbsolutePath, body));
             });
+            AppTestHost.SignedInOnlineAt((string)AppTestHost.SettingsJson["DefaultHostApi"]);
             return listener;
         }
 

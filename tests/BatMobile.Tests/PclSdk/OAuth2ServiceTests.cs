@@ -1,6 +1,5 @@
 using System;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
 using SolbeRia.PCL.SDK.Authentication;
@@ -22,11 +21,7 @@ namespace BatMobile.Tests.PclSdk
 
         public OAuth2ServiceTests()
         {
-            var socket = new TcpListener(IPAddress.Loopback, 0);
-            socket.Start();
-            int port = ((IPEndPoint)socket.LocalEndpoint).Port;
-            socket.Stop();
-            _host = $"http://127.0.0.1:{port}/";
+            _host = AppTestHost.FreeHost() + "/";
             _listener.Prefixes.Add(_host);
             _listener.Start();
             Task.Run(async () =>

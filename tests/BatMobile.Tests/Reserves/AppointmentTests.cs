@@ -39,21 +39,14 @@ namespace BatMobile.Tests.Reserves
             editor.Date = day;
             editor.State = editor.StatesList.Single(st => st.AppointmentState == AppointmentStateEnum.ClientAccepted);
             ReserveSite.Answer(true);
-            var opened = new StringWriter();
-            var console = Console.Out;
-            Console.SetOut(opened);
-            try
+            string opened = await AppTestHost.OpenedAsync(async () =>
             {
                 await editor.ValidateCommand.ExecuteAsync();
                 // Added to the calendar when accepted: the next tap shows it there.
                 await proposed.OpenAppointmentOnCalendarCommand.ExecuteAsync();
-            }
-            finally
-            {
-                Console.SetOut(console);
-            }
+            });
             Assert.Equal(new[] { Wording.Business.addAppointmentToCalendar }, ReserveSite.Asked);
-            Assert.StartsWith($"open: calendar at {day:g}", opened.ToString());
+            Assert.StartsWith($"open: calendar at {day:g}", opened);
 
             Assert.True(await form.ValidateFormPageAsync(false));
             var saved = await ReserveSite.StoredAsync<Appointments>(Appointments.Prefix + reserve.Id);

@@ -22,7 +22,7 @@ namespace BatMobile.Tests.Reserves
             var asked = new List<string>();
             using var server = FrameworkApp.Serve((r, b) => (200, "picture"), asked);
             string notes = server.Prefixes.Single() + "notes";
-            FrameworkApp.SettingsJson["NotesServicesDefaultHostApi"] = notes;
+            AppTestHost.SettingsJson["NotesServicesDefaultHostApi"] = notes;
             NotePickerPopup.BrowsedToSite = false;
             var vm = new PlanViewModel(s.Site, s.Plan, s.Service);
             await vm.InitAsync();

@@ -38,10 +38,7 @@ namespace BatMobile.Tests.Reserves
             var reserves = new[] { await ReserveOfAsync(s, "A"), await ReserveOfAsync(s, companies == 1 ? "A" : "B") };
             var vm = new ReservesListViewModel(s.Service, s.Site, s.Plan, null, null);
             await vm.InitAsync();
-            var mails = new StringWriter();
-            var console = Console.Out;
-            Console.SetOut(mails);
-            try
+            string mails = await AppTestHost.OpenedAsync(async () =>
             {
                 await vm.ToggleSelectionModeCommand.ExecuteAsync(SelectionMode.Relance);
                 vm.DisplayedReserves.ToList().ForEach(r => r.SelectedForAction = true);
@@ -56,14 +53,10 @@ namespace BatMobile.Tests.Reserves
                         await item.SendRelanceCommand.ExecuteAsync();
                     }
                 }
-            }
-            finally
-            {
-                Console.SetOut(console);
-            }
+            });
 
             var sent = companies == 1 ? new[] { "A@contact, A@company" } : new[] { "A@contact, A@company", "B@contact, B@company" };
-            Assert.Equal(sent, mails.ToString().Split('\n').Where(l => l.StartsWith("mail: to ")).Select(l => l.Substring(9).Split(';')[0]));
+            Assert.Equal(sent, mails.Split('\n').Where(l => l.StartsWith("mail: to ")).Select(l => l.Substring(9).Split(';')[0]));
             Assert.False(vm.IsReminderModeActive);
             foreach (var r in reserves)
             {

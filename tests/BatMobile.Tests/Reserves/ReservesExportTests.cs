@@ -10,8 +10,6 @@ using BatMobile.Site.Reserve.ReservesList;
 using BatMobile.Skeleton;
 using BatMobile.Tests.Framework;
 using Rg.Plugins.Popup.Services;
-using SolbeRia.PCL.SDK.Authentication;
-using SolbeRia.PCL.SDK.Authentication.Model;
 using SolbeRia.XForms.SDK.Services;
 using Xunit;
 
@@ -63,11 +61,7 @@ namespace BatMobile.Tests.Reserves
             var asked = new List<string>();
             using var server = FrameworkApp.Serve((r, body) => (200, r.Url.AbsolutePath.EndsWith("/refresh") ? "{\"access_token\":\"a\",\"refresh_token\":\"r\"}"
                 : "{\"_id\":\"pipe1\",\"Name\":\"Reserves\",\"IdRoot\":\"" + vm.Site.Id + "\",\"Options\":{\"$type\":\"ReserveExportsOptions\"},\"Jobs\":[{\"_id\":\"job1\",\"ancestorId\":\"pipe1\",\"Name\":\"Report\",\"ExportStatus\":1}]}"), asked);
-            string host = (string)FrameworkApp.SettingsJson["DefaultHostApi"];
-            OAuth2Service.Instance.Init(host, "webservices", "auth", "refresh", "exchange");
-            OAuth2Service.Instance.Tokens = new Tokens("access", "refresh");
-            // As an online sign-in leaves them.
-            BatMobile.Services.ResourceBringerService.Instance.InitServicesCredentials(new BatMobile.CouchDB.Connection.DefaultOAuth2ClientConfig(), host + "/webservices/");
+            AppTestHost.SignedInOnlineAt((string)AppTestHost.SettingsJson["DefaultHostApi"]);
 
             var export = vm.ExportReservesReportCommand.ExecuteAsync(Report.RapportReserves);
             await AppTestHost.Until(() => PopupNavigation.Instance.PopupStack.OfType<ReservesExportOptionsPopup>().Any());

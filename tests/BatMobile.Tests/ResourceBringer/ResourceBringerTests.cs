@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Http.Headers;
-using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
 using SkiaSharp;
@@ -27,11 +26,7 @@ namespace BatMobile.Tests.ResourceBringer
 
         public ResourceBringerTests()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            _root = $"http://127.0.0.1:{port}/files/";
+            _root = AppTestHost.FreeHost() + "/files/";
             _listener.Prefixes.Add(_root);
             _listener.Start();
             Task.Run(ServeAsync);

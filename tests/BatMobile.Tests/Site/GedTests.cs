@@ -44,7 +44,7 @@ namespace BatMobile.Tests.Site
             var doc = (GedTileViewModel)folder.TilesList[0];
             await doc.OpenCommand.ExecuteAsync();
             Assert.Equal($"GET /webservices/chantierservices/{d.Site.Id}/geds/v2/a.pdf/attachment/a.pdf", asked.Single());
-            string path = (await SiteData.OpenedByAsync(() => doc.OpenCommand.ExecuteAsync())).Replace("open: ", "").Trim();
+            string path = (await AppTestHost.OpenedAsync(() => doc.OpenCommand.ExecuteAsync())).Replace("open: ", "").Trim();
             Assert.Equal("abc", File.ReadAllText(path));
 
             await folder.DownloadAllCommand.ExecuteAsync();

@@ -45,7 +45,7 @@ namespace BatMobile.Tests.Site
             Assert.Equal(ContactStatus.Proprietaire, Assert.Single(vm.Contacts).Status);
             Assert.Equal(Wording.Business.contacts, vm.LabelContact);
 
-            Assert.Equal($"open: {new Uri("http://maps.google.com/maps?q=1 rue Haute\n69001 Lyon")}\n", await SiteData.OpenedByAsync(async () => vm.OpenGPSCommand.Execute(null)));
+            Assert.Equal($"open: {new Uri("http://maps.google.com/maps?q=1 rue Haute\n69001 Lyon")}\n", await AppTestHost.OpenedAsync(async () => vm.OpenGPSCommand.Execute(null)));
         });
     }
 }

@@ -34,15 +34,6 @@ namespace BatMobile.Tests.Site
 
         public static Page CurrentPage => AppViewModel.Instance.Nav.CurrentPage;
 
-        /// <summary>What the host's stand-ins printed as opened (maps, documents) while <paramref name="action"/> ran.</summary>
-        public static async Task<string> OpenedByAsync(Func<Task> action)
-        {
-            var opened = new StringWriter();
-            var console = Console.Out;
-            Console.SetOut(opened);
-            try { await action(); } finally { Console.SetOut(console); }
-            return opened.ToString();
-        }
 
         /// <param name="licencesJson">the organisation's licences as the licences service sends them (SITE: the site's id), or null (legacy)</param>
         public static async Task<SiteData> CreateAsync(ApplicationStatus status = ApplicationStatus.Administrator, string licencesJson = null)
