@@ -1,13 +1,11 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using BatMobile.CouchDB.Connection;
 using BatMobile.Database.Accessors;
 using BatMobile.FormTemplates.Audit;
 using BatMobile.Modules;
 using BatMobile.Modules.Tiles;
 using BatMobile.SDK.Controls.Notification;
-using BatMobile.Services;
 using BatMobile.Site.Audit;
 using BatMobile.Site.Audit.Elements;
 using BatMobile.Site.Audit.Elements.ElementsList;
@@ -17,7 +15,6 @@ using BatMobile.Skeleton.Save;
 using BatMobile.Tests.Framework;
 using Newtonsoft.Json.Linq;
 using Rg.Plugins.Popup.Services;
-using SolbeRia.PCL.SDK.Authentication;
 using Xunit;
 
 namespace BatMobile.Tests.Audits
@@ -64,9 +61,7 @@ namespace BatMobile.Tests.Audits
                 return (200, "{\"_id\":\"pipe1\",\"Name\":\"Audit\",\"Options\":{\"$type\":\"AuditExportsOptionsDto\"},\"Jobs\":[]}");
             }, asked);
             // The server is reached now: as an online sign-in leaves them, the sign-in and web services point at it.
-            var settings = new BatMobile.Skeleton.Synchronization.ServerSettings();
-            OAuth2Service.Instance.Init(settings.DefaultHostApi, settings.DefaultWebServiceName, "auth", "refresh", "exchange", "refresh");
-            ResourceBringerService.Instance.InitServicesCredentials(new DefaultOAuth2ClientConfig(), settings.DefaultHostApi + "/" + settings.DefaultWebServiceName + "/");
+            AppTestHost.SignedInOnlineAt((string)AppTestHost.SettingsJson["DefaultHostApi"]);
             var exporting = list.ExportAuditReportCommand.ExecuteAsync();
             AuditElementsExportOptionsPopup popup = null;
             await AppTestHost.Until(() => (popup = PopupNavigation.Instance.PopupStack.OfType<AuditElementsExportOptionsPopup>().FirstOrDefault()) != null);

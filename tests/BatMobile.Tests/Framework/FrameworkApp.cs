@@ -13,7 +13,6 @@ using BatMobile.Skeleton.Authentication;
 using BatMobile.Skeleton.Spaces;
 using BatMobile.Skeleton.Synchronization;
 using BatMobile.Skeleton.Users;
-using SolbeRia.PCL.SDK.Authentication;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
@@ -90,9 +89,7 @@ namespace BatMobile.Tests.Framework
         public static HttpListener ServeOnline(Func<HttpListenerRequest, string, (int, string)> answer, List<string> asked)
         {
             var listener = Serve(answer, asked);
-            OAuth2Service.Instance.Host = new ServerSettings().DefaultHostApi;
-            OAuth2Service.Instance.Tokens = new SolbeRia.PCL.SDK.Authentication.Model.Tokens("refresh");
-            BatMobile.Services.ResourceBringerService.Instance.InitServicesCredentials(new BatMobile.CouchDB.Connection.DefaultOAuth2ClientConfig(), OAuth2Service.Instance.Host + "/webservices/");
+            SignedInOnlineAt((string)SettingsJson["DefaultHostApi"]);
             return listener;
         }
 

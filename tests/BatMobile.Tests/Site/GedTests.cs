@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using BatMobile.CouchDB.Connection;
 using BatMobile.Modules;
-using BatMobile.Services;
 using BatMobile.Site.GED.Docs;
 using BatMobile.Site.GED.Folders;
 using BatMobile.Site.GED.Views;
@@ -39,8 +37,7 @@ namespace BatMobile.Tests.Site
 
             var asked = new List<string>();
             using var server = Framework.FrameworkApp.Serve((r, b) => (200, "abc"), asked);
-            // As the online sign-in does for the app's downloads.
-            ResourceBringerService.Instance.InitServicesCredentials(new DefaultOAuth2ClientConfig(), server.Prefixes.Single() + "webservices/");
+            AppTestHost.SignedInOnlineAt((string)AppTestHost.SettingsJson["DefaultHostApi"]);
             var doc = (GedTileViewModel)folder.TilesList[0];
             await doc.OpenCommand.ExecuteAsync();
             Assert.Equal($"GET /webservices/chantierservices/{d.Site.Id}/geds/v2/a.pdf/attachment/a.pdf", asked.Single());
