@@ -22,8 +22,9 @@ namespace BatMobile.Host
     public static class Program
     {
         /// <summary>
-        /// Starts the app and prints each page that it shows until stopped: Ctrl+C, the end of the
-        /// standard input, or after --exit-after SECONDS.
+        /// Starts the app, prints each page that it shows and runs each line typed on the standard input on the main
+        /// loop (a screen command, or the answer to what the app asks: <see cref="HostScreen.Execute"/>) until stopped:
+        /// Ctrl+C, the end of the standard input, or after --exit-after SECONDS.
         /// </summary>
         public static void Main(string[] args)
         {
@@ -36,18 +37,22 @@ namespace BatMobile.Host
                     e.Cancel = true;
                     stop.Set();
                 };
-                if (args.Length == 2 && args[0] == "--exit-after")
+                bool exitAfter = args.Length == 2 && args[0] == "--exit-after";
+                Task.Run(() =>
+                {
+                    string line;
+                    while ((line = Console.In.ReadLine()) != null)
+                    {
+                        HostForms.MainLoop.Invoke(() => HostScreen.Execute(line));
+                    }
+                    if (!exitAfter)
+                        stop.Set();
+                });
+                if (exitAfter)
                 {
                     stop.Wait(TimeSpan.FromSeconds(double.Parse(args[1], CultureInfo.InvariantCulture)));
                     return;
                 }
-                Task.Run(() =>
-                {
-                    while (Console.In.Read() >= 0)
-                    {
-                    }
-                    stop.Set();
-                });
                 stop.Wait();
             }
         }
@@ -75,6 +80,7 @@ namespace BatMobile.Host
 
             var app = new App();
             PdfViewHandler.Init(app);
+            HostScreen.Show(app, output);
             app.PageAppearing += (s, page) =>
             {
                 if (!(page is NavigationPage))

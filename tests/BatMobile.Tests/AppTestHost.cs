@@ -46,16 +46,22 @@ namespace BatMobile.Tests
             HostForms.MainLoop.Invoke(HostServices.Register);
         }
 
-        /// <summary>The user's answer to the app's questions (DisplayAlert) and action sheets; the questions asked.</summary>
+        /// <summary>
+        /// The test's answers, as the user types them when the start prints what the app asks: the alerts' (accept or
+        /// cancel), the action sheets' (a button's text; null dismisses), the file picked (a path; null cancels); the
+        /// alerts asked.
+        /// </summary>
         public static bool AlertAnswer = true;
         public static string ActionSheetChoice;
+        public static string PickedFile;
         public static readonly List<AlertArguments> Alerts = new List<AlertArguments>();
 
-        /// <summary>What the started app printed: each page it showed.</summary>
+        /// <summary>What the started app printed: each page it showed, each alert.</summary>
         public static readonly StringWriter AppOutput = new StringWriter();
 
         /// <summary>
-        /// Starts the app as the host does, once for all tests (the app keeps its navigation in statics).
+        /// Starts the app as the host does, once for all tests (the app keeps its navigation in statics); the test
+        /// answers what the app asks.
         /// </summary>
         public static void StartApp()
         {
@@ -64,13 +70,15 @@ namespace BatMobile.Tests
             {
                 if (Application.Current == null)
                 {
-                    // The host has no screen for alerts: the test answers them.
-                    MessagingCenter.Subscribe<Page, AlertArguments>(Alerts, Page.AlertSignalName, (p, a) => { Alerts.Add(a); a.SetResult(AlertAnswer); });
-                    MessagingCenter.Subscribe<Page, ActionSheetArguments>(Alerts, Page.ActionSheetSignalName, (p, a) => a.SetResult(ActionSheetChoice));
+                    HostScreen.Asked += asked =>
+                    {
+                        if (asked is AlertArguments alert)
+                            Alerts.Add(alert);
+                        string answer = asked is AlertArguments a ? (AlertAnswer ? a.Accept : null) ?? a.Cancel : asked is ActionSheetArguments ? ActionSheetChoice : PickedFile;
+                        if (!HostScreen.Answer(answer ?? ""))
+                            HostScreen.Answer("");
+                    };
                     BatMobile.Host.Program.Start(AppOutput);
-                    // As Android's renderers do for the pages on screen, so that their alerts are sent.
-                    Application.Current.PageAppearing += (s, p) => p.IsPlatformEnabled = true;
-                    Application.Current.MainPage.IsPlatformEnabled = true;
                 }
             });
         }

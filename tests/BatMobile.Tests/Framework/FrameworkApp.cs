@@ -37,14 +37,12 @@ namespace BatMobile.Tests.Framework
             {
                 _hooked = true;
                 AppTestHost.StartApp();
-                Nav.Pushed += (s, e) => Enable(e.Page);
             }
             if (ApplicationServices.Session != null)
             {
                 await AppViewModel.Instance.Logout();
                 await AppTestHost.Until(() => Nav.CurrentPage is AuthenticationPage);
             }
-            Enable(Nav.CurrentPage);
             var vm = (AuthenticationPageViewModel)((AuthenticationPage)Nav.RootPage).ViewModel;
             // A start before this one may still show its warning (Android below 7.1): it is closed.
             MessagePopup closed = null;
@@ -64,9 +62,6 @@ namespace BatMobile.Tests.Framework
             Nav.SendDisappearing();
             Nav.CurrentPage.SendDisappearing();
         });
-
-        /// <summary>The host renders no page: one marked as shown on the platform gets its alerts sent.</summary>
-        public static void Enable(Page page) => page.IsPlatformEnabled = true;
 
         /// <summary>A local server answering each request with (status, body); it keeps what it was asked.</summary>
         public static HttpListener Serve(Func<HttpListenerRequest, string, (int, string)> answer, List<string> asked) => AppTestHost.Serve((request, body) =>

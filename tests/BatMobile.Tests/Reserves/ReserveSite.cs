@@ -76,9 +76,6 @@ namespace BatMobile.Tests.Reserves
             AppTestHost.AlertAnswer = reply;
             AppTestHost.ActionSheetChoice = choice;
             AppTestHost.Alerts.Clear();
-            // The page is on screen (as a renderer marks it), so its alerts reach the screen.
-            BatMobile.AppViewModel.Instance.Nav.CurrentPage.IsPlatformEnabled = true;
-            Application.Current.MainPage.IsPlatformEnabled = true;
         }
 
         /// <summary>What the database holds (not the loaded copy).</summary>
