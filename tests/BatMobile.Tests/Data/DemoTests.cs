@@ -1,23 +1,31 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using BatMobile.Database;
 using BatMobile.Demo;
+using BatMobile.Modules;
+using BatMobile.Site;
+using BatMobile.Structure.View;
 using BatMobile.Services.Messager;
 using BatMobile.Sites;
 using BatMobile.Skeleton;
 using BatMobile.Skeleton.Authentication;
 using BatMobile.Skeleton.Framework;
 using Rg.Plugins.Popup.Services;
+using Xamarin.Forms;
 using Xunit;
 
 namespace BatMobile.Tests.Data
 {
     public class DemoTests : SignedInTests
     {
-        /// <summary>K: "demo" on the sign-in page unzips the bundled demo database into the demo folder, opens it in a demo
-        /// session on the sites page and shows the demo popup; sync is off in demo.</summary>
+        static IEnumerable<Element> Views(Element view) => new[] { view }.Concat(((IElementController)view).LogicalChildren.SelectMany(Views));
+
+        /// <summary>K: "demo" tapped on the sign-in page unzips the bundled demo data into the app data folder, opens it in a
+        /// demo session on the sites page and shows the demo popup; sync is off in demo. The sites page shows the demo group
+        /// and its two sites, one a favourite; the site's home shows its module tiles.</summary>
         [Fact]
-        public void Demo_OpensTheBundledDatabaseOnTheSitesPage_WithSyncOff() => AppTestHost.Run(async () =>
+        public void Demo_OpensTheDemoDataOnTheSitesPage_WithSyncOff() => AppTestHost.Run(async () =>
         {
             AppTestHost.StartApp();
             await AppTestHost.Until(() => AppViewModel.Instance?.Nav?.RootPage is AuthenticationPage);
@@ -29,7 +37,7 @@ namespace BatMobile.Tests.Data
                 return !vm.IsHardLoading;
             });
 
-            await vm.StartDemoModeCommand.ExecuteAsync();
+            Views(nav.RootPage).OfType<Button>().Single(b => b.Command == vm.StartDemoModeCommand).SendClicked();
 
             await AppTestHost.Until(() => nav.CurrentPage is SitesPage && PopupNavigation.Instance.PopupStack.OfType<DemoPopup>().Any());
             Assert.True(ApplicationServices.Session.IsDemoSession);
@@ -38,6 +46,17 @@ namespace BatMobile.Tests.Data
             var sites = (SitesViewModel)((IPageSkeleton)nav.CurrentPage).ViewModel;
             Assert.False(sites.SynchronizationManager.SynchronizeSitesCommand.CanExecute(null));
             await BatMobile.Services.DisplayPopupService.Instance.CloseAllPopupAsync();
+            await AppTestHost.Until(() => !sites.IsLoading);
+            var group = Assert.IsType<SiteGroupTileViewModel>(Assert.Single(sites.ElementsVisualizationManager.Elements));
+            var favourite = Assert.Single(sites.FavoriteSites);
+
+            await sites.NavigateToSiteGroupCommand.ExecuteAsync(group.SiteGroup);
+            Assert.Equal(new[] { favourite.Title, "School extension" }, sites.ElementsVisualizationManager.Elements.Select(t => t.Title));
+            await favourite.OpenCommand.ExecuteAsync();
+            var home = (MultiModulesViewModel)((MultiModulesPage)nav.CurrentPage).ViewModel;
+            await AppTestHost.Until(() => !home.IsLoading);
+            Assert.Equal(new[] { ApplicationModule.GDC, ApplicationModule.OPR, ApplicationModule.Audit, ApplicationModule.OBVOBEX, ApplicationModule.CR, ApplicationModule.GED },
+                home.Modules.Select(m => m.Model.Module));
         });
     }
 }
