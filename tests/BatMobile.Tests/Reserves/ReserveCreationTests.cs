@@ -1,7 +1,10 @@
 using System.Linq;
 using BatMobile.Database.Accessors;
+using BatMobile.Site.GrillesCotation.View;
 using BatMobile.Site.Plan;
 using BatMobile.Site.Reserve.OPR;
+using SolbeRia.XForms.PdfViewer;
+using SolbeRia.XForms.SDK.Controls.Buttons;
 using Xamarin.Forms;
 using Xunit;
 
@@ -10,17 +13,21 @@ namespace BatMobile.Tests.Reserves
     public class ReserveCreationTests : SignedInTests
     {
         [Fact]
-        public void QuickCreation_SavesTheReserveOnThePlanWithItsFirstHistory() => AppTestHost.Run(async () =>
+        public void PlusThenATapOnThePlan_TheWizardSavesTheReserveThereWithItsFirstHistory() => AppTestHost.Run(async () =>
         {
             var s = await ReserveSite.CreateAsync();
-            var vm = new PlanViewModel(s.Site, s.Plan, s.Service);
-            vm.PlanTappedCommand.Execute(new Point(0.5, 0.25));
-            await AppTestHost.Until(() => vm.CreationWizardOpened);
-            vm.AddQuickCreationCommand.Execute(null);
-            await AppTestHost.Until(() => !vm.CreationWizardOpened);
+            var page = await s.OpenPlanAsync();
+            var wizard = ReserveSite.Views<WizardCreationChecklist>().Single();
+
+            ReserveSite.Tap(ReserveSite.Views<Button>().Single(b => b.Text == "+"));
+            // The renderer's tap, in view pixels: the page's point (0.5, 0.25).
+            ReserveSite.Views<LayeredPdfView>().Single().DocumentView.NotifySingleTapped(100, 75);
+            await AppTestHost.Until(() => wizard.IsVisible);
+            ReserveSite.Tap(ReserveSite.Views<RoundedButton>(wizard).Single(b => ReserveSite.Views<Label>(b).Any(l => l.Text == Wording.Skeleton.validate)));
+            await AppTestHost.Until(() => !wizard.IsVisible);
 
             var saved = await ReserveSite.StoredAsync<ReserveOprModel>((await ReservesAccessor.GetReservesOprBySiteAsync(s.Site)).Single().Id);
-            Assert.Equal(s.Plan.Id, saved.IdPlan);
+            Assert.Equal((s.Plan.Id, 0.5, 0.25), (saved.IdPlan, saved.PositionX, saved.PositionY));
             Assert.Single(saved.StateHistory);
         });
     }

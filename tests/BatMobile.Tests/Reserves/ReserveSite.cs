@@ -18,6 +18,15 @@ using BatMobile.Skeleton.Authentication;
 using BatMobile.Skeleton.Save;
 using BatMobile.Skeleton.Spaces;
 using BatMobile.Skeleton.Users;
+using BatMobile.Modules;
+using ApplicationModuleTileViewModel = BatMobile.Modules.Tiles.ApplicationModuleTileViewModel;
+using BatMobile.Site.Decoupage.Tile;
+using BatMobile.Site.Decoupage.View;
+using BatMobile.Site.Plan;
+using BatMobile.Site.Reserve.ReservesList;
+using BatMobile.Skeleton.Model;
+using SolbeRia.XForms.SDK.Utils;
+using UglyToad.PdfPig.Writer;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 
@@ -42,7 +51,7 @@ namespace BatMobile.Tests.Reserves
             {
                 s.Site = new SiteModel("site" + id);
                 ZoneModel root = await s.Site.GetRootZoneAsync();
-                s.Plan = new PlanModel(s.Site.Id, "plan" + id) { Label = "P1", Predecessor = root, PlanScales = new PlanScales() };
+                s.Plan = new PlanModel(s.Site.Id, IdFactory.CreateId(typeof(PlanModel))) { Label = "P1", Predecessor = root, PlanScales = new PlanScales() };
                 await s.Site.SaveForImport();
                 await root.SaveForImport();
                 await s.Plan.SaveForImport();
@@ -52,6 +61,12 @@ namespace BatMobile.Tests.Reserves
                     new[] { "IntituleFieldId", "ObservationFieldId", "PriorityFieldId" }.Select(f => new CustomField { Id = f, IsEnabled = true }).ToArray());
                 await form.SaveForImport();
             });
+            // The plan's PDF (one 200 x 300 page, drawn at scale 1 in a view that is not laid out) as the sync leaves it.
+            var pdf = new PdfDocumentBuilder();
+            pdf.AddPage(200, 300);
+            s.Plan.ReservesPlan = new ReservesPlan(s.Site.Id, s.Plan.Id);
+            s.Plan.ReservesPlan.Photo = await PieceJointe.Create(new MemoryStream(pdf.Build()), "plan.pdf", s.Plan.GetAttachmentKey("plan.pdf"));
+            await s.Plan.SaveForImport();
             AppTestHost.Alerts.Clear();
             s.Service = new OprReserveAccessService(new ModuleContext());
             return s;
@@ -66,6 +81,60 @@ namespace BatMobile.Tests.Reserves
             reserve.AddFirstHistoElements();
             await reserve.Save();
             return reserve;
+        }
+
+        public static Page CurrentPage => BatMobile.AppViewModel.Instance.Nav.CurrentPage;
+
+        /// <summary>The plan page, opened as the user does: site tile, reserves module tile, then the plan's tile.</summary>
+        public async Task<PlanPage> OpenPlanAsync()
+        {
+            var section = await OpenSectionAsync();
+            await AppTestHost.Until(() => section.ElementsVisualizationManager.Elements.Any());
+            await section.ElementsVisualizationManager.Elements.OfType<PlanTileVM>().Single().OpenCommand.ExecuteAsync();
+            var page = (PlanPage)CurrentPage;
+            var vm = (PlanViewModel)page.ViewModel;
+            await AppTestHost.Until(() => vm.IsPdfLoaded && !vm.IsLoading);
+            return page;
+        }
+
+        /// <summary>The reserve list, opened from the section page's toolbar.</summary>
+        public async Task<ReservesListViewModel> OpenListAsync()
+        {
+            await OpenSectionAsync();
+            ((SectionPage)CurrentPage).ToolBarItemsPrimary.Single(i => i.Description == Wording.Business.goToList && i.Command?.CanExecute(null) == true).Command.Execute(null);
+            await AppTestHost.Until(() => CurrentPage is ReservesListPage);
+            var list = (ReservesListViewModel)((ReservesListPage)CurrentPage).ViewModel;
+            await AppTestHost.Until(() => !list.IsLoading);
+            return list;
+        }
+
+        private async Task<ReservesSectionViewModel> OpenSectionAsync()
+        {
+            await new SiteTileViewModel(Site).OpenSiteAsync();
+            if (CurrentPage is MultiModulesPage home)
+            {
+                var modules = (MultiModulesViewModel)home.ViewModel;
+                await AppTestHost.Until(() => !modules.IsLoading);
+                await ((ApplicationModuleTileViewModel)modules.Modules.Single(m => m.Model.Module == ApplicationModule.OPR)).OpenCommand.ExecuteAsync();
+            }
+            var section = (ReservesSectionViewModel)((SectionPage)CurrentPage).ViewModel;
+            await AppTestHost.Until(() => !section.IsLoading);
+            return section;
+        }
+
+        /// <summary>The views of the current page (or <paramref name="root"/>) of type <typeparamref name="T"/>.</summary>
+        public static IEnumerable<T> Views<T>(Element root = null) => Descendants(root ?? CurrentPage).OfType<T>();
+
+        private static IEnumerable<Element> Descendants(Element e) =>
+            new[] { e }.Concat(((IElementController)e).LogicalChildren.SelectMany(Descendants));
+
+        /// <summary>A tap on the view, as the platform sends it: a button's click, else its tap gesture.</summary>
+        public static void Tap(View view)
+        {
+            if (view is Button button)
+                ((IButtonController)button).SendClicked();
+            else
+                view.GestureRecognizers.OfType<TapGestureRecognizer>().Single().SendTapped(view);
         }
 
         /// <summary>The questions asked since the last <see cref="Answer"/>.</summary>

@@ -1,6 +1,7 @@
 using System;
 using BatMobile.SDK.Controls;
 using BatMobile.SDK.Utils.Tracking;
+using BatMobile.Site.GrillesCotation.View;
 using BatMobile.Site.Reserve.Edition;
 using BatMobile.Skeleton.Framework;
 using MoreLinq;
@@ -24,6 +25,49 @@ namespace BatMobile.Site.Plan {
         {
             InitializeComponent();
             BindableLayout.SetItemTemplate(offPlanStack, CreateReserveItemTemplate());
+            // The quick-creation wizard over the whole page, shown while the view model has it opened.
+            mainGrid.Children.Add(new WizardCreationChecklist(vm), 0, 1, 0, 3);
+        }
+
+        void DocumentView_DocumentLoaded(object sender, EventArgs e)
+        {
+            if (ViewModel is PlanViewModel planVM)
+            {
+                planVM.IsPdfLoaded = true;
+            }
+        }
+
+        /// <summary>
+        /// As on the grid plan: a tap measures in measure mode, else places the reserve being added.
+        /// </summary>
+        void pdfView_SingleTapped(object sender, SolbeRia.XForms.PointEventArgs e)
+        {
+            if (ViewModel is PlanViewModel planVM)
+            {
+                if (planVM.IsInMeasureMode)
+                {
+                    measureLayer.PdfViewSingleTapped(sender, e);
+                }
+                else if (planVM.IsInAddMode && planVM.PlanTappedCommand.CanExecute(e.Point))
+                {
+                    planVM.PlanTappedCommand.Execute(e.Point);
+                }
+            }
+        }
+
+        void pdfView_LongTapped(object sender, SolbeRia.XForms.PointEventArgs e)
+        {
+            if (ViewModel is PlanViewModel planVM)
+            {
+                if (planVM.IsInMeasureMode)
+                {
+                    measureLayer.PdfViewLongTapped(sender, e);
+                }
+                else if (planVM.LongTapPositionActionsCommand.CanExecute(e.Point))
+                {
+                    planVM.LongTapPositionActionsCommand.Execute(e.Point);
+                }
+            }
         }
 
         /// <summary>

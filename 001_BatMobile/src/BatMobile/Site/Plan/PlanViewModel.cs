@@ -63,7 +63,7 @@ namespace BatMobile.Site.Plan
         private readonly AsyncCanExecuteCommandHelper _planInfoCommandHelper;
 
         private bool _isSharedAreasItem = false;
-        private bool _addModeVisible = false;
+        private bool _addModeVisible = true;
         private bool _isPslaItem = false;
         private bool _isReservesLongPressed;
         private bool _isOffPlanEnabled;

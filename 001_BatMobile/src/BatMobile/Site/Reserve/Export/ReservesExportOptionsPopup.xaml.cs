@@ -20,8 +20,8 @@ namespace BatMobile.Site.Reserve.Export
         public ReservesExportOptionsPopup(ReservesExportOptionsViewModel vm)
         {
             BindingContext = vm;
-            //override default closeCommand
-            CloseCommand = new MutexAsyncCommand(() => Task.CompletedTask);
+            //override default closeCommand: the cross cancels the export, which closes the popup
+            CloseCommand = vm.CancelExportCommand;
             OpenTemplateActionsCommand = new MutexAsyncCommand(OpenTemplateActionsAsync);
 
             InitializeComponent();
@@ -66,10 +66,11 @@ namespace BatMobile.Site.Reserve.Export
         }
 
         /// <summary>
-        /// Returning true consumes the back press so the popup stays open.
+        /// The back press cancels the export as the cross does (true: the popup closes itself).
         /// </summary>
         protected override bool OnBackButtonPressed()
         {
+            CloseCommand.Execute(null);
             return true;
         }
     }

@@ -589,9 +589,9 @@ namespace BatMobile.Site.Reserve.Export
             }
 
             // Requires WaitForNewResultAsync to have created _tcsProcess first. Cancel resolves
-            // the waiter with false and export with true. A TaskCompletionSource can only be
-            // completed once, so each round needs a fresh wait before another finalize.
-            _tcsProcess.SetResult(canExport);
+            // the waiter with false and export with true. Once the exporter has stopped waiting
+            // (no connection, critical error), a cancel only closes the popup.
+            _tcsProcess.TrySetResult(canExport);
         }
 
         private async Task LoadWarningSectionAsync()
