@@ -105,7 +105,6 @@ namespace SolbeRia.XForms.SDK.Controls.Buttons
             typeof(ICommand),
             typeof(ContentButton),
             null,
-            defaultBindingMode: BindingMode.TwoWay,
             propertyChanged: OnCommandChanged);
 
         public static readonly BindableProperty CommandParameterProperty = BindableProperty.Create(

@@ -52,7 +52,7 @@ namespace SolbeRia.XForms.SDK.Controls.Popups
 		/// <summary>
 		/// Bindable propertu
 		/// </summary>
-		public static readonly BindableProperty CloseCommandProperty = BindableProperty.Create(nameof(CloseCommand), typeof(ICommand), typeof(TemplatedPopupPage), null, BindingMode.TwoWay);
+		public static readonly BindableProperty CloseCommandProperty = BindableProperty.Create(nameof(CloseCommand), typeof(ICommand), typeof(TemplatedPopupPage), null);
 
 		/// <summary>
 		/// Bindable propertu

@@ -14,7 +14,7 @@ namespace BatMobile.SDK.Controls
         /// </summary>
         public bool CanConfirm => !EditMode ? ConfirmCreationCommand?.CanExecute(Text) == true : ConfirmEditionCommand?.CanExecute(Text) == true;
 
-        public static readonly BindableProperty CancelCommandProperty = BindableProperty.Create(nameof(CancelCommand), typeof(ICommand), typeof(ChatBar), defaultBindingMode: BindingMode.TwoWay);
+        public static readonly BindableProperty CancelCommandProperty = BindableProperty.Create(nameof(CancelCommand), typeof(ICommand), typeof(ChatBar));
 
         public string Text
         {
@@ -22,9 +22,9 @@ namespace BatMobile.SDK.Controls
             set => SetValue(TextProperty, value);
         }
 
-        public static readonly BindableProperty ConfirmCreationCommandProperty = BindableProperty.Create(nameof(ConfirmCreationCommand), typeof(ICommand), typeof(ChatBar), defaultBindingMode: BindingMode.TwoWay, propertyChanged: ConfirmCreationCommandChanged);
+        public static readonly BindableProperty ConfirmCreationCommandProperty = BindableProperty.Create(nameof(ConfirmCreationCommand), typeof(ICommand), typeof(ChatBar), propertyChanged: ConfirmCreationCommandChanged);
 
-        public static readonly BindableProperty ConfirmEditionCommandProperty = BindableProperty.Create(nameof(ConfirmEditionCommand), typeof(ICommand), typeof(ChatBar), defaultBindingMode: BindingMode.TwoWay,
+        public static readonly BindableProperty ConfirmEditionCommandProperty = BindableProperty.Create(nameof(ConfirmEditionCommand), typeof(ICommand), typeof(ChatBar),
                                                                                                         propertyChanged: ConfirmEditionCommandChanged);
         /// <summary>
         /// Two-way, so text typed into the editor flows back to the bound view model; defaults to

@@ -19,8 +19,7 @@ namespace BatMobile.SDK.Controls
             nameof(ItemsSource),
             typeof(IEnumerable),
             typeof(FilterableComboBoxBase),
-            default(IEnumerable), propertyChanged: OnItemsSourceChanged, propertyChanging:OnItemsSourceChanging,
-            defaultBindingMode: BindingMode.TwoWay);
+            default(IEnumerable), propertyChanged: OnItemsSourceChanged, propertyChanging:OnItemsSourceChanging);
 
         public static readonly BindableProperty TextProperty = BindableProperty.Create(
             nameof(Text),

@@ -20,38 +20,38 @@ namespace BatMobile.SDK.Controls.Buttons
             BindableProperty.Create("LongPressed", typeof(bool), typeof(ExtendedButton), false, BindingMode.OneWayToSource, propertyChanged: LongPressPositioningChanged);
 
         public static readonly BindableProperty LongPressCommandProperty =
-            BindableProperty.Create("LongPressCommand", typeof(Command<object>), typeof(ExtendedButton), null, BindingMode.OneWayToSource);
+            BindableProperty.Create("LongPressCommand", typeof(Command<object>), typeof(ExtendedButton), null);
 
         public static readonly BindableProperty LongPressCommandParameterProperty =
-            BindableProperty.Create("LongPressCommandParameter", typeof(object), typeof(ExtendedButton), null, BindingMode.OneWayToSource);
+            BindableProperty.Create("LongPressCommandParameter", typeof(object), typeof(ExtendedButton), null);
 
         public static readonly BindableProperty PanEndCommandProperty =
-            BindableProperty.Create("PanEndCommand", typeof(Command<Tuple<object, Point>>), typeof(ExtendedButton), null, BindingMode.OneWayToSource);
+            BindableProperty.Create("PanEndCommand", typeof(Command<Tuple<object, Point>>), typeof(ExtendedButton), null);
 
         public static readonly BindableProperty PanEndCommandParameterProperty =
-            BindableProperty.Create("PanEndCommandParameter", typeof(object), typeof(ExtendedButton), null, BindingMode.OneWayToSource);
+            BindableProperty.Create("PanEndCommandParameter", typeof(object), typeof(ExtendedButton), null);
 
         public static readonly BindableProperty LongPressUpdateCommandProperty =
             BindableProperty.Create("LongPressUpdateCommand", typeof(Command<Point>), typeof(ExtendedButton),
-                                    null, BindingMode.OneWayToSource);
+                                    null);
 
         public static readonly BindableProperty LongPressConfirmedCommandProperty =
-            BindableProperty.Create("LongPressConfirmedCommand", typeof(Command), typeof(ExtendedButton), null, BindingMode.OneWayToSource);
+            BindableProperty.Create("LongPressConfirmedCommand", typeof(Command), typeof(ExtendedButton), null);
 
         public static readonly BindableProperty LongPressConfirmedCommandParameterProperty =
-            BindableProperty.Create("LongPressConfirmedCommandParameter", typeof(object), typeof(ExtendedButton), null, BindingMode.OneWayToSource);
+            BindableProperty.Create("LongPressConfirmedCommandParameter", typeof(object), typeof(ExtendedButton), null);
 
         public static readonly BindableProperty LongPressPositioningEnabledProperty =
-            BindableProperty.Create("LongPressPositioningEnabled", typeof(bool), typeof(ExtendedButton), true, BindingMode.OneWayToSource, propertyChanged: LongPressPositioningChanged);
+            BindableProperty.Create("LongPressPositioningEnabled", typeof(bool), typeof(ExtendedButton), true, propertyChanged: LongPressPositioningChanged);
 
         public static readonly BindableProperty IsDraggableProperty =
-            BindableProperty.Create("IsDraggable", typeof(bool), typeof(ExtendedButton), false, BindingMode.OneWayToSource);
+            BindableProperty.Create("IsDraggable", typeof(bool), typeof(ExtendedButton), false);
 
         public static readonly BindableProperty DragModeProperty =
-            BindableProperty.Create("DragMode", typeof(DragMode), typeof(ExtendedButton), default(DragMode), BindingMode.OneWayToSource);
+            BindableProperty.Create("DragMode", typeof(DragMode), typeof(ExtendedButton), default(DragMode));
 
         public static readonly BindableProperty DragContextProperty =
-            BindableProperty.Create("DragContext", typeof(object), typeof(ExtendedButton), null, BindingMode.OneWayToSource);
+            BindableProperty.Create("DragContext", typeof(object), typeof(ExtendedButton), null);
 
         public object DragContext
         {
