@@ -29,6 +29,7 @@ namespace Rg.Plugins.Popup.Services
         private class PopupNavigationImpl : IPopupNavigation
         {
             private readonly List<PopupPage> _stack = new List<PopupPage>();
+            private readonly HashSet<PopupPage> _parented = new HashSet<PopupPage>();
 
             public IReadOnlyList<PopupPage> PopupStack => _stack.ToList();
 
@@ -36,8 +37,9 @@ namespace Rg.Plugins.Popup.Services
             {
                 if (_stack.Contains(page))
                     throw new InvalidOperationException("The page has been pushed already. Pop or remove the page before to push it again");
-                if (page.Parent == null && Application.Current != null)
-                    page.Parent = Application.Current;
+                // As the plugin does: a popup's parent is the main page (Page.OnBackButtonPressed then pops no modal below it).
+                if (page.Parent == null && Application.Current?.MainPage != null && _parented.Add(page))
+                    page.Parent = Application.Current.MainPage;
                 _stack.Add(page);
                 page.SendAppearingAnimation(true);
                 page.SendAppearing();
@@ -66,7 +68,7 @@ namespace Rg.Plugins.Popup.Services
                 await page.SendDisappearingAnimation(true);
                 page.SendDisappearing();
                 await page.SendDisappearingAnimation(false);
-                if (page.Parent == Application.Current)
+                if (_parented.Remove(page))
                     page.Parent = null;
             }
         }
