@@ -29,12 +29,16 @@ namespace BatMobile.Tests.Minutes
             _ = menu.ExportMinuteCommand.ExecuteAsync();
             var popup = await MinutesSpace.PopupAsync<MinuteExportOptionsPopup>();
             var options = (MinuteExportOptionsViewModel)popup.BindingContext;
-            options.SelectedReportTypes.Clear();
-            options.SelectedReportTypes.Add(options.ReportTypes.First());
-            options.SelectedSections.Clear();
-            options.SelectedSections.Add(options.Sections.First(s => s.Section == Section.General));
-            Assert.True(options.ExportCommand.CanExecute(null));
-            await options.ExportCommand.ExecuteAsync();
+            await AppTestHost.Until(() => options.Sections.Any());
+            // The user picks the options on their tiles: one report type, the general notes alone.
+            Assert.True(MinutesSpace.Shows(popup, options.ReportTypes.First().ToString()));
+            var general = options.Sections.First(s => s.Section == Section.General);
+            foreach (var picked in options.SelectedReportTypes.Cast<object>().Concat(options.SelectedSections).Where(o => o != general).ToList())
+                MinutesSpace.Tap(popup, null, picked);
+            MinutesSpace.Tap(popup, null, options.ReportTypes.First());
+            if (!options.SelectedSections.Contains(general))
+                MinutesSpace.Tap(popup, null, general);
+            MinutesSpace.Tap(popup, options.ExportCommand);
             await AppTestHost.Until(() => PopupNavigation.Instance.PopupStack.OfType<NotificationPopup>().Any());
 
             Assert.DoesNotContain(popup, PopupNavigation.Instance.PopupStack);

@@ -57,6 +57,22 @@ namespace BatMobile.Tests.Minutes
             return PopupNavigation.Instance.PopupStack.OfType<T>().Last();
         }
 
+        /// <summary>The views of type T in the tree of <paramref name="root"/> (a page, a popup, a view), in order.</summary>
+        public static IEnumerable<T> Views<T>(Element root) =>
+            new[] { root }.Concat(((IElementController)root).LogicalChildren.SelectMany(Views<Element>)).OfType<T>();
+
+        /// <summary>Clicks the button of <paramref name="root"/> whose command is <paramref name="command"/> (or whose
+        /// parameter is <paramref name="parameter"/>), as a user's tap does.</summary>
+        public static void Tap(Element root, System.Windows.Input.ICommand command, object parameter = null)
+        {
+            var button = Views<SolbeRia.XForms.SDK.Controls.Buttons.ContentButton>(root)
+                .First(b => (command == null || b.Command == command) && (parameter == null || b.CommandParameter == parameter) && b.IsEnabled);
+            button.Command.Execute(button.CommandParameter);
+        }
+
+        /// <summary>Whether a label of <paramref name="root"/> shows <paramref name="text"/>.</summary>
+        public static bool Shows(Element root, string text) => Views<Label>(root).Any(l => l.Text?.Contains(text) == true);
+
         /// <summary>Awaits the app's task, a few seconds at most.</summary>
         public static async Task Within(Task task)
         {

@@ -11,6 +11,9 @@ using BatMobile.Site.Obvobex;
 using BatMobile.Site.Obvobex.Livraison;
 using BatMobile.Skeleton.Save;
 using Newtonsoft.Json;
+using BatMobile.Site.Clients;
+using BatMobile.Site.Obvobex.Contacts;
+using BatMobile.Tests.Minutes;
 using Xunit;
 using ApplicationModuleTileViewModel = BatMobile.Modules.Tiles.ApplicationModuleTileViewModel;
 
@@ -60,6 +63,39 @@ namespace BatMobile.Tests.Site
             Assert.Equal(ActionFlag.ToUpdate, saved.ActionFlag);
             Assert.Equal(true, (await saved.GetPlanInfosChangesAsync()).InfosChanges["Receptionne"]);
             Assert.Equal("Cave 3", (await BatMobile.Suggestions.Suggestions.GetOrCreateCurrentSuggestionsAsync()).IntituleInfosSuggestions.Single());
+        });
+
+        /// <summary>E2 from the tabs' views: an owner added in the contacts tab, a complement in the handover tab; both saved on leaving.</summary>
+        [Fact]
+        public void HandoverFile_OwnerAndComplementAddedFromTheirTabs_AreSaved() => AppTestHost.Run(async () =>
+        {
+            var d = await SiteData.CreateAsync();
+            var plan = await d.AddPartAsync<PlanModel>(d.Root, "Lot 12");
+            var vm = await OpenHandoverFileAsync(d);
+            var page = SiteData.CurrentPage;
+
+            await vm.SelectTabCommand.ExecuteAsync(vm.ContactsTabVM);
+            var contacts = MinutesSpace.Views<ContactsTabView>(page).Single();
+            MinutesSpace.Tap(contacts, vm.ContactsTabVM.ProprietairesVM.AddProprietaireCommand);
+            var owner = await MinutesSpace.PopupAsync<ClientEditionPopup>();
+            owner.Nom = "Lee";
+            owner.Prenom = "Ann";
+            owner.ValidateCommand.Execute(null);
+            await AppTestHost.Until(() => MinutesSpace.Shows(contacts, "Lee"));
+
+            await vm.SelectTabCommand.ExecuteAsync(vm.LivraisonTabVM);
+            var handover = MinutesSpace.Views<LivraisonTabView>(page).Single();
+            MinutesSpace.Tap(handover, vm.LivraisonTabVM.InfosComplementairesVM.AddInfoComplementaireCommand);
+            var complement = await MinutesSpace.PopupAsync<InfoComplementaireEditionPopup>();
+            complement.Intitule = "Cave 3";
+            complement.ValidateCommand.Execute(null);
+            await AppTestHost.Until(() => MinutesSpace.Shows(handover, "Cave 3"));
+
+            await vm.GoBackCommand.ExecuteAsync();
+            Assert.IsType<SectionPage>(SiteData.CurrentPage);
+            var saved = await plan.GetPlanInfosAsync();
+            Assert.Equal("Lee", saved.AdditionalProprietaires.Single().Nom);
+            Assert.Equal("Cave 3", saved.AdditionalInfoComplementaires.Single().Intitule);
         });
 
         [Theory]

@@ -3,6 +3,7 @@ using System.Net.Http;
 using BatMobile.Site.Clients;
 using BatMobile.Site.Clients.SharedAreas;
 using Rg.Plugins.Popup.Services;
+using BatMobile.Tests.Minutes;
 using Xunit;
 
 namespace BatMobile.Tests.Site
@@ -16,14 +17,17 @@ namespace BatMobile.Tests.Site
             var section = await HandoverFileTests.OpenObvobexSectionAsync(d, 0);
 
             await section.OpenSharedAreasContactsCommand.ExecuteAsync();
-            var vm = Assert.IsType<SharedAreasContactsViewModel>(Assert.IsType<SharedAreasContactsPage>(SiteData.CurrentPage).ViewModel);
+            var page = Assert.IsType<SharedAreasContactsPage>(SiteData.CurrentPage);
+            var vm = Assert.IsType<SharedAreasContactsViewModel>(page.ViewModel);
             await AppTestHost.Until(() => !vm.IsLoading && vm.IsEditable);
-            var adding = vm.CoOwnershipBoardMembersVM.AddClientCommand.ExecuteAsync();
-            var popup = (ClientEditionPopup)PopupNavigation.Instance.PopupStack.Single();
+            MinutesSpace.Tap(page, vm.CoOwnershipBoardMembersVM.AddClientCommand);
+            var popup = await MinutesSpace.PopupAsync<ClientEditionPopup>();
             popup.Nom = "Lee";
             popup.Prenom = "Ann";
             popup.ValidateCommand.Execute(null);
-            await adding;
+            // The member's row is shown on the page, the last one without its separator.
+            await AppTestHost.Until(() => MinutesSpace.Shows(page, "Lee"));
+            Assert.False(MinutesSpace.Views<Xamarin.Forms.BoxView>(page).Single(b => b.StyleId == "cobmSeparator").IsVisible);
             Assert.True(vm.HasChanged);
             await vm.GoBackCommand.ExecuteAsync();
 

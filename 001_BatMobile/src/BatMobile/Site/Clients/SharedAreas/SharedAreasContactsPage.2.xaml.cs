@@ -155,7 +155,7 @@ namespace BatMobile.Site.Clients.SharedAreas
             return section;
         }
 
-        private object LoadCoOwnershipBoardMemberTemplate () => new cwc ().LoadDataTemplate ();
+        private object LoadCoOwnershipBoardMemberTemplate () => new cwc { page = this }.LoadDataTemplate ();
 
         private object LoadProjectManagerClientTemplate () => new cwd { parentValues = new object[] { this } }.LoadDataTemplate ();
 

@@ -10,6 +10,8 @@ namespace BatMobile.Site.Clients.SharedAreas
     {
         private sealed partial class cwc
         {
+            internal SharedAreasContactsPage page;
+
             /// <summary>
             /// Builds one list row: a tappable card with the contact's fields under localized
             /// headings, followed by a separator.
@@ -132,8 +134,9 @@ namespace BatMobile.Site.Clients.SharedAreas
                 // in the row.
                 seperatorBehavior.SetBinding(SeparatorVisibilityBehavior.ItemProperty, new Binding("BindingContext", source: contactSeparator));
                 // Compared against the item, this list lets the behavior hide the separator under
-                // the last contact; the path must match the collection the page lists.
-                seperatorBehavior.SetBinding(SeparatorVisibilityBehavior.SourceProperty, new Binding("BindingContext.CoOwnershipBoardMembersVM.Clients", source: PageSource()));
+                // the last contact; the path must match the collection the page lists. A behavior
+                // has no ancestors to find, so its source is the page itself.
+                seperatorBehavior.SetBinding(SeparatorVisibilityBehavior.SourceProperty, new Binding("BindingContext.CoOwnershipBoardMembersVM.Clients", source: page));
                 contactSeparator.Behaviors.Add(seperatorBehavior);
                 rootLayout.Children.Add(contactSeparator);
 

@@ -14,6 +14,9 @@ namespace BatMobile.Site.CompteRendu.Export {
 
         public MutexAsyncCommand OpenTemplateActionsCommand { get; set; }
 
+        /// <summary>The options' tile (their text and their selection), one for each selector.</summary>
+        public DataTemplate OptionItemTemplate => this.CreateOptionItemTemplate ();
+
         public MinuteExportOptionsPopup (MinuteExportOptionsViewModel vm) {
             this.BindingContext = vm;
             this.CloseCommand = new MutexAsyncCommand (() => this.CloseAsync ());

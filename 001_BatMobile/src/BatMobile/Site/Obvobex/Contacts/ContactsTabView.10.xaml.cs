@@ -10,8 +10,18 @@ namespace BatMobile.Site.Obvobex.Contacts
 	public partial class ContactsTabView : ContentView
 	{
 
+        /// <summary>
+        /// Joins the rows of the tab's lists: owners, tenants and managers (with their client
+        /// portal access panel), then the shared areas' board members and project manager clients.
+        /// </summary>
         private void Init()
         {
+            Resources.Add("obvobexClientView", new ControlTemplate(new ObvobexAccessTemplate(this).LoadDataTemplate));
+            BindableLayout.SetItemTemplate(proprietairesItems, new DataTemplate(LoadDataTemplate));
+            BindableLayout.SetItemTemplate(locatairesItems, new DataTemplate(new LocataireTemplate { parentValues = new object[] { this } }.LoadDataTemplate));
+            BindableLayout.SetItemTemplate(gestionnairesItems, CreateGestionnaireTemplate());
+            BindableLayout.SetItemTemplate(boardMembersItems, new DataTemplate(CreateBoardMemberView));
+            BindableLayout.SetItemTemplate(projectManagerClientsItems, ProjectManagerClientTemplate);
         }
 
         private View CreateBoardMemberView()

@@ -20,6 +20,7 @@ namespace BatMobile.Site.Obvobex.Contacts
 			OpenObvobexAccessTooltipCommand = new MutexAsyncCommand<View>(OpenObvobexAccessTooltipAsync);
 
 			InitializeComponent();
+			Init();
 		}
 
 		private async Task OpenObvobexAccessTooltipAsync(View visualContext)

@@ -17,6 +17,10 @@ namespace BatMobile.Site.Obvobex.Livraison
 {
     public partial class LivraisonTabView : ContentView
     {
+        public LivraisonTabView()
+        {
+            InitializeComponent();
+        }
     }
 
     /// <summary>

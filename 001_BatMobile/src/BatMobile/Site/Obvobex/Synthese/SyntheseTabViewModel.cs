@@ -232,7 +232,7 @@ namespace BatMobile.Site.Obvobex.Synthese
             {
                 await Map.OpenAsync(new Placemark()
                 {
-                    PostalCode = Address.ZipCodeCity,
+                    PostalCode = Address.ZipCode,
                     Locality = Address.City,
                     Thoroughfare = Address.NumAndStreet
                 });

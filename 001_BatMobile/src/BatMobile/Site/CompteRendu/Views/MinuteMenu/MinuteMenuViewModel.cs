@@ -173,7 +173,7 @@ namespace BatMobile.Site.CompteRendu.Views.MinuteMenu
         private async Task ValidateMinuteAsync()
         {
             IsLoading = true;
-            MessageResult confirmationResult = await MessagerServices.ConfirmAsync(string.Empty, Wording.Minutes.validateReportConfirmation);
+            MessageResult confirmationResult = await MessagerServices.ConfirmAsync(string.Empty, string.Format(Wording.Minutes.validateReportConfirmation, MinuteVM.MinuteInfos?.ReportNumber, MinuteVM.Date?.ToString("d")));
             if (confirmationResult.Confirmation == true)
             {
                 try

@@ -140,20 +140,25 @@ namespace BatMobile.Site.CompteRendu.Views.Settings.Tabs.General
             var newVM = new MinuteSubSectionViewModel(newSortProp, _generalSection);
 
             await newVM.LoadVMAsync();
-            // Adding to the collection also fires the change handler, which records the Create
-            // position.
-            SubSections.Add(newVM);
-            _editedSubSections.Add(newVM);
 
-            // On ouvre la popup pour le mettre à jour.
-            await EditSectionAsync(newVM);
+            // On ouvre la popup pour le mettre à jour; a cancelled popup adds nothing.
+            if (await new MinuteGeneralSectionEditionPopupViewModel(newVM).EditAsync())
+            {
+                // Adding to the collection also fires the change handler, which records the Create
+                // position.
+                SubSections.Add(newVM);
+                _editedSubSections.Add(newVM);
+            }
         }
 
         async Task DeleteSection(MinuteSubSectionViewModel subSection)
         {
             // Default subsections can never be deleted, and nothing happens unless the user
             // confirms.
-            if (subSection != null && !subSection.IsDefaultSubSection && await AppViewModel.Instance.MessageAsync(Wording.Minutes.deleteSubsectionConfirm, Wording.Minutes.deleteSubsectionContent, Wording.Skeleton.yes, Wording.Skeleton.no))
+            // The question names the sub-section and counts its titles and notes.
+            var elements = (subSection?.SubSection as MinuteSubSectionWithElements)?.Elements ?? new List<Elements.MinuteElementBase>();
+            if (subSection != null && !subSection.IsDefaultSubSection && await AppViewModel.Instance.MessageAsync(string.Format(Wording.Minutes.deleteSubsectionConfirm, subSection.Name),
+                string.Format(Wording.Minutes.deleteSubsectionContent, subSection.Name, elements.OfType<Elements.MinuteElementTitle>().Count(), elements.OfType<Elements.MinuteElementNote>().Count()), Wording.Skeleton.yes, Wording.Skeleton.no))
             {
                 // No need to care about saving, if the VM is deleted in the
                 // collection.
