@@ -32,7 +32,8 @@ namespace BatMobile.Tests.Framework
                 return (200, $"{{\"id\":\"u1\",\"username\":\"bob\",\"userKey\":\"k-u1\",\"firstname\":\"{name}\",\"email\":\"bob@localhost\",\"spaceIds\":[\"s1\"],\"typeBySpace\":{{\"s1\":2}}}}");
             }, new List<string>()))
             {
-                await ((SitesViewModel)page.ViewModel).UserManager.OpenUserEditionCommand.ExecuteAsync();
+                await TapOverflowItemAsync(page, "\uF406");
+                await Until(() => Nav.CurrentPage is UserEditionPage);
                 var account = (UserEditionViewModel)((UserEditionPage)Nav.CurrentPage).ViewModel;
                 await Until(() => account.CanEdit);
                 Assert.Equal("Bobby", account.FirstName);

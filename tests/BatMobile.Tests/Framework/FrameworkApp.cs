@@ -10,10 +10,12 @@ using BatMobile.SDK.Utils.Security;
 using BatMobile.Services.Messager;
 using BatMobile.Skeleton;
 using BatMobile.Skeleton.Authentication;
+using BatMobile.Skeleton.Framework;
 using BatMobile.Skeleton.Spaces;
 using BatMobile.Skeleton.Synchronization;
 using BatMobile.Skeleton.Users;
 using Rg.Plugins.Popup.Services;
+using SolbeRia.XForms.SDK.Controls.Buttons;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using static BatMobile.Tests.AppTestHost;
@@ -69,6 +71,25 @@ namespace BatMobile.Tests.Framework
             lock (asked) asked.Add($"{request.HttpMethod} {request.Url.AbsolutePath}");
             return answer(request, body);
         });
+
+        /// <summary>The views under <paramref name="element"/> (logical children), depth first.</summary>
+        public static IEnumerable<Element> Views(Element element) =>
+            new[] { element }.Concat(((IElementController)element).LogicalChildren.SelectMany(Views));
+
+        /// <summary>The page's navigation bar: the first row of the skeleton's template, above the page's content.</summary>
+        public static Layout Bar(Page page) => (Layout)((Grid)((IElementController)page).LogicalChildren.Single()).Children[0];
+
+        /// <summary>Taps the visible button under <paramref name="root"/> that <paramref name="which"/> picks.</summary>
+        public static Task TapAsync(Element root, Func<ContentButton, bool> which) =>
+            Views(root).OfType<ContentButton>().Single(b => b.IsVisible && b.IsEnabled && which(b)).OnTappedAction();
+
+        /// <summary>Taps the bar's overflow button, then the item of its popup that shows <paramref name="icon"/>.</summary>
+        public static async Task TapOverflowItemAsync(PageSkeleton page, string icon)
+        {
+            await TapAsync(Bar(page), b => b.Command == page.OpenSecondaryItemsCommand);
+            await Until(() => PopupNavigation.Instance.PopupStack.LastOrDefault() is SecondaryItemsPopup);
+            await TapAsync(PopupNavigation.Instance.PopupStack.Last(), b => (b.BindingContext as SkeletonToolBarItem)?.Text == icon);
+        }
 
         /// <summary>Signs bob in on the space s1 the app's own offline way and gives the sites page.</summary>
         public static async Task<BatMobile.Sites.SitesPage> SignedInAsync()

@@ -50,8 +50,7 @@ namespace BatMobile.Tests.Framework
         public void LicencesMenu_OpensTheLicencesWebApp() => AppTestHost.Run(async () =>
         {
             var page = await SignedInAsync();
-            var licences = page.ToolBarItemsSecondary.Single(i => i.Text == "\uF5F3");
-            string opened = await OpenedAsync(() => ((MutexAsyncCommand)licences.Command).ExecuteAsync(licences.CommandParameter));
+            string opened = await OpenedAsync(async () => { await TapOverflowItemAsync(page, "\uF5F3"); await Until(() => PopupNavigation.Instance.PopupStack.Count == 0); });
             Assert.Equal("open: http://127.0.0.1:8080/licences\n", opened);
         });
     }

@@ -3,6 +3,9 @@ using System.Linq;
 using BatMobile.Site.Reserve;
 using BatMobile.Site.Reserve.FormTabs.Comments;
 using BatMobile.Site.Reserve.ReservesList;
+using BatMobile.Site.Reserve.ReservesList.BulkEdition;
+using BatMobile.Skeleton.Framework;
+using Rg.Plugins.Popup.Services;
 using BatMobile.SDK.Controls;
 using BatMobile.Tests.Reserves;
 using Xamarin.Forms;
@@ -14,12 +17,8 @@ namespace BatMobile.Tests.Framework
     /// <summary>Views whose bindings write into their view models: the pages are built and keep the view models' commands.</summary>
     public class ViewBindingsTests : SignedInTests
     {
-        /// <summary>The views under <paramref name="element"/> (logical children), depth first.</summary>
-        public static IEnumerable<Element> Views(Element element) =>
-            new[] { element }.Concat(((IElementController)element).LogicalChildren.SelectMany(Views));
-
         [Fact]
-        public void ReserveForm_OpensFromAListRow() => AppTestHost.Run(async () =>
+        public void ReservesList_TheFormOpensFromARow_TheBulkEditionFromTheBar() => AppTestHost.Run(async () =>
         {
             var s = await ReserveSite.CreateAsync();
             await s.AddReserveAsync("Fissure", new Point(0.5, 0.5));
@@ -29,12 +28,24 @@ namespace BatMobile.Tests.Framework
             await AppTestHost.Until(() => !list.IsLoading && list.DisplayedReserves.Count == 1);
             var rows = Views(Nav.CurrentPage).OfType<ListView>().Single();
             var row = ((ITemplatedItemsView<Cell>)rows).TemplatedItems[0];
-            var open = Views(row).OfType<SolbeRia.XForms.SDK.Controls.Buttons.ContentButton>().Single(b => b.Command == list.OpenReserveInFormCommand);
-            await open.OnTappedAction();
+            var page = (ReservesListPage)Nav.CurrentPage;
+
+            await TapAsync(row, b => b.Command == list.OpenReserveInFormCommand);
             await AppTestHost.Until(() => Nav.CurrentPage is ReserveFormPage);
             var comments = Views(Nav.CurrentPage).OfType<CommentsTabView>().Single();
             var chat = Views(comments).OfType<ChatBar>().Single();
             Assert.Same(((CommentsTabViewModel)comments.BindingContext).ConfirmEditionCommand, chat.ConfirmEditionCommand);
+            var formPage = (ReserveFormPage)Nav.CurrentPage;
+            await TapAsync(Bar(formPage), b => b.Command == ((PageSkeletonViewModelBase)formPage.ViewModel).GoBackCommand);
+            await AppTestHost.Until(() => Nav.CurrentPage == page);
+
+            // The bulk edition: its overflow item, the row's tick, the bar's validate item.
+            await TapOverflowItemAsync(page, "\uF044");
+            Views(row).OfType<CheckBox>().Single().IsChecked = true;
+            await TapAsync(Bar(page), b => (b.BindingContext as SkeletonToolBarItem)?.Text == "\uF00C");
+            await AppTestHost.Until(() => PopupNavigation.Instance.PopupStack.LastOrDefault() is ReservesBulkEditionPopup);
+            ((ReservesBulkEditionPopup)PopupNavigation.Instance.PopupStack.Last()).CloseCommand.Execute(null);
+            await AppTestHost.Until(() => !PopupNavigation.Instance.PopupStack.Any());
         });
     }
 }

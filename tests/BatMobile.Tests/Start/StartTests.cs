@@ -30,14 +30,14 @@ namespace BatMobile.Tests.Start
             }))
             {
                 HostScreen.Execute("screen");
-                HostScreen.Execute("type 1 bob");
-                HostScreen.Execute("type 2 secret");
+                HostScreen.Execute("type 2 bob");
+                HostScreen.Execute("type 3 secret");
                 await Until(() => Printed().Length == 1);
                 HostScreen.Execute($"tap {HostScreen.Find(Wording.Skeleton.connection, "button")}");
                 await Until(() => Printed().Length == 2);
             }
 
-            Assert.Contains("1. entry \"\"\n2. entry \"\" (password)\n", AppOutput.ToString());
+            Assert.Contains("1. tap \"BatMobile\"\n2. entry \"\"\n3. entry \"\" (password)\n", AppOutput.ToString());
             Assert.Contains($"\"{Wording.Business.authErrorNoSlotAvailable}\"", Printed()[0]);
             Assert.Contains($"\"{Wording.Skeleton.wrongPW}\"", Printed()[1]);
             Assert.IsType<AuthenticationPage>(HostScreen.CurrentPage());

@@ -130,8 +130,12 @@ namespace BatMobile.Skeleton.Framework
 
         public Command GoHomeCommand { get; set; }
 
+        /// <summary>The bar's view of a primary or standalone item (PageSkeleton.xaml.g.cs).</summary>
+        public DataTemplate ToolBarItemTemplate => new DataTemplate(LoadDataTemplate);
+
         /// <summary>
-        /// With constructView false, the page builds its own view, then calls InitializeViewComponents.
+        /// With constructView false, the page builds its own view, then calls InitializeViewComponents. The bar is a
+        /// control template around the page's content, so it is built here in both cases, with the view model.
         /// </summary>
         public PageSkeleton(IPageSkeletonViewModel viewModel, bool useFormsNavigationBar = false, bool canGoHome = true, bool constructView = true)
         {
@@ -166,10 +170,10 @@ namespace BatMobile.Skeleton.Framework
             }
 
             OpenSecondaryItemsCommand = new Command(async () => await OpenSecondaryPanel());
-            if (constructView)
-            {
-                InitializeViewComponents();
-            }
+            // The bar shows the page's title and subtitle: its view model's, unless the page binds its own.
+            SetBinding(TitleProperty, new Binding(nameof(PageSkeletonViewModelBase.Title)));
+            SetBinding(SubtitleProperty, new Binding(nameof(PageSkeletonViewModelBase.Subtitle)));
+            InitializeViewComponents();
         }
 
         protected void InitializeViewComponents()
@@ -296,6 +300,8 @@ namespace BatMobile.Skeleton.Framework
             // Null when canGoHome is false; re-queries CanNavigateToHome each time the page
             // appears.
             GoHomeCommand?.ChangeCanExecute();
+            // The bar's back button shows while the page can go back.
+            (ViewModel as PageSkeletonViewModelBase)?.GoBackCommand?.ChangeCanExecute();
             ViewModel.ViewIsAppearing();
             // Refreshes the secondary button in case items changed while the page was hidden.
             OnPropertyChanged("IsSecondaryButtonVisible");
