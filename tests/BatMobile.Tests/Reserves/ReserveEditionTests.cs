@@ -1,26 +1,46 @@
 using System.Linq;
+using BatMobile.SDK.Controls.Buttons;
+using BatMobile.Site.Plan;
+using BatMobile.Site.Plan.Reserves;
 using BatMobile.Site.Reserve;
 using BatMobile.Site.Reserve.Base;
-using BatMobile.Site.Reserve.Edition;
 using BatMobile.Site.Reserve.OPR;
-using BatMobile.Site.Reserve.Resolver;
-using BatMobile.Skeleton.Save;
+using Xamarin.Forms;
 using Xunit;
 
 namespace BatMobile.Tests.Reserves
 {
     public class ReserveEditionTests : SignedInTests
     {
-        [Fact]
-        public void Validating_SavesTheNewStateAndAddsItToTheHistory() => AppTestHost.Run(async () =>
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void EditedFromItsPinOrItsListRow_TheNewStateIsSavedAndAddedToTheHistory(bool fromPin) => AppTestHost.Run(async () =>
         {
             var s = await ReserveSite.CreateAsync();
-            var reserve = await s.AddReserveAsync("Fissure", new Xamarin.Forms.Point(0.5, 0.5));
-            var form = new ReserveFormViewModel(reserve.Accept<ReserveEditionViewModelBase>(new ReserveEditionViewModelResolver(s.Service)), s.Service);
-            await form.InitAsync();
+            var reserve = await s.AddReserveAsync("Fissure", new Point(0.5, 0.5));
+            if (fromPin)
+            {
+                var plan = (PlanViewModel)(await s.OpenPlanAsync()).ViewModel;
+                await AppTestHost.Until(() => plan.LocalizedReserves.Any());
+                await ReserveSite.Views<ExtendedButton>(ReserveSite.Views<DefectsLayer>().Single()).Single().OnTappedAction();
+            }
+            else
+            {
+                var list = await s.OpenListAsync();
+                await AppTestHost.Until(() => list.DisplayedReserves.Count == 1);
+                var row = ((ITemplatedItemsView<Cell>)ReserveSite.Views<ListView>().Single()).TemplatedItems[0];
+                await ReserveSite.Views<SolbeRia.XForms.SDK.Controls.Buttons.ContentButton>(row).Single(b => b.Command == list.OpenReserveInFormCommand).OnTappedAction();
+            }
+            await AppTestHost.Until(() => ReserveSite.CurrentPage is ReserveFormPage);
+            var form = (ReserveFormViewModel)((ReserveFormPage)ReserveSite.CurrentPage).ViewModel;
+            await AppTestHost.Until(() => !form.IsLoading);
 
             form.DescriptionVM.SetStateCommand.Execute(ReserveModelBase.STATE_CLOS);
-            Assert.True(await form.ValidateFormPageAsync(false));
+            // The navigation bar's check.
+            await AppTestHost.Until(() => form.CanBeChecked);
+            await form.GoBackCommand.ExecuteAsync();
+            await AppTestHost.Until(() => !(ReserveSite.CurrentPage is ReserveFormPage));
 
             var saved = await ReserveSite.StoredAsync<ReserveOprModel>(reserve.Id);
             Assert.Equal(ReserveModelBase.STATE_CLOS, saved.State);

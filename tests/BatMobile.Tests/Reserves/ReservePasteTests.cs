@@ -1,10 +1,13 @@
 using System.Linq;
-using System.Threading;
 using BatMobile.Database.Accessors;
+using BatMobile.SDK.Controls;
+using BatMobile.SDK.Controls.Buttons;
 using BatMobile.Site.Plan;
+using BatMobile.Site.Plan.Reserves;
 using BatMobile.Site.Reserve.Copy;
 using BatMobile.Site.Reserve.OPR;
 using Rg.Plugins.Popup.Services;
+using SolbeRia.XForms.PdfViewer;
 using Xamarin.Forms;
 using Xunit;
 
@@ -12,24 +15,27 @@ namespace BatMobile.Tests.Reserves
 {
     public class ReservePasteTests : SignedInTests
     {
-        // The built PlanPage binds no long tap (its XAML has none; PlanPage.4's handlers are another version's quick
-        // creation), so the paste runs through the command the long tap calls, LongTapPositionActionsCommand.
         [Fact]
-        public void LongTapPaste_CreatesACopyOfTheCachedReserveAtThatPoint() => AppTestHost.Run(async () =>
+        public void PinCopiedThenPastedByALongTap_ACopyIsSavedAtThatPoint() => AppTestHost.Run(async () =>
         {
             var s = await ReserveSite.CreateAsync();
-            var original = await s.AddReserveAsync("Fissure", null);
-            var vm = new PlanViewModel(s.Site, s.Plan, s.Service);
-            await vm.InitAsync();
-            await vm.DisplayElementsAsync(CancellationToken.None);
-            await vm.ReservesCache.AddReserve(vm.OffPlanReserves.Single());
-            ReserveSite.Answer(true, Wording.Skeleton.paste);
+            var original = await s.AddReserveAsync("Fissure", new Point(0.25, 0.5));
+            var vm = (PlanViewModel)(await s.OpenPlanAsync()).ViewModel;
+            await AppTestHost.Until(() => vm.LocalizedReserves.Any());
 
-            vm.LongTapPositionActionsCommand.Execute(new Point(0.5, 0.25));
+            // A confirmed long press on the pin, as the renderer reports it, then "copy" in the sheet.
+            ReserveSite.Answer(true, Wording.Skeleton.copy);
+            var pin = ReserveSite.Views<ExtendedButton>(ReserveSite.Views<DefectsLayer>().Single()).Single();
+            pin.LongPressConfirmedCommand.Execute(pin.LongPressConfirmedCommandParameter);
+            await AppTestHost.Until(() => vm.ReservesCache.Cache.Any());
+
+            // A long tap on the plan (the page's point (0.5, 0.25)), "paste", then the cached reserve's row.
+            ReserveSite.Answer(true, Wording.Skeleton.paste);
+            ReserveSite.Views<LayeredPdfView>().Single().DocumentView.NotifyLongTapped(100, 75);
             ReservesCacheSelector selector = null;
             await AppTestHost.Until(() => (selector = PopupNavigation.Instance.PopupStack.OfType<ReservesCacheSelector>().SingleOrDefault()) != null);
-            selector.ReserveTappedCommand.Execute(vm.ReservesCache.Cache.Single());
-            await AppTestHost.Until(() => vm.LocalizedReserves.Any());
+            ((IListViewController)ReserveSite.Views<ExtendedListView>(selector).Single()).NotifyRowTapped(0, null);
+            await AppTestHost.Until(() => vm.LocalizedReserves.Count == 2);
 
             var copy = (await ReservesAccessor.GetReservesOprBySiteAsync(s.Site)).Single(r => r.Id != original.Id);
             var saved = await ReserveSite.StoredAsync<ReserveOprModel>(copy.Id);

@@ -42,7 +42,8 @@ namespace BatMobile.Tests.Reserves
         public PlanModel Plan;
         public OprReserveAccessService Service;
 
-        public static async Task<ReserveSite> CreateAsync(ApplicationStatus status = ApplicationStatus.Administrator)
+        /// <param name="spaceForm">false: the space has no reserve form yet, the app's default form is used</param>
+        public static async Task<ReserveSite> CreateAsync(ApplicationStatus status = ApplicationStatus.Administrator, bool spaceForm = true)
         {
             var s = new ReserveSite();
             string id = Guid.NewGuid().ToString("N");
@@ -59,7 +60,8 @@ namespace BatMobile.Tests.Reserves
                 var form = new ReserveFormTemplate { Id = "ReserveFormTemplate_Reserve" };
                 typeof(ReserveFormTemplate).GetProperty("Fields", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form,
                     new[] { "IntituleFieldId", "ObservationFieldId", "PriorityFieldId" }.Select(f => new CustomField { Id = f, IsEnabled = true }).ToArray());
-                await form.SaveForImport();
+                if (spaceForm)
+                    await form.SaveForImport();
             });
             // The plan's PDF (one 200 x 300 page, drawn at scale 1 in a view that is not laid out) as the sync leaves it.
             var pdf = new PdfDocumentBuilder();
@@ -103,6 +105,8 @@ namespace BatMobile.Tests.Reserves
             await OpenSectionAsync();
             ((SectionPage)CurrentPage).ToolBarItemsPrimary.Single(i => i.Description == Wording.Business.goToList && i.Command?.CanExecute(null) == true).Command.Execute(null);
             await AppTestHost.Until(() => CurrentPage is ReservesListPage);
+            // The platform lays the shown page out (a tablet's width: the list shows its large template).
+            CurrentPage.Layout(new Rectangle(0, 0, 1280, 800));
             var list = (ReservesListViewModel)((ReservesListPage)CurrentPage).ViewModel;
             await AppTestHost.Until(() => !list.IsLoading);
             return list;

@@ -1,9 +1,11 @@
 using System.Linq;
+using BatMobile.SDK.Controls;
 using BatMobile.Site.Reserve.Base;
-using BatMobile.Site.Reserve.Item;
 using BatMobile.Site.Reserve.OPR;
+using BatMobile.Site.Reserve.ReservesList;
 using BatMobile.Site.Reserve.ReservesList.BulkEdition;
-using BatMobile.Site.Reserve.Resolver;
+using Rg.Plugins.Popup.Services;
+using Xamarin.Forms;
 using Xunit;
 
 namespace BatMobile.Tests.Reserves
@@ -17,13 +19,23 @@ namespace BatMobile.Tests.Reserves
         {
             var s = await ReserveSite.CreateAsync();
             var reserves = new[] { await s.AddReserveAsync("A", null), await s.AddReserveAsync("B", null) };
-            var vm = new ReservesBulkEditionPopupViewModel(reserves.Select(r => r.Accept<ReserveItemViewModel>(new ReserveItemViewModelResolver(s.Service))).ToList(), s.Service);
-            await vm.LoadVMAsync(s.Site);
-            vm.SelectedField = vm.Fields.Single(f => f.Fields.Single() is StateFieldViewModel);
+            var list = await s.OpenListAsync();
+            var page = (ReservesListPage)ReserveSite.CurrentPage;
+            // [⋮] multiple edition, select all, confirm.
+            var edition = page.ToolBarItemsSecondary.Single(i => i.Description == Wording.Business.multipleEdition);
+            edition.Command.Execute(edition.CommandParameter);
+            page.ToolbarStandaloneItems.Single(i => i.Command == list.SwitchAllCommand).Command.Execute(null);
+            page.ToolbarStandaloneItems.Single(i => i.Text == "\uF00C").Command.Execute(null);
+            ReservesBulkEditionPopup popup = null;
+            await AppTestHost.Until(() => (popup = PopupNavigation.Instance.PopupStack.OfType<ReservesBulkEditionPopup>().SingleOrDefault()) != null);
+            var vm = (ReservesBulkEditionPopupViewModel)popup.BindingContext;
+            await AppTestHost.Until(() => vm.Fields?.Any() == true);
+
+            ReserveSite.Views<FilterableComboBox>(popup).Single().SelectedItem = vm.Fields.Single(f => f.Fields.Single() is StateFieldViewModel);
             ((StateFieldViewModel)vm.SelectedField.Fields.Single()).SetStateCommand.Execute(ReserveModelBase.STATE_CLOS);
             ReserveSite.Answer(confirmed);
-
-            await vm.ValidateAsync();
+            ReserveSite.Tap(ReserveSite.Views<Button>(popup).Single(b => b.Text == Wording.Skeleton.validate));
+            await AppTestHost.Until(() => ReserveSite.Asked.Any() && !vm.IsLoading && PopupNavigation.Instance.PopupStack.Contains(popup) != confirmed);
 
             Assert.Single(ReserveSite.Asked, q => q == Wording.Business.defectsModificationConfirm);
             foreach (var r in reserves)

@@ -1,5 +1,5 @@
 using System.Linq;
-using BatMobile.Site.Reserve.ReservesList;
+using Xamarin.Forms;
 using Xunit;
 
 namespace BatMobile.Tests.Reserves
@@ -7,18 +7,20 @@ namespace BatMobile.Tests.Reserves
     public class ReservesListTests : SignedInTests
     {
         [Fact]
-        public void Search_ShowsOnlyTheMatchingReserves() => AppTestHost.Run(async () =>
+        public void OnTheDefaultForm_TheListShowsItsRowsAndSearches() => AppTestHost.Run(async () =>
         {
-            var s = await ReserveSite.CreateAsync();
+            var s = await ReserveSite.CreateAsync(spaceForm: false);
             await s.AddReserveAsync("Fissure mur", null);
             await s.AddReserveAsync("Peinture", null);
-            var vm = new ReservesListViewModel(s.Service, s.Site, s.Plan, null, null);
-            await vm.InitAsync();
-            Assert.Equal(2, vm.DisplayedReserves.Count);
+            var vm = await s.OpenListAsync();
+            var rows = (ITemplatedItemsView<Cell>)ReserveSite.Views<ListView>().Single();
+            Assert.Equal(2, rows.TemplatedItems.Count);
 
-            await vm.ApplySearch("fissure");
+            vm.SearchViewModel.SearchWord = "fissure";
+            await vm.SearchViewModel.SearchCommand.ExecuteAsync();
 
             Assert.Equal("Fissure mur", vm.DisplayedReserves.Single().Model.Intitule);
+            Assert.Single(rows.TemplatedItems);
         });
     }
 }

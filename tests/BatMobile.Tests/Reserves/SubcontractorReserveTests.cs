@@ -13,6 +13,7 @@ using BatMobile.Site.Reserve.ReservesList;
 using BatMobile.Skeleton;
 using BatMobile.Skeleton.Users;
 using Rg.Plugins.Popup.Services;
+using Xamarin.Forms;
 using Xunit;
 
 namespace BatMobile.Tests.Reserves
@@ -32,25 +33,26 @@ namespace BatMobile.Tests.Reserves
             reserve.AddFirstHistoElements();
             await reserve.SaveForImport();
 
-            await new SiteTileViewModel(s.Site).OpenSiteAsync();
-            var section = (ReservesSectionViewModel)((SectionPage)CurrentPage).ViewModel;
-            await AppTestHost.Until(() => !section.IsLoading);
-            await section.SwitchToElementsCommand.ExecuteAsync();
-            var list = (ReservesListViewModel)((ReservesListPage)CurrentPage).ViewModel;
+            // Site tile, section, list, then his reserve's row.
+            var list = await s.OpenListAsync();
             await AppTestHost.Until(() => list.DisplayedReserves.Count == 1);
-            await list.OpenReserveInFormCommand.ExecuteAsync(list.DisplayedReserves.Single());
-            var form = (SubcontractorReserveFormViewModel)((ReserveFormPageSubcontractor)CurrentPage).ViewModel;
-            var st = (ReserveEditionSubcontractorViewModel)form.DescriptionVM;
+            var row = ((ITemplatedItemsView<Cell>)ReserveSite.Views<ListView>().Single()).TemplatedItems[0];
+            await ReserveSite.Views<SolbeRia.XForms.SDK.Controls.Buttons.ContentButton>(row).Single(b => b.Command == list.OpenReserveInFormCommand).OnTappedAction();
+            await AppTestHost.Until(() => CurrentPage is ReserveFormPageSubcontractor);
+            var page = (ReserveFormPageSubcontractor)CurrentPage;
+            var st = (ReserveEditionSubcontractorViewModel)((SubcontractorReserveFormViewModel)page.ViewModel).DescriptionVM;
             await AppTestHost.Until(() => st.CorrectCommand.CanExecute(null));
 
-            await st.CorrectCommand.ExecuteAsync();
+            // "Corrected", his observations in the editor, its cross, then the form's validate item.
+            ReserveSite.Tap(ReserveSite.Views<Button>().Single(b => b.Text == Wording.Business.reservCorrection));
+            await AppTestHost.Until(() => PopupNavigation.Instance.PopupStack.OfType<SubcontractorInfosEditor>().Any());
             var editor = PopupNavigation.Instance.PopupStack.OfType<SubcontractorInfosEditor>().Single();
-            st.SousTraitantCommentaire = "Repris";
+            ReserveSite.Views<Entry>(editor).Single().Text = "Repris";
             editor.CloseCommand.Execute(null);
             await AppTestHost.Until(() => !PopupNavigation.Instance.PopupStack.Contains(editor));
-            Assert.True(await form.ValidateFormPageAsync(false));
+            page.ToolBarItemsPrimary.Single(i => i.Text == "\uf00c").Command.Execute(null);
+            await AppTestHost.Until(() => CurrentPage is ReservesListPage);
 
-            Assert.IsType<ReservesListPage>(CurrentPage);
             await AppTestHost.Until(() => PopupNavigation.Instance.PopupStack.OfType<NotificationPopup>().Any(n => n.Notification.Text == Wording.Skeleton.subcontractorSynchroSuggestion));
             var saved = await ReserveSite.StoredAsync<ReserveOprModel>(reserve.Id);
             Assert.Equal(((int)ReserveState.Corrected, "Repris", ActionFlag.ToUpdate), (saved.State, saved.SousTraitantCommentaire, saved.ActionFlag));

@@ -1,4 +1,5 @@
 using BatMobile.SDK.Controls.PhotoGallery;
+using BatMobile.SDK.Loc;
 using BatMobile.SDK.Controls.StateRadioButtons;
 using BatMobile.Site.Reserve.Edition;
 using BatMobile.Site.Reserve.Forms.LegacyFields.RDV;
@@ -33,9 +34,11 @@ namespace BatMobile.Site.Reserve.FormTabs.Subcontractor
 
             var correctButton = new Button();
             correctButton.SetBinding(Button.CommandProperty, nameof(ReserveEditionSubcontractorViewModel.CorrectCommand));
+            correctButton.SetBinding(Button.TextProperty, new LocExtension { Dict = "Wording.Business", Assembly = "BatMobile", Text = "reservCorrection" }.ProvideValue(null));
 
             var cancelButton = new Button();
             cancelButton.SetBinding(Button.CommandProperty, nameof(ReserveEditionSubcontractorViewModel.CancelCorrectionCommand));
+            cancelButton.SetBinding(Button.TextProperty, new LocExtension { Dict = "Wording.Business", Assembly = "BatMobile", Text = "reservCorrectionCanceled" }.ProvideValue(null));
 
             var signaturesContainer = new StackLayout();
             // Hides both signature blocks together; each block's own show flag only matters while
