@@ -15,11 +15,13 @@ namespace Xamarin.CommunityToolkit.UI.Views
         public static readonly BindableProperty ContentTemplateProperty = BindableProperty.Create(nameof(ContentTemplate), typeof(DataTemplate), typeof(Expander), propertyChanged: (b, o, n) => ((Expander)b).Build());
         public static readonly BindableProperty IsExpandedProperty = BindableProperty.Create(nameof(IsExpanded), typeof(bool), typeof(Expander), false, BindingMode.TwoWay, propertyChanged: (b, o, n) => ((Expander)b).Build());
         public static readonly BindableProperty ExpandAnimationEasingProperty = BindableProperty.Create(nameof(ExpandAnimationEasing), typeof(Easing), typeof(Expander));
+        // Its own, as the toolkit's: XAML sets the content through it (ContentView's would replace the header's layout).
+        public static new readonly BindableProperty ContentProperty = BindableProperty.Create(nameof(Content), typeof(View), typeof(Expander), propertyChanged: (b, o, n) => ((Expander)b).Build());
         public static readonly BindableProperty CollapseAnimationEasingProperty = BindableProperty.Create(nameof(CollapseAnimationEasing), typeof(Easing), typeof(Expander));
 
         private readonly StackLayout _layout = new StackLayout { Spacing = 0 };
         private readonly TapGestureRecognizer _headerTap = new TapGestureRecognizer();
-        private View _content;
+        private View _made;
 
         public Expander()
         {
@@ -34,15 +36,7 @@ namespace Xamarin.CommunityToolkit.UI.Views
         public Easing CollapseAnimationEasing { get => (Easing)GetValue(CollapseAnimationEasingProperty); set => SetValue(CollapseAnimationEasingProperty, value); }
 
         /// <summary>The view shown under the header while expanded; made from ContentTemplate when not given.</summary>
-        public new View Content
-        {
-            get => _content;
-            set
-            {
-                _content = value;
-                Build();
-            }
-        }
+        public new View Content { get => (View)GetValue(ContentProperty); set => SetValue(ContentProperty, value); }
 
         /// <summary>Lays the expander out again after its content changed size.</summary>
         public void ForceUpdateSize() => InvalidateLayout();
@@ -56,10 +50,11 @@ namespace Xamarin.CommunityToolkit.UI.Views
                     Header.GestureRecognizers.Add(_headerTap);
                 _layout.Children.Add(Header);
             }
-            if (IsExpanded && _content == null && ContentTemplate != null)
-                _content = (View)ContentTemplate.CreateContent();
-            if (IsExpanded && _content != null)
-                _layout.Children.Add(_content);
+            if (IsExpanded && Content == null && _made == null && ContentTemplate != null)
+                _made = (View)ContentTemplate.CreateContent();
+            var content = Content ?? _made;
+            if (IsExpanded && content != null)
+                _layout.Children.Add(content);
         }
     }
 }

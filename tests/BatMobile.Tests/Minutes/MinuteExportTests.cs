@@ -32,6 +32,8 @@ namespace BatMobile.Tests.Minutes
             await AppTestHost.Until(() => options.Sections.Any());
             // The user picks the options on their tiles: one report type, the general notes alone.
             Assert.True(MinutesSpace.Shows(popup, options.ReportTypes.First().ToString()));
+            // The sections are under their header: a tap opens them.
+            BatMobile.Host.Platform.HostScreen.Tap(BatMobile.Host.Platform.HostScreen.Find(Wording.Minutes.exportSectionSections, "tap"));
             var general = options.Sections.First(s => s.Section == Section.General);
             foreach (var picked in options.SelectedReportTypes.Cast<object>().Concat(options.SelectedSections).Where(o => o != general).ToList())
                 MinutesSpace.Tap(popup, null, picked);
