@@ -166,7 +166,7 @@ namespace BatMobile.Skeleton.Synchronization.PreSynchronization
             // The command is looked up on the popup's own BindingContext rather than on the row
             // item, so every row shares one toggle command; the row itself ("." below) is passed
             // as the parameter.
-            button.SetBinding(ContentButton.CommandProperty, new Binding("BindingContext.SwitchItemCheckedCommand", source: this.FindByName<PreSynchroPopup>("preSynchroPopup")));
+            button.SetBinding(ContentButton.CommandProperty, new Binding("BindingContext.SwitchItemCheckedCommand", source: preSynchroPopup));
             button.SetBinding(ContentButton.CommandParameterProperty, new Binding("."));
             button.SetValue(ContentButton.ClickedOpacityProperty, 0.8);
 
