@@ -12,39 +12,60 @@ using BatMobile.Skeleton;
 using BatMobile.Skeleton.Framework;
 using SolbeRia.XForms.SDK.Controls.TreeView.Tree;
 using SolbeRia.XForms.SDK.Utils;
+using BatMobile.Site.CompteRendu.Views.TreeView.Intemperies.Edition;
+using System.Threading.Tasks;
+using BatMobile.Site.CompteRendu.Views.MinuteMenu;
 using Xunit;
 
 namespace BatMobile.Tests.Minutes
 {
     public class MinuteTreeTests : SignedInTests
     {
+        /// <summary>Menu → the sub-section's tree page (<paramref name="id"/>), loaded.</summary>
+        static async Task<(PageSkeleton page, T tree)> OpenTreeAsync<T>(MinuteMenuViewModel menu, string id) where T : MinuteTreeViewModelBase
+        {
+            await menu.OpenSubSectionCommand.ExecuteAsync(menu.Sections.OfType<MinuteMultiSectionViewModel>().SelectMany(s => s.SubSections).Single(s => s.SubSection.Id == id));
+            var page = (PageSkeleton)AppViewModel.Instance.Nav.CurrentPage;
+            var tree = (T)page.ViewModel;
+            await AppTestHost.Until(() => !tree.IsLoading);
+            return (page, tree);
+        }
+
+        /// <summary>Writes <paramref name="text"/> in the edition popup of type P and taps its validate button.</summary>
+        static async Task WriteAsync<P>(string text) where P : Rg.Plugins.Popup.Pages.PopupPage
+        {
+            var popup = await MinutesSpace.PopupAsync<P>();
+            var editor = (MinuteElementEditionViewModelBase)popup.BindingContext;
+            editor.Content = text;
+            MinutesSpace.Tap(popup, ((dynamic)editor).ValidateCommand);
+            await AppTestHost.Until(() => !Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Contains(popup));
+        }
+
         /// <summary>
-        /// H2. From the menu, the progress notes open in the tree; a title and a task are written through their
-        /// editors, then the task is dragged into the title: the section saved for sync holds that structure.
+        /// H2. From the menu, the progress notes open in the tree; a title (the empty tree's button) and a task (the
+        /// creation bar's button) are written through their editors and shown, then the task is dragged into the
+        /// title: the section saved for sync holds that structure.
         /// </summary>
         [Fact]
         public void WriteTitleAndTask_ThenMoveTheTaskIntoTheTitle() => AppTestHost.Run(async () =>
         {
             var (site, minute, menu) = await MinuteMenuTests.OpenMinuteAsync();
-            var progress = menu.Sections.OfType<MinuteMultiSectionViewModel>().SelectMany(s => s.SubSections).Single(s => s.SubSection.Id == MinuteCreationHelper.ProgressSubSectionId);
-            await menu.OpenSubSectionCommand.ExecuteAsync(progress);
-            var tree = (NotesMinuteTreeViewModel)((PageSkeleton)AppViewModel.Instance.Nav.CurrentPage).ViewModel;
-            await AppTestHost.Until(() => !tree.IsLoading);
+            var (page, tree) = await OpenTreeAsync<NotesMinuteTreeViewModel>(menu, MinuteCreationHelper.ProgressSubSectionId);
 
-            var adding = tree.AddRootTitleCommand.ExecuteAsync();
-            var titleEditor = (MinuteElementTitleEditionViewModel)(await MinutesSpace.PopupAsync<MinuteElementTitleEditionPopup>()).BindingContext;
-            titleEditor.Content = "Structure";
-            await titleEditor.ValidateCommand.ExecuteAsync();
-            await MinutesSpace.Within(adding);
-            adding = tree.AddRootNoteCommand.ExecuteAsync(true);
-            var noteEditor = (MinuteElementNoteEditionViewModel)(await MinutesSpace.PopupAsync<MinuteElementNoteEditionPopup>()).BindingContext;
-            noteEditor.Content = "Pour the slab";
-            await noteEditor.ValidateCommand.ExecuteAsync();
-            await MinutesSpace.Within(adding);
+            MinutesSpace.Tap(page, tree.AddRootTitleCommand);
+            await WriteAsync<MinuteElementTitleEditionPopup>("Structure");
+            await AppTestHost.Until(() => MinutesSpace.Shows(page, "Structure"));
+            MinutesSpace.Click(MinutesSpace.Views<MinuteElementCreationButton>(page).First(b => b.CreateCommand == tree.AddRootNoteCommand && true.Equals(b.CreateCommandParameter)).Content);
+            await WriteAsync<MinuteElementNoteEditionPopup>("Pour the slab");
+            await AppTestHost.Until(() => MinutesSpace.Shows(page, "Pour the slab"));
+            // The task's row opens it again in its editor.
+            MinutesSpace.Click(MinutesSpace.Views<MinuteElementNoteView>(page).Single());
+            await WriteAsync<MinuteElementNoteEditionPopup>("Pour the slab on Monday");
+            await AppTestHost.Until(() => MinutesSpace.Shows(page, "Pour the slab on Monday"));
 
             var title = (Tree<MinuteElementViewModelBase>)tree.RootNode.Items[0];
             var task = (INode<MinuteElementViewModelBase>)tree.RootNode.Items[1];
-            Assert.Equal(("Structure", MinuteNoteType.Task), (title.Data.Element.Content, ((MinuteElementNote)task.Data.Element).Type));
+            Assert.Equal(("Structure", MinuteNoteType.Task, "Pour the slab on Monday"), (title.Data.Element.Content, ((MinuteElementNote)task.Data.Element).Type, task.Data.Element.Content));
             tree.RootNode.Remove(task);
             title.Add(task);
 
@@ -53,6 +74,22 @@ namespace BatMobile.Tests.Minutes
             Assert.Equal(new[] { title.Data.Element.Id }, subSection.Structure["Root"]);
             Assert.Equal(2, subSection.Elements.Count);
             Assert.Equal(CouchDB.Document.ActionFlag.ToUpdate, (await minute.GetGeneralNotesAsync()).ActionFlag);
+        });
+
+        /// <summary>H2 weather: the weather page's button adds an entry, written in its popup, shown and saved.</summary>
+        [Fact]
+        public void WeatherEntry_AddedFromThePage_IsShownAndSaved() => AppTestHost.Run(async () =>
+        {
+            var (site, minute, menu) = await MinuteMenuTests.OpenMinuteAsync();
+            var (page, tree) = await OpenTreeAsync<IntemperiesMinuteTreeViewModel>(menu, "WeatherSubSection");
+
+            MinutesSpace.Tap(page, tree.AddRootNoteCommand, false);
+            await WriteAsync<IntemperieEditionPopup>("Heavy rain");
+
+            await AppTestHost.Until(() => MinutesSpace.Shows(page, "Heavy rain"));
+            var subSection = (MinuteSubSectionWithElements)(await minute.GetGeneralNotesAsync()).GetSubSection("WeatherSubSection");
+            await AppTestHost.Until(() => subSection.Elements.Count == 1);
+            Assert.Equal("Heavy rain", subSection.Elements.Single().Content);
         });
 
         /// <summary>H2 delays: a task's delay counts from its expected end (or the custom date) to the minute's date.</summary>

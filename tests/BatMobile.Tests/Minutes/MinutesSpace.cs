@@ -66,8 +66,15 @@ namespace BatMobile.Tests.Minutes
         public static void Tap(Element root, System.Windows.Input.ICommand command, object parameter = null)
         {
             var button = Views<SolbeRia.XForms.SDK.Controls.Buttons.ContentButton>(root)
-                .First(b => (command == null || b.Command == command) && (parameter == null || b.CommandParameter == parameter) && b.IsEnabled);
+                .First(b => (command == null || b.Command == command) && (parameter == null || Equals(b.CommandParameter, parameter)) && b.IsEnabled);
             button.Command.Execute(button.CommandParameter);
+        }
+
+        /// <summary>Clicks <paramref name="view"/> (a row, a creation button's frame) as its DraggableView click does.</summary>
+        public static void Click(VisualElement view)
+        {
+            var command = SolbeRia.XForms.SDK.Controls.DragAndDrop.DraggableView.GetClickCommand(view);
+            command.Execute(view.GetValue(SolbeRia.XForms.SDK.Controls.DragAndDrop.DraggableView.ClickCommandParameterProperty));
         }
 
         /// <summary>Whether a label of <paramref name="root"/> shows <paramref name="text"/>.</summary>

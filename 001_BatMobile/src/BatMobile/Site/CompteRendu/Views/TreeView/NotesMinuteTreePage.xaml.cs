@@ -26,6 +26,11 @@ namespace BatMobile.Site.CompteRendu.Views.TreeView
         public NotesMinuteTreePage (IPageSkeletonViewModel vm) : base (vm, false, true)
         {
             InitializeComponent ();
+            // The rows of the tree, of its drop zones and of the clipboard and trash, from the page's template pieces.
+            treeView.ItemTemplateSelector = new NotesMinuteDataTemplateSelector { TitleTemplate = new DataTemplate(LoadTitleDataTemplate), NoteTemplate = new DataTemplate(LoadNoteDataTemplate) };
+            treeView.DropZoneTemplate = new ControlTemplate(LoadDropZoneDataTemplate);
+            clipboardView.ClipboardItemsTemplateSelector = trashView.ClipboardItemsTemplateSelector =
+                new NotesMinuteDataTemplateSelector { TitleTemplate = new DataTemplate(typeof(MinuteElementTitleView)), NoteTemplate = new DataTemplate(LoadPlainNoteDataTemplate) };
 
             DraggableView.DragStarted += DraggableView_DragStarted;
             DraggableView.DragEnded += DraggableView_DragEnded;

@@ -26,6 +26,12 @@ namespace BatMobile.Site.CompteRendu.Views.TreeView.Intemperies
             : base(vm)
         {
             InitializeComponent();
+            // The rows of the tree (groups and editable entries), of its drop zones and of the clipboard and trash,
+            // from the page's template pieces.
+            treeView.ItemTemplateSelector = new NotesMinuteDataTemplateSelector { TitleTemplate = MinuteIntemperiesGroupTemplate(), NoteTemplate = MinuteTextEditionTemplate() };
+            treeView.DropZoneTemplate = new ControlTemplate(() => AddMinuteTemplate().CreateContent());
+            clipboardView.ClipboardItemsTemplateSelector = trashView.ClipboardItemsTemplateSelector =
+                new NotesMinuteDataTemplateSelector { TitleTemplate = MinuteIntemperiesGroupTemplate(), NoteTemplate = MinuteIntemperiesTemplate() };
 
             DraggableView.DragStarted += DraggableView_DragStarted;
             DraggableView.DragEnded += DraggableView_DragEnded;
