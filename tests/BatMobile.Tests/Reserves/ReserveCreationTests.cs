@@ -19,11 +19,11 @@ namespace BatMobile.Tests.Reserves
             var page = await s.OpenPlanAsync();
             var wizard = ReserveSite.Views<WizardCreationChecklist>().Single();
 
-            ReserveSite.Tap(ReserveSite.Views<Button>().Single(b => b.Text == "+"));
+            ReserveSite.Tap("+", "button");
             // The renderer's tap, in view pixels: the page's point (0.5, 0.25).
             ReserveSite.Views<LayeredPdfView>().Single().DocumentView.NotifySingleTapped(100, 75);
             await AppTestHost.Until(() => wizard.IsVisible);
-            ReserveSite.Tap(ReserveSite.Views<RoundedButton>(wizard).Single(b => ReserveSite.Views<Label>(b).Any(l => l.Text == Wording.Skeleton.validate)));
+            ReserveSite.Tap(Wording.Skeleton.validate, "tap");
             await AppTestHost.Until(() => !wizard.IsVisible);
 
             var saved = await ReserveSite.StoredAsync<ReserveOprModel>((await ReservesAccessor.GetReservesOprBySiteAsync(s.Site)).Single().Id);

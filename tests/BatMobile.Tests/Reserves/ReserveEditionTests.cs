@@ -29,8 +29,7 @@ namespace BatMobile.Tests.Reserves
             {
                 var list = await s.OpenListAsync();
                 await AppTestHost.Until(() => list.DisplayedReserves.Count == 1);
-                var row = ((ITemplatedItemsView<Cell>)ReserveSite.Views<ListView>().Single()).TemplatedItems[0];
-                await ReserveSite.Views<SolbeRia.XForms.SDK.Controls.Buttons.ContentButton>(row).Single(b => b.Command == list.OpenReserveInFormCommand).OnTappedAction();
+                ReserveSite.Tap("<f054>", "tap"); // the row's chevron
             }
             await AppTestHost.Until(() => ReserveSite.CurrentPage is ReserveFormPage);
             var form = (ReserveFormViewModel)((ReserveFormPage)ReserveSite.CurrentPage).ViewModel;

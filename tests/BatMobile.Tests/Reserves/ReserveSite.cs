@@ -8,6 +8,7 @@ using SolbeRia.Forms.Core.Fields.Custom;
 using System.Threading.Tasks;
 using BatMobile.Database;
 using BatMobile.Host;
+using BatMobile.Host.Platform;
 using BatMobile.Modules;
 using BatMobile.Site;
 using BatMobile.Site.Decoupage.Model;
@@ -103,7 +104,7 @@ namespace BatMobile.Tests.Reserves
         public async Task<ReservesListViewModel> OpenListAsync()
         {
             await OpenSectionAsync();
-            ((SectionPage)CurrentPage).ToolBarItemsPrimary.Single(i => i.Description == Wording.Business.goToList && i.Command?.CanExecute(null) == true).Command.Execute(null);
+            Tap(Wording.Business.goToList, "tool");
             await AppTestHost.Until(() => CurrentPage is ReservesListPage);
             // The platform lays the shown page out (a tablet's width: the list shows its large template).
             CurrentPage.Layout(new Rectangle(0, 0, 1280, 800));
@@ -126,20 +127,17 @@ namespace BatMobile.Tests.Reserves
             return section;
         }
 
-        /// <summary>The views of the current page (or <paramref name="root"/>) of type <typeparamref name="T"/>.</summary>
+        /// <summary>
+        /// The views of type <typeparamref name="T"/> under <paramref name="root"/>, the current page by default: the views
+        /// that the platform's renderers drive (the PDF view, the pins, the drop targets), which the screen lists none of.
+        /// </summary>
         public static IEnumerable<T> Views<T>(Element root = null) => Descendants(root ?? CurrentPage).OfType<T>();
 
         private static IEnumerable<Element> Descendants(Element e) =>
             new[] { e }.Concat(((IElementController)e).LogicalChildren.SelectMany(Descendants));
 
-        /// <summary>A tap on the view, as the platform sends it: a button's click, else its tap gesture.</summary>
-        public static void Tap(View view)
-        {
-            if (view is Button button)
-                ((IButtonController)button).SendClicked();
-            else
-                view.GestureRecognizers.OfType<TapGestureRecognizer>().Single().SendTapped(view);
-        }
+        /// <summary>A tap on the screen's first line of <paramref name="kind"/> that shows <paramref name="text"/>.</summary>
+        public static void Tap(string text, string kind = null) => HostScreen.Tap(HostScreen.Find(text, kind));
 
         /// <summary>The questions asked since the last <see cref="Answer"/>.</summary>
         public static IEnumerable<string> Asked => AppTestHost.Alerts.Select(a => a.Message);

@@ -22,8 +22,7 @@ namespace BatMobile.Tests.Reserves
             var list = await s.OpenListAsync();
             var page = (ReservesListPage)ReserveSite.CurrentPage;
             // [⋮] multiple edition, select all, confirm.
-            var edition = page.ToolBarItemsSecondary.Single(i => i.Description == Wording.Business.multipleEdition);
-            edition.Command.Execute(edition.CommandParameter);
+            ReserveSite.Tap(Wording.Business.multipleEdition, "menu");
             page.ToolbarStandaloneItems.Single(i => i.Command == list.SwitchAllCommand).Command.Execute(null);
             page.ToolbarStandaloneItems.Single(i => i.Text == "\uF00C").Command.Execute(null);
             ReservesBulkEditionPopup popup = null;
@@ -34,7 +33,7 @@ namespace BatMobile.Tests.Reserves
             ReserveSite.Views<FilterableComboBox>(popup).Single().SelectedItem = vm.Fields.Single(f => f.Fields.Single() is StateFieldViewModel);
             ((StateFieldViewModel)vm.SelectedField.Fields.Single()).SetStateCommand.Execute(ReserveModelBase.STATE_CLOS);
             ReserveSite.Answer(confirmed);
-            ReserveSite.Tap(ReserveSite.Views<Button>(popup).Single(b => b.Text == Wording.Skeleton.validate));
+            ReserveSite.Tap(Wording.Skeleton.validate, "button");
             await AppTestHost.Until(() => ReserveSite.Asked.Any() && !vm.IsLoading && PopupNavigation.Instance.PopupStack.Contains(popup) != confirmed);
 
             Assert.Single(ReserveSite.Asked, q => q == Wording.Business.defectsModificationConfirm);

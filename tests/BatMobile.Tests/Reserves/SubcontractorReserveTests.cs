@@ -1,5 +1,6 @@
 using System.Linq;
 using BatMobile.CouchDB.Document;
+using BatMobile.Host.Platform;
 using BatMobile.Modules;
 using BatMobile.SDK.Controls.Notification;
 using BatMobile.Site;
@@ -36,21 +37,20 @@ namespace BatMobile.Tests.Reserves
             // Site tile, section, list, then his reserve's row.
             var list = await s.OpenListAsync();
             await AppTestHost.Until(() => list.DisplayedReserves.Count == 1);
-            var row = ((ITemplatedItemsView<Cell>)ReserveSite.Views<ListView>().Single()).TemplatedItems[0];
-            await ReserveSite.Views<SolbeRia.XForms.SDK.Controls.Buttons.ContentButton>(row).Single(b => b.Command == list.OpenReserveInFormCommand).OnTappedAction();
+            ReserveSite.Tap("<f054>", "tap"); // the row's chevron
             await AppTestHost.Until(() => CurrentPage is ReserveFormPageSubcontractor);
             var page = (ReserveFormPageSubcontractor)CurrentPage;
             var st = (ReserveEditionSubcontractorViewModel)((SubcontractorReserveFormViewModel)page.ViewModel).DescriptionVM;
             await AppTestHost.Until(() => st.CorrectCommand.CanExecute(null));
 
             // "Corrected", his observations in the editor, its cross, then the form's validate item.
-            ReserveSite.Tap(ReserveSite.Views<Button>().Single(b => b.Text == Wording.Business.reservCorrection));
+            ReserveSite.Tap(Wording.Business.reservCorrection, "button");
             await AppTestHost.Until(() => PopupNavigation.Instance.PopupStack.OfType<SubcontractorInfosEditor>().Any());
             var editor = PopupNavigation.Instance.PopupStack.OfType<SubcontractorInfosEditor>().Single();
-            ReserveSite.Views<Entry>(editor).Single().Text = "Repris";
+            HostScreen.Type(HostScreen.Lines().First(l => l.Kind == "entry").Number, "Repris");
             editor.CloseCommand.Execute(null);
             await AppTestHost.Until(() => !PopupNavigation.Instance.PopupStack.Contains(editor));
-            page.ToolBarItemsPrimary.Single(i => i.Text == "\uf00c").Command.Execute(null);
+            ReserveSite.Tap(Wording.Skeleton.validate, "tool");
             await AppTestHost.Until(() => CurrentPage is ReservesListPage);
 
             await AppTestHost.Until(() => PopupNavigation.Instance.PopupStack.OfType<NotificationPopup>().Any(n => n.Notification.Text == Wording.Skeleton.subcontractorSynchroSuggestion));
