@@ -11,7 +11,12 @@ using BatMobile.Site.CompteRendu.Models.Archive;
 using BatMobile.Site.CompteRendu.Section;
 using BatMobile.Site.CompteRendu.Views.MinuteMenu;
 using BatMobile.Skeleton.Save;
+using BatMobile.Modules;
+using BatMobile.Site.CompteRendu.Views.MinutesList;
+using BatMobile.Skeleton;
+using BatMobile.Skeleton.Framework;
 using Xunit;
+using ApplicationModuleTileViewModel = BatMobile.Modules.Tiles.ApplicationModuleTileViewModel;
 
 namespace BatMobile.Tests.Minutes
 {
@@ -21,10 +26,17 @@ namespace BatMobile.Tests.Minutes
         {
             var site = await MinutesSpace.SignInAsync();
             var minute = await MinuteCreationHelper.CreateNewMinuteAsync(site.Id, "Weekly", null);
-            var minuteVM = new SiteMinuteViewModel(minute, null, true);
-            await minuteVM.LoadVMAsync();
-            var menu = new MinuteMenuViewModel(minuteVM, site);
-            await AppViewModel.Instance.NavigateAsync(new MinuteMenuPage(menu));
+            // Sites page → the site's tile → the minutes tile → the minute's row.
+            await new SiteTileViewModel(site).OpenSiteAsync();
+            var home = (MultiModulesViewModel)((PageSkeleton)AppViewModel.Instance.Nav.CurrentPage).ViewModel;
+            await AppTestHost.Until(() => !home.IsLoading);
+            await ((ApplicationModuleTileViewModel)home.Modules.Single(m => m.Model.Module == ApplicationModule.CR)).OpenCommand.ExecuteAsync();
+            var listPage = (MinutesListPage)AppViewModel.Instance.Nav.CurrentPage;
+            var list = (MinutesListViewModel)listPage.ViewModel;
+            await AppTestHost.Until(() => !list.IsLoading && list.Minutes.Any());
+            MinutesSpace.Tap(listPage, list.OpenCRCommand, list.Minutes.Single());
+            await AppTestHost.Until(() => AppViewModel.Instance.Nav.CurrentPage is MinuteMenuPage);
+            var menu = (MinuteMenuViewModel)((MinuteMenuPage)AppViewModel.Instance.Nav.CurrentPage).ViewModel;
             await AppTestHost.Until(() => !menu.IsLoading);
             return (site, minute, menu);
         }
