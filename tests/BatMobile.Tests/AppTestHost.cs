@@ -41,7 +41,12 @@ namespace BatMobile.Tests
                 return;
             }
             _started = true;
-            Environment.SetEnvironmentVariable("PCLSTORAGE_LOCALSTORAGE", Path.Combine(Path.GetTempPath(), "BatMobile.Tests", Guid.NewGuid().ToString("N")));
+            string storage = Path.Combine(Path.GetTempPath(), "BatMobile.Tests", Guid.NewGuid().ToString("N"));
+            Environment.SetEnvironmentVariable("PCLSTORAGE_LOCALSTORAGE", storage);
+            // The app is installed at the version the tests run as: no first launch nor update (whose release notes a sign-in shows).
+            Xamarin.Essentials.FileSystem.AppDataDirectory = storage;
+            Directory.CreateDirectory(storage);
+            File.WriteAllText(Path.Combine(storage, "VersionTracking.txt"), Xamarin.Essentials.AppInfo.VersionString);
             HostForms.Init();
             HostForms.MainLoop.Invoke(HostServices.Register);
         }
