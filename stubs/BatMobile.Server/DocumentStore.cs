@@ -53,6 +53,15 @@ namespace BatMobile.Server
             return (200, response);
         }
 
+        /// <summary>Stores <paramref name="doc"/> as a PUT of <paramref name="path"/> does, and gives its stored form.</summary>
+        public JObject Store(string path, JObject doc) => Put(path, doc).Doc;
+
+        /// <summary>The document of <paramref name="path"/> (its folder and id), or null.</summary>
+        public JObject Find(string path) => _documents.TryGetValue(path, out Entry entry) ? entry.Doc : null;
+
+        /// <summary>The documents stored right under <paramref name="folder"/>, in the order of their sequence.</summary>
+        public IEnumerable<JObject> Under(string folder) => _documents.Values.Where(entry => entry.Folder == folder).OrderBy(entry => entry.Sequence).Select(entry => entry.Doc);
+
         private Entry Put(string path, JObject doc)
         {
             List<string> segments = path.Split('/').ToList();

@@ -13,9 +13,10 @@ namespace BatMobile.Server
 {
     /// <summary>
     /// Answers the app's calls on http://127.0.0.1:8080/ (or the port given by --port), one at a time: the direct-grant
-    /// sign-in (random tokens kept in memory, which never expire), the server's meta, the current user and the one space
-    /// built from the token's user name, the licences service (which refuses every seat and licence), and for every other
-    /// web services path a document store kept in memory.
+    /// sign-in (random tokens kept in memory, which never expire), the server's meta, the current user (as edited) and the
+    /// one space built from the token's user name, the licences service (which refuses every seat and licence), the demo's
+    /// contact form (without a token), the web services whose callers read their own shapes (<see cref="WebServices"/>),
+    /// and for every other web services path a document store kept in memory.
     /// </summary>
     public static class Program
     {
@@ -25,6 +26,7 @@ namespace BatMobile.Server
         private static readonly Dictionary<string, string> UserByAccessToken = new Dictionary<string, string>();
         private static readonly Dictionary<string, string> UserByRefreshToken = new Dictionary<string, string>();
         private static readonly DocumentStore Store = new DocumentStore();
+        private static readonly Dictionary<string, JObject> Users = new Dictionary<string, JObject>();
 
         public static void Main(string[] args)
         {
@@ -79,13 +81,23 @@ namespace BatMobile.Server
             {
                 return (200, new JObject { ["ObvobexUrl"] = host + "/obvobex", ["BelneRelWebUrl"] = host + "/app", ["AuthenticationUrl"] = host });
             }
+            if (method == "POST" && path == "webservices/marketingservices/contact")
+            {
+                // The demo's contact form is sent without a token; it is kept.
+                return Store.Answer(method, "marketingservices/contact", query, body);
+            }
             if (!UserByAccessToken.TryGetValue(Credential(authorization, "Bearer") ?? "", out string user))
             {
                 return (401, Error("unauthorized", "unknown access token", 401));
             }
             if (path == CurrentUser)
             {
-                return (200, User(user));
+                // A POST gives the edited fields (firstname, lastname, email): they are kept.
+                if (!Users.TryGetValue(user, out JObject current))
+                    Users[user] = current = User(user);
+                if (method == "POST")
+                    current.Merge(JObject.Parse(body));
+                return (200, current);
             }
             if (path == CurrentUser + "/spaces")
             {
@@ -106,6 +118,9 @@ namespace BatMobile.Server
             }
             if (path.StartsWith("webservices/"))
             {
+                var answer = WebServices.Answer(Store, method, path.Substring("webservices/".Length), query["target-db"], user, body);
+                if (answer != null)
+                    return answer.Value;
                 // Each space (target-db) has its own documents.
                 return Store.Answer(method, query["target-db"] + "/" + path.Substring("webservices/".Length), query, body);
             }
