@@ -11,9 +11,10 @@ namespace BatMobile.SDK.Utils
 
     /// <summary>
     /// Live, filtered view of Source. View and Count follow changes to Source only after InitAsync
-    /// has run.
+    /// has run. As an INotifyCollectionChanged (what a bound list or layout listens to) it tells of
+    /// the View's changes.
     /// </summary>
-    public class CollectionViewSource<T> : ObservableObject, IEnumerable<T>
+    public class CollectionViewSource<T> : ObservableObject, IEnumerable<T>, INotifyCollectionChanged
     {
         private ObservableCollection<T> _source;
 
@@ -48,6 +49,12 @@ namespace BatMobile.SDK.Utils
         }
 
         public event NotifyCollectionChangedEventHandler CollectionChanged;
+
+        event NotifyCollectionChangedEventHandler INotifyCollectionChanged.CollectionChanged
+        {
+            add => this._view.CollectionChanged += value;
+            remove => this._view.CollectionChanged -= value;
+        }
 
         public ObservableCollection<T> Source
         {

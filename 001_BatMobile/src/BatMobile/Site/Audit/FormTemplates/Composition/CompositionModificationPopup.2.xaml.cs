@@ -73,10 +73,10 @@ namespace BatMobile.Site.Audit.FormTemplates.Composition
                 grid.Children.Add(label);
 
                 var button = new ContentButton();
-                // Rebinds the button's context to itself so it keeps the item the template was
+                // Binds the button's context to the templated parent's, the item the template was
                 // applied to; the grid children inherit it, so their paths resolve against the
                 // item.
-                button.SetBinding(BindableObject.BindingContextProperty, new Binding("BindingContext", source: RelativeBindingSource.Self));
+                button.SetBinding(BindableObject.BindingContextProperty, new Binding("BindingContext", source: RelativeBindingSource.TemplatedParent));
                 // Tapping anywhere on the row runs the item's toggle command; the two-way checkbox
                 // binding then reflects the new IsSelected value.
                 button.SetBinding(ContentButton.CommandProperty, "ToggleIsSelectedCommand");

@@ -11,9 +11,9 @@ namespace BatMobile.Site.Audit.FormTemplates.Composition
         private object CreateItemsControl()
         {
             var itemsControl = new ItemsControl();
-            // Binds the control's BindingContext to its own BindingContext property, so it keeps
-            // the inherited context rather than taking a fixed one.
-            itemsControl.SetBinding(BindingContextProperty, new Binding("BindingContext", source: RelativeBindingSource.Self));
+            // Binds the control's BindingContext to the templated parent's, the group whose Items
+            // it lists.
+            itemsControl.SetBinding(BindingContextProperty, new Binding("BindingContext", source: RelativeBindingSource.TemplatedParent));
             itemsControl.SetValue(ScrollView.VerticalScrollBarVisibilityProperty, ScrollBarVisibility.Never);
             itemsControl.SetValue(View.HorizontalOptionsProperty, LayoutOptions.FillAndExpand);
             itemsControl.SetBinding(ItemsControl.ItemsSourceProperty, new Binding("Items"));
