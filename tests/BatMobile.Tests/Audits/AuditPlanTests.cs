@@ -1,45 +1,116 @@
 using System.Linq;
 using System.Threading.Tasks;
 using BatMobile.Database.Accessors;
-using BatMobile.FormTemplates.Audit;
 using BatMobile.Site.Audit;
 using BatMobile.Site.Audit.Elements;
+using BatMobile.Site.Audit.Elements.Edition;
 using BatMobile.Site.Audit.Elements.ViewModel;
 using BatMobile.Site.Audit.Plan;
 using BatMobile.Site.Audit.Viewer;
 using BatMobile.Site.Plan.Mesure;
-using BatMobile.Skeleton.Save;
+using BatMobile.FormTemplates.Audit;
+using Rg.Plugins.Popup.Services;
 using SkiaSharp;
+using SkiaSharp.Views.Forms;
 using SolbeRia.XForms.PdfViewer;
 using Xamarin.Forms;
 using Xunit;
+using static BatMobile.Tests.Audits.SiteData;
 
 namespace BatMobile.Tests.Audits
 {
     public class AuditPlanTests : SignedInTests
     {
-        /// <summary>G1: an element pasted on the audit layer at a plan point is saved there, on the plan, for its audit.</summary>
+        /// <summary>A tap on the plan at a point of the view, as the PDF renderer reports it.</summary>
+        static void TapPlan(AuditPlanPage page, double x, double y) => page.FindByName<LayeredPdfView>("pdfView").DocumentView.NotifySingleTapped((float)x, (float)y);
+
+        /// <summary>The elements saved on the page's plan.</summary>
+        static async Task<AuditElementBase[]> SavedAsync(AuditPlanViewModel vm, AuditAccessService service) =>
+            (await AuditAccessor.GetElementsByPartAsync(vm.Plan.Id, service.Module.Id, service.AuditId)).ToArray();
+
+        /// <summary>
+        /// G1: tool sheet "point" → the form chosen → a tap on the plan → validate in the edit bar → the element's form
+        /// saved: the element is saved at the tapped point (the plan is drawn at scale 1 from the view's origin).
+        /// </summary>
         [Fact]
-        public void ElementPlacedOnTheAuditLayerIsSavedAtItsPoint() => AppTestHost.Run(async () =>
+        public void PointElementDrawnOnThePlanIsSaved() => AppTestHost.Run(async () =>
         {
-            var (site, _, plan) = await SiteData.OpenAsync();
-            var module = new AuditModule(site.Id, AuditModule.GetDefaultAuditModuleId(site.Id)) { IsDefault = true };
-            var template = new AuditFormTemplate(IdFactory.CreateId(typeof(AuditFormTemplate))) { Name = "Cracks", Color = "#FF0000" };
-            await template.SaveForImport();
-            var service = new AuditAccessService(module, null, site.Id, "audit1");
-            var layer = new AuditPlanViewModel(site, plan, service).AuditViewModel;
-            var element = await service.CreateElementAsync(AuditFormType.Point, plan.Id, template.Id);
+            var (page, vm, service, _) = await OpenAuditPlanAsync(null, "Cracks");
+            var canvas = vm.AuditViewModel;
+            Tap(page.FindByName<StackLayout>("auditButtonsStack").Children.Last());
+            AuditFormSelectionPopup forms = null;
+            await AppTestHost.Until(() => (forms = PopupNavigation.Instance.PopupStack.OfType<AuditFormSelectionPopup>().FirstOrDefault()) != null);
+            var list = forms.Descendants().OfType<ListView>().Single();
+            await AppTestHost.Until(() => list.ItemsSource?.Cast<object>().Any() == true);
+            list.NotifyRowTapped(0, null);
+            await AppTestHost.Until(() => canvas.IsCreating);
 
-            var created = layer.CreateElementAsync(element, isCreatingFromCopy: true, point: new Point(0.25, 1.5));
-            while (!layer.CanValidateEdition && !created.IsCompleted)
-            {
-                await Task.Delay(10);
-            }
-            await layer.ValidateCommand.ExecuteAsync();
+            TapPlan(page, 50, 50);
+            var editionBar = page.FindByName<StackLayout>("editionBar");
+            Assert.True(editionBar.IsVisible);
+            ButtonOf(editionBar, canvas.ValidateCommand).SendClicked();
+            AuditElementFormPage form = null;
+            await AppTestHost.Until(() => (form = Site.SiteData.CurrentPage as AuditElementFormPage) != null && !form.ViewModel.IsLoading);
+            // What the form's navigation bar check runs.
+            await form.ViewModel.GoBackCommand.ExecuteAsync();
+            await AppTestHost.Until(() => Site.SiteData.CurrentPage == page && !vm.IsLoading);
 
-            Assert.True(await created);
-            var saved = Assert.Single(await AuditAccessor.GetElementsByPartAsync(plan.Id, module.Id, "audit1"));
-            Assert.Equal((1, 0.25, 1.0, false), (saved.Number, saved.PositionX, saved.PositionY, saved.GetIsOutOfPlan(plan)));
+            var saved = Assert.Single(await SavedAsync(vm, service));
+            Assert.Equal((1, 0.25, 0.5, false), (saved.Number, saved.PositionX, saved.PositionY, saved.GetIsOutOfPlan(vm.Plan)));
+            Assert.False(editionBar.IsVisible);
+        });
+
+        /// <summary>
+        /// G1: an element on the plan touched on the canvas → edit in its tooltip → off the plan in the edit bar: saved off
+        /// the plan, it leaves the canvas and shows in the off-plan strip.
+        /// </summary>
+        [Fact]
+        public void ElementPutOffThePlanShowsInTheStrip() => AppTestHost.Run(async () =>
+        {
+            var (page, vm, service, _) = await OpenAuditPlanAsync(new Point(0.25, 0.5), "Cracks");
+            var canvas = vm.AuditViewModel;
+            var layer = page.FindByName<AuditLayer>("auditLayer");
+            ISKCanvasViewController canvasView = layer.FindByName<SKCanvasView>("canvasView");
+            var pastille = canvas.Shapes.Single().MatrixedPastillePoint;
+            canvasView.OnTouch(new SKTouchEventArgs(1, SKTouchAction.Pressed, pastille, true));
+            canvasView.OnTouch(new SKTouchEventArgs(1, SKTouchAction.Released, pastille, false));
+            var tooltip = layer.FindByName<Frame>("tooltipFrame");
+            await AppTestHost.Until(() => tooltip.IsVisible);
+            Tap(tooltip.Descendants().OfType<View>().First(v => v.GetValue(SolbeRia.XForms.SDK.Controls.Buttons.ContentButton.CommandProperty) == canvas.EditShapeCommand));
+            await AppTestHost.Until(() => canvas.IsEditing);
+
+            ButtonOf(page.FindByName<StackLayout>("editionBar"), canvas.SetPastilleOutOfPlanCommand).SendClicked();
+            var strip = page.FindByName<StackLayout>("outOfPlanStack");
+            await AppTestHost.Until(() => strip.Children.Count == 1);
+
+            var saved = Assert.Single(await SavedAsync(vm, service));
+            Assert.True(saved.GetIsOutOfPlan(vm.Plan));
+            Assert.Equal(saved.Id, ((AuditElementPlanItemViewModel)strip.Children[0].BindingContext).Model.Id);
+            Assert.Empty(canvas.Shapes);
+        });
+
+        /// <summary>
+        /// C3 on the audit plan: tool sheet "measure distance" → two taps on the plan 100 points apart (5 m at 20 per metre)
+        /// → the edit bar closes the measure, which saves nothing.
+        /// </summary>
+        [Fact]
+        public void DistanceIsMeasuredOnThePlan() => AppTestHost.Run(async () =>
+        {
+            var (page, vm, service, _) = await OpenAuditPlanAsync(null, "Cracks");
+            var canvas = vm.AuditViewModel;
+            ButtonOf(page.FindByName<StackLayout>("actionsStackGlobal"), canvas.MeasureMeterCommand).SendClicked();
+            await AppTestHost.Until(() => canvas.IsMeasuring);
+
+            TapPlan(page, 20, 50);
+            TapPlan(page, 120, 50);
+            Assert.Equal(5, ((AuditCanvasMeterElementViewModel)canvas.SelectedShape).Distance, 6);
+            var editionBar = page.FindByName<StackLayout>("editionBar");
+            ButtonOf(editionBar, canvas.CancelEditionCommand).SendClicked();
+            await AppTestHost.Until(() => !canvas.IsMeasuring);
+
+            Assert.False(editionBar.IsVisible);
+            Assert.Empty(canvas.Shapes);
+            Assert.Empty(await SavedAsync(vm, service));
         });
 
         /// <summary>G1 rules: a surface takes no point that makes its outline cross itself, and a moved point stays on the plan.</summary>
