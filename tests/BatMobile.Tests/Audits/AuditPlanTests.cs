@@ -9,7 +9,7 @@ using BatMobile.Site.Audit.Plan;
 using BatMobile.Site.Audit.Viewer;
 using BatMobile.Site.Plan.Mesure;
 using BatMobile.FormTemplates.Audit;
-using Rg.Plugins.Popup.Services;
+using BatMobile.Host.Platform;
 using SkiaSharp;
 using SkiaSharp.Views.Forms;
 using SolbeRia.XForms.PdfViewer;
@@ -37,18 +37,13 @@ namespace BatMobile.Tests.Audits
         {
             var (page, vm, service, _) = await OpenAuditPlanAsync(null, "Cracks");
             var canvas = vm.AuditViewModel;
-            Tap(page.FindByName<StackLayout>("auditButtonsStack").Children.Last());
-            AuditFormSelectionPopup forms = null;
-            await AppTestHost.Until(() => (forms = PopupNavigation.Instance.PopupStack.OfType<AuditFormSelectionPopup>().FirstOrDefault()) != null);
-            var list = forms.Descendants().OfType<ListView>().Single();
-            await AppTestHost.Until(() => list.ItemsSource?.Cast<object>().Any() == true);
-            list.NotifyRowTapped(0, null);
+            Tap(AuditFormType.Point.TypeToString(), "row");
+            await AppTestHost.Until(() => HostScreen.CurrentPage() is AuditFormSelectionPopup && HostScreen.Lines().Any(l => l.Text == "Cracks"));
+            Tap("Cracks", "row");
             await AppTestHost.Until(() => canvas.IsCreating);
 
             TapPlan(page, 50, 50);
-            var editionBar = page.FindByName<StackLayout>("editionBar");
-            Assert.True(editionBar.IsVisible);
-            ButtonOf(editionBar, canvas.ValidateCommand).SendClicked();
+            Tap(Wording.Skeleton.validate, "button");
             AuditElementFormPage form = null;
             await AppTestHost.Until(() => (form = Site.SiteData.CurrentPage as AuditElementFormPage) != null && !form.ViewModel.IsLoading);
             // What the form's navigation bar check runs.
@@ -57,7 +52,7 @@ namespace BatMobile.Tests.Audits
 
             var saved = Assert.Single(await SavedAsync(vm, service));
             Assert.Equal((1, 0.25, 0.5, false), (saved.Number, saved.PositionX, saved.PositionY, saved.GetIsOutOfPlan(vm.Plan)));
-            Assert.False(editionBar.IsVisible);
+            Assert.DoesNotContain(HostScreen.Lines(), l => l.Text == Wording.Skeleton.validate);
         });
 
         /// <summary>
@@ -74,12 +69,12 @@ namespace BatMobile.Tests.Audits
             var pastille = canvas.Shapes.Single().MatrixedPastillePoint;
             canvasView.OnTouch(new SKTouchEventArgs(1, SKTouchAction.Pressed, pastille, true));
             canvasView.OnTouch(new SKTouchEventArgs(1, SKTouchAction.Released, pastille, false));
-            var tooltip = layer.FindByName<Frame>("tooltipFrame");
-            await AppTestHost.Until(() => tooltip.IsVisible);
-            Tap(tooltip.Descendants().OfType<View>().First(v => v.GetValue(SolbeRia.XForms.SDK.Controls.Buttons.ContentButton.CommandProperty) == canvas.EditShapeCommand));
+            // The element's tooltip shows; its pencil edits it.
+            await AppTestHost.Until(() => HostScreen.Lines().Any(l => l.Kind == "tap" && l.Text == "<f304>"));
+            Tap("<f304>", "tap");
             await AppTestHost.Until(() => canvas.IsEditing);
 
-            ButtonOf(page.FindByName<StackLayout>("editionBar"), canvas.SetPastilleOutOfPlanCommand).SendClicked();
+            Tap("\u2197", "button");
             var strip = page.FindByName<StackLayout>("outOfPlanStack");
             await AppTestHost.Until(() => strip.Children.Count == 1);
 
@@ -98,17 +93,16 @@ namespace BatMobile.Tests.Audits
         {
             var (page, vm, service, _) = await OpenAuditPlanAsync(null, "Cracks");
             var canvas = vm.AuditViewModel;
-            ButtonOf(page.FindByName<StackLayout>("actionsStackGlobal"), canvas.MeasureMeterCommand).SendClicked();
+            Tap(Wording.Business.measureDistance, "button");
             await AppTestHost.Until(() => canvas.IsMeasuring);
 
             TapPlan(page, 20, 50);
             TapPlan(page, 120, 50);
             Assert.Equal(5, ((AuditCanvasMeterElementViewModel)canvas.SelectedShape).Distance, 6);
-            var editionBar = page.FindByName<StackLayout>("editionBar");
-            ButtonOf(editionBar, canvas.CancelEditionCommand).SendClicked();
+            Tap(Wording.Skeleton.closeButton, "button");
             await AppTestHost.Until(() => !canvas.IsMeasuring);
 
-            Assert.False(editionBar.IsVisible);
+            Assert.DoesNotContain(HostScreen.Lines(), l => l.Text == Wording.Skeleton.closeButton);
             Assert.Empty(canvas.Shapes);
             Assert.Empty(await SavedAsync(vm, service));
         });

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using BatMobile.Database.Accessors;
 using BatMobile.FormTemplates.Audit;
+using BatMobile.Host.Platform;
 using BatMobile.Modules;
 using BatMobile.Modules.Tiles;
 using BatMobile.Site;
@@ -84,11 +85,7 @@ namespace BatMobile.Tests.Audits
             return (page, vm, service, templates);
         }
 
-        /// <summary>A tap on <paramref name="view"/> (its tap gesture, as the platform raises it).</summary>
-        public static void Tap(View view) => view.GestureRecognizers.OfType<TapGestureRecognizer>().Single().SendTapped(view);
-
-        /// <summary>The button under <paramref name="view"/> that runs <paramref name="command"/>.</summary>
-        public static Button ButtonOf(Element view, System.Windows.Input.ICommand command) =>
-            view.Descendants().OfType<Button>().Single(b => b.Command == command);
+        /// <summary>A finger's tap on the first line of the screen (the page or top popup) that shows <paramref name="text"/>.</summary>
+        public static void Tap(string text, string kind = null) => HostScreen.Tap(HostScreen.Find(text, kind));
     }
 }
