@@ -7,6 +7,7 @@ using BatMobile.Site.Plan;
 using BatMobile.Site.Reserve.OPR;
 using BatMobile.Tests.Framework;
 using Rg.Plugins.Popup.Services;
+using SolbeRia.XForms.PdfViewer;
 using Xamarin.Forms;
 using Xunit;
 
@@ -24,18 +25,18 @@ namespace BatMobile.Tests.Reserves
             string notes = server.Prefixes.Single() + "notes";
             AppTestHost.SettingsJson["NotesServicesDefaultHostApi"] = notes;
             NotePickerPopup.BrowsedToSite = false;
-            var vm = new PlanViewModel(s.Site, s.Plan, s.Service);
-            await vm.InitAsync();
+            var vm = (PlanViewModel)(await s.OpenPlanAsync()).ViewModel;
 
-            vm.PickNoteCommand.Execute(null);
+            ReserveSite.Tap(Wording.Business.importNote, "menu");
             ExtendedWebView web = null;
             await AppTestHost.Until(() => (web = PopupNavigation.Instance.PopupStack.OfType<NotePickerPopup>().SingleOrDefault()?.FindByName<ExtendedWebView>("webView"))?.Source != null);
             Assert.StartsWith($"{notes}?selectionmode=true&sourceId=space&chantierId={s.Site.Id}&language=", ((UrlWebViewSource)web.Source).Url);
             web.InvokeAction("{'accessToken':'A','note':{'title':'Fissure','content':[{'insert':'mur nord\\n'},{'insert':{'image':'" + server.Prefixes.Single() + "notes/img/p1.jpg'}}]}}");
             await AppTestHost.Until(() => vm.IsInAddMode);
-            vm.PlanTappedCommand.Execute(new Point(0.5, 0.25));
+            // The renderer's tap on the page's point (0.5, 0.25), then the wizard's validate.
+            ReserveSite.Views<LayeredPdfView>().Single().DocumentView.NotifySingleTapped(100, 75);
             await AppTestHost.Until(() => vm.CreationWizardOpened);
-            vm.AddQuickCreationCommand.Execute(null);
+            ReserveSite.Tap(Wording.Skeleton.validate, "tap");
             await AppTestHost.Until(() => !vm.CreationWizardOpened);
 
             var saved = await ReserveSite.StoredAsync<ReserveOprModel>((await ReservesAccessor.GetReservesOprBySiteAsync(s.Site)).Single().Id);

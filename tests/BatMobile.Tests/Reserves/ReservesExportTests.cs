@@ -65,14 +65,31 @@ namespace BatMobile.Tests.Reserves
 
             var export = vm.ExportReservesReportCommand.ExecuteAsync(Report.RapportReserves);
             await AppTestHost.Until(() => PopupNavigation.Instance.PopupStack.OfType<ReservesExportOptionsPopup>().Any());
-            var options = (ReservesExportOptionsViewModel)PopupNavigation.Instance.PopupStack.OfType<ReservesExportOptionsPopup>().Single().BindingContext;
-            await options.ExportCommand.ExecuteAsync();
+            ReserveSite.Tap("OK", "button");
             await export;
 
             Assert.Contains(asked, a => a.StartsWith("POST ") && a.Contains("/exportservices/reserves/" + vm.Site.Id));
             Assert.NotNull(await ReserveSite.StoredAsync<ReservesExportPipeline>("pipe1"));
             Assert.NotNull(await ReserveSite.StoredAsync<ExportJob>("job1"));
             Assert.Equal(Wording.Skeleton.exportRequestSent, PopupNavigation.Instance.PopupStack.OfType<NotificationPopup>().Single().Notification.Text);
+        });
+
+        [Fact]
+        public void Refused_TheBackButtonLeavesThePopup() => AppTestHost.Run(async () =>
+        {
+            var vm = await ListAsync();
+            var asked = new List<string>();
+            using var server = FrameworkApp.ServeOnline((r, body) => r.Url.AbsolutePath.EndsWith("/refresh") ? (200, "{\"access_token\":\"a\",\"refresh_token\":\"r\"}") : (500, ""), asked);
+
+            var export = vm.ExportReservesReportCommand.ExecuteAsync(Report.RapportReserves);
+            ReservesExportOptionsPopup popup = null;
+            await AppTestHost.Until(() => (popup = PopupNavigation.Instance.PopupStack.OfType<ReservesExportOptionsPopup>().SingleOrDefault()) != null);
+            ReserveSite.Tap("OK", "button");
+            await AppTestHost.Until(() => asked.Any(a => a.StartsWith("POST ")) && (export.IsCompleted || !((ReservesExportOptionsViewModel)popup.BindingContext).IsLoading));
+            // As MainActivity hands the device's back button over.
+            Rg.Plugins.Popup.Popup.SendBackPressed(() => { });
+            await AppTestHost.Until(() => !PopupNavigation.Instance.PopupStack.Contains(popup));
+            await export;
         });
     }
 }
