@@ -31,16 +31,16 @@ namespace BatMobile.Tests.Minutes
             var options = (MinuteExportOptionsViewModel)popup.BindingContext;
             await AppTestHost.Until(() => options.Sections.Any());
             // The user picks the options on their tiles: one report type, the general notes alone.
-            Assert.True(MinutesSpace.Shows(popup, options.ReportTypes.First().ToString()));
+            Assert.True(MinutesSpace.Shows(options.ReportTypes.First().ToString()));
             // The sections are under their header: a tap opens them.
             BatMobile.Host.Platform.HostScreen.Tap(BatMobile.Host.Platform.HostScreen.Find(Wording.Minutes.exportSectionSections, "tap"));
             var general = options.Sections.First(s => s.Section == Section.General);
             foreach (var picked in options.SelectedReportTypes.Cast<object>().Concat(options.SelectedSections).Where(o => o != general).ToList())
-                MinutesSpace.Tap(popup, null, picked);
-            MinutesSpace.Tap(popup, null, options.ReportTypes.First());
+                MinutesSpace.Tap(picked.ToString());
+            MinutesSpace.Tap(options.ReportTypes.First().ToString());
             if (!options.SelectedSections.Contains(general))
-                MinutesSpace.Tap(popup, null, general);
-            MinutesSpace.Tap(popup, options.ExportCommand);
+                MinutesSpace.Tap(general.ToString());
+            MinutesSpace.Tap(Wording.Business.export);
             await AppTestHost.Until(() => PopupNavigation.Instance.PopupStack.OfType<NotificationPopup>().Any());
 
             Assert.DoesNotContain(popup, PopupNavigation.Instance.PopupStack);

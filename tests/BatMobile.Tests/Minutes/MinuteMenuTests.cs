@@ -15,6 +15,7 @@ using BatMobile.Modules;
 using BatMobile.Site.CompteRendu.Views.MinutesList;
 using BatMobile.Skeleton;
 using BatMobile.Skeleton.Framework;
+using BatMobile.Host.Platform;
 using Xunit;
 using ApplicationModuleTileViewModel = BatMobile.Modules.Tiles.ApplicationModuleTileViewModel;
 
@@ -34,7 +35,7 @@ namespace BatMobile.Tests.Minutes
             var listPage = (MinutesListPage)AppViewModel.Instance.Nav.CurrentPage;
             var list = (MinutesListViewModel)listPage.ViewModel;
             await AppTestHost.Until(() => !list.IsLoading && list.Minutes.Any());
-            MinutesSpace.Tap(listPage, list.OpenCRCommand, list.Minutes.Single());
+            HostScreen.Tap(HostScreen.Lines().First(l => l.Kind == "row" && l.Text.Contains("Weekly")).Number);
             await AppTestHost.Until(() => AppViewModel.Instance.Nav.CurrentPage is MinuteMenuPage);
             var menu = (MinuteMenuViewModel)((MinuteMenuPage)AppViewModel.Instance.Nav.CurrentPage).ViewModel;
             await AppTestHost.Until(() => !menu.IsLoading);

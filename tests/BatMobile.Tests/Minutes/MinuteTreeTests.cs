@@ -15,6 +15,7 @@ using SolbeRia.XForms.SDK.Utils;
 using BatMobile.Site.CompteRendu.Views.TreeView.Intemperies.Edition;
 using System.Threading.Tasks;
 using BatMobile.Site.CompteRendu.Views.MinuteMenu;
+using BatMobile.Host.Platform;
 using Xunit;
 
 namespace BatMobile.Tests.Minutes
@@ -37,7 +38,8 @@ namespace BatMobile.Tests.Minutes
             var popup = await MinutesSpace.PopupAsync<P>();
             var editor = (MinuteElementEditionViewModelBase)popup.BindingContext;
             editor.Content = text;
-            MinutesSpace.Tap(popup, ((dynamic)editor).ValidateCommand);
+            System.Windows.Input.ICommand validate = ((dynamic)editor).ValidateCommand;
+            HostScreen.Tap(HostScreen.Lines().First(l => (l.View as SolbeRia.XForms.SDK.Controls.Buttons.ContentButton)?.Command == validate).Number);
             await AppTestHost.Until(() => !Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Contains(popup));
         }
 
@@ -52,16 +54,16 @@ namespace BatMobile.Tests.Minutes
             var (site, minute, menu) = await MinuteMenuTests.OpenMinuteAsync();
             var (page, tree) = await OpenTreeAsync<NotesMinuteTreeViewModel>(menu, MinuteCreationHelper.ProgressSubSectionId);
 
-            MinutesSpace.Tap(page, tree.AddRootTitleCommand);
+            MinutesSpace.Tap(BatMobile.Wording.Minutes.addTitle);
             await WriteAsync<MinuteElementTitleEditionPopup>("Structure");
-            await AppTestHost.Until(() => MinutesSpace.Shows(page, "Structure"));
+            await AppTestHost.Until(() => MinutesSpace.Shows("Structure"));
             MinutesSpace.Click(MinutesSpace.Views<MinuteElementCreationButton>(page).First(b => b.CreateCommand == tree.AddRootNoteCommand && true.Equals(b.CreateCommandParameter)).Content);
             await WriteAsync<MinuteElementNoteEditionPopup>("Pour the slab");
-            await AppTestHost.Until(() => MinutesSpace.Shows(page, "Pour the slab"));
+            await AppTestHost.Until(() => MinutesSpace.Shows("Pour the slab"));
             // The task's row opens it again in its editor.
             MinutesSpace.Click(MinutesSpace.Views<MinuteElementNoteView>(page).Single());
             await WriteAsync<MinuteElementNoteEditionPopup>("Pour the slab on Monday");
-            await AppTestHost.Until(() => MinutesSpace.Shows(page, "Pour the slab on Monday"));
+            await AppTestHost.Until(() => MinutesSpace.Shows("Pour the slab on Monday"));
 
             var title = (Tree<MinuteElementViewModelBase>)tree.RootNode.Items[0];
             var task = (INode<MinuteElementViewModelBase>)tree.RootNode.Items[1];
@@ -83,10 +85,10 @@ namespace BatMobile.Tests.Minutes
             var (site, minute, menu) = await MinuteMenuTests.OpenMinuteAsync();
             var (page, tree) = await OpenTreeAsync<IntemperiesMinuteTreeViewModel>(menu, "WeatherSubSection");
 
-            MinutesSpace.Tap(page, tree.AddRootNoteCommand, false);
+            MinutesSpace.Tap(BatMobile.Wording.Minutes.addingBadWeather);
             await WriteAsync<IntemperieEditionPopup>("Heavy rain");
 
-            await AppTestHost.Until(() => MinutesSpace.Shows(page, "Heavy rain"));
+            await AppTestHost.Until(() => MinutesSpace.Shows("Heavy rain"));
             var subSection = (MinuteSubSectionWithElements)(await minute.GetGeneralNotesAsync()).GetSubSection("WeatherSubSection");
             await AppTestHost.Until(() => subSection.Elements.Count == 1);
             Assert.Equal("Heavy rain", subSection.Elements.Single().Content);

@@ -5,6 +5,7 @@ using System.Net;
 using System.Linq;
 using System.Threading.Tasks;
 using BatMobile.Database;
+using BatMobile.Host.Platform;
 using BatMobile.Services;
 using BatMobile.Skeleton;
 using BatMobile.Services.Messager;
@@ -57,28 +58,29 @@ namespace BatMobile.Tests.Minutes
             return PopupNavigation.Instance.PopupStack.OfType<T>().Last();
         }
 
-        /// <summary>The views of type T in the tree of <paramref name="root"/> (a page, a popup, a view), in order.</summary>
+        /// <summary>Taps the host screen's line that shows <paramref name="text"/> (one of its texts), as the user does.</summary>
+        public static void Tap(string text)
+        {
+            var lines = HostScreen.Lines();
+            HostScreen.Tap((lines.FirstOrDefault(l => (l.Text ?? "").Split(" | ").Contains(text)) ?? throw new ArgumentException($"no line \"{text}\" in:\n{string.Join("\n", lines)}")).Number);
+        }
+
+        /// <summary>Whether a line of the host's screen shows <paramref name="text"/>.</summary>
+        public static bool Shows(string text) => HostScreen.Lines().Any(l => l.Text?.Contains(text) == true);
+
+        /// <summary>
+        /// The views of type T in the tree of <paramref name="root"/>, for what the screen does not list: the views that
+        /// the renderers drive (the tree's rows and creation buttons, clicked as a DraggableView), a separator.
+        /// </summary>
         public static IEnumerable<T> Views<T>(Element root) =>
             new[] { root }.Concat(((IElementController)root).LogicalChildren.SelectMany(Views<Element>)).OfType<T>();
 
-        /// <summary>Clicks the button of <paramref name="root"/> whose command is <paramref name="command"/> (or whose
-        /// parameter is <paramref name="parameter"/>), as a user's tap does.</summary>
-        public static void Tap(Element root, System.Windows.Input.ICommand command, object parameter = null)
-        {
-            var button = Views<SolbeRia.XForms.SDK.Controls.Buttons.ContentButton>(root)
-                .First(b => (command == null || b.Command == command) && (parameter == null || Equals(b.CommandParameter, parameter)) && b.IsEnabled);
-            button.Command.Execute(button.CommandParameter);
-        }
-
-        /// <summary>Clicks <paramref name="view"/> (a row, a creation button's frame) as its DraggableView click does.</summary>
+        /// <summary>Clicks <paramref name="view"/> (a row, a creation button's frame) as its DraggableView renderer does.</summary>
         public static void Click(VisualElement view)
         {
             var command = SolbeRia.XForms.SDK.Controls.DragAndDrop.DraggableView.GetClickCommand(view);
             command.Execute(view.GetValue(SolbeRia.XForms.SDK.Controls.DragAndDrop.DraggableView.ClickCommandParameterProperty));
         }
-
-        /// <summary>Whether a label of <paramref name="root"/> shows <paramref name="text"/>.</summary>
-        public static bool Shows(Element root, string text) => Views<Label>(root).Any(l => l.Text?.Contains(text) == true);
 
         /// <summary>Awaits the app's task, a few seconds at most.</summary>
         public static async Task Within(Task task)

@@ -12,7 +12,6 @@ using BatMobile.Site.Obvobex.Livraison;
 using BatMobile.Skeleton.Save;
 using Newtonsoft.Json;
 using BatMobile.Site.Clients;
-using BatMobile.Site.Obvobex.Contacts;
 using BatMobile.Tests.Minutes;
 using Xunit;
 using ApplicationModuleTileViewModel = BatMobile.Modules.Tiles.ApplicationModuleTileViewModel;
@@ -72,24 +71,23 @@ namespace BatMobile.Tests.Site
             var d = await SiteData.CreateAsync();
             var plan = await d.AddPartAsync<PlanModel>(d.Root, "Lot 12");
             var vm = await OpenHandoverFileAsync(d);
-            var page = SiteData.CurrentPage;
 
-            await vm.SelectTabCommand.ExecuteAsync(vm.ContactsTabVM);
-            var contacts = MinutesSpace.Views<ContactsTabView>(page).Single();
-            MinutesSpace.Tap(contacts, vm.ContactsTabVM.ProprietairesVM.AddProprietaireCommand);
+            MinutesSpace.Tap(BatMobile.Wording.Business.contacts.ToUpperInvariant());
+            await AppTestHost.Until(() => MinutesSpace.Shows(BatMobile.Wording.Business.addNewOwner));
+            MinutesSpace.Tap(BatMobile.Wording.Business.addNewOwner);
             var owner = await MinutesSpace.PopupAsync<ClientEditionPopup>();
             owner.Nom = "Lee";
             owner.Prenom = "Ann";
-            owner.ValidateCommand.Execute(null);
-            await AppTestHost.Until(() => MinutesSpace.Shows(contacts, "Lee"));
+            MinutesSpace.Tap(BatMobile.Wording.Skeleton.validate);
+            await AppTestHost.Until(() => MinutesSpace.Shows("Lee"));
 
-            await vm.SelectTabCommand.ExecuteAsync(vm.LivraisonTabVM);
-            var handover = MinutesSpace.Views<LivraisonTabView>(page).Single();
-            MinutesSpace.Tap(handover, vm.LivraisonTabVM.InfosComplementairesVM.AddInfoComplementaireCommand);
+            MinutesSpace.Tap(BatMobile.Wording.Business.handover.ToUpperInvariant());
+            await AppTestHost.Until(() => MinutesSpace.Shows(BatMobile.Wording.Business.addNewComplement));
+            MinutesSpace.Tap(BatMobile.Wording.Business.addNewComplement);
             var complement = await MinutesSpace.PopupAsync<InfoComplementaireEditionPopup>();
             complement.Intitule = "Cave 3";
-            complement.ValidateCommand.Execute(null);
-            await AppTestHost.Until(() => MinutesSpace.Shows(handover, "Cave 3"));
+            MinutesSpace.Tap(BatMobile.Wording.Skeleton.validate);
+            await AppTestHost.Until(() => MinutesSpace.Shows("Cave 3"));
 
             await vm.GoBackCommand.ExecuteAsync();
             Assert.IsType<SectionPage>(SiteData.CurrentPage);

@@ -20,13 +20,13 @@ namespace BatMobile.Tests.Site
             var page = Assert.IsType<SharedAreasContactsPage>(SiteData.CurrentPage);
             var vm = Assert.IsType<SharedAreasContactsViewModel>(page.ViewModel);
             await AppTestHost.Until(() => !vm.IsLoading && vm.IsEditable);
-            MinutesSpace.Tap(page, vm.CoOwnershipBoardMembersVM.AddClientCommand);
+            MinutesSpace.Tap(BatMobile.Wording.Business.coOwnershipBoardMemberAdd);
             var popup = await MinutesSpace.PopupAsync<ClientEditionPopup>();
             popup.Nom = "Lee";
             popup.Prenom = "Ann";
-            popup.ValidateCommand.Execute(null);
+            MinutesSpace.Tap(BatMobile.Wording.Skeleton.validate);
             // The member's row is shown on the page, the last one without its separator.
-            await AppTestHost.Until(() => MinutesSpace.Shows(page, "Lee"));
+            await AppTestHost.Until(() => MinutesSpace.Shows("Lee"));
             Assert.False(MinutesSpace.Views<Xamarin.Forms.BoxView>(page).Single(b => b.StyleId == "cobmSeparator").IsVisible);
             Assert.True(vm.HasChanged);
             await vm.GoBackCommand.ExecuteAsync();
