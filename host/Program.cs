@@ -67,6 +67,13 @@ namespace BatMobile.Host
             {
                 Environment.SetEnvironmentVariable("PCLSTORAGE_LOCALSTORAGE", Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "BatMobile"));
             }
+            // The install's own folders (Android's files and cache folders), which Xamarin.Essentials gives.
+            string storage = Environment.GetEnvironmentVariable("PCLSTORAGE_LOCALSTORAGE");
+            Xamarin.Essentials.FileSystem.AppDataDirectory = storage;
+            Xamarin.Essentials.FileSystem.CacheDirectory = Directory.CreateDirectory(Path.Combine(storage, "cache")).FullName;
+            // The pickers ask the user for the file's path.
+            Plugin.Media.CrossMedia.Gallery = () => HostScreen.PickAsync("a photo");
+            Xamarin.Essentials.FilePicker.Dialog = options => HostScreen.PickAsync("a file" + (options?.FileTypes == null ? "" : $" ({string.Join(" ", options.FileTypes.Value)})"));
             HostServices.Register();
             Global.Init(Android.App.Application.Context);
             Lormevik.InitalizeEngine(Android.App.Application.Context);

@@ -1,7 +1,8 @@
 // Stand-in for Android's screen and the user's finger on it: the renderers mark each page and popup shown as on screen
 // (IsPlatformEnabled), the screen shows the current page or the top popup (here as numbered lines of text, `screen`), a
-// finger taps and types on its views (`tap N`, `type N TEXT`), the device's back button (`back`), and the app's alerts and
-// action sheets are shown (printed) and answered (the next line typed: a button's text).
+// finger taps and types on its views (`tap N`, `type N TEXT`), the device's back button (`back`, as MainActivity hands it
+// to the popups first), and the app's alerts and action sheets are shown (printed) and answered (the next line typed: a
+// button's text). HostGestures.cs holds what the left-out renderers deliver.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -9,10 +10,16 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using BatMobile.SDK.Controls.Buttons;
 using BatMobile.Skeleton.Framework;
 using Rg.Plugins.Popup.Services;
+using SkiaSharp.Views.Forms;
+using SolbeRia.XForms.PdfViewer;
+using SolbeRia.XForms.SDK.Controls.DragAndDrop;
+using SolbeRia.XForms.SDK.Controls.DragAndDrop.Effects;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
+using ZXing.Net.Mobile.Forms;
 
 namespace BatMobile.Host.Platform
 {
@@ -32,7 +39,7 @@ namespace BatMobile.Host.Platform
         public override string ToString() => $"{Number}. {new string(' ', 2 * Depth)}{Kind}{(Text == null ? "" : $" \"{Text}\"")}{Note}";
     }
 
-    public static class HostScreen
+    public static partial class HostScreen
     {
         private static readonly ConditionalWeakTable<ItemsView, Dictionary<object, View>> Realized = new ConditionalWeakTable<ItemsView, Dictionary<object, View>>();
         private static readonly List<Question> Questions = new List<Question>();
@@ -53,7 +60,11 @@ namespace BatMobile.Host.Platform
         {
             _app = app;
             _output = output;
-            app.PageAppearing += (s, page) => page.IsPlatformEnabled = true;
+            app.PageAppearing += (s, page) =>
+            {
+                page.IsPlatformEnabled = true;
+                HookScrolls(page);
+            };
             MessagingCenter.Subscribe<Page, AlertArguments>(app, Page.AlertSignalName, (p, a) => Ask(a,
                 $"alert: \"{a.Title}\" \"{a.Message}\"" + string.Concat(new[] { a.Accept, a.Cancel }.Where(b => b != null).Select(b => $" [{b}]")),
                 line =>
@@ -128,7 +139,9 @@ namespace BatMobile.Host.Platform
                     Answer(line);
                     return;
                 }
-                string[] words = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+                string[] words = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                int N(int i) => int.Parse(words[i], CultureInfo.InvariantCulture);
+                double D(int i) => double.Parse(words[i], CultureInfo.InvariantCulture);
                 switch (words.FirstOrDefault())
                 {
                     case null:
@@ -137,13 +150,34 @@ namespace BatMobile.Host.Platform
                         Print();
                         return;
                     case "tap" when words.Length == 2:
-                        Tap(int.Parse(words[1], CultureInfo.InvariantCulture));
+                        Tap(N(1));
+                        return;
+                    case "tap" when words.Length == 4:
+                        TapAt(N(1), D(2), D(3));
+                        return;
+                    case "hold" when words.Length == 2 || words.Length == 4:
+                        Hold(N(1), words.Length == 4 ? D(2) : (double?)null, words.Length == 4 ? D(3) : (double?)null);
                         return;
                     case "type" when words.Length >= 2:
-                        Type(int.Parse(words[1], CultureInfo.InvariantCulture), words.Length == 3 ? words[2] : "");
+                        Type(N(1), line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries).ElementAtOrDefault(2) ?? "");
+                        return;
+                    case "back" when words.Length == 1:
+                        Back();
+                        return;
+                    case "drag" when words.Length == 3 || words.Length == 5:
+                        Drag(N(1), N(2), words.Length == 5 ? D(3) : 0, words.Length == 5 ? D(4) : 0);
+                        return;
+                    case "draw" when words.Length >= 4:
+                        Draw(N(1), Points(words.Skip(2).ToArray()));
+                        return;
+                    case "swipe" when words.Length == 3:
+                        Swipe(N(1), words[2]);
+                        return;
+                    case "scan" when words.Length >= 2:
+                        Scan(line.Trim().Substring(5).Trim());
                         return;
                     default:
-                        _output.WriteLine("commands: screen | tap N | type N TEXT");
+                        _output.WriteLine("commands: screen | tap N [X Y] | hold N [X Y] | type N TEXT | back | drag N M [X Y] | draw N X Y [X Y ...] | swipe N left|right|up|down | scan TEXT");
                         return;
                 }
             }
@@ -152,6 +186,17 @@ namespace BatMobile.Host.Platform
                 _output.WriteLine($"error: {e.Message}");
             }
         }
+
+        /// <summary>
+        /// The device's back button, as MainActivity.OnBackPressed hands it on: to the top popup, else to what Forms'
+        /// activity does (the top modal page's or the main page's back button; unhandled, Android closes the activity).
+        /// </summary>
+        public static void Back() => Rg.Plugins.Popup.Popup.SendBackPressed(() =>
+        {
+            var root = _app?.MainPage?.Navigation.ModalStack.LastOrDefault() ?? _app?.MainPage;
+            if (root?.SendBackButtonPressed() != true)
+                _output.WriteLine("back: nothing to go back to (Android closes the app's screen)");
+        });
 
         /// <summary>Prints the current page's (or top popup's) lines.</summary>
         public static void Print()
@@ -344,8 +389,28 @@ namespace BatMobile.Host.Platform
         {
             if (element is VisualElement visual && !visual.IsVisible)
                 return;
+            if (element is VisualElement target && DroppableEffect.GetDropCommand(target) != null)
+                Add(lines, depth, "drop", Texts(target), target, () => TapGesture(target), " (drag N M X Y)");
             switch (element)
             {
+                case DocumentView plan:
+                    Add(lines, depth, "plan", $"{plan.DocumentSize.Width:0.##}x{plan.DocumentSize.Height:0.##}", plan, () => TapGesture(plan), " (tap N X Y, hold N X Y)");
+                    return;
+                case SKCanvasView canvas:
+                    Add(lines, depth, "canvas", $"{canvas.CanvasSize.Width}x{canvas.CanvasSize.Height}", canvas, () => TapGesture(canvas), " (tap N X Y, draw N X Y X Y ...)");
+                    return;
+                case ZXingScannerView scanner:
+                    Add(lines, depth, "scanner", null, scanner, () => { }, scanner.IsScanning ? " [scanning] (scan TEXT)" : " [off]");
+                    return;
+                case ExtendedButton pin:
+                    // Its renderer's click: the button's tapped action.
+                    Add(lines, depth, "button", Texts(pin), pin, () => { if (pin.IsEnabled) _ = pin.OnTappedAction(); }, (pin.IsDraggable ? " (draggable)" : "") + Disabled(pin));
+                    return;
+                case DraggableView draggable:
+                    // Its renderer's click: the click container's click command.
+                    Add(lines, depth, "tap", Texts(draggable), draggable, () => Run(true, DraggableView.GetClickCommand(draggable.ClickContainer.Content), DraggableView.GetClickCommandParameter(draggable.ClickContainer.Content)), draggable.IsDraggable ? " (draggable)" : "");
+                    WalkChildren(lines, draggable, depth + 1, true);
+                    return;
                 case Button button:
                     Add(lines, depth, "button", Shown(button.Text), button, () => { if (button.IsEnabled) button.SendClicked(); }, Disabled(button));
                     return;

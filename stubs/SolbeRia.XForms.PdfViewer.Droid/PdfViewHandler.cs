@@ -1,7 +1,8 @@
 // Stand-in for the Android renderer of part 011 (SolbeRia.XForms.PdfViewer.Droid), which drives the
 // PDF engine bound in part 006: neither builds here. It draws nothing. It reads the page count and
 // the first page's size with PdfPig, keeps the scale and the reference point (the view origin in
-// displayed page coordinates) as the renderer does, and tells its DocumentView of each change.
+// displayed page coordinates) as the renderer does, and tells its DocumentView of each change and of
+// the single and long taps that the platform (here the start) sends it.
 using System;
 using System.IO;
 using System.Threading;
@@ -115,6 +116,23 @@ namespace SolbeRia.XForms.PdfViewer.Droid
 
         public void Reset()
         {
+        }
+
+        /// <summary>
+        /// A finger's single tap at (x, y) of the page, in the page's units (its size as read), passed on as the renderer
+        /// does: at the point of the view where the page shows it.
+        /// </summary>
+        public void SendSingleTap(double x, double y)
+        {
+            Transform(x / _pageSize.Width, y / _pageSize.Height, out double viewX, out double viewY);
+            _view.NotifySingleTapped((float)viewX, (float)viewY);
+        }
+
+        /// <summary>A long tap at (x, y) of the page, passed on as <see cref="SendSingleTap"/>.</summary>
+        public void SendLongTap(double x, double y)
+        {
+            Transform(x / _pageSize.Width, y / _pageSize.Height, out double viewX, out double viewY);
+            _view.NotifyLongTapped((float)viewX, (float)viewY);
         }
 
         public void Transform(double documentX, double documentY, out double viewX, out double viewY)

@@ -1,5 +1,6 @@
 // Stand-in for the Xam.Plugin.Media package (Plugin.Media, Plugin.Media.Abstractions). No device camera
-// or photo library is rebuilt here: picking or taking a photo ends as if the user had cancelled (null).
+// is rebuilt here: taking a photo ends as if the user had cancelled (null). The photo library is the
+// platform's picker (set by the start): the photo picked is the file it gives.
 using System;
 using System.IO;
 using System.Threading.Tasks;
@@ -13,14 +14,21 @@ namespace Plugin.Media
     public static class CrossMedia
     {
         public static MediaImplementation Current { get; } = new MediaImplementation();
+
+        /// <summary>The platform's photo library, set by the platform: the path of the photo picked, null when the user cancels.</summary>
+        public static Func<Task<string>> Gallery { get; set; } = () => Task.FromResult<string>(null);
     }
 
     /// <summary>
-    /// The picker of a machine without camera or photo library: the user never picks anything.
+    /// The picker of a machine without camera: the photo library is the platform's.
     /// </summary>
     public class MediaImplementation
     {
-        public Task<MediaFile> PickPhotoAsync(PickMediaOptions options = null) => Task.FromResult<MediaFile>(null);
+        public async Task<MediaFile> PickPhotoAsync(PickMediaOptions options = null)
+        {
+            string path = await CrossMedia.Gallery();
+            return path == null ? null : new MediaFile(path);
+        }
 
         public Task<MediaFile> TakePhotoAsync(StoreCameraMediaOptions options) => Task.FromResult<MediaFile>(null);
     }

@@ -1,5 +1,6 @@
-// Replaces Xamarin.Essentials' FilePicker (package Xamarin.Essentials, whose served build throws here). This machine shows no file
-// dialog, so a pick is cancelled (null), as when the user closes the picker.
+// Replaces Xamarin.Essentials' FilePicker (package Xamarin.Essentials, whose served build throws here). The file dialog is the
+// platform's (set by the start): the file picked is the one it gives, null when the user closes the picker.
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
@@ -31,6 +32,13 @@ namespace Xamarin.Essentials
 
     public static class FilePicker
     {
-        public static Task<FileResult> PickAsync(PickOptions options = null) => Task.FromResult<FileResult>(null);
+        /// <summary>The platform's file dialog, set by the platform: the path of the file picked, null when the user cancels.</summary>
+        public static Func<PickOptions, Task<string>> Dialog { get; set; } = options => Task.FromResult<string>(null);
+
+        public static async Task<FileResult> PickAsync(PickOptions options = null)
+        {
+            string path = await Dialog(options);
+            return path == null ? null : new FileResult(path);
+        }
     }
 }
