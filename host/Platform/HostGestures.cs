@@ -223,7 +223,7 @@ namespace BatMobile.Host.Platform
         }
 
         private static System.Collections.Generic.IEnumerable<Element> Views(Element element) =>
-            element == null ? Enumerable.Empty<Element>() : new[] { element }.Concat(((IElementController)element).LogicalChildren.SelectMany(Views));
+            element == null ? Enumerable.Empty<Element>() : new[] { element }.Concat(Children(element).SelectMany(Views));
 
         private static SKPoint[] Points(string[] numbers)
         {

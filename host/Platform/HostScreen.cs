@@ -461,17 +461,15 @@ namespace BatMobile.Host.Platform
                     WalkChildren(lines, view, depth + 1, true);
                     return;
                 case Label label:
-                    if (!absorbed)
-                        Add(lines, depth, "label", Shown(label.FormattedText?.ToString() ?? label.Text), label, () => TapGesture(label));
+                    string text = Shown(label.FormattedText?.ToString() ?? label.Text);
+                    if (!absorbed && text != "")
+                        Add(lines, depth, "label", text, label, () => TapGesture(label));
                     return;
             }
             if (element is Layout<View> layout && (BindableLayout.GetItemsSource(layout) != null || layout.Parent is ScrollView scroll && scroll.GetType().Name == "ItemsControl"))
             {
                 foreach (var child in layout.Children.Where(c => c.IsVisible))
-                {
-                    Add(lines, depth, "row", Texts(child), child, () => TapGesture(child));
-                    WalkChildren(lines, child, depth + 1, true);
-                }
+                    AddRow(lines, depth, child, () => TapGesture(child));
                 return;
             }
             WalkChildren(lines, element, depth, absorbed);
@@ -483,6 +481,28 @@ namespace BatMobile.Host.Platform
                 Walk(lines, child, depth, absorbed);
         }
 
+        /// <summary>
+        /// A list's row: the texts it shows, and the views within that take a tap or typing. A row whose whole content
+        /// takes the tap (a tile) is that view's tap, as the view takes the finger first; else <paramref name="tap"/>.
+        /// </summary>
+        private static void AddRow(List<ScreenLine> lines, int depth, Element row, Action tap)
+        {
+            string text = Texts(row);
+            var tile = Views(row).OfType<View>().FirstOrDefault(v => v.IsVisible && Tappable(v) && Texts(v) == text);
+            Add(lines, depth, "row", text, row, tile == null ? tap : () => TapGesture(tile));
+            int first = lines.Count;
+            WalkChildren(lines, row, depth + 1, true);
+            Drop(lines, first, tile);
+        }
+
+        /// <summary>Takes off the lines from <paramref name="first"/> on that show <paramref name="view"/>.</summary>
+        private static void Drop(List<ScreenLine> lines, int first, object view)
+        {
+            for (int i = lines.Count - 1; i >= first; i--)
+                if (view != null && lines[i].View == view)
+                    lines.RemoveAt(i);
+        }
+
         private static string Placeholder(string placeholder) => string.IsNullOrEmpty(placeholder) ? "" : $" ({Shown(placeholder)})";
 
         private static string Disabled(VisualElement view) => view.IsEnabled ? "" : " (disabled)";
@@ -491,11 +511,7 @@ namespace BatMobile.Host.Platform
         private static void WalkListView(List<ScreenLine> lines, ListView list, int depth)
         {
             ITemplatedItemsList<Cell> templated = list.TemplatedItems;
-            void Row(Cell cell, Action tap)
-            {
-                Add(lines, depth, "row", Texts(cell), cell, tap);
-                WalkChildren(lines, cell, depth + 1, true);
-            }
+            void Row(Cell cell, Action tap) => AddRow(lines, depth, cell, tap);
             if (list.IsGroupingEnabled)
             {
                 for (int g = 0; g < templated.Count; g++)
@@ -549,11 +565,9 @@ namespace BatMobile.Host.Platform
                 }
                 if (!view.IsVisible)
                     continue;
-                Add(lines, depth, "row", Texts(view), view, () =>
+                AddRow(lines, depth, view, () =>
                 {
-                    if (Tappable(view))
-                        TapGesture(view);
-                    else if (items is SelectableItemsView selectable && selectable.SelectionMode == SelectionMode.Single)
+                    if (items is SelectableItemsView selectable && selectable.SelectionMode == SelectionMode.Single)
                         selectable.SelectedItem = item;
                     else if (items is SelectableItemsView multiple && multiple.SelectionMode == SelectionMode.Multiple)
                     {
@@ -563,7 +577,6 @@ namespace BatMobile.Host.Platform
                             multiple.SelectedItems.Add(item);
                     }
                 });
-                WalkChildren(lines, view, depth + 1, true);
             }
         }
     }
