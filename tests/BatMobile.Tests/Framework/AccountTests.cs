@@ -3,6 +3,7 @@ using System.Linq;
 using BatMobile.Database.Accessors;
 using BatMobile.SDK.Controls.Notification;
 using BatMobile.Services;
+using BatMobile.SDK.Controls.PhotoGallery;
 using BatMobile.Sites;
 using BatMobile.Skeleton;
 using BatMobile.SkeletonImpl.Users.Edition;
@@ -34,19 +35,26 @@ namespace BatMobile.Tests.Framework
             {
                 await TapOverflowItemAsync(page, "\uF406");
                 await Until(() => Nav.CurrentPage is UserEditionPage);
-                var account = (UserEditionViewModel)((UserEditionPage)Nav.CurrentPage).ViewModel;
+                var accountPage = (UserEditionPage)Nav.CurrentPage;
+                var account = (UserEditionViewModel)accountPage.ViewModel;
                 await Until(() => account.CanEdit);
                 Assert.Equal("Bobby", account.FirstName);
+                // The photo: the page's gallery on the view model's photos and commands.
+                var gallery = Views(accountPage).OfType<PieceJointeGallery>().Single();
+                Assert.Same(account.Photos, gallery.Items);
+                Assert.Same(account.AddPhotoCommand, gallery.AddItemCommand);
 
-                var asking = account.ModifyPasswordCommand.ExecuteAsync();
+                await TapOverflowItemAsync(accountPage, "\uF13E");
+                await Until(() => PopupNavigation.Instance.PopupStack.OfType<PasswordEditPopup>().Any());
                 var password = (PasswordEditionViewModel)PopupNavigation.Instance.PopupStack.OfType<PasswordEditPopup>().Single().BindingContext;
                 password.MainPassword = password.ConfirmationPassword = "Secret12";
                 await Until(() => password.CanValidate());
                 await password.ValidateCommand.ExecuteAsync();
-                await asking;
+                await Until(() => account.ModifyPasswordCommand.CanExecute(null));
                 // The form can be saved once the mail is typed (IsValidEmail is false until then).
                 (account.FirstName, account.Mail) = ("Robert", "robert@site.test");
-                Assert.True(await account.NavigateBackAsync());
+                await TapAsync(Bar(accountPage), b => b.Command == account.GoBackCommand);
+                await Until(() => Nav.CurrentPage is SitesPage);
             }
 
             Assert.IsType<SitesPage>(Nav.CurrentPage);
