@@ -7,6 +7,7 @@ using BatMobile.Site.Reserve;
 using BatMobile.Site.Reserve.FormTabs;
 using BatMobile.Site.Reserve.OBVOBEX;
 using BatMobile.Site.Reserve.OPR;
+using BatMobile.Site.Reserve.ReservesList;
 using BatMobile.Skeleton.Save;
 using Rg.Plugins.Popup.Services;
 using SkiaSharp;
@@ -25,9 +26,16 @@ namespace BatMobile.Tests.Reserves
             await infos.SaveForImport();
             var reserve = await s.AddReserveAsync("Fissure", null);
             reserve.ReserveModuleId = BatMobile.Site.Reserve.ReserveModules.ReserveModules.ObvobexModule.Id;
-            var tab = new ClientReserveTabViewModel(reserve, null, new ObvobexReserveAccessService(new ModuleContext()));
-
-            var signing = tab.SignCommand.ExecuteAsync();
+            await reserve.Save();
+            // The handover module's list, the reserve's row, its client tab, "sign".
+            var list = await s.OpenListAsync(ApplicationModule.OBVOBEX);
+            await AppTestHost.Until(() => list.DisplayedReserves.Count == 1);
+            ReserveSite.Tap("<f054>", "tap");
+            await AppTestHost.Until(() => ReserveSite.CurrentPage is ReserveFormPage);
+            var form = (ReserveFormViewModel)((ReserveFormPage)ReserveSite.CurrentPage).ViewModel;
+            await AppTestHost.Until(() => !form.IsLoading);
+            ReserveSite.Tap("CLIENT", "row");
+            ReserveSite.Tap(Wording.Skeleton.sign, "button");
             await AppTestHost.Until(() => PopupNavigation.Instance.PopupStack.OfType<QuitusSignaturePopup>().Any());
             var vm = (QuitusClientSignatureViewModel)PopupNavigation.Instance.PopupStack.OfType<QuitusSignaturePopup>().Single().ViewModel;
             Assert.False(vm.ConfirmCommand.CanExecute(null));
@@ -41,8 +49,10 @@ namespace BatMobile.Tests.Reserves
             stroke.LineTo(200, 300);
             vm.CompletedPaths.Add(stroke);
             await vm.ConfirmCommand.ExecuteAsync();
-            await signing;
-            await tab.ValidateAsync();
+            // The navigation bar's check.
+            await AppTestHost.Until(() => form.CanBeChecked);
+            await form.GoBackCommand.ExecuteAsync();
+            await AppTestHost.Until(() => ReserveSite.CurrentPage is ReservesListPage);
 
             Assert.Empty(PopupNavigation.Instance.PopupStack.OfType<QuitusSignaturePopup>());
             var stored = await ReserveSite.StoredAsync<ClientReserve>(ClientReserve.Prefix + reserve.Id);

@@ -101,9 +101,9 @@ namespace BatMobile.Tests.Reserves
         }
 
         /// <summary>The reserve list, opened from the section page's toolbar.</summary>
-        public async Task<ReservesListViewModel> OpenListAsync()
+        public async Task<ReservesListViewModel> OpenListAsync(ApplicationModule module = ApplicationModule.OPR)
         {
-            await OpenSectionAsync();
+            await OpenSectionAsync(module);
             Tap(Wording.Business.goToList, "tool");
             await AppTestHost.Until(() => CurrentPage is ReservesListPage);
             // The platform lays the shown page out (a tablet's width: the list shows its large template).
@@ -113,14 +113,14 @@ namespace BatMobile.Tests.Reserves
             return list;
         }
 
-        private async Task<ReservesSectionViewModel> OpenSectionAsync()
+        private async Task<ReservesSectionViewModel> OpenSectionAsync(ApplicationModule module = ApplicationModule.OPR)
         {
             await new SiteTileViewModel(Site).OpenSiteAsync();
             if (CurrentPage is MultiModulesPage home)
             {
                 var modules = (MultiModulesViewModel)home.ViewModel;
                 await AppTestHost.Until(() => !modules.IsLoading);
-                await ((ApplicationModuleTileViewModel)modules.Modules.Single(m => m.Model.Module == ApplicationModule.OPR)).OpenCommand.ExecuteAsync();
+                await ((ApplicationModuleTileViewModel)modules.Modules.Single(m => m.Model.Module == module)).OpenCommand.ExecuteAsync();
             }
             var section = (ReservesSectionViewModel)((SectionPage)CurrentPage).ViewModel;
             await AppTestHost.Until(() => !section.IsLoading);
