@@ -10,6 +10,8 @@ using BatMobile.Site.Reserve.Relance;
 using BatMobile.Site.Reserve.ReservesList;
 using BatMobile.Skeleton.Save;
 using Rg.Plugins.Popup.Services;
+using BatMobile.Host.Platform;
+using SolbeRia.XForms.SDK.Controls.Buttons;
 using Xunit;
 
 namespace BatMobile.Tests.Reserves
@@ -36,23 +38,29 @@ namespace BatMobile.Tests.Reserves
         {
             var s = await ReserveSite.CreateAsync();
             var reserves = new[] { await ReserveOfAsync(s, "A"), await ReserveOfAsync(s, companies == 1 ? "A" : "B") };
-            var vm = new ReservesListViewModel(s.Service, s.Site, s.Plan, null, null);
-            await vm.InitAsync();
+            var vm = await s.OpenListAsync();
+            await AppTestHost.Until(() => vm.DisplayedReserves.Count == 2);
+            var page = (ReservesListPage)ReserveSite.CurrentPage;
             string mails = await AppTestHost.OpenedAsync(async () =>
             {
-                await vm.ToggleSelectionModeCommand.ExecuteAsync(SelectionMode.Relance);
-                vm.DisplayedReserves.ToList().ForEach(r => r.SelectedForAction = true);
-                await vm.ConfirmSelectionCommand.ExecuteAsync();
+                // [⋮] reminder, each row's check box, then the check.
+                ReserveSite.Tap(Wording.Business.reminder, "menu");
+                foreach (var box in HostScreen.Lines().Where(l => l.Kind == "checkbox").ToList())
+                    HostScreen.Tap(box.Number);
+                page.ToolbarStandaloneItems.Single(i => i.Text == "\uF00C").Command.Execute(null);
                 if (companies > 1)
                 {
-                    // One row per company, prepared at once; each is sent by a tap.
+                    // One row per company, prepared at once; each is sent by a tap on its button.
+                    await AppTestHost.Until(() => PopupNavigation.Instance.PopupStack.OfType<RelanceMultiplePopup>().Any());
                     var items = ((RelanceMultipleViewModel)PopupNavigation.Instance.PopupStack.OfType<RelanceMultiplePopup>().Single().BindingContext).RelanceItems;
                     await AppTestHost.Until(() => items.All(i => i.RelanceState == RelanceMultipleItemState.Prepared));
                     foreach (var item in items)
                     {
-                        await item.SendRelanceCommand.ExecuteAsync();
+                        HostScreen.Tap(HostScreen.Lines().Single(l => l.View is ContentButton b && b.BindingContext == item).Number);
+                        await AppTestHost.Until(() => item.RelanceState != RelanceMultipleItemState.Prepared);
                     }
                 }
+                await AppTestHost.Until(() => !vm.IsReminderModeActive);
             });
 
             var sent = companies == 1 ? new[] { "A@contact, A@company" } : new[] { "A@contact, A@company", "B@contact, B@company" };
