@@ -1,52 +1,48 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading.Tasks;
 using BatMobile.Database.Accessors;
-using BatMobile.FormTemplates.Audit;
-using BatMobile.Site.Audit;
+using BatMobile.Host.Platform;
 using BatMobile.Site.Audit.FormTemplates.Composition;
-using BatMobile.Site.Audit.FormTemplates.Selection;
-using BatMobile.Skeleton.Save;
-using Rg.Plugins.Popup.Services;
 using Xunit;
+using static BatMobile.Tests.Audits.SiteData;
 
 namespace BatMobile.Tests.Audits
 {
     public class CompositionTests : SignedInTests
     {
-        /// <summary>G2: the forms ticked in the composition popup become the site's active audit forms.</summary>
-        [Fact]
-        public void ChosenFormsAreSavedAsTheSiteComposition() => AppTestHost.Run(async () =>
+        /// <summary>The tick shown on the popup's row of <paramref name="form"/>: its check box, the line after the row's.</summary>
+        static string Tick(string form)
         {
-            var (site, _, _) = await SiteData.OpenAsync();
-            var module = new AuditModule(site.Id, AuditModule.GetDefaultAuditModuleId(site.Id)) { IsDefault = true };
-            await module.SaveForImport();
-            var cracks = new AuditFormTemplate(IdFactory.CreateId(typeof(AuditFormTemplate))) { Name = "Cracks" };
-            var leaks = new AuditFormTemplate(IdFactory.CreateId(typeof(AuditFormTemplate))) { Name = "Leaks" };
-            await cracks.SaveForImport();
-            await leaks.SaveForImport();
-            var settings = new AuditFormTemplateSettings(site.Id, IdFactory.CreateId(typeof(AuditFormTemplateSettings)));
-            await settings.UpdateFormsAsync(module.Id, new[] { cracks.Id });
-            await settings.SaveForImport();
-            var vm = new AuditFormTemplateCompositionViewModel(new AuditAccessService(module, null, site.Id, "audit1"));
-            await vm.InitAsync(null);
-            Assert.Equal(new[] { "Cracks" }, vm.RootItems.Select(i => i.LabelToDisplay));
+            var lines = HostScreen.Lines().ToList();
+            return lines[lines.FindIndex(l => l.Kind == "tap" && l.Text == form) + 1].Note;
+        }
 
-            var modifying = vm.ModifyCompositionCommand.ExecuteAsync();
-            CompositionModificationPopup popup;
-            while ((popup = PopupNavigation.Instance.PopupStack.OfType<CompositionModificationPopup>().FirstOrDefault()) == null && !modifying.IsCompleted)
-            {
-                await Task.Delay(10);
-            }
-            if (popup == null) await modifying;
-            var forms = popup.RootItems.OfType<AuditFormTemplateFormItemViewModel>().ToList();
-            forms.ForEach(f => f.IsSelected = f.Id == leaks.Id);
-            await popup.ValidateCommand.ExecuteAsync();
-            await modifying;
+        /// <summary>The forms that the composition page lists.</summary>
+        static string[] Listed() => HostScreen.Lines().Where(l => l.Kind == "row").Select(l => l.Text).ToArray();
 
-            Assert.Equal(new List<string> { leaks.Id }, (await AuditAccessor.GetAuditSiteCompositionAsync(site.Id)).AuditFormTemplates[module.Id]);
-            Assert.Equal(new[] { "Leaks" }, vm.RootItems.Select(i => i.LabelToDisplay));
-            Assert.DoesNotContain(popup, PopupNavigation.Instance.PopupStack);
+        /// <summary>
+        /// G2: the audit plan's menu "activated forms" → the composition page's pencil → the popup's rows show each form
+        /// with its tick; a tap on "Cracks" and on "Leaks" swaps them; validated, "Leaks" is the site's active form.
+        /// </summary>
+        [Fact]
+        public void FormsTickedInThePopupBecomeTheSiteComposition() => AppTestHost.Run(async () =>
+        {
+            var (_, vm, service, forms) = await OpenAuditPlanAsync(null, "Cracks", "Leaks");
+            Tap(Wording.Business.activatedForms, "menu");
+            await AppTestHost.Until(() => HostScreen.CurrentPage() is AuditFormTemplatesCompositionPage page && !page.ViewModel.IsLoading);
+            Assert.Equal(new[] { "Cracks" }, Listed());
+            Tap("<f304>", "tap");
+            await AppTestHost.Until(() => HostScreen.CurrentPage() is CompositionModificationPopup);
+            Assert.Equal((" [x]", " [ ]"), (Tick("Cracks"), Tick("Leaks")));
+
+            Tap("Cracks", "tap");
+            Tap("Leaks", "tap");
+            Assert.Equal((" [ ]", " [x]"), (Tick("Cracks"), Tick("Leaks")));
+            Tap(Wording.Skeleton.validate, "button");
+            await AppTestHost.Until(() => HostScreen.CurrentPage() is AuditFormTemplatesCompositionPage page && !page.ViewModel.IsLoading);
+
+            Assert.Equal(new List<string> { forms[1].Id }, (await AuditAccessor.GetAuditSiteCompositionAsync(vm.Site.Id)).AuditFormTemplates[service.Module.Id]);
+            Assert.Equal(new[] { "Leaks" }, Listed());
         });
     }
 }
