@@ -1,7 +1,6 @@
 // Stand-in for what Android's page renderers do as pages come on screen and leave it: the main page,
 // a navigation page's current page and a modal page are told they appear (Page.SendAppearing) or
 // disappear.
-using System.Linq;
 using Xamarin.Forms;
 
 namespace BatMobile.Host.Platform
@@ -24,12 +23,6 @@ namespace BatMobile.Host.Platform
                     Appear(app.MainPage);
             };
             app.ModalPushed += (s, e) => Appear(e.Modal);
-            // As Android's scroll view renderer does, a scroll asked of a page's or popup's ScrollView is reported done.
-            app.PageAppearing += (s, page) =>
-            {
-                foreach (var scroll in page.Descendants().OfType<ScrollView>())
-                    scroll.ScrollToRequested += (v, e) => scroll.SendScrollFinished();
-            };
             app.ModalPopped += (s, e) => e.Modal.SendDisappearing();
             Appear(app.MainPage);
         }

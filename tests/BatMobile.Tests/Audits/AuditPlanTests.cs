@@ -11,7 +11,6 @@ using BatMobile.Site.Plan.Mesure;
 using BatMobile.FormTemplates.Audit;
 using BatMobile.Host.Platform;
 using SkiaSharp;
-using SkiaSharp.Views.Forms;
 using SolbeRia.XForms.PdfViewer;
 using Xamarin.Forms;
 using Xunit;
@@ -21,16 +20,16 @@ namespace BatMobile.Tests.Audits
 {
     public class AuditPlanTests : SignedInTests
     {
-        /// <summary>A tap on the plan at a point of the view, as the PDF renderer reports it.</summary>
-        static void TapPlan(AuditPlanPage page, double x, double y) => page.FindByName<LayeredPdfView>("pdfView").DocumentView.NotifySingleTapped((float)x, (float)y);
+        /// <summary>A tap on the screen's plan (or drawing canvas) at (x, y) of its page (of the canvas).</summary>
+        static void TapAt(string kind, double x, double y) => HostScreen.TapAt(HostScreen.Lines().Single(l => l.Kind == kind).Number, x, y);
 
         /// <summary>The elements saved on the page's plan.</summary>
         static async Task<AuditElementBase[]> SavedAsync(AuditPlanViewModel vm, AuditAccessService service) =>
             (await AuditAccessor.GetElementsByPartAsync(vm.Plan.Id, service.Module.Id, service.AuditId)).ToArray();
 
         /// <summary>
-        /// G1: tool sheet "point" → the form chosen → a tap on the plan → validate in the edit bar → the element's form
-        /// saved: the element is saved at the tapped point (the plan is drawn at scale 1 from the view's origin).
+        /// G1: tool sheet "point" → the form chosen → a tap on the 200 x 100 plan → validate in the edit bar → the element's
+        /// form checked in its navigation bar: the element is saved at the tapped point.
         /// </summary>
         [Fact]
         public void PointElementDrawnOnThePlanIsSaved() => AppTestHost.Run(async () =>
@@ -42,12 +41,10 @@ namespace BatMobile.Tests.Audits
             Tap("Cracks", "row");
             await AppTestHost.Until(() => canvas.IsCreating);
 
-            TapPlan(page, 50, 50);
+            TapAt("plan", 50, 50);
             Tap(Wording.Skeleton.validate, "button");
-            AuditElementFormPage form = null;
-            await AppTestHost.Until(() => (form = Site.SiteData.CurrentPage as AuditElementFormPage) != null && !form.ViewModel.IsLoading);
-            // What the form's navigation bar check runs.
-            await form.ViewModel.GoBackCommand.ExecuteAsync();
+            await AppTestHost.Until(() => Site.SiteData.CurrentPage is AuditElementFormPage form && !form.ViewModel.IsLoading);
+            Tap("<f00c>", "tap");
             await AppTestHost.Until(() => Site.SiteData.CurrentPage == page && !vm.IsLoading);
 
             var saved = Assert.Single(await SavedAsync(vm, service));
@@ -64,11 +61,8 @@ namespace BatMobile.Tests.Audits
         {
             var (page, vm, service, _) = await OpenAuditPlanAsync(new Point(0.25, 0.5), "Cracks");
             var canvas = vm.AuditViewModel;
-            var layer = page.FindByName<AuditLayer>("auditLayer");
-            ISKCanvasViewController canvasView = layer.FindByName<SKCanvasView>("canvasView");
             var pastille = canvas.Shapes.Single().MatrixedPastillePoint;
-            canvasView.OnTouch(new SKTouchEventArgs(1, SKTouchAction.Pressed, pastille, true));
-            canvasView.OnTouch(new SKTouchEventArgs(1, SKTouchAction.Released, pastille, false));
+            TapAt("canvas", pastille.X, pastille.Y);
             // The element's tooltip shows; its pencil edits it.
             await AppTestHost.Until(() => HostScreen.Lines().Any(l => l.Kind == "tap" && l.Text == "<f304>"));
             Tap("<f304>", "tap");
@@ -91,13 +85,13 @@ namespace BatMobile.Tests.Audits
         [Fact]
         public void DistanceIsMeasuredOnThePlan() => AppTestHost.Run(async () =>
         {
-            var (page, vm, service, _) = await OpenAuditPlanAsync(null, "Cracks");
+            var (_, vm, service, _) = await OpenAuditPlanAsync(null, "Cracks");
             var canvas = vm.AuditViewModel;
             Tap(Wording.Business.measureDistance, "button");
             await AppTestHost.Until(() => canvas.IsMeasuring);
 
-            TapPlan(page, 20, 50);
-            TapPlan(page, 120, 50);
+            TapAt("plan", 20, 50);
+            TapAt("plan", 120, 50);
             Assert.Equal(5, ((AuditCanvasMeterElementViewModel)canvas.SelectedShape).Distance, 6);
             Tap(Wording.Skeleton.closeButton, "button");
             await AppTestHost.Until(() => !canvas.IsMeasuring);

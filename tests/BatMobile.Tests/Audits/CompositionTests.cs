@@ -10,12 +10,9 @@ namespace BatMobile.Tests.Audits
 {
     public class CompositionTests : SignedInTests
     {
-        /// <summary>The tick shown on the popup's row of <paramref name="form"/>: its check box, the line after the row's.</summary>
-        static string Tick(string form)
-        {
-            var lines = HostScreen.Lines().ToList();
-            return lines[lines.FindIndex(l => l.Kind == "tap" && l.Text == form) + 1].Note;
-        }
+        /// <summary>The tick shown on the popup's row of <paramref name="form"/>: its check box, the first after the row.</summary>
+        static string Tick(string form) =>
+            HostScreen.Lines().SkipWhile(l => l.Kind != "row" || l.Text != form).First(l => l.Kind == "checkbox").Note;
 
         /// <summary>The forms that the composition page lists.</summary>
         static string[] Listed() => HostScreen.Lines().Where(l => l.Kind == "row").Select(l => l.Text).ToArray();
@@ -35,8 +32,8 @@ namespace BatMobile.Tests.Audits
             await AppTestHost.Until(() => HostScreen.CurrentPage() is CompositionModificationPopup);
             Assert.Equal((" [x]", " [ ]"), (Tick("Cracks"), Tick("Leaks")));
 
-            Tap("Cracks", "tap");
-            Tap("Leaks", "tap");
+            Tap("Cracks", "row");
+            Tap("Leaks", "row");
             Assert.Equal((" [ ]", " [x]"), (Tick("Cracks"), Tick("Leaks")));
             Tap(Wording.Skeleton.validate, "button");
             await AppTestHost.Until(() => HostScreen.CurrentPage() is AuditFormTemplatesCompositionPage page && !page.ViewModel.IsLoading);
