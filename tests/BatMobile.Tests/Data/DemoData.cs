@@ -124,13 +124,16 @@ namespace BatMobile.Tests.Data
                 plan.PlanScales = new PlanScales();
                 await plan.SaveForImport();
 
-                // The site's rating grid, which its units are rated on: one room with two points.
+                // The site's rating grid, which its units are rated on: one room, its walls and two points.
                 var grid = new GrilleCotation(IdFactory.CreateId(typeof(GrilleCotation))) { Nom = "Finishes" };
                 var room = new Piece(grid.Id, IdFactory.CreateId(typeof(Piece))) { Nom = "Living room", Ponderation = 1 };
                 var walls = room.AddSousPiece();
-                walls.Ponderation = 1;
-                walls.AddPointControle().Ponderation = 1;
-                walls.AddPointControle().Ponderation = 1;
+                (walls.Nom, walls.Ponderation) = ("Walls", 1);
+                foreach (var point in new[] { "Paint", "Skirting" })
+                {
+                    var check = walls.AddPointControle();
+                    (check.Nom, check.Ponderation) = (point, 1);
+                }
                 await grid.SaveForImport();
                 await room.SaveForImport();
                 var gridSettings = await site.GetGrilleCotationSettingsAsync();

@@ -1,26 +1,22 @@
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using BatMobile.Database;
 using BatMobile.Demo;
+using BatMobile.Host.Platform;
 using BatMobile.Modules;
-using BatMobile.Site;
-using BatMobile.Structure.View;
 using BatMobile.Services.Messager;
 using BatMobile.Sites;
 using BatMobile.Skeleton;
 using BatMobile.Skeleton.Authentication;
 using BatMobile.Skeleton.Framework;
+using BatMobile.Structure.View;
 using Rg.Plugins.Popup.Services;
-using Xamarin.Forms;
 using Xunit;
 
 namespace BatMobile.Tests.Data
 {
     public class DemoTests : SignedInTests
     {
-        static IEnumerable<Element> Views(Element view) => new[] { view }.Concat(((IElementController)view).LogicalChildren.SelectMany(Views));
-
         /// <summary>K: "demo" tapped on the sign-in page unzips the bundled demo data into the app data folder, opens it in a
         /// demo session on the sites page and shows the demo popup; sync is off in demo. The sites page shows the demo group
         /// and its two sites, one a favourite; the site's home shows its module tiles.</summary>
@@ -37,7 +33,7 @@ namespace BatMobile.Tests.Data
                 return !vm.IsHardLoading;
             });
 
-            Views(nav.RootPage).OfType<Button>().Single(b => b.Command == vm.StartDemoModeCommand).SendClicked();
+            HostScreen.Tap(HostScreen.Find("Demo", "button"));
 
             await AppTestHost.Until(() => nav.CurrentPage is SitesPage && PopupNavigation.Instance.PopupStack.OfType<DemoPopup>().Any());
             Assert.True(ApplicationServices.Session.IsDemoSession);
@@ -48,11 +44,14 @@ namespace BatMobile.Tests.Data
             await BatMobile.Services.DisplayPopupService.Instance.CloseAllPopupAsync();
             await AppTestHost.Until(() => !sites.IsLoading);
             var group = Assert.IsType<SiteGroupTileViewModel>(Assert.Single(sites.ElementsVisualizationManager.Elements));
+            Assert.Equal("Demo projects", group.Title);
             var favourite = Assert.Single(sites.FavoriteSites);
 
-            await sites.NavigateToSiteGroupCommand.ExecuteAsync(group.SiteGroup);
+            HostScreen.Tap(HostScreen.Find("Demo projects", "tap"));
+            await AppTestHost.Until(() => sites.ElementsVisualizationManager.Elements.Count == 2);
             Assert.Equal(new[] { favourite.Title, "School extension" }, sites.ElementsVisualizationManager.Elements.Select(t => t.Title));
-            await favourite.OpenCommand.ExecuteAsync();
+            HostScreen.Tap(HostScreen.Find(favourite.Title, "tap"));
+            await AppTestHost.Until(() => nav.CurrentPage is MultiModulesPage);
             var home = (MultiModulesViewModel)((MultiModulesPage)nav.CurrentPage).ViewModel;
             await AppTestHost.Until(() => !home.IsLoading);
             Assert.Equal(new[] { ApplicationModule.GDC, ApplicationModule.OPR, ApplicationModule.Audit, ApplicationModule.OBVOBEX, ApplicationModule.CR, ApplicationModule.GED },
