@@ -30,7 +30,7 @@ namespace BatMobile.Tests.Data
             await AppTestHost.Until(() =>
             {
                 PopupNavigation.Instance.PopupStack.OfType<MessagePopup>().FirstOrDefault()?.CloseCommand.Execute(null);
-                return !vm.IsHardLoading;
+                return !vm.IsHardLoading && HostScreen.CurrentPage() == nav.RootPage;
             });
 
             HostScreen.Tap(HostScreen.Find("Demo", "button"));
