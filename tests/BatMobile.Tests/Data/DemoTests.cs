@@ -47,10 +47,10 @@ namespace BatMobile.Tests.Data
             Assert.Equal("Demo projects", group.Title);
             var favourite = Assert.Single(sites.FavoriteSites);
 
-            HostScreen.Tap(HostScreen.Find("Demo projects", "tap"));
+            HostScreen.Tap(HostScreen.Find("Demo projects"));
             await AppTestHost.Until(() => sites.ElementsVisualizationManager.Elements.Count == 2);
             Assert.Equal(new[] { favourite.Title, "School extension" }, sites.ElementsVisualizationManager.Elements.Select(t => t.Title));
-            HostScreen.Tap(HostScreen.Find(favourite.Title, "tap"));
+            HostScreen.Tap(HostScreen.Find(favourite.Title));
             await AppTestHost.Until(() => nav.CurrentPage is MultiModulesPage);
             var home = (MultiModulesViewModel)((MultiModulesPage)nav.CurrentPage).ViewModel;
             await AppTestHost.Until(() => !home.IsLoading);
