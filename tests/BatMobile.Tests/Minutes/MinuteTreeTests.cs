@@ -57,11 +57,11 @@ namespace BatMobile.Tests.Minutes
             MinutesSpace.Tap(BatMobile.Wording.Minutes.addTitle);
             await WriteAsync<MinuteElementTitleEditionPopup>("Structure");
             await AppTestHost.Until(() => MinutesSpace.Shows("Structure"));
-            MinutesSpace.Click(MinutesSpace.Views<MinuteElementCreationButton>(page).First(b => b.CreateCommand == tree.AddRootNoteCommand && true.Equals(b.CreateCommandParameter)).Content);
+            MinutesSpace.Tap(BatMobile.Wording.Minutes.task);
             await WriteAsync<MinuteElementNoteEditionPopup>("Pour the slab");
             await AppTestHost.Until(() => MinutesSpace.Shows("Pour the slab"));
             // The task's row opens it again in its editor.
-            MinutesSpace.Click(MinutesSpace.Views<MinuteElementNoteView>(page).Single());
+            MinutesSpace.Tap("Pour the slab", "tap");
             await WriteAsync<MinuteElementNoteEditionPopup>("Pour the slab on Monday");
             await AppTestHost.Until(() => MinutesSpace.Shows("Pour the slab on Monday"));
 
@@ -86,12 +86,23 @@ namespace BatMobile.Tests.Minutes
             var (page, tree) = await OpenTreeAsync<IntemperiesMinuteTreeViewModel>(menu, "WeatherSubSection");
 
             MinutesSpace.Tap(BatMobile.Wording.Minutes.addingBadWeather);
+            // With a photo from the library (the gallery's "+").
+            var photo = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.Guid.NewGuid().ToString("N") + ".png");
+            using (var image = SkiaSharp.SKImage.FromBitmap(new SkiaSharp.SKBitmap(40, 30)))
+                System.IO.File.WriteAllBytes(photo, image.Encode(SkiaSharp.SKEncodedImageFormat.Png, 100).ToArray());
+            AppTestHost.PickedFile = photo;
+            await MinutesSpace.PopupAsync<IntemperieEditionPopup>();
+            HostScreen.Tap(HostScreen.Lines().First(l => l.Text == "<f03e> | <f067>").Number);
+            // The picked photo opens in the annotation popup, validated as it is.
+            var annotation = await MinutesSpace.PopupAsync<BatMobile.SDK.Controls.PhotoGallery.Annotation.AnnotationPopup>();
+            annotation.ViewModel.ValidateCommand.Execute(null);
+            await AppTestHost.Until(() => ((IntemperieEditionViewModel)Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Last().BindingContext).Pictures.Any());
             await WriteAsync<IntemperieEditionPopup>("Heavy rain");
 
             await AppTestHost.Until(() => MinutesSpace.Shows("Heavy rain"));
             var subSection = (MinuteSubSectionWithElements)(await minute.GetGeneralNotesAsync()).GetSubSection("WeatherSubSection");
             await AppTestHost.Until(() => subSection.Elements.Count == 1);
-            Assert.Equal("Heavy rain", subSection.Elements.Single().Content);
+            Assert.Equal(("Heavy rain", 1), (subSection.Elements.Single().Content, ((MinuteElementNote)subSection.Elements.Single()).Pictures.Count));
         });
 
         /// <summary>H2 delays: a task's delay counts from its expected end (or the custom date) to the minute's date.</summary>

@@ -59,28 +59,18 @@ namespace BatMobile.Tests.Minutes
         }
 
         /// <summary>Taps the host screen's line that shows <paramref name="text"/> (one of its texts), as the user does.</summary>
-        public static void Tap(string text)
+        public static void Tap(string text, string kind = null)
         {
             var lines = HostScreen.Lines();
-            HostScreen.Tap((lines.FirstOrDefault(l => (l.Text ?? "").Split(" | ").Contains(text)) ?? throw new ArgumentException($"no line \"{text}\" in:\n{string.Join("\n", lines)}")).Number);
+            HostScreen.Tap((lines.FirstOrDefault(l => (kind == null || l.Kind == kind) && (l.Text ?? "").Split(" | ").Contains(text)) ?? throw new ArgumentException($"no line \"{text}\" in:\n{string.Join("\n", lines)}")).Number);
         }
 
         /// <summary>Whether a line of the host's screen shows <paramref name="text"/>.</summary>
         public static bool Shows(string text) => HostScreen.Lines().Any(l => l.Text?.Contains(text) == true);
 
-        /// <summary>
-        /// The views of type T in the tree of <paramref name="root"/>, for what the screen does not list: the views that
-        /// the renderers drive (the tree's rows and creation buttons, clicked as a DraggableView), a separator.
-        /// </summary>
+        /// <summary>The views of type T in the tree of <paramref name="root"/>, for what the screen does not list (a separator).</summary>
         public static IEnumerable<T> Views<T>(Element root) =>
             new[] { root }.Concat(((IElementController)root).LogicalChildren.SelectMany(Views<Element>)).OfType<T>();
-
-        /// <summary>Clicks <paramref name="view"/> (a row, a creation button's frame) as its DraggableView renderer does.</summary>
-        public static void Click(VisualElement view)
-        {
-            var command = SolbeRia.XForms.SDK.Controls.DragAndDrop.DraggableView.GetClickCommand(view);
-            command.Execute(view.GetValue(SolbeRia.XForms.SDK.Controls.DragAndDrop.DraggableView.ClickCommandParameterProperty));
-        }
 
         /// <summary>Awaits the app's task, a few seconds at most.</summary>
         public static async Task Within(Task task)

@@ -9,7 +9,7 @@ using Rg.Plugins.Popup.Pages;
 
 namespace BatMobile.Services
 {
-    public class DisplayPopupService : IDisplayPopupService
+    public class DisplayPopupService : IDisplayPopupService, BatMobile.SDK.Controls.PhotoGallery.IDisplayPopupService
     {
         private const int _maxOpenPopupTries = 3;
         /// <summary>
