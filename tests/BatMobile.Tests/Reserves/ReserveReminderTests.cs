@@ -57,7 +57,7 @@ namespace BatMobile.Tests.Reserves
                     foreach (var item in items)
                     {
                         HostScreen.Tap(HostScreen.Lines().Single(l => l.View is ContentButton b && b.BindingContext == item).Number);
-                        await AppTestHost.Until(() => item.RelanceState != RelanceMultipleItemState.Prepared);
+                        await AppTestHost.Until(() => item.RelanceState == RelanceMultipleItemState.Completed);
                     }
                 }
                 await AppTestHost.Until(() => !vm.IsReminderModeActive);
