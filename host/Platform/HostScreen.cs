@@ -128,7 +128,8 @@ namespace BatMobile.Host.Platform
         }
 
         /// <summary>
-        /// Runs one line that the user typed: the answer to what the app asks, or a command (screen, tap N, type N TEXT).
+        /// Runs one line that the user typed: the answer to what the app asks, or a command (screen, tap N or tap TEXT,
+        /// type N TEXT, back, and the gestures of HostGestures.cs).
         /// </summary>
         public static void Execute(string line)
         {
@@ -149,8 +150,11 @@ namespace BatMobile.Host.Platform
                     case "screen":
                         Print();
                         return;
-                    case "tap" when words.Length == 2:
+                    case "tap" when words.Length == 2 && int.TryParse(words[1], out _):
                         Tap(N(1));
+                        return;
+                    case "tap" when words.Length >= 2 && !int.TryParse(words[1], out _):
+                        Tap(Find(line.Trim().Substring(4).Trim()));
                         return;
                     case "tap" when words.Length == 4:
                         TapAt(N(1), D(2), D(3));
@@ -177,7 +181,7 @@ namespace BatMobile.Host.Platform
                         Scan(line.Trim().Substring(5).Trim());
                         return;
                     default:
-                        _output.WriteLine("commands: screen | tap N [X Y] | hold N [X Y] | type N TEXT | back | drag N M [X Y] | draw N X Y [X Y ...] | swipe N left|right|up|down | scan TEXT");
+                        _output.WriteLine("commands: screen | tap N [X Y] | tap TEXT | hold N [X Y] | type N TEXT | back | drag N M [X Y] | draw N X Y [X Y ...] | swipe N left|right|up|down | scan TEXT");
                         return;
                 }
             }
@@ -260,10 +264,11 @@ namespace BatMobile.Host.Platform
             return lines;
         }
 
-        /// <summary>The number of the first line whose text holds <paramref name="text"/>.</summary>
+        /// <summary>The number of the first line whose text is <paramref name="text"/>, else of the first that holds it.</summary>
         public static int Find(string text, string kind = null)
         {
-            var line = Lines().FirstOrDefault(l => (kind == null || l.Kind == kind) && (l.Text ?? "").Contains(text));
+            var lines = Lines().Where(l => kind == null || l.Kind == kind).ToList();
+            var line = lines.FirstOrDefault(l => l.Text == text) ?? lines.FirstOrDefault(l => (l.Text ?? "").Contains(text));
             if (line == null)
                 throw new ArgumentException($"no line shows \"{text}\"");
             return line.Number;
