@@ -35,13 +35,15 @@ namespace BatMobile.Tests.Framework
             var diagnostic = (ServerDiagnosticViewModel)PopupNavigation.Instance.PopupStack.Last().BindingContext;
             (diagnostic.CurrentUsername, diagnostic.CurrentPassword) = ("bob", "pw");
             var asked = new List<string>();
-            using (Serve((request, body) => request.Url.AbsolutePath.EndsWith("/meta") ? (200, "{}")
+            using (Serve((request, body) => request.Url.AbsolutePath.EndsWith("/meta") ? (200, "{\"obvobexUrl\":\"http://obvobex.test\"}")
                 : request.Url.AbsolutePath.EndsWith("/currentuser") ? (200, "{\"id\":\"u1\",\"username\":\"bob\"}")
                 : (200, "{\"access_token\":\"a1\",\"refresh_token\":\"r1\"}"), asked))
             {
                 await diagnostic.LaunchDiagnosticCommand.ExecuteAsync();
             }
+            // The report shows the metadata the server sent.
             Assert.Contains("\n\nSuccess:\n", diagnostic.Response);
+            Assert.Contains("http://obvobex.test", diagnostic.Response);
             Assert.Contains("User authentication successful (bob).", diagnostic.Response);
 
             // The server is gone and no password is typed: both are told in the report, which is still sent.

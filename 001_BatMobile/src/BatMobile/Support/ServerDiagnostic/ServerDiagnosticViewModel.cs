@@ -200,7 +200,7 @@ namespace BatMobile.Support.ServerDiagnostic
                 var serverMetaService = new ServerMetaService(new DefaultNoAuthClientConfig());
                 var serverMeta = await serverMetaService.GetServerMetaAsync().NoSync();
 
-                Response += $"\n\nSuccess:\n{serverMeta}";
+                Response += $"\n\nSuccess:\n{JsonConvert.SerializeObject(serverMeta, Formatting.Indented)}";
             }
             catch (Exception e)
             {
