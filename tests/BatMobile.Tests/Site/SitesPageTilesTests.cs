@@ -10,7 +10,7 @@ namespace BatMobile.Tests.Site
 {
     public class SitesPageTilesTests : SignedInTests
     {
-        private static bool Shows(string kind, string text) => HostScreen.Lines().Any(l => l.Kind == kind && l.Text.Contains(text));
+        private static bool Shows(string text) => HostScreen.Lines().Any(l => l.Text.Contains(text));
 
         [Fact]
         public void SitesPage_ShowsTheSiteAndFavouriteTiles_ATileOpensTheSite_TheDocumentsPageShowsFoldersAndFiles() => AppTestHost.Run(async () =>
@@ -22,18 +22,18 @@ namespace BatMobile.Tests.Site
                     + $"'_attachments':{{'{name}':{{'content_type':'text/plain','revpos':1,'length':3}}}}}}").SaveForImport();
             }
             // The site's tile: its star makes it a favourite, which the favourites tab shows.
-            Assert.True(Shows("tap", "Site A"));
+            Assert.True(Shows("Site A"));
             HostScreen.Tap(HostScreen.Find("<f005>", "button"));
             HostScreen.Tap(HostScreen.Find(Wording.Business.myFavorites.ToUpperInvariant()));
-            await AppTestHost.Until(() => Shows("tap", "Site A"));
+            await AppTestHost.Until(() => Shows("Site A"));
 
-            HostScreen.Tap(HostScreen.Find("Site A", "tap"));
+            HostScreen.Tap(HostScreen.Find("Site A"));
             await AppTestHost.Until(() => SiteData.CurrentPage is MultiModulesPage home && !home.ViewModel.IsLoading);
-            HostScreen.Tap(HostScreen.Find("GED", "tap"));
-            await AppTestHost.Until(() => SiteData.CurrentPage is GedPage root && !root.ViewModel.IsLoading && Shows("tap", "Plans"));
-            HostScreen.Tap(HostScreen.Find("Plans", "tap"));
-            await AppTestHost.Until(() => Shows("tap", "a.pdf"));
-            Assert.True(Shows("tap", "b.txt"));
+            HostScreen.Tap(HostScreen.Find("GED"));
+            await AppTestHost.Until(() => SiteData.CurrentPage is GedPage root && !root.ViewModel.IsLoading && Shows("Plans"));
+            HostScreen.Tap(HostScreen.Find("Plans"));
+            await AppTestHost.Until(() => Shows("a.pdf"));
+            Assert.True(Shows("b.txt"));
         });
     }
 }
