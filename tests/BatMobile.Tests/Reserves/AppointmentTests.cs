@@ -10,6 +10,7 @@ using BatMobile.Site.Reserve.Forms.LegacyFields.RDV;
 using BatMobile.Site.Reserve.OBVOBEX;
 using BatMobile.Site.Reserve.Resolver;
 using Rg.Plugins.Popup.Services;
+using BatMobile.Site.Reserve.ReservesList;
 using Xunit;
 
 namespace BatMobile.Tests.Reserves
@@ -22,14 +23,22 @@ namespace BatMobile.Tests.Reserves
             var s = await ReserveSite.CreateAsync();
             var reserve = await s.AddReserveAsync("Fissure", null);
             reserve.ReserveModuleId = BatMobile.Site.Reserve.ReserveModules.ReserveModules.ObvobexModule.Id;
-            var service = new ObvobexReserveAccessService(new ModuleContext());
-            var form = new ReserveFormViewModel(reserve.Accept<ReserveEditionViewModelBase>(new ReserveEditionViewModelResolver(service)), service);
-            await form.InitAsync();
+            await reserve.Save();
+            // The handover module's list, the reserve's row, its form.
+            var list = await s.OpenListAsync(ApplicationModule.OBVOBEX);
+            await AppTestHost.Until(() => list.DisplayedReserves.Count == 1);
+            ReserveSite.Tap("<f054>", "tap");
+            await AppTestHost.Until(() => ReserveSite.CurrentPage is ReserveFormPage);
+            var form = (ReserveFormViewModel)((ReserveFormPage)ReserveSite.CurrentPage).ViewModel;
+            await AppTestHost.Until(() => !form.IsLoading);
             var field = ((ReserveEditionViewModel)form.DescriptionVM).AppointmentsFieldViewModel;
             AppointmentEditionViewModel Editor() => (AppointmentEditionViewModel)PopupNavigation.Instance.PopupStack.OfType<AppointmentPopup>().Single().BindingContext;
 
-            await field.CreateNewAppointmentCommand.ExecuteAsync();
-            await Editor().ValidateCommand.ExecuteAsync();
+            // The field's "proposal", then the popup's "validate".
+            ReserveSite.Tap(Wording.Business.proposal, "tap");
+            await AppTestHost.Until(() => PopupNavigation.Instance.PopupStack.OfType<AppointmentPopup>().Any());
+            ReserveSite.Tap(Wording.Skeleton.validate, "tap");
+            await AppTestHost.Until(() => field.AppointmentsCollection.Any());
             var proposed = field.AppointmentsCollection.Single();
             Assert.Equal(AppointmentStateEnum.Waiting, proposed.Appointment.State);
 
@@ -48,7 +57,10 @@ namespace BatMobile.Tests.Reserves
             Assert.Equal(new[] { Wording.Business.addAppointmentToCalendar }, ReserveSite.Asked);
             Assert.StartsWith($"open: calendar at {day:g}", opened);
 
-            Assert.True(await form.ValidateFormPageAsync(false));
+            // The navigation bar's check.
+            await AppTestHost.Until(() => form.CanBeChecked);
+            await form.GoBackCommand.ExecuteAsync();
+            await AppTestHost.Until(() => ReserveSite.CurrentPage is ReservesListPage);
             var saved = await ReserveSite.StoredAsync<Appointments>(Appointments.Prefix + reserve.Id);
             Assert.Equal(ActionFlag.ToUpdate, saved.ActionFlag);
             Assert.Equal((day, AppointmentStateEnum.ClientAccepted), (saved.ListAppointment.Single().Date, saved.ListAppointment.Single().State));

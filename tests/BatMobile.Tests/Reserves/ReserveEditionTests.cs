@@ -5,6 +5,7 @@ using BatMobile.Site.Plan.Reserves;
 using BatMobile.Site.Reserve;
 using BatMobile.Site.Reserve.Base;
 using BatMobile.Site.Reserve.OPR;
+using BatMobile.SDK.Controls.StateRadioButtons;
 using Xamarin.Forms;
 using Xunit;
 
@@ -35,7 +36,8 @@ namespace BatMobile.Tests.Reserves
             var form = (ReserveFormViewModel)((ReserveFormPage)ReserveSite.CurrentPage).ViewModel;
             await AppTestHost.Until(() => !form.IsLoading);
 
-            form.DescriptionVM.SetStateCommand.Execute(ReserveModelBase.STATE_CLOS);
+            // The description tab's "closed" state button.
+            ((IButtonController)ReserveSite.Views<CustomRadioButton>().Single(b => Equals(b.CommandParameter, ReserveModelBase.STATE_CLOS))).SendClicked();
             // The navigation bar's check.
             await AppTestHost.Until(() => form.CanBeChecked);
             await form.GoBackCommand.ExecuteAsync();
