@@ -6,6 +6,10 @@ using BatMobile.Site.Reserve.ReservesList;
 using BatMobile.Site.Reserve.ReservesList.BulkEdition;
 using BatMobile.Skeleton.Framework;
 using Rg.Plugins.Popup.Services;
+using BatMobile.ResourceNavigation;
+using BatMobile.Skeleton.Synchronization;
+using BatMobile.Skeleton.Save;
+using ZXing.Net.Mobile.Forms;
 using BatMobile.SDK.Controls;
 using BatMobile.Tests.Reserves;
 using Xamarin.Forms;
@@ -45,6 +49,27 @@ namespace BatMobile.Tests.Framework
             await TapAsync(Bar(page), b => (b.BindingContext as SkeletonToolBarItem)?.Text == "\uF00C");
             await AppTestHost.Until(() => PopupNavigation.Instance.PopupStack.LastOrDefault() is ReservesBulkEditionPopup);
             ((ReservesBulkEditionPopup)PopupNavigation.Instance.PopupStack.Last()).CloseCommand.Execute(null);
+            await AppTestHost.Until(() => !PopupNavigation.Instance.PopupStack.Any());
+        });
+
+        /// <summary>A part's link scanned from the sites page's overflow item opens the module picker.</summary>
+        [Fact]
+        public void ScannedPartLink_OpensTheModulePicker() => AppTestHost.Run(async () =>
+        {
+            var s = await ReserveSite.CreateAsync();
+            var states = await SerializedSiteStates.GetInstanceAsync();
+            states.SetState(s.Site.Id, SynchronizationState.Synchronized);
+            await states.SaveForImport();
+            var sites = (PageSkeleton)Nav.CurrentPage;
+
+            await TapOverflowItemAsync(sites, "\uF029");
+            await AppTestHost.Until(() => PopupNavigation.Instance.PopupStack.LastOrDefault() is QRCodeScannerPopup);
+            Views(PopupNavigation.Instance.PopupStack.Last()).OfType<ZXingScannerView>().Single().RaiseScanResult(new ZXing.Result($"batmobile://partnavigation?rootId={s.Site.Id}&partId={s.Plan.Id}", null, null, ZXing.BarcodeFormat.QR_CODE));
+            await AppTestHost.Until(() => PopupNavigation.Instance.PopupStack.LastOrDefault() is ModulePickerPopup);
+            var picker = (ModulePickerPopup)PopupNavigation.Instance.PopupStack.Last();
+            var vm = (ModulePickerViewModel)picker.BindingContext;
+            Assert.Contains(Views(picker).OfType<SolbeRia.XForms.SDK.Controls.Buttons.ContentButton>(), b => b.Command == vm.SwitchOprModulesVisibilityCommand);
+            picker.CloseCommand.Execute(null);
             await AppTestHost.Until(() => !PopupNavigation.Instance.PopupStack.Any());
         });
     }
