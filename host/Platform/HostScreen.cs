@@ -93,18 +93,27 @@ namespace BatMobile.Host.Platform
 
         private sealed class Question
         {
-            public object Arguments;
             public string Prompt;
+            public bool Printed;
             public Func<string, bool> Answer;
         }
 
-        /// <summary>Prints what the app asks and keeps it until the user answers (<see cref="Answer"/>).</summary>
+        /// <summary>Prints what the app asks (once the questions before it are answered) and keeps it until the user answers (<see cref="Answer"/>).</summary>
         internal static void Ask(object arguments, string prompt, Func<string, bool> answer)
         {
-            Questions.Add(new Question { Arguments = arguments, Prompt = prompt, Answer = answer });
-            if (Questions.Count == 1)
-                _output.WriteLine(prompt);
+            Questions.Add(new Question { Prompt = prompt, Answer = answer });
+            PrintNext();
             Asked?.Invoke(arguments);
+        }
+
+        private static void PrintNext()
+        {
+            var next = Questions.FirstOrDefault();
+            if (next != null && !next.Printed)
+            {
+                next.Printed = true;
+                _output.WriteLine(next.Prompt);
+            }
         }
 
         /// <summary>
@@ -116,14 +125,15 @@ namespace BatMobile.Host.Platform
             var question = Questions.FirstOrDefault();
             if (question == null)
                 return false;
+            // Taken off before the app goes on with the answer, which may ask again.
+            Questions.RemoveAt(0);
             if (!question.Answer(line ?? ""))
             {
+                Questions.Insert(0, question);
                 _output.WriteLine(question.Prompt);
                 return false;
             }
-            Questions.Remove(question);
-            if (Questions.Count > 0)
-                _output.WriteLine(Questions[0].Prompt);
+            PrintNext();
             return true;
         }
 
@@ -154,7 +164,7 @@ namespace BatMobile.Host.Platform
                         Tap(N(1));
                         return;
                     case "tap" when words.Length >= 2 && !int.TryParse(words[1], out _):
-                        Tap(Find(line.Trim().Substring(4).Trim()));
+                        Tap(Find(line.Trim().Substring(4).Trim(), tappable: true));
                         return;
                     case "tap" when words.Length == 4:
                         TapAt(N(1), D(2), D(3));
@@ -264,10 +274,13 @@ namespace BatMobile.Host.Platform
             return lines;
         }
 
-        /// <summary>The number of the first line whose text is <paramref name="text"/>, else of the first that holds it.</summary>
-        public static int Find(string text, string kind = null)
+        /// <summary>
+        /// The number of the first line (of <paramref name="kind"/>; <paramref name="tappable"/>: no drop target) whose text
+        /// is <paramref name="text"/>, else of the first that holds it.
+        /// </summary>
+        public static int Find(string text, string kind = null, bool tappable = false)
         {
-            var lines = Lines().Where(l => kind == null || l.Kind == kind).ToList();
+            var lines = Lines().Where(l => (kind == null || l.Kind == kind) && !(tappable && l.Kind == "drop")).ToList();
             var line = lines.FirstOrDefault(l => l.Text == text) ?? lines.FirstOrDefault(l => (l.Text ?? "").Contains(text));
             if (line == null)
                 throw new ArgumentException($"no line shows \"{text}\"");
