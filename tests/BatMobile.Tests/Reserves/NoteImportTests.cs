@@ -9,6 +9,7 @@ using BatMobile.Tests.Framework;
 using Rg.Plugins.Popup.Services;
 using SolbeRia.XForms.PdfViewer;
 using Xamarin.Forms;
+using BatMobile.Host.Platform;
 using Xunit;
 
 namespace BatMobile.Tests.Reserves
@@ -33,8 +34,8 @@ namespace BatMobile.Tests.Reserves
             Assert.StartsWith($"{notes}?selectionmode=true&sourceId=space&chantierId={s.Site.Id}&language=", ((UrlWebViewSource)web.Source).Url);
             web.InvokeAction("{'accessToken':'A','note':{'title':'Fissure','content':[{'insert':'mur nord\\n'},{'insert':{'image':'" + server.Prefixes.Single() + "notes/img/p1.jpg'}}]}}");
             await AppTestHost.Until(() => vm.IsInAddMode);
-            // The renderer's tap on the page's point (0.5, 0.25), then the wizard's validate.
-            ReserveSite.Views<LayeredPdfView>().Single().DocumentView.NotifySingleTapped(100, 75);
+            // A tap on the plan at the page's point (0.5, 0.25), then the wizard's validate.
+            HostScreen.TapAt(HostScreen.Find("", "plan"), 100, 75);
             await AppTestHost.Until(() => vm.CreationWizardOpened);
             ReserveSite.Tap(Wording.Skeleton.validate, "tap");
             await AppTestHost.Until(() => !vm.CreationWizardOpened);

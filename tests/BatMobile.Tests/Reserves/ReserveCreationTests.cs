@@ -6,6 +6,7 @@ using BatMobile.Site.Reserve.OPR;
 using SolbeRia.XForms.PdfViewer;
 using SolbeRia.XForms.SDK.Controls.Buttons;
 using Xamarin.Forms;
+using BatMobile.Host.Platform;
 using Xunit;
 
 namespace BatMobile.Tests.Reserves
@@ -20,8 +21,8 @@ namespace BatMobile.Tests.Reserves
             var wizard = ReserveSite.Views<WizardCreationChecklist>().Single();
 
             ReserveSite.Tap("+", "button");
-            // The renderer's tap, in view pixels: the page's point (0.5, 0.25).
-            ReserveSite.Views<LayeredPdfView>().Single().DocumentView.NotifySingleTapped(100, 75);
+            // A tap on the plan at (100, 75) of its 200 x 300 page: the point (0.5, 0.25).
+            HostScreen.TapAt(HostScreen.Find("", "plan"), 100, 75);
             await AppTestHost.Until(() => wizard.IsVisible);
             ReserveSite.Tap(Wording.Skeleton.validate, "tap");
             await AppTestHost.Until(() => !wizard.IsVisible);

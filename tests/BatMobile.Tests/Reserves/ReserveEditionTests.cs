@@ -7,6 +7,7 @@ using BatMobile.Site.Reserve.Base;
 using BatMobile.Site.Reserve.OPR;
 using BatMobile.SDK.Controls.StateRadioButtons;
 using Xamarin.Forms;
+using BatMobile.Host.Platform;
 using Xunit;
 
 namespace BatMobile.Tests.Reserves
@@ -24,7 +25,7 @@ namespace BatMobile.Tests.Reserves
             {
                 var plan = (PlanViewModel)(await s.OpenPlanAsync()).ViewModel;
                 await AppTestHost.Until(() => plan.LocalizedReserves.Any());
-                await ReserveSite.Views<ExtendedButton>(ReserveSite.Views<DefectsLayer>().Single()).Single().OnTappedAction();
+                ReserveSite.Tap("number1", "button"); // the pin
             }
             else
             {

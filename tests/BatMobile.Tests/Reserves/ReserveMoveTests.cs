@@ -5,6 +5,7 @@ using BatMobile.Site.Reserve.OPR;
 using SolbeRia.XForms.PdfViewer;
 using SolbeRia.XForms.SDK.Controls.DragAndDrop.Effects;
 using Xamarin.Forms;
+using BatMobile.Host.Platform;
 using Xunit;
 
 namespace BatMobile.Tests.Reserves
@@ -20,16 +21,14 @@ namespace BatMobile.Tests.Reserves
             await AppTestHost.Until(() => vm.OffPlanReserves.Any());
             var pin = vm.OffPlanReserves.Single();
             Func<System.Threading.Tasks.Task<ReserveOprModel>> stored = () => ReserveSite.StoredAsync<ReserveOprModel>(reserve.Id);
-            // The drop targets, as the platform's drag and drop finds them, and the drop as it hands it over (in the target's pixels).
-            var targets = ReserveSite.Views<View>().Where(v => v.Effects.OfType<DroppableEffect>().Any()).ToList();
-            void Drop(View target, Point position) => DroppableEffect.GetDropCommand(target).Execute(new DroppableEffectArgs(null, pin, position, null));
-
-            Drop(targets.OfType<LayeredPdfView>().Single(), new Point(100, 150));
+            // The off-plan pin dragged onto the plan's drop target at (100, 150) of its 200 x 300 page.
+            HostScreen.Drag(HostScreen.Find("number1", "row"), HostScreen.Lines().First(l => l.Kind == "drop").Number, 100, 150);
             await AppTestHost.Until(() => vm.LocalizedReserves.Contains(pin));
             Assert.Empty(vm.OffPlanReserves);
             Assert.Equal((0.5, 0.5, false), ((await stored()).PositionX, (await stored()).PositionY, (await stored()).IsOutOfPlan));
 
-            Drop(targets.OfType<StackLayout>().Single(), Point.Zero);
+            // Then the pin, now on the plan, dragged onto the off-plan strip (the second drop target).
+            HostScreen.Drag(HostScreen.Find("number1", "button"), HostScreen.Lines().Where(l => l.Kind == "drop").Last().Number);
             await AppTestHost.Until(() => vm.OffPlanReserves.Contains(pin));
             Assert.Empty(vm.LocalizedReserves);
             Assert.True((await stored()).IsOutOfPlan);

@@ -9,6 +9,7 @@ using BatMobile.Site.Reserve.OPR;
 using Rg.Plugins.Popup.Services;
 using SolbeRia.XForms.PdfViewer;
 using Xamarin.Forms;
+using BatMobile.Host.Platform;
 using Xunit;
 
 namespace BatMobile.Tests.Reserves
@@ -23,15 +24,17 @@ namespace BatMobile.Tests.Reserves
             var vm = (PlanViewModel)(await s.OpenPlanAsync()).ViewModel;
             await AppTestHost.Until(() => vm.LocalizedReserves.Any());
 
-            // A confirmed long press on the pin, as the renderer reports it, then "copy" in the sheet.
+            // A long press on the pin, then "copy" in the sheet.
             ReserveSite.Answer(true, Wording.Skeleton.copy);
-            var pin = ReserveSite.Views<ExtendedButton>(ReserveSite.Views<DefectsLayer>().Single()).Single();
-            pin.LongPressConfirmedCommand.Execute(pin.LongPressConfirmedCommandParameter);
-            await AppTestHost.Until(() => vm.ReservesCache.Cache.Any());
+            HostScreen.Hold(HostScreen.Find("number1", "button"));
+            await AppTestHost.Until(() => vm.ReservesCache.Cache.Any() && PopupNavigation.Instance.PopupStack.OfType<BatMobile.SDK.Controls.Notification.NotificationPopup>().Any());
+            // The "copied" notice closed by the back button.
+            HostScreen.Back();
+            await AppTestHost.Until(() => !PopupNavigation.Instance.PopupStack.Any());
 
             // A long tap on the plan (the page's point (0.5, 0.25)), "paste", then the cached reserve's row.
             ReserveSite.Answer(true, Wording.Skeleton.paste);
-            ReserveSite.Views<LayeredPdfView>().Single().DocumentView.NotifyLongTapped(100, 75);
+            HostScreen.Hold(HostScreen.Find("", "plan"), 100, 75);
             ReservesCacheSelector selector = null;
             await AppTestHost.Until(() => (selector = PopupNavigation.Instance.PopupStack.OfType<ReservesCacheSelector>().SingleOrDefault()) != null);
             ((IListViewController)ReserveSite.Views<ExtendedListView>(selector).Single()).NotifyRowTapped(0, null);

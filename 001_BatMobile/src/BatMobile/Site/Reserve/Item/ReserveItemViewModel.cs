@@ -171,6 +171,9 @@ namespace BatMobile.Site.Reserve.Item
 			await base.LoadVMAsync(initData, ct);
 
 			IsToDo = await Model.IsReserveToDoAsync();
+			// A pin is dragged, and moved on or off the plan from its sheet, only where the user may edit the reserve.
+			IsEditable = await Model.CanEditReserveAsync(await Model.GetRootAsync(), Model.GetModule(), _moduleContext);
+			OnPropertyChanged(nameof(IsEditable));
 		}
 
 		public void SetSelectedForAction(bool val, bool notify = true)
