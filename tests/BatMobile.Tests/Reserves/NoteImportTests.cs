@@ -7,7 +7,6 @@ using BatMobile.Site.Plan;
 using BatMobile.Site.Reserve.OPR;
 using BatMobile.Tests.Framework;
 using Rg.Plugins.Popup.Services;
-using SolbeRia.XForms.PdfViewer;
 using Xamarin.Forms;
 using BatMobile.Host.Platform;
 using Xunit;

@@ -3,9 +3,6 @@ using BatMobile.Database.Accessors;
 using BatMobile.Site.GrillesCotation.View;
 using BatMobile.Site.Plan;
 using BatMobile.Site.Reserve.OPR;
-using SolbeRia.XForms.PdfViewer;
-using SolbeRia.XForms.SDK.Controls.Buttons;
-using Xamarin.Forms;
 using BatMobile.Host.Platform;
 using Xunit;
 

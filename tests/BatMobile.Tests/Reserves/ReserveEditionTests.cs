@@ -1,13 +1,10 @@
 using System.Linq;
-using BatMobile.SDK.Controls.Buttons;
 using BatMobile.Site.Plan;
-using BatMobile.Site.Plan.Reserves;
 using BatMobile.Site.Reserve;
 using BatMobile.Site.Reserve.Base;
 using BatMobile.Site.Reserve.OPR;
 using BatMobile.SDK.Controls.StateRadioButtons;
 using Xamarin.Forms;
-using BatMobile.Host.Platform;
 using Xunit;
 
 namespace BatMobile.Tests.Reserves

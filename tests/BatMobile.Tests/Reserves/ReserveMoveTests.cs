@@ -2,8 +2,6 @@ using System;
 using System.Linq;
 using BatMobile.Site.Plan;
 using BatMobile.Site.Reserve.OPR;
-using SolbeRia.XForms.PdfViewer;
-using SolbeRia.XForms.SDK.Controls.DragAndDrop.Effects;
 using Xamarin.Forms;
 using BatMobile.Host.Platform;
 using Xunit;

@@ -1,13 +1,9 @@
 using System.Linq;
 using BatMobile.Database.Accessors;
-using BatMobile.SDK.Controls;
-using BatMobile.SDK.Controls.Buttons;
 using BatMobile.Site.Plan;
-using BatMobile.Site.Plan.Reserves;
 using BatMobile.Site.Reserve.Copy;
 using BatMobile.Site.Reserve.OPR;
 using Rg.Plugins.Popup.Services;
-using SolbeRia.XForms.PdfViewer;
 using Xamarin.Forms;
 using BatMobile.Host.Platform;
 using Xunit;
@@ -37,7 +33,7 @@ namespace BatMobile.Tests.Reserves
             HostScreen.Hold(HostScreen.Find("", "plan"), 100, 75);
             ReservesCacheSelector selector = null;
             await AppTestHost.Until(() => (selector = PopupNavigation.Instance.PopupStack.OfType<ReservesCacheSelector>().SingleOrDefault()) != null);
-            ((IListViewController)ReserveSite.Views<ExtendedListView>(selector).Single()).NotifyRowTapped(0, null);
+            ReserveSite.Tap("Fissure", "row");
             await AppTestHost.Until(() => vm.LocalizedReserves.Count == 2);
 
             var copy = (await ReservesAccessor.GetReservesOprBySiteAsync(s.Site)).Single(r => r.Id != original.Id);
