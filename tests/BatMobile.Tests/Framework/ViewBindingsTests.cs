@@ -7,6 +7,8 @@ using BatMobile.Site.Reserve.ReservesList.BulkEdition;
 using BatMobile.Skeleton.Framework;
 using Rg.Plugins.Popup.Services;
 using BatMobile.ResourceNavigation;
+using BatMobile.Modules;
+using BatMobile.Site.Plan.PlanInformation;
 using BatMobile.Skeleton.Synchronization;
 using BatMobile.Skeleton.Save;
 using ZXing.Net.Mobile.Forms;
@@ -41,6 +43,18 @@ namespace BatMobile.Tests.Framework
             Assert.Same(((CommentsTabViewModel)comments.BindingContext).ConfirmEditionCommand, chat.ConfirmEditionCommand);
             var formPage = (ReserveFormPage)Nav.CurrentPage;
             await TapAsync(Bar(formPage), b => b.Command == ((PageSkeletonViewModelBase)formPage.ViewModel).GoBackCommand);
+            await AppTestHost.Until(() => Nav.CurrentPage == page);
+
+            // The plan's information page (built with constructView false; the site's OBVOBEX module off) is bound to its view model.
+            var modules = await ApplicationModules.GetInstanceAsync();
+            modules.SetSettings(new ModuleSettings(ApplicationModule.OBVOBEX) { State = ModuleState.Disabled });
+            await modules.SaveForImport();
+            await TapOverflowItemAsync(page, "\uF30F");
+            await AppTestHost.Until(() => Nav.CurrentPage is PlanInformationPage);
+            var info = (PlanInformationPage)Nav.CurrentPage;
+            Assert.Same(info.ViewModel, info.BindingContext);
+            Assert.True(Bar(info).IsVisible);
+            await TapAsync(Bar(info), b => b.Command == ((PageSkeletonViewModelBase)info.ViewModel).GoBackCommand);
             await AppTestHost.Until(() => Nav.CurrentPage == page);
 
             // The bulk edition: its overflow item, the row's tick, the bar's validate item.
