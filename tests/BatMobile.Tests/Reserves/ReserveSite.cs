@@ -104,11 +104,19 @@ namespace BatMobile.Tests.Reserves
         public async Task<ReservesListViewModel> OpenListAsync(ApplicationModule module = ApplicationModule.OPR)
         {
             await OpenSectionAsync(module);
-            Tap(Wording.Business.goToList, "tool");
+            return (ReservesListViewModel)await ShownListAsync(Wording.Business.goToList);
+        }
+
+        /// <summary>The list of all sites' reserves, opened from the sites page's toolbar.</summary>
+        public static Task<ReservesListViewModelBase> OpenAllSitesListAsync() => ShownListAsync(Wording.Business.reserveList);
+
+        private static async Task<ReservesListViewModelBase> ShownListAsync(string toolbarItem)
+        {
+            Tap(toolbarItem, "tool");
             await AppTestHost.Until(() => CurrentPage is ReservesListPage);
             // The platform lays the shown page out (a tablet's width: the list shows its large template).
             CurrentPage.Layout(new Rectangle(0, 0, 1280, 800));
-            var list = (ReservesListViewModel)((ReservesListPage)CurrentPage).ViewModel;
+            var list = (ReservesListViewModelBase)((ReservesListPage)CurrentPage).ViewModel;
             await AppTestHost.Until(() => !list.IsLoading);
             return list;
         }
