@@ -143,7 +143,11 @@ namespace BatMobile.Tests.Data
                 // The audit module of the site and its one form.
                 var module = new AuditModule(site.Id, AuditModule.GetDefaultAuditModuleId(site.Id)) { IsDefault = true };
                 await module.SaveForImport();
-                var cracks = new AuditFormTemplate(IdFactory.CreateId(typeof(AuditFormTemplate))) { Name = "Cracks", Color = "#D32F2F" };
+                var cracks = new AuditFormTemplate(IdFactory.CreateId(typeof(AuditFormTemplate)))
+                {
+                    Name = "Cracks", Color = "#D32F2F", AuditFormTypes = new System.Collections.Generic.List<AuditFormType> { AuditFormType.Point },
+                    Fields = new[] { "IntituleFieldId", "ObservationFieldId" }.Select(f => new CustomField { Id = f, IsEnabled = true }).ToArray()
+                };
                 await cracks.SaveForImport();
                 formId = cracks.Id;
                 var composition = new AuditFormTemplateSettings(site.Id, IdFactory.CreateId(typeof(AuditFormTemplateSettings)));

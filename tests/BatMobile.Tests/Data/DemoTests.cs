@@ -2,9 +2,11 @@ using System.IO;
 using System.Linq;
 using BatMobile.Database;
 using BatMobile.Demo;
+using BatMobile.FormTemplates.Audit;
 using BatMobile.Host.Platform;
 using BatMobile.Modules;
 using BatMobile.Services.Messager;
+using BatMobile.Site.Audit.Elements.Edition;
 using BatMobile.Sites;
 using BatMobile.Skeleton;
 using BatMobile.Skeleton.Authentication;
@@ -19,7 +21,8 @@ namespace BatMobile.Tests.Data
     {
         /// <summary>K: "demo" tapped on the sign-in page unzips the bundled demo data into the app data folder, opens it in a
         /// demo session on the sites page and shows the demo popup; sync is off in demo. The sites page shows the demo group
-        /// and its two sites, one a favourite; the site's home shows its module tiles.</summary>
+        /// and its two sites, one a favourite; the site's home shows its module tiles; a point on the
+        /// audit plan offers the demo's audit form.</summary>
         [Fact]
         public void Demo_OpensTheDemoDataOnTheSitesPage_WithSyncOff() => AppTestHost.Run(async () =>
         {
@@ -56,6 +59,16 @@ namespace BatMobile.Tests.Data
             await AppTestHost.Until(() => !home.IsLoading);
             Assert.Equal(new[] { ApplicationModule.GDC, ApplicationModule.OPR, ApplicationModule.Audit, ApplicationModule.OBVOBEX, ApplicationModule.CR, ApplicationModule.GED },
                 home.Modules.Select(m => m.Model.Module));
+
+            // The audit plan's point creation offers the demo's form: audit tile, its module, the building, its plan, "point".
+            HostScreen.Tap(HostScreen.Find("Audit", "row"));
+            await AppTestHost.Until(() => HostScreen.Lines().Any(l => l.Text == "Audit"));
+            foreach (var text in new[] { "Audit", "Building A", "Ground floor", AuditFormType.Point.TypeToString() })
+            {
+                await AppTestHost.Until(() => HostScreen.Lines().Any(l => l.Kind == "row" && (l.Text ?? "").Split(" | ").Contains(text)));
+                HostScreen.Tap(HostScreen.Find(text, "row"));
+            }
+            await AppTestHost.Until(() => HostScreen.CurrentPage() is AuditFormSelectionPopup && HostScreen.Lines().Any(l => l.Text == "Cracks"));
         });
     }
 }
