@@ -11,6 +11,7 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using BatMobile.SDK.Controls.Buttons;
+using BatMobile.SDK.Effects.TouchTracking;
 using SkiaSharp;
 using SkiaSharp.Views.Forms;
 using SolbeRia.XForms.PdfViewer;
@@ -180,6 +181,20 @@ namespace BatMobile.Host.Platform
         {
             if (!(Line(number).View is SKCanvasView canvas))
                 throw new ArgumentException($"line {number} is no canvas");
+            // A canvas that takes no touches of its own: a touch effect's platform side, on the canvas or the nearest layout
+            // that holds it, reports the finger's touches on its view.
+            for (Element e = canvas.EnableTouchEvents ? null : canvas; e != null && !(e is Page); e = e.Parent)
+            {
+                if (e is View view && view.Effects.OfType<TouchEffect>().FirstOrDefault() is TouchEffect effect)
+                {
+                    void Send(TouchActionType type, SKPoint p) => effect.OnTouchAction(view, new TouchActionEventArgs(1, type, new Point(p.X, p.Y)));
+                    Send(TouchActionType.Pressed, points[0]);
+                    foreach (var point in points.Skip(1))
+                        Send(TouchActionType.Moved, point);
+                    Send(TouchActionType.Released, points[points.Length - 1]);
+                    return;
+                }
+            }
             var touch = (ISKCanvasViewController)canvas;
             touch.OnTouch(new SKTouchEventArgs(1, SKTouchAction.Pressed, points[0], true));
             foreach (var point in points.Skip(1))

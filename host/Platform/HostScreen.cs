@@ -9,7 +9,9 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Runtime.CompilerServices;
+using System.Text.RegularExpressions;
 using BatMobile.SDK.Controls.Buttons;
 using BatMobile.Skeleton.Framework;
 using Rg.Plugins.Popup.Services;
@@ -258,9 +260,10 @@ namespace BatMobile.Host.Platform
             var page = CurrentPage();
             if (page is PageSkeleton skeleton)
             {
-                foreach (var item in skeleton.ToolBarItemsPrimary.Where(i => i.IsVisible))
+                // The bar's items, as lines of their own (the bar's glyph buttons are not listed again), and its overflow's.
+                foreach (var item in (skeleton.StandaloneItemsVisible ? skeleton.ToolbarStandaloneItems : skeleton.ToolBarItemsPrimary).Where(i => i.IsVisible))
                     Add(lines, 0, "tool", ItemText(item), item, () => Run(item.IsEnabled, item.Command, item.CommandParameter), Disabled(item));
-                foreach (var item in skeleton.ToolBarItemsSecondary.Where(i => i.IsVisible))
+                foreach (var item in skeleton.ToolBarItemsSecondary.Where(i => i.IsVisible && !skeleton.StandaloneItemsVisible))
                     Add(lines, 0, "menu", ItemText(item), item, () => Run(item.IsEnabled, item.Command, item.CommandParameter), Disabled(item));
             }
             if (page != null)
@@ -357,6 +360,10 @@ namespace BatMobile.Host.Platform
         private static string Shown(string text) =>
             string.Concat((text ?? "").Select(c => c >= '\uE000' && c <= '\uF8FF' ? $"<{(int)c:x}>" : c == '\n' || c == '\r' ? " " : c.ToString())).Trim();
 
+        /// <summary>A label's text as the platform shows it: an HTML text (TextType Html) without its tags, its entities decoded.</summary>
+        private static string LabelText(Label label) => label.FormattedText?.ToString() ?? (label.TextType == TextType.Html && label.Text != null
+            ? WebUtility.HtmlDecode(Regex.Replace(Regex.Replace(label.Text, @"<(br|/?(p|div|li|h\d))\b[^>]*>", " "), "<[^>]*>", "")) : label.Text);
+
         private static void Add(List<ScreenLine> lines, int depth, string kind, string text, object view, Action tap, string note = "") =>
             lines.Add(new ScreenLine { Depth = depth, Kind = kind, Text = text, View = view, Tap = tap, Note = note });
 
@@ -384,7 +391,7 @@ namespace BatMobile.Host.Platform
             {
                 if (e is VisualElement visual && !visual.IsVisible)
                     return;
-                string text = e is Label label ? (label.FormattedText?.ToString() ?? label.Text) : e is Button button ? button.Text : e is InputView input ? (input as Entry)?.Text ?? (input as Editor)?.Text : e is TextCell cell ? cell.Text + " " + cell.Detail : null;
+                string text = e is Label label ? LabelText(label) : e is Button button ? button.Text : e is InputView input ? (input as Entry)?.Text ?? (input as Editor)?.Text : e is TextCell cell ? cell.Text + " " + cell.Detail : null;
                 if (!string.IsNullOrWhiteSpace(text))
                     texts.Add(Shown(text));
                 foreach (var child in Children(e))
@@ -479,11 +486,13 @@ namespace BatMobile.Host.Platform
                     WalkChildren(lines, view, depth + 1, true);
                     return;
                 case Label label:
-                    string text = Shown(label.FormattedText?.ToString() ?? label.Text);
+                    string text = Shown(LabelText(label));
                     if (!absorbed && text != "")
                         Add(lines, depth, "label", text, label, () => TapGesture(label));
                     return;
             }
+            if (element is Layout<View> bar && BindableLayout.GetItemsSource(bar) is IEnumerable<SkeletonToolBarItem>)
+                return;
             if (element is Layout<View> layout && (BindableLayout.GetItemsSource(layout) != null || layout.Parent is ScrollView scroll && scroll.GetType().Name == "ItemsControl"))
             {
                 foreach (var child in layout.Children.Where(c => c.IsVisible))

@@ -93,9 +93,9 @@ namespace BatMobile.Tests.Minutes
             AppTestHost.PickedFile = photo;
             await MinutesSpace.PopupAsync<IntemperieEditionPopup>();
             HostScreen.Tap(HostScreen.Lines().First(l => l.Text == "<f03e> | <f067>").Number);
-            // The picked photo opens in the annotation popup, validated as it is.
-            var annotation = await MinutesSpace.PopupAsync<BatMobile.SDK.Controls.PhotoGallery.Annotation.AnnotationPopup>();
-            annotation.ViewModel.ValidateCommand.Execute(null);
+            // The picked photo opens in the annotation popup, validated as it is by its check button.
+            await MinutesSpace.PopupAsync<BatMobile.SDK.Controls.PhotoGallery.Annotation.AnnotationPopup>();
+            HostScreen.Tap(HostScreen.Find("<f00c>", "row"));
             await AppTestHost.Until(() => ((IntemperieEditionViewModel)Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Last().BindingContext).Pictures.Any());
             await WriteAsync<IntemperieEditionPopup>("Heavy rain");
 

@@ -68,6 +68,8 @@ namespace BatMobile.SDK.Controls.PhotoGallery.Annotation
             BindingContext = ViewModel;
 
             InitializeComponent();
+            BindableLayout.SetItemTemplate(toolsLayout, new DataTemplate(LoadToolTemplate));
+            BindableLayout.SetItemTemplate(globalCommandsLayout, new DataTemplate(LoadActionButtonTemplate));
 
             SKPoint? cropCenterPoint = null;
             if (cropCenterpoint.HasValue)
