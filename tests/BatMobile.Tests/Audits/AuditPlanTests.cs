@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using BatMobile.Database.Accessors;
 using BatMobile.Site.Audit;
 using BatMobile.Site.Audit.Elements;
+using BatMobile.Site.Audit.Elements.Copy;
 using BatMobile.Site.Audit.Elements.Edition;
 using BatMobile.Site.Audit.Elements.ViewModel;
 using BatMobile.Site.Audit.Plan;
@@ -10,6 +11,7 @@ using BatMobile.Site.Audit.Viewer;
 using BatMobile.Site.Plan.Mesure;
 using BatMobile.FormTemplates.Audit;
 using BatMobile.Host.Platform;
+using BatMobile.SDK.Controls.Notification;
 using SkiaSharp;
 using SolbeRia.XForms.PdfViewer;
 using Xamarin.Forms;
@@ -54,7 +56,7 @@ namespace BatMobile.Tests.Audits
 
         /// <summary>
         /// G1: an element on the plan touched on the canvas → edit in its tooltip → off the plan in the edit bar: saved off
-        /// the plan, it leaves the canvas and shows in the off-plan strip.
+        /// the plan, it leaves the canvas and shows in the off-plan strip; copied there and pasted on the plan.
         /// </summary>
         [Fact]
         public void ElementPutOffThePlanShowsInTheStrip() => AppTestHost.Run(async () =>
@@ -76,6 +78,21 @@ namespace BatMobile.Tests.Audits
             Assert.True(saved.GetIsOutOfPlan(vm.Plan));
             Assert.Equal(saved.Id, ((AuditElementPlanItemViewModel)strip.Children[0].BindingContext).Model.Id);
             Assert.Empty(canvas.Shapes);
+
+            // Copied from its tooltip in the strip, pasted by a long tap on the plan: a second element, there, with its form.
+            HostScreen.Tap(HostScreen.Lines().Single(l => l.View == strip.Children[0]).Number);
+            await AppTestHost.Until(() => HostScreen.Lines().Any(l => l.Kind == "tap" && l.Text == "<f0c5>"));
+            Tap("<f0c5>", "tap");
+            await AppTestHost.Until(() => HostScreen.CurrentPage() is NotificationPopup);
+            HostScreen.Back();
+            await AppTestHost.Until(() => HostScreen.CurrentPage() == page);
+            HostScreen.Hold(HostScreen.Lines().Single(l => l.Kind == "plan").Number, 150, 50);
+            await TapShownAsync(Wording.Skeleton.paste);
+            await AppTestHost.Until(() => HostScreen.CurrentPage() is AuditElementsCacheSelector);
+            await TapShownAsync("Cracks");
+            await AppTestHost.Until(() => canvas.Shapes.Count == 1);
+            var pasted = (await SavedAsync(vm, service)).Single(e => e.Id != saved.Id);
+            Assert.Equal((2, 0.75, 0.5, saved.AuditFormTemplateId), (pasted.Number, pasted.PositionX, pasted.PositionY, pasted.AuditFormTemplateId));
         });
 
         /// <summary>

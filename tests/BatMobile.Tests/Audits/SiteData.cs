@@ -71,18 +71,27 @@ namespace BatMobile.Tests.Audits
 
             // Read back as the app reads what a sync stored (the plan's matrices come back as identity).
             SerializationCache.Instance.Flush();
-            await new SiteTileViewModel(d.Site).OpenSiteAsync();
-            var home = (MultiModulesViewModel)((MultiModulesPage)Site.SiteData.CurrentPage).ViewModel;
-            await AppTestHost.Until(() => !home.IsLoading);
-            var audit = home.Modules.OfType<ApplicationModuleExpandableTileViewModel>().Single(m => m.Model.Module == ApplicationModule.Audit);
-            await audit.SousModules.OfType<OpenableSousModuleViewModel>().Single().OpenCommand.ExecuteAsync();
-            var section = (AuditSectionViewModel)((SectionPage)Site.SiteData.CurrentPage).ViewModel;
-            await AppTestHost.Until(() => !section.IsLoading && section.ElementsVisualizationManager.Elements.Any());
-            await section.ElementsVisualizationManager.Elements.OfType<PlanTileVM>().Single().OpenCommand.ExecuteAsync();
+            await TapShownAsync("Site A");
+            // The audit tile unfolds its module.
+            await TapShownAsync("Audit");
+            await TapShownAsync("Audit", exact: true);
+            await TapShownAsync("Plan A");
+            await AppTestHost.Until(() => Site.SiteData.CurrentPage is AuditPlanPage);
             var page = (AuditPlanPage)Site.SiteData.CurrentPage;
             var vm = (AuditPlanViewModel)page.ViewModel;
             await AppTestHost.Until(() => !vm.IsLoading && vm.AuditViewModel.IsLoaded && vm.AuditViewModel.Shapes.Count + vm.OutOfPlanElements.Count == (element == null ? 0 : 1));
             return (page, vm, service, templates);
+        }
+
+        /// <summary>
+        /// A finger's tap on the first line that shows <paramref name="text"/> (among its texts; <paramref name="exact"/>:
+        /// as its only text), once the screen shows it.
+        /// </summary>
+        public static async Task TapShownAsync(string text, bool exact = false)
+        {
+            bool Shows(ScreenLine l) => exact ? l.Text == text : (l.Text ?? "").Split(" | ").Contains(text);
+            await AppTestHost.Until(() => HostScreen.Lines().Any(Shows));
+            HostScreen.Tap(HostScreen.Lines().First(Shows).Number);
         }
 
         /// <summary>A finger's tap on the first line of the screen (the page or top popup) that shows <paramref name="text"/>.</summary>
