@@ -93,7 +93,7 @@ namespace BatMobile.Tests.Reserves
         {
             var section = await OpenSectionAsync();
             await AppTestHost.Until(() => section.ElementsVisualizationManager.Elements.Any());
-            await section.ElementsVisualizationManager.Elements.OfType<PlanTileVM>().Single().OpenCommand.ExecuteAsync();
+            await section.ElementsVisualizationManager.Elements.OfType<PlanTileVM>().Single(t => t.Title == Plan.Label).OpenCommand.ExecuteAsync();
             var page = (PlanPage)CurrentPage;
             var vm = (PlanViewModel)page.ViewModel;
             await AppTestHost.Until(() => vm.IsPdfLoaded && !vm.IsLoading);
