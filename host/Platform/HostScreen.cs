@@ -487,7 +487,10 @@ namespace BatMobile.Host.Platform
             if (element is Layout<View> layout && (BindableLayout.GetItemsSource(layout) != null || layout.Parent is ScrollView scroll && scroll.GetType().Name == "ItemsControl"))
             {
                 foreach (var child in layout.Children.Where(c => c.IsVisible))
-                    AddRow(lines, depth, child, () => TapGesture(child));
+                    if (child is Button)
+                        Walk(lines, child, depth, absorbed); // an item that is a button alone (the state buttons) is that button
+                    else
+                        AddRow(lines, depth, child, () => TapGesture(child));
                 return;
             }
             WalkChildren(lines, element, depth, absorbed);

@@ -59,7 +59,7 @@ namespace BatMobile.Tests.Reserves
 
             // The navigation bar's check.
             await AppTestHost.Until(() => form.CanBeChecked);
-            await form.GoBackCommand.ExecuteAsync();
+            ReserveSite.Tap("<f00c>", "tap");
             await AppTestHost.Until(() => ReserveSite.CurrentPage is ReservesListPage);
             var saved = await ReserveSite.StoredAsync<Appointments>(Appointments.Prefix + reserve.Id);
             Assert.Equal(ActionFlag.ToUpdate, saved.ActionFlag);

@@ -16,8 +16,10 @@ namespace BatMobile.Tests.Reserves
     public class NoteImportTests : SignedInTests
     {
         // The sign-in was offline, so the token exchange for the notes web app fails and the page opens without a token.
-        [Fact]
-        public void PickedNote_FillsTheNewReserveWithItsTextsAndPictures() => AppTestHost.Run(async () =>
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void PickedNote_FillsTheNewReserveWithItsTextsAndPictures(bool longTap) => AppTestHost.Run(async () =>
         {
             var s = await ReserveSite.CreateAsync();
             var asked = new List<string>();
@@ -27,14 +29,23 @@ namespace BatMobile.Tests.Reserves
             NotePickerPopup.BrowsedToSite = false;
             var vm = (PlanViewModel)(await s.OpenPlanAsync()).ViewModel;
 
-            ReserveSite.Tap(Wording.Business.importNote, "menu");
+            // The menu's "import note", or a long tap on the plan at the page's point (0.5, 0.25) and the sheet's.
+            ReserveSite.Answer(true, Wording.Business.importNote);
+            if (longTap)
+                HostScreen.Hold(HostScreen.Find("", "plan"), 100, 75);
+            else
+                ReserveSite.Tap(Wording.Business.importNote, "menu");
             ExtendedWebView web = null;
             await AppTestHost.Until(() => (web = PopupNavigation.Instance.PopupStack.OfType<NotePickerPopup>().SingleOrDefault()?.FindByName<ExtendedWebView>("webView"))?.Source != null);
             Assert.StartsWith($"{notes}?selectionmode=true&sourceId=space&chantierId={s.Site.Id}&language=", ((UrlWebViewSource)web.Source).Url);
             web.InvokeAction("{'accessToken':'A','note':{'title':'Fissure','content':[{'insert':'mur nord\\n'},{'insert':{'image':'" + server.Prefixes.Single() + "notes/img/p1.jpg'}}]}}");
-            await AppTestHost.Until(() => vm.IsInAddMode);
-            // A tap on the plan at the page's point (0.5, 0.25), then the wizard's validate.
-            HostScreen.TapAt(HostScreen.Find("", "plan"), 100, 75);
+            if (!longTap)
+            {
+                // A tap on the plan at the same point.
+                await AppTestHost.Until(() => vm.IsInAddMode);
+                HostScreen.TapAt(HostScreen.Find("", "plan"), 100, 75);
+            }
+            // The wizard's validate.
             await AppTestHost.Until(() => vm.CreationWizardOpened);
             ReserveSite.Tap(Wording.Skeleton.validate, "tap");
             await AppTestHost.Until(() => !vm.CreationWizardOpened);

@@ -51,7 +51,7 @@ namespace BatMobile.Tests.Reserves
             await vm.ConfirmCommand.ExecuteAsync();
             // The navigation bar's check.
             await AppTestHost.Until(() => form.CanBeChecked);
-            await form.GoBackCommand.ExecuteAsync();
+            ReserveSite.Tap("<f00c>", "tap");
             await AppTestHost.Until(() => ReserveSite.CurrentPage is ReservesListPage);
 
             Assert.Empty(PopupNavigation.Instance.PopupStack.OfType<QuitusSignaturePopup>());

@@ -1,4 +1,5 @@
 using System.Linq;
+using BatMobile.Host.Platform;
 using BatMobile.Site.Plan;
 using BatMobile.Site.Reserve;
 using BatMobile.Site.Reserve.Base;
@@ -35,10 +36,10 @@ namespace BatMobile.Tests.Reserves
             await AppTestHost.Until(() => !form.IsLoading);
 
             // The description tab's "closed" state button.
-            ((IButtonController)ReserveSite.Views<CustomRadioButton>().Single(b => Equals(b.CommandParameter, ReserveModelBase.STATE_CLOS))).SendClicked();
+            HostScreen.Tap(HostScreen.Lines().Single(l => l.View is CustomRadioButton b && Equals(b.CommandParameter, ReserveModelBase.STATE_CLOS)).Number);
             // The navigation bar's check.
             await AppTestHost.Until(() => form.CanBeChecked);
-            await form.GoBackCommand.ExecuteAsync();
+            ReserveSite.Tap("<f00c>", "tap");
             await AppTestHost.Until(() => !(ReserveSite.CurrentPage is ReserveFormPage));
 
             var saved = await ReserveSite.StoredAsync<ReserveOprModel>(reserve.Id);

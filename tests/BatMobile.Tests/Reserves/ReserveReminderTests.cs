@@ -40,14 +40,13 @@ namespace BatMobile.Tests.Reserves
             var reserves = new[] { await ReserveOfAsync(s, "A"), await ReserveOfAsync(s, companies == 1 ? "A" : "B") };
             var vm = await s.OpenListAsync();
             await AppTestHost.Until(() => vm.DisplayedReserves.Count == 2);
-            var page = (ReservesListPage)ReserveSite.CurrentPage;
             string mails = await AppTestHost.OpenedAsync(async () =>
             {
                 // [⋮] reminder, each row's check box, then the check.
                 ReserveSite.Tap(Wording.Business.reminder, "menu");
                 foreach (var box in HostScreen.Lines().Where(l => l.Kind == "checkbox").ToList())
                     HostScreen.Tap(box.Number);
-                page.ToolbarStandaloneItems.Single(i => i.Text == "\uF00C").Command.Execute(null);
+                ReserveSite.Tap("<f00c>", "row");
                 if (companies > 1)
                 {
                     // One row per company, prepared at once; each is sent by a tap on its button.

@@ -1,5 +1,7 @@
 using System.Linq;
+using BatMobile.Host.Platform;
 using BatMobile.SDK.Controls;
+using BatMobile.SDK.Controls.StateRadioButtons;
 using BatMobile.Site.Reserve.Base;
 using BatMobile.Site.Reserve.OPR;
 using BatMobile.Site.Reserve.ReservesList;
@@ -19,19 +21,22 @@ namespace BatMobile.Tests.Reserves
         {
             var s = await ReserveSite.CreateAsync();
             var reserves = new[] { await s.AddReserveAsync("A", null), await s.AddReserveAsync("B", null) };
-            var list = await s.OpenListAsync();
-            var page = (ReservesListPage)ReserveSite.CurrentPage;
+            await s.OpenListAsync();
             // [⋮] multiple edition, select all, confirm.
             ReserveSite.Tap(Wording.Business.multipleEdition, "menu");
-            page.ToolbarStandaloneItems.Single(i => i.Command == list.SwitchAllCommand).Command.Execute(null);
-            page.ToolbarStandaloneItems.Single(i => i.Text == "\uF00C").Command.Execute(null);
+            ReserveSite.Tap("<f14a>", "row");
+            ReserveSite.Tap("<f00c>", "row");
             ReservesBulkEditionPopup popup = null;
             await AppTestHost.Until(() => (popup = PopupNavigation.Instance.PopupStack.OfType<ReservesBulkEditionPopup>().SingleOrDefault()) != null);
             var vm = (ReservesBulkEditionPopupViewModel)popup.BindingContext;
             await AppTestHost.Until(() => vm.Fields?.Any() == true);
 
-            ReserveSite.Views<FilterableComboBox>(popup).Single().SelectedItem = vm.Fields.Single(f => f.Fields.Single() is StateFieldViewModel);
-            ((StateFieldViewModel)vm.SelectedField.Fields.Single()).SetStateCommand.Execute(ReserveModelBase.STATE_CLOS);
+            // The field's drop-down, then its state row.
+            ReserveSite.Tap("<f078>", "tap");
+            ReserveSite.Tap(Wording.Business.stateTitle, "row");
+            // The field's "closed" state button.
+            await AppTestHost.Until(() => ReserveSite.Views<CustomRadioButton>(popup).Any());
+            HostScreen.Tap(HostScreen.Lines().Single(l => l.View is CustomRadioButton b && Equals(b.CommandParameter, ReserveModelBase.STATE_CLOS)).Number);
             ReserveSite.Answer(confirmed);
             ReserveSite.Tap(Wording.Skeleton.validate, "button");
             await AppTestHost.Until(() => ReserveSite.Asked.Any() && !vm.IsLoading && PopupNavigation.Instance.PopupStack.Contains(popup) != confirmed);
