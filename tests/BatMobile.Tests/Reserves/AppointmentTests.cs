@@ -59,7 +59,7 @@ namespace BatMobile.Tests.Reserves
 
             // The navigation bar's check.
             await AppTestHost.Until(() => form.CanBeChecked);
-            ReserveSite.Tap("<f00c>", "tap");
+            ReserveSite.Tap("<f00c>");
             await AppTestHost.Until(() => ReserveSite.CurrentPage is ReservesListPage);
             var saved = await ReserveSite.StoredAsync<Appointments>(Appointments.Prefix + reserve.Id);
             Assert.Equal(ActionFlag.ToUpdate, saved.ActionFlag);

@@ -51,7 +51,7 @@ namespace BatMobile.Tests.Reserves
             await vm.ConfirmCommand.ExecuteAsync();
             // The navigation bar's check.
             await AppTestHost.Until(() => form.CanBeChecked);
-            ReserveSite.Tap("<f00c>", "tap");
+            ReserveSite.Tap("<f00c>");
             await AppTestHost.Until(() => ReserveSite.CurrentPage is ReservesListPage);
 
             Assert.Empty(PopupNavigation.Instance.PopupStack.OfType<QuitusSignaturePopup>());

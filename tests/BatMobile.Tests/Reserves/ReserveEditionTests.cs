@@ -39,7 +39,7 @@ namespace BatMobile.Tests.Reserves
             HostScreen.Tap(HostScreen.Lines().Single(l => l.View is CustomRadioButton b && Equals(b.CommandParameter, ReserveModelBase.STATE_CLOS)).Number);
             // The navigation bar's check.
             await AppTestHost.Until(() => form.CanBeChecked);
-            ReserveSite.Tap("<f00c>", "tap");
+            ReserveSite.Tap("<f00c>");
             await AppTestHost.Until(() => !(ReserveSite.CurrentPage is ReserveFormPage));
 
             var saved = await ReserveSite.StoredAsync<ReserveOprModel>(reserve.Id);

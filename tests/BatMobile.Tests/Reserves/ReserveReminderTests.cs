@@ -46,7 +46,7 @@ namespace BatMobile.Tests.Reserves
                 ReserveSite.Tap(Wording.Business.reminder, "menu");
                 foreach (var box in HostScreen.Lines().Where(l => l.Kind == "checkbox").ToList())
                     HostScreen.Tap(box.Number);
-                ReserveSite.Tap("<f00c>", "row");
+                ReserveSite.Tap("<f00c>");
                 if (companies > 1)
                 {
                     // One row per company, prepared at once; each is sent by a tap on its button.

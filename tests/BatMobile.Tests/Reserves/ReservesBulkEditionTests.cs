@@ -24,8 +24,8 @@ namespace BatMobile.Tests.Reserves
             await s.OpenListAsync();
             // [⋮] multiple edition, select all, confirm.
             ReserveSite.Tap(Wording.Business.multipleEdition, "menu");
-            ReserveSite.Tap("<f14a>", "row");
-            ReserveSite.Tap("<f00c>", "row");
+            ReserveSite.Tap("<f14a>");
+            ReserveSite.Tap("<f00c>");
             ReservesBulkEditionPopup popup = null;
             await AppTestHost.Until(() => (popup = PopupNavigation.Instance.PopupStack.OfType<ReservesBulkEditionPopup>().SingleOrDefault()) != null);
             var vm = (ReservesBulkEditionPopupViewModel)popup.BindingContext;
