@@ -354,7 +354,8 @@ namespace BatMobile.Host.Platform
                 command.Execute(parameter);
         }
 
-        private static string ItemText(SkeletonToolBarItem item) => Shown(string.IsNullOrEmpty(item.Description) ? item.Text : item.Description);
+        /// <summary>A bar item's glyph, as the bar shows it, and its description, as the overflow menu shows it.</summary>
+        private static string ItemText(SkeletonToolBarItem item) => Shown(item.Text + " " + item.Description);
 
         /// <summary>A text as a line shows it: on one line, icon glyphs (private use characters) as their code.</summary>
         private static string Shown(string text) =>
