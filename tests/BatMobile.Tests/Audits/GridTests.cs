@@ -2,6 +2,8 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using BatMobile.Database.Accessors;
+using BatMobile.Host.Platform;
+using BatMobile.SDK.Controls.Notification;
 using BatMobile.Modules;
 using BatMobile.Modules.Tiles;
 using BatMobile.Referentiel.GrillesCotation;
@@ -45,10 +47,17 @@ namespace BatMobile.Tests.Audits
                 var sousPiece = piece.AddSousPiece();
                 sousPiece.Ponderation = weights[0];
                 foreach (var w in weights.Skip(1))
-                    sousPiece.AddPointControle().Ponderation = w;
+                {
+                    var point = sousPiece.AddPointControle();
+                    (point.Ponderation, point.Nom) = (w, "P" + sousPiece.PointsControle.Count());
+                }
             }
             return piece;
         }
+
+        /// <summary>A finger's tap on the first line showing <paramref name="text"/> after the row of the point named <paramref name="point"/>.</summary>
+        static void TapInRow(string point, string text) =>
+            HostScreen.Tap(HostScreen.Lines().SkipWhile(l => l.Kind != "row" || l.Text?.StartsWith(point + " |") != true).Skip(1).First(l => l.Text == text).Number);
 
         /// <summary>F1: GDC tile → section → unit tile: all points set conform, one then not conform, one N/A; saved; back home the GDC tile shows 50 %.</summary>
         [Fact]
@@ -56,22 +65,21 @@ namespace BatMobile.Tests.Audits
         {
             var (d, bien, rooms) = await StoreGridAsync(g => new[] { Room(g, 1, new double[] { 1, 1, 1, 1 }) });
             var room = rooms[0];
-            await new BatMobile.Site.SiteTileViewModel(d.Site).OpenSiteAsync();
-            var home = (MultiModulesViewModel)((MultiModulesPage)Site.SiteData.CurrentPage).ViewModel;
-            await AppTestHost.Until(() => !home.IsLoading);
-            var tile = home.Modules.OfType<ApplicationModuleCompletableTileViewModel>().Single(m => m.Model.Module == ApplicationModule.GDC);
-            await tile.OpenCommand.ExecuteAsync();
-            var section = (ReservesSectionViewModel)((SectionPage)Site.SiteData.CurrentPage).ViewModel;
-            await AppTestHost.Until(() => !section.IsLoading && section.ElementsVisualizationManager.Elements.Any());
-            await section.ElementsVisualizationManager.Elements.OfType<BienTileVM>().Single().OpenCommand.ExecuteAsync();
+            await SiteData.TapShownAsync("Site A");
+            await SiteData.TapShownAsync(Wording.Business.grillesCotation);
+            await SiteData.TapShownAsync("Lot A");
+            await AppTestHost.Until(() => Site.SiteData.CurrentPage is GrilleMultiPage);
             var vm = (BienViewModel)((GrilleMultiPage)Site.SiteData.CurrentPage).ViewModel;
-            await AppTestHost.Until(() => !vm.IsLoading && vm.SelectedGrilleChantier?.GetAllPointControle().Count() == 3);
+            await AppTestHost.Until(() => !vm.IsLoading && vm.SelectedGrilleChantier?.GetAllPointControle().Count() == 3 && HostScreen.Lines().Any(l => l.Text?.StartsWith("P3 |") == true));
 
-            await vm.CheckAllSelectedPointsControleCommand.ExecuteAsync(ConformeValue.Conforme);
-            var ptcs = vm.SelectedGrilleChantier.GetAllPointControle().ToList();
-            ptcs.Single(p => p.PointControleChantier.PointControleId == room.PointsControle[1].Id).ChangeConformeValCommand.Execute(ConformeValue.NonConforme);
-            ptcs.Single(p => p.PointControleChantier.PointControleId == room.PointsControle[2].Id).ChangeConformeValCommand.Execute(ConformeValue.SansObjet);
-            await vm.SaveChecklistCommand.ExecuteAsync();
+            // The header's tick sets all points conform; the second point's cross, the third's N/A; saved by the button.
+            SiteData.Tap("<f058>", "tap");
+            TapInRow("P2", "<f057>");
+            TapInRow("P3", "<f056>");
+            SiteData.Tap(Wording.Skeleton.saveAction, "button");
+            await AppTestHost.Until(() => HostScreen.CurrentPage() is NotificationPopup);
+            HostScreen.Back();
+            await AppTestHost.Until(() => HostScreen.CurrentPage() is GrilleMultiPage && !vm.IsLoading);
             // Read back from the database: the page's own grid may meanwhile hold an unsaved room that a completion computed
             // in the background added while the save promoted the real one (a race of the app, seen at test speed).
             SerializationCache.Instance.Flush();
@@ -82,9 +90,12 @@ namespace BatMobile.Tests.Audits
             Assert.Equal(new ConformeValue?[] { ConformeValue.Conforme, ConformeValue.NonConforme, ConformeValue.SansObjet },
                 room.PointsControle.Select(p => savedPoints.Single(s => s.PointControleId == p.Id).Conforme));
             // Back to the site's home: the tile's completion is computed again (the N/A point is left out).
-            await vm.NavigateBackAsync();
-            await AppViewModel.Instance.NavigateBackAsync();
-            await AppTestHost.Until(() => Site.SiteData.CurrentPage is MultiModulesPage && tile.Completion == $"{50.0:0.0}%");
+            foreach (var page in new[] { typeof(SectionPage), typeof(MultiModulesPage) })
+            {
+                HostScreen.Back();
+                await AppTestHost.Until(() => HostScreen.CurrentPage().GetType() == page);
+            }
+            await AppTestHost.Until(() => HostScreen.Lines().Any(l => l.Kind == "row" && l.Text == $"{Wording.Business.grillesCotation} | {50.0:0.0}%"));
         });
 
         /// <summary>F1 rule: completion weighs points, sub-rooms and rooms; a sub-room or room whose points are all N/A is left out.</summary>
