@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using BatMobile.Database.Accessors;
+using BatMobile.Host.Platform;
 using BatMobile.FormTemplates.Audit;
 using BatMobile.Modules;
 using BatMobile.Modules.Tiles;
@@ -21,9 +22,9 @@ namespace BatMobile.Tests.Audits
 {
     public class AuditReportTests : SignedInTests
     {
-        /// <summary>G3: audit tile → section → list: a search keeps one element; the report asked for sends its options (the shown form's columns) and the pipeline lands in the inbox.</summary>
+        /// <summary>G3: audit tile → section → list: the form title's filter keeps one element; the report asked for sends its options (the shown form's columns) and the pipeline lands in the inbox.</summary>
         [Fact]
-        public void ListSearchesElementsAndReportRequestIsSent() => AppTestHost.Run(async () =>
+        public void ListFiltersElementsAndReportRequestIsSent() => AppTestHost.Run(async () =>
         {
             var d = await Site.SiteData.CreateAsync();
             var plan = await d.AddPartAsync<PlanModel>(d.Root, "Plan A");
@@ -37,19 +38,26 @@ namespace BatMobile.Tests.Audits
                 await (await service.CreateElementAsync(AuditFormType.Point, plan.Id, form.Id)).SaveForImport();
             }
 
-            await new BatMobile.Site.SiteTileViewModel(d.Site).OpenSiteAsync();
-            var home = (MultiModulesViewModel)((MultiModulesPage)Site.SiteData.CurrentPage).ViewModel;
-            await AppTestHost.Until(() => !home.IsLoading);
-            var audit = home.Modules.OfType<ApplicationModuleExpandableTileViewModel>().Single(m => m.Model.Module == ApplicationModule.Audit);
-            await audit.SousModules.OfType<OpenableSousModuleViewModel>().Single().OpenCommand.ExecuteAsync();
-            var section = (AuditSectionViewModel)((SectionPage)Site.SiteData.CurrentPage).ViewModel;
-            await AppTestHost.Until(() => !section.IsLoading);
-            await section.SwitchToElementsCommand.ExecuteAsync();
+            await SiteData.TapShownAsync("Site A");
+            await SiteData.TapShownAsync("Audit");
+            await SiteData.TapShownAsync("Audit", exact: true);
+            await AppTestHost.Until(() => Site.SiteData.CurrentPage is SectionPage section && !section.ViewModel.IsLoading);
+            SiteData.Tap(Wording.Business.goToList, "tool");
+            await AppTestHost.Until(() => Site.SiteData.CurrentPage is AuditElementsListPage);
             var list = (AuditElementsListViewModel)((AuditElementsListPage)Site.SiteData.CurrentPage).ViewModel;
             await AppTestHost.Until(() => !list.IsLoading && list.DisplayedElements?.Count == 2);
-            list.SearchViewModel.SearchWord = "Leaks";
-            await list.SearchViewModel.SearchCommand.ExecuteAsync();
-            Assert.Equal(1, list.DisplayedElements.Count);
+            // The filters' form title: "Cracks" unticked, the drawers left by their arrows.
+            SiteData.Tap("<e17c>", "tool");
+            await SiteData.TapShownAsync(Wording.Audit.formTitle);
+            await AppTestHost.Until(() => HostScreen.Lines().Any(l => l.Kind == "row" && l.Text == "Cracks"));
+            HostScreen.Tap(HostScreen.Lines().SkipWhile(l => l.Kind != "row" || l.Text != "Cracks").First(l => l.Kind == "checkbox").Number);
+            for (int i = 0; i < 2; i++)
+            {
+                var drawer = HostScreen.CurrentPage();
+                SiteData.Tap("<f060>", "tap");
+                await AppTestHost.Until(() => HostScreen.CurrentPage() != drawer);
+            }
+            await AppTestHost.Until(() => !list.IsLoading && list.DisplayedElements.Count == 1);
 
             var asked = new List<string>();
             string sent = null;
@@ -62,15 +70,14 @@ namespace BatMobile.Tests.Audits
             }, asked);
             // The server is reached now: as an online sign-in leaves them, the sign-in and web services point at it.
             AppTestHost.SignedInOnlineAt((string)AppTestHost.SettingsJson["DefaultHostApi"]);
-            var exporting = list.ExportAuditReportCommand.ExecuteAsync();
+            SiteData.Tap(Wording.Business.report, "menu");
             AuditElementsExportOptionsPopup popup = null;
-            await AppTestHost.Until(() => (popup = PopupNavigation.Instance.PopupStack.OfType<AuditElementsExportOptionsPopup>().FirstOrDefault()) != null);
+            await AppTestHost.Until(() => (popup = HostScreen.CurrentPage() as AuditElementsExportOptionsPopup) != null);
             var options = (AuditElementsExportOptionsViewModel)popup.BindingContext;
             await AppTestHost.Until(() => !options.IsLoading && options.CanExport);
-            await options.ExportCommand.ExecuteAsync();
+            SiteData.Tap("OK", "button");
             // The options popup stays open (and the export waits for it) unless the request succeeds.
-            await AppTestHost.Until(() => exporting.IsCompleted);
-            Assert.False(list.IsLoading);
+            await AppTestHost.Until(() => sent != null && !PopupNavigation.Instance.PopupStack.Contains(popup) && !list.IsLoading);
 
             Assert.Contains($"PUT /webservices/exportservices/audit/{d.Site.Id}/{module.Id}", asked);
             Assert.Equal(new[] { forms[1].Id }, ((JObject)JObject.Parse(sent)["ExportOptions"]["Columns"]).Properties().Select(p => p.Name));
