@@ -445,7 +445,8 @@ namespace BatMobile.Host.Platform
                     Add(lines, depth, "search", Shown(search.Text), search, () => { }, Placeholder(search.Placeholder));
                     return;
                 case CheckBox check:
-                    Add(lines, depth, "checkbox", null, check, () => { if (check.IsEnabled) check.IsChecked = !check.IsChecked; }, (check.IsChecked ? " [x]" : " [ ]") + Disabled(check));
+                    // An input-transparent box takes no finger: the tap goes to the view that holds it.
+                    Add(lines, depth, "checkbox", null, check, () => { if (check.InputTransparent) TapGesture(check); else if (check.IsEnabled) check.IsChecked = !check.IsChecked; }, (check.IsChecked ? " [x]" : " [ ]") + Disabled(check));
                     return;
                 case Switch toggle:
                     Add(lines, depth, "switch", null, toggle, () => { if (toggle.IsEnabled) toggle.IsToggled = !toggle.IsToggled; }, (toggle.IsToggled ? " [on]" : " [off]") + Disabled(toggle));

@@ -4,7 +4,7 @@ using BatMobile.Site;
 using BatMobile.Skeleton.Save;
 using BatMobile.Skeleton.Synchronization.PreSynchronization;
 using Rg.Plugins.Popup.Services;
-using SolbeRia.XForms.SDK.Controls.Buttons;
+using BatMobile.Host.Platform;
 using BatMobile.SDK.Controls.Tile;
 using SolbeRia.XForms.SDK.Controls.TreeView.Tree;
 using Xunit;
@@ -40,11 +40,14 @@ namespace BatMobile.Tests.Framework
                 var site = (PreSynchroSiteViewModel)vm.PreSynchroPartsTree.OfType<INode<TileViewModel>>().Single().Data;
                 bool ticked = site.IsChecked;
 
-                // The tree builds its rows' views in the background.
-                await Until(() => Views(popup).OfType<ContentButton>().Any(b => b.Command == vm.SwitchItemCheckedCommand));
-                await TapAsync(popup, b => b.Command == vm.SwitchItemCheckedCommand);
+                // The tree builds its rows' views in the background. The row's check box, tapped on screen, is passed through
+                // to the row's button (the box takes no input); the synchronize button counts the ticked site.
+                bool Box(ScreenLine l) => l.Kind == "checkbox" && l.View is Xamarin.Forms.CheckBox c && (c.BindingContext as INode<TileViewModel>)?.Data == site;
+                await Until(() => HostScreen.Lines().Any(Box));
+                HostScreen.Tap(HostScreen.Lines().First(Box).Number);
 
                 Assert.NotEqual(ticked, site.IsChecked);
+                Assert.Contains(HostScreen.Lines(), l => l.Kind == "button" && l.Text == vm.SelectedSitesString);
                 await BatMobile.Services.DisplayPopupService.Instance.CloseAllPopupAsync();
             }
         });
