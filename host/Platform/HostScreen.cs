@@ -388,10 +388,13 @@ namespace BatMobile.Host.Platform
         private static string Texts(Element element)
         {
             var texts = new List<string>();
+            var images = new List<string>();
             void Collect(Element e)
             {
                 if (e is VisualElement visual && !visual.IsVisible)
                     return;
+                if (e is Image image && image.Source is FileImageSource file)
+                    images.Add(file.File);
                 string text = e is Label label ? LabelText(label) : e is Button button ? button.Text : e is InputView input ? (input as Entry)?.Text ?? (input as Editor)?.Text : e is TextCell cell ? cell.Text + " " + cell.Detail : null;
                 if (!string.IsNullOrWhiteSpace(text))
                     texts.Add(Shown(text));
@@ -399,7 +402,8 @@ namespace BatMobile.Host.Platform
                     Collect(child);
             }
             Collect(element);
-            return string.Join(" | ", texts);
+            // A view that shows no text but images (a flag) is told by its images' names.
+            return string.Join(" | ", texts.Count > 0 ? texts : images);
         }
 
         private static IEnumerable<Element> Children(Element element)

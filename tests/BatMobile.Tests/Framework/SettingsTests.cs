@@ -1,6 +1,8 @@
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using BatMobile.Host.Platform;
+using BatMobile.Skeleton;
 using BatMobile.Skeleton.Settings;
 using BatMobile.Skeleton.Settings.Documentation;
 using Rg.Plugins.Popup.Services;
@@ -40,6 +42,20 @@ namespace BatMobile.Tests.Framework
                 Assert.StartsWith("%PDF-", File.ReadAllText(path));
             }
             Assert.Empty(Alerts);
+        });
+
+        /// <summary>A language flag, told on screen by its image's name, switches the app's language and keeps it for the user.</summary>
+        [Fact]
+        public void LanguageFlag_TappedOnScreen_SetsTheLanguage() => AppTestHost.Run(async () =>
+        {
+            var sites = await SignedInAsync();
+            await TapOverflowItemAsync(sites, "\uF013");
+            await Until(() => Nav.CurrentPage is SettingsPage);
+            var settings = (SettingsViewModelBase)((SettingsPage)Nav.CurrentPage).ViewModel;
+            string before = BatMobile.SDK.Loc.Translator.Language;
+            HostScreen.Tap(HostScreen.Find("englishFlag.png", "row"));
+            await Until(() => ApplicationServices.UserConnection.UserLanguage == "en-GB" && BatMobile.SDK.Loc.Translator.Language == "en-GB");
+            await settings.ChangeSelectedLanguageAsync(BatMobile.SDK.Utils.DefaultLanguageExtensions.GetDefaultLanguageFromShortString(before));
         });
 
         /// <summary>After an update, the first sign-in shows the current version's release notes (the version the app last ran as is older).</summary>
