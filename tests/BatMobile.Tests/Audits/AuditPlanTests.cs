@@ -96,14 +96,19 @@ namespace BatMobile.Tests.Audits
         });
 
         /// <summary>
-        /// C3 on the audit plan: tool sheet "measure distance" → two taps on the plan 100 points apart (5 m at 20 per metre)
+        /// C2 and C3 on the audit plan: the legend from the menu; tool sheet "measure distance" → two taps on the plan 100 points apart (5 m at 20 per metre)
         /// → the edit bar closes the measure, which saves nothing.
         /// </summary>
         [Fact]
         public void DistanceIsMeasuredOnThePlan() => AppTestHost.Run(async () =>
         {
-            var (_, vm, service, _) = await OpenAuditPlanAsync(null, "Cracks");
+            var (page, vm, service, _) = await OpenAuditPlanAsync(null, "Cracks");
             var canvas = vm.AuditViewModel;
+            // C2: the menu's legend shows the legend popup, which the back button closes.
+            Tap(Wording.Skeleton.legend, "menu");
+            await AppTestHost.Until(() => HostScreen.CurrentPage() is AuditPlanLegendPopup);
+            HostScreen.Back();
+            await AppTestHost.Until(() => HostScreen.CurrentPage() == page);
             Tap(Wording.Business.measureDistance, "button");
             await AppTestHost.Until(() => canvas.IsMeasuring);
 
