@@ -1,4 +1,5 @@
 using System.Linq;
+using BatMobile.Host.Platform;
 using Xamarin.Forms;
 using Xunit;
 
@@ -19,8 +20,10 @@ namespace BatMobile.Tests.Reserves
             var rows = (ITemplatedItemsView<Cell>)ReserveSite.Views<ListView>().Single();
             Assert.Equal(2, rows.TemplatedItems.Count);
 
-            vm.SearchViewModel.SearchWord = "fissure";
-            await vm.SearchViewModel.SearchCommand.ExecuteAsync();
+            // The bar's magnifier, then the word typed in the search box.
+            ReserveSite.Tap("<f002>");
+            HostScreen.Type(HostScreen.Find("", "search"), "fissure");
+            await AppTestHost.Until(() => vm.DisplayedReserves.Count == 1);
 
             Assert.Equal("Fissure mur", vm.DisplayedReserves.Single().Model.Intitule);
             Assert.Single(rows.TemplatedItems);
