@@ -2,6 +2,7 @@ using System.Linq;
 using BatMobile.Host.Platform;
 using BatMobile.SDK.Controls;
 using BatMobile.SDK.Controls.StateRadioButtons;
+using BatMobile.Skeleton.Framework;
 using BatMobile.Site.Reserve.Base;
 using BatMobile.Site.Reserve.OPR;
 using BatMobile.Site.Reserve.ReservesList;
@@ -21,10 +22,10 @@ namespace BatMobile.Tests.Reserves
         {
             var s = await ReserveSite.CreateAsync();
             var reserves = new[] { await s.AddReserveAsync("A", null), await s.AddReserveAsync("B", null) };
-            await s.OpenListAsync();
+            var list = await s.OpenListAsync();
             // [⋮] multiple edition, select all, confirm.
             ReserveSite.Tap(Wording.Business.multipleEdition, "menu");
-            ReserveSite.Tap("<f14a>");
+            HostScreen.Tap(HostScreen.Lines().Single(l => l.View is SkeletonToolBarItem i && i.Command == list.SwitchAllCommand).Number);
             ReserveSite.Tap("<f00c>");
             ReservesBulkEditionPopup popup = null;
             await AppTestHost.Until(() => (popup = PopupNavigation.Instance.PopupStack.OfType<ReservesBulkEditionPopup>().SingleOrDefault()) != null);
