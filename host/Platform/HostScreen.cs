@@ -354,7 +354,8 @@ namespace BatMobile.Host.Platform
                 command.Execute(parameter);
         }
 
-        private static string ItemText(SkeletonToolBarItem item) => Shown(string.IsNullOrEmpty(item.Description) ? item.Text : item.Description);
+        /// <summary>A bar item's glyph, as the bar shows it, and its description, as the overflow menu shows it.</summary>
+        private static string ItemText(SkeletonToolBarItem item) => Shown(item.Text + " " + item.Description);
 
         /// <summary>A text as a line shows it: on one line, icon glyphs (private use characters) as their code.</summary>
         private static string Shown(string text) =>
@@ -452,7 +453,8 @@ namespace BatMobile.Host.Platform
                     Add(lines, depth, "search", Shown(search.Text), search, () => { }, Placeholder(search.Placeholder));
                     return;
                 case CheckBox check:
-                    Add(lines, depth, "checkbox", null, check, () => { if (check.IsEnabled) check.IsChecked = !check.IsChecked; }, (check.IsChecked ? " [x]" : " [ ]") + Disabled(check));
+                    // An input-transparent box takes no finger: the tap goes to the view that holds it.
+                    Add(lines, depth, "checkbox", null, check, () => { if (check.InputTransparent) TapGesture(check); else if (check.IsEnabled) check.IsChecked = !check.IsChecked; }, (check.IsChecked ? " [x]" : " [ ]") + Disabled(check));
                     return;
                 case Switch toggle:
                     Add(lines, depth, "switch", null, toggle, () => { if (toggle.IsEnabled) toggle.IsToggled = !toggle.IsToggled; }, (toggle.IsToggled ? " [on]" : " [off]") + Disabled(toggle));
