@@ -308,6 +308,10 @@ namespace BatMobile.Host.Platform
                     Focus(editor, false);
                     editor.SendCompleted();
                     break;
+                case BatMobile.SDK.Controls.ExtendedWebView web:
+                    // The app's HTML editor (Resources/HtmlEditor.html) reports each change of its text so.
+                    web.InvokeAction(new Newtonsoft.Json.Linq.JObject { ["event"] = "validate", ["data"] = text }.ToString());
+                    break;
                 case SearchBar search:
                     search.Text = text;
                     search.OnSearchButtonPressed();
@@ -384,7 +388,7 @@ namespace BatMobile.Host.Platform
             {
                 if (e is VisualElement visual && !visual.IsVisible)
                     return;
-                string text = e is Label label ? (label.FormattedText?.ToString() ?? label.Text) : e is Button button ? button.Text : e is InputView input ? (input as Entry)?.Text ?? (input as Editor)?.Text : e is TextCell cell ? cell.Text + " " + cell.Detail : null;
+                string text = e is Label label ? Read(label) : e is Button button ? button.Text : e is InputView input ? (input as Entry)?.Text ?? (input as Editor)?.Text : e is TextCell cell ? cell.Text + " " + cell.Detail : null;
                 if (!string.IsNullOrWhiteSpace(text))
                     texts.Add(Shown(text));
                 foreach (var child in Children(e))
@@ -441,6 +445,9 @@ namespace BatMobile.Host.Platform
                 case Editor editor:
                     Add(lines, depth, "editor", Shown(editor.Text), editor, () => TapGesture(editor), Placeholder(editor.Placeholder) + Disabled(editor));
                     return;
+                case BatMobile.SDK.Controls.ExtendedWebView web:
+                    Add(lines, depth, "web", null, web, () => { }, " (type N TEXT)");
+                    return;
                 case SearchBar search:
                     Add(lines, depth, "search", Shown(search.Text), search, () => { }, Placeholder(search.Placeholder));
                     return;
@@ -479,7 +486,7 @@ namespace BatMobile.Host.Platform
                     WalkChildren(lines, view, depth + 1, true);
                     return;
                 case Label label:
-                    string text = Shown(label.FormattedText?.ToString() ?? label.Text);
+                    string text = Shown(Read(label));
                     if (!absorbed && text != "")
                         Add(lines, depth, "label", text, label, () => TapGesture(label));
                     return;
@@ -492,6 +499,10 @@ namespace BatMobile.Host.Platform
             }
             WalkChildren(lines, element, depth, absorbed);
         }
+
+        /// <summary>A label's text as the screen shows it: an HTML label's text without its tags.</summary>
+        private static string Read(Label label) =>
+            label.TextType == TextType.Html && label.Text != null ? System.Net.WebUtility.HtmlDecode(System.Text.RegularExpressions.Regex.Replace(label.Text, "<[^>]*>", "")) : label.FormattedText?.ToString() ?? label.Text;
 
         private static void WalkChildren(List<ScreenLine> lines, Element element, int depth, bool absorbed)
         {

@@ -37,7 +37,8 @@ namespace BatMobile.Tests.Minutes
         {
             var popup = await MinutesSpace.PopupAsync<P>();
             var editor = (MinuteElementEditionViewModelBase)popup.BindingContext;
-            editor.Content = text;
+            HostScreen.Type(HostScreen.Lines().First(l => l.View is BatMobile.SDK.Controls.ExtendedWebView).Number, text);
+            await AppTestHost.Until(() => editor.Content?.Contains(text) == true);
             System.Windows.Input.ICommand validate = ((dynamic)editor).ValidateCommand;
             HostScreen.Tap(HostScreen.Lines().First(l => (l.View as SolbeRia.XForms.SDK.Controls.Buttons.ContentButton)?.Command == validate).Number);
             await AppTestHost.Until(() => !Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Contains(popup));
@@ -67,7 +68,7 @@ namespace BatMobile.Tests.Minutes
 
             var title = (Tree<MinuteElementViewModelBase>)tree.RootNode.Items[0];
             var task = (INode<MinuteElementViewModelBase>)tree.RootNode.Items[1];
-            Assert.Equal(("Structure", MinuteNoteType.Task, "Pour the slab on Monday"), (title.Data.Element.Content, ((MinuteElementNote)task.Data.Element).Type, task.Data.Element.Content));
+            Assert.Equal(("Structure", MinuteNoteType.Task, "Pour the slab on Monday"), (MinuteElementHtmlSanitizer.GetStringContent(title.Data.Element), ((MinuteElementNote)task.Data.Element).Type, MinuteElementHtmlSanitizer.GetStringContent(task.Data.Element)));
             tree.RootNode.Remove(task);
             title.Add(task);
 
@@ -94,15 +95,15 @@ namespace BatMobile.Tests.Minutes
             await MinutesSpace.PopupAsync<IntemperieEditionPopup>();
             HostScreen.Tap(HostScreen.Lines().First(l => l.Text == "<f03e> | <f067>").Number);
             // The picked photo opens in the annotation popup, validated as it is.
-            var annotation = await MinutesSpace.PopupAsync<BatMobile.SDK.Controls.PhotoGallery.Annotation.AnnotationPopup>();
-            annotation.ViewModel.ValidateCommand.Execute(null);
+            await MinutesSpace.PopupAsync<BatMobile.SDK.Controls.PhotoGallery.Annotation.AnnotationPopup>();
+            HostScreen.Tap(HostScreen.Lines().First(l => l.Text == SolbeRia.Annotations.Wording.Annotations.validate).Number);
             await AppTestHost.Until(() => ((IntemperieEditionViewModel)Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Last().BindingContext).Pictures.Any());
             await WriteAsync<IntemperieEditionPopup>("Heavy rain");
 
             await AppTestHost.Until(() => MinutesSpace.Shows("Heavy rain"));
             var subSection = (MinuteSubSectionWithElements)(await minute.GetGeneralNotesAsync()).GetSubSection("WeatherSubSection");
             await AppTestHost.Until(() => subSection.Elements.Count == 1);
-            Assert.Equal(("Heavy rain", 1), (subSection.Elements.Single().Content, ((MinuteElementNote)subSection.Elements.Single()).Pictures.Count));
+            Assert.Equal(("Heavy rain", 1), (MinuteElementHtmlSanitizer.GetStringContent(subSection.Elements.Single()), ((MinuteElementNote)subSection.Elements.Single()).Pictures.Count));
         });
 
         /// <summary>H2 delays: a task's delay counts from its expected end (or the custom date) to the minute's date.</summary>
