@@ -44,13 +44,16 @@ namespace BatMobile.Tests.Minutes
             var settings = (MinuteSettingsViewModel)page.ViewModel;
             var customizing = settings.MinuteCustomizingSettingsViewModel;
             await AppTestHost.Until(() => customizing.PenaltiesSettingsList.Any());
+            // The general tab first, tapped on screen: it shows the sub-sections without the sections tab opened before.
+            MinutesSpace.Tap(Wording.Minutes.generalSettings.ToUpper());
+            var generalTab = settings.MinuteGeneralSettingsViewModel;
+            await AppTestHost.Until(() => MinutesSpace.Shows(Wording.Minutes.progressSubsection));
             var tabs = (TabbedView)page.FindByName("tabbedView");
             tabs.CurrentTab = (TabbedPageItem)page.FindByName("sectionsView");
             var sectionsTab = settings.MinuteSectionsSettingsViewModel;
             await AppTestHost.Until(() => sectionsTab.Sections.Any());
             sectionsTab.SwitchVisibilityCommand.Execute(sectionsTab.Sections.Single(s => s.Section is AttachmentsNotes));
             tabs.CurrentTab = (TabbedPageItem)page.FindByName("generalView");
-            var generalTab = settings.MinuteGeneralSettingsViewModel;
             await AppTestHost.Until(() => generalTab.SubSections.Any());
             MinuteSubSectionViewModel Sub(string id) => generalTab.SubSections.Single(s => s.SubSection.Id == id);
 

@@ -150,7 +150,8 @@ namespace BatMobile.Site.CompteRendu.Views.Settings
         {
             IsLoading = true;
             // The general tab edits the GeneralNotes section found in the sections tab, so the
-            // sections tab must be loaded first or nothing is loaded here.
+            // sections tab is loaded first (once) when the user opens this tab directly.
+            await MinuteSectionsSettingsViewModel.LoadVMAsync();
             var generalSection = MinuteSectionsSettingsViewModel.Sections.OfType<SectionSettingItemViewModel>().FirstOrDefault(sectionVM =>
                     sectionVM.Section is GeneralNotes);
             if (generalSection != null)
