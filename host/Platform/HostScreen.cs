@@ -311,6 +311,10 @@ namespace BatMobile.Host.Platform
                     Focus(editor, false);
                     editor.SendCompleted();
                     break;
+                case BatMobile.SDK.Controls.ExtendedWebView web:
+                    // The app's HTML editor (Resources/HtmlEditor.html) reports each change of its text so.
+                    web.InvokeAction(new Newtonsoft.Json.Linq.JObject { ["event"] = "validate", ["data"] = text }.ToString());
+                    break;
                 case SearchBar search:
                     search.Text = text;
                     search.OnSearchButtonPressed();
@@ -448,6 +452,9 @@ namespace BatMobile.Host.Platform
                     return;
                 case Editor editor:
                     Add(lines, depth, "editor", Shown(editor.Text), editor, () => TapGesture(editor), Placeholder(editor.Placeholder) + Disabled(editor));
+                    return;
+                case BatMobile.SDK.Controls.ExtendedWebView web:
+                    Add(lines, depth, "web", null, web, () => { }, " (type N TEXT)");
                     return;
                 case SearchBar search:
                     Add(lines, depth, "search", Shown(search.Text), search, () => { }, Placeholder(search.Placeholder));
