@@ -311,6 +311,10 @@ namespace BatMobile.Host.Platform
                     Focus(editor, false);
                     editor.SendCompleted();
                     break;
+                case BatMobile.SDK.Controls.ExtendedWebView web:
+                    // The app's HTML editor (Resources/HtmlEditor.html) reports each change of its text so.
+                    web.InvokeAction(new Newtonsoft.Json.Linq.JObject { ["event"] = "validate", ["data"] = text }.ToString());
+                    break;
                 case SearchBar search:
                     search.Text = text;
                     search.OnSearchButtonPressed();
@@ -354,7 +358,8 @@ namespace BatMobile.Host.Platform
                 command.Execute(parameter);
         }
 
-        private static string ItemText(SkeletonToolBarItem item) => Shown(string.IsNullOrEmpty(item.Description) ? item.Text : item.Description);
+        /// <summary>A bar item's glyph, as the bar shows it, and its description, as the overflow menu shows it.</summary>
+        private static string ItemText(SkeletonToolBarItem item) => Shown(item.Text + " " + item.Description);
 
         /// <summary>A text as a line shows it: on one line, icon glyphs (private use characters) as their code.</summary>
         private static string Shown(string text) =>
@@ -448,11 +453,15 @@ namespace BatMobile.Host.Platform
                 case Editor editor:
                     Add(lines, depth, "editor", Shown(editor.Text), editor, () => TapGesture(editor), Placeholder(editor.Placeholder) + Disabled(editor));
                     return;
+                case BatMobile.SDK.Controls.ExtendedWebView web:
+                    Add(lines, depth, "web", null, web, () => { }, " (type N TEXT)");
+                    return;
                 case SearchBar search:
                     Add(lines, depth, "search", Shown(search.Text), search, () => { }, Placeholder(search.Placeholder));
                     return;
                 case CheckBox check:
-                    Add(lines, depth, "checkbox", null, check, () => { if (check.IsEnabled) check.IsChecked = !check.IsChecked; }, (check.IsChecked ? " [x]" : " [ ]") + Disabled(check));
+                    // An input-transparent box takes no finger: the tap goes to the view that holds it.
+                    Add(lines, depth, "checkbox", null, check, () => { if (check.InputTransparent) TapGesture(check); else if (check.IsEnabled) check.IsChecked = !check.IsChecked; }, (check.IsChecked ? " [x]" : " [ ]") + Disabled(check));
                     return;
                 case Switch toggle:
                     Add(lines, depth, "switch", null, toggle, () => { if (toggle.IsEnabled) toggle.IsToggled = !toggle.IsToggled; }, (toggle.IsToggled ? " [on]" : " [off]") + Disabled(toggle));
