@@ -30,7 +30,9 @@ namespace BatMobile.Tests.Site
             await ((ApplicationModuleTileViewModel)home.Modules.Single(m => m.Model.Module == ApplicationModule.GED)).OpenCommand.ExecuteAsync();
             var root = (GedViewModel)Assert.IsType<GedPage>(SiteData.CurrentPage).ViewModel;
             await AppTestHost.Until(() => !root.IsLoading && root.TilesList.Any());
-            await root.TilesList.OfType<FolderTileViewModel>().Single(f => f.Title == "Plans").OpenCommand.ExecuteAsync();
+            // The folder's tile, the document's tile and the menu's "download all", tapped on screen.
+            BatMobile.Tests.Minutes.MinutesSpace.Tap("Plans", "row");
+            await AppTestHost.Until(() => SiteData.CurrentPage is GedPage p && p.ViewModel != root);
             var folder = (GedViewModel)Assert.IsType<GedPage>(SiteData.CurrentPage).ViewModel;
             await AppTestHost.Until(() => !folder.IsLoading && folder.TilesList.Count == 2);
             Assert.Equal("Plans", folder.ListFolderBreadcrumb.Single().Name);
@@ -39,12 +41,13 @@ namespace BatMobile.Tests.Site
             using var server = Framework.FrameworkApp.Serve((r, b) => (200, "abc"), asked);
             AppTestHost.SignedInOnlineAt((string)AppTestHost.SettingsJson["DefaultHostApi"]);
             var doc = (GedTileViewModel)folder.TilesList[0];
-            await doc.OpenCommand.ExecuteAsync();
+            BatMobile.Tests.Minutes.MinutesSpace.Tap("a.pdf", "row");
+            await AppTestHost.Until(() => asked.Count == 1 && doc.OpenCommand.CanExecute(null));
             Assert.Equal($"GET /webservices/chantierservices/{d.Site.Id}/geds/v2/a.pdf/attachment/a.pdf", asked.Single());
             string path = (await AppTestHost.OpenedAsync(() => doc.OpenCommand.ExecuteAsync())).Replace("open: ", "").Trim();
             Assert.Equal("abc", File.ReadAllText(path));
 
-            await folder.DownloadAllCommand.ExecuteAsync();
+            BatMobile.Host.Platform.HostScreen.Tap(BatMobile.Host.Platform.HostScreen.Find(Wording.Business.downloadAll, "menu"));
             await AppTestHost.Until(() => asked.Count == 2 && ((GedTileViewModel)folder.TilesList[1]).DocumentDownloaded);
             Assert.Single(SiteData.Alerts);
 

@@ -45,7 +45,10 @@ namespace BatMobile.Tests.Site
             Assert.Equal(ContactStatus.Proprietaire, Assert.Single(vm.Contacts).Status);
             Assert.Equal(Wording.Business.contacts, vm.LabelContact);
 
-            Assert.Equal($"open: {new Uri("http://maps.google.com/maps?q=1 rue Haute\n69001 Lyon")}\n", await AppTestHost.OpenedAsync(async () => vm.OpenGPSCommand.Execute(null)));
+            // The page shows them, and its map button opens the address.
+            Assert.All(new[] { vm.Type, vm.ReceptionState, "Lee", "69001 Lyon" }, t => Assert.True(BatMobile.Tests.Minutes.MinutesSpace.Shows(t), t));
+            var maps = BatMobile.Host.Platform.HostScreen.Lines().First(l => (l.View as SolbeRia.XForms.SDK.Controls.Buttons.ContentButton)?.Command == vm.OpenGPSCommand);
+            Assert.Equal($"open: {new Uri("http://maps.google.com/maps?q=1 rue Haute\n69001 Lyon")}\n", await AppTestHost.OpenedAsync(async () => BatMobile.Host.Platform.HostScreen.Tap(maps.Number)));
         });
     }
 }
