@@ -43,12 +43,12 @@ namespace BatMobile.Tests.Reserves
             var st = (ReserveEditionSubcontractorViewModel)((SubcontractorReserveFormViewModel)page.ViewModel).DescriptionVM;
             await AppTestHost.Until(() => st.CorrectCommand.CanExecute(null));
 
-            // "Corrected", his observations in the editor, its cross, then the form's validate item.
+            // "Corrected", his observations in the editor, its close button, then the form's validate item.
             ReserveSite.Tap(Wording.Business.reservCorrection, "button");
             await AppTestHost.Until(() => PopupNavigation.Instance.PopupStack.OfType<SubcontractorInfosEditor>().Any());
             var editor = PopupNavigation.Instance.PopupStack.OfType<SubcontractorInfosEditor>().Single();
             HostScreen.Type(HostScreen.Lines().First(l => l.Kind == "entry").Number, "Repris");
-            editor.CloseCommand.Execute(null);
+            ReserveSite.Tap(Wording.Skeleton.closeButton, "button");
             await AppTestHost.Until(() => !PopupNavigation.Instance.PopupStack.Contains(editor));
             ReserveSite.Tap(Wording.Skeleton.validate, "tool");
             await AppTestHost.Until(() => CurrentPage is ReservesListPage);
