@@ -88,6 +88,7 @@ namespace BatMobile.Host
             var app = new App();
             PdfViewHandler.Init(app);
             HostScreen.Show(app, output);
+            HostLayout.Show(app);
             app.PageAppearing += (s, page) =>
             {
                 if (!(page is NavigationPage))

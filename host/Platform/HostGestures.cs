@@ -176,18 +176,21 @@ namespace BatMobile.Host.Platform
                 draggedView.LongPressed = false;
         }
 
-        /// <summary>A finger drawn on the canvas of line <paramref name="number"/> through <paramref name="points"/>: pressed, moved, released.</summary>
+        /// <summary>
+        /// A finger drawn on the canvas of line <paramref name="number"/> through <paramref name="points"/> (in the canvas'
+        /// pixels, the size its line shows): pressed, moved, released.
+        /// </summary>
         public static void Draw(int number, SKPoint[] points)
         {
             if (!(Line(number).View is SKCanvasView canvas))
                 throw new ArgumentException($"line {number} is no canvas");
             // A canvas that takes no touches of its own: a touch effect's platform side, on the canvas or the nearest layout
-            // that holds it, reports the finger's touches on its view.
+            // that holds it, reports the finger's touches on its view, in the view's units.
             for (Element e = canvas.EnableTouchEvents ? null : canvas; e != null && !(e is Page); e = e.Parent)
             {
                 if (e is View view && view.Effects.OfType<TouchEffect>().FirstOrDefault() is TouchEffect effect)
                 {
-                    void Send(TouchActionType type, SKPoint p) => effect.OnTouchAction(view, new TouchActionEventArgs(1, type, new Point(p.X, p.Y)));
+                    void Send(TouchActionType type, SKPoint p) => effect.OnTouchAction(view, new TouchActionEventArgs(1, type, new Point(p.X / Device.Info.ScalingFactor, p.Y / Device.Info.ScalingFactor)));
                     Send(TouchActionType.Pressed, points[0]);
                     foreach (var point in points.Skip(1))
                         Send(TouchActionType.Moved, point);

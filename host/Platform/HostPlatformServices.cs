@@ -1,5 +1,5 @@
 // Stand-in for Xamarin.Forms' Android platform services (what Forms.Init sets on a phone): the main
-// thread, timers, the animation ticker, named sizes and colours, streams and the isolated store.
+// thread, timers, the animation ticker, named sizes and colours, views' native sizes, streams and the isolated store.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -90,8 +90,8 @@ namespace BatMobile.Host.Platform
 
         public void QuitApplication() => Environment.Exit(0);
 
-        /// <summary>No native views: a view measures as nothing.</summary>
-        public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest(Size.Zero);
+        /// <summary>What a view's native view asks for: <see cref="HostLayout.Measure"/>.</summary>
+        public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => HostLayout.Measure(view, widthConstraint, heightConstraint);
 
         private class HostTicker : Ticker
         {

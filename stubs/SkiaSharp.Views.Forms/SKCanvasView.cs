@@ -1,4 +1,5 @@
-// Replaces SkiaSharp.Views.Forms' SKCanvasView (package SkiaSharp.Views.Forms): draws into a SkiaSharp surface of the view's size.
+// Replaces SkiaSharp.Views.Forms' SKCanvasView (package SkiaSharp.Views.Forms): draws into a SkiaSharp surface of the view's size
+// in the screen's pixels (its units times Device.Info.ScalingFactor), as on Android; touches are in those pixels.
 using System;
 using Xamarin.Forms;
 
@@ -19,13 +20,14 @@ namespace SkiaSharp.Views.Forms
 
         public bool EnableTouchEvents { get => (bool)GetValue(EnableTouchEventsProperty); set => SetValue(EnableTouchEventsProperty, value); }
 
-        /// <summary>Size of the surface last drawn.</summary>
+        /// <summary>Size of the surface last drawn, in pixels.</summary>
         public SKSize CanvasSize { get; private set; }
 
-        /// <summary>Draws the view again: a surface of the view's size is handed to PaintSurface.</summary>
+        /// <summary>Draws the view again: a surface of the view's size, in pixels, is handed to PaintSurface.</summary>
         public void InvalidateSurface()
         {
-            var info = new SKImageInfo((int)Math.Max(Width, 0), (int)Math.Max(Height, 0));
+            double scale = Width > 0 && Height > 0 ? Device.Info.ScalingFactor : 0;
+            var info = new SKImageInfo((int)(Width * scale), (int)(Height * scale));
             CanvasSize = new SKSize(info.Width, info.Height);
             if (info.Width == 0 || info.Height == 0)
                 return;

@@ -19,8 +19,9 @@ namespace BatMobile.Tests.Reserves
             await AppTestHost.Until(() => vm.OffPlanReserves.Any());
             var pin = vm.OffPlanReserves.Single();
             Func<System.Threading.Tasks.Task<ReserveOprModel>> stored = () => ReserveSite.StoredAsync<ReserveOprModel>(reserve.Id);
-            // The off-plan pin dragged onto the plan's drop target at (100, 150) of its 200 x 300 page.
-            HostScreen.Drag(HostScreen.Find("number1", "row"), HostScreen.Lines().First(l => l.Kind == "drop").Number, 100, 150);
+            // The off-plan pin dragged onto the plan's drop target where the middle of its page shows.
+            ReserveSite.Views<SolbeRia.XForms.PdfViewer.DocumentView>().Single().TransformPosition(0.5, 0.5, out double x, out double y);
+            HostScreen.Drag(HostScreen.Find("number1", "row"), HostScreen.Lines().First(l => l.Kind == "drop").Number, x, y);
             await AppTestHost.Until(() => vm.LocalizedReserves.Contains(pin));
             Assert.Empty(vm.OffPlanReserves);
             Assert.Equal((0.5, 0.5, false), ((await stored()).PositionX, (await stored()).PositionY, (await stored()).IsOutOfPlan));

@@ -64,7 +64,7 @@ namespace BatMobile.Tests.Reserves
                 if (spaceForm)
                     await form.SaveForImport();
             });
-            // The plan's PDF (one 200 x 300 page, drawn at scale 1 in a view that is not laid out) as the sync leaves it.
+            // The plan's PDF (one 200 x 300 page, shown whole in the laid-out view) as the sync leaves it.
             var pdf = new PdfDocumentBuilder();
             pdf.AddPage(200, 300);
             s.Plan.ReservesPlan = new ReservesPlan(s.Site.Id, s.Plan.Id);
