@@ -55,6 +55,40 @@ namespace BatMobile.Tests.Audits
         });
 
         /// <summary>
+        /// G1: tool sheet "surface" → the form chosen → three taps on the plan, its first corner touched again on the canvas
+        /// (closing it) → validate → the form checked: touched by its label on the plan, the saved surface's tooltip opens its form.
+        /// </summary>
+        [Fact]
+        public void SurfaceValidatedOpensItsFormFromThePlan() => AppTestHost.Run(async () =>
+        {
+            var (page, vm, service, _) = await OpenAuditPlanAsync(null, "Cracks");
+            var canvas = vm.AuditViewModel;
+            Tap(AuditFormType.Surface.TypeToString(), "row");
+            await AppTestHost.Until(() => HostScreen.CurrentPage() is AuditFormSelectionPopup && HostScreen.Lines().Any(l => l.Text == "Cracks"));
+            Tap("Cracks", "row");
+            await AppTestHost.Until(() => canvas.IsCreating);
+            TapAt("plan", 20, 20);
+            TapAt("plan", 120, 20);
+            TapAt("plan", 120, 80);
+            // The canvas takes pixels: the plan's points times the density.
+            var density = Xamarin.Essentials.DeviceDisplay.MainDisplayInfo.Density;
+            TapAt("canvas", 20 * density, 20 * density);
+            Tap(Wording.Skeleton.validate, "button");
+            await AppTestHost.Until(() => Site.SiteData.CurrentPage is AuditElementFormPage form && !form.ViewModel.IsLoading);
+            Tap("<f00c>", "tap");
+            await AppTestHost.Until(() => Site.SiteData.CurrentPage == page && !vm.IsLoading && canvas.Shapes.Count == 1);
+
+            var saved = Assert.IsType<SurfaceAuditElement>(Assert.Single(await SavedAsync(vm, service)));
+            Assert.Equal(3, saved.Points.Count);
+            var pastille = canvas.Shapes.Single().MatrixedPastillePoint;
+            TapAt("canvas", pastille.X, pastille.Y);
+            await AppTestHost.Until(() => HostScreen.Lines().Any(l => l.Kind == "tap" && l.Text == "<f15c>"));
+            Tap("<f15c>", "tap");
+            await AppTestHost.Until(() => Site.SiteData.CurrentPage is AuditElementFormPage form && !form.ViewModel.IsLoading);
+            Assert.Equal(saved.Id, ((AuditElementFormViewModel)((AuditElementFormPage)Site.SiteData.CurrentPage).ViewModel).OriginalModel.Id);
+        });
+
+        /// <summary>
         /// G1: an element on the plan touched on the canvas → edit in its tooltip → off the plan in the edit bar: saved off
         /// the plan, it leaves the canvas and shows in the off-plan strip; copied there and pasted on the plan.
         /// </summary>

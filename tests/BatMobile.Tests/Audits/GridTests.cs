@@ -59,7 +59,7 @@ namespace BatMobile.Tests.Audits
         static void TapInRow(string point, string text) =>
             HostScreen.Tap(HostScreen.Lines().SkipWhile(l => l.Kind != "row" || l.Text?.StartsWith(point + " |") != true).Skip(1).First(l => l.Text == text).Number);
 
-        /// <summary>F1: GDC tile → section → unit tile: all points set conform, one then not conform, one N/A; saved; back home the GDC tile shows 50 %.</summary>
+        /// <summary>F1: GDC tile → section → unit tile: all points set conform, one then not conform, one N/A (the grid's header shows 50 %); saved; back home the GDC tile shows 50 %.</summary>
         [Fact]
         public void ChecklistIsSavedAndTheTileShowsItsCompletion() => AppTestHost.Run(async () =>
         {
@@ -76,6 +76,8 @@ namespace BatMobile.Tests.Audits
             SiteData.Tap("<f058>", "tap");
             TapInRow("P2", "<f057>");
             TapInRow("P3", "<f056>");
+            // The grid's header (its name, then its completion) follows the ratings.
+            await AppTestHost.Until(() => HostScreen.Lines().SkipWhile(l => l.Text != "Finishes").ElementAtOrDefault(1)?.Text == $"- {50.0:0.0}%");
             SiteData.Tap(Wording.Skeleton.saveAction, "button");
             await AppTestHost.Until(() => HostScreen.CurrentPage() is NotificationPopup);
             HostScreen.Back();

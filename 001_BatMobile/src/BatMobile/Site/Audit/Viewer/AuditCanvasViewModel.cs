@@ -381,7 +381,7 @@ namespace BatMobile.Site.Audit.Viewer
         }
 
         /// <summary>
-        /// Surfaces and meters get the unit, scale and plan size for their measures; every other
+        /// Surfaces (stored, so completed) and meters get the unit, scale and plan size for their measures; every other
         /// element becomes a simple pastille.
         /// </summary>
         AuditCanvasElementViewModelBase CreateCanvasElement(AuditElementPlanItemViewModel itemVM)
@@ -389,7 +389,7 @@ namespace BatMobile.Site.Audit.Viewer
             AuditCanvasElementViewModelBase newCanvasElement;
             if (itemVM is AuditSurfaceElementItemViewModel surfaceItem)
             {
-                newCanvasElement = new AuditCanvasSurfaceElementViewModel(surfaceItem, _matrix, _alignementMatrix, CurrentUnit, PlanScale, PlanSize);
+                newCanvasElement = new AuditCanvasSurfaceElementViewModel(surfaceItem, _matrix, _alignementMatrix, CurrentUnit, PlanScale, PlanSize, isCompleted: true);
             }
             else if (itemVM is AuditMeterElementItemViewModel meterItem)
             {

@@ -142,10 +142,10 @@ namespace BatMobile.Site.GrillesCotation.Pieces
             String.Equals(pointControleChantier.PointControleId, pointControle.Id);
 
         /// <summary>
-        /// Returns the first stored point bound to that checkpoint; null entries are skipped.
+        /// Returns the first point bound to that checkpoint, stored or pending (rated, not yet saved); null entries are skipped.
         /// </summary>
         public PointControleChantier GetPointControleBoundTo(string pointControleId) =>
-            PointsControleChantier.ToList().FirstOrDefault(pointControleChantier => pointControleChantier?.PointControleId == pointControleId);
+            PointsControleChantier.Concat(_newPointsControleChantier).ToList().FirstOrDefault(pointControleChantier => pointControleChantier?.PointControleId == pointControleId);
 
         public async Task<List<PointControleChantier>> GetAllPointsControleChantierAsync()
         {
