@@ -75,6 +75,8 @@ namespace BatMobile.Tests.Data
             SiteModel site = null;
             PlanModel plan = null;
             string formId = null;
+            LotChantierModel lot = null;
+            EntrepriseModel company = null;
             await AppTestHost.SignInAsync(user, new SpaceDto { SourceId = Session.DEMO_SPACE }, async () =>
             {
                 // The space's reference data: its modules as the reference data sync brings them (all enabled), no licence record.
@@ -84,7 +86,7 @@ namespace BatMobile.Tests.Data
                     new[] { "IntituleFieldId", "ObservationFieldId", "LotFieldId", "EntrepriseFieldId", "EtapeFieldId", "PriorityFieldId" }
                         .Select(f => new CustomField { Id = f, IsEnabled = true }).ToArray());
                 await form.SaveForImport();
-                var company = new EntrepriseModel(null, IdFactory.CreateId(typeof(EntrepriseModel))) { Nom = "Martin Masonry", Telephone = "0102030405" };
+                company = new EntrepriseModel(null, IdFactory.CreateId(typeof(EntrepriseModel))) { Nom = "Martin Masonry", Telephone = "0102030405", Email = "contact@martin-masonry.example" };
                 await company.SaveForImport();
 
                 // One group holding two sites, the first a favourite of the user, both synchronized.
@@ -104,23 +106,26 @@ namespace BatMobile.Tests.Data
                     await s.SiteInfos.SaveForImport();
                     await (await s.GetRootZoneAsync()).SaveForImport();
                     states.SetState(s.Id, SynchronizationState.Synchronized);
+                    // With the version of the app that synchronized it (its latest release), which the reserve form's reminder needs.
+                    states.SetLastSynchroVersion(s.Id, "14.2.0");
                 }
                 await states.SaveForImport();
                 await JsonConvert.DeserializeObject<FavoriteChantiers>($"{{'_id':'{FavoriteChantiers.Prefix}{user.UserKey}','Chantiers':['{site.Id}']}}").SaveForImport();
 
                 // The site's trade, its company on that trade, and its stages.
-                var lot = new LotChantierModel(site.Id, IdFactory.CreateId(typeof(LotChantierModel))) { Num = "01", Nom = "Structural work" };
+                lot = new LotChantierModel(site.Id, IdFactory.CreateId(typeof(LotChantierModel))) { Num = "01", Nom = "Structural work" };
                 await lot.SaveForImport();
                 await new PrestataireModel(site.Id, IdFactory.CreateId(typeof(PrestataireModel))) { LotId = lot.Id, EntrepriseId = company.Id }.SaveForImport();
                 await JsonConvert.DeserializeObject<EtapeGroupChantierModel>($"{{'_id':'{site.EtapesId}','IdRoot':'{site.Id}',"
                     + "'Etapes':[{'Num':'1','Nom':'Handover'},{'Num':'2','Nom':'Warranty'}]}").SaveForImport();
 
-                // The breakdown: a building with two units and the plan of its ground floor.
+                // The breakdown: a building with two units and the plan of its ground floor, its scale as the server sends it
+                // (plan points per metre; its long side, 842 points, is 21.05 m).
                 var building = await PartAsync<ZoneModel>(site, await site.GetRootZoneAsync(), "Building A");
                 await PartAsync<BienModel>(site, building, "Flat A01");
                 await PartAsync<BienModel>(site, building, "Flat A02");
                 plan = await PartAsync<PlanModel>(site, building, "Ground floor");
-                plan.ReservesPlan = new ReservesPlan(site.Id, plan.Id);
+                plan.ReservesPlan = new ReservesPlan(site.Id, plan.Id) { PlanScale = 40, RealLenght = 21.05 };
                 plan.PlanScales = new PlanScales();
                 await plan.SaveForImport();
 
@@ -156,7 +161,8 @@ namespace BatMobile.Tests.Data
             });
 
             // What needs the signed-in app's services: the plan's PDF (a blank page) in the resource cache; two reserves (one on
-            // the plan, one off it), an audit element on the plan and a minute with a note, stored as a sync stores them.
+            // the plan, one off it, both of the trade and its company), an audit element on the plan and a minute with a note,
+            // stored as a sync stores them.
             var pdf = new MemoryStream();
             using (var document = SKDocument.CreatePdf(pdf))
             {
@@ -171,13 +177,16 @@ namespace BatMobile.Tests.Data
             {
                 var reserve = await reserves.CreateTypedReserveAsync(site, plan.Id);
                 reserve.Intitule = title;
+                (reserve.LotId, reserve.EntrepriseId) = (lot.Id, company.Id);
                 await reserve.SetPositionAsync(position);
                 reserve.AddFirstHistoElements();
                 await reserve.SaveForImport();
             }
             var auditModule = (await site.GetAuditModulesAsync()).Single();
             var audits = new AuditAccessService(auditModule, null, site.Id, (await AuditAccessor.GetCurrentAuditAsync(site.Id, auditModule.Id)).Id);
-            await (await audits.CreateElementAsync(AuditFormType.Point, plan.Id, formId)).SaveForImport();
+            var element = await audits.CreateElementAsync(AuditFormType.Point, plan.Id, formId);
+            await element.SetPositionAsync(new Point(0.6, 0.5));
+            await element.SaveForImport();
             var minute = await MinuteCreationHelper.CreateNewMinuteAsync(site.Id, "Weekly site meeting", null);
             var notes = await minute.GetGeneralNotesAsync();
             var progress = (MinuteSubSectionWithElements)notes.GetSubSection(MinuteCreationHelper.ProgressSubSectionId);
