@@ -14,7 +14,7 @@ namespace BatMobile.Tests.Minutes
     {
         /// <summary>
         /// H5. For a synced minute, the report options popup opens; exporting sends the chosen options to the export
-        /// service, keeps the pipeline and its job the server answers (where the inbox reads them) and tells the user.
+        /// service, keeps the pipeline and its job the server answers, with the options echoed (where the inbox reads them), and tells the user.
         /// </summary>
         [Fact]
         public void GenerateReport_SendsTheOptions_AndKeepsThePipelineForTheInbox() => AppTestHost.Run(async () =>
@@ -23,7 +23,7 @@ namespace BatMobile.Tests.Minutes
             minute.Revision = "1-server";
             var asked = new ConcurrentQueue<string>();
             using var server = MinutesSpace.Serve((path, body) => path.EndsWith("/refresh") ? "{\"access_token\":\"a2\",\"refresh_token\":\"r2\"}"
-                : "{\"_id\":\"pipe1\",\"Name\":\"Weekly\",\"IdRoot\":\"" + site.Id + "\",\"Options\":{\"$type\":\"SiteMinuteExportsOptionsDto\"},"
+                : "{\"_id\":\"pipe1\",\"Name\":\"Weekly\",\"IdRoot\":\"" + site.Id + "\",\"Options\":" + body + ","
                 + "\"Jobs\":[{\"_id\":\"job1\",\"ancestorId\":\"pipe1\",\"Name\":\"Report\",\"IsVisible\":true,\"ExportStatus\":1}]}", asked);
 
             _ = menu.ExportMinuteCommand.ExecuteAsync();

@@ -11,6 +11,7 @@ namespace BatMobile.Export.Options
 
         public double Value { get; set; }
 
+        [Newtonsoft.Json.JsonConstructor]
         public ReportGridLength(double value, ReportGridUnitType gridUnitType)
         {
             GridUnitType = gridUnitType;
