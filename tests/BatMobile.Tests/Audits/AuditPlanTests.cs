@@ -55,13 +55,15 @@ namespace BatMobile.Tests.Audits
         });
 
         /// <summary>
-        /// G1: tool sheet "surface" → the form chosen → three taps on the plan, its first corner touched again on the canvas
+        /// G1: the form made for surfaces too; tool sheet "surface" → the form chosen → three taps on the plan, its first corner touched again on the canvas
         /// (closing it) → validate → the form checked: touched by its label on the plan, the saved surface's tooltip opens its form.
         /// </summary>
         [Fact]
         public void SurfaceValidatedOpensItsFormFromThePlan() => AppTestHost.Run(async () =>
         {
-            var (page, vm, service, _) = await OpenAuditPlanAsync(null, "Cracks");
+            var (page, vm, service, forms) = await OpenAuditPlanAsync(null, "Cracks");
+            forms[0].AuditFormTypes.Add(AuditFormType.Surface);
+            await forms[0].SaveForImport();
             var canvas = vm.AuditViewModel;
             Tap(AuditFormType.Surface.TypeToString(), "row");
             await AppTestHost.Until(() => HostScreen.CurrentPage() is AuditFormSelectionPopup && HostScreen.Lines().Any(l => l.Text == "Cracks"));

@@ -37,7 +37,7 @@ namespace BatMobile.Tests.Audits
 
         /// <summary>
         /// A site with a 200 x 100 plan (its PDF and a scale of 20 per metre, as a sync leaves them), the audit module with
-        /// the forms named <paramref name="forms"/> (for points and surfaces, the first one active on the site) and, at <paramref name="element"/>, a
+        /// the forms named <paramref name="forms"/> (the first one active on the site) and, at <paramref name="element"/>, a
         /// point element of that form; audit tile → module → section → plan tile: the audit plan page, its plan drawn.
         /// </summary>
         public static async Task<(AuditPlanPage Page, AuditPlanViewModel Vm, AuditAccessService Service, AuditFormTemplate[] Forms)> OpenAuditPlanAsync(Point? element, params string[] forms)
@@ -53,7 +53,7 @@ namespace BatMobile.Tests.Audits
             await module.SaveForImport();
             var templates = forms.Select(n => new AuditFormTemplate(IdFactory.CreateId(typeof(AuditFormTemplate)))
             {
-                Name = n, Color = "#FF0000", Fields = new List<IField>(), AuditFormTypes = new List<AuditFormType> { AuditFormType.Point, AuditFormType.Surface }
+                Name = n, Color = "#FF0000", Fields = new List<IField>(), AuditFormTypes = new List<AuditFormType> { AuditFormType.Point }
             }).ToArray();
             foreach (var template in templates)
                 await template.SaveForImport();
