@@ -1,8 +1,9 @@
 // Stand-in for what the Android renderers left out of the build (005, 011, the scanner's and the canvas' packages) deliver
 // to the app, and no more: a PDF plan's single and long taps, a pin's (ExtendedButton) tap, long press and drag, a
 // drag-and-drop view's (DraggableView) click, long click and drag, the drop on a droppable view, touches on a drawing canvas
-// (SKCanvasView), a swipe on a swipable layout (the carousels), what the scanner's camera reads; also the pickers (a photo,
-// a file: the path the user types) and the end of a ScrollView's scroll, which the platform completes.
+// (SKCanvasView), a swipe on a swipable layout (the carousels), what the scanner's camera reads, what a web view's page hands
+// over (002's JsBridge); also the pickers (a photo, a file: the path the user types; a date, a time, an item: the dialog
+// of a picker that the app focuses) and the end of a ScrollView's scroll, which the platform completes.
 using System;
 using System.Globalization;
 using System.IO;
@@ -46,10 +47,16 @@ namespace BatMobile.Host.Platform
 
         /// <summary>
         /// As the ScrollView renderer does once the view is on screen: each scroll asked is made at once and finished, so
-        /// that ScrollToAsync returns.
+        /// that ScrollToAsync returns; and as the pickers' renderers do, a date, time or item picker that the app focuses
+        /// opens its dialog (<see cref="OpenDialog"/>).
         /// </summary>
         private static void HookScrolls(Element element)
         {
+            if ((element is DatePicker || element is TimePicker || element is Picker) && !Hooked.TryGetValue(element, out _))
+            {
+                Hooked.Add(element, null);
+                ((VisualElement)element).FocusChangeRequested += (s, e) => OpenDialog((VisualElement)element, e);
+            }
             if (element is Page page && !Hooked.TryGetValue(page, out _))
             {
                 Hooked.Add(page, null);
@@ -69,6 +76,56 @@ namespace BatMobile.Host.Platform
             }
             foreach (var child in ((IElementController)element).LogicalChildren)
                 HookScrolls(child);
+        }
+
+        /// <summary>
+        /// A picker's dialog, as its renderer opens it when the app focuses the picker: printed (`date: ...`, `time: ...`,
+        /// `picker: "title" [item] ...`), the next line typed is its value, set as the dialog's OK sets it (a date, a time,
+        /// an item's index); an empty line cancels; either way the picker loses the focus.
+        /// </summary>
+        private static void OpenDialog(VisualElement picker, VisualElement.FocusRequestArgs request)
+        {
+            if (!request.Focus)
+                return;
+            request.Result = true;
+            Focus(picker, true);
+            string prompt = picker is DatePicker shown ? $"date: {shown.Date.ToString("d", CultureInfo.CurrentCulture)} (type a date; an empty line cancels)"
+                : picker is TimePicker clock ? $"time: {clock.Time} (type a time; an empty line cancels)"
+                : $"picker: \"{((Picker)picker).Title}\"" + string.Concat(((Picker)picker).Items.Select(i => $" [{i}]"));
+            Ask(picker, prompt, line =>
+            {
+                var controller = (IElementController)picker;
+                if (line != "")
+                {
+                    switch (picker)
+                    {
+                        case DatePicker date when DateTime.TryParse(line, CultureInfo.CurrentCulture, DateTimeStyles.None, out var value):
+                            date.Date = value;
+                            break;
+                        case TimePicker time when TimeSpan.TryParse(line, CultureInfo.CurrentCulture, out var value):
+                            controller.SetValueFromRenderer(TimePicker.TimeProperty, value);
+                            break;
+                        case Picker list when list.Items.FirstOrDefault(i => Same(line, i)) is string item:
+                            controller.SetValueFromRenderer(Picker.SelectedIndexProperty, list.Items.IndexOf(item));
+                            break;
+                        default:
+                            return false;
+                    }
+                }
+                Focus(picker, false);
+                return true;
+            });
+        }
+
+        /// <summary>
+        /// What the page shown by the web view of line <paramref name="number"/> hands over to the app (its script's
+        /// ExportData(data)), as 002's JsBridge passes it on.
+        /// </summary>
+        public static void Web(int number, string data)
+        {
+            if (!(Line(number).View is BatMobile.SDK.Controls.ExtendedWebView web))
+                throw new ArgumentException($"line {number} is no web view");
+            web.InvokeAction(data);
         }
 
         /// <summary>

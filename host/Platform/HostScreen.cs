@@ -189,11 +189,14 @@ namespace BatMobile.Host.Platform
                     case "swipe" when words.Length == 3:
                         Swipe(N(1), words[2]);
                         return;
+                    case "web" when words.Length >= 3:
+                        Web(N(1), line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries)[2]);
+                        return;
                     case "scan" when words.Length >= 2:
                         Scan(line.Trim().Substring(5).Trim());
                         return;
                     default:
-                        _output.WriteLine("commands: screen | tap N [X Y] | tap TEXT | hold N [X Y] | type N TEXT | back | drag N M [X Y] | draw N X Y [X Y ...] | swipe N left|right|up|down | scan TEXT");
+                        _output.WriteLine("commands: screen | tap N [X Y] | tap TEXT | hold N [X Y] | type N TEXT | back | drag N M [X Y] | draw N X Y [X Y ...] | swipe N left|right|up|down | scan TEXT | web N DATA");
                         return;
                 }
             }
@@ -458,7 +461,7 @@ namespace BatMobile.Host.Platform
                     Add(lines, depth, "editor", Shown(editor.Text), editor, () => TapGesture(editor), Placeholder(editor.Placeholder) + Disabled(editor));
                     return;
                 case BatMobile.SDK.Controls.ExtendedWebView web:
-                    Add(lines, depth, "web", null, web, () => { }, " (type N TEXT)");
+                    Add(lines, depth, "web", (web.Source as UrlWebViewSource)?.Url, web, () => { }, " (web N DATA, type N TEXT)");
                     return;
                 case SearchBar search:
                     Add(lines, depth, "search", Shown(search.Text), search, () => { }, Placeholder(search.Placeholder));
@@ -474,13 +477,13 @@ namespace BatMobile.Host.Platform
                     Add(lines, depth, "radio", Shown(radio.Content?.ToString()), radio, () => { if (radio.IsEnabled) radio.IsChecked = true; }, radio.IsChecked ? " (o)" : " ( )");
                     return;
                 case Picker picker:
-                    Add(lines, depth, "picker", Shown(picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count ? picker.Items[picker.SelectedIndex] : ""), picker, () => { }, Placeholder(picker.Title));
+                    Add(lines, depth, "picker", Shown(picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count ? picker.Items[picker.SelectedIndex] : ""), picker, () => picker.Focus(), Placeholder(picker.Title));
                     return;
                 case DatePicker date:
-                    Add(lines, depth, "date", date.Date.ToString("d", CultureInfo.CurrentCulture), date, () => { });
+                    Add(lines, depth, "date", date.Date.ToString("d", CultureInfo.CurrentCulture), date, () => date.Focus());
                     return;
                 case TimePicker time:
-                    Add(lines, depth, "time", time.Time.ToString(), time, () => { });
+                    Add(lines, depth, "time", time.Time.ToString(), time, () => time.Focus());
                     return;
                 case Slider slider:
                     Add(lines, depth, "slider", slider.Value.ToString(CultureInfo.InvariantCulture), slider, () => { });

@@ -38,7 +38,8 @@ namespace BatMobile.Tests.Reserves
             ExtendedWebView web = null;
             await AppTestHost.Until(() => (web = PopupNavigation.Instance.PopupStack.OfType<NotePickerPopup>().SingleOrDefault()?.FindByName<ExtendedWebView>("webView"))?.Source != null);
             Assert.StartsWith($"{notes}?selectionmode=true&sourceId=space&chantierId={s.Site.Id}&language=", ((UrlWebViewSource)web.Source).Url);
-            web.InvokeAction("{'accessToken':'A','note':{'title':'Fissure','content':[{'insert':'mur nord\\n'},{'insert':{'image':'" + server.Prefixes.Single() + "notes/img/p1.jpg'}}]}}");
+            // What the page hands over, on the web view's line.
+            HostScreen.Web(HostScreen.Find(notes, "web"), "{'accessToken':'A','note':{'title':'Fissure','content':[{'insert':'mur nord\\n'},{'insert':{'image':'" + server.Prefixes.Single() + "notes/img/p1.jpg'}}]}}");
             if (!longTap)
             {
                 // A tap on the plan at the same point.
