@@ -5,6 +5,7 @@ using BatMobile.Site.Audit;
 using BatMobile.Site.Audit.Elements;
 using BatMobile.Site.Audit.Elements.Copy;
 using BatMobile.Site.Audit.Elements.Edition;
+using BatMobile.Site.Audit.Elements.ElementsList;
 using BatMobile.Site.Audit.Elements.ViewModel;
 using BatMobile.Site.Audit.Plan;
 using BatMobile.Site.Audit.Viewer;
@@ -129,6 +130,32 @@ namespace BatMobile.Tests.Audits
             await AppTestHost.Until(() => canvas.Shapes.Count == 1);
             var pasted = (await SavedAsync(vm, service)).Single(e => e.Id != saved.Id);
             Assert.Equal((2, 0.75, 0.5, saved.AuditFormTemplateId), (pasted.Number, pasted.PositionX, pasted.PositionY, pasted.AuditFormTemplateId));
+        });
+
+        /// <summary>
+        /// C2 on the audit plan: its bar's list → searched on screen for the second form's name → the list's plan item: the
+        /// new plan shows the matching element only.
+        /// </summary>
+        [Fact]
+        public void SearchCarriedFromTheListShowsTheMatchingElementsOnly() => AppTestHost.Run(async () =>
+        {
+            var (page, vm, service, forms) = await OpenAuditPlanAsync(new Point(0.25, 0.5), "Cracks", "Leaks");
+            var leak = await service.CreateElementAsync(AuditFormType.Point, vm.Plan.Id, forms[1].Id);
+            (leak.PositionX, leak.PositionY) = (0.75, 0.5);
+            await leak.SaveForImport();
+            Tap(Wording.Business.goToList, "tool");
+            await AppTestHost.Until(() => Site.SiteData.CurrentPage is AuditElementsListPage list && ((AuditElementsListViewModel)list.ViewModel).DisplayedElements?.Count == 2);
+            var listVm = (AuditElementsListViewModel)((AuditElementsListPage)Site.SiteData.CurrentPage).ViewModel;
+            Tap("<f002>", "tap");
+            await AppTestHost.Until(() => HostScreen.Lines().Any(l => l.Kind == "search"));
+            HostScreen.Type(HostScreen.Find("", "search"), "Leaks");
+            await AppTestHost.Until(() => listVm.DisplayedElements.Count == 1);
+
+            Tap("<f279>", "tool");
+            await AppTestHost.Until(() => Site.SiteData.CurrentPage is AuditPlanPage plan && plan != page && !plan.ViewModel.IsLoading && ((AuditPlanViewModel)plan.ViewModel).AuditViewModel.IsLoaded);
+            var searched = ((AuditPlanViewModel)((AuditPlanPage)Site.SiteData.CurrentPage).ViewModel).AuditViewModel;
+            await AppTestHost.Until(() => searched.Shapes.Count > 0);
+            Assert.Equal(leak.Id, Assert.Single(searched.Shapes).Model.Id);
         });
 
         /// <summary>

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using BatMobile.Database.Accessors;
+using BatMobile.Export.Options;
 using BatMobile.Host.Platform;
 using BatMobile.FormTemplates.Audit;
 using BatMobile.Modules;
@@ -22,7 +23,7 @@ namespace BatMobile.Tests.Audits
 {
     public class AuditReportTests : SignedInTests
     {
-        /// <summary>G3: audit tile → section → list: the form title's filter keeps one element; the report asked for sends its options (the shown form's columns) and the pipeline lands in the inbox.</summary>
+        /// <summary>G3: audit tile → section → list: the form title's filter keeps one element; the report asked for sends its options (the shown form's columns, the options picked on screen) and the pipeline lands in the inbox.</summary>
         [Fact]
         public void ListFiltersElementsAndReportRequestIsSent() => AppTestHost.Run(async () =>
         {
@@ -75,12 +76,18 @@ namespace BatMobile.Tests.Audits
             await AppTestHost.Until(() => (popup = HostScreen.CurrentPage() as AuditElementsExportOptionsPopup) != null);
             var options = (AuditElementsExportOptionsViewModel)popup.BindingContext;
             await AppTestHost.Until(() => !options.IsLoading && options.CanExport);
+            // Options picked by their tiles: Word left out, landscape, three photos, the table in lines.
+            foreach (var option in new[] { Wording.Business.reportWord, Wording.Business.orientationLandscape, "3", Wording.Business.reportTableOrientationLines })
+                SiteData.Tap(option, "row");
             SiteData.Tap("OK", "button");
             // The options popup stays open (and the export waits for it) unless the request succeeds.
             await AppTestHost.Until(() => sent != null && !PopupNavigation.Instance.PopupStack.Contains(popup) && !list.IsLoading);
 
             Assert.Contains($"PUT /webservices/exportservices/audit/{d.Site.Id}/{module.Id}", asked);
-            Assert.Equal(new[] { forms[1].Id }, ((JObject)JObject.Parse(sent)["ExportOptions"]["Columns"]).Properties().Select(p => p.Name));
+            var exportOptions = JObject.Parse(sent)["ExportOptions"];
+            Assert.Equal(new[] { forms[1].Id }, ((JObject)exportOptions["Columns"]).Properties().Select(p => p.Name));
+            Assert.Equal((true, 3, TableOrientation.Lines), ((bool)exportOptions["IsLandscape"], (int)exportOptions["PhotoCount"], exportOptions["TableOrientation"].ToObject<TableOrientation>()));
+            Assert.Equal(new[] { ReportFileFormat.PDF }, JObject.Parse(sent)["Formats"].ToObject<ReportFileFormat[]>());
             Assert.DoesNotContain(popup, PopupNavigation.Instance.PopupStack);
             Assert.Contains(PopupNavigation.Instance.PopupStack, p => p is NotificationPopup);
             Assert.NotNull(await LazySerialization.GetAsync<BatMobile.Site.Audit.Elements.Jobs.AuditElementsExportPipeline>("pipe1"));

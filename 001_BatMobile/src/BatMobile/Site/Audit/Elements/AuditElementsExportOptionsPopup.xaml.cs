@@ -19,6 +19,9 @@ namespace BatMobile.Site.Audit.Elements
     {
         public MutexAsyncCommand OpenTemplateActionsCommand { get; set; }
 
+        /// <summary>The options' tile (their text and their selection), one for each selector.</summary>
+        public DataTemplate OptionItemTemplate => new DataTemplate(() => new ExportOptionItemTemplate().LoadDataTemplate());
+
         public AuditElementsExportOptionsPopup(AuditElementsExportOptionsViewModel vm)
         {
             BindingContext = vm;

@@ -589,6 +589,7 @@ namespace BatMobile.Site.Audit.Elements.ElementsList
             // The measure is computed asynchronously per row and is not a stored value, so this
             // column cannot be sorted.
             colMeasure.CanSort = false;
+            colMeasure.Switcher = _switcher;
 
             cols.Add(colMeasure);
 

@@ -1,6 +1,7 @@
 using BatMobile.Resources;
 using BatMobile.SDK.Controls.DataList;
 using BatMobile.Site.Audit.Elements.ViewModel;
+using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 
@@ -51,7 +52,14 @@ namespace BatMobile.Site.Audit.Elements.ElementsList.Columns
         /// key or another context type gives an empty string.
         /// </summary>
         public override object GetValueToSort(object context) => context is AuditElementListItemViewModel item && item.ValuesToSort.TryGetValue(Id, out var val) ? val : string.Empty;
-        public override string GetValueToString(object context) => context is AuditElementListItemViewModel item && item.ValuesToString.TryGetValue(Id, out var val) ? val : string.Empty;
+        public override string GetValueToString(object context) => ListRow(context, AuditElementsListViewModel?.AuditElementsListSwitcher) is AuditElementListItemViewModel item && item.ValuesToString.TryGetValue(Id, out var val) ? val : string.Empty;
+
+        /// <summary>
+        /// The list's row of <paramref name="context"/>: the row itself, or for a plan's item (the plan searches with the
+        /// list's columns) the row of the same element that <paramref name="switcher"/> carried from the list.
+        /// </summary>
+        internal static AuditElementListItemViewModel ListRow(object context, AuditElementsListSwitcher switcher) =>
+            context as AuditElementListItemViewModel ?? switcher?.ListItemsVM.FirstOrDefault(row => row.Model.Id == (context as AuditElementItemViewModel)?.Model.Id);
 
         /// <summary>
         /// The secondary sort key is the item number, so rows with equal primary values keep a

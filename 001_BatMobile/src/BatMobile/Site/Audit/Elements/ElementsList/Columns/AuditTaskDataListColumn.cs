@@ -22,6 +22,9 @@ namespace BatMobile.Site.Audit.Elements.ElementsList.Columns
         /// Display text comes from the item's ValuesToString cache by column Id rather than from
         /// the task getter; a missing entry shows as empty.
         /// </summary>
-        public override string GetValueToString(object context) => context is AuditElementListItemViewModel item && item.ValuesToString.TryGetValue(Id, out var val) ? val : string.Empty;
+        public override string GetValueToString(object context) => AuditDataListColumn.ListRow(context, Switcher) is AuditElementListItemViewModel item && item.ValuesToString.TryGetValue(Id, out var val) ? val : string.Empty;
+
+        /// <summary>The list's switcher, whose rows give a plan's items their values.</summary>
+        public AuditElementsListSwitcher Switcher { get; set; }
     }
 }
