@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using BatMobile.Host.Platform;
 using BatMobile.Modules;
 using BatMobile.Site.Clients;
 using BatMobile.Site.Decoupage.Model.Infos;
@@ -39,16 +40,16 @@ namespace BatMobile.Tests.Reserves
             await AppTestHost.Until(() => PopupNavigation.Instance.PopupStack.OfType<QuitusSignaturePopup>().Any());
             var vm = (QuitusClientSignatureViewModel)PopupNavigation.Instance.PopupStack.OfType<QuitusSignaturePopup>().Single().ViewModel;
             Assert.False(vm.ConfirmCommand.CanExecute(null));
-            vm.SelectedContact = (ClientViewModel)vm.AvailableContacts.Single();
-            await vm.ConfirmCommand.ExecuteAsync();
+            // The contact step: the client picked in its list, an observation typed, "next".
+            ReserveSite.Tap("Anne Durand", "row");
+            HostScreen.Type(HostScreen.Find("", "entry"), "Nothing to add");
+            ReserveSite.Tap(Wording.Skeleton.next, "button");
+            await AppTestHost.Until(() => vm.CurrentStep == ClientSignatureStep.Signature);
             // The signature step: nothing drawn, nothing to confirm.
             Assert.False(vm.ConfirmCommand.CanExecute(null));
             vm.UpdateDrawingSize(250, 345);
-            var stroke = new SKPath();
-            stroke.MoveTo(10, 10);
-            stroke.LineTo(200, 300);
-            vm.CompletedPaths.Add(stroke);
-            await vm.ConfirmCommand.ExecuteAsync();
+            HostScreen.Draw(HostScreen.Find("0x0", "canvas"), new[] { new SKPoint(10, 10), new SKPoint(200, 300) });
+            ReserveSite.Tap(Wording.Skeleton.validate, "button");
             // The navigation bar's check.
             await AppTestHost.Until(() => form.CanBeChecked);
             ReserveSite.Tap("<f00c>");
@@ -58,6 +59,7 @@ namespace BatMobile.Tests.Reserves
             var stored = await ReserveSite.StoredAsync<ClientReserve>(ClientReserve.Prefix + reserve.Id);
             Assert.True(stored.HasQuitus);
             Assert.Contains("Anne Durand", stored.QuitusIdentite);
+            Assert.Equal("Nothing to add", stored.QuitusObservation);
             var image = SKBitmap.Decode(Convert.FromBase64String(stored.Signature));
             Assert.Equal((500, 375), (image.Width, image.Height));
         });

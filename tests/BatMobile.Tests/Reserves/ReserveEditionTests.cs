@@ -46,5 +46,31 @@ namespace BatMobile.Tests.Reserves
             Assert.Equal(ReserveModelBase.STATE_CLOS, saved.State);
             Assert.Equal(new[] { ReserveModelBase.STATE_LEVE, ReserveModelBase.STATE_CLOS }, saved.OrderedStateHistory.Select(h => h.State));
         });
+
+        [Fact]
+        public void PhotoAddedFromTheForm_IsSavedWithTheReserve() => AppTestHost.Run(async () =>
+        {
+            var s = await ReserveSite.CreateAsync();
+            var reserve = await s.AddReserveAsync("Fissure", null);
+            var list = await s.OpenListAsync();
+            await AppTestHost.Until(() => list.DisplayedReserves.Count == 1);
+            ReserveSite.Tap("<f054>", "tap");
+            await AppTestHost.Until(() => ReserveSite.CurrentPage is ReserveFormPage);
+            var form = (ReserveFormViewModel)((ReserveFormPage)ReserveSite.CurrentPage).ViewModel;
+            await AppTestHost.Until(() => !form.IsLoading);
+
+            // The description tab's gallery "+", a photo picked, its annotation validated as it is.
+            AppTestHost.PickedFile = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.Guid.NewGuid().ToString("N") + ".png");
+            using (var image = SkiaSharp.SKImage.FromBitmap(new SkiaSharp.SKBitmap(40, 30)))
+                System.IO.File.WriteAllBytes(AppTestHost.PickedFile, image.Encode(SkiaSharp.SKEncodedImageFormat.Png, 100).ToArray());
+            ReserveSite.Tap("<f03e> | <f067>", "tap");
+            await AppTestHost.Until(() => Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Any());
+            ReserveSite.Tap("<f00c>", "row");
+            await AppTestHost.Until(() => form.DescriptionVM.Photos.Any() && form.CanBeChecked);
+            ReserveSite.Tap("<f00c>");
+            await AppTestHost.Until(() => !(ReserveSite.CurrentPage is ReserveFormPage));
+
+            Assert.Single((await ReserveSite.StoredAsync<ReserveOprModel>(reserve.Id)).Photos);
+        });
     }
 }

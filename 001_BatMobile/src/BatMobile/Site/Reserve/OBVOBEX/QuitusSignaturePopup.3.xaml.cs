@@ -9,6 +9,9 @@ using TemplatedPopupPage = SolbeRia.XForms.SDK.Controls.Popups.TemplatedPopupPag
 namespace BatMobile.Site.Reserve.OBVOBEX {
     public partial class QuitusSignaturePopup : TemplatedPopupPage {
 
+        /// <summary>The contact step of the client's quitus, a new one at each read.</summary>
+        public View ContactStep => (View)LoadContactStepTemplate();
+
         /// <summary>
         /// Builds the contact step: a step marker beside a column holding the contact picker and
         /// the observations entry, wrapped in a scroll view so the fields stay reachable when the
