@@ -5,6 +5,7 @@ using BatMobile.Site.Audit;
 using BatMobile.Site.Audit.Elements;
 using BatMobile.Site.Audit.Elements.Copy;
 using BatMobile.Site.Audit.Elements.Edition;
+using BatMobile.Site.Audit.Elements.ElementsList;
 using BatMobile.Site.Audit.Elements.ViewModel;
 using BatMobile.Site.Audit.Plan;
 using BatMobile.Site.Audit.Viewer;
@@ -55,6 +56,42 @@ namespace BatMobile.Tests.Audits
         });
 
         /// <summary>
+        /// G1: the form made for surfaces too; tool sheet "surface" → the form chosen → three taps on the plan, its first corner touched again on the canvas
+        /// (closing it) → validate → the form checked: touched by its label on the plan, the saved surface's tooltip opens its form.
+        /// </summary>
+        [Fact]
+        public void SurfaceValidatedOpensItsFormFromThePlan() => AppTestHost.Run(async () =>
+        {
+            var (page, vm, service, forms) = await OpenAuditPlanAsync(null, "Cracks");
+            forms[0].AuditFormTypes.Add(AuditFormType.Surface);
+            await forms[0].SaveForImport();
+            var canvas = vm.AuditViewModel;
+            Tap(AuditFormType.Surface.TypeToString(), "row");
+            await AppTestHost.Until(() => HostScreen.CurrentPage() is AuditFormSelectionPopup && HostScreen.Lines().Any(l => l.Text == "Cracks"));
+            Tap("Cracks", "row");
+            await AppTestHost.Until(() => canvas.IsCreating);
+            TapAt("plan", 20, 20);
+            TapAt("plan", 120, 20);
+            TapAt("plan", 120, 80);
+            // The canvas takes pixels: the plan's points times the density.
+            var density = Xamarin.Essentials.DeviceDisplay.MainDisplayInfo.Density;
+            TapAt("canvas", 20 * density, 20 * density);
+            Tap(Wording.Skeleton.validate, "button");
+            await AppTestHost.Until(() => Site.SiteData.CurrentPage is AuditElementFormPage form && !form.ViewModel.IsLoading);
+            Tap("<f00c>", "tap");
+            await AppTestHost.Until(() => Site.SiteData.CurrentPage == page && !vm.IsLoading && canvas.Shapes.Count == 1);
+
+            var saved = Assert.IsType<SurfaceAuditElement>(Assert.Single(await SavedAsync(vm, service)));
+            Assert.Equal(3, saved.Points.Count);
+            var pastille = canvas.Shapes.Single().MatrixedPastillePoint;
+            TapAt("canvas", pastille.X, pastille.Y);
+            await AppTestHost.Until(() => HostScreen.Lines().Any(l => l.Kind == "tap" && l.Text == "<f15c>"));
+            Tap("<f15c>", "tap");
+            await AppTestHost.Until(() => Site.SiteData.CurrentPage is AuditElementFormPage form && !form.ViewModel.IsLoading);
+            Assert.Equal(saved.Id, ((AuditElementFormViewModel)((AuditElementFormPage)Site.SiteData.CurrentPage).ViewModel).OriginalModel.Id);
+        });
+
+        /// <summary>
         /// G1: an element on the plan touched on the canvas → edit in its tooltip → off the plan in the edit bar: saved off
         /// the plan, it leaves the canvas and shows in the off-plan strip; copied there and pasted on the plan.
         /// </summary>
@@ -93,6 +130,32 @@ namespace BatMobile.Tests.Audits
             await AppTestHost.Until(() => canvas.Shapes.Count == 1);
             var pasted = (await SavedAsync(vm, service)).Single(e => e.Id != saved.Id);
             Assert.Equal((2, 0.75, 0.5, saved.AuditFormTemplateId), (pasted.Number, pasted.PositionX, pasted.PositionY, pasted.AuditFormTemplateId));
+        });
+
+        /// <summary>
+        /// C2 on the audit plan: its bar's list → searched on screen for the second form's name → the list's plan item: the
+        /// new plan shows the matching element only.
+        /// </summary>
+        [Fact]
+        public void SearchCarriedFromTheListShowsTheMatchingElementsOnly() => AppTestHost.Run(async () =>
+        {
+            var (page, vm, service, forms) = await OpenAuditPlanAsync(new Point(0.25, 0.5), "Cracks", "Leaks");
+            var leak = await service.CreateElementAsync(AuditFormType.Point, vm.Plan.Id, forms[1].Id);
+            (leak.PositionX, leak.PositionY) = (0.75, 0.5);
+            await leak.SaveForImport();
+            Tap(Wording.Business.goToList, "tool");
+            await AppTestHost.Until(() => Site.SiteData.CurrentPage is AuditElementsListPage list && ((AuditElementsListViewModel)list.ViewModel).DisplayedElements?.Count == 2);
+            var listVm = (AuditElementsListViewModel)((AuditElementsListPage)Site.SiteData.CurrentPage).ViewModel;
+            Tap("<f002>", "tap");
+            await AppTestHost.Until(() => HostScreen.Lines().Any(l => l.Kind == "search"));
+            HostScreen.Type(HostScreen.Find("", "search"), "Leaks");
+            await AppTestHost.Until(() => listVm.DisplayedElements.Count == 1);
+
+            Tap("<f279>", "tool");
+            await AppTestHost.Until(() => Site.SiteData.CurrentPage is AuditPlanPage plan && plan != page && !plan.ViewModel.IsLoading && ((AuditPlanViewModel)plan.ViewModel).AuditViewModel.IsLoaded);
+            var searched = ((AuditPlanViewModel)((AuditPlanPage)Site.SiteData.CurrentPage).ViewModel).AuditViewModel;
+            await AppTestHost.Until(() => searched.Shapes.Count > 0);
+            Assert.Equal(leak.Id, Assert.Single(searched.Shapes).Model.Id);
         });
 
         /// <summary>
