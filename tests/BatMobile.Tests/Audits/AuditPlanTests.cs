@@ -73,9 +73,11 @@ namespace BatMobile.Tests.Audits
             TapAt("plan", 20, 20);
             TapAt("plan", 120, 20);
             TapAt("plan", 120, 80);
-            // The canvas takes pixels: the plan's points times the density.
+            // The canvas takes pixels: the point of the view where the plan shows (20, 20), times the density.
             var density = Xamarin.Essentials.DeviceDisplay.MainDisplayInfo.Density;
-            TapAt("canvas", 20 * density, 20 * density);
+            var plan = (DocumentView)HostScreen.Lines().Single(l => l.Kind == "plan").View;
+            plan.TransformPosition(20 / plan.DocumentSize.Width, 20 / plan.DocumentSize.Height, out double x, out double y);
+            TapAt("canvas", x * density, y * density);
             Tap(Wording.Skeleton.validate, "button");
             await AppTestHost.Until(() => Site.SiteData.CurrentPage is AuditElementFormPage form && !form.ViewModel.IsLoading);
             Tap("<f00c>", "tap");
