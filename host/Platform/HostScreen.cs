@@ -437,8 +437,9 @@ namespace BatMobile.Host.Platform
                     Add(lines, depth, "scanner", null, scanner, () => { }, scanner.IsScanning ? " [scanning] (scan TEXT)" : " [off]");
                     return;
                 case ExtendedButton pin:
-                    // Its renderer's click: the button's tapped action.
+                    // Its renderer's click: the button's tapped action; a view within that takes a tap (a menu) takes it first.
                     Add(lines, depth, "button", Texts(pin), pin, () => { if (pin.IsEnabled) _ = pin.OnTappedAction(); }, (pin.IsDraggable ? " (draggable)" : "") + Disabled(pin));
+                    WalkChildren(lines, pin, depth + 1, true);
                     return;
                 case DraggableView draggable:
                     // Its renderer's click: the click container's click command.
@@ -525,14 +526,15 @@ namespace BatMobile.Host.Platform
         }
 
         /// <summary>
-        /// A list's row: the texts it shows, and the views within that take a tap or typing. A row whose whole content
-        /// takes the tap (a tile) is that view's tap, as the view takes the finger first; else <paramref name="tap"/>.
+        /// A list's row (or group header: <paramref name="kind"/>): the texts it shows, and the views within that take a tap
+        /// or typing. A row whose whole content takes the tap (a tile) is that view's tap, as the view takes the finger
+        /// first; else <paramref name="tap"/>.
         /// </summary>
-        private static void AddRow(List<ScreenLine> lines, int depth, Element row, Action tap)
+        private static void AddRow(List<ScreenLine> lines, int depth, Element row, Action tap, string kind = "row")
         {
             string text = Texts(row);
             var tile = Views(row).OfType<View>().FirstOrDefault(v => v.IsVisible && Tappable(v) && Texts(v) == text);
-            Add(lines, depth, "row", text, row, tile == null ? tap : () => TapGesture(tile));
+            Add(lines, depth, kind, text, row, tile == null ? tap : () => TapGesture(tile));
             int first = lines.Count;
             WalkChildren(lines, row, depth + 1, true);
             Drop(lines, first, tile);
@@ -561,7 +563,7 @@ namespace BatMobile.Host.Platform
                 {
                     var group = templated.GetGroup(g);
                     if (group.HeaderContent != null)
-                        Add(lines, depth, "group", Texts(group.HeaderContent), group.HeaderContent, () => { });
+                        AddRow(lines, depth, group.HeaderContent, () => { }, "group");
                     for (int i = 0; i < group.Count; i++)
                     {
                         int gi = g, ii = i;

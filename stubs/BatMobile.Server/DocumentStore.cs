@@ -14,13 +14,14 @@ namespace BatMobile.Server
     /// the next sequence; a body {"docs": [...]} stores each (a "_deleted" one is removed). A DELETE removes the document
     /// of its path, or those right under it. A GET of a document's path gives it back; a GET of any other path gives the
     /// rows of the documents stored under it from "fromseq" on, in the order of their sequence, with the documents when
-    /// "includedoc" is true.
+    /// "includedoc" is true. Files (attachments, pictures, reports) are kept apart, as sent, under their path.
     /// </summary>
     public class DocumentStore
     {
         private static readonly string[] Verbs = { "create", "update", "standard", "updatemany" };
 
         private readonly Dictionary<string, Entry> _documents = new Dictionary<string, Entry>();
+        private readonly Dictionary<string, KeptFile> _files = new Dictionary<string, KeptFile>();
         private int _sequence;
 
         private class Entry
@@ -58,6 +59,15 @@ namespace BatMobile.Server
 
         /// <summary>The document of <paramref name="path"/> (its folder and id), or null.</summary>
         public JObject Find(string path) => _documents.TryGetValue(path, out Entry entry) ? entry.Doc : null;
+
+        /// <summary>Keeps <paramref name="file"/> under <paramref name="path"/> (null removes it).</summary>
+        public void Keep(string path, KeptFile file)
+        {
+            if (file == null) _files.Remove(path); else _files[path] = file;
+        }
+
+        /// <summary>The file kept under <paramref name="path"/>, or null.</summary>
+        public KeptFile File(string path) => _files.TryGetValue(path, out KeptFile file) ? file : null;
 
         /// <summary>The documents stored right under <paramref name="folder"/>, in the order of their sequence.</summary>
         public IEnumerable<JObject> Under(string folder) => _documents.Values.Where(entry => entry.Folder == folder).OrderBy(entry => entry.Sequence).Select(entry => entry.Doc);
@@ -120,5 +130,13 @@ namespace BatMobile.Server
             keys.ForEach(key => _documents.Remove(key));
             return (200, new JObject { ["id"] = path.Split('/').Last(), ["status"] = 200 });
         }
+    }
+
+    /// <summary>A file as it was sent (or made): its name, content type and bytes.</summary>
+    public class KeptFile
+    {
+        public string Name;
+        public string ContentType;
+        public byte[] Bytes;
     }
 }

@@ -17,6 +17,8 @@ namespace BatMobile
 		DefaultHostApi,
 		MicroServicesDefaultHostApi,
 		NotesServicesDefaultHostApi,
+		SupportUploadUrl,
+		SupportDownloadUrl,
 		DefaultServerMetadataObvobex,
 		DefaultServerMetadataAuth,
 		DefaultServerMetadataWebApp,

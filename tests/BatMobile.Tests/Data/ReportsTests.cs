@@ -1,7 +1,7 @@
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
-using BatMobile.Export;
+using BatMobile.Host.Platform;
 using Plugin.LocalNotification;
 using Xunit;
 
@@ -9,21 +9,26 @@ namespace BatMobile.Tests.Data
 {
     public class ReportsTests : SignedInTests
     {
-        /// <summary>B7: the inbox shows the pipelines and jobs the server lists; a download writes the file and notifies.</summary>
+        /// <summary>
+        /// B7: the inbox, opened by the sites page's menu, shows the pipelines the server lists; a pipeline's header opens
+        /// its jobs, and a finished job's menu downloads its file, which is written and notified.
+        /// </summary>
         [Fact]
         public void Inbox_ShowsTheServerPipelines_AndDownloadWritesTheFileAndNotifies() => AppTestHost.Run(async () =>
         {
             using var s = await DataSession.CreateAsync();
             s.Answer = (method, url, body) =>
                 url.Contains("/exportservices/pipelines") ? (200, "[{\"_id\":\"pipe1\",\"Name\":\"Minutes\",\"IdRoot\":\"site1\",\"Options\":{\"$type\":\"SiteMinuteExportsOptionsDto\"},"
-                    + "\"Jobs\":[{\"_id\":\"job1\",\"ancestorId\":\"pipe1\",\"Name\":\"Report\",\"IsVisible\":true,\"ExportStatus\":4,\"DirectLink\":\"" + s.Host + "/files/r.pdf\"}]}]")
+                    + "\"Jobs\":[{\"_id\":\"job1\",\"ancestorId\":\"pipe1\",\"Name\":\"Report\",\"IsVisible\":true,\"ExportStatus\":4,\"DirectLink\":\"" + s.Host + "/files/r.pdf\",\"ExpirationDate\":\"2999-01-01\"}]}]")
                 : url == "/files/r.pdf" ? (200, "PDF") : null;
-            var vm = new ReportsInboxViewModel(null);
-            await vm.InitAsync(null);
-
-            var job = vm.AvailablePipelines.Single().GetAvailableJobs().Single();
-            Assert.Equal("job1", job.Model.Id);
-            await job.DownloadCommand.ExecuteAsync();
+            HostScreen.Tap(HostScreen.Find(Wording.Business.reportsInbox, "menu"));
+            await AppTestHost.Until(() => HostScreen.Lines().Any(l => l.Text?.StartsWith("Minutes") == true && l.Kind == "tap"));
+            HostScreen.Tap(HostScreen.Find("Minutes", "tap"));
+            await AppTestHost.Until(() => HostScreen.Lines().Any(l => l.Kind == "row"));
+            // The job's menu (the last one: the pipeline's header has its own), then its download.
+            HostScreen.Tap(HostScreen.Lines().Last(l => l.Text == "<f142>").Number);
+            await AppTestHost.Until(() => HostScreen.Lines().Any(l => l.Text?.Contains(Wording.Business.download) == true));
+            HostScreen.Tap(HostScreen.Find(Wording.Business.download, "row"));
             NotificationRequest done = null;
             for (int i = 0; i < 300 && done == null; i++, await Task.Delay(10))
             {

@@ -25,8 +25,8 @@ namespace BatMobile.Tests.Framework
             string auth = null;
             var zips = new List<bool>();
             int status = 403;
-            string cloud = SupportUploadService._uploadBaseUrl;
-            // The support cloud is a local listener (the service's upload address), never the host the code names.
+            string cloud = (string)AppTestHost.SettingsJson["SupportUploadUrl"];
+            // The support cloud is a local listener, at the upload address of the settings.
             using (var listener = Serve((request, body) =>
             {
                 auth = request.Headers["Authorization"];
@@ -34,7 +34,7 @@ namespace BatMobile.Tests.Framework
                 return (status, "");
             }, asked))
             {
-                SupportUploadService._uploadBaseUrl = listener.Prefixes.Single() + "webdav/";
+                AppTestHost.SettingsJson["SupportUploadUrl"] = listener.Prefixes.Single() + "webdav/";
                 try
                 {
                     await ((SitesViewModel)page.ViewModel).SettingsManager.OpenSettingsAsync();
@@ -56,7 +56,7 @@ namespace BatMobile.Tests.Framework
                 }
                 finally
                 {
-                    SupportUploadService._uploadBaseUrl = cloud;
+                    AppTestHost.SettingsJson["SupportUploadUrl"] = cloud;
                 }
             }
             Assert.Equal(new[] { "PUT /webdav/u1_databases0.zip", "PUT /webdav/u1_databases0.zip" }, asked);

@@ -150,7 +150,8 @@ namespace BatMobile.Export
         }
 
         /// <summary>
-        /// Header row of one export pipeline: its name, type, context, date and progression.
+        /// Header row of one export pipeline: its name, type, context, date and progression, which a tap opens or closes
+        /// (its jobs are listed under it while open), and the menu of the pipeline's actions.
         /// </summary>
         private static ViewCell CreateGroupHeaderCell()
         {
@@ -161,7 +162,11 @@ namespace BatMobile.Export
                 label.SetBinding(Label.TextProperty, path);
                 layout.Children.Add(label);
             }
-            return new ViewCell { View = layout };
+            var toggle = new ContentButton { Content = layout, HorizontalOptions = LayoutOptions.FillAndExpand };
+            toggle.SetBinding(ContentButton.CommandProperty, "ToggleExpansionCommand");
+            var actions = new DropDownButton { WidthRequest = 30, Content = new AwesomeLabel { Text = "\uF142", VerticalTextAlignment = TextAlignment.Center } };
+            actions.SetBinding(DropDownButton.ItemsSourceProperty, "ActionItems");
+            return new ViewCell { View = new StackLayout { Orientation = StackOrientation.Horizontal, Children = { toggle, actions } } };
         }
 
         /// <summary>

@@ -19,8 +19,8 @@ namespace BatMobile.Support
 	/// </summary>
 	public static class SupportUploadService
 	{
-		public static string _uploadBaseUrl = "https://cloud.example/nextcloud/public.php/webdav/";
-		public static string _downloadBaseUrl = "https://cloud.example/nextcloud/remote.php/webdav/";
+		public static string _uploadBaseUrl => AppSettingsManager.Settings[AppSetting.SupportUploadUrl, ""];
+		public static string _downloadBaseUrl => AppSettingsManager.Settings[AppSetting.SupportDownloadUrl, ""];
 
 		static bool _hasConnection = false;
 		static bool _isTrying = false;
