@@ -207,13 +207,22 @@ namespace BatMobile.Tests
                 while (listener.IsListening)
                 {
                     var context = await listener.GetContextAsync();
-                    string body = new StreamReader(context.Request.InputStream).ReadToEnd();
-                    var (status, reply) = answer(context.Request, body);
-                    context.Response.StatusCode = status;
-                    context.Response.ContentType = "application/json";
-                    var bytes = Encoding.UTF8.GetBytes(reply);
-                    await context.Response.OutputStream.WriteAsync(bytes, 0, bytes.Length);
-                    context.Response.Close();
+                    // A request that fails (its client gone, an answer that throws) is dropped, not the listener with it:
+                    // the requests after it would wait for the client's timeout.
+                    try
+                    {
+                        string body = new StreamReader(context.Request.InputStream).ReadToEnd();
+                        var (status, reply) = answer(context.Request, body);
+                        context.Response.StatusCode = status;
+                        context.Response.ContentType = "application/json";
+                        var bytes = Encoding.UTF8.GetBytes(reply);
+                        await context.Response.OutputStream.WriteAsync(bytes, 0, bytes.Length);
+                        context.Response.Close();
+                    }
+                    catch (Exception)
+                    {
+                        context.Response.Abort();
+                    }
                 }
             });
             return listener;

@@ -70,7 +70,8 @@ namespace BatMobile.Tests.Data
 
             await ((SitesViewModel)Current).DashboardManager.OpenDashboardCommand.ExecuteAsync();
             var vm = (DashboardViewModel)Current;
-            await AppTestHost.Until(() => vm.TotalCount == 3 && vm.LateCount == 1 && vm.SitesChartVM.Items.Count == 2);
+            // Its load ends with the filters, which a touched bar sets.
+            await AppTestHost.Until(() => !vm.IsLoading && vm.TotalCount == 3 && vm.LateCount == 1 && vm.SitesChartVM.Items.Count == 2);
             Assert.Equal((int)ReserveState.Raised, vm.PieItemList.Single().State);
 
             vm.SelectSiteColumnCommand.Execute(vm.SitesChartVM.Items.Single(i => i.Label == "Site B"));
