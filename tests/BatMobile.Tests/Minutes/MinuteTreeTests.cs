@@ -79,6 +79,35 @@ namespace BatMobile.Tests.Minutes
             Assert.Equal(CouchDB.Document.ActionFlag.ToUpdate, (await minute.GetGeneralNotesAsync()).ActionFlag);
         });
 
+        /// <summary>
+        /// H2 task: in a new note's editor the state drop-down makes it a task in progress and the calendar gives its
+        /// planned period (the 15th to the 19th of this month); validated, the note is saved so.
+        /// </summary>
+        [Fact]
+        public void NoteEditor_StateAndPlannedPeriod_MakeItATask() => AppTestHost.Run(async () =>
+        {
+            var (site, minute, menu) = await MinuteMenuTests.OpenMinuteAsync();
+            var (page, tree) = await OpenTreeAsync<NotesMinuteTreeViewModel>(menu, MinuteCreationHelper.ProgressSubSectionId);
+            MinutesSpace.Tap(BatMobile.Wording.Minutes.addNote);
+            await MinutesSpace.PopupAsync<MinuteElementNoteEditionPopup>();
+
+            MinutesSpace.Tap(MinuteNoteType.Note.TypeToString());
+            await MinutesSpace.PopupAsync<SolbeRia.XForms.SDK.Controls.Buttons.DropDown.DropDownPopupMenu>();
+            MinutesSpace.Tap(MinuteNoteState.InProgress.StateToString());
+            await AppTestHost.Until(() => MinutesSpace.Shows(BatMobile.Wording.Minutes.planned));
+            MinutesSpace.Tap(BatMobile.Wording.Minutes.toDefine);
+            var calendar = await MinutesSpace.PopupAsync<BatMobile.SDK.Controls.Calendar.BottomSheetDatePicker.BottomSheetDatePicker>();
+            MinutesSpace.Tap("15");
+            MinutesSpace.Tap("19");
+            MinutesSpace.Tap(BatMobile.Wording.Skeleton.validate);
+            await AppTestHost.Until(() => !Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Contains(calendar));
+            await WriteAsync<MinuteElementNoteEditionPopup>("Formwork");
+            await AppTestHost.Until(() => MinutesSpace.Shows("Formwork"));
+
+            var note = (MinuteElementNote)((INode<MinuteElementViewModelBase>)tree.RootNode.Items.Single()).Data.Element;
+            Assert.Equal((MinuteNoteType.Task, MinuteNoteState.InProgress, 15, 19), (note.Type, note.State, note.ExpectedStartDate.Day, note.ExpectedEndDate.Day));
+        });
+
         /// <summary>H2 weather: the weather page's button adds an entry, written in its popup, shown and saved.</summary>
         [Fact]
         public void WeatherEntry_AddedFromThePage_IsShownAndSaved() => AppTestHost.Run(async () =>
