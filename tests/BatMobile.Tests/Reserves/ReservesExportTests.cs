@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using BatMobile.Export.Jobs;
+using BatMobile.Host.Platform;
 using BatMobile.Export.Options;
 using BatMobile.SDK.Controls.Notification;
 using BatMobile.Site.Reserve.Export;
@@ -9,6 +10,7 @@ using BatMobile.Site.Reserve.Export.Jobs;
 using BatMobile.Site.Reserve.ReservesList;
 using BatMobile.Skeleton;
 using BatMobile.Tests.Framework;
+using Newtonsoft.Json.Linq;
 using Rg.Plugins.Popup.Services;
 using SolbeRia.XForms.SDK.Services;
 using Xunit;
@@ -55,20 +57,34 @@ namespace BatMobile.Tests.Reserves
         });
 
         [Fact]
-        public void Online_SendsTheRequestAndKeepsItsPipelineAndJobs() => AppTestHost.Run(async () =>
+        public void Online_SendsTheRequestWithTheColumnsPickedAndKeepsItsPipelineAndJobs() => AppTestHost.Run(async () =>
         {
-            var vm = await ListAsync();
+            var s = await ReserveSite.CreateAsync();
+            await s.AddReserveAsync("Fissure", null);
+            await s.OpenListAsync();
             var asked = new List<string>();
-            using var server = FrameworkApp.Serve((r, body) => (200, r.Url.AbsolutePath.EndsWith("/refresh") ? "{\"access_token\":\"a\",\"refresh_token\":\"r\"}"
-                : "{\"_id\":\"pipe1\",\"Name\":\"Reserves\",\"IdRoot\":\"" + vm.Site.Id + "\",\"Options\":{\"$type\":\"ReserveExportsOptions\"},\"Jobs\":[{\"_id\":\"job1\",\"ancestorId\":\"pipe1\",\"Name\":\"Report\",\"ExportStatus\":1}]}"), asked);
+            string posted = null;
+            using var server = FrameworkApp.Serve((r, body) =>
+            {
+                if (r.HttpMethod == "POST")
+                    posted = body;
+                return (200, r.Url.AbsolutePath.EndsWith("/refresh") ? "{\"access_token\":\"a\",\"refresh_token\":\"r\"}"
+                    : "{\"_id\":\"pipe1\",\"Name\":\"Reserves\",\"IdRoot\":\"" + s.Site.Id + "\",\"Options\":{\"$type\":\"ReserveExportsOptions\"},\"Jobs\":[{\"_id\":\"job1\",\"ancestorId\":\"pipe1\",\"Name\":\"Report\",\"ExportStatus\":1}]}");
+            }, asked);
             AppTestHost.SignedInOnlineAt((string)AppTestHost.SettingsJson["DefaultHostApi"]);
 
-            var export = vm.ExportReservesReportCommand.ExecuteAsync(Report.RapportReserves);
-            await AppTestHost.Until(() => PopupNavigation.Instance.PopupStack.OfType<ReservesExportOptionsPopup>().Any());
+            // The list's "generate document" menu, "reserves report"; in the options popup the creation date column picked, OK.
+            ReserveSite.Tap(Wording.Skeleton.generateDocument, "menu");
+            await AppTestHost.Until(() => HostScreen.Lines().Any(l => l.Text.Contains(Wording.Business.reportDefects)));
+            ReserveSite.Tap(Wording.Business.reportDefects);
+            await AppTestHost.Until(() => PopupNavigation.Instance.PopupStack.OfType<ReservesExportOptionsPopup>().Any(p => !((ReservesExportOptionsViewModel)p.BindingContext).IsLoading));
+            ReserveSite.Tap(Wording.Business.creationDate, "row");
             ReserveSite.Tap("OK", "button");
-            await export;
+            await AppTestHost.Until(() => PopupNavigation.Instance.PopupStack.OfType<NotificationPopup>().Any());
 
-            Assert.Contains(asked, a => a.StartsWith("POST ") && a.Contains("/exportservices/reserves/" + vm.Site.Id));
+            Assert.Contains(asked, a => a.StartsWith("POST ") && a.Contains("/exportservices/reserves/" + s.Site.Id));
+            var columns = JObject.Parse(posted).SelectTokens("$..Columns[?(@.IsNeeded == true)].Id").Select(c => (string)c);
+            Assert.Contains("dateCreation", columns);
             Assert.NotNull(await ReserveSite.StoredAsync<ReservesExportPipeline>("pipe1"));
             Assert.NotNull(await ReserveSite.StoredAsync<ExportJob>("job1"));
             Assert.Equal(Wording.Skeleton.exportRequestSent, PopupNavigation.Instance.PopupStack.OfType<NotificationPopup>().Single().Notification.Text);

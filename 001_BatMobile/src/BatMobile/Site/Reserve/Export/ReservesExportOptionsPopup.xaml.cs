@@ -17,6 +17,9 @@ namespace BatMobile.Site.Reserve.Export
     {
         public MutexAsyncCommand OpenTemplateActionsCommand { get; set; }
 
+        /// <summary>The options' tile (their text and their selection), one for each selector.</summary>
+        public DataTemplate OptionItemTemplate => CreateOptionItemTemplate();
+
         public ReservesExportOptionsPopup(ReservesExportOptionsViewModel vm)
         {
             BindingContext = vm;

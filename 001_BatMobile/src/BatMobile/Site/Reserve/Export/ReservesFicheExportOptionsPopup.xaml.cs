@@ -20,6 +20,9 @@ namespace BatMobile.Site.Reserve.Export
     {
         public MutexAsyncCommand OpenTemplateActionsCommand { get; set; }
 
+        /// <summary>The options' tile (their text and their selection), one for each selector.</summary>
+        public DataTemplate OptionItemTemplate => new DataTemplate(createChoiceItemContent);
+
         public ReservesFicheExportOptionsPopup(ReservesFicheExportOptionsViewModel vm)
         {
             BindingContext = vm;

@@ -52,6 +52,10 @@ namespace BatMobile.Site.Reserve.Export
                 vm.EndProcessCommand.Execute(false);
             });
             InitializeComponent();
+            // The signatories with the trade's contractor panel, as its piece builds them; the rows are the XAML list's, whose
+            // items number them: that list, out of the tree, keeps the popup's view model.
+            signatoriesList.BindingContext = vm;
+            signatoriesExpander.Content = (View)CreateSignatoriesOptionsContent();
         }
 
         /// <summary> Force l'Expander des signataires à se redimensionner </summary>
