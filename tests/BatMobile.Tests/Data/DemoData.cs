@@ -45,7 +45,7 @@ namespace BatMobile.Tests.Data
     /// Makes host/Assets/demo_db.zip, the demo's data, with the app's own classes as a sync stores them (SaveForImport), the
     /// way the tests build their sites: the demo user signed in on the demo space (as the tests sign in), then its database
     /// and the plan's PDF in the resource cache zipped under the app data folder. Not run by CI:
-    /// <c>MAKE_DEMO_DB=1 dotnet test tests/BatMobile.Tests/BatMobile.Tests.csproj --filter FullyQualifiedName~DemoData</c>.
+    /// <c>MAKE_DEMO_DB=1 dotnet test tests/BatMobile.Tests/BatMobile.Tests.csproj --filter FullyQualifiedName=BatMobile.Tests.Data.DemoData.Make</c>.
     /// </summary>
     public class DemoData : SignedInTests
     {
@@ -150,7 +150,7 @@ namespace BatMobile.Tests.Data
                 await module.SaveForImport();
                 var cracks = new AuditFormTemplate(IdFactory.CreateId(typeof(AuditFormTemplate)))
                 {
-                    Name = "Cracks", Color = "#D32F2F", AuditFormTypes = new System.Collections.Generic.List<AuditFormType> { AuditFormType.Point },
+                    Name = "Cracks", Color = "#D32F2F", AuditFormTypes = new System.Collections.Generic.List<AuditFormType> { AuditFormType.Point, AuditFormType.Surface },
                     Fields = new[] { "IntituleFieldId", "ObservationFieldId" }.Select(f => new CustomField { Id = f, IsEnabled = true }).ToArray()
                 };
                 await cracks.SaveForImport();
