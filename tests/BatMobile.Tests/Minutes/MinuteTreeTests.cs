@@ -108,6 +108,30 @@ namespace BatMobile.Tests.Minutes
             Assert.Equal((MinuteNoteType.Task, MinuteNoteState.InProgress, 15, 19), (note.Type, note.State, note.ExpectedStartDate.Day, note.ExpectedEndDate.Day));
         });
 
+        /// <summary>H2 clipboard: a title copied with its note from its editor is in the clipboard, and the user is told how many elements.</summary>
+        [Fact]
+        public void CopyATitleWithItsNote_TellsHowManyElements() => AppTestHost.Run(async () =>
+        {
+            var (site, minute, menu) = await MinuteMenuTests.OpenMinuteAsync();
+            var (page, tree) = await OpenTreeAsync<NotesMinuteTreeViewModel>(menu, MinuteCreationHelper.ProgressSubSectionId);
+            MinutesSpace.Tap(BatMobile.Wording.Minutes.addTitle);
+            await WriteAsync<MinuteElementTitleEditionPopup>("Structure");
+            await AppTestHost.Until(() => MinutesSpace.Shows("Structure"));
+            MinutesSpace.Tap(BatMobile.Wording.Minutes.note);
+            await WriteAsync<MinuteElementNoteEditionPopup>("Scaffold");
+            await AppTestHost.Until(() => MinutesSpace.Shows("Scaffold"));
+            HostScreen.Drag(HostScreen.Find("Scaffold", "tap"), HostScreen.Find("Structure", "drop"));
+            var subSection = (MinuteSubSectionWithElements)(await minute.GetGeneralNotesAsync()).GetSubSection(MinuteCreationHelper.ProgressSubSectionId);
+            await AppTestHost.Until(() => subSection.Structure.Count(s => s.Value.Any()) == 2);
+
+            MinutesSpace.Tap("Structure", "tap");
+            await MinutesSpace.PopupAsync<MinuteElementTitleEditionPopup>();
+            MinutesSpace.Tap("<f24d>");
+            await MinutesSpace.PopupAsync<BatMobile.SDK.Controls.Notification.NotificationPopup>();
+
+            Assert.True(MinutesSpace.Shows(string.Format(BatMobile.Wording.Minutes.itemAndChildrenAddedToClipboard, 2)), string.Join("\n", HostScreen.Lines()));
+        });
+
         /// <summary>H2 weather: the weather page's button adds an entry, written in its popup, shown and saved.</summary>
         [Fact]
         public void WeatherEntry_AddedFromThePage_IsShownAndSaved() => AppTestHost.Run(async () =>

@@ -261,7 +261,7 @@ namespace BatMobile.Site.CompteRendu.Views.TreeView.Clipboard
             AddElementToDictionnary(Clipboard, minuteId, subSection.Id, copyData.Item1, copyData.Item2);
             NotifyClipboardChanged();
             // Not awaited; the message names children whenever more than the root was copied.
-            SDK.Controls.Notification.NotificationPopup.LaunchNewNotificationAsync(copyData.Item1.Count() > 1 ? Wording.Minutes.itemAndChildrenAddedToClipboard : Wording.Minutes.itemAddedToClipboard, SDK.Controls.Notification.NotificationMode.Info);
+            SDK.Controls.Notification.NotificationPopup.LaunchNewNotificationAsync(copyData.Item1.Count() > 1 ? string.Format(Wording.Minutes.itemAndChildrenAddedToClipboard, copyData.Item1.Count()) : Wording.Minutes.itemAddedToClipboard, SDK.Controls.Notification.NotificationMode.Info);
         }
 
         public static async Task<bool> HandleClipboardItemPasted(MinuteSection section, INode<MinuteElementViewModelBase> node)
