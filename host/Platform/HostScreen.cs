@@ -499,7 +499,7 @@ namespace BatMobile.Host.Platform
                     WalkItemsView(lines, items, depth);
                     return;
                 case View view when Tappable(view):
-                    Add(lines, depth, "tap", Texts(view), view, () => TapGesture(view));
+                    Add(lines, depth, "tap", Texts(view), view, () => TapGesture(view), Picked(view));
                     WalkChildren(lines, view, depth + 1, true);
                     return;
                 case Label label:
@@ -537,7 +537,7 @@ namespace BatMobile.Host.Platform
         {
             string text = Texts(row);
             var tile = Views(row).OfType<View>().FirstOrDefault(v => v.IsVisible && Tappable(v) && Texts(v) == text);
-            Add(lines, depth, kind, text, row, tile == null ? tap : () => TapGesture(tile));
+            Add(lines, depth, kind, text, row, tile == null ? tap : () => TapGesture(tile), Picked(row));
             int first = lines.Count;
             WalkChildren(lines, row, depth + 1, true);
             Drop(lines, first, tile);
@@ -552,6 +552,9 @@ namespace BatMobile.Host.Platform
         }
 
         private static string Placeholder(string placeholder) => string.IsNullOrEmpty(placeholder) ? "" : $" ({Shown(placeholder)})";
+
+        /// <summary>A selector's tile shows whether its item is picked, as the tile's colours do on a phone.</summary>
+        private static string Picked(Element view) => view.BindingContext is BatMobile.SDK.Controls.SelectorItem { IsSelected: true } ? " [selected]" : "";
 
         private static string Disabled(VisualElement view) => view.IsEnabled ? "" : " (disabled)";
 
