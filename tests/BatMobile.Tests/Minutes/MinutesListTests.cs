@@ -10,15 +10,23 @@ using BatMobile.Site.CompteRendu.Templates;
 using BatMobile.Site.CompteRendu.Views.MinutesList;
 using BatMobile.Skeleton.Users;
 using SolbeRia.XForms.SDK.Utils;
+using BatMobile.Host.Platform;
+using BatMobile.Modules;
+using BatMobile.Site;
+using BatMobile.Site.CompteRendu.Views.MinuteMenu;
+using BatMobile.Site.CompteRendu.Views.MinutesList.MinuteCreation;
+using BatMobile.Skeleton;
+using BatMobile.Skeleton.Framework;
 using Xunit;
+using ApplicationModuleTileViewModel = BatMobile.Modules.Tiles.ApplicationModuleTileViewModel;
 
 namespace BatMobile.Tests.Minutes
 {
     public class MinutesListTests : SignedInTests
     {
         /// <summary>
-        /// H1. The "+" popup (a TemplatedPopupPage) can't be built here (see the report), so the minute is created by
-        /// the helper the list calls with the popup's answer; then the list shows it.
+        /// H1. In the list's "+" popup the user picks a template and types the name: the minute made is a copy of the
+        /// template (its notes under new ids, its customization), the app opens it and the list shows it.
         /// </summary>
         [Fact]
         public void CreateFromTemplate_CopiesTheTemplate_AndTheListShowsIt() => AppTestHost.Run(async () =>
@@ -30,26 +38,33 @@ namespace BatMobile.Tests.Minutes
             chapter.Structure["Root"] = new List<string> { note.Id };
             await new GeneralNotesTemplate("GeneralNotesTemplate_t", null, null) { SubSections = { chapter } }.SaveForImport();
             var template = new SiteMinuteTemplate("SiteMinuteTemplate_t") { Name = "Weekly", GeneralNotesTemplateId = "GeneralNotesTemplate_t" };
+            await template.SaveForImport();
             await new MinuteCustomizationTemplate("MinuteCustomizationTemplateSiteMinuteTemplate_t", template.Id) { DelayMode = WeekMode.Working }.SaveForImport();
+            // Sites page → the site's tile → the minutes tile.
+            await new SiteTileViewModel(site).OpenSiteAsync();
+            var home = (MultiModulesViewModel)((PageSkeleton)AppViewModel.Instance.Nav.CurrentPage).ViewModel;
+            await AppTestHost.Until(() => !home.IsLoading);
+            await ((ApplicationModuleTileViewModel)home.Modules.Single(m => m.Model.Module == ApplicationModule.CR)).OpenCommand.ExecuteAsync();
+            var list = (MinutesListViewModel)((MinutesListPage)AppViewModel.Instance.Nav.CurrentPage).ViewModel;
+            await AppTestHost.Until(() => !list.IsLoading);
+            Assert.True(list.CanProfileEdit);
 
-            var creation = MinuteCreationHelper.CreateNewMinuteAsync(site.Id, "Weekly", template);
-            await MinutesSpace.Within(creation);
-            var minute = await creation;
+            MinutesSpace.Tap("<f067>");
+            await MinutesSpace.PopupAsync<MinuteCreationEditionPopup>();
+            MinutesSpace.Tap("<f078>");
+            MinutesSpace.Tap("Weekly", "row");
+            HostScreen.Type(HostScreen.Find("", "entry"), "Site meeting");
+            await AppTestHost.Until(() => AppViewModel.Instance.Nav.CurrentPage is MinuteMenuPage);
 
+            var minute = (await MinutesAccessor.GetMinutesBySiteAsync(site.Id)).Single();
             var copied = (MinuteSubSectionWithElements)(await minute.GetGeneralNotesAsync()).SubSections.Single();
             var copiedNote = Assert.IsType<MinuteElementNote>(copied.Elements.Single());
-            Assert.Equal(("Clean the site", SiteMinuteInfos.DefaultReportNumber), (copiedNote.Content, copiedNote.ReportNumber));
+            Assert.Equal(("Site meeting", template.Id, "Clean the site", SiteMinuteInfos.DefaultReportNumber), (minute.Name, minute.SiteMinuteTemplateId, copiedNote.Content, copiedNote.ReportNumber));
             Assert.NotEqual(note.Id, copiedNote.Id);
             Assert.Equal(new[] { copiedNote.Id }, copied.Structure["Root"]);
             Assert.Equal(WeekMode.Working, (await minute.GetMinuteCustomizationAsync()).DelayMode);
-
-            var list = new MinutesListViewModel(site);
-            await AppViewModel.Instance.NavigateAsync(new MinutesListPage(list));
-            await AppTestHost.Until(() => !list.IsLoading);
-            Assert.True(list.CanProfileEdit);
-            var item = Assert.Single(list.Minutes);
-            Assert.Equal(("Weekly", template.Id), (item.Name, item.SiteMinute.SiteMinuteTemplateId));
-
+            HostScreen.Back();
+            await AppTestHost.Until(() => MinutesSpace.Shows("Site meeting"));
         });
 
         /// <summary>H1 rule: edit rights come from the profile; a user not assigned to the site may not create or delete.</summary>
