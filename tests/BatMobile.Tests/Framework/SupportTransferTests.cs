@@ -63,5 +63,19 @@ namespace BatMobile.Tests.Framework
             Assert.Equal("Basic " + System.Convert.ToBase64String(Encoding.UTF8.GetBytes("folder-1:")), auth);
             Assert.Equal(new[] { true, true }, zips);
         });
+
+        /// <summary>A support link scanned on the sites page opens the settings and their transfer popup, on the link's folder.</summary>
+        [Fact]
+        public void ScannedSupportLink_OpensTheTransferPopupOnItsFolder() => AppTestHost.Run(async () =>
+        {
+            var page = await SignedInAsync();
+            await TapOverflowItemAsync(page, "\uF029");
+            await AppTestHost.Until(() => PopupNavigation.Instance.PopupStack.LastOrDefault() is BatMobile.ResourceNavigation.QRCodeScannerPopup);
+            BatMobile.Host.Platform.HostScreen.Scan("batmobile://supportupload?id=folder-2");
+            await AppTestHost.Until(() => Nav.CurrentPage is SettingsPage && PopupNavigation.Instance.PopupStack.LastOrDefault() is SupportTransfertPopup);
+            var popup = (SupportTransfertPopup)PopupNavigation.Instance.PopupStack.Single();
+            Assert.Equal("folder-2", ((SupportTransfertViewModel)popup.BindingContext).Id);
+            await DisplayPopupService.Instance.CloseAllPopupAsync();
+        });
     }
 }

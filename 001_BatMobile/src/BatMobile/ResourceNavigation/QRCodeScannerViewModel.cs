@@ -114,7 +114,7 @@ namespace BatMobile.ResourceNavigation
 		/// </summary>
 		public async Task<string> ReadCodeAsync()
 		{
-			_completeTask = new TaskCompletionSource<string>();
+			_completeTask = new TaskCompletionSource<string>(TaskCreationOptions.RunContinuationsAsynchronously);
 			var popup = new QRCodeScannerPopup(this);
 			await DisplayPopupService.Instance.PushPopupAsync(popup);
 			return await _completeTask.Task;
@@ -122,7 +122,8 @@ namespace BatMobile.ResourceNavigation
 
 		public async Task SetResult(string value)
 		{
-			// Completes the awaiting ReadCodeAsync before the popups are closed.
+			// Completes the awaiting ReadCodeAsync, which resumes later, not inline: the popups are closed
+			// before the link's navigation pushes its own.
 			_completeTask.SetResult(value);
 			await DisplayPopupService.Instance.CloseAllPopupAsync();
 		}
