@@ -240,8 +240,8 @@ namespace BatMobile.Tests
         }
 
         /// <summary>
-        /// Signs out as the app does, once the pages are loaded: a sign-out closes the database under the writes of a
-        /// load still running.
+        /// Signs out as the app does, once the pages are loaded and the tree saves done: a sign-out closes the database
+        /// under the writes of a load or save still running.
         /// </summary>
         public static async Task SignOutAsync()
         {
@@ -251,6 +251,10 @@ namespace BatMobile.Tests
             }
             var nav = AppViewModel.Instance.Nav;
             await Until(() => nav.Navigation.NavigationStack.OfType<BatMobile.Skeleton.Framework.PageSkeleton>().All(p => p.ViewModel?.IsLoading != true));
+            // Nor under the saves that a minute tree's change runs in the background (under the trees' lock).
+            using (await ((Nito.AsyncEx.AsyncLock)typeof(BatMobile.Site.CompteRendu.Views.TreeView.MinuteTreeViewModelBase).GetField("_mutex", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).LockAsync())
+            {
+            }
             await AppViewModel.Instance.Logout();
             await Until(() => nav.CurrentPage is AuthenticationPage);
         }
