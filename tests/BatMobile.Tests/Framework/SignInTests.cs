@@ -54,5 +54,32 @@ namespace BatMobile.Tests.Framework
             Assert.Null(ApplicationServices.Session);
             Assert.Equal(Wording.Business.authErrorNoSlotAvailable, Alerts.Single().Message);
         });
+
+        /// <summary>A refused token refresh asks for the password again; three refused sign-ins (no seat) sign the user out.</summary>
+        [Fact]
+        public void RefusedRefresh_RelogPopupAsksThePassword_ThreeRefusalsSignOut() => AppTestHost.Run(async () =>
+        {
+            var page = await SignedInAsync();
+            using (ServeOnline((request, body) =>
+            {
+                string path = request.Url.AbsolutePath;
+                if (path.EndsWith("/refresh")) return (400, "{\"error\":\"invalid_grant\"}");
+                if (path.EndsWith("/auth")) return (200, "{\"access_token\":\"a1\",\"refresh_token\":\"r1\"}");
+                if (path.EndsWith("/meta")) return (200, "{}");
+                if (path.EndsWith("/currentuser")) return (200, "{\"id\":\"u1\",\"username\":\"bob\",\"userKey\":\"k-u1\"}");
+                return path.EndsWith("/requestslot") ? (200, "{\"isAuthorized\":false}") : (401, "{}");
+            }, new List<string>()))
+            {
+                await TapOverflowItemAsync(page, "\uF406");
+                for (int i = 1; i <= 3; i++)
+                {
+                    await Until(() => BatMobile.Host.Platform.HostScreen.CurrentPage() is RelogPopup && Alerts.Count == i - 1);
+                    BatMobile.Host.Platform.HostScreen.Type(BatMobile.Host.Platform.HostScreen.Lines().Last(l => l.Kind == "entry").Number, "wrong");
+                    await Until(() => Alerts.Count >= i);
+                }
+                await Until(() => Nav.CurrentPage is AuthenticationPage && ApplicationServices.Session == null);
+            }
+            Assert.All(Alerts.Take(3), a => Assert.Equal(Wording.Business.authErrorNoSlotAvailable, a.Message));
+        });
     }
 }
