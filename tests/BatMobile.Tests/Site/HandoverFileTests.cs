@@ -96,6 +96,29 @@ namespace BatMobile.Tests.Site
             Assert.Equal("Cave 3", saved.AdditionalInfoComplementaires.Single().Intitule);
         });
 
+        /// <summary>E2 property tab: an annex titled from the popup's default suggestions (the titles listed), saved on leaving.</summary>
+        [Fact]
+        public void HandoverFile_AnnexTitledFromTheDefaultSuggestions_IsSaved() => AppTestHost.Run(async () =>
+        {
+            var d = await SiteData.CreateAsync();
+            var plan = await d.AddPartAsync<PlanModel>(d.Root, "Lot 12");
+            var vm = await OpenHandoverFileAsync(d);
+
+            MinutesSpace.Tap(BatMobile.Wording.Business.property.ToUpperInvariant());
+            await AppTestHost.Until(() => vm.BienTabVM.IsLoaded && MinutesSpace.Shows(BatMobile.Wording.Business.addNewProperty));
+            MinutesSpace.Tap(BatMobile.Wording.Business.addNewProperty);
+            var popup = await MinutesSpace.PopupAsync<BatMobile.Site.Obvobex.Bien.BienAnnexeEditionPopup>();
+            MinutesSpace.Tap("<f078>", "tap");
+            MinutesSpace.Tap("r_rs", "row");
+            popup.Numero = "7";
+            MinutesSpace.Tap(BatMobile.Wording.Skeleton.validate);
+            await AppTestHost.Until(() => MinutesSpace.Shows("r_rs"));
+
+            await vm.GoBackCommand.ExecuteAsync();
+            var annex = (await plan.GetPlanInfosAsync()).AdditionalNumeros.Single();
+            Assert.Equal(("r_rs", "7"), (annex.Intitule, annex.Value));
+        });
+
         [Theory]
         [InlineData(false)]
         [InlineData(true)]

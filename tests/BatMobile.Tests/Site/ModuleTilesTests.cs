@@ -51,5 +51,16 @@ namespace BatMobile.Tests.Site
             Assert.IsType<ObvobexReserveAccessService>(section.ReserveAccessService);
             Assert.Same(d.Root, section.Model);
         });
+
+        /// <summary>The site home's menu scans a code (B4): the scanner opens.</summary>
+        [Fact]
+        public void SiteHomeMenu_ScanOpensTheScanner() => AppTestHost.Run(async () =>
+        {
+            await OpenSiteHomeAsync(await SiteData.CreateAsync());
+
+            BatMobile.Host.Platform.HostScreen.Tap(BatMobile.Host.Platform.HostScreen.Find(Wording.Skeleton.qrCodeScanTitle, "menu"));
+            var scanner = await BatMobile.Tests.Minutes.MinutesSpace.PopupAsync<BatMobile.ResourceNavigation.QRCodeScannerPopup>();
+            ((BatMobile.ResourceNavigation.QRCodeScannerViewModel)scanner.BindingContext).CancelCommand.Execute(null);
+        });
     }
 }

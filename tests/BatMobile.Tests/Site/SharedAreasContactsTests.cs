@@ -38,5 +38,26 @@ namespace BatMobile.Tests.Site
             Assert.Equal(("Lee", HttpMethod.Put), (queued.Key.Nom, queued.Value));
             Assert.Empty(PopupNavigation.Instance.PopupStack);
         });
+
+        /// <summary>The project manager client's row edits and deletes it (its commands found through the page's name).</summary>
+        [Fact]
+        public void SharedAreasContacts_ProjectManagerClientRow_DeletesIt() => AppTestHost.Run(async () =>
+        {
+            var d = await SiteData.CreateAsync();
+            var section = await HandoverFileTests.OpenObvobexSectionAsync(d, 0);
+            await section.OpenSharedAreasContactsCommand.ExecuteAsync();
+            var vm = Assert.IsType<SharedAreasContactsViewModel>(Assert.IsType<SharedAreasContactsPage>(SiteData.CurrentPage).ViewModel);
+            await AppTestHost.Until(() => !vm.IsLoading && vm.IsEditable);
+            MinutesSpace.Tap(BatMobile.Wording.Business.projectManagerClientAdd);
+            var popup = await MinutesSpace.PopupAsync<ClientEditionPopup>();
+            popup.Nom = "Bell";
+            popup.Prenom = "Tom";
+            MinutesSpace.Tap(BatMobile.Wording.Skeleton.validate);
+            await AppTestHost.Until(() => MinutesSpace.Shows("Bell"));
+
+            MinutesSpace.Tap("<f2ed>", "tap");
+            await AppTestHost.Until(() => !MinutesSpace.Shows("Bell"));
+            Assert.Empty(vm.ProjectManagerClientsVM.Clients);
+        });
     }
 }

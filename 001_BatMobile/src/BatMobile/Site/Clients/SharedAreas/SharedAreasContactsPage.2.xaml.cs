@@ -26,10 +26,10 @@ namespace BatMobile.Site.Clients.SharedAreas
 
         private void InitializeComponent ()
         {
-            // The page answers to its name, as x:Name does on a XAML root, for the rows' lookups.
-            var nameScope = new NameScope ();
-            NameScope.SetNameScope (this, nameScope);
-            ((INameScope)nameScope).RegisterName ("sharedAreasContactsPage", this);
+            // The page answers to its name, as x:Name does on a XAML root, for the rows' lookups: in the scope that its
+            // skeleton's XAML already set (SetNameScope keeps a scope already there).
+            NameScope.SetNameScope (this, new NameScope ());
+            NameScope.GetNameScope (this).RegisterName ("sharedAreasContactsPage", this);
 
             Resources = new ResourceDictionary ();
             // Merged before any FindStyle call, so section styles defined in TabStyles resolve
