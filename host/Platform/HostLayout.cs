@@ -89,17 +89,10 @@ namespace BatMobile.Host.Platform
                     text = button.Text;
                     (padX, padY, minHeight) = (16, 14, 48);
                     break;
-                case Entry entry:
-                    text = string.IsNullOrEmpty(entry.Text) ? entry.Placeholder : entry.Text;
-                    (padX, padY, minHeight) = (4, 12, 48);
-                    break;
-                case Editor editor:
-                    text = string.IsNullOrEmpty(editor.Text) ? editor.Placeholder : editor.Text;
-                    (padX, padY, minHeight) = (4, 12, 48);
-                    break;
-                case SearchBar search:
-                    text = string.IsNullOrEmpty(search.Text) ? search.Placeholder : search.Text;
-                    (padX, padY, minHeight) = (48, 12, 48);
+                case InputView input:
+                    // An entry, an editor or a search bar (whose icons take more room).
+                    text = string.IsNullOrEmpty(input.Text) ? input.Placeholder : input.Text;
+                    (padX, padY, minHeight) = (input is SearchBar ? 48 : 4, 12, 48);
                     break;
                 case Picker picker:
                     text = picker.SelectedItem?.ToString() ?? picker.Title;
