@@ -26,6 +26,15 @@ namespace BatMobile.Tests.Audits
         /// <summary>A tap on the screen's plan (or drawing canvas) at (x, y) of its page (of the canvas).</summary>
         static void TapAt(string kind, double x, double y) => HostScreen.TapAt(HostScreen.Lines().Single(l => l.Kind == kind).Number, x, y);
 
+        /// <summary>The tool sheet's row of <paramref name="type"/> → the form "Cracks" chosen: the canvas creates an element.</summary>
+        static async Task StartCreatingAsync(AuditCanvasViewModel canvas, AuditFormType type)
+        {
+            Tap(type.TypeToString(), "row");
+            await AppTestHost.Until(() => HostScreen.CurrentPage() is AuditFormSelectionPopup && HostScreen.Lines().Any(l => l.Text == "Cracks"));
+            Tap("Cracks", "row");
+            await AppTestHost.Until(() => canvas.IsCreating);
+        }
+
         /// <summary>The elements saved on the page's plan.</summary>
         static async Task<AuditElementBase[]> SavedAsync(AuditPlanViewModel vm, AuditAccessService service) =>
             (await AuditAccessor.GetElementsByPartAsync(vm.Plan.Id, service.Module.Id, service.AuditId)).ToArray();
@@ -39,10 +48,7 @@ namespace BatMobile.Tests.Audits
         {
             var (page, vm, service, _) = await OpenAuditPlanAsync(null, "Cracks");
             var canvas = vm.AuditViewModel;
-            Tap(AuditFormType.Point.TypeToString(), "row");
-            await AppTestHost.Until(() => HostScreen.CurrentPage() is AuditFormSelectionPopup && HostScreen.Lines().Any(l => l.Text == "Cracks"));
-            Tap("Cracks", "row");
-            await AppTestHost.Until(() => canvas.IsCreating);
+            await StartCreatingAsync(canvas, AuditFormType.Point);
 
             TapAt("plan", 50, 50);
             Tap(Wording.Skeleton.validate, "button");
@@ -66,10 +72,7 @@ namespace BatMobile.Tests.Audits
             forms[0].AuditFormTypes.Add(AuditFormType.Surface);
             await forms[0].SaveForImport();
             var canvas = vm.AuditViewModel;
-            Tap(AuditFormType.Surface.TypeToString(), "row");
-            await AppTestHost.Until(() => HostScreen.CurrentPage() is AuditFormSelectionPopup && HostScreen.Lines().Any(l => l.Text == "Cracks"));
-            Tap("Cracks", "row");
-            await AppTestHost.Until(() => canvas.IsCreating);
+            await StartCreatingAsync(canvas, AuditFormType.Surface);
             TapAt("plan", 20, 20);
             TapAt("plan", 120, 20);
             TapAt("plan", 120, 80);
