@@ -11,7 +11,7 @@ namespace SolbeRia.XForms.SDK.Behaviors
     public class FadeTranslateBehavior : BehaviorBase<VisualElement>
     {
         public static readonly BindableProperty BindingProperty = BindableProperty.Create(nameof(Binding), typeof(object), typeof(FadeTranslateBehavior), propertyChanged: OnStateChanged);
-        public static readonly BindableProperty ReferenceValueProperty = BindableProperty.Create(nameof(ReferenceValue), typeof(object), typeof(FadeTranslateBehavior), propertyChanged: OnStateChanged);
+        public static readonly BindableProperty ReferenceValueProperty = BindableProperty.Create(nameof(ReferenceValue), typeof(object), typeof(FadeTranslateBehavior), true, propertyChanged: OnStateChanged);
         public static readonly BindableProperty DurationProperty = BindableProperty.Create(nameof(Duration), typeof(int), typeof(FadeTranslateBehavior), 250);
         public static readonly BindableProperty OnOpacityProperty = BindableProperty.Create(nameof(OnOpacity), typeof(double), typeof(FadeTranslateBehavior), 1.0);
         public static readonly BindableProperty OffOpacityProperty = BindableProperty.Create(nameof(OffOpacity), typeof(double), typeof(FadeTranslateBehavior), 0.0);

@@ -48,7 +48,7 @@ namespace BatMobile.Tests.Reserves
         });
 
         [Fact]
-        public void PhotoAddedFromTheForm_IsSavedWithTheReserve() => AppTestHost.Run(async () =>
+        public void TwoPhotosAddedFromTheForm_OneDeletedWithItsButton_TheOtherIsSavedWithTheReserve() => AppTestHost.Run(async () =>
         {
             var s = await ReserveSite.CreateAsync();
             var reserve = await s.AddReserveAsync("Fissure", null);
@@ -59,14 +59,24 @@ namespace BatMobile.Tests.Reserves
             var form = (ReserveFormViewModel)((ReserveFormPage)ReserveSite.CurrentPage).ViewModel;
             await AppTestHost.Until(() => !form.IsLoading);
 
-            // The description tab's gallery "+", a photo picked, its annotation validated as it is.
+            // The description tab's gallery "+", a photo picked, its annotation validated as it is; twice.
             AppTestHost.PickedFile = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.Guid.NewGuid().ToString("N") + ".png");
             using (var image = SkiaSharp.SKImage.FromBitmap(new SkiaSharp.SKBitmap(40, 30)))
                 System.IO.File.WriteAllBytes(AppTestHost.PickedFile, image.Encode(SkiaSharp.SKEncodedImageFormat.Png, 100).ToArray());
-            ReserveSite.Tap("<f03e> | <f067>", "tap");
-            await AppTestHost.Until(() => Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Any());
-            ReserveSite.Tap("<f00c>", "row");
-            await AppTestHost.Until(() => form.DescriptionVM.Photos.Any() && form.CanBeChecked);
+            for (var count = 1; count <= 2; count++)
+            {
+                ReserveSite.Tap("<f03e> | <f067>", "tap");
+                await AppTestHost.Until(() => Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Any());
+                ReserveSite.Tap("<f00c>", "row");
+                await AppTestHost.Until(() => form.DescriptionVM.Photos.Count == count && !Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Any());
+            }
+            // No photo selected, no photo's buttons; the first photo selected (a tap on it), its delete button, confirmed.
+            static bool DeleteShown() => HostScreen.Lines().Any(l => l.Text == "<f2ed>" && l.Kind != "menu");
+            await AppTestHost.Until(() => !DeleteShown());
+            HostScreen.Tap(HostScreen.Lines().First(l => (l.Text ?? "").EndsWith(".jpg")).Number);
+            await AppTestHost.Until(DeleteShown);
+            HostScreen.Tap(HostScreen.Lines().First(l => l.Text == "<f2ed>" && l.Kind != "menu").Number);
+            await AppTestHost.Until(() => form.DescriptionVM.Photos.Count == 1 && form.CanBeChecked);
             ReserveSite.Tap("<f00c>");
             await AppTestHost.Until(() => !(ReserveSite.CurrentPage is ReserveFormPage));
 
