@@ -1,4 +1,4 @@
-// Replaces Xamarin.CommunityToolkit's RangeSlider (package Xamarin.CommunityToolkit): a lower and an upper value between a minimum and a maximum, kept in order and on the step, each set by a slider.
+// Replaces Xamarin.CommunityToolkit's RangeSlider (package Xamarin.CommunityToolkit): a lower and an upper value each kept between a minimum and a maximum and on the step (not clamped by the other: the bindings set them one after the other), each set by a slider.
 using System;
 using Xamarin.Forms;
 
@@ -7,10 +7,10 @@ namespace Xamarin.CommunityToolkit.UI.Views
     public class RangeSlider : ContentView
     {
         public static readonly BindableProperty LowerValueProperty = BindableProperty.Create(nameof(LowerValue), typeof(double), typeof(RangeSlider), 0d, BindingMode.TwoWay,
-            coerceValue: (b, v) => ((RangeSlider)b).Coerce((double)v, ((RangeSlider)b).MinimumValue, ((RangeSlider)b).UpperValue),
+            coerceValue: (b, v) => ((RangeSlider)b).Coerce((double)v, ((RangeSlider)b).MinimumValue, ((RangeSlider)b).MaximumValue),
             propertyChanged: (b, o, n) => ((RangeSlider)b).OnValueChanged(((RangeSlider)b)._lower, (double)n, ((RangeSlider)b).LowerValueChanged));
         public static readonly BindableProperty UpperValueProperty = BindableProperty.Create(nameof(UpperValue), typeof(double), typeof(RangeSlider), 1d, BindingMode.TwoWay,
-            coerceValue: (b, v) => ((RangeSlider)b).Coerce((double)v, ((RangeSlider)b).LowerValue, ((RangeSlider)b).MaximumValue),
+            coerceValue: (b, v) => ((RangeSlider)b).Coerce((double)v, ((RangeSlider)b).MinimumValue, ((RangeSlider)b).MaximumValue),
             propertyChanged: (b, o, n) => ((RangeSlider)b).OnValueChanged(((RangeSlider)b)._upper, (double)n, ((RangeSlider)b).UpperValueChanged));
 
         private readonly Slider _lower = new Slider(0, 1, 0);

@@ -37,6 +37,7 @@ namespace BatMobile.Tests.Reserves
             // The field's "proposal", then the popup's "validate".
             ReserveSite.Tap(Wording.Business.proposal, "tap");
             await AppTestHost.Until(() => PopupNavigation.Instance.PopupStack.OfType<AppointmentPopup>().Any());
+            (Editor().StartTime, Editor().EndTime) = (new TimeSpan(10, 0, 0), new TimeSpan(12, 0, 0));
             ReserveSite.Tap(Wording.Skeleton.validate, "tap");
             await AppTestHost.Until(() => field.AppointmentsCollection.Any());
             var proposed = field.AppointmentsCollection.Single();
@@ -64,6 +65,20 @@ namespace BatMobile.Tests.Reserves
             var saved = await ReserveSite.StoredAsync<Appointments>(Appointments.Prefix + reserve.Id);
             Assert.Equal(ActionFlag.ToUpdate, saved.ActionFlag);
             Assert.Equal((day, AppointmentStateEnum.ClientAccepted), (saved.ListAppointment.Single().Date, saved.ListAppointment.Single().State));
+
+            // Reopened from the list and validated unchanged: its times stay.
+            ReserveSite.Tap("<f054>", "tap");
+            await AppTestHost.Until(() => ReserveSite.CurrentPage is ReserveFormPage);
+            form = (ReserveFormViewModel)((ReserveFormPage)ReserveSite.CurrentPage).ViewModel;
+            await AppTestHost.Until(() => !form.IsLoading);
+            await ((ReserveEditionViewModel)form.DescriptionVM).AppointmentsFieldViewModel.AppointmentsCollection.Single().OpenEditorCommand.ExecuteAsync();
+            Assert.Equal(new TimeSpan(10, 0, 0), Editor().StartTime);
+            ReserveSite.Tap(Wording.Skeleton.validate, "tap");
+            await AppTestHost.Until(() => form.CanBeChecked);
+            ReserveSite.Tap("<f00c>");
+            await AppTestHost.Until(() => ReserveSite.CurrentPage is ReservesListPage);
+            saved = await ReserveSite.StoredAsync<Appointments>(Appointments.Prefix + reserve.Id);
+            Assert.Equal((new TimeSpan(10, 0, 0), new TimeSpan(12, 0, 0)), (saved.ListAppointment.Single().StartTime, saved.ListAppointment.Single().EndTime));
         });
     }
 }
