@@ -57,19 +57,22 @@ namespace BatMobile.Tests.Reserves
         });
 
         [Fact]
-        public void Online_SendsTheRequestWithTheColumnsPickedAndKeepsItsPipelineAndJobs() => AppTestHost.Run(async () =>
+        public void Online_SendsTheRequestWithTheColumnsPickedAndKeepsItsPipelineAndJobs_WhichTheInboxRelaunchesAlike() => AppTestHost.Run(async () =>
         {
             var s = await ReserveSite.CreateAsync();
             await s.AddReserveAsync("Fissure", null);
             await s.OpenListAsync();
             var asked = new List<string>();
-            string posted = null;
+            var posted = new List<string>();
+            // The pipeline answered keeps the options posted, as the server does; the inbox lists it.
+            string pipeline = null;
             using var server = FrameworkApp.Serve((r, body) =>
             {
                 if (r.HttpMethod == "POST")
-                    posted = body;
+                    lock (posted) posted.Add(body);
                 return (200, r.Url.AbsolutePath.EndsWith("/refresh") ? "{\"access_token\":\"a\",\"refresh_token\":\"r\"}"
-                    : "{\"_id\":\"pipe1\",\"Name\":\"Reserves\",\"IdRoot\":\"" + s.Site.Id + "\",\"Options\":{\"$type\":\"ReserveExportsOptions\"},\"Jobs\":[{\"_id\":\"job1\",\"ancestorId\":\"pipe1\",\"Name\":\"Report\",\"ExportStatus\":1}]}");
+                    : r.Url.AbsolutePath.EndsWith("/pipelines") ? "[" + pipeline + "]"
+                    : pipeline ??= "{\"_id\":\"pipe1\",\"Name\":\"Reserves\",\"IdRoot\":\"" + s.Site.Id + "\",\"ExportType\":\"RapportReserves\",\"Options\":" + body + ",\"Jobs\":[{\"_id\":\"job1\",\"ancestorId\":\"pipe1\",\"Name\":\"Report\",\"IsVisible\":true,\"ExportStatus\":1}]}");
             }, asked);
             AppTestHost.SignedInOnlineAt((string)AppTestHost.SettingsJson["DefaultHostApi"]);
 
@@ -83,11 +86,26 @@ namespace BatMobile.Tests.Reserves
             await AppTestHost.Until(() => PopupNavigation.Instance.PopupStack.OfType<NotificationPopup>().Any());
 
             Assert.Contains(asked, a => a.StartsWith("POST ") && a.Contains("/exportservices/reserves/" + s.Site.Id));
-            var columns = JObject.Parse(posted).SelectTokens("$..Columns[?(@.IsNeeded == true)].Id").Select(c => (string)c);
+            var first = JObject.Parse(posted.Single());
+            var columns = first.SelectTokens("$..Columns[?(@.IsNeeded == true)].Id").Select(c => (string)c);
             Assert.Contains("dateCreation", columns);
             Assert.NotNull(await ReserveSite.StoredAsync<ReservesExportPipeline>("pipe1"));
             Assert.NotNull(await ReserveSite.StoredAsync<ExportJob>("job1"));
             Assert.Equal(Wording.Skeleton.exportRequestSent, PopupNavigation.Instance.PopupStack.OfType<NotificationPopup>().Single().Notification.Text);
+
+            // The notification closed, the list's reports inbox shows the pipeline; its menu's "relaunch" asks the same report again.
+            ReserveSite.Tap("<f057>");
+            await AppTestHost.Until(() => !PopupNavigation.Instance.PopupStack.OfType<NotificationPopup>().Any());
+            ReserveSite.Tap(Wording.Business.reportsInbox, "menu");
+            await AppTestHost.Until(() => HostScreen.Lines().Any(l => l.Text?.StartsWith("Reserves") == true && l.Kind == "tap"));
+            HostScreen.Tap(HostScreen.Find("<f142>"));
+            await AppTestHost.Until(() => HostScreen.Lines().Any(l => l.Text?.Contains(Wording.Skeleton.relaunch) == true));
+            ReserveSite.Answer(true);
+            HostScreen.Tap(HostScreen.Find(Wording.Skeleton.relaunch, "row"));
+            await AppTestHost.Until(() => posted.Count == 2);
+            var again = JObject.Parse(posted[1]);
+            Assert.Equal(first["ExportOptions"]["Columns"].ToString(), again["ExportOptions"]?["Columns"]?.ToString());
+            Assert.Equal(first["ExportOptions"]["Inclusions"].ToString(), again["ExportOptions"]?["Inclusions"]?.ToString());
         });
 
         [Fact]

@@ -6,6 +6,7 @@ namespace BatMobile.Export.Options
 	/// Per-column settings for an exported table; the constructor takes the header name first but
 	/// stores it last.
 	/// </summary>
+	[System.Serializable]
 	public class ColumnOption
 	{
 		public string Id { get; set; }

@@ -5,6 +5,7 @@ namespace BatMobile.Export.Options
     /// <summary>
     /// Column width as a value plus unit; how Value is read depends on GridUnitType.
     /// </summary>
+    [System.Serializable]
     public class ReportGridLength
     {
         public ReportGridUnitType GridUnitType { get; set; }

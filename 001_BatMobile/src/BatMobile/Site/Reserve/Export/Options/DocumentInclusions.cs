@@ -1,5 +1,6 @@
 namespace BatMobile.Site.Reserve.Export.Options {
     /// <summary>Defines the DocumentInclusions type.</summary>
+    [System.Serializable]
     public class DocumentInclusions {
         public bool HasFrontPage { get; set; }
 
