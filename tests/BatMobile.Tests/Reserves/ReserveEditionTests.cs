@@ -75,6 +75,7 @@ namespace BatMobile.Tests.Reserves
             await AppTestHost.Until(() => !DeleteShown());
             HostScreen.Tap(HostScreen.Lines().First(l => (l.Text ?? "").EndsWith(".jpg")).Number);
             await AppTestHost.Until(DeleteShown);
+            ReserveSite.Answer(true);
             HostScreen.Tap(HostScreen.Lines().First(l => l.Text == "<f2ed>" && l.Kind != "menu").Number);
             await AppTestHost.Until(() => form.DescriptionVM.Photos.Count == 1 && form.CanBeChecked);
             ReserveSite.Tap("<f00c>");
