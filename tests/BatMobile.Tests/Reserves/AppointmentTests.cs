@@ -28,9 +28,7 @@ namespace BatMobile.Tests.Reserves
             var list = await s.OpenListAsync(ApplicationModule.OBVOBEX);
             await AppTestHost.Until(() => list.DisplayedReserves.Count == 1);
             ReserveSite.Tap("<f054>", "tap");
-            await AppTestHost.Until(() => ReserveSite.CurrentPage is ReserveFormPage);
-            var form = (ReserveFormViewModel)((ReserveFormPage)ReserveSite.CurrentPage).ViewModel;
-            await AppTestHost.Until(() => !form.IsLoading);
+            var form = await ReserveSite.ShownFormAsync();
             var field = ((ReserveEditionViewModel)form.DescriptionVM).AppointmentsFieldViewModel;
             AppointmentEditionViewModel Editor() => (AppointmentEditionViewModel)PopupNavigation.Instance.PopupStack.OfType<AppointmentPopup>().Single().BindingContext;
 
@@ -68,9 +66,7 @@ namespace BatMobile.Tests.Reserves
 
             // Reopened from the list and validated unchanged: its times stay.
             ReserveSite.Tap("<f054>", "tap");
-            await AppTestHost.Until(() => ReserveSite.CurrentPage is ReserveFormPage);
-            form = (ReserveFormViewModel)((ReserveFormPage)ReserveSite.CurrentPage).ViewModel;
-            await AppTestHost.Until(() => !form.IsLoading);
+            form = await ReserveSite.ShownFormAsync();
             await ((ReserveEditionViewModel)form.DescriptionVM).AppointmentsFieldViewModel.AppointmentsCollection.Single().OpenEditorCommand.ExecuteAsync();
             Assert.Equal(new TimeSpan(10, 0, 0), Editor().StartTime);
             ReserveSite.Tap(Wording.Skeleton.validate, "tap");

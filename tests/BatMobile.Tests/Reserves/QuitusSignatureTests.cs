@@ -32,9 +32,7 @@ namespace BatMobile.Tests.Reserves
             var list = await s.OpenListAsync(ApplicationModule.OBVOBEX);
             await AppTestHost.Until(() => list.DisplayedReserves.Count == 1);
             ReserveSite.Tap("<f054>", "tap");
-            await AppTestHost.Until(() => ReserveSite.CurrentPage is ReserveFormPage);
-            var form = (ReserveFormViewModel)((ReserveFormPage)ReserveSite.CurrentPage).ViewModel;
-            await AppTestHost.Until(() => !form.IsLoading);
+            var form = await ReserveSite.ShownFormAsync();
             ReserveSite.Tap("CLIENT", "row");
             ReserveSite.Tap(Wording.Skeleton.sign, "button");
             await AppTestHost.Until(() => PopupNavigation.Instance.PopupStack.OfType<QuitusSignaturePopup>().Any());

@@ -34,8 +34,7 @@ namespace BatMobile.Tests.Reserves
             {
                 // The wizard's "full" (its pencil): the form, its title typed, saved by the bar's check.
                 ReserveSite.Tap("<f303>", "tap");
-                await AppTestHost.Until(() => ReserveSite.CurrentPage is ReserveFormPage);
-                await AppTestHost.Until(() => !((ReserveFormViewModel)((ReserveFormPage)ReserveSite.CurrentPage).ViewModel).IsLoading);
+                await ReserveSite.ShownFormAsync();
                 HostScreen.Type(HostScreen.Find("", "editor"), "Fissure");
                 ReserveSite.Tap("<f00c>");
                 await AppTestHost.Until(() => ReserveSite.CurrentPage == page);

@@ -31,9 +31,7 @@ namespace BatMobile.Tests.Reserves
                 await AppTestHost.Until(() => list.DisplayedReserves.Count == 1);
                 ReserveSite.Tap("<f054>", "tap"); // the row's chevron
             }
-            await AppTestHost.Until(() => ReserveSite.CurrentPage is ReserveFormPage);
-            var form = (ReserveFormViewModel)((ReserveFormPage)ReserveSite.CurrentPage).ViewModel;
-            await AppTestHost.Until(() => !form.IsLoading);
+            var form = await ReserveSite.ShownFormAsync();
 
             // The description tab's "closed" state button.
             HostScreen.Tap(HostScreen.Lines().Single(l => l.View is CustomRadioButton b && Equals(b.CommandParameter, ReserveModelBase.STATE_CLOS)).Number);
@@ -55,9 +53,7 @@ namespace BatMobile.Tests.Reserves
             var list = await s.OpenListAsync();
             await AppTestHost.Until(() => list.DisplayedReserves.Count == 1);
             ReserveSite.Tap("<f054>", "tap");
-            await AppTestHost.Until(() => ReserveSite.CurrentPage is ReserveFormPage);
-            var form = (ReserveFormViewModel)((ReserveFormPage)ReserveSite.CurrentPage).ViewModel;
-            await AppTestHost.Until(() => !form.IsLoading);
+            var form = await ReserveSite.ShownFormAsync();
 
             // The description tab's gallery "+", a photo picked, its annotation validated as it is; twice.
             AppTestHost.PickedFile = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.Guid.NewGuid().ToString("N") + ".png");

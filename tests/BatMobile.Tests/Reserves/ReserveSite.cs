@@ -88,6 +88,15 @@ namespace BatMobile.Tests.Reserves
 
         public static Page CurrentPage => BatMobile.AppViewModel.Instance.Nav.CurrentPage;
 
+        /// <summary>The reserve form that the app shows (a row's chevron, a pin, the wizard's pencil), once it has loaded.</summary>
+        public static async Task<BatMobile.Site.Reserve.ReserveFormViewModel> ShownFormAsync()
+        {
+            await AppTestHost.Until(() => CurrentPage is BatMobile.Site.Reserve.ReserveFormPage);
+            var form = (BatMobile.Site.Reserve.ReserveFormViewModel)((BatMobile.Site.Reserve.ReserveFormPage)CurrentPage).ViewModel;
+            await AppTestHost.Until(() => !form.IsLoading);
+            return form;
+        }
+
         /// <summary>The plan page, opened as the user does: site tile, reserves module tile, then the plan's tile.</summary>
         public async Task<PlanPage> OpenPlanAsync()
         {
