@@ -32,7 +32,8 @@ namespace BatMobile.CouchDB.Attachments
                 Digest = Digest,
                 Length = Length,
                 Stub = Stub,
-                ActionFlag = ActionFlag
+                ActionFlag = ActionFlag,
+                Path = Path == null ? null : new Dictionary<string, string>( Path )
             };
         }
     }
