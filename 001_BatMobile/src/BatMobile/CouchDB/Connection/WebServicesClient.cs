@@ -244,8 +244,10 @@ namespace BatMobile.CouchDB.Connection
             method = method ?? HttpMethod.Get;
             using ( HttpContent content = body != null ? new StringContent( body.ToString(), Encoding.UTF8, "application/json" ) : null )
             {
-                var response = await GetResponseAsync(method, service, config, content, queryParameters, cancellationToken).NoSync();
-                return response.IsSuccessStatusCode;
+                using ( var response = await GetResponseAsync(method, service, config, content, queryParameters, cancellationToken).NoSync() )
+                {
+                    return response.IsSuccessStatusCode;
+                }
             }
         }
 
