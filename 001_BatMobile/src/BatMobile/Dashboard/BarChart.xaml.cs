@@ -128,6 +128,7 @@ namespace BatMobile.Dashboard
 
                     //Initial creation
                     barchart.CreateSeries();
+                    barchart.ItemsChanged(ncc, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
                 }
                 //Remove observe
                 if (oldValue is INotifyCollectionChanged oncc)
