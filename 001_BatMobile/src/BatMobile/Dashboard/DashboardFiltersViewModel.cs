@@ -94,7 +94,7 @@ namespace BatMobile.Dashboard
 			{
 				bool firstItem = true;
 				filterString += "AND (";
-				foreach (string item in checkedItems.Where(item => !string.IsNullOrEmpty(item)))
+				foreach (string item in checkedItems.Where(item => item != null))
 				{
 					// Values are searched as the literal text "fieldId":"value" inside
 					// FormValuesBlob. With field F and "a" and null checked, the result is: AND
@@ -491,7 +491,7 @@ namespace BatMobile.Dashboard
 			{
 				itemsToAdd.AddRange(fieldValues.Where(value => value != null).Select(value => new FilterItem { Label = value.ToString(), Value = value.ToString() }));
 			}
-			items.AddRange(itemsToAdd);
+			items.AddRange(itemsToAdd.GroupBy(item => item.Value).Select(group => group.First()));
 			return items;
 		}
 
