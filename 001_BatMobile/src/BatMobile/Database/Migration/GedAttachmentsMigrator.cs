@@ -54,7 +54,7 @@ namespace BatMobile.Database.Migration
 
         /// <summary>
         /// Only the last entry of the old attachment dictionary is carried over; with no entries
-        /// the template is returned with its %placeholders still in place.
+        /// null is returned and no new blob is written.
         /// </summary>
         private static async Task<string> BuildNewFilesAttachmentsBlob(string deprecatedBlob)
         {
@@ -66,6 +66,11 @@ namespace BatMobile.Database.Migration
             ISerializer serializer = SerializerProvider.GetSerializer();
             var deserializedObject = await serializer.DeserializeFromInternalObjectAsync<Dictionary<string, Dictionary<string, JToken>>>(deprecatedBlob).NoSync();
             var deprecated_attachments = deserializedObject ?? new Dictionary<string, Dictionary<string, JToken>>();
+
+            if (!deprecated_attachments.Any())
+            {
+                return null;
+            }
 
             if (deprecated_attachments.Any())
             {
@@ -121,6 +126,10 @@ namespace BatMobile.Database.Migration
                 foreach (var tuple in tuples)
                 {
                     var newBlob = await BuildNewFilesAttachmentsBlob(tuple.Value);
+                    if (newBlob == null)
+                    {
+                        continue;
+                    }
                     // Both the blob and the Id are escaped because they are embedded into the SQL
                     // text as quoted literals.
                     queries.Add($"UPDATE {MY_BASE_DOC} SET {FILES_ATTACHMENTS_BLOB} = '{SQLiteTools.EscapeCharactersForSQL(newBlob)}' WHERE Id = '{SQLiteTools.EscapeCharactersForSQL(tuple.Key)}'");
