@@ -161,9 +161,10 @@ namespace BatMobile.Database.Migration
                                                             //Path of the attachment file represented by the entry (not the database entry)
                                                             var filePath = Path.Combine(PathFactoryBase.CacheDirectory, fileName);
 
-                                                            // The key becomes the entry name inside the zip. Two
-                                                            // stubs with the same FileName make Add throw.
-                                                            filesToAdd.Add(item["Value"]["FileName"].ToString(), filePath);
+                                                            // The key becomes the entry name inside the zip. A
+                                                            // later stub with the same FileName replaces the
+                                                            // earlier one instead of making the backup fail.
+                                                            filesToAdd[item["Value"]["FileName"].ToString()] = filePath;
 
                                                         }
 
