@@ -126,9 +126,9 @@ namespace BatMobile.Export
                     }
                 }
             }
-            else
+            else if (updatedJobHandle.Status == HandleWebServiceStatus.CriticalError)
             {
-                // Any non-success status deletes the local job, so it is no longer polled.
+                // A critical error deletes the local job, so it is no longer polled.
                 await job.DeleteLocalAsync();
             }
 
