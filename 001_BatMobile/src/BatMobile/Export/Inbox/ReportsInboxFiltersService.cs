@@ -111,6 +111,8 @@ namespace BatMobile.Export.Inbox
                     GetDataAsync = async () => GetExportDateItems(),
                     GetDateDataAsync = async () => {
                         // Recomputed on every request so the range follows the current pipelines.
+                        if (!_inboxViewModel.AvailablePipelines.Any())
+                            return (null, null);
                         var data = this.GetExportDateData();
                         return (data.Min, data.Max);
                     },
