@@ -239,6 +239,7 @@ namespace BatMobile.Export
                 var handleStatus = await relevantJobs.AddJobsToGedAsync();
                 if (handleStatus == HandleWebServiceStatus.CriticalError)
                 {
+                    IsLoading = false;
                     return;
                 }
             }

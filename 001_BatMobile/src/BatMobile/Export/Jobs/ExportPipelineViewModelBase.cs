@@ -303,6 +303,7 @@ namespace BatMobile.Export.Jobs
                 var status = await exportFiles.Select(ejvm => ejvm.Model).AddJobsToGedAsync();
                 if (status == HandleWebServiceStatus.CriticalError)
                 {
+                    SetIsLoading(false);
                     return;
                 }
             }
