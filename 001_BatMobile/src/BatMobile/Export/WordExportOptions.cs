@@ -29,9 +29,9 @@ namespace BatMobile.Export
                 case ThemeColors.A1:
                     return DefaultColor;
                 case ThemeColors.A2:
-                    // Xamarin.Forms AddLuminosity adds to the HSL lightness, so 0.8 gives a very
-                    // pale tint of the default colour.
-                    return DefaultColor.AddLuminosity(0.8);
+                    // Xamarin.Forms AddLuminosity adds to the HSL lightness, so moving 0.8 of the
+                    // remaining way towards white gives a very pale tint of the default colour.
+                    return DefaultColor.AddLuminosity((1 - DefaultColor.Luminosity) * 0.8);
                 case ThemeColors.A3:
                     return DefaultColor;
                 case ThemeColors.A4:
