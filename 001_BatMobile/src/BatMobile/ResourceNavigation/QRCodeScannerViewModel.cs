@@ -124,7 +124,8 @@ namespace BatMobile.ResourceNavigation
 		{
 			// Completes the awaiting ReadCodeAsync, which resumes later, not inline: the popups are closed
 			// before the link's navigation pushes its own.
-			_completeTask.SetResult(value);
+			if (!_completeTask.TrySetResult(value))
+				return;
 			await DisplayPopupService.Instance.CloseAllPopupAsync();
 		}
 
