@@ -405,6 +405,9 @@ namespace BatMobile.SDK.Controls.Calendar
             _weekLabels.Clear();
             _buttonContainers.Clear();
             _daysButtons.Clear();
+            _monthsButtons.Clear();
+            _calendarGrid.Children.Clear();
+            _monthsGrid.Children.Clear();
 
             CreateCalendarContent();
 
@@ -506,9 +509,9 @@ namespace BatMobile.SDK.Controls.Calendar
                 overMonth |= isMonthStarted && date.Day == 1;
                 isMonthStarted |= date.Day == 1;
 
-                // Weekday headers are written only while the label is still empty. Later calls
-                // leave the text set on the first pass.
-                if (i < _dayLabels.Count && string.IsNullOrEmpty(_dayLabels[i].Text))
+                // Weekday headers are rewritten on every call, so they follow a change of
+                // StartDay.
+                if (i < _dayLabels.Count)
                 {
                     _dayLabels[i].Text = firstOfWeekDay.ToString(WeekdaysFormat, CultureInfo.CurrentCulture);
                 }
@@ -910,8 +913,8 @@ namespace BatMobile.SDK.Controls.Calendar
                 // stored as the end.
                 if (locSelectedDate < _selectedStartDate)
                 {
-                    SetSelectedEndDateValue(_selectedStartDate);
-                    SetSelectedStartDateValue(locSelectedDate);
+                    SetSelectedEndDateValue(CalendarDateType == CalendarDateMode.Day ? _selectedStartDate : DateTools.GetLastDayOfWeek(_selectedStartDate.Value, SelectionStartDay));
+                    SetSelectedStartDateValue(CalendarDateType == CalendarDateMode.Day ? locSelectedDate : DateTools.GetFirstDayOfWeek(locSelectedDate, SelectionStartDay));
                 }
                 else
                 {
@@ -974,7 +977,7 @@ namespace BatMobile.SDK.Controls.Calendar
                 {
                     var button = _daysButtons[i];
 
-                    if (button.Date == SelectedStartDate || button.Date == SelectedEndDate)
+                    if (button.Date == SelectedStartDate?.Date || button.Date == SelectedEndDate?.Date)
                     {
                         button.IsSelected = true;
                     }
