@@ -74,6 +74,7 @@ namespace BatMobile.SDK.Controls.DataList
                     newINCC.CollectionChanged += dataList.OnItemsSourceCollectionChanged;
 
                 dataList.UpdateDisplayedItems();
+                dataList.SortIfNeeded();
             }
         }
 
@@ -146,7 +147,7 @@ namespace BatMobile.SDK.Controls.DataList
 
         private void Column_CurrentColumnDefinitionChanged(object sender, System.EventArgs e)
         {
-            if (sender is DataListColumn dlc && Columns.Contains(dlc))
+            if (sender is DataListColumn dlc && Columns != null && Columns.Contains(dlc))
             {
                 var index = Columns.IndexOf(dlc);
                 ColumnDefinitions.ElementAt(index).Width = dlc.CurrentDefinition.Width;
