@@ -49,7 +49,7 @@ namespace BatMobile.SDK.Controls.DataList
 
         public ColumnDefinition Definition { get; set; }
 
-        private bool _isVisible;
+        private bool _isVisible = true;
 
         public event EventHandler CurrentColumnDefinitionChanged;
 
