@@ -565,7 +565,7 @@ namespace BatMobile.SDK.Controls
         /// <summary>
         /// Rebuilds every item view model from ItemsSource. The old view models are disposed first,
         /// so none of them stays bound after the maps are cleared. The selection is then found
-        /// again: by reference, or failing that by the current Text.
+        /// again: by equality, or failing that by the current Text.
         /// </summary>
         private void ResetInternalCollection()
         {
@@ -604,9 +604,9 @@ namespace BatMobile.SDK.Controls
                     minItem.Content = item.ToString();
                 }
 
-                // This compares references for reference types, so an equal but distinct object
-                // does not count as the selected item.
-                if (item == SelectedItem)
+                // This compares with Equals, as the map lookups do, so an equal but distinct object
+                // counts as the selected item.
+                if (Equals(item, SelectedItem))
                 {
                     _selectedInternal = minItem;
                     minItem.Selected = true;
