@@ -222,7 +222,7 @@ namespace BatMobile.SDK.Controls.Filters
                         // gives "12,5" for both bounds. A value starting with any other character
                         // gives an empty string.
                         string pattern = @"^[0-9,.]*";
-                        var match = System.Text.RegularExpressions.Regex.Match(value, pattern);
+                        var match = System.Text.RegularExpressions.Regex.Match(value ?? string.Empty, pattern);
                         var matchValue = match.Value;
                         rfvm.FromValue = matchValue;
                         rfvm.ToValue = matchValue;
