@@ -68,14 +68,14 @@ namespace BatMobile.SDK.Controls.Filters.Filter
                                     var dateValue = DateTime.Parse(value);
 
                                     // A missing bound is open-ended; set bounds are cut to
-                                    // midnight, so a ToDate of 5 March at 18:00 still excludes 5
-                                    // March at 10:00.
+                                    // midnight and the upper bound is compared by day, so a ToDate
+                                    // of 5 March keeps all of 5 March.
                                     var fromDate = dateFilter.FromDate == null ? DateTime.MinValue : dateFilter.FromDate.Value.Date;
                                     var toDate = dateFilter.ToDate == null ? DateTime.MaxValue : dateFilter.ToDate.Value.Date;
 
                                     // OR-ed with the exact match: the element passes if it hits a
                                     // fixed choice or falls in the span.
-                                    result |= dateValue >= fromDate && dateValue <= toDate;
+                                    result |= dateValue >= fromDate && dateValue.Date <= toDate;
                                 }
                                 catch (Exception)
                                 {
