@@ -105,9 +105,9 @@ namespace BatMobile.SDK.Controls.Filters.Filter
 
         public void ValidateMaxValue()
         {
-            // An empty upper bound becomes "0", not the maximum.
+            // An empty upper bound becomes the maximum.
             if (string.IsNullOrWhiteSpace(_toValue))
-                ToValue = "0";
+                ToValue = MaxValueToString;
         }
 
         public async override Task LoadVMAsync()
