@@ -102,9 +102,10 @@ namespace BatMobile.SDK.Controls
 				var result = double.NaN;
 				if (!string.IsNullOrEmpty(Text) && (double.TryParse(Text, out result) || double.TryParse(Text, NumberStyles.Any, CultureInfo.InvariantCulture, out result)))
 				{
-					// A null DecimalNumber gives plain "N", which uses the language's default
-					// decimal count. The output includes group separators from that language.
-					Text = result.ToString("N" + (DecimalNumber?.ToString() ?? string.Empty), new CultureInfo(Translator.Language));
+					// A null DecimalNumber gives plain "N", which uses the current culture's default
+					// decimal count. The output includes group separators from that culture, which
+					// the validation parses with the same culture.
+					Text = result.ToString("N" + (DecimalNumber?.ToString() ?? string.Empty), CultureInfo.CurrentCulture);
 				}
 			}
 		}
