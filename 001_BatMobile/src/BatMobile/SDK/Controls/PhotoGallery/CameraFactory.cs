@@ -14,7 +14,7 @@ namespace BatMobile.SDK.Controls.PhotoGallery
     {
 		private static async Task<CameraResult> iOSPhotoSelectionAsync()
 		{
-			// The flag is set before the picker opens and cleared on each normal return path.
+			// The flag is set before the picker opens and cleared on each return path.
 			ApplicationServices.IsTakingPhoto = true;
 
 			try
@@ -36,6 +36,7 @@ namespace BatMobile.SDK.Controls.PhotoGallery
             {
 				// A failure comes back as a SelectionFault result carrying the exception instead
 				// of being thrown.
+				ApplicationServices.IsTakingPhoto = false;
 				return new CameraResult(PictureStatus.SelectionFault, null, ex);
 			}
 		}
@@ -82,6 +83,7 @@ namespace BatMobile.SDK.Controls.PhotoGallery
 			}
 			catch (Exception ex)
 			{
+				ApplicationServices.IsTakingPhoto = false;
 				return new CameraResult(PictureStatus.SelectionFault, null, ex);
 			}
 		}
@@ -158,6 +160,7 @@ namespace BatMobile.SDK.Controls.PhotoGallery
             }
 			catch (Exception ex)
 			{
+				ApplicationServices.IsTakingPhoto = false;
 				return new CameraResult(PictureStatus.CameraFault, null, ex);
 			}
 		}
