@@ -234,6 +234,7 @@ namespace BatMobile.SDK.Controls.PhotoGallery
                 // so it is rotated here by the reported angle.
                 var streamSource = await (cameraResult.Source as StreamImageSource).Stream(new System.Threading.CancellationToken());
                 var bitmap = SKBitmap.Decode(streamSource);
+                streamSource.Dispose();
 
                 // Only Android applies the rotation the camera reports. On other platforms the
                 // decoded bitmap is used as it is.
@@ -250,6 +251,8 @@ namespace BatMobile.SDK.Controls.PhotoGallery
                 // bitmap stays referenced until the image has been encoded.
                 var image = SKImage.FromPixels(rotatedBitmap.PeekPixels());
                 var encoded = image.Encode();
+                image.Dispose();
+                rotatedBitmap.Dispose();
 
                 return encoded.AsStream();
             }
