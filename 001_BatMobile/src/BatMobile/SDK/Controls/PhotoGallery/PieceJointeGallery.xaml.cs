@@ -395,7 +395,7 @@ namespace BatMobile.SDK.Controls.PhotoGallery
             TakePhotoCommand = new MutexAsyncCommand(TakePhotoAsync, () => CommandCanExecute);
             PickPhotoCommand = new MutexAsyncCommand(PickPhotoAsync, () => CommandCanExecute);
             WhiteAnnotCommand = new MutexAsyncCommand(WhiteAnnotAsync, () => CommandCanExecute);
-            PlanCropCommand = new MutexAsyncCommand(PlanCropAsync, () => CommandCanExecute);
+            PlanCropCommand = new MutexAsyncCommand(PlanCropAsync, () => CommandCanExecute && IsPlanCropEnabled);
             // There is no can-execute predicate here. The _latestPhotoMode check inside
             // AnnotateSelectedItemAsync is the only guard.
             AnnotItemCommand = new MutexAsyncCommand(AnnotateSelectedItemAsync);
