@@ -212,12 +212,15 @@ namespace BatMobile.SDK.Controls.Wizard
         /// </summary>
         private void Items_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            foreach (object item in e.NewItems)
+            foreach (object item in e.NewItems ?? new List<object>())
             {
                 if (item is WizardStep step)
                 {
                     // Add to Enabled Items
-                    EnabledItems.Add(step);
+                    if (step.IsEnabled)
+                    {
+                        EnabledItems.Add(step);
+                    }
                     step.PropertyChanged += Step_PropertyChanged;
 
                     // Add to Layout
