@@ -103,12 +103,11 @@ namespace BatMobile.SDK.Utils
         {
             var distance = 0.0;
 
-            foreach (var point in points)
+            var pointList = points.ToList();
+
+            for (int i = 0; i < pointList.Count - 1; i++)
             {
-                if (point != points.Last())
-                {
-                    distance += point.MeasurePixelDistance(points.ElementAt(points.IndexOf(point) + 1));
-                }
+                distance += pointList[i].MeasurePixelDistance(pointList[i + 1]);
             }
 
             return distance;
