@@ -89,7 +89,12 @@ namespace BatMobile.Services
         /// The errorHandling mode decides whether a failure throws, shows a message, or only comes
         /// back as an error result.
         /// </summary>
-        public async Task<BringResourceResult> BringResourceFileAsync(string filename, string relativeUri, ResourceOutputFormat format, BringResourceErrorHandling errorHandling = BringResourceErrorHandling.Nothing)
+        public Task<BringResourceResult> BringResourceFileAsync(string filename, string relativeUri, ResourceOutputFormat format, BringResourceErrorHandling errorHandling = BringResourceErrorHandling.Nothing)
+        {
+            return BringResourceFileAsync(filename, relativeUri, format, errorHandling, true);
+        }
+
+        private async Task<BringResourceResult> BringResourceFileAsync(string filename, string relativeUri, ResourceOutputFormat format, BringResourceErrorHandling errorHandling, bool allowRefresh)
         {
             ResourceBringerResult result = await _resourceBringer.BringResourceFileAsync(filename, relativeUri, format);
 
@@ -118,7 +123,7 @@ namespace BatMobile.Services
     
                         break;
                     case ResourceBringerStatus.ServerError:
-                        if (result.RequestError.ErrorStatusCode == System.Net.HttpStatusCode.Unauthorized)
+                        if (result.RequestError.ErrorStatusCode == System.Net.HttpStatusCode.Unauthorized && allowRefresh)
                         {
                             // Another call is already refreshing. Wait for its outcome and retry
                             // on success; on failure, fall through to the ordinary server-error
@@ -128,7 +133,7 @@ namespace BatMobile.Services
                                 bool success = await _refreshTcs.Task;
                                 if (success)
                                 {
-                                    return await BringResourceFileAsync(filename, relativeUri, format, errorHandling);
+                                    return await BringResourceFileAsync(filename, relativeUri, format, errorHandling, false);
                                 }
                             }
                             else
@@ -142,11 +147,11 @@ namespace BatMobile.Services
                                 {
                                     await OAuth2Helper.UpdateTokens(true).NoSync();
                                 }
-                                catch (AuthException)
+                                catch (Exception)
                                 {
                                     // The flag is cleared before SetResult because waiters may
                                     // resume inline. They must find no refresh running. The
-                                    // AuthException still reaches this caller, while waiters
+                                    // exception still reaches this caller, while waiters
                                     // receive false.
                                     _isRefreshRunning = false;
                                     _refreshTcs.SetResult(false);
@@ -155,9 +160,9 @@ namespace BatMobile.Services
 
                                 _isRefreshRunning = false;
                                 _refreshTcs.SetResult(true);
-                                // The retry goes through the same handling, so a further 401
-                                // starts another refresh.
-                                return await BringResourceFileAsync(filename, relativeUri, format, errorHandling);
+                                // The retry does not refresh again, so a further 401 is handled
+                                // as an ordinary server error.
+                                return await BringResourceFileAsync(filename, relativeUri, format, errorHandling, false);
                             }
                         }
 
