@@ -242,6 +242,7 @@ namespace BatMobile.Site.Audit.Elements.Edition
                 _colorStatusSelected = ColorsStatus.First();
             }
             OnPropertyChanged(nameof(ColorStatusSelected));
+            OnPropertyChanged(nameof(IsColorStatusSelected));
             OnPropertyChanged(nameof(ColorStatusSelectedTitle));
             OnPropertyChanged(nameof(ColorStatusSelectedColor));
         }
