@@ -198,9 +198,8 @@ namespace BatMobile.Site.Audit.Elements.Edition
 				}
 				else
 				{
-					// An unmatched id still forces a step, re-entering the last selected group's
-					// items.
-					needToNavigateToNextLevel = true;
+					// An unmatched id adds nothing to the path, so the level stays where it is.
+					needToNavigateToNextLevel = false;
 				}
 
 			}
