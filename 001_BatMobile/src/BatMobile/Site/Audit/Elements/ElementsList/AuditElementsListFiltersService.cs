@@ -243,7 +243,7 @@ namespace BatMobile.Site.Audit.Elements.ElementsList
 
         private int GetMaxNumberForElements()
         {
-            return _auditElements.Max(ae => ae.Model.Number);
+            return _auditElements.Select(ae => ae.Model.Number).DefaultIfEmpty().Max();
         }
 
         private async Task<IEnumerable<FilterItem>> GetIssuerItems()
