@@ -542,12 +542,16 @@ namespace BatMobile.Site.Audit.Elements.ElementsList
                                     // Pour un plan, on a deux void too to compute :
                                     // la taille et la matrice de transformation
                                     var planSize = await GetPlanSizeAsync(plan);
+                                    if (planSize == Size.Zero)
+                                    {
+                                        measure = Wording.Audit.notApplicable;
+                                    }
 
                                     var planMatrix = plan.ReservesPlan?.TransformationMatrix ?? SKMatrix.MakeIdentity();
 
                                     switch (aelivm.Model)
                                     {
-                                        case MeterAuditElement mae:
+                                        case MeterAuditElement mae when planSize != Size.Zero:
                                             // Points are first moved by the plan's transformation
                                             // matrix, then scaled to the plan size by ToAbsolut,
                                             // and only then converted with ActualPlanScale. The
