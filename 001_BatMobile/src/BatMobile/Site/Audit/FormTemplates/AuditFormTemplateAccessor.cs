@@ -80,9 +80,9 @@ namespace BatMobile.Site.Audit.FormTemplates
                         // Saves the resource template to the database, so the next call with the
                         // same id takes the database branch.
                         await GenericSaver.Save(defaultReserveTemplate).NoSync();
-                        // The value returned on this branch is the default template, not the one
-                        // just read from the resource.
-                        defaultReserveTemplate = await GetInitialAuditFormTemplateAsync().NoSync();
+                        // The value returned on this branch is the template just saved under this id,
+                        // as later calls return it from the database.
+                        defaultReserveTemplate = await LazySerialization.GetAsync<AuditFormTemplate>(idResource).NoSync() ?? defaultReserveTemplate;
                     }
                 }
             }
