@@ -1378,6 +1378,8 @@ namespace BatMobile.Site.Audit.Viewer
                 surface.Points.IsRect())
             {
                 refreshed = MoveRectCornerPoint(surface, index, transformed);
+                if (refreshed)
+                    _hasShapeBeenMoved = true;
             }
             else
             {
