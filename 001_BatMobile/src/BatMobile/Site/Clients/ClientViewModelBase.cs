@@ -151,6 +151,7 @@ namespace BatMobile.Site.Clients
                     Model.DateEntree = value ?? ApplicationServices.NO_DATE_SELECTED;
                     OnPropertyChanged(nameof(DateEntree));
                     OnPropertyChanged(nameof(DateEntreeNotEmpty));
+                    OnPropertyChanged(nameof(DatesString));
                 }
             }
         }
@@ -167,6 +168,7 @@ namespace BatMobile.Site.Clients
                     Model.DateSortie = value ?? ApplicationServices.NO_DATE_SELECTED;
                     OnPropertyChanged(nameof(DateSortie));
                     OnPropertyChanged(nameof(DateSortieNotEmpty));
+                    OnPropertyChanged(nameof(DatesString));
                 }
             }
         }
@@ -238,6 +240,14 @@ namespace BatMobile.Site.Clients
             OnPropertyChanged(nameof(Observations));
             OnPropertyChanged(nameof(Presentation));
             OnPropertyChanged(nameof(Identite));
+            OnPropertyChanged(nameof(Civilite));
+            OnPropertyChanged(nameof(DateEntree));
+            OnPropertyChanged(nameof(DateEntreeNotEmpty));
+            OnPropertyChanged(nameof(DateSortie));
+            OnPropertyChanged(nameof(DateSortieNotEmpty));
+            OnPropertyChanged(nameof(IsTelephoneAvailable));
+            OnPropertyChanged(nameof(IsMailAvailable));
+            OnPropertyChanged(nameof(NoInfoAvailable));
         }
 
         protected TypeResidence _typeResidenceContext;
