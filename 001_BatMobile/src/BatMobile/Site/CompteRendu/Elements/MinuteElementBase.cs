@@ -40,6 +40,7 @@ namespace BatMobile.Site.CompteRendu.Elements
         public MinuteElementBase(string id, MinuteElementBase elementBase) : this(id, elementBase.ReportNumber)
         {
             Content = elementBase.Content;
+            IsShownInPlanning = elementBase.IsShownInPlanning;
         }
 
         /// <summary>

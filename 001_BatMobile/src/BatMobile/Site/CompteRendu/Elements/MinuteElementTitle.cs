@@ -18,7 +18,7 @@ namespace BatMobile.Site.CompteRendu.Elements
         }
 
         /// <summary>
-        /// A title has no fields of its own, so cloning copies only report number and content.
+        /// A title has no fields of its own, so cloning copies only the base fields.
         /// </summary>
         public override MinuteElementBase Clone(bool keepId = true)
             => new MinuteElementTitle(keepId ? Id : IdFactory.CreateId(typeof(MinuteElementTitle)), this);
