@@ -166,9 +166,9 @@ namespace BatMobile.Site.CompteRendu.Export
                     return (await minute.GetAttachmentsNotesAsync().NoSync())?.IsVisible == true;
                 case Section.Presences:
                     SiteMinuteInfos siteMinuteInfos = await minute.GetSiteMinuteInfosAsync().NoSync();
-                    // With a multi-section, Presences is available only when both the roles and
-                    // the lots presence sub-sections are visible; one hidden sub-section hides the
-                    // whole section.
+                    // With a multi-section, Presences is available when either the roles or the
+                    // lots presence sub-section is visible; only both hidden hide the whole
+                    // section.
                     if (siteMinuteInfos is MinuteMultiSection multiSectionTemp)
                     {
                         // The sub-section names must match the keys the minute uses; a name that
@@ -176,7 +176,7 @@ namespace BatMobile.Site.CompteRendu.Export
                         MinuteSubSection fromRolesSection = multiSectionTemp.GetSubSection("RolesPresenceSubSection");
                         MinuteSubSection fromLotsection = multiSectionTemp.GetSubSection("LotsPresenceSubSection");
 
-                        return fromRolesSection?.IsVisible == true && fromLotsection?.IsVisible == true;
+                        return fromRolesSection?.IsVisible == true || fromLotsection?.IsVisible == true;
                     }
                     // Any other kind of infos falls back to its own visibility; a null result
                     // counts as not visible.
