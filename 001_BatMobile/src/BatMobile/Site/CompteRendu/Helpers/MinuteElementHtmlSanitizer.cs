@@ -17,7 +17,7 @@ namespace BatMobile.Site.CompteRendu.Helpers
         {
             // The list is collected before any child is edited, so wrappers inserted by
             // FormatTextDecorationStyle are never visited in this pass.
-            foreach (var child in GetAllChildrenNodes(node))
+            foreach (var child in Enumerable.Reverse(GetAllChildrenNodes(node)))
             {
                 string nodeStyle = child.Attributes[_styleFlag]?.Value;
                 if (!string.IsNullOrEmpty(nodeStyle))
@@ -93,6 +93,10 @@ namespace BatMobile.Site.CompteRendu.Helpers
                                 nestedSpanFound = true;
                                 // After wrapping one loose node the tree has changed, so the pass
                                 // stops here and the whole method runs again from the top.
+                                foreach (var remainingNode in nodesToMove.Skip(nodesToMove.IndexOf(nodeToMove) + 1).Reverse())
+                                {
+                                    child.AppendChild(remainingNode);
+                                }
                                 break;
                             }
                         }
