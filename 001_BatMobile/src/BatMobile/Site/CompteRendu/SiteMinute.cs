@@ -177,9 +177,11 @@ namespace BatMobile.Site.CompteRendu
             List<ISynchronizable> documents = new List<ISynchronizable>(await base.GetDocumentsAsync().NoSync());
             documents.AddRange(await GetSectionsAsync().NoSync());
             documents.AddRange(await MinutesAccessor.GetPicturesByMinuteAsync(Id).NoSync());
-            // Added without a null check, so the list may hold a null when no customization exists
-            // for this minute.
-            documents.Add(await MinutesAccessor.GetMinuteCustomizationAsync(Id).NoSync());
+            // Added only when a customization exists for this minute, so the list never holds
+            // a null.
+            var customization = await MinutesAccessor.GetMinuteCustomizationAsync(Id).NoSync();
+            if (customization != null)
+                documents.Add(customization);
 
             return documents;
         }
