@@ -215,9 +215,9 @@ namespace BatMobile.Site.CompteRendu.Views.MinuteMenu
 
                     await NotificationPopup.LaunchNewNotificationAsync(Wording.Minutes.validateSuccess, NotificationMode.Success, 10000, null);
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
-
+                    await ApplicationServices.Messager.MessageAsync(string.Empty, ex.Message, Wording.Skeleton.ok);
                 }
             }
             IsLoading = false;
