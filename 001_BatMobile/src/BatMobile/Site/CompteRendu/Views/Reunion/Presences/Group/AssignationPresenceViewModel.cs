@@ -333,6 +333,7 @@ namespace BatMobile.Site.CompteRendu.Views.Reunion.Presences.Group
             OnPropertyChanged(nameof(Diffusion));
             CallContactCommand?.ChangeCanExecute();
             EmailContactCommand?.ChangeCanExecute();
+            SwitchDiffusionCommand?.ChangeCanExecute();
         }
     }
 }
