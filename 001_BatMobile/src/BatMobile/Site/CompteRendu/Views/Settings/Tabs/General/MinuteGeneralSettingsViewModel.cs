@@ -203,7 +203,7 @@ namespace BatMobile.Site.CompteRendu.Views.Settings.Tabs.General
             }
 
             // If one was moved or created
-            foreach (var moved in _movedSubSections)
+            foreach (var moved in _movedSubSections.Where(m => !_removedSubSections.Contains(m.subSection)))
             {
                 // Decided at save time, so a subsection created and then moved is still sent as
                 // Add.
