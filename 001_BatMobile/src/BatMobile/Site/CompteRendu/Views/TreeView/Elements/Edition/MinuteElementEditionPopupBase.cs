@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Reflection;
+using System.Threading;
 using System.Threading.Tasks;
 using BatMobile.SDK.Controls;
 using Newtonsoft.Json.Linq;
@@ -28,6 +29,8 @@ namespace BatMobile.Site.CompteRendu.Views.TreeView.Elements.Edition
         protected const string _unfocus = "unfocus";
 
         protected const string _htmlEditorSource = "BatMobile.Resources.HtmlEditor.html";
+
+        private int _focusVersion;
 
         public abstract Task LoadEditorAsync();
 
@@ -72,6 +75,7 @@ namespace BatMobile.Site.CompteRendu.Views.TreeView.Elements.Edition
                                 break;
 
                             case _focus:
+                                Interlocked.Increment(ref _focusVersion);
                                 MainThread.BeginInvokeOnMainThread(() => 
                                 {
                                     vm.SetEditorFocus(true);
@@ -80,12 +84,14 @@ namespace BatMobile.Site.CompteRendu.Views.TreeView.Elements.Edition
 
                             case _unfocus:
                                 // Unfocus waits 300 ms before clearing focus, so a focus event
-                                // that follows quickly can set it back instead of the UI
+                                // that follows quickly keeps it set instead of the UI
                                 // flickering.
+                                int focusVersion = Volatile.Read(ref _focusVersion);
                                 await Task.Delay(300);
                                 MainThread.BeginInvokeOnMainThread(() => 
                                 {
-                                    vm.SetEditorFocus(false);
+                                    if (focusVersion == Volatile.Read(ref _focusVersion))
+                                        vm.SetEditorFocus(false);
                                 });
                                 break;
                         }
