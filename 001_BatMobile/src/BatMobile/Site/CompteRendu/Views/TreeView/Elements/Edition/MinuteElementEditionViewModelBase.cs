@@ -134,7 +134,7 @@ namespace BatMobile.Site.CompteRendu.Views.TreeView.Elements.Edition
             {
                 // Double quotes become &quot; so the content cannot end the JavaScript string
                 // literal; the editor also receives the two-letter UI language, e.g. "fr".
-                await EvaluateJavascript($"initContent(\"{Content.Replace("\"", "&quot;")}\", \"{new CultureInfo(Translator.Language).TwoLetterISOLanguageName}\");");
+                await EvaluateJavascript($"initContent(\"{Content.Replace("\\", "\\\\").Replace("\"", "&quot;").Replace("\r", "\\r").Replace("\n", "\\n")}\", \"{new CultureInfo(Translator.Language).TwoLetterISOLanguageName}\");");
             }
         }
 
