@@ -601,7 +601,7 @@ namespace BatMobile.Site.CompteRendu.Views.TreeView.Elements.Edition
 
             // The chosen format is also saved as the preference, so later notes can start in the
             // same mode.
-            SiteMinutePreferences preferences = await MinutesAccessor.GetOrCreateMinutePreferencesAsync().NoSync();
+            SiteMinutePreferences preferences = await MinutesAccessor.GetOrCreateMinutePreferencesAsync();
             preferences.DateFormat = Clone.DateFormat;
             await preferences.SaveForImport();
             // A delay counted in days and one counted in weeks differ, so the delay is recomputed
