@@ -171,10 +171,10 @@ namespace BatMobile.Site.CompteRendu.Views.TreeView.Elements.Edition
                     // skipped when the other limit is unset.
                     if ((periodLimit == PeriodLimit.Start &&
                         !DateTime.Equals(GetDate(PeriodLimit.End), ApplicationServices.NO_DATE_SELECTED) &&
-                        newDateValue > GetDate(PeriodLimit.End)) ||
+                        GetDate(PeriodLimit.Start) > GetDate(PeriodLimit.End)) ||
                         (periodLimit == PeriodLimit.End &&
                         !DateTime.Equals(GetDate(PeriodLimit.Start), ApplicationServices.NO_DATE_SELECTED) &&
-                        newDateValue < GetDate(PeriodLimit.Start)))
+                        GetDate(PeriodLimit.End) < GetDate(PeriodLimit.Start)))
                     {
                         SetDate(ApplicationServices.NO_DATE_SELECTED, periodLimit == PeriodLimit.Start ? PeriodLimit.End : PeriodLimit.Start);
                     }
