@@ -211,13 +211,17 @@ namespace BatMobile.Site.CompteRendu.Views.TreeView.Elements.Edition
             {
                 await _initialElementVM.Copy(_clone);
 
-				// Replays the photo history in the order the actions were made: deleted and
-				// modified pictures are deleted then saved, added ones are only saved.
+				// Replays the photo history in the order the actions were made: deleted pictures
+				// are deleted, then saved only when the server knows them so that their removal
+				// syncs; modified ones are deleted then saved, added ones are only saved.
 				foreach (MinuteElementGalleryAction action in _photosHistory)
 				{
 					if (action.Action == GalleryPossibleAction.Deleted || action.Action == GalleryPossibleAction.Modified)
 						await action.Picture.DeleteAsync();
-					await action.Picture.Save();
+					if (action.Action == GalleryPossibleAction.Deleted)
+						await action.Picture.SaveForRemove();
+					else
+						await action.Picture.Save();
 				}
 
 				SetResult(MinuteElementEditionType.Modified);
