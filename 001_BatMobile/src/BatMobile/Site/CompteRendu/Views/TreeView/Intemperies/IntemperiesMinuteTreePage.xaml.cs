@@ -80,6 +80,16 @@ namespace BatMobile.Site.CompteRendu.Views.TreeView.Intemperies
             }
         }
 
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+
+            DraggableView.DragStarted -= DraggableView_DragStarted;
+            DraggableView.DragStarted += DraggableView_DragStarted;
+            DraggableView.DragEnded -= DraggableView_DragEnded;
+            DraggableView.DragEnded += DraggableView_DragEnded;
+        }
+
         protected override void OnDisappearing()
         {
             if (BindingContext is IntemperiesMinuteTreeViewModel vm)
