@@ -579,6 +579,8 @@ namespace BatMobile.Site.CompteRendu.Views.TreeView
                 item.RequestInsertion -= _requestInsertionHandler.Handler;
             }
 
+            DraggableView.DragStarted -= OnDraggableViewDragStarted;
+
             ClipboardVM.Unload();
             TrashVM.Unload();
         }
