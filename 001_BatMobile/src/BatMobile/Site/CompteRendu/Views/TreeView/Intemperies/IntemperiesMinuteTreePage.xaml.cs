@@ -84,6 +84,12 @@ namespace BatMobile.Site.CompteRendu.Views.TreeView.Intemperies
         {
             base.OnAppearing();
 
+            if (BindingContext is IntemperiesMinuteTreeViewModel vm)
+            {
+                vm.ItemAddedAtRootEnd -= _itemAddedAtRootEndHandler.Handler;
+                vm.ItemAddedAtRootEnd += _itemAddedAtRootEndHandler.Handler;
+            }
+
             DraggableView.DragStarted -= DraggableView_DragStarted;
             DraggableView.DragStarted += DraggableView_DragStarted;
             DraggableView.DragEnded -= DraggableView_DragEnded;

@@ -74,6 +74,23 @@ namespace BatMobile.Site.CompteRendu.Views.TreeView.PPSPS
             }
         }
 
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+
+            // Remove before adding so the handlers are never added twice.
+            if (BindingContext is PpspsTreeViewModel vm)
+            {
+                vm.ItemAddedAtRootEnd -= _itemAddedAtRootEndHandler.Handler;
+                vm.ItemAddedAtRootEnd += _itemAddedAtRootEndHandler.Handler;
+            }
+
+            DraggableView.DragStarted -= DraggableView_DragStarted;
+            DraggableView.DragStarted += DraggableView_DragStarted;
+            DraggableView.DragEnded -= DraggableView_DragEnded;
+            DraggableView.DragEnded += DraggableView_DragEnded;
+        }
+
         protected override void OnDisappearing()
         {
             // Unsubscribe from event to prevent memory leaks and double binding
@@ -84,8 +101,8 @@ namespace BatMobile.Site.CompteRendu.Views.TreeView.PPSPS
                 vm.ItemAddedAtRootEnd -= _itemAddedAtRootEndHandler.Handler;
             }
 
-            // Drag handlers are only added in the constructor, so after this the page no longer
-            // tracks drags.
+            // Drag handlers are added again in OnAppearing, so the page tracks drags only while
+            // it is shown.
             DraggableView.DragStarted -= DraggableView_DragStarted;
             DraggableView.DragEnded -= DraggableView_DragEnded;
             base.OnDisappearing();
