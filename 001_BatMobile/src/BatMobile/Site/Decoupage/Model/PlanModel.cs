@@ -107,6 +107,7 @@ namespace BatMobile.Site.Decoupage.Model
         public PlanModel(string idRoot, string id) : base(idRoot, id)
         {
             ReservesPlan = new ReservesPlan(this.IdRoot, this.Id);
+            PlanScales = new PlanScales();
         }
 
 
@@ -232,14 +233,15 @@ namespace BatMobile.Site.Decoupage.Model
         {
             await base.BeforeSaving(serializer).NoSync();
 
-            // The stored LocalPlanScale takes precedence over this instance's value, which is kept
-            // only when no saved plan or scales exist. This must run before the blobs are written
-            // so the blob holds the copied value.
+            // The stored LocalPlanScale and LocalRealLength take precedence over this instance's
+            // values, which are kept only when no saved plan or scales exist. This must run before
+            // the blobs are written so the blob holds the copied values.
             PlanModel currentlySavedPlan = await LazySerialization.GetAsync<PlanModel>(Id);
             if (currentlySavedPlan?.PlanScales is PlanScales currentlySavedPlanScales)
             {
                 double currentLocalPlanScale = currentlySavedPlanScales.LocalPlanScale;
                 PlanScales.LocalPlanScale = currentLocalPlanScale;
+                PlanScales.LocalRealLength = currentlySavedPlanScales.LocalRealLength;
             }
 
             ReservesPlanBlob = await serializer.SerializeAsync(this.ReservesPlan).NoSync();
