@@ -38,7 +38,10 @@ namespace BatMobile.Site.Decoupage
             // An empty path means the node belongs directly under the current level.
             if (path.Count == 0)
             {
-                from.Add(node);
+                if (!(node is ITree<DecoupageBaseTileViewModel>) || !from.OfType<Tree<DecoupageBaseTileViewModel>>().Any(n => n.Data == node.Data))
+                {
+                    from.Add(node);
+                }
             }
             else
             {
