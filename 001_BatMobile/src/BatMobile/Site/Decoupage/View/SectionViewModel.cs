@@ -120,6 +120,7 @@ namespace BatMobile.Site.Decoupage.View
         private async Task RefreshAfterSynchroAsync()
         {
             Tiles.Clear();
+            _savedTiles.Clear();
             await LoadVMAsync(null);
         }
 
