@@ -210,6 +210,7 @@ namespace BatMobile.Site.Decoupage.View
 
             // The breadcrumb levels must be in place before the can-execute refresh, because
             // ShowSectionInformationCommand is enabled only when IsNotRoot, which reads Levels.
+            ElementsVisualizationManager.Levels.Clear();
             ElementsVisualizationManager.Levels.AddRange(levels);
             OnPropertyChanged(nameof(IsNotRoot));
             ShowSectionInformationCommand?.ChangeCanExecute();
@@ -264,7 +265,8 @@ namespace BatMobile.Site.Decoupage.View
             else
             {
                 // Only the top-level nodes of the saved tree are pushed. Their children come along
-                // inside each node. TreeElements is not cleared first in this branch.
+                // inside each node. TreeElements is cleared first in this branch.
+                ElementsVisualizationManager.TreeElements.Clear();
                 foreach (var node in _savedTreeTiles)
                 {
                     ElementsVisualizationManager.TreeElements.Add(node);
