@@ -964,7 +964,8 @@ namespace BatMobile.Site.GrillesCotation
                                                            p.PointControleChantier?.PointControleId ==
                                                            resVM.ModelGDC.PointControleId
                                                         && p.PointControleChantier?.PieceChantierId == piece.Id );
-                            await NavigateToPtc( finalPtcVM );
+                            if ( finalPtcVM != null )
+                                await NavigateToPtc( finalPtcVM );
                         }
                     }
 
@@ -1839,7 +1840,9 @@ namespace BatMobile.Site.GrillesCotation
             } ).Sync();
             GrillesChantier.AddRange( grilles.OrderBy( g => g.Nom ) );
 
-            await SetCurrentGrille( lastSelectedGrilleChantier ?? GrillesChantier.FirstOrDefault() );
+            var grilleToSelect = lastSelectedGrilleChantier ?? GrillesChantier.FirstOrDefault();
+            if ( grilleToSelect != null )
+                await SetCurrentGrille( grilleToSelect );
         }
 
         /// <summary>
