@@ -387,13 +387,6 @@ namespace BatMobile.Site.GrillesCotation
                 piecesC.AddRange(piecesChantier
                     .OrderBy(pieceChantier => pieceChantier.Nom)
                     .Select(piece => CreatePieceChantierViewModel(piece)));
-
-                ptcsC.AddRange(PiecesChantier
-                    .Select(piece => piece.SousPiecesChantier)
-                    .SelectMany(sousPiece => sousPiece)
-                    .Select(sousPiece => sousPiece.PointsControle)
-                    .SelectMany(points => points)
-                    .Distinct());
             });
 
             // Add them into the collection
@@ -405,6 +398,13 @@ namespace BatMobile.Site.GrillesCotation
                 // Rooms load one after another, each with the same reserves and commands.
                 await pVM.LoadAsync(GrilleChantier, reserves, _addItemCommand, _linkReserveCommand);
             }
+
+            ptcsC.AddRange(piecesC
+                .Select(piece => piece.SousPiecesChantier)
+                .SelectMany(sousPiece => sousPiece)
+                .Select(sousPiece => sousPiece.PointsControle)
+                .SelectMany(points => points)
+                .Distinct());
 
             // The combined entry goes in after the real rooms, so it sits at index 0, which
             // DisplayedPiecesChantier skips.
