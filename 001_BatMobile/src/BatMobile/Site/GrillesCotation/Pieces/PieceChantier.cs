@@ -187,6 +187,8 @@ namespace BatMobile.Site.GrillesCotation.Pieces
         public async Task<Dictionary<SousPiece, List<PointControleChantier>>> GetPointsControleBySousPieceAsync(GrilleCotation grille)
         {
             var pieceRef = await GetPieceAsync().NoSync();
+            if (pieceRef == null)
+                return new Dictionary<SousPiece, List<PointControleChantier>>();
             var ptcs = await GetAllPointsControleChantierAsync().NoSync();
             Dictionary<SousPiece, List<PointControleChantier>> sousPieceToPtcc = new Dictionary<SousPiece, List<PointControleChantier>>();
             // Every reference sub-area gets an entry, even an empty one; points with no sub-area
@@ -253,7 +255,7 @@ namespace BatMobile.Site.GrillesCotation.Pieces
 
             // DefaultName is neither serialized nor stored, so after a reload the reference room's
             // name is used for the comparison.
-            string defaultName = string.IsNullOrEmpty(DefaultName) ? (await GetPieceAsync().NoSync()).Nom : DefaultName;
+            string defaultName = string.IsNullOrEmpty(DefaultName) ? (await GetPieceAsync().NoSync())?.Nom : DefaultName;
             return string.Equals(Nom, defaultName);
         }
 
