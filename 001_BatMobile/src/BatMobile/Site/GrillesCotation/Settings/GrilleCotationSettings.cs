@@ -47,8 +47,8 @@ namespace BatMobile.Site.GrillesCotation.Settings
         public IEnumerable<string> GrilleIds => _grilleIds;
         
         /// <summary>
-        /// Leaves _grilleIds null until Convert or Initialize runs. AddGrille and HasGrillesAsync
-        /// need the set to exist first.
+        /// Leaves _grilleIds null until Convert or Initialize runs. AddGrille
+        /// needs the set to exist first.
         /// </summary>
         public GrilleCotationSettings()
         {
@@ -97,6 +97,7 @@ namespace BatMobile.Site.GrillesCotation.Settings
 
         public async Task<bool> HasGrillesAsync()
         {
+            Convert();
             var any = false;
 
             // An empty set yields false. Once a grid is found, || skips the remaining lookups.
