@@ -157,7 +157,10 @@ namespace BatMobile.Site.GrillesCotation.View
 
                 // The previous item is searched only on this plan, so the result is null when the
                 // previous reserve sits elsewhere or there is none.
-                return FilteredPositionnableItems.View.FirstOrDefault(p => p.Reserve.Id == reserve.PreviousReserveId)?.Model;
+                if (reserve == null)
+                    return null;
+
+                return FilteredPositionnableItems.View.FirstOrDefault(p => p.Reserve != null && p.Reserve.Id == reserve.PreviousReserveId)?.Model;
             }
 
             return null;
