@@ -8,6 +8,7 @@ namespace BatMobile.Site.Numerotations
     using SQLite; 
     using System;
     using System.Collections.Generic;
+    using System.Linq;
     using System.Threading.Tasks; 
 
     [Serializable]
@@ -81,9 +82,11 @@ namespace BatMobile.Site.Numerotations
         public Numerotation(Numerotation toClone)
         {
             ChantierId = toClone.ChantierId;
-            // This shares the source's dictionary instead of copying it, so writes through either
-            // object show in both. Offset, LastEditor and Version are not copied.
-            Counters = toClone.Counters;
+            // Counters is copied per plan, so writes through either object stay separate.
+            // Offset, LastEditor and Version are not copied.
+            Counters = toClone.Counters?.ToDictionary(
+                p => p.Key,
+                p => p.Value == null ? null : new Dictionary<string, int>(p.Value));
             NbReserve = toClone.NbReserve;
         }
 
