@@ -244,9 +244,9 @@ namespace BatMobile.Site.Obvobex.Livraison
 
 			if (result)
 			{
-				// The added model is recorded without cloning, so it is the same instance held by
-				// the plan and the view list.
-				InfosComplementairesHistory.Add(new Tuple<InfoComplementaire, DocumentAction, InfoComplementaire>(newInfoComplementaire, DocumentAction.Added, null));
+				// The added model is recorded as a clone, so later edits to the instance held by
+				// the plan and the view list cannot change the recorded entry.
+				InfosComplementairesHistory.Add(new Tuple<InfoComplementaire, DocumentAction, InfoComplementaire>(newInfoComplementaire.Clone(), DocumentAction.Added, null));
 
 				_planInfos?.AdditionalInfoComplementaires.Add(newInfoComplementaire);
 				InfosComplementaires.Add(new InfoComplementaireViewModel(newInfoComplementaire));
