@@ -102,8 +102,10 @@ namespace BatMobile.Site.Obvobex.Synthese
             List<Task<PlanInfos>> planInfoTask = plans.Select(plan => plan.GetPlanInfosAsync()).ToList();
 
             PlanInfos[] plansInfos = await Task.WhenAll(planInfoTask);
-            // The flags are never reset here, so a second call keeps merging into the values from
-            // earlier calls.
+            // The flags, and the two values merged without a flag, are reset here, so each call
+            // merges only the values of the current plans.
+            _isReceivedInitialized = _isDeliveredInitialized = _dateReceptionInitialized = _dateReceptionModeInitialized = _dateLivraisonInitialized = _dateLivraisonModeInitialized = _bienTypeInitialized = false;
+            _bienNumber = _bienString = null;
             foreach (PlanInfos planInfos in plansInfos)
             {
                 _isReceived = ObvobexTools.CopyIfEquals(_isReceived, planInfos.IsReceived, ref _isReceivedInitialized);
