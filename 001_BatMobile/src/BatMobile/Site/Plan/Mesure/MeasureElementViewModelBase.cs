@@ -143,8 +143,9 @@ namespace BatMobile.Site.Plan.Mesure
                     MatrixedPastillePoint = GetMatrixedPoint(PastillePoint);
             }
 
-            // Runs even without a matrix, so GetMatrixedPoint must handle a null matrix here.
-            ComputeMatrixedPastillePoint();
+            // Runs only once a matrix is set, since GetMatrixedPoint needs one.
+            if (_matrix != null)
+                ComputeMatrixedPastillePoint();
 
         }
 
