@@ -1029,9 +1029,12 @@ namespace BatMobile.Site.Plan
                     var pos = await GetPositionAsync(reserveVM);
                     // Each reserve's displayed position is set before it is split into on-plan or
                     // off-plan.
-                    reserveVM.UpdateViewModelPosition(await pos.GetPositionAsync());
+                    if (pos != null)
+                    {
+                        reserveVM.UpdateViewModelPosition(await pos.GetPositionAsync());
+                    }
 
-                    if (await pos.GetIsOutOfPlanAsync())
+                    if (pos == null || await pos.GetIsOutOfPlanAsync())
                     {
                         offplanReserves.Add(reserveVM);
                     }
@@ -1336,6 +1339,7 @@ namespace BatMobile.Site.Plan
             if (listsAreNotInit || forceReloadReserves)
             {
                 await PreLoadReserves(token);
+                ClearElements();
             }
 
             // On-plan reserves are shown only once a plan document is set. Off-plan reserves below
