@@ -55,7 +55,7 @@ namespace BatMobile.Site.Plan.Reserves
                 {
                     // This is not awaited either. Its views arrive in batches after the
                     // subscription below is in place.
-                    layer.AddPastilles(newCollection);
+                    _ = layer.AddPastilles(newCollection.ToList());
                     newCollection.CollectionChanged += layer.OnDefectsChanged;
                 }
             }
@@ -63,8 +63,11 @@ namespace BatMobile.Site.Plan.Reserves
 
         #endregion
 
+        private int _clearCount;
+
         private void ClearDefects()
         {
+            _clearCount++;
             mainLayout.Children.Clear();
         }
 
@@ -96,10 +99,13 @@ namespace BatMobile.Site.Plan.Reserves
             // take three batches and the last five appear after about 150 ms. The waits give the
             // UI thread room between batches.
             var batches = items.Batch(10);
+            var clearCount = _clearCount;
 
             foreach (var batch in batches)
             {
                 await Task.Delay(50);
+                if (clearCount != _clearCount)
+                    return;
                 foreach (var item in batch)
                 {
                     AddPastille(item);
