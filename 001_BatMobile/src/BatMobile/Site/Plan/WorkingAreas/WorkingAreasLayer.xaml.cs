@@ -67,10 +67,9 @@ namespace BatMobile.Site.Plan.WorkingAreas
                 var polygons = new List<Polygon>();
                 WorkingAreasPoints.ForEach(area =>
                 {
-                    // One area with fewer than three points throws and stops the whole redraw,
-                    // leaving Content cleared.
-                    if (area.Count() < 3)
-                        throw new Exception("Unvalid area: an area must contain at least 3 points.");
+                    // An area with no or fewer than three points is skipped and not drawn.
+                    if (area == null || area.Count() < 3)
+                        return;
 
                     var points = area.Select(p => new PolyBool.Point(p.X, p.Y)).ToArray();
                     var region = new Region(points);
