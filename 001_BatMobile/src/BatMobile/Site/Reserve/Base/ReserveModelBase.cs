@@ -828,7 +828,7 @@ namespace BatMobile.Site.Reserve.Base
                 // value. For example, new {"X": ""} against initial {} is equal, but new {"X":
                 // "a"} against {} is not.
                 if (!keyIsPresent && (newValue.Value == null || newValue.Value.Equals(null) || newValue.Value as string == string.Empty ||
-                                      (newValue.Key == "PriorityFieldId" && newValue.Value == ReservePriority.Average.ToString()) || 
+                                      (newValue.Key == "PriorityFieldId" && newValue.Value as string == ReservePriority.Average.ToString()) || 
                                       newValue.Value is List<string> list && list.Count == 0))
                     continue;
 
