@@ -221,6 +221,14 @@ namespace BatMobile.Site.Reserve
             datePicker.PropertyChanged += _datePickerPropertyHandler.Handler;
         }
 
+        private void LifecycleEffect_Loaded(object sender, EventArgs e)
+        {
+            // Re-attaching the view restores the picker subscription removed on Unloaded.
+            // Removing first keeps a single subscription when Loaded follows the constructor.
+            datePicker.PropertyChanged -= _datePickerPropertyHandler.Handler;
+            datePicker.PropertyChanged += _datePickerPropertyHandler.Handler;
+        }
+
         private static void OnTextColorChanged(BindableObject bindable, object oldValue, object newValue)
         {
             var control = bindable as DateChoiceButton;
