@@ -223,7 +223,7 @@ namespace BatMobile.Site.Reserve.Export
                 Comment = serializedOptions.Comment;
 
                 // Set signatories
-                SignatoryDto projectOwnerSig = serializedOptions.Signatories.SignatoriesList.FirstOrDefault(sig => sig.Id == ContractorType.ProjectOwner.ToString());
+                SignatoryDto projectOwnerSig = serializedOptions.Signatories.SignatoriesList.FirstOrDefault(sig => sig.Id == Signatories[0].Model.Id);
 
                 if(projectOwnerSig != null)
                 {
@@ -232,7 +232,7 @@ namespace BatMobile.Site.Reserve.Export
                     Signatories[0].UpdateModel(projectOwnerSig.Clone());
                 }
 
-                SignatoryDto projectManagerSig = serializedOptions.Signatories.SignatoriesList.FirstOrDefault(sig => sig.Id == ContractorType.ProjectManager.ToString());
+                SignatoryDto projectManagerSig = serializedOptions.Signatories.SignatoriesList.FirstOrDefault(sig => sig.Id == Signatories[1].Model.Id);
 
                 if(projectManagerSig != null)
                 {
