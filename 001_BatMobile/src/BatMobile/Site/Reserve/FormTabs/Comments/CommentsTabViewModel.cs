@@ -116,7 +116,7 @@ namespace BatMobile.Site.Reserve.FormTabs.Comments
             Comments = new ObservableCollectionExtended<CommentViewModel>();
             // Editing is allowed only while a comment is in edition and the text differs from its
             // current text. Text that is empty after trimming is refused.
-            ConfirmEditionCommand = new Command<string>(ConfirmEdition, (text) => IsTabEnabled && CanComment && IsEditMode && !text.Equals(_editedComment.Text) && !string.IsNullOrEmpty(text?.Trim()));
+            ConfirmEditionCommand = new Command<string>(ConfirmEdition, (text) => IsTabEnabled && CanComment && IsEditMode && !string.Equals(text, _editedComment.Text) && !string.IsNullOrEmpty(text?.Trim()));
             // Creating is refused while a comment is being edited, so the same editor text never
             // serves both commands.
             ConfirmCreationCommand = new MutexAsyncCommand<string>(ConfirmCreation, (text) => IsTabEnabled && CanComment && !IsEditMode && !string.IsNullOrEmpty(text?.Trim()));
