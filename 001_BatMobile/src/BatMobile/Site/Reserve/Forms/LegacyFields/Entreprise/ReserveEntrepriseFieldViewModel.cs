@@ -91,10 +91,10 @@ namespace BatMobile.Site.Reserve.Forms.LegacyFields.Entreprise
         {
             return Comparer<EntrepriseValue>.Create((entreprise1, entreprise2) =>
             {
-                // Names are compared as numbers through Tools.StringToDouble. When neither value
+                // Names are compared as text. When neither value
                 // has a loaded company, the two compare as equal.
                 if (entreprise1?.Entreprise != null || entreprise2?.Entreprise != null)
-                    return Comparer<double>.Default.Compare(Tools.StringToDouble(entreprise1?.EntrepriseNom), Tools.StringToDouble(entreprise2?.EntrepriseNom));
+                    return Comparer<string>.Default.Compare(entreprise1?.EntrepriseNom, entreprise2?.EntrepriseNom);
                 return 0;
             });
         }
