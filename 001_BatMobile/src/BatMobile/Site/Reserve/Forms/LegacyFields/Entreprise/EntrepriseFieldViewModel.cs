@@ -102,7 +102,7 @@ namespace BatMobile.Site.Reserve.Forms.LegacyFields.Entreprise
         public override Task UpdateReserveAsync(ReserveItemViewModel reserve)
         {
             // Reading Entreprise can also update CurrentEntreprise as a side effect.
-            reserve.Entreprise = Entreprise.Model;
+            reserve.Entreprise = Entreprise?.Model;
             return Task.FromResult(true);
         }
         #endregion

@@ -104,7 +104,7 @@ namespace BatMobile.Site.Reserve.Forms.LegacyFields.Lot
         {
             // Copied only when the model is a LotChantierModel; otherwise the reserve keeps its
             // current package.
-            if (this.Lot.Model is LotChantierModel chantierModel)
+            if (this.Lot?.Model is LotChantierModel chantierModel)
             {
                 reserve.Lot = chantierModel;
             }
