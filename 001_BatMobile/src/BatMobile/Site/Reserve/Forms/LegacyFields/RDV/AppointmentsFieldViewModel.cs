@@ -55,9 +55,9 @@ namespace BatMobile.Site.Reserve.Forms.LegacyFields.RDV
             get => _commentary;
             set
             {
-                // A change counts only when both old and new text are non-null and differ, so the
-                // first load from null never marks the field as changed.
-                if (value != null && _commentary != null && !_commentary.Equals(value))
+                // A change counts whenever the text differs, null being taken as empty; the load
+                // in LoadVMAsync sets the backing field directly so it never marks the field as changed.
+                if ((value ?? string.Empty) != (_commentary ?? string.Empty))
                 {
                     HasChanged = true;
                 }
@@ -315,9 +315,9 @@ namespace BatMobile.Site.Reserve.Forms.LegacyFields.RDV
                 // Clones are edited so the loaded list keeps its original values for the diff in
                 // Save.
                 AppointmentsCollection.AddRange(_appointments.ListAppointment.Select(app => new ProposedAppointmentViewModel(app.Clone(), this, _reserve)).ToList());
-                // Setting the comment here leaves HasChanged false because the previous value is
-                // null.
-                Commentary = _appointments.Comment;
+                // Setting the backing field here leaves HasChanged false.
+                _commentary = _appointments.Comment;
+                OnPropertyChanged(nameof(Commentary));
                 NotifyCommentaryChange();
                 NotifySelectedChange();
             }
