@@ -196,10 +196,9 @@ namespace BatMobile.Site.Reserve
         /// <summary>
         /// The date replaces the caption only in Date mode, when selected, and when it is non-null
         /// and differs from DefaultValue. A date equal to DefaultValue is treated as unchosen, so
-        /// Text shows. The date is converted to UTC, then formatted as a short date in the current
-        /// culture.
+        /// Text shows. The date is formatted as a short date in the current culture.
         /// </summary>
-        public string FinalText => DatePickerEnabled && IsSelected && Date != null && Date != DefaultValue ? Date.Value.ToUniversalTime().ToString("d") : Text;
+        public string FinalText => DatePickerEnabled && IsSelected && Date != null && Date != DefaultValue ? Date.Value.ToString("d") : Text;
 
         public bool CanReset => CanBeReset && IsSelected;
 

@@ -30,10 +30,10 @@ namespace BatMobile.Site.Reserve.Forms
                 switch (ctrl)
                 {
                     case DateFieldViewModel date:
-                        // Converted to UTC and formatted with the current culture's short date
+                        // Formatted with the current culture's short date
                         // pattern. The culture argument is not used. No date gives an empty
                         // string.
-                        return date.SelectedValue.HasValue ? date.SelectedValue.Value.ToUniversalTime().ToString("d") : string.Empty;
+                        return date.SelectedValue.HasValue ? date.SelectedValue.Value.ToString("d") : string.Empty;
                     case OpenStringListFieldViewModel oslCtrl:
                         return oslCtrl.SelectedValue;
                     case StringListFieldViewModel slCtrl:
