@@ -64,12 +64,14 @@ namespace BatMobile.Site.Reserve.MultiLevel
 
 			_popup = new TacheEntrepriseChangePopup(this);
 
-			await DisplayPopupService.Instance.PushPopupAsync(_popup);
-
 			// This task completes only from CloseAsync or ValidateChangeAsync. Saved is false on
 			// close, with a null lot and company.
-			_tcs = new TaskCompletionSource<(bool, ITacheChantier, EntrepriseModel)>();
-			return await _tcs.Task;
+			var tcs = new TaskCompletionSource<(bool, ITacheChantier, EntrepriseModel)>();
+			_tcs = tcs;
+
+			await DisplayPopupService.Instance.PushPopupAsync(_popup);
+
+			return await tcs.Task;
 		}
 	}
 }
