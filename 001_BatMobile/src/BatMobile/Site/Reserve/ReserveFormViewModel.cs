@@ -436,7 +436,7 @@ namespace BatMobile.Site.Reserve
                     }
                     else
                     {
-                        item = null;
+                        item = reserveDescVM.ToCreatePoi;
                     }
                     ReserveActionItem currentAction = new ReserveGdcActionItem(reserveGdcModel, reserveGdcModel.IdBien, item, reserveDescVM.OldPTCId, reserveDescVM.OldPieceId, action);
                     return currentAction;
