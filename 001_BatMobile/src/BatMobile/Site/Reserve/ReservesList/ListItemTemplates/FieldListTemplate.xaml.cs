@@ -73,8 +73,8 @@ namespace BatMobile.Site.Reserve.ReservesList.ListItemTemplates
                 // Until both Column and Reserve are bound, the label shows an empty string.
                 if (Column != null && Reserve != null)
                 {
-                    // The helper is built from the column's field the first time both Column and
-                    // Reserve are set, and reused on later reads.
+                    // The helper is built from the column's field the first time it is needed after
+                    // Column or Reserve is set, and reused on later reads.
                     _helper = _helper ?? ReserveValueHelperFactory.GetHelper(Column.Field);
                     
                     var v = _helper.ValueToString(Reserve.Model);
@@ -112,6 +112,7 @@ namespace BatMobile.Site.Reserve.ReservesList.ListItemTemplates
             {
                 // Value and LabelBackgroundColor are computed rather than bindable, so the XAML
                 // bindings that read them must be told to re-read.
+                f._helper = null;
                 f.OnPropertyChanged(nameof(Value));
                 f.OnPropertyChanged(nameof(LabelBackgroundColor));
             }
