@@ -66,11 +66,11 @@ namespace BatMobile.Site.Reserve.ReservesList
         {
 
             base.OnPropertyChanged(propertyName);
-            // Subscribes on the first ReserveItemViewModel and moves only when the model Id
-            // changes; a null or other context keeps the current subscription.
+            // Subscribes on the first ReserveItemViewModel and moves only when a different
+            // instance is assigned; a null or other context keeps the current subscription.
             if (propertyName == BindingContextProperty.PropertyName
                 && BindingContext is ReserveItemViewModel resVM
-                && (!_contextChanged || (_resVM != null && resVM.Model.Id != _resVM.Model.Id)))
+                && (!_contextChanged || !ReferenceEquals(resVM, _resVM)))
             {
                 // Detach from the previous item so a reused cell ignores its refreshes.
                 if (_contextChanged)
