@@ -512,7 +512,12 @@ namespace BatMobile.Site.Reserve.ReservesList
                     {
                         // The reference is weak. If its target is gone, nothing is added.
                         if (docAct.DocumentReference.TryGetTarget(out ReserveModelBase bM))
-                            DisplayedReserves.Add(new ReserveItemViewModel(bM, _reserveAccessService.ModuleContext));
+                        {
+                            var newReserveVM = new ReserveItemViewModel(bM, _reserveAccessService.ModuleContext);
+                            await newReserveVM.LoadAsync();
+                            AllReservesAvailable.Add(newReserveVM);
+                            DisplayedReserves.Add(newReserveVM);
+                        }
                     }
                     // Removed
                     else if (docAct.Action.HasFlag(DocumentAction.Deleted))
