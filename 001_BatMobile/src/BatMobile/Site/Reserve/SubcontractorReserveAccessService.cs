@@ -69,7 +69,7 @@ namespace BatMobile.Site.Reserve
             var user = Session.CurrentUser;
 
             // A defect whose module Id is not in the map uses the OPR module's flag instead.
-            if (!modules.TryGetValue(reserve.ReserveModuleId, out var isEnabled))
+            if (reserve?.ReserveModuleId == null || !modules.TryGetValue(reserve.ReserveModuleId, out var isEnabled))
                 modules.TryGetValue(ReserveModules.ReserveModules.OprModule.Id, out isEnabled);
 
             // Non-subcontractor users see nothing. A defect in a disabled module is also hidden.
