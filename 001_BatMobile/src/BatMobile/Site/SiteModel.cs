@@ -293,7 +293,7 @@ namespace BatMobile.Site
         public async Task<GedFolders> GetListFolderGedAsync()
         {
             string id = GedFolders.PREFIX + this.Id;
-            GedFolders folders = await LazySerialization.GetOrCreateAsync<GedFolders>(this.Id, id).NoSync();
+            GedFolders folders = await LazySerialization.GetAsync<GedFolders>(id).NoSync();
             return folders ?? this.GetDefaultGEDFolders();
         }
 
