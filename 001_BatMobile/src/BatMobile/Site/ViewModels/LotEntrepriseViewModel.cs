@@ -28,13 +28,15 @@ namespace BatMobile.Site.ViewModels
         }
         
         /// <summary>
-        /// Only LabelToDisplay is raised, so bindings to Entreprise, Tache or IsEnabled are not
-        /// told these changed.
+        /// Entreprise, Tache, IsEnabled and LabelToDisplay are raised once loaded.
         /// </summary>
         public async Task LoadVMAsync()
         {
             Entreprise = await LazySerialization.GetAsync<EntrepriseModel>(EntrepriseId);
             Tache = await TacheEntrepriseExtension.GetTacheAsync(TacheId);
+            OnPropertyChanged(nameof(Entreprise));
+            OnPropertyChanged(nameof(Tache));
+            OnPropertyChanged(nameof(IsEnabled));
             OnPropertyChanged(nameof(LabelToDisplay));
         }
     }
