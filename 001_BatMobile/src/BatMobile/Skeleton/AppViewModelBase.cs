@@ -507,7 +507,7 @@ namespace BatMobile.Skeleton
                 }
                 else
                 {
-                    Color? customColor = await GetCustomColorAsync(session);
+                    Color? customColor = await GetCustomColorAsync(currentSession);
                     appColor = customColor.Value;
                 }
 
