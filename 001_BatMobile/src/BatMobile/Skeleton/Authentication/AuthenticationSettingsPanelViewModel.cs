@@ -138,6 +138,7 @@ namespace BatMobile.Skeleton.Authentication
 
         private async Task PingCloudAsync()
         {
+            var pingToken = _cloudPingToken;
             CloudPingCurrentState = CloudPingState.Loading;
             // A blank host sends no request and ends as None instead of Loading.
             if (string.IsNullOrWhiteSpace(Host))
@@ -163,7 +164,8 @@ namespace BatMobile.Skeleton.Authentication
             }
             finally
             {
-                _cloudPingToken = null;
+                if (_cloudPingToken == pingToken)
+                    _cloudPingToken = null;
             }
         }
 
