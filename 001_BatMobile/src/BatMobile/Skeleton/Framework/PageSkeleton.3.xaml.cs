@@ -142,9 +142,10 @@ namespace BatMobile.Skeleton.Framework
 
             base_Title.HeightRequest = 30;
 
-            if (!string.IsNullOrEmpty(viewmodel.current_context.WebVideoHelp))
+            if (!string.IsNullOrEmpty(viewmodel.current_context.WebVideoHelp) && viewmodel.current_context.Type?.ToLower() == "html")
             {
-                this.ToolbarItems.Add(this.learnMoreInfoBarItem);
+                learnMoreBarItem = this.learnMoreInfoBarItem;
+                this.ToolbarItems.Add(learnMoreBarItem);
             }
 
             // The comparison is lowercased, so "HTML" or "Html" also count as html. A null Type
@@ -188,6 +189,7 @@ namespace BatMobile.Skeleton.Framework
 
             learnMoreBarItem.Url = viewmodel.current_context.WebVideoHelp;
             learnMoreBarItem.Text = Wording.Software.learnMoreInfo;
+            AddLearnMoreEvent(learnMoreBarItem);
 
             this.ToolbarItems.Add(learnMoreBarItem);
 
