@@ -143,8 +143,10 @@ namespace BatMobile.Skeleton.Framework
             }
             catch (System.OperationCanceledException)
             { }
-
-            IsLoading = false;
+            finally
+            {
+                IsLoading = false;
+            }
         }
 
         public async Task ReverseInitAsync(INavigationParameter returnedData)
