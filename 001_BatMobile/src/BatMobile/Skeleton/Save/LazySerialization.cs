@@ -62,6 +62,12 @@ namespace BatMobile.Skeleton.Save
         public static async Task<T> GetAsync<T>(string id, DatabaseManagerBase databaseManager = null) where T : class
                , ISavable, new()
         {
+            return await LoadAsync<T>(id, databaseManager, false).NoSync();
+        }
+
+        private static async Task<T> LoadAsync<T>(string id, DatabaseManagerBase databaseManager, bool throwOnError)
+               where T : class, ISavable, new()
+        {
             if(string.IsNullOrEmpty(id))
             {
                 return null;
@@ -89,6 +95,10 @@ namespace BatMobile.Skeleton.Save
             catch(Exception e)
             {
                 Console.WriteLine(e.Message);
+                if(throwOnError)
+                {
+                    throw;
+                }
             }
             return null;
         }
@@ -186,9 +196,10 @@ namespace BatMobile.Skeleton.Save
             {
                 return null;
             }
-            var result = await GetAsync<T>(id).NoSync();
+            T result;
             try
             {
+                result = await LoadAsync<T>(id, null, true).NoSync();
                 if(result == null)
                 {
                     object[] parameters = new object[] { id };
@@ -214,9 +225,10 @@ namespace BatMobile.Skeleton.Save
             {
                 return null;
             }
-            var result = await GetAsync<T>(id).NoSync();
+            T result;
             try
             {
+                result = await LoadAsync<T>(id, null, true).NoSync();
                 if(result == null)
                 {
                     object[] parameters = new object[] { idRoot, id };
@@ -244,9 +256,10 @@ namespace BatMobile.Skeleton.Save
             {
                 return null;
             }
-            var result = await GetAsync<T>(id).NoSync();
+            T result;
             try
             {
+                result = await LoadAsync<T>(id, null, true).NoSync();
                 if(result == null)
                 {
                     var parameters = new List<object>();
