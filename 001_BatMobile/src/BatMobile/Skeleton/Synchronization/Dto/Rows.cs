@@ -15,9 +15,8 @@ namespace BatMobile.Skeleton.Synchronization.Dto
         public T this[int index]
         {
             get => rows[index];
-            // Setting by index inserts and shifts later rows, so the count grows instead of
-            // replacing an entry.
-            set => rows.Insert(index, value);
+            // Setting by index replaces the entry at that position.
+            set => rows[index] = value;
         }
 
         [JsonProperty("rows")]
