@@ -109,24 +109,32 @@ namespace BatMobile.Skeleton.Synchronization.Sites.Appointments
                     return;
 
                 // Order is add, remove, update; a failure throws out of this method before the
-                // later kinds run and before the save, so cleared entries are not persisted
-                // either.
-                if (changes.AddedAppointments.Any())
+                // later kinds run, after the change set is saved so committed entries are not
+                // sent again.
+                try
                 {
-                    await CommitAppointmentAsync(AppointmentsCommitMode.Add, changes.AddedAppointments).NoSync();
+                    if (changes.AddedAppointments.Any())
+                    {
+                        await CommitAppointmentAsync(AppointmentsCommitMode.Add, changes.AddedAppointments).NoSync();
+                    }
+
+                    if (changes.RemovedAppointments.Any())
+                    {
+                        await CommitAppointmentAsync(AppointmentsCommitMode.Remove, changes.RemovedAppointments).NoSync();
+                    }
+
+                    if (changes.UpdatedAppointments.Any())
+                    {
+                        await CommitAppointmentAsync(AppointmentsCommitMode.Update, changes.UpdatedAppointments).NoSync();
+                    }
+                }
+                catch
+                {
+                    await changes.SaveForImport().NoSync();
+                    throw;
                 }
 
-                if (changes.RemovedAppointments.Any())
-                {
-                    await CommitAppointmentAsync(AppointmentsCommitMode.Remove, changes.RemovedAppointments).NoSync();
-                }
-
-                if (changes.UpdatedAppointments.Any())
-                {
-                    await CommitAppointmentAsync(AppointmentsCommitMode.Update, changes.UpdatedAppointments).NoSync();
-                }
-
-                // The change set is saved only when every kind committed without error.
+                // The change set is saved once every kind committed without error.
                 await changes.SaveForImport().NoSync();
             }
         }
