@@ -179,11 +179,15 @@ namespace BatMobile.Skeleton.Synchronization
             // On the third try this condition is always true, which bounds the recursion below.
             if ((success || _currentSynchronizationTry >= _synchronizationMaxtry) || synchroProgressionVM.IsSynchroStopped()) // Affichage du rapport de synchro si: retry impossible OU erreur/annulation volontaire OU succès Total
             {
+                if (_currentSynchronizationTry < _synchronizationMaxtry)
+                {
+                    _results.AddRange(results.Where(r => !r.IsSuccessfull()));
+                }
                 await DisplayPopupService.Instance.ShowPopupAsync(new SynchroReportPopup(new SynchroReportViewModel(genericException, _results)));
                 // Only this try's failures are saved, while the report and the return value cover
                 // every recorded result.
                 await SynchronizationErrorManager.SaveExceptions(genericException, results.Where(result => !result.IsSuccessfull()).ToList());
-                return _results.All(r => r.IsSuccessfull());
+                return genericException == null && _results.All(r => r.IsSuccessfull());
             }
             else
             {
