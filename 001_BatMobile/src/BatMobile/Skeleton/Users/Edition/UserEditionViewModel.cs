@@ -121,6 +121,9 @@ namespace BatMobile.Skeleton.Users.Edition
                 // These commands' CanExecute reads CanEdit, so they must be re-queried.
                 CancelCommand.ChangeCanExecute();
                 ModifyPasswordCommand.ChangeCanExecute();
+                DeletePhotoCommand.ChangeCanExecute();
+                AddPhotoCommand.ChangeCanExecute();
+                AnnotatePhotoCommand.ChangeCanExecute();
             }
         }
 
@@ -310,6 +313,7 @@ namespace BatMobile.Skeleton.Users.Edition
             OnPropertyChanged("FirstName");
             OnPropertyChanged("LastName");
             OnPropertyChanged("Mail");
+            IsValidEmail = Tools.CheckEmailAddress(Mail);
 
             //default gallery
             Photos = new ObservableCollection<IGalleryPhoto>();
