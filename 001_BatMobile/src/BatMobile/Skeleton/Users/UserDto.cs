@@ -90,14 +90,14 @@ namespace BatMobile.Skeleton.Users
         }
 
         /// <summary>
-        /// JSON without spaceIds or typeBySpace leaves empty collections instead of null;
-        /// EntrepriseBySpace is not defaulted here and may stay null.
+        /// JSON without spaceIds, typeBySpace or entrepriseBySpace leaves empty collections instead of null.
         /// </summary>
         [OnDeserialized]
         private void OnDeserialized(StreamingContext c)
         {
             SpaceIds = SpaceIds ?? new List<string>();
             TypeBySpace = TypeBySpace ?? new Dictionary<string, ApplicationStatus>();
+            EntrepriseBySpace = EntrepriseBySpace ?? new Dictionary<string, string>();
         }
 
         /// <summary>
@@ -154,7 +154,7 @@ namespace BatMobile.Skeleton.Users
         public string GetPictureIdentifier() => Id + "_" + (PictureTimestamp.HasValue ? PictureTimestamp.Value.ToString("yyyyMMdd_hhmmss") : string.Empty) + ".jpg";
         /// <summary>
         /// SpaceIds and both dictionaries are copied so the clone can change them without touching
-        /// the source; SpaceIds must not be null. UserKind is not copied.
+        /// the source; SpaceIds must not be null.
         /// </summary>
         public UserDto Clone()
         {
@@ -165,6 +165,7 @@ namespace BatMobile.Skeleton.Users
                 FirstName = this.FirstName,
                 LastName = this.LastName,
                 UserKey = this.UserKey,
+                UserKind = this.UserKind,
                 HasPicture = this.HasPicture,
                 IsEnabled = this.IsEnabled,
                 PictureTimestamp = this.PictureTimestamp,
