@@ -32,8 +32,8 @@ namespace BatMobile.Skeleton.Utils
                 /* Image */
             {new string[]{".gif"}, "image/gif" },
             {new string[]{".jpg", ".jpeg"}, "image/jpeg" },
-            {new string[]{".png"}, "image/png " },
-            {new string[]{".tif", ".tiff"}, "image/tiff " },
+            {new string[]{".png"}, "image/png" },
+            {new string[]{".tif", ".tiff"}, "image/tiff" },
             {new string[]{".ico"}, "image/vnd.microsoft.icon" },
             {new string[]{".svg"}, "image/svg+xml" },
 
@@ -46,8 +46,8 @@ namespace BatMobile.Skeleton.Utils
 
                 /* Video */
             {new string[]{".mpg"}, "video/mpeg" },
-            {new string[]{".mp4"}, "video/mp4 " },
-            {new string[]{".mov"}, "video/quicktime " },
+            {new string[]{".mp4"}, "video/mp4" },
+            {new string[]{".mov"}, "video/quicktime" },
 
                 /* OpenDocument */
             {new string[]{".odt"}, "application/vnd.oasis.opendocument.text" },
