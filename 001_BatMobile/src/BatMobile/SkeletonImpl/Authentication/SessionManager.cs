@@ -124,11 +124,13 @@ namespace BatMobile.SkeletonImpl.Authentication
         /// </summary>
         private async Task SwitchSpaceAsync()
         {
-            // The loading state and the switching flag are only reset at the end of this method,
-            // so an exception on any later step leaves both set.
+            // The loading state and the switching flag are reset at the end of this method,
+            // even when a later step throws.
             _sessionContext.SetLoadingState(true);
 
             IsSwitchingSpace = true;
+            try
+            {
 
             // The sync prompt is only shown after a space has actually been picked, so cancelling
             // the picker never asks about unsent data.
@@ -187,10 +189,13 @@ namespace BatMobile.SkeletonImpl.Authentication
                 // explicitly no longer available. A null value is ignored.
                 await LogoutFromUnavaibleCurrentSpaceAsync();
             }
-
+            }
+            finally
+            {
             IsSwitchingSpace = false;
 
             _sessionContext.SetLoadingState(false);
+            }
         }
 
         /// <summary>
