@@ -137,6 +137,9 @@ namespace BatMobile.SkeletonImpl.Users.Edition
                 // These commands depend on CanEdit, so their enabled state is refreshed here.
                 CancelCommand.ChangeCanExecute();
                 ModifyPasswordCommand.ChangeCanExecute();
+                DeletePhotoCommand.ChangeCanExecute();
+                AddPhotoCommand.ChangeCanExecute();
+                AnnotatePhotoCommand.ChangeCanExecute();
             }
         }
 
@@ -634,9 +637,9 @@ namespace BatMobile.SkeletonImpl.Users.Edition
             {
                 PhotosHistory.Add(new GalleryAction(itemPJ.PJ.FileName, GalleryPossibleAction.Deleted));
                 Photos.Remove(item);
-                // The selection is cleared, so CheckPhotoChanged compares a null file name with
-                // the stored picture.
-                CurrentItemGallery = null;
+                // The selection moves to a remaining photo, or is cleared when none is left, so
+                // CheckPhotoChanged compares its file name with the stored picture.
+                CurrentItemGallery = Photos.LastOrDefault() as PieceJointeViewModel;
                 OnPropertyChanged("CanValidate");
                 OnPropertyChanged("HasPicture");
             }
