@@ -73,15 +73,18 @@ namespace BatMobile.Structure.Models.Affectations
 				return true;
 			}
 
-			// Any site anywhere below the group makes it relevant, whoever is assigned to that
+			// A site anywhere below the group makes it relevant when the user is assigned to that
 			// site.
 			var allChidren = sitesStructureManager.GetAllChildren(group.Id);
-			if (allChidren.OfType<SiteModel>().Any())
+			foreach (var site in allChidren.OfType<SiteModel>().OfType<IAffectationsSource>().ToList())
 			{
-				return true;
+				if (await (await site.GetAffectationsAsync().NoSync()).IsUserAffectedAsync(userKey).NoSync())
+				{
+					return true;
+				}
 			}
 
-			// Assignments are checked only on descendant groups; ancestors were covered by the
+			// Assignments are checked only on descendants; ancestors were covered by the
 			// trail check above.
 			foreach (var child in allChidren.OfType<SiteGroup>().ToList())
 			{
