@@ -127,9 +127,14 @@ namespace BatMobile.Support
             if (string.IsNullOrWhiteSpace(DebugSpace))
             {
                 var files = await IOHelper.GetFiles(PathFactoryBase.GetUserDirectory(DebugUserId));
-                var database = files.FirstOrDefault();
+                var database = files.FirstOrDefault(f => f.Name.Contains("_database"));
+                if (database == null)
+                {
+                    ErrorMessage = "Base de données introuvable";
+                    return;
+                }
                 // This writes the backing field, so DebugSpace raises no change notification. The
-                // space id is the first file's name up to "_database", for example
+                // space id is the first database file's name up to "_database", for example
                 // "abc_database.db" gives "abc".
                 _debugSpace = database.Name.Substring(0, database.Name.IndexOf("_database"));
             }
