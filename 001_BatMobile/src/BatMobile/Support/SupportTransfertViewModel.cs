@@ -174,6 +174,7 @@ namespace BatMobile.Support
 			finally
 			{
 				IsLoading = false;
+				IsCopying = false;
 			}
 		}
 		#endregion
