@@ -77,6 +77,7 @@ namespace BatMobile.Modules
             if (e.Item is ReserveModuleViewModel item)
             {
                 list.IsVisible = false;
+                IsSecondarySelectionClosed = true;
                 item.OpenCommand.Execute(null);
             }
         }
