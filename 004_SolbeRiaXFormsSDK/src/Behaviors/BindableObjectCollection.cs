@@ -55,7 +55,7 @@ namespace SolbeRia.XForms.SDK.Behaviors
                 // throws before anything changes or is raised.
                 var bindableObject = Items[index];
                 Items[index] = value;
-                this.CollectionChanged?.Invoke(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Replace, value, bindableObject));
+                this.CollectionChanged?.Invoke(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Replace, value, bindableObject, index));
             }
         }
 
