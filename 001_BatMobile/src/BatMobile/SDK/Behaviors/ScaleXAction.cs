@@ -10,7 +10,7 @@ namespace BatMobile.SDK.Behaviors
     public class ScaleXAction : AnimationBase, IAction
     {
         public static readonly BindableProperty FinalScaleProperty =
-            BindableProperty.Create(nameof(FinalScale), typeof(double), typeof(ScaleXAction), 1d, BindingMode.OneWayToSource);
+            BindableProperty.Create(nameof(FinalScale), typeof(double), typeof(ScaleXAction), 1d, BindingMode.OneWay);
 
         public double FinalScale
         {
