@@ -141,7 +141,8 @@ namespace BatMobile.SDK.Controls.Buttons
             // Nothing is tinted or faded when every clicked color is the null sentinel and opacity
             // is 1, the defaults of these properties.
             if (IsColorNull(ClickedBackgroundColor) && IsColorNull(ClickedTextColor) &&
-                IsColorNull(ClickedFirstChildBackgroundColor) && ClickedOpacity == 1)
+                IsColorNull(ClickedFirstChildBackgroundColor) && IsColorNull(ClickedInternalBackgroundColor) &&
+                ClickedOpacity == 1)
                 return;
 
             // All animations are started first and awaited together, so ColorMe completes only
