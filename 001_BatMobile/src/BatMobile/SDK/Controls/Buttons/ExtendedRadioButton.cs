@@ -8,7 +8,7 @@ namespace BatMobile.SDK.Controls.Buttons
     public class ExtendedRadioButton : RadioButton
     {
         public static readonly BindableProperty RadioColorProperty =
-                    BindableProperty.Create("RadioColor", typeof(Color), typeof(ExtendedRadioButton), Color.Black, BindingMode.OneWayToSource);
+                    BindableProperty.Create("RadioColor", typeof(Color), typeof(ExtendedRadioButton), Color.Black, BindingMode.OneWay);
 
         public Color RadioColor
         {
