@@ -144,8 +144,8 @@ namespace SolbeRia.XForms.SDK.Controls.Carousel
 
         private void OnItemsSourceCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            // This shows the first item with no slide and leaves CurrentPosition unchanged.
-            Populate();
+            // This shows the current item again with no slide and leaves CurrentPosition unchanged.
+            Populate(CurrentPosition, CurrentPosition);
         }
 
         private void Populate(int index = 0, int oldIndex = 0)

@@ -111,7 +111,7 @@ namespace BatMobile.SDK.Controls.Carousel
 
         private void OnItemsSourceCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            Populate();
+            Populate(CurrentPosition, CurrentPosition);
         }
 
         private void Populate(int index = 0, int oldIndex = 0)
