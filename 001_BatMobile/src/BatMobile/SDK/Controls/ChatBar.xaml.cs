@@ -135,9 +135,10 @@ namespace BatMobile.SDK.Controls
 
         private void Confirm()
         {
-            if (EditMode && ConfirmEditionCommand.CanExecute(Text))
+            if (EditMode)
             {
-                ConfirmEditionCommand.Execute(Text);
+                if (ConfirmEditionCommand.CanExecute(Text))
+                    ConfirmEditionCommand.Execute(Text);
             }
             else if (ConfirmCreationCommand.CanExecute(Text))
             {
