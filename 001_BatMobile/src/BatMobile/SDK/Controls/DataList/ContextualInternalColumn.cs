@@ -83,10 +83,18 @@ namespace BatMobile.SDK.Controls.DataList
             var taskDLC = column as TaskDataListColumn;
             if (taskDLC != null && Context != null)
             {
+                var requestedContext = Context;
                 TaskInProgress = true;
-                // Context is read again after the await, so a ResetContext during the load can
-                // leave the old row's result in _computedValue.
-                _computedValue = await taskDLC.TaskGetter(Context);
+                // The context is captured before the await; a result for a context replaced by
+                // ResetContext during the load is dropped and a load for the new context follows.
+                var result = await taskDLC.TaskGetter(requestedContext);
+                if (!ReferenceEquals(requestedContext, Context))
+                {
+                    TaskInProgress = false;
+                    OnPropertyChanged("Value");
+                    return;
+                }
+                _computedValue = result;
                 // Raised before TaskInProgress goes false, so a re-read of Value inside this
                 // handler sees a load in progress and starts no new task.
                 OnPropertyChanged("Value");
