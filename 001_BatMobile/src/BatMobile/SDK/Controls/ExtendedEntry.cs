@@ -66,8 +66,8 @@ namespace BatMobile.SDK.Controls
 
         private Color _cachedTextColor;
         /// <summary>
-        /// Set when the entry becomes visible with FocusWhenVisible on, and not cleared in this
-        /// class. Every later size allocation therefore calls Focus while both flags still hold.
+        /// Set when the entry becomes visible with FocusWhenVisible on, and cleared after the
+        /// next size allocation calls Focus, so layout refocuses the entry only once.
         /// </summary>
         private bool _requireFocus;
 
@@ -133,6 +133,7 @@ namespace BatMobile.SDK.Controls
             //on layout of the view iOS/Android needed to focus again for it to refocus
             if (IsVisible && FocusWhenVisible && _requireFocus)
             {
+                _requireFocus = false;
                 Focus();
             }
         }
