@@ -17,6 +17,7 @@ namespace SolbeRia.XForms.SDK.Controls
         private WeakEventHandler<ItemTappedEventArgs> _itemTappedHandler;
         private WeakEventHandler<SelectedItemChangedEventArgs> _itemSelectedHandler;
         private WeakEventHandler<EventArgs> _lifeCycleEffectUnloadedHandler;
+        private WeakEventHandler<EventArgs> _lifeCycleEffectLoadedHandler;
 
         public double MaxHeight
         {
@@ -71,11 +72,12 @@ namespace SolbeRia.XForms.SDK.Controls
 
         private void initEvent()
         {
-            // Handlers are held weakly and are detached when the LifecycleEffect reports Unloaded,
-            // since ListView has no unload event of its own.
+            // Handlers are held weakly, detached when the LifecycleEffect reports Unloaded and
+            // attached again on Loaded, since ListView has no unload event of its own.
             _itemTappedHandler = new WeakEventHandler<ItemTappedEventArgs>(ExtendedListView_ItemTapped);
             _itemSelectedHandler = new WeakEventHandler<SelectedItemChangedEventArgs>(ExtendedListView_ItemSelected);
             _lifeCycleEffectUnloadedHandler = new WeakEventHandler<EventArgs>(LifecycleEffect_Unloaded);
+            _lifeCycleEffectLoadedHandler = new WeakEventHandler<EventArgs>(LifecycleEffect_Loaded);
 
             ItemTapped += _itemTappedHandler.Handler;
             ItemSelected += _itemSelectedHandler.Handler;
@@ -84,6 +86,7 @@ namespace SolbeRia.XForms.SDK.Controls
             // since Xamarin.Forms.ListView does not have Unloaded or Disappeared event.
             var effect = new LifecycleEffect();
             effect.Unloaded += _lifeCycleEffectUnloadedHandler.Handler;
+            effect.Loaded += _lifeCycleEffectLoadedHandler.Handler;
             Effects.Add(effect);
         }
 
@@ -99,9 +102,17 @@ namespace SolbeRia.XForms.SDK.Controls
             ItemTappedCommand?.Execute(e.Item);
         }
 
+        private void LifecycleEffect_Loaded(object sender, EventArgs e)
+        {
+            ItemTapped -= _itemTappedHandler.Handler;
+            ItemSelected -= _itemSelectedHandler.Handler;
+            ItemTapped += _itemTappedHandler.Handler;
+            ItemSelected += _itemSelectedHandler.Handler;
+        }
+
         private void LifecycleEffect_Unloaded(object sender, EventArgs e)
         {
-            // After this runs, taps and selections no longer reach the commands.
+            // After this runs, taps and selections no longer reach the commands until Loaded.
             ItemTapped -= _itemTappedHandler.Handler;
             ItemSelected -= _itemSelectedHandler.Handler;
         }

@@ -61,6 +61,7 @@ namespace BatMobile.SDK.Controls
         private WeakEventHandler<ItemTappedEventArgs> _itemTappedHandler;//prevent memory leak
         private WeakEventHandler<SelectedItemChangedEventArgs> _itemSelectedHandler;
         private WeakEventHandler<EventArgs> _lifeCycleEffectUnloadedHandler;
+        private WeakEventHandler<EventArgs> _lifeCycleEffectLoadedHandler;
         public ExtendedListView() : base()
         {
             initEvent();
@@ -72,21 +73,23 @@ namespace BatMobile.SDK.Controls
         }
 
         /// <summary>
-        /// Both constructors call this. The tap and select handlers are attached only here.
+        /// Both constructors call this. The tap and select handlers are attached here and again on Loaded.
         /// </summary>
         private void initEvent()
         {
             _itemTappedHandler = new WeakEventHandler<ItemTappedEventArgs>(ExtendedListView_ItemTapped);
             _itemSelectedHandler = new WeakEventHandler<SelectedItemChangedEventArgs>(ExtendedListView_ItemSelected);
             _lifeCycleEffectUnloadedHandler = new WeakEventHandler<EventArgs>(LifecycleEffect_Unloaded);
+            _lifeCycleEffectLoadedHandler = new WeakEventHandler<EventArgs>(LifecycleEffect_Loaded);
 
             ItemTapped += _itemTappedHandler.Handler;
             ItemSelected += _itemSelectedHandler.Handler;
 
             var lifeCycle = new LifecycleEffect();
-            // On Unloaded the tap and select handlers are detached. Nothing in this class attaches
-            // them again, so commands stop firing after unload.
+            // On Unloaded the tap and select handlers are detached. On Loaded they are attached
+            // again, so commands fire after the view is shown again.
             lifeCycle.Unloaded += _lifeCycleEffectUnloadedHandler.Handler;
+            lifeCycle.Loaded += _lifeCycleEffectLoadedHandler.Handler;
             Effects.Add(lifeCycle);
         }
 
@@ -98,6 +101,14 @@ namespace BatMobile.SDK.Controls
         private void ExtendedListView_ItemTapped(object sender, ItemTappedEventArgs e)
         {
             ItemTappedCommand?.Execute(e.Item);
+        }
+
+        private void LifecycleEffect_Loaded(object sender, EventArgs e)
+        {
+            ItemTapped -= _itemTappedHandler.Handler;
+            ItemSelected -= _itemSelectedHandler.Handler;
+            ItemTapped += _itemTappedHandler.Handler;
+            ItemSelected += _itemSelectedHandler.Handler;
         }
 
         private void LifecycleEffect_Unloaded(object sender, EventArgs e)
