@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.Text;
 using Xamarin.Forms;
 
 namespace BatMobile.SDK.Controls
@@ -78,16 +80,46 @@ namespace BatMobile.SDK.Controls
         {
             // Matching ignores case and accents. The indexes found here are then used to cut the
             // original text.
-            var full = SolbeRia.XForms.SDK.Utils.Tools.RemoveDiacritics(fullString.ToLower());
-            var search = SolbeRia.XForms.SDK.Utils.Tools.RemoveDiacritics(searchstring.ToLower());
+            var map = new List<int>();
+            for (var i = 0; i < fullString.Length; i++)
+                if (!IsMark(fullString[i]))
+                    map.Add(i);
+            var full = SolbeRia.XForms.SDK.Utils.Tools.RemoveDiacritics(StripMarks(fullString).ToLower());
+            var search = SolbeRia.XForms.SDK.Utils.Tools.RemoveDiacritics(StripMarks(searchstring).ToLower());
             var minIndex = full.IndexOf(search);
             while (minIndex != -1)
             {
-                yield return minIndex;
+                yield return map[minIndex];
                 // The search resumes after the end of each match, so matches never overlap: "aa"
                 // in "aaa" yields only index 0.
                 minIndex = full.IndexOf(search, minIndex + search.Length);
             }
+        }
+
+        private static bool IsMark(char c)
+        {
+            return CharUnicodeInfo.GetUnicodeCategory(c) == UnicodeCategory.NonSpacingMark;
+        }
+
+        private static string StripMarks(string s)
+        {
+            var sb = new StringBuilder();
+            foreach (var c in s)
+                if (!IsMark(c))
+                    sb.Append(c);
+            return sb.ToString();
+        }
+
+        private static int MatchLength(string fullText, int from, int keptCount)
+        {
+            var end = from;
+            while (end < fullText.Length && (keptCount > 0 || IsMark(fullText[end])))
+            {
+                if (!IsMark(fullText[end]))
+                    keptCount--;
+                end++;
+            }
+            return end - from;
         }
 
         /// <summary>
@@ -99,6 +131,7 @@ namespace BatMobile.SDK.Controls
             var items = new List<HighlightIndex>();
             var lastIndex = 0;
             var enumIdx = AllIndexesOf(fullText, highlightedText);
+            var keptCount = StripMarks(highlightedText).Length;
             foreach (var idx in enumIdx)
             {
                 // Adds a plain segment only when there is a gap before this match.
@@ -107,8 +140,9 @@ namespace BatMobile.SDK.Controls
                     items.Add(new HighlightIndex(lastIndex, idx - lastIndex,false));
                     lastIndex = idx;
                 }
-                items.Add(new HighlightIndex(idx,highlightedText.Length,true));
-                lastIndex = idx+highlightedText.Length;
+                var matchLength = MatchLength(fullText, idx, keptCount);
+                items.Add(new HighlightIndex(idx,matchLength,true));
+                lastIndex = idx+matchLength;
             }
             // Adds any unmatched text after the last match as a final plain segment.
             if(lastIndex <fullText.Length)
