@@ -40,7 +40,7 @@ namespace BatMobile.SDK.Controls
                     // set Date again. Null also leaves the picker unchanged.
                     if (date != ApplicationServices.NO_DATE_SELECTED && date != nullableDatePicker.Date)
                     {
-                        nullableDatePicker.Date = date.ToUniversalTime();
+                        nullableDatePicker.Date = date;
                     }
                 }
             }
