@@ -89,7 +89,8 @@ namespace BatMobile.SDK.Controls
                     // Hidden only after the fade-out finishes, so the cover fades instead of
                     // vanishing.
                     await loader.mainLayout.FadeTo(0d, 300, Easing.Linear);
-                    loader.IsVisible = false;
+                    if (!loader.ShowLoader)
+                        loader.IsVisible = false;
                 }
             }
         }
