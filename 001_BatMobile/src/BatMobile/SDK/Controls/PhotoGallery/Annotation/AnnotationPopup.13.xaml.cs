@@ -80,12 +80,16 @@ namespace BatMobile.SDK.Controls.PhotoGallery.Annotation
             
             ContainerColor.BindingContext = ViewModel.ColorItem;
             
-            SKCanvasViewCanvas.PaintSurface += (_, e) => ViewModel.OnPaintSurface(e);
+            SKCanvasViewCanvas.PaintSurface -= SKCanvasViewCanvasOnPaintSurface;
+            SKCanvasViewCanvas.PaintSurface += SKCanvasViewCanvasOnPaintSurface;
+            SKCanvasViewCanvas.Touch -= SKCanvasViewCanvasOnTouch;
             SKCanvasViewCanvas.Touch += SKCanvasViewCanvasOnTouch;
             
             ViewModel.CanvasHelper.InvalidateCanvas();
         }
         
+        private void SKCanvasViewCanvasOnPaintSurface(object sender, SKPaintSurfaceEventArgs e) => ViewModel.OnPaintSurface(e);
+
         private void SKCanvasViewCanvasOnTouch(object sender, SKTouchEventArgs e)
         {
             ViewModel.OnTouch(e);
