@@ -415,7 +415,10 @@ namespace BatMobile.SDK.Controls
                     // Adding and removing go straight into the bound list, so the caller's
                     // collection fires CollectionChanged, which calls back into UpdateItems and
                     // re-syncs every item from ItemsSelected.
-                    ItemsSelected?.Add(i);
+                    if (ItemsSelected != null && !ItemsSelected.Contains(i))
+                    {
+                        ItemsSelected.Add(i);
+                    }
                 }
                 else
                 {
@@ -449,7 +452,7 @@ namespace BatMobile.SDK.Controls
             if (ItemsSource is IEnumerable<object> items)
             {
                 // Clearing first means the internal items are recreated on every source change, so
-                // their selection state is restored only on the next UpdateItems, not here.
+                // their selection state is restored by the UpdateItems call after the rebuild.
                 ItemsInternalSource.Clear();
                 ItemsInternalSource.AddRange(items.Select(i =>
                 {
@@ -462,6 +465,7 @@ namespace BatMobile.SDK.Controls
                         return new SelectorItem(i);
                     }
                 }));
+                UpdateItems();
             }
         }
 
@@ -520,7 +524,7 @@ namespace BatMobile.SDK.Controls
                 {
                     if (selectorItem != null)
                     {
-                        selectorItem.ApplySelection(ItemSelected == selectorItem.Value);
+                        selectorItem.ApplySelection(Equals(ItemSelected, selectorItem.Value));
                     }
                 }
             }
