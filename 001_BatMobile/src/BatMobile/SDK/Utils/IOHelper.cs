@@ -348,11 +348,14 @@ namespace BatMobile.SDK.Utils
         /// </summary>
         public static async Task DeleteFolder(string targetPath)
         {
+            var keyPath = !string.Equals(targetPath, "/") && targetPath.EndsWith("/")
+                              ? targetPath.Remove(targetPath.Length - 1)
+                              : targetPath;
             var keys = _directoriesPreparedCache.Keys.ToList();
             foreach (string key in keys)
             {
                 // Substring match: deleting "/a/b" also drops "/a/b/c" and "/x/a/b".
-                if (key is not null && (string.Equals(targetPath, key) || key.Contains(targetPath)))
+                if (key is not null && (string.Equals(keyPath, key) || key.Contains(keyPath)))
                 {
                     _directoriesPreparedCache.TryRemove(key, out var tmp);
                     tmp = null;
