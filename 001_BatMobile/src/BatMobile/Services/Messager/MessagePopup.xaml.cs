@@ -51,9 +51,9 @@ namespace BatMobile.Services.Messager
 
             // A null Confirmed value tells the caller the popup was closed without a yes or no
             // answer.
-            CloseCommand = new Command(() => _messageTcs.SetResult(new MessageResult(default, Toggle)));
-            ConfirmCommand = new Command(() => _messageTcs.SetResult(new MessageResult(true, Toggle)));
-            CancelCommand = new Command(() => _messageTcs.SetResult(new MessageResult(false, Toggle)));
+            CloseCommand = new Command(() => _messageTcs.TrySetResult(new MessageResult(default, Toggle)));
+            ConfirmCommand = new Command(() => _messageTcs.TrySetResult(new MessageResult(true, Toggle)));
+            CancelCommand = new Command(() => _messageTcs.TrySetResult(new MessageResult(false, Toggle)));
             // When there is no toggle, CanExecute is false, which disables the button, and the
             // XAML trigger then hides it.
             ToggleCommand = new Command(() => Toggle?.SwitchToggle(), () => Toggle != null);
