@@ -38,8 +38,13 @@ namespace BatMobile.Site.Plan.Reserves
             {
                 // Subscribing to the new collection and unsubscribing from the old one keeps a
                 // replaced collection from still driving this layer.
+                defectsLayer.mainLayout.Children.Clear();
                 if (newValue is ObservableCollection<ReserveItemViewModel> newObservableCollection)
+                {
                     newObservableCollection.CollectionChanged += defectsLayer.OnDefectsChanged;
+                    foreach (var item in newObservableCollection)
+                        defectsLayer.AddPastille(item);
+                }
                 if (oldValue is ObservableCollection<ReserveItemViewModel> oldObservableCollection)
                     oldObservableCollection.CollectionChanged -= defectsLayer.OnDefectsChanged;
             }
