@@ -270,6 +270,7 @@ namespace BatMobile.Skeleton.Authentication
             catch (SpaceAccessForbiddenException)
             {
                 // No error message is shown for a forbidden space.
+                IsLoading = false;
                 return;
             }
             catch (Exception e)
