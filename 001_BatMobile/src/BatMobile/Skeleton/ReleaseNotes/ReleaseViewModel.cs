@@ -63,7 +63,7 @@ namespace BatMobile.Skeleton.ReleaseNotes
 
         public bool ImageVisible => ImagePath != "";
 
-        public bool VideoVisible => VideoPath != "";
+        public bool VideoVisible => !string.IsNullOrEmpty(VideoPath);
 
         public string PreviousVersionLabel { get; set; }
 
@@ -90,7 +90,7 @@ namespace BatMobile.Skeleton.ReleaseNotes
 
         private void UpdateVideoResource()
         {
-            if (VideoPath != "")
+            if (!string.IsNullOrEmpty(VideoPath))
             {
                 // An absolute URI streams. Otherwise the path names a bundled resource.
                 if (Uri.IsWellFormedUriString(VideoPath, UriKind.Absolute))
