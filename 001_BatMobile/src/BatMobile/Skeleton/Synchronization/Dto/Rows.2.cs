@@ -17,7 +17,7 @@ namespace BatMobile.Skeleton.Synchronization.Dto
         public Row this[int index]
         {
             get => rows[index];
-            set => rows.Insert(index, value);
+            set => rows[index] = value;
         }
 
         public IEnumerator<Row> GetEnumerator()
@@ -85,7 +85,7 @@ namespace BatMobile.Skeleton.Synchronization.Dto
         public Row<T> this[int index]
         {
             get => rows[index];
-            set => rows.Insert(index, value);
+            set => rows[index] = value;
         }
 
         public IEnumerator<Row<T>> GetEnumerator()
