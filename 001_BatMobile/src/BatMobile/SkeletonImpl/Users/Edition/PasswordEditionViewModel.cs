@@ -156,14 +156,20 @@ namespace BatMobile.SkeletonImpl.Users.Edition
 
         /// <summary>
         /// Runs one request per qualifying edit; an answer arriving after the password has changed
-        /// again is still stored as the current verdict.
+        /// again is discarded.
         /// </summary>
         protected async System.Threading.Tasks.Task ComputeServerValidationAsync()
         {
+            string password = MainPassword;
             MainPasswordBlackListValidationComputing = true;
 
             PasswordValidationService validationService = new PasswordValidationService();
-            MainPasswordBlackListValid = await validationService.ValidatePasswordAsync(MainPassword);
+            var result = await validationService.ValidatePasswordAsync(password);
+            if (!string.Equals(password, MainPassword))
+            {
+                return;
+            }
+            MainPasswordBlackListValid = result;
 
             MainPasswordBlackListValidationComputing = false;
         }
