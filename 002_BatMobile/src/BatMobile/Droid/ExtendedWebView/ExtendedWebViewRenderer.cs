@@ -26,14 +26,13 @@ namespace BatMobile.Droid.ExtendedWebView
         {
             base.OnElementChanged(e);
 
-            if (Element is BatMobile.SDK.Controls.ExtendedWebView webView)
             {
-                if (e.OldElement != null)
+                if (e.OldElement is BatMobile.SDK.Controls.ExtendedWebView oldWebView)
                 {
                     Control.RemoveJavascriptInterface(_jsBrige);
-                    webView.Cleanup();
+                    oldWebView.Cleanup();
                 }
-                if (e.NewElement != null)
+                if (e.NewElement is BatMobile.SDK.Controls.ExtendedWebView)
                 {
                     // The injected script calls the interface registered below, so both must use
                     // the same _jsBrige name.
