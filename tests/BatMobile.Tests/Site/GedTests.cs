@@ -54,5 +54,33 @@ namespace BatMobile.Tests.Site
             await folder.BreadcrumbGoToRootCommand.ExecuteAsync();
             Assert.Same(root, ((GedPage)SiteData.CurrentPage).ViewModel);
         });
+
+        /// <summary>
+        /// A document stored in the current attachments format (no old attachments blob) keeps its attachment through
+        /// the sign-in's attachments migration, which runs for a store last synchronized before 14.0.0.
+        /// </summary>
+        [Fact]
+        public void GedAttachmentsMigration_KeepsTheAttachmentsOfADocumentWithoutOldBlob() => AppTestHost.Run(async () =>
+        {
+            string id = Guid.NewGuid().ToString("N");
+            var user = JsonConvert.DeserializeObject<BatMobile.Skeleton.Users.UserDto>($"{{'id':'{id}','username':'{id}','userKey':'{id}','enabled':true,'typeBySpace':{{'space':{(int)BatMobile.Skeleton.Users.ApplicationStatus.Administrator}}}}}");
+            var space = new BatMobile.Skeleton.Spaces.SpaceDto { SourceId = "space", Organization = new BatMobile.Skeleton.Spaces.OrganizationDto { Id = "org" } };
+            await AppTestHost.SignInAsync(user, space, async () =>
+            {
+                var states = await BatMobile.Skeleton.Synchronization.SerializedSiteStates.GetInstanceAsync();
+                states.SetLastSynchroVersion("site" + id, "13.2.0");
+                await states.SaveForImport();
+                await JsonConvert.DeserializeObject<MyBaseDoc>($"{{'_id':'doc{id}','AttachmentName':'a.pdf','RelativePath':'\\\\Plans','ancestorId':'site{id}',"
+                    + "'_attachments':{'a.pdf':{'content_type':'application/pdf','revpos':1,'length':3}}}").SaveForImport();
+            });
+            // The sites page's load ran the migrations.
+            Assert.NotNull(await BatMobile.Skeleton.Save.LazySerialization.GetAsync<BatMobile.Database.Migration.ExecutedMigration>("GedAttachmentsMigration"));
+
+            BatMobile.Skeleton.Save.SerializationCache.Instance.Flush();
+            var doc = await BatMobile.Skeleton.Save.LazySerialization.GetAsync<MyBaseDoc>("doc" + id);
+            // The document still reads, with its attachment.
+            Assert.NotNull(doc);
+            Assert.Equal(3, doc.FileSize);
+        });
     }
 }
