@@ -37,5 +37,28 @@ namespace BatMobile.Tests.Data
             Assert.Equal("Report.pdf", done?.Description);
             Assert.Equal("PDF", File.ReadAllText(done.ReturningData));
         });
+
+        /// <summary>
+        /// A pending export job whose poll fails (the server briefly unavailable) is kept, so a later poll still learns
+        /// that its report is ready.
+        /// </summary>
+        [Fact]
+        public void PendingJob_IsKeptWhenItsPollFails() => AppTestHost.Run(async () =>
+        {
+            string jobId = "job" + System.Guid.NewGuid().ToString("N");
+            using var s = await DataSession.CreateAsync(stored: async () => await new BatMobile.Export.Jobs.ExportJob
+            {
+                Id = jobId, Name = "Report", IsVisible = true, ExportStatus = BatMobile.Export.Jobs.ExportStatus.Pending,
+                Tags = new System.Collections.Generic.Dictionary<BatMobile.Export.ExportTag, string> { { BatMobile.Export.ExportTag.ExportPipelineId, "pipe1" } }
+            }.SaveForImport());
+            s.Answer = (method, url, body) => url.Contains(jobId) ? (503, "") : null;
+
+            // One poll of the pending jobs, as the fetch service runs it at its interval.
+            await (Task)typeof(BatMobile.Export.ExportPipelinesFetchService).GetMethod("FetchExportPipelinesAsync", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Invoke(BatMobile.Export.ExportPipelinesFetchService.Instance, new object[] { System.Threading.CancellationToken.None });
+
+            Assert.Contains(await BatMobile.Database.Accessors.ExportAccessor.GetAllExportJobsAsync(), j => j.Id == jobId);
+            Assert.Contains(s.Requests, r => r.StartsWith("GET ") && r.Contains(jobId));
+        });
     }
 }
