@@ -62,5 +62,23 @@ namespace BatMobile.Tests.Site
             var scanner = await BatMobile.Tests.Minutes.MinutesSpace.PopupAsync<BatMobile.ResourceNavigation.QRCodeScannerPopup>();
             ((BatMobile.ResourceNavigation.QRCodeScannerViewModel)scanner.BindingContext).CancelCommand.Execute(null);
         });
+
+        /// <summary>Cancelling the scanner while it shows an accepted code's check ends the scan without an error.</summary>
+        [Fact]
+        public void Scanner_CancelDuringTheAcceptedCodesCheck_EndsTheScan() => AppTestHost.Run(async () =>
+        {
+            var d = await SiteData.CreateAsync();
+            await OpenSiteHomeAsync(d);
+
+            BatMobile.Host.Platform.HostScreen.Tap(BatMobile.Host.Platform.HostScreen.Find(Wording.Skeleton.qrCodeScanTitle, "menu"));
+            var scanner = await BatMobile.Tests.Minutes.MinutesSpace.PopupAsync<BatMobile.ResourceNavigation.QRCodeScannerPopup>();
+            var vm = (BatMobile.ResourceNavigation.QRCodeScannerViewModel)scanner.BindingContext;
+            // The camera reads a part's link; the check shows for 1.5 s, and the user cancels meanwhile.
+            var scan = vm.ScanAsync(new ZXing.Result($"batmobile://partnavigation?rootId={d.Site.Id}&partId={d.Root.Id}", null, null, ZXing.BarcodeFormat.QR_CODE));
+            Assert.True(vm.IsValid);
+            await vm.CancelCommand.ExecuteAsync();
+            await scan;
+            Assert.Empty(Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack);
+        });
     }
 }
