@@ -82,5 +82,42 @@ namespace BatMobile.Tests.Site
             Assert.NotNull(doc);
             Assert.Equal(3, doc.FileSize);
         });
+
+        /// <summary>
+        /// A document the server keeps refusing (401): a token refresh that fails reaches its download, and the next
+        /// download refreshes once, asks again and ends in a message.
+        /// </summary>
+        [Fact]
+        public void Ged_ADocumentStillRefusedAfterATokenRefresh_EndsInAMessage() => AppTestHost.Run(async () =>
+        {
+            var d = await SiteData.CreateAsync();
+            foreach (var name in new[] { "a.pdf", "b.txt" })
+            {
+                await JsonConvert.DeserializeObject<MyBaseDoc>($"{{'_id':'{name}','AttachmentName':'{name}','RelativePath':'\\\\','ancestorId':'{d.Site.Id}',"
+                    + $"'_attachments':{{'{name}':{{'content_type':'text/plain','revpos':1,'length':3}}}}}}").SaveForImport();
+            }
+            await new BatMobile.Site.SiteTileViewModel(d.Site).OpenSiteAsync();
+            var home = (MultiModulesViewModel)((MultiModulesPage)SiteData.CurrentPage).ViewModel;
+            await AppTestHost.Until(() => !home.IsLoading);
+            await ((ApplicationModuleTileViewModel)home.Modules.Single(m => m.Model.Module == ApplicationModule.GED)).OpenCommand.ExecuteAsync();
+            var root = (GedViewModel)Assert.IsType<GedPage>(SiteData.CurrentPage).ViewModel;
+            await AppTestHost.Until(() => !root.IsLoading && root.TilesList.OfType<GedTileViewModel>().Count() == 2);
+            var docs = root.TilesList.OfType<GedTileViewModel>().ToList();
+
+            // The first refresh fails on the server's side, the next ones give new tokens.
+            var asked = new List<string>();
+            int refreshes = 0;
+            using var server = Framework.FrameworkApp.Serve((r, b) => !r.Url.AbsolutePath.EndsWith("/refresh") ? (401, "{}")
+                : ++refreshes == 1 ? (500, "down") : (200, $"{{\"access_token\":\"a{refreshes}\",\"refresh_token\":\"r{refreshes}\"}}"), asked);
+            AppTestHost.SignedInOnlineAt((string)AppTestHost.SettingsJson["DefaultHostApi"]);
+            await Assert.ThrowsAsync<SolbeRia.PCL.SDK.Authentication.Exceptions.ServerException>(() => docs[0].OpenCommand.ExecuteAsync());
+
+            var open = docs[1].OpenCommand.ExecuteAsync();
+            await AppTestHost.Until(() => open.IsCompleted);
+            await open;
+            Assert.Equal(new[] { "a.pdf", "refresh", "b.txt", "refresh", "b.txt" }, asked.Select(a => a.Split('/').Last()));
+            Assert.Equal($"{Wording.Skeleton.errorResourceRecovery} {Wording.Skeleton.error} : {System.Net.HttpStatusCode.Unauthorized}", SiteData.Alerts.Single());
+            Assert.False(docs[1].DocumentDownloaded);
+        });
     }
 }
