@@ -132,6 +132,32 @@ namespace BatMobile.Tests.Minutes
             Assert.True(MinutesSpace.Shows(string.Format(BatMobile.Wording.Minutes.itemAndChildrenAddedToClipboard, 2)), string.Join("\n", HostScreen.Lines()));
         });
 
+        /// <summary>
+        /// H2 planning: a note hidden from the planning in its editor (its menu) and validated stays hidden when it is
+        /// opened again and validated.
+        /// </summary>
+        [Fact]
+        public void NoteHiddenFromThePlanning_StaysHiddenWhenOpenedAgain() => AppTestHost.Run(async () =>
+        {
+            var (site, minute, menu) = await MinuteMenuTests.OpenMinuteAsync();
+            var (page, tree) = await OpenTreeAsync<NotesMinuteTreeViewModel>(menu, MinuteCreationHelper.ProgressSubSectionId);
+            MinutesSpace.Tap(BatMobile.Wording.Minutes.addNote);
+            await MinutesSpace.PopupAsync<MinuteElementNoteEditionPopup>();
+            MinutesSpace.Tap("<f142>");
+            var options = await MinutesSpace.PopupAsync<SolbeRia.XForms.SDK.Controls.Buttons.DropDown.DropDownPopupMenu>();
+            MinutesSpace.Tap(BatMobile.Wording.Minutes.planningHideElement);
+            await AppTestHost.Until(() => !Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Contains(options));
+            await WriteAsync<MinuteElementNoteEditionPopup>("Scaffold");
+            await AppTestHost.Until(() => MinutesSpace.Shows("Scaffold"));
+            var note = ((INode<MinuteElementViewModelBase>)tree.RootNode.Items.Single()).Data.Element;
+            Assert.False(note.IsShownInPlanning);
+
+            MinutesSpace.Tap("Scaffold", "tap");
+            await WriteAsync<MinuteElementNoteEditionPopup>("Scaffold");
+
+            Assert.False(note.IsShownInPlanning);
+        });
+
         /// <summary>H2 weather: the weather page's button adds an entry, written in its popup, shown and saved.</summary>
         [Fact]
         public void WeatherEntry_AddedFromThePage_IsShownAndSaved() => AppTestHost.Run(async () =>
