@@ -17,6 +17,8 @@ using System.Threading.Tasks;
 using BatMobile.Site.CompteRendu.Views.MinuteMenu;
 using BatMobile.Host.Platform;
 using Xunit;
+using BatMobile.Site.CompteRendu.Views.MinutesList;
+using BatMobile.Skeleton.Save;
 
 namespace BatMobile.Tests.Minutes
 {
@@ -156,6 +158,38 @@ namespace BatMobile.Tests.Minutes
             await WriteAsync<MinuteElementNoteEditionPopup>("Scaffold");
 
             Assert.False(note.IsShownInPlanning);
+        });
+
+        /// <summary>
+        /// H2: a note stored (as a sync stores it) with a span nested in a coloured span, text after it, shows all its
+        /// text in the tree.
+        /// </summary>
+        [Fact]
+        public void StoredNoteWithANestedSpan_ShowsAllItsText() => AppTestHost.Run(async () =>
+        {
+            var (site, minute, menu) = await MinuteMenuTests.OpenMinuteAsync();
+            var general = await minute.GetGeneralNotesAsync();
+            var progress = (MinuteSubSectionWithElements)general.GetSubSection(MinuteCreationHelper.ProgressSubSectionId);
+            var note = new MinuteElementNote(IdFactory.CreateId(typeof(MinuteElementNote)), 1, menu.MinuteVM.MinuteInfos.Date)
+            {
+                Content = "<div><span style=\"color: #ff0000;\">Pour <span style=\"color: #0000ff;\">the</span> slab</span></div>"
+            };
+            progress.Elements.Add(note);
+            progress.Structure["Root"] = new System.Collections.Generic.List<string> { note.Id };
+            await general.SaveForImport();
+            SerializationCache.Instance.Flush();
+            // Back to the list, the minute opened again reads what is stored.
+            HostScreen.Back();
+            await AppTestHost.Until(() => AppViewModel.Instance.Nav.CurrentPage is MinutesListPage);
+            HostScreen.Tap(HostScreen.Lines().First(l => l.Kind == "row" && l.Text.Contains("Weekly")).Number);
+            await AppTestHost.Until(() => AppViewModel.Instance.Nav.CurrentPage is MinuteMenuPage shown && shown.ViewModel != menu);
+            menu = (MinuteMenuViewModel)((MinuteMenuPage)AppViewModel.Instance.Nav.CurrentPage).ViewModel;
+            await AppTestHost.Until(() => !menu.IsLoading);
+
+            var (page, tree) = await OpenTreeAsync<NotesMinuteTreeViewModel>(menu, MinuteCreationHelper.ProgressSubSectionId);
+            await AppTestHost.Until(() => MinutesSpace.Shows("slab"));
+
+            Assert.True(MinutesSpace.Shows("Pour the slab"), string.Join("\n", HostScreen.Lines()));
         });
 
         /// <summary>H2 weather: the weather page's button adds an entry, written in its popup, shown and saved.</summary>
