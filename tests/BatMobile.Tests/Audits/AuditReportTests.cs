@@ -23,6 +23,31 @@ namespace BatMobile.Tests.Audits
 {
     public class AuditReportTests : SignedInTests
     {
+        /// <summary>G3: an audit with no element yet → its list → the filters' number: the range filter loads (its upper bound 0).</summary>
+        [Fact]
+        public void NumberFilterOfAnEmptyListLoads() => AppTestHost.Run(async () =>
+        {
+            var d = await Site.SiteData.CreateAsync();
+            await d.AddPartAsync<PlanModel>(d.Root, "Plan A");
+            await new AuditModule(d.Site.Id, AuditModule.GetDefaultAuditModuleId(d.Site.Id)) { IsDefault = true }.SaveForImport();
+
+            await SiteData.TapShownAsync("Site A");
+            await SiteData.TapShownAsync("Audit");
+            await SiteData.TapShownAsync("Audit", exact: true);
+            await AppTestHost.Until(() => Site.SiteData.CurrentPage is SectionPage section && !section.ViewModel.IsLoading);
+            SiteData.Tap(Wording.Business.goToList, "tool");
+            await AppTestHost.Until(() => Site.SiteData.CurrentPage is AuditElementsListPage);
+            var list = (AuditElementsListViewModel)((AuditElementsListPage)Site.SiteData.CurrentPage).ViewModel;
+            await AppTestHost.Until(() => !list.IsLoading && list.DisplayedElements != null);
+            SiteData.Tap("<e17c>", "tool");
+            await SiteData.TapShownAsync(Wording.Skeleton.numberUppercase);
+            BatMobile.SDK.Controls.Filters.Filter.RangeFilterViewModel range = null;
+            await AppTestHost.Until(() => (range = HostScreen.CurrentPage().BindingContext as BatMobile.SDK.Controls.Filters.Filter.RangeFilterViewModel) != null);
+
+            await AppTestHost.Until(() => range.IsLoaded && !range.IsLoading);
+            Assert.Equal("0", range.ToValue);
+        });
+
         /// <summary>G3: audit tile → section → list: the form title's filter keeps one element; the report asked for sends its options (the shown form's columns, the options picked on screen) and the pipeline lands in the inbox.</summary>
         [Fact]
         public void ListFiltersElementsAndReportRequestIsSent() => AppTestHost.Run(async () =>
