@@ -219,6 +219,58 @@ namespace BatMobile.Tests.Minutes
             Assert.Equal(("Heavy rain", 1), (MinuteElementHtmlSanitizer.GetStringContent(subSection.Elements.Single()), ((MinuteElementNote)subSection.Elements.Single()).Pictures.Count));
         });
 
+        /// <summary>
+        /// H2 weather: a photo deleted in an entry's editor, once validated, is gone from the app's storage when the
+        /// server never had it, and is kept there only to tell the server of its removal when it had.
+        /// </summary>
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void WeatherEntry_PhotoDeleted_IsRemovedFromStorage(bool knownToServer) => AppTestHost.Run(async () =>
+        {
+            var (site, minute, menu) = await MinuteMenuTests.OpenMinuteAsync();
+            var (page, tree) = await OpenTreeAsync<IntemperiesMinuteTreeViewModel>(menu, "WeatherSubSection");
+            MinutesSpace.Tap(BatMobile.Wording.Minutes.addingBadWeather);
+            var photo = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.Guid.NewGuid().ToString("N") + ".png");
+            using (var image = SkiaSharp.SKImage.FromBitmap(new SkiaSharp.SKBitmap(40, 30)))
+                System.IO.File.WriteAllBytes(photo, image.Encode(SkiaSharp.SKEncodedImageFormat.Png, 100).ToArray());
+            AppTestHost.PickedFile = photo;
+            await MinutesSpace.PopupAsync<IntemperieEditionPopup>();
+            HostScreen.Tap(HostScreen.Lines().First(l => l.Text == "<f03e> | <f067>").Number);
+            await MinutesSpace.PopupAsync<BatMobile.SDK.Controls.PhotoGallery.Annotation.AnnotationPopup>();
+            HostScreen.Tap(HostScreen.Find("<f00c>", "row"));
+            await AppTestHost.Until(() => ((IntemperieEditionViewModel)Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Last().BindingContext).Pictures.Any());
+            await WriteAsync<IntemperieEditionPopup>("Heavy rain");
+            await AppTestHost.Until(() => MinutesSpace.Shows("Heavy rain"));
+            var subSection = (MinuteSubSectionWithElements)(await minute.GetGeneralNotesAsync()).GetSubSection("WeatherSubSection");
+            await AppTestHost.Until(() => ((MinuteElementNote)subSection.Elements.SingleOrDefault())?.Pictures.Count == 1);
+            string pictureId = ((MinuteElementNote)subSection.Elements.Single()).Pictures.Single();
+            if (knownToServer)
+            {
+                var stored = await BatMobile.Skeleton.Save.LazySerialization.GetAsync<MinuteElementPicture>(pictureId);
+                stored.Revision = "1-a";
+                await stored.Save();
+            }
+
+            // The entry's row opens it again; the gallery's bin deletes the photo, confirmed, and the entry is validated.
+            MinutesSpace.Tap("Heavy rain", "tap");
+            var popup = await MinutesSpace.PopupAsync<IntemperieEditionPopup>();
+            HostScreen.Tap(HostScreen.Lines().First(l => l.Kind == "row" && l.Text.EndsWith(".jpg")).Number);
+            HostScreen.Tap(HostScreen.Lines().SkipWhile(l => l.Text?.EndsWith(".jpg") != true).First(l => l.Text == "<f2ed>").Number);
+            var editor = (IntemperieEditionViewModel)popup.BindingContext;
+            await AppTestHost.Until(() => !editor.Pictures.Any());
+            HostScreen.Tap(HostScreen.Lines().First(l => (l.View as SolbeRia.XForms.SDK.Controls.Buttons.ContentButton)?.Command == editor.ValidateCommand).Number);
+            await AppTestHost.Until(() => !Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Contains(popup));
+            await AppTestHost.Until(() => !((MinuteElementNote)subSection.Elements.Single()).Pictures.Any());
+
+            // What the storage holds, not the app's cache.
+            BatMobile.Skeleton.Save.SerializationCache.Instance.RemoveObject(pictureId);
+            var kept = await BatMobile.Skeleton.Save.LazySerialization.GetAsync<MinuteElementPicture>(pictureId);
+            Assert.Equal(knownToServer, kept != null);
+            if (knownToServer)
+                Assert.Equal(CouchDB.Document.ActionFlag.ToRemove, kept.ActionFlag);
+        });
+
         /// <summary>H2 delays: a task's delay counts from its expected end (or the custom date) to the minute's date.</summary>
         [Theory]
         [InlineData(DateFormat.Day, DelayComputationMode.Auto, MinuteNoteState.Todo, 10)]
