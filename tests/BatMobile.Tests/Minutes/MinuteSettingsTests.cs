@@ -88,6 +88,30 @@ namespace BatMobile.Tests.Minutes
         });
 
         /// <summary>
+        /// H3 rule: a general sub-section added and then deleted before going back is not sent to the server as added
+        /// (nor moved) after its removal.
+        /// </summary>
+        [Fact]
+        public void SubSectionAddedThenDeleted_IsNotSentAsAdded() => AppTestHost.Run(async () =>
+        {
+            var (site, minute, menu) = await MinuteMenuTests.OpenMinuteAsync();
+            await menu.OpenSettingsCommand.ExecuteAsync();
+            var settings = (MinuteSettingsViewModel)((MinuteSettingsPage)AppViewModel.Instance.Nav.CurrentPage).ViewModel;
+            MinutesSpace.Tap(Wording.Minutes.generalSettings.ToUpper());
+            var generalTab = settings.MinuteGeneralSettingsViewModel;
+            await AppTestHost.Until(() => generalTab.SubSections.Any());
+
+            await NameAsync(generalTab.CreateSousSectionCommmand.ExecuteAsync(), "Meeting");
+            var added = generalTab.SubSections.Last();
+            await MinutesSpace.Within(generalTab.DeleteSectionCommmand.ExecuteAsync(added));
+            await MinutesSpace.Within(settings.NavigateBackAsync());
+
+            SerializationCache.Instance.Flush();
+            var dto = await MinutesAccessor.GetOrCreateMinuteSectionDtoForSectionAsync(minute.Id, (await minute.GetGeneralNotesAsync()).Id, null, true);
+            Assert.DoesNotContain(dto.EditedStructure, s => s.Id == added.SubSection.Id && s.Action != SectionStructureActions.Remove);
+        });
+
+        /// <summary>
         /// H3 rule: cancelling with changes asks first; once confirmed the page closes and nothing is saved (the edited
         /// copy stays in the serialization cache, see the report: the stored document is read).
         /// </summary>
