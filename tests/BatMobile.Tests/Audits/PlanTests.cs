@@ -91,5 +91,24 @@ namespace BatMobile.Tests.Audits
             Assert.True(surface.IsCompleted);
             Assert.Equal(24, surface.Surface);
         });
+
+        /// <summary>C3: a sync that brings the server's copy of the plan (no scale in it) keeps the scale the user set.</summary>
+        [Fact]
+        public void ScaleSetOnThePlanOutlivesTheServerCopy() => AppTestHost.Run(async () =>
+        {
+            var (site, vm, _) = await OpenPlanAsync();
+            var measure = vm.MeasureViewModel;
+            measure.SetMatrix(new PlanTransformationMatrix { Width = 1000, Height = 500 });
+            await vm.OpenMeasureModeCommand.ExecuteAsync(MeasureType.Polyline);
+            measure.EditPlanScaleViewModel.ScaleValue = 4;
+            await measure.ValidateScaleCommand.ExecuteAsync();
+
+            var serverCopy = Newtonsoft.Json.JsonConvert.DeserializeObject<PlanModel>($"{{'_id':'{vm.Plan.Id}','IdRoot':'{site.Id}','Label':'Plan A'}}");
+            await GenericSaver.SaveOrUpdateBulkForImport(new System.Collections.Generic.List<ISavable> { serverCopy });
+            SerializationCache.Instance.Flush();
+
+            var stored = await vm.Plan.Id.GetAsync<PlanModel>();
+            Assert.Equal((50, 4), (stored.ActualPlanScale, stored.ActualRealLength));
+        });
     }
 }
