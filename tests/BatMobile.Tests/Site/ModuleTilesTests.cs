@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using BatMobile.Modules;
 using ApplicationModuleTileViewModel = BatMobile.Modules.Tiles.ApplicationModuleTileViewModel;
 using BatMobile.Site.Decoupage.View;
+using BatMobile.Site.GrillesCotation.Settings;
 using BatMobile.Site.Reserve.OBVOBEX;
 using Xunit;
 
@@ -50,6 +51,24 @@ namespace BatMobile.Tests.Site
             var section = Assert.IsType<ReservesSectionViewModel>(Assert.IsType<SectionPage>(SiteData.CurrentPage).ViewModel);
             Assert.IsType<ObvobexReserveAccessService>(section.ReserveAccessService);
             Assert.Same(d.Root, section.Model);
+        });
+
+        /// <summary>Grid settings stored as an older server sends them, with only the single grid id: the GDC tile opens the module.</summary>
+        [Fact]
+        public void DefectModuleTile_OpensGdcWhenTheSettingsCarryOnlyTheLegacyGridId() => AppTestHost.Run(async () =>
+        {
+            var d = await SiteData.CreateAsync();
+            var grille = new BatMobile.Referentiel.GrillesCotation.GrilleCotation(BatMobile.Skeleton.Save.IdFactory.CreateId(typeof(BatMobile.Referentiel.GrillesCotation.GrilleCotation))) { Nom = "Finishes" };
+            await grille.SaveForImport();
+            await Newtonsoft.Json.JsonConvert.DeserializeObject<GrilleCotationSettings>(
+                $"{{'_id':'{GrilleCotationSettings.Prefix}{d.Site.Id}','IdRoot':'{d.Site.Id}','GrilleId':'{grille.Id}'}}").SaveForImport();
+            BatMobile.Skeleton.Save.SerializationCache.Instance.Flush<GrilleCotationSettings>();
+            var vm = await OpenSiteHomeAsync(d);
+
+            await ((ApplicationModuleTileViewModel)vm.Modules.Single(m => m.Model.Module == ApplicationModule.GDC)).OpenCommand.ExecuteAsync();
+
+            Assert.Empty(SiteData.Alerts);
+            Assert.Same(d.Root, Assert.IsType<ReservesSectionViewModel>(Assert.IsType<SectionPage>(SiteData.CurrentPage).ViewModel).Model);
         });
 
         /// <summary>The site home's menu scans a code (B4): the scanner opens.</summary>
