@@ -52,5 +52,26 @@ namespace BatMobile.Tests.Site
             await grid.Elements.OfType<PlanTileVM>().Single().OpenCommand.ExecuteAsync();
             Assert.IsType<PlanPage>(SiteData.CurrentPage);
         });
+
+        /// <summary>In tree mode, the reload that follows a sync shows each part and each breadcrumb level once.</summary>
+        [Fact]
+        public void TreeMode_TheReloadAfterASyncShowsEachPartOnce() => AppTestHost.Run(async () =>
+        {
+            var d = await SiteData.CreateAsync();
+            var zone = await d.AddPartAsync<ZoneModel>(d.Root, "Zone B");
+            await d.AddPartAsync<BienModel>(zone, "Lot D");
+            await d.AddPartAsync<PlanModel>(zone, "Plan E");
+            ApplicationServices.Session.UserSettings.PreferredNavigationMode = VisualizationMode.Tree;
+            var service = new OprReserveAccessService(new ModuleContext());
+            await AppViewModel.Instance.NavigateAsync(new SectionPage(new ReservesSectionViewModel(d.Site, zone, service, new DecoupageTileResolver(d.Site, service))));
+            var vm = (ReservesSectionViewModel)((SectionPage)SiteData.CurrentPage).ViewModel;
+            var tree = vm.ElementsVisualizationManager;
+            await AppTestHost.Until(() => !vm.IsLoading && tree.TreeElements.Count() == 2);
+
+            await vm.GlobalReloadAsync();
+
+            Assert.Equal(new[] { "Lot D", "Plan E" }, tree.TreeElements.OfType<SolbeRia.XForms.SDK.Controls.TreeView.Tree.INode<DecoupageBaseTileViewModel>>().Select(n => n.Data.Title).OrderBy(t => t));
+            Assert.Equal("Zone B", Assert.Single(tree.Levels).Name);
+        });
     }
 }
