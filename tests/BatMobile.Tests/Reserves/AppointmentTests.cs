@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using BatMobile.CouchDB.Document;
+using BatMobile.Host.Platform;
 using BatMobile.Modules;
 using BatMobile.Site.Models;
 using BatMobile.Site.Reserve;
@@ -75,6 +76,31 @@ namespace BatMobile.Tests.Reserves
             await AppTestHost.Until(() => ReserveSite.CurrentPage is ReservesListPage);
             saved = await ReserveSite.StoredAsync<Appointments>(Appointments.Prefix + reserve.Id);
             Assert.Equal((new TimeSpan(10, 0, 0), new TimeSpan(12, 0, 0)), (saved.ListAppointment.Single().StartTime, saved.ListAppointment.Single().EndTime));
+        });
+
+        /// <summary>Every proposal refused by the client and no comment stored yet: the first comment typed is saved.</summary>
+        [Fact]
+        public void AllProposalsRefused_AFirstCommentTyped_IsSaved() => AppTestHost.Run(async () =>
+        {
+            var s = await ReserveSite.CreateAsync();
+            var reserve = await s.AddReserveAsync("Fissure", null);
+            reserve.ReserveModuleId = BatMobile.Site.Reserve.ReserveModules.ReserveModules.ObvobexModule.Id;
+            await reserve.Save();
+            // Its appointments as the sync leaves them: one proposal, refused by the client, no comment.
+            var stored = new Appointments(Appointments.Prefix + reserve.Id, s.Site.Id, reserve.Id);
+            stored.ListAppointment.Add(new Appointment(DateTime.Today, new TimeSpan(10, 0, 0), new TimeSpan(12, 0, 0), AppointmentStateEnum.ClientRefused));
+            await stored.SaveForImport();
+            var list = await s.OpenListAsync(ApplicationModule.OBVOBEX);
+            await AppTestHost.Until(() => list.DisplayedReserves.Count == 1);
+            ReserveSite.Tap("<f054>", "tap");
+            var form = await ReserveSite.ShownFormAsync();
+
+            // The field's comment box, then the navigation bar's check.
+            HostScreen.Type(HostScreen.Lines().Single(l => l.View is BatMobile.SDK.Controls.MultilineEntry).Number, "Client absent");
+            await AppTestHost.Until(() => form.CanBeChecked);
+            ReserveSite.Tap("<f00c>");
+            await AppTestHost.Until(() => ReserveSite.CurrentPage is ReservesListPage);
+            Assert.Equal("Client absent", (await ReserveSite.StoredAsync<Appointments>(Appointments.Prefix + reserve.Id)).Comment);
         });
     }
 }
