@@ -119,5 +119,23 @@ namespace BatMobile.Tests.Site
             Assert.Equal($"{Wording.Skeleton.errorResourceRecovery} {Wording.Skeleton.error} : {System.Net.HttpStatusCode.Unauthorized}", SiteData.Alerts.Single());
             Assert.False(docs[1].DocumentDownloaded);
         });
+
+        /// <summary>A site whose folders are only in its older folder list, with no folder document stored: the GED shows them.</summary>
+        [Fact]
+        public void Ged_ShowsTheFoldersOfTheSitesOlderList() => AppTestHost.Run(async () =>
+        {
+            var d = await SiteData.CreateAsync();
+            // The site as an older sync left it: its folders in its own list.
+            JsonConvert.PopulateObject($"{{'ListFolderGed':[{{'Name':'Archives','PathIn':'\\\\','ChantierId':'{d.Site.Id}','IsEnabled':true,'IsRemovable':true}}]}}", d.Site);
+            await d.Site.SaveForImport();
+            await new BatMobile.Site.SiteTileViewModel(d.Site).OpenSiteAsync();
+            var home = (MultiModulesViewModel)((MultiModulesPage)SiteData.CurrentPage).ViewModel;
+            await AppTestHost.Until(() => !home.IsLoading);
+
+            await ((ApplicationModuleTileViewModel)home.Modules.Single(m => m.Model.Module == ApplicationModule.GED)).OpenCommand.ExecuteAsync();
+            var root = (GedViewModel)Assert.IsType<GedPage>(SiteData.CurrentPage).ViewModel;
+            await AppTestHost.Until(() => !root.IsLoading && root.TilesList.Any());
+            Assert.Contains(root.TilesList, t => t.Title == "Archives");
+        });
     }
 }
