@@ -1,6 +1,12 @@
+using System.Collections.Generic;
 using System.Linq;
+using BatMobile.Database.Accessors;
 using BatMobile.Host.Platform;
 using BatMobile.Modules;
+using BatMobile.Site.Affectations;
+using BatMobile.Skeleton.Spaces;
+using BatMobile.Skeleton.Users;
+using BatMobile.Structure.Models;
 using BatMobile.Site.GED.Docs;
 using BatMobile.Site.GED.Views;
 using Newtonsoft.Json;
@@ -34,6 +40,37 @@ namespace BatMobile.Tests.Site
             HostScreen.Tap(HostScreen.Find("Plans"));
             await AppTestHost.Until(() => Shows("a.pdf"));
             Assert.True(Shows("b.txt"));
+        });
+
+        /// <summary>A user who is not an administrator sees a group of sites only when assigned to a site in it.</summary>
+        [Fact]
+        public void SitesPage_ShowsAUserOnlyTheGroupsWhereASiteIsAssignedToThem() => AppTestHost.Run(async () =>
+        {
+            string id = System.Guid.NewGuid().ToString("N");
+            var user = JsonConvert.DeserializeObject<UserDto>($"{{'id':'{id}','username':'{id}','userKey':'{id}','enabled':true,'typeBySpace':{{'space':{(int)ApplicationStatus.User}}}}}");
+            await AppTestHost.SignInAsync(user, new SpaceDto { SourceId = "space", Organization = new OrganizationDto { Id = "org" } }, async () =>
+            {
+                var structure = await SiteGroupsAccessor.GetOrCreateSitesStructureAsync();
+                structure.Structure["Root"] = new List<string>();
+                foreach (var (name, assigned) in new[] { ("Group A", true), ("Group B", false) })
+                {
+                    var group = new SiteGroup(SiteGroup.Prefix + "_" + name[^1] + id) { Name = name };
+                    var site = new BatMobile.Site.SiteModel("site" + name[^1] + id);
+                    site.SiteInfos.Name = "Site of " + name;
+                    await group.SaveForImport();
+                    await site.SaveForImport();
+                    await site.SiteInfos.SaveForImport();
+                    await (await site.GetRootZoneAsync()).SaveForImport();
+                    await JsonConvert.DeserializeObject<AffectationModel>($"{{'_id':'{AffectationModel.GetDocumentId(site.Id)}','chantierId':'{site.Id}',"
+                        + $"'Affectations':{{{(assigned ? $"'{id}':'profile'" : "")}}}}}").SaveForImport();
+                    structure.Structure["Root"].Add(group.Id);
+                    structure.Structure[group.Id] = new List<string> { site.Id };
+                }
+                await structure.SaveForImport();
+            });
+
+            await AppTestHost.Until(() => Shows("Group A"));
+            Assert.False(Shows("Group B"));
         });
     }
 }
