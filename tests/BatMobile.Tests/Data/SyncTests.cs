@@ -1,6 +1,8 @@
+using System;
 using System.Linq;
 using System.Threading;
 using BatMobile.Site;
+using BatMobile.Site.Models;
 using BatMobile.Site.Decoupage.Model;
 using BatMobile.Site.GrillesCotation.PositionnableItem;
 using BatMobile.Sites.Favorite;
@@ -43,6 +45,33 @@ namespace BatMobile.Tests.Data
             Assert.Equal(8, (await SerializedSynchroSequences.GetInstanceAsync()).GetSequence("site1"));
             Assert.Null(await LazySerialization.GetAsync<ZoneModel>(site.RootZoneId));
             Assert.Equal(SynchronizationState.Synchronized, (await SerializedSiteStates.GetInstanceAsync()).GetState("site1"));
+        });
+
+        /// <summary>Two appointments added to a reserve, the server refuses one: the other, sent, is not sent again by the next sync.</summary>
+        [Fact]
+        public void SiteSync_OneOfTwoAddedAppointmentsRefused_TheSentOneIsNotSentAgain() => AppTestHost.Run(async () =>
+        {
+            using var s = await DataSession.CreateAsync();
+            var site = new SiteModel("site3");
+            await site.SaveForImport();
+            await (await site.GetRootZoneAsync()).SaveForImport();
+            var appointments = new Appointments(Appointments.Prefix + "r1", site.Id, "r1");
+            var (sent, refused) = (new Appointment(DateTime.Today, new TimeSpan(10, 0, 0), new TimeSpan(11, 0, 0)), new Appointment(DateTime.Today, new TimeSpan(14, 0, 0), new TimeSpan(15, 0, 0)));
+            await appointments.AddAppointments(new[] { sent, refused });
+            await appointments.Save();
+            s.Answer = (method, url, body) => url.Contains($"/{refused.Id}/add") ? (500, "{}") : null;
+
+            // Each sync as after a new start: what is stored, nothing kept in memory.
+            for (int sync = 1; sync <= 2; sync++)
+            {
+                SerializationCache.Instance.Flush();
+                var result = await new SiteSynchronizer(new SiteSynchroProgressionViewModel(site), SynchronizationOptions.ReadWrite)
+                    .SynchronizeSiteAsync(site, new SynchronizationParameters(), CancellationToken.None);
+                Assert.False(result.IsSuccessfull());
+            }
+
+            Assert.Single(s.Requests, r => r.Contains($"/{sent.Id}/add"));
+            Assert.Equal(2, s.Requests.Count(r => r.Contains($"/{refused.Id}/add")));
         });
 
         [Fact]
