@@ -100,6 +100,22 @@ namespace BatMobile.Tests.Minutes
             Assert.IsNotType<MinuteMenuPage>(AppViewModel.Instance.Nav.CurrentPage);
         });
 
+        /// <summary>H5 (menu delete): yes tapped twice (the confirmation still closing) deletes the minute once, and the app goes on.</summary>
+        [Fact]
+        public void Delete_YesTappedTwice_DeletesTheMinuteOnce() => AppTestHost.Run(async () =>
+        {
+            var (site, minute, menu) = await OpenMinuteAsync();
+
+            var deleting = menu.DeleteMinuteCommand.ExecuteAsync();
+            var popup = await MinutesSpace.PopupAsync<MessagePopup>();
+            popup.ConfirmCommand.Execute(null);
+            popup.ConfirmCommand.Execute(null);
+            await MinutesSpace.Within(deleting);
+
+            Assert.Empty(await MinutesAccessor.GetMinutesBySiteAsync(site.Id));
+            Assert.IsNotType<MinuteMenuPage>(AppViewModel.Instance.Nav.CurrentPage);
+        });
+
         /// <summary>H5 (history): a minute never synced has nothing on the server: the user is told and nothing is sent.</summary>
         [Fact]
         public void History_OfANeverSyncedMinute_IsRefused() => AppTestHost.Run(async () =>
