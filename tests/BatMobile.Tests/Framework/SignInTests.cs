@@ -55,6 +55,33 @@ namespace BatMobile.Tests.Framework
             Assert.Equal(Wording.Business.authErrorNoSlotAvailable, Alerts.Single().Message);
         });
 
+        /// <summary>A sign-in on a space the server now forbids ends on the sign-in page, which is no longer loading.</summary>
+        [Fact]
+        public void ForbiddenSpace_EndsTheSignIn_ThePageStopsLoading() => AppTestHost.Run(async () =>
+        {
+            var vm = await SignInPageAsync();
+            var asked = new List<string>();
+            using (Serve((request, body) =>
+            {
+                string path = request.Url.AbsolutePath;
+                if (path.EndsWith("/auth")) return (200, "{\"access_token\":\"a1\",\"refresh_token\":\"r1\"}");
+                if (path.EndsWith("/meta")) return (200, "{}");
+                if (path.EndsWith("/currentuser")) return (200, "{\"id\":\"u1\",\"username\":\"bob\",\"userKey\":\"k-u1\"}");
+                if (path.EndsWith("/requestslot")) return (200, "{\"isAuthorized\":true}");
+                if (path.EndsWith("/spaces")) return (200, "[{\"id\":\"s1\",\"sourceId\":\"s1\",\"name\":\"A\"}]");
+                if (path.EndsWith("/invitations")) return (200, "[]");
+                return (403, "{\"error\":\"db_access_forbidden\"}");
+            }, asked))
+            {
+                (vm.Username, vm.Password) = ("bob", "secret");
+                vm.ConnectionCommand.Execute(null);
+                await Until(() => asked.Any(a => a.EndsWith("/applicationtemplate")) && !vm.IsLoading);
+            }
+
+            Assert.IsType<AuthenticationPage>(Nav.CurrentPage);
+            Assert.Null(ApplicationServices.Session);
+        });
+
         /// <summary>A refused token refresh asks for the password again; three refused sign-ins (no seat) sign the user out.</summary>
         [Fact]
         public void RefusedRefresh_RelogPopupAsksThePassword_ThreeRefusalsSignOut() => AppTestHost.Run(async () =>
