@@ -72,5 +72,18 @@ namespace BatMobile.Tests.Site
             await AppTestHost.Until(() => Shows("Group A"));
             Assert.False(Shows("Group B"));
         });
+
+        /// <summary>A search typed with a separate accent mark ("a" then a combining acute) keeps the matching site's tile shown.</summary>
+        [Fact]
+        public void SitesPage_SearchWithASeparateAccentMark_ShowsTheMatchingSite() => AppTestHost.Run(async () =>
+        {
+            await SiteData.CreateAsync();
+            var vm = (BatMobile.Sites.SitesViewModel)((BatMobile.Sites.SitesPage)SiteData.CurrentPage).ViewModel;
+
+            vm.SearchViewModel.SearchWord = "a\u0301";
+            await vm.SearchViewModel.SearchCommand.ExecuteAsync();
+
+            await AppTestHost.Until(() => Shows("Site A"));
+        });
     }
 }
