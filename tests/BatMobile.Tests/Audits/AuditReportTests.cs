@@ -31,13 +31,7 @@ namespace BatMobile.Tests.Audits
             await d.AddPartAsync<PlanModel>(d.Root, "Plan A");
             await new AuditModule(d.Site.Id, AuditModule.GetDefaultAuditModuleId(d.Site.Id)) { IsDefault = true }.SaveForImport();
 
-            await SiteData.TapShownAsync("Site A");
-            await SiteData.TapShownAsync("Audit");
-            await SiteData.TapShownAsync("Audit", exact: true);
-            await AppTestHost.Until(() => Site.SiteData.CurrentPage is SectionPage section && !section.ViewModel.IsLoading);
-            SiteData.Tap(Wording.Business.goToList, "tool");
-            await AppTestHost.Until(() => Site.SiteData.CurrentPage is AuditElementsListPage);
-            var list = (AuditElementsListViewModel)((AuditElementsListPage)Site.SiteData.CurrentPage).ViewModel;
+            var list = await OpenListAsync();
             await AppTestHost.Until(() => !list.IsLoading && list.DisplayedElements != null);
             SiteData.Tap("<e17c>", "tool");
             await SiteData.TapShownAsync(Wording.Skeleton.numberUppercase);
@@ -64,13 +58,7 @@ namespace BatMobile.Tests.Audits
                 await (await service.CreateElementAsync(AuditFormType.Point, plan.Id, form.Id)).SaveForImport();
             }
 
-            await SiteData.TapShownAsync("Site A");
-            await SiteData.TapShownAsync("Audit");
-            await SiteData.TapShownAsync("Audit", exact: true);
-            await AppTestHost.Until(() => Site.SiteData.CurrentPage is SectionPage section && !section.ViewModel.IsLoading);
-            SiteData.Tap(Wording.Business.goToList, "tool");
-            await AppTestHost.Until(() => Site.SiteData.CurrentPage is AuditElementsListPage);
-            var list = (AuditElementsListViewModel)((AuditElementsListPage)Site.SiteData.CurrentPage).ViewModel;
+            var list = await OpenListAsync();
             await AppTestHost.Until(() => !list.IsLoading && list.DisplayedElements?.Count == 2);
             // The filters' form title: "Cracks" unticked, the drawers left by their arrows.
             SiteData.Tap("<e17c>", "tool");
@@ -117,5 +105,17 @@ namespace BatMobile.Tests.Audits
             Assert.Contains(PopupNavigation.Instance.PopupStack, p => p is NotificationPopup);
             Assert.NotNull(await LazySerialization.GetAsync<BatMobile.Site.Audit.Elements.Jobs.AuditElementsExportPipeline>("pipe1"));
         });
+
+        /// <summary>The audit's list, opened on screen: site A's tile, its audit tile, the audit's section, the list's tool.</summary>
+        static async Task<AuditElementsListViewModel> OpenListAsync()
+        {
+            await SiteData.TapShownAsync("Site A");
+            await SiteData.TapShownAsync("Audit");
+            await SiteData.TapShownAsync("Audit", exact: true);
+            await AppTestHost.Until(() => Site.SiteData.CurrentPage is SectionPage section && !section.ViewModel.IsLoading);
+            SiteData.Tap(Wording.Business.goToList, "tool");
+            await AppTestHost.Until(() => Site.SiteData.CurrentPage is AuditElementsListPage);
+            return (AuditElementsListViewModel)((AuditElementsListPage)Site.SiteData.CurrentPage).ViewModel;
+        }
     }
 }

@@ -34,6 +34,33 @@ namespace BatMobile.Tests.Minutes
             return (page, tree);
         }
 
+        /// <summary>
+        /// H2 weather: on a new minute's weather page, the page's button adds an entry "Heavy rain" with a photo from the
+        /// library (the gallery's "+"); the weather sub-section, once the entry shows.
+        /// </summary>
+        static async Task<MinuteSubSectionWithElements> AddWeatherEntryWithAPhotoAsync()
+        {
+            var (site, minute, menu) = await MinuteMenuTests.OpenMinuteAsync();
+            await OpenTreeAsync<IntemperiesMinuteTreeViewModel>(menu, "WeatherSubSection");
+
+            MinutesSpace.Tap(BatMobile.Wording.Minutes.addingBadWeather);
+            // With a photo from the library (the gallery's "+").
+            var photo = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.Guid.NewGuid().ToString("N") + ".png");
+            using (var image = SkiaSharp.SKImage.FromBitmap(new SkiaSharp.SKBitmap(40, 30)))
+                System.IO.File.WriteAllBytes(photo, image.Encode(SkiaSharp.SKEncodedImageFormat.Png, 100).ToArray());
+            AppTestHost.PickedFile = photo;
+            await MinutesSpace.PopupAsync<IntemperieEditionPopup>();
+            HostScreen.Tap(HostScreen.Lines().First(l => l.Text == "<f03e> | <f067>").Number);
+            // The picked photo opens in the annotation popup, validated as it is by its check button.
+            await MinutesSpace.PopupAsync<BatMobile.SDK.Controls.PhotoGallery.Annotation.AnnotationPopup>();
+            HostScreen.Tap(HostScreen.Find("<f00c>", "row"));
+            await AppTestHost.Until(() => ((IntemperieEditionViewModel)Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Last().BindingContext).Pictures.Any());
+            await WriteAsync<IntemperieEditionPopup>("Heavy rain");
+
+            await AppTestHost.Until(() => MinutesSpace.Shows("Heavy rain"));
+            return (MinuteSubSectionWithElements)(await minute.GetGeneralNotesAsync()).GetSubSection("WeatherSubSection");
+        }
+
         /// <summary>Writes <paramref name="text"/> in the edition popup of type P and taps its validate button.</summary>
         static async Task WriteAsync<P>(string text) where P : Rg.Plugins.Popup.Pages.PopupPage
         {
@@ -196,25 +223,7 @@ namespace BatMobile.Tests.Minutes
         [Fact]
         public void WeatherEntry_AddedFromThePage_IsShownAndSaved() => AppTestHost.Run(async () =>
         {
-            var (site, minute, menu) = await MinuteMenuTests.OpenMinuteAsync();
-            var (page, tree) = await OpenTreeAsync<IntemperiesMinuteTreeViewModel>(menu, "WeatherSubSection");
-
-            MinutesSpace.Tap(BatMobile.Wording.Minutes.addingBadWeather);
-            // With a photo from the library (the gallery's "+").
-            var photo = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.Guid.NewGuid().ToString("N") + ".png");
-            using (var image = SkiaSharp.SKImage.FromBitmap(new SkiaSharp.SKBitmap(40, 30)))
-                System.IO.File.WriteAllBytes(photo, image.Encode(SkiaSharp.SKEncodedImageFormat.Png, 100).ToArray());
-            AppTestHost.PickedFile = photo;
-            await MinutesSpace.PopupAsync<IntemperieEditionPopup>();
-            HostScreen.Tap(HostScreen.Lines().First(l => l.Text == "<f03e> | <f067>").Number);
-            // The picked photo opens in the annotation popup, validated as it is by its check button.
-            await MinutesSpace.PopupAsync<BatMobile.SDK.Controls.PhotoGallery.Annotation.AnnotationPopup>();
-            HostScreen.Tap(HostScreen.Find("<f00c>", "row"));
-            await AppTestHost.Until(() => ((IntemperieEditionViewModel)Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Last().BindingContext).Pictures.Any());
-            await WriteAsync<IntemperieEditionPopup>("Heavy rain");
-
-            await AppTestHost.Until(() => MinutesSpace.Shows("Heavy rain"));
-            var subSection = (MinuteSubSectionWithElements)(await minute.GetGeneralNotesAsync()).GetSubSection("WeatherSubSection");
+            var subSection = await AddWeatherEntryWithAPhotoAsync();
             await AppTestHost.Until(() => subSection.Elements.Count == 1);
             Assert.Equal(("Heavy rain", 1), (MinuteElementHtmlSanitizer.GetStringContent(subSection.Elements.Single()), ((MinuteElementNote)subSection.Elements.Single()).Pictures.Count));
         });
@@ -228,21 +237,7 @@ namespace BatMobile.Tests.Minutes
         [InlineData(true)]
         public void WeatherEntry_PhotoDeleted_IsRemovedFromStorage(bool knownToServer) => AppTestHost.Run(async () =>
         {
-            var (site, minute, menu) = await MinuteMenuTests.OpenMinuteAsync();
-            var (page, tree) = await OpenTreeAsync<IntemperiesMinuteTreeViewModel>(menu, "WeatherSubSection");
-            MinutesSpace.Tap(BatMobile.Wording.Minutes.addingBadWeather);
-            var photo = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.Guid.NewGuid().ToString("N") + ".png");
-            using (var image = SkiaSharp.SKImage.FromBitmap(new SkiaSharp.SKBitmap(40, 30)))
-                System.IO.File.WriteAllBytes(photo, image.Encode(SkiaSharp.SKEncodedImageFormat.Png, 100).ToArray());
-            AppTestHost.PickedFile = photo;
-            await MinutesSpace.PopupAsync<IntemperieEditionPopup>();
-            HostScreen.Tap(HostScreen.Lines().First(l => l.Text == "<f03e> | <f067>").Number);
-            await MinutesSpace.PopupAsync<BatMobile.SDK.Controls.PhotoGallery.Annotation.AnnotationPopup>();
-            HostScreen.Tap(HostScreen.Find("<f00c>", "row"));
-            await AppTestHost.Until(() => ((IntemperieEditionViewModel)Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Last().BindingContext).Pictures.Any());
-            await WriteAsync<IntemperieEditionPopup>("Heavy rain");
-            await AppTestHost.Until(() => MinutesSpace.Shows("Heavy rain"));
-            var subSection = (MinuteSubSectionWithElements)(await minute.GetGeneralNotesAsync()).GetSubSection("WeatherSubSection");
+            var subSection = await AddWeatherEntryWithAPhotoAsync();
             await AppTestHost.Until(() => ((MinuteElementNote)subSection.Elements.SingleOrDefault())?.Pictures.Count == 1);
             string pictureId = ((MinuteElementNote)subSection.Elements.Single()).Pictures.Single();
             if (knownToServer)

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using BatMobile.Modules;
 using BatMobile.Site.GED.Docs;
 using BatMobile.Site.GED.Folders;
@@ -18,18 +19,8 @@ namespace BatMobile.Tests.Site
         public void Ged_BrowsesFolders_DownloadsAndOpensADocument_DownloadAllFetchesTheRest() => AppTestHost.Run(async () =>
         {
             var d = await SiteData.CreateAsync();
-            foreach (var name in new[] { "a.pdf", "b.txt" })
-            {
-                await JsonConvert.DeserializeObject<MyBaseDoc>($"{{'_id':'{name}','AttachmentName':'{name}','RelativePath':'\\\\Plans','ancestorId':'{d.Site.Id}',"
-                    + $"'_attachments':{{'{name}':{{'content_type':'text/plain','revpos':1,'length':3}}}}}}").SaveForImport();
-            }
-            await new BatMobile.Site.SiteTileViewModel(d.Site).OpenSiteAsync();
-            var home = (MultiModulesViewModel)((MultiModulesPage)SiteData.CurrentPage).ViewModel;
-            await AppTestHost.Until(() => !home.IsLoading);
-
-            await ((ApplicationModuleTileViewModel)home.Modules.Single(m => m.Model.Module == ApplicationModule.GED)).OpenCommand.ExecuteAsync();
-            var root = (GedViewModel)Assert.IsType<GedPage>(SiteData.CurrentPage).ViewModel;
-            await AppTestHost.Until(() => !root.IsLoading && root.TilesList.Any());
+            await StoreDocumentsAsync(d, "Plans", "a.pdf", "b.txt");
+            var root = await OpenGedAsync(d);
             // The folder's tile, the document's tile and the menu's "download all", tapped on screen.
             BatMobile.Tests.Minutes.MinutesSpace.Tap("Plans", "row");
             await AppTestHost.Until(() => SiteData.CurrentPage is GedPage p && p.ViewModel != root);
@@ -91,17 +82,9 @@ namespace BatMobile.Tests.Site
         public void Ged_ADocumentStillRefusedAfterATokenRefresh_EndsInAMessage() => AppTestHost.Run(async () =>
         {
             var d = await SiteData.CreateAsync();
-            foreach (var name in new[] { "a.pdf", "b.txt" })
-            {
-                await JsonConvert.DeserializeObject<MyBaseDoc>($"{{'_id':'{name}','AttachmentName':'{name}','RelativePath':'\\\\','ancestorId':'{d.Site.Id}',"
-                    + $"'_attachments':{{'{name}':{{'content_type':'text/plain','revpos':1,'length':3}}}}}}").SaveForImport();
-            }
-            await new BatMobile.Site.SiteTileViewModel(d.Site).OpenSiteAsync();
-            var home = (MultiModulesViewModel)((MultiModulesPage)SiteData.CurrentPage).ViewModel;
-            await AppTestHost.Until(() => !home.IsLoading);
-            await ((ApplicationModuleTileViewModel)home.Modules.Single(m => m.Model.Module == ApplicationModule.GED)).OpenCommand.ExecuteAsync();
-            var root = (GedViewModel)Assert.IsType<GedPage>(SiteData.CurrentPage).ViewModel;
-            await AppTestHost.Until(() => !root.IsLoading && root.TilesList.OfType<GedTileViewModel>().Count() == 2);
+            await StoreDocumentsAsync(d, "", "a.pdf", "b.txt");
+            var root = await OpenGedAsync(d);
+            await AppTestHost.Until(() => root.TilesList.OfType<GedTileViewModel>().Count() == 2);
             var docs = root.TilesList.OfType<GedTileViewModel>().ToList();
 
             // The first refresh fails on the server's side, the next ones give new tokens.
@@ -128,6 +111,23 @@ namespace BatMobile.Tests.Site
             // The site as an older sync left it: its folders in its own list.
             JsonConvert.PopulateObject($"{{'ListFolderGed':[{{'Name':'Archives','PathIn':'\\\\','ChantierId':'{d.Site.Id}','IsEnabled':true,'IsRemovable':true}}]}}", d.Site);
             await d.Site.SaveForImport();
+            var root = await OpenGedAsync(d);
+            Assert.Contains(root.TilesList, t => t.Title == "Archives");
+        });
+
+        /// <summary>Stores in the site's folder <paramref name="folder"/> ("" for its root) a document of 3 bytes for each name.</summary>
+        private static async Task StoreDocumentsAsync(SiteData d, string folder, params string[] names)
+        {
+            foreach (var name in names)
+            {
+                await JsonConvert.DeserializeObject<MyBaseDoc>($"{{'_id':'{name}','AttachmentName':'{name}','RelativePath':'\\\\{folder}','ancestorId':'{d.Site.Id}',"
+                    + $"'_attachments':{{'{name}':{{'content_type':'text/plain','revpos':1,'length':3}}}}}}").SaveForImport();
+            }
+        }
+
+        /// <summary>The site's GED, opened by its module's tile on the site's home, once its tiles show.</summary>
+        private static async Task<GedViewModel> OpenGedAsync(SiteData d)
+        {
             await new BatMobile.Site.SiteTileViewModel(d.Site).OpenSiteAsync();
             var home = (MultiModulesViewModel)((MultiModulesPage)SiteData.CurrentPage).ViewModel;
             await AppTestHost.Until(() => !home.IsLoading);
@@ -135,7 +135,7 @@ namespace BatMobile.Tests.Site
             await ((ApplicationModuleTileViewModel)home.Modules.Single(m => m.Model.Module == ApplicationModule.GED)).OpenCommand.ExecuteAsync();
             var root = (GedViewModel)Assert.IsType<GedPage>(SiteData.CurrentPage).ViewModel;
             await AppTestHost.Until(() => !root.IsLoading && root.TilesList.Any());
-            Assert.Contains(root.TilesList, t => t.Title == "Archives");
-        });
+            return root;
+        }
     }
 }
