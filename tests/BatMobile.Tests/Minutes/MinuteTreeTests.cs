@@ -17,6 +17,8 @@ using System.Threading.Tasks;
 using BatMobile.Site.CompteRendu.Views.MinuteMenu;
 using BatMobile.Host.Platform;
 using Xunit;
+using BatMobile.Site.CompteRendu.Views.MinutesList;
+using BatMobile.Skeleton.Save;
 
 namespace BatMobile.Tests.Minutes
 {
@@ -30,6 +32,33 @@ namespace BatMobile.Tests.Minutes
             var tree = (T)page.ViewModel;
             await AppTestHost.Until(() => !tree.IsLoading);
             return (page, tree);
+        }
+
+        /// <summary>
+        /// H2 weather: on a new minute's weather page, the page's button adds an entry "Heavy rain" with a photo from the
+        /// library (the gallery's "+"); the weather sub-section, once the entry shows.
+        /// </summary>
+        static async Task<MinuteSubSectionWithElements> AddWeatherEntryWithAPhotoAsync()
+        {
+            var (site, minute, menu) = await MinuteMenuTests.OpenMinuteAsync();
+            await OpenTreeAsync<IntemperiesMinuteTreeViewModel>(menu, "WeatherSubSection");
+
+            MinutesSpace.Tap(BatMobile.Wording.Minutes.addingBadWeather);
+            // With a photo from the library (the gallery's "+").
+            var photo = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.Guid.NewGuid().ToString("N") + ".png");
+            using (var image = SkiaSharp.SKImage.FromBitmap(new SkiaSharp.SKBitmap(40, 30)))
+                System.IO.File.WriteAllBytes(photo, image.Encode(SkiaSharp.SKEncodedImageFormat.Png, 100).ToArray());
+            AppTestHost.PickedFile = photo;
+            await MinutesSpace.PopupAsync<IntemperieEditionPopup>();
+            HostScreen.Tap(HostScreen.Lines().First(l => l.Text == "<f03e> | <f067>").Number);
+            // The picked photo opens in the annotation popup, validated as it is by its check button.
+            await MinutesSpace.PopupAsync<BatMobile.SDK.Controls.PhotoGallery.Annotation.AnnotationPopup>();
+            HostScreen.Tap(HostScreen.Find("<f00c>", "row"));
+            await AppTestHost.Until(() => ((IntemperieEditionViewModel)Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Last().BindingContext).Pictures.Any());
+            await WriteAsync<IntemperieEditionPopup>("Heavy rain");
+
+            await AppTestHost.Until(() => MinutesSpace.Shows("Heavy rain"));
+            return (MinuteSubSectionWithElements)(await minute.GetGeneralNotesAsync()).GetSubSection("WeatherSubSection");
         }
 
         /// <summary>Writes <paramref name="text"/> in the edition popup of type P and taps its validate button.</summary>
@@ -132,31 +161,109 @@ namespace BatMobile.Tests.Minutes
             Assert.True(MinutesSpace.Shows(string.Format(BatMobile.Wording.Minutes.itemAndChildrenAddedToClipboard, 2)), string.Join("\n", HostScreen.Lines()));
         });
 
+        /// <summary>
+        /// H2 planning: a note hidden from the planning in its editor (its menu) and validated stays hidden when it is
+        /// opened again and validated.
+        /// </summary>
+        [Fact]
+        public void NoteHiddenFromThePlanning_StaysHiddenWhenOpenedAgain() => AppTestHost.Run(async () =>
+        {
+            var (site, minute, menu) = await MinuteMenuTests.OpenMinuteAsync();
+            var (page, tree) = await OpenTreeAsync<NotesMinuteTreeViewModel>(menu, MinuteCreationHelper.ProgressSubSectionId);
+            MinutesSpace.Tap(BatMobile.Wording.Minutes.addNote);
+            await MinutesSpace.PopupAsync<MinuteElementNoteEditionPopup>();
+            MinutesSpace.Tap("<f142>");
+            var options = await MinutesSpace.PopupAsync<SolbeRia.XForms.SDK.Controls.Buttons.DropDown.DropDownPopupMenu>();
+            MinutesSpace.Tap(BatMobile.Wording.Minutes.planningHideElement);
+            await AppTestHost.Until(() => !Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Contains(options));
+            await WriteAsync<MinuteElementNoteEditionPopup>("Scaffold");
+            await AppTestHost.Until(() => MinutesSpace.Shows("Scaffold"));
+            var note = ((INode<MinuteElementViewModelBase>)tree.RootNode.Items.Single()).Data.Element;
+            Assert.False(note.IsShownInPlanning);
+
+            MinutesSpace.Tap("Scaffold", "tap");
+            await WriteAsync<MinuteElementNoteEditionPopup>("Scaffold");
+
+            Assert.False(note.IsShownInPlanning);
+        });
+
+        /// <summary>
+        /// H2: a note stored (as a sync stores it) with a span nested in a coloured span, text after it, shows all its
+        /// text in the tree.
+        /// </summary>
+        [Fact]
+        public void StoredNoteWithANestedSpan_ShowsAllItsText() => AppTestHost.Run(async () =>
+        {
+            var (site, minute, menu) = await MinuteMenuTests.OpenMinuteAsync();
+            var general = await minute.GetGeneralNotesAsync();
+            var progress = (MinuteSubSectionWithElements)general.GetSubSection(MinuteCreationHelper.ProgressSubSectionId);
+            var note = new MinuteElementNote(IdFactory.CreateId(typeof(MinuteElementNote)), 1, menu.MinuteVM.MinuteInfos.Date)
+            {
+                Content = "<div><span style=\"color: #ff0000;\">Pour <span style=\"color: #0000ff;\">the</span> slab</span></div>"
+            };
+            progress.Elements.Add(note);
+            progress.Structure["Root"] = new System.Collections.Generic.List<string> { note.Id };
+            await general.SaveForImport();
+            SerializationCache.Instance.Flush();
+            // Back to the list, the minute opened again reads what is stored.
+            HostScreen.Back();
+            await AppTestHost.Until(() => AppViewModel.Instance.Nav.CurrentPage is MinutesListPage);
+            HostScreen.Tap(HostScreen.Lines().First(l => l.Kind == "row" && l.Text.Contains("Weekly")).Number);
+            await AppTestHost.Until(() => AppViewModel.Instance.Nav.CurrentPage is MinuteMenuPage shown && shown.ViewModel != menu);
+            menu = (MinuteMenuViewModel)((MinuteMenuPage)AppViewModel.Instance.Nav.CurrentPage).ViewModel;
+            await AppTestHost.Until(() => !menu.IsLoading);
+
+            var (page, tree) = await OpenTreeAsync<NotesMinuteTreeViewModel>(menu, MinuteCreationHelper.ProgressSubSectionId);
+            await AppTestHost.Until(() => MinutesSpace.Shows("slab"));
+
+            Assert.True(MinutesSpace.Shows("Pour the slab"), string.Join("\n", HostScreen.Lines()));
+        });
+
         /// <summary>H2 weather: the weather page's button adds an entry, written in its popup, shown and saved.</summary>
         [Fact]
         public void WeatherEntry_AddedFromThePage_IsShownAndSaved() => AppTestHost.Run(async () =>
         {
-            var (site, minute, menu) = await MinuteMenuTests.OpenMinuteAsync();
-            var (page, tree) = await OpenTreeAsync<IntemperiesMinuteTreeViewModel>(menu, "WeatherSubSection");
-
-            MinutesSpace.Tap(BatMobile.Wording.Minutes.addingBadWeather);
-            // With a photo from the library (the gallery's "+").
-            var photo = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.Guid.NewGuid().ToString("N") + ".png");
-            using (var image = SkiaSharp.SKImage.FromBitmap(new SkiaSharp.SKBitmap(40, 30)))
-                System.IO.File.WriteAllBytes(photo, image.Encode(SkiaSharp.SKEncodedImageFormat.Png, 100).ToArray());
-            AppTestHost.PickedFile = photo;
-            await MinutesSpace.PopupAsync<IntemperieEditionPopup>();
-            HostScreen.Tap(HostScreen.Lines().First(l => l.Text == "<f03e> | <f067>").Number);
-            // The picked photo opens in the annotation popup, validated as it is by its check button.
-            await MinutesSpace.PopupAsync<BatMobile.SDK.Controls.PhotoGallery.Annotation.AnnotationPopup>();
-            HostScreen.Tap(HostScreen.Find("<f00c>", "row"));
-            await AppTestHost.Until(() => ((IntemperieEditionViewModel)Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Last().BindingContext).Pictures.Any());
-            await WriteAsync<IntemperieEditionPopup>("Heavy rain");
-
-            await AppTestHost.Until(() => MinutesSpace.Shows("Heavy rain"));
-            var subSection = (MinuteSubSectionWithElements)(await minute.GetGeneralNotesAsync()).GetSubSection("WeatherSubSection");
+            var subSection = await AddWeatherEntryWithAPhotoAsync();
             await AppTestHost.Until(() => subSection.Elements.Count == 1);
             Assert.Equal(("Heavy rain", 1), (MinuteElementHtmlSanitizer.GetStringContent(subSection.Elements.Single()), ((MinuteElementNote)subSection.Elements.Single()).Pictures.Count));
+        });
+
+        /// <summary>
+        /// H2 weather: a photo deleted in an entry's editor, once validated, is gone from the app's storage when the
+        /// server never had it, and is kept there only to tell the server of its removal when it had.
+        /// </summary>
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void WeatherEntry_PhotoDeleted_IsRemovedFromStorage(bool knownToServer) => AppTestHost.Run(async () =>
+        {
+            var subSection = await AddWeatherEntryWithAPhotoAsync();
+            await AppTestHost.Until(() => ((MinuteElementNote)subSection.Elements.SingleOrDefault())?.Pictures.Count == 1);
+            string pictureId = ((MinuteElementNote)subSection.Elements.Single()).Pictures.Single();
+            if (knownToServer)
+            {
+                var stored = await BatMobile.Skeleton.Save.LazySerialization.GetAsync<MinuteElementPicture>(pictureId);
+                stored.Revision = "1-a";
+                await stored.Save();
+            }
+
+            // The entry's row opens it again; the gallery's bin deletes the photo, confirmed, and the entry is validated.
+            MinutesSpace.Tap("Heavy rain", "tap");
+            var popup = await MinutesSpace.PopupAsync<IntemperieEditionPopup>();
+            HostScreen.Tap(HostScreen.Lines().First(l => l.Kind == "row" && l.Text.EndsWith(".jpg")).Number);
+            HostScreen.Tap(HostScreen.Lines().SkipWhile(l => l.Text?.EndsWith(".jpg") != true).First(l => l.Text == "<f2ed>").Number);
+            var editor = (IntemperieEditionViewModel)popup.BindingContext;
+            await AppTestHost.Until(() => !editor.Pictures.Any());
+            HostScreen.Tap(HostScreen.Lines().First(l => (l.View as SolbeRia.XForms.SDK.Controls.Buttons.ContentButton)?.Command == editor.ValidateCommand).Number);
+            await AppTestHost.Until(() => !Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Contains(popup));
+            await AppTestHost.Until(() => !((MinuteElementNote)subSection.Elements.Single()).Pictures.Any());
+
+            // What the storage holds, not the app's cache.
+            BatMobile.Skeleton.Save.SerializationCache.Instance.RemoveObject(pictureId);
+            var kept = await BatMobile.Skeleton.Save.LazySerialization.GetAsync<MinuteElementPicture>(pictureId);
+            Assert.Equal(knownToServer, kept != null);
+            if (knownToServer)
+                Assert.Equal(CouchDB.Document.ActionFlag.ToRemove, kept.ActionFlag);
         });
 
         /// <summary>H2 delays: a task's delay counts from its expected end (or the custom date) to the minute's date.</summary>

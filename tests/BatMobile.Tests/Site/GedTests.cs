@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using BatMobile.Modules;
 using BatMobile.Site.GED.Docs;
 using BatMobile.Site.GED.Folders;
@@ -18,18 +19,8 @@ namespace BatMobile.Tests.Site
         public void Ged_BrowsesFolders_DownloadsAndOpensADocument_DownloadAllFetchesTheRest() => AppTestHost.Run(async () =>
         {
             var d = await SiteData.CreateAsync();
-            foreach (var name in new[] { "a.pdf", "b.txt" })
-            {
-                await JsonConvert.DeserializeObject<MyBaseDoc>($"{{'_id':'{name}','AttachmentName':'{name}','RelativePath':'\\\\Plans','ancestorId':'{d.Site.Id}',"
-                    + $"'_attachments':{{'{name}':{{'content_type':'text/plain','revpos':1,'length':3}}}}}}").SaveForImport();
-            }
-            await new BatMobile.Site.SiteTileViewModel(d.Site).OpenSiteAsync();
-            var home = (MultiModulesViewModel)((MultiModulesPage)SiteData.CurrentPage).ViewModel;
-            await AppTestHost.Until(() => !home.IsLoading);
-
-            await ((ApplicationModuleTileViewModel)home.Modules.Single(m => m.Model.Module == ApplicationModule.GED)).OpenCommand.ExecuteAsync();
-            var root = (GedViewModel)Assert.IsType<GedPage>(SiteData.CurrentPage).ViewModel;
-            await AppTestHost.Until(() => !root.IsLoading && root.TilesList.Any());
+            await StoreDocumentsAsync(d, "Plans", "a.pdf", "b.txt");
+            var root = await OpenGedAsync(d);
             // The folder's tile, the document's tile and the menu's "download all", tapped on screen.
             BatMobile.Tests.Minutes.MinutesSpace.Tap("Plans", "row");
             await AppTestHost.Until(() => SiteData.CurrentPage is GedPage p && p.ViewModel != root);
@@ -54,5 +45,97 @@ namespace BatMobile.Tests.Site
             await folder.BreadcrumbGoToRootCommand.ExecuteAsync();
             Assert.Same(root, ((GedPage)SiteData.CurrentPage).ViewModel);
         });
+
+        /// <summary>
+        /// A document stored in the current attachments format (no old attachments blob) keeps its attachment through
+        /// the sign-in's attachments migration, which runs for a store last synchronized before 14.0.0.
+        /// </summary>
+        [Fact]
+        public void GedAttachmentsMigration_KeepsTheAttachmentsOfADocumentWithoutOldBlob() => AppTestHost.Run(async () =>
+        {
+            string id = Guid.NewGuid().ToString("N");
+            var user = JsonConvert.DeserializeObject<BatMobile.Skeleton.Users.UserDto>($"{{'id':'{id}','username':'{id}','userKey':'{id}','enabled':true,'typeBySpace':{{'space':{(int)BatMobile.Skeleton.Users.ApplicationStatus.Administrator}}}}}");
+            var space = new BatMobile.Skeleton.Spaces.SpaceDto { SourceId = "space", Organization = new BatMobile.Skeleton.Spaces.OrganizationDto { Id = "org" } };
+            await AppTestHost.SignInAsync(user, space, async () =>
+            {
+                var states = await BatMobile.Skeleton.Synchronization.SerializedSiteStates.GetInstanceAsync();
+                states.SetLastSynchroVersion("site" + id, "13.2.0");
+                await states.SaveForImport();
+                await JsonConvert.DeserializeObject<MyBaseDoc>($"{{'_id':'doc{id}','AttachmentName':'a.pdf','RelativePath':'\\\\Plans','ancestorId':'site{id}',"
+                    + "'_attachments':{'a.pdf':{'content_type':'application/pdf','revpos':1,'length':3}}}").SaveForImport();
+            });
+            // The sites page's load ran the migrations.
+            Assert.NotNull(await BatMobile.Skeleton.Save.LazySerialization.GetAsync<BatMobile.Database.Migration.ExecutedMigration>("GedAttachmentsMigration"));
+
+            BatMobile.Skeleton.Save.SerializationCache.Instance.Flush();
+            var doc = await BatMobile.Skeleton.Save.LazySerialization.GetAsync<MyBaseDoc>("doc" + id);
+            // The document still reads, with its attachment.
+            Assert.NotNull(doc);
+            Assert.Equal(3, doc.FileSize);
+        });
+
+        /// <summary>
+        /// A document the server keeps refusing (401): a token refresh that fails reaches its download, and the next
+        /// download refreshes once, asks again and ends in a message.
+        /// </summary>
+        [Fact]
+        public void Ged_ADocumentStillRefusedAfterATokenRefresh_EndsInAMessage() => AppTestHost.Run(async () =>
+        {
+            var d = await SiteData.CreateAsync();
+            await StoreDocumentsAsync(d, "", "a.pdf", "b.txt");
+            var root = await OpenGedAsync(d);
+            await AppTestHost.Until(() => root.TilesList.OfType<GedTileViewModel>().Count() == 2);
+            var docs = root.TilesList.OfType<GedTileViewModel>().ToList();
+
+            // The first refresh fails on the server's side, the next ones give new tokens.
+            var asked = new List<string>();
+            int refreshes = 0;
+            using var server = Framework.FrameworkApp.Serve((r, b) => !r.Url.AbsolutePath.EndsWith("/refresh") ? (401, "{}")
+                : ++refreshes == 1 ? (500, "down") : (200, $"{{\"access_token\":\"a{refreshes}\",\"refresh_token\":\"r{refreshes}\"}}"), asked);
+            AppTestHost.SignedInOnlineAt((string)AppTestHost.SettingsJson["DefaultHostApi"]);
+            await Assert.ThrowsAsync<SolbeRia.PCL.SDK.Authentication.Exceptions.ServerException>(() => docs[0].OpenCommand.ExecuteAsync());
+
+            var open = docs[1].OpenCommand.ExecuteAsync();
+            await AppTestHost.Until(() => open.IsCompleted);
+            await open;
+            Assert.Equal(new[] { "a.pdf", "refresh", "b.txt", "refresh", "b.txt" }, asked.Select(a => a.Split('/').Last()));
+            Assert.Equal($"{Wording.Skeleton.errorResourceRecovery} {Wording.Skeleton.error} : {System.Net.HttpStatusCode.Unauthorized}", SiteData.Alerts.Single());
+            Assert.False(docs[1].DocumentDownloaded);
+        });
+
+        /// <summary>A site whose folders are only in its older folder list, with no folder document stored: the GED shows them.</summary>
+        [Fact]
+        public void Ged_ShowsTheFoldersOfTheSitesOlderList() => AppTestHost.Run(async () =>
+        {
+            var d = await SiteData.CreateAsync();
+            // The site as an older sync left it: its folders in its own list.
+            JsonConvert.PopulateObject($"{{'ListFolderGed':[{{'Name':'Archives','PathIn':'\\\\','ChantierId':'{d.Site.Id}','IsEnabled':true,'IsRemovable':true}}]}}", d.Site);
+            await d.Site.SaveForImport();
+            var root = await OpenGedAsync(d);
+            Assert.Contains(root.TilesList, t => t.Title == "Archives");
+        });
+
+        /// <summary>Stores in the site's folder <paramref name="folder"/> ("" for its root) a document of 3 bytes for each name.</summary>
+        private static async Task StoreDocumentsAsync(SiteData d, string folder, params string[] names)
+        {
+            foreach (var name in names)
+            {
+                await JsonConvert.DeserializeObject<MyBaseDoc>($"{{'_id':'{name}','AttachmentName':'{name}','RelativePath':'\\\\{folder}','ancestorId':'{d.Site.Id}',"
+                    + $"'_attachments':{{'{name}':{{'content_type':'text/plain','revpos':1,'length':3}}}}}}").SaveForImport();
+            }
+        }
+
+        /// <summary>The site's GED, opened by its module's tile on the site's home, once its tiles show.</summary>
+        private static async Task<GedViewModel> OpenGedAsync(SiteData d)
+        {
+            await new BatMobile.Site.SiteTileViewModel(d.Site).OpenSiteAsync();
+            var home = (MultiModulesViewModel)((MultiModulesPage)SiteData.CurrentPage).ViewModel;
+            await AppTestHost.Until(() => !home.IsLoading);
+
+            await ((ApplicationModuleTileViewModel)home.Modules.Single(m => m.Model.Module == ApplicationModule.GED)).OpenCommand.ExecuteAsync();
+            var root = (GedViewModel)Assert.IsType<GedPage>(SiteData.CurrentPage).ViewModel;
+            await AppTestHost.Until(() => !root.IsLoading && root.TilesList.Any());
+            return root;
+        }
     }
 }

@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using BatMobile.Modules;
 using ApplicationModuleTileViewModel = BatMobile.Modules.Tiles.ApplicationModuleTileViewModel;
 using BatMobile.Site.Decoupage.View;
+using BatMobile.Site.GrillesCotation.Settings;
 using BatMobile.Site.Reserve.OBVOBEX;
 using Xunit;
 
@@ -52,6 +53,24 @@ namespace BatMobile.Tests.Site
             Assert.Same(d.Root, section.Model);
         });
 
+        /// <summary>Grid settings stored as an older server sends them, with only the single grid id: the GDC tile opens the module.</summary>
+        [Fact]
+        public void DefectModuleTile_OpensGdcWhenTheSettingsCarryOnlyTheLegacyGridId() => AppTestHost.Run(async () =>
+        {
+            var d = await SiteData.CreateAsync();
+            var grille = new BatMobile.Referentiel.GrillesCotation.GrilleCotation(BatMobile.Skeleton.Save.IdFactory.CreateId(typeof(BatMobile.Referentiel.GrillesCotation.GrilleCotation))) { Nom = "Finishes" };
+            await grille.SaveForImport();
+            await Newtonsoft.Json.JsonConvert.DeserializeObject<GrilleCotationSettings>(
+                $"{{'_id':'{GrilleCotationSettings.Prefix}{d.Site.Id}','IdRoot':'{d.Site.Id}','GrilleId':'{grille.Id}'}}").SaveForImport();
+            BatMobile.Skeleton.Save.SerializationCache.Instance.Flush<GrilleCotationSettings>();
+            var vm = await OpenSiteHomeAsync(d);
+
+            await ((ApplicationModuleTileViewModel)vm.Modules.Single(m => m.Model.Module == ApplicationModule.GDC)).OpenCommand.ExecuteAsync();
+
+            Assert.Empty(SiteData.Alerts);
+            Assert.Same(d.Root, Assert.IsType<ReservesSectionViewModel>(Assert.IsType<SectionPage>(SiteData.CurrentPage).ViewModel).Model);
+        });
+
         /// <summary>The site home's menu scans a code (B4): the scanner opens.</summary>
         [Fact]
         public void SiteHomeMenu_ScanOpensTheScanner() => AppTestHost.Run(async () =>
@@ -61,6 +80,24 @@ namespace BatMobile.Tests.Site
             BatMobile.Host.Platform.HostScreen.Tap(BatMobile.Host.Platform.HostScreen.Find(Wording.Skeleton.qrCodeScanTitle, "menu"));
             var scanner = await BatMobile.Tests.Minutes.MinutesSpace.PopupAsync<BatMobile.ResourceNavigation.QRCodeScannerPopup>();
             ((BatMobile.ResourceNavigation.QRCodeScannerViewModel)scanner.BindingContext).CancelCommand.Execute(null);
+        });
+
+        /// <summary>Cancelling the scanner while it shows an accepted code's check ends the scan without an error.</summary>
+        [Fact]
+        public void Scanner_CancelDuringTheAcceptedCodesCheck_EndsTheScan() => AppTestHost.Run(async () =>
+        {
+            var d = await SiteData.CreateAsync();
+            await OpenSiteHomeAsync(d);
+
+            BatMobile.Host.Platform.HostScreen.Tap(BatMobile.Host.Platform.HostScreen.Find(Wording.Skeleton.qrCodeScanTitle, "menu"));
+            var scanner = await BatMobile.Tests.Minutes.MinutesSpace.PopupAsync<BatMobile.ResourceNavigation.QRCodeScannerPopup>();
+            var vm = (BatMobile.ResourceNavigation.QRCodeScannerViewModel)scanner.BindingContext;
+            // The camera reads a part's link; the check shows for 1.5 s, and the user cancels meanwhile.
+            var scan = vm.ScanAsync(new ZXing.Result($"batmobile://partnavigation?rootId={d.Site.Id}&partId={d.Root.Id}", null, null, ZXing.BarcodeFormat.QR_CODE));
+            Assert.True(vm.IsValid);
+            await vm.CancelCommand.ExecuteAsync();
+            await scan;
+            Assert.Empty(Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack);
         });
     }
 }

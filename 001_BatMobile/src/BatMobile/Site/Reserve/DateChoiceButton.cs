@@ -196,10 +196,9 @@ namespace BatMobile.Site.Reserve
         /// <summary>
         /// The date replaces the caption only in Date mode, when selected, and when it is non-null
         /// and differs from DefaultValue. A date equal to DefaultValue is treated as unchosen, so
-        /// Text shows. The date is converted to UTC, then formatted as a short date in the current
-        /// culture.
+        /// Text shows. The date is formatted as a short date in the current culture.
         /// </summary>
-        public string FinalText => DatePickerEnabled && IsSelected && Date != null && Date != DefaultValue ? Date.Value.ToUniversalTime().ToString("d") : Text;
+        public string FinalText => DatePickerEnabled && IsSelected && Date != null && Date != DefaultValue ? Date.Value.ToString("d") : Text;
 
         public bool CanReset => CanBeReset && IsSelected;
 
@@ -218,6 +217,14 @@ namespace BatMobile.Site.Reserve
             // Subscribing must come after InitializeComponent, because datePicker is created
             // there.
             _datePickerPropertyHandler = new WeakEventHandler<System.ComponentModel.PropertyChangedEventArgs>(DatePicker_PropertyChanged);
+            datePicker.PropertyChanged += _datePickerPropertyHandler.Handler;
+        }
+
+        private void LifecycleEffect_Loaded(object sender, EventArgs e)
+        {
+            // Re-attaching the view restores the picker subscription removed on Unloaded.
+            // Removing first keeps a single subscription when Loaded follows the constructor.
+            datePicker.PropertyChanged -= _datePickerPropertyHandler.Handler;
             datePicker.PropertyChanged += _datePickerPropertyHandler.Handler;
         }
 

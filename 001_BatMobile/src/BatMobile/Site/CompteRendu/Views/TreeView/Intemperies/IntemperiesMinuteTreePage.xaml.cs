@@ -80,6 +80,22 @@ namespace BatMobile.Site.CompteRendu.Views.TreeView.Intemperies
             }
         }
 
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+
+            if (BindingContext is IntemperiesMinuteTreeViewModel vm)
+            {
+                vm.ItemAddedAtRootEnd -= _itemAddedAtRootEndHandler.Handler;
+                vm.ItemAddedAtRootEnd += _itemAddedAtRootEndHandler.Handler;
+            }
+
+            DraggableView.DragStarted -= DraggableView_DragStarted;
+            DraggableView.DragStarted += DraggableView_DragStarted;
+            DraggableView.DragEnded -= DraggableView_DragEnded;
+            DraggableView.DragEnded += DraggableView_DragEnded;
+        }
+
         protected override void OnDisappearing()
         {
             if (BindingContext is IntemperiesMinuteTreeViewModel vm)
