@@ -79,7 +79,7 @@ namespace BatMobile.Droid.Renderers
             // removed.
             if (e.NewElement is null)
             {
-                Element.PropertyChanged -= OnPropertyChanged;
+                e.OldElement.PropertyChanged -= OnPropertyChanged;
                 GenericMotion -= HandleGenericMotion;
                 Touch -= HandleTouch;
             }
