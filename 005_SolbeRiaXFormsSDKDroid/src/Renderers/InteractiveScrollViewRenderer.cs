@@ -69,7 +69,8 @@ namespace SolbeRia.XForms.SDK.Droid.Renderers
             try
             {
                 base.OnTouchEvent(ev);
-                return _detector != null && _detector.OnTouchEvent(ev);
+                // The detector already receives this event in DispatchTouchEvent.
+                return _detector != null;
             }
             //fix issue: object has been already disposed
             catch (ObjectDisposedException ex) { return false; }

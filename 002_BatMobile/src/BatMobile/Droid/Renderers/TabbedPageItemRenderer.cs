@@ -59,8 +59,8 @@ namespace BatMobile.Droid.Renderers
         public override bool OnTouchEvent(MotionEvent ev)
         {
             base.OnTouchEvent(ev);
-            // The result comes from the detector, not from the base handling.
-            return _detector is null ? false : _detector.OnTouchEvent(ev);
+            // The detector already receives this event in DispatchTouchEvent.
+            return _detector != null;
 
         }
     }
