@@ -84,6 +84,10 @@ namespace BatMobile.Droid.SDK
             {
                 string gotDtStart = eventCursor.GetString(0);
                 string gotDtEnd = eventCursor.GetString(1);
+                if (gotDtEnd == null)
+                {
+                    continue;
+                }
                 string gotTimeZone = eventCursor.GetString(2);
                 // Stored times are converted from UTC into the event's own time zone before they
                 // are compared with the given dates.
