@@ -22,11 +22,15 @@ namespace BatMobile.Droid.SDK
 
         public static void Init(Activity activity)
         {
+            var previousActivity = _mainActivity;
             _mainActivity = activity;
-            // The listener is attached only once. Later Init calls replace the stored activity,
-            // but the listener stays bound to the first activity.
-            if (_globalLayoutListener is null)
+            // The listener is attached once per activity. An Init call with a new activity moves
+            // the listener from the previous activity's window to the new one.
+            if (_globalLayoutListener is null || !ReferenceEquals(previousActivity, activity))
             {
+                var previousObserver = previousActivity?.Window?.DecorView?.ViewTreeObserver;
+                if (_globalLayoutListener != null && previousObserver != null && previousObserver.IsAlive)
+                    previousObserver.RemoveOnGlobalLayoutListener(_globalLayoutListener);
                 _globalLayoutListener = new GlobalLayoutListener(activity);
                 activity.Window.DecorView.ViewTreeObserver.AddOnGlobalLayoutListener(_globalLayoutListener);
             }
