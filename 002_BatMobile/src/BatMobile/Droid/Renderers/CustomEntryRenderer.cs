@@ -69,10 +69,10 @@ namespace BatMobile.Droid.Renderers
             {
                 _isScrollingWithTouch = true;
             }
-            else if (ev.Action.Equals(MotionEventActions.Up))
+            else if (ev.Action.Equals(MotionEventActions.Up) || ev.Action.Equals(MotionEventActions.Cancel))
             {
                 _isScrollingWithTouch = false;
-                // The flag is cleared when the finger lifts, ending this scroll.
+                // The flag is cleared when the finger lifts or the gesture is cancelled, ending this scroll.
                 Skeleton.ApplicationServices.IsScrolling = false;
             }
 

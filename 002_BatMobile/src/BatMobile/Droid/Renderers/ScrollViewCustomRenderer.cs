@@ -32,6 +32,7 @@ namespace BatMobile.Droid.Renderers
                         ApplicationServices.IsScrolling = true;
                         break;
                     case MotionEventActions.Up:
+                    case MotionEventActions.Cancel:
                         ApplicationServices.IsScrolling = false;
                         break;
                 }
@@ -54,6 +55,7 @@ namespace BatMobile.Droid.Renderers
                         ApplicationServices.IsScrolling = true;
                         break;
                     case MotionEventActions.Up:
+                    case MotionEventActions.Cancel:
                         ApplicationServices.IsScrolling = false;
                         break;
                 }
