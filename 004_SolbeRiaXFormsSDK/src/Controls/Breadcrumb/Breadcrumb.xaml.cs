@@ -117,6 +117,8 @@ namespace SolbeRia.XForms.SDK.Controls.Breadcrumb
                 {
                     newNotifyCollectionChanged.CollectionChanged += breadcrumb.OnCollectionChanged;
                 }
+                breadcrumb.OnPropertyChanged(nameof(CurrentLevel));
+                breadcrumb.OnPropertyChanged(nameof(CurrentLevelIsRoot));
             }
         }
 
