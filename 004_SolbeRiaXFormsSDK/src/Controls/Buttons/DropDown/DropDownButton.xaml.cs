@@ -279,7 +279,7 @@ namespace SolbeRia.XForms.SDK.Controls.Buttons.DropDown
         {
             // IsOpen is set before awaiting Open, so a call made while the menu is still opening
             // takes the close branch.
-            if (!IsOpen)
+            if (!IsOpen || _menu == null)
             {
                 IsOpen = true;
                 // Text alignment is copied once here rather than bound, so changing it while the
