@@ -207,6 +207,10 @@ namespace SolbeRia.XForms.SDK.Controls.Buttons.DropDown
             if (bindable is DropDownPopupMenu control)
             {
                 control.ComputePosition();
+                if (oldValue is ObservableCollection<object> oldList)
+                {
+                    oldList.CollectionChanged -= control.ObservableList_CollectionChanged;
+                }
                 if (newValue is ObservableCollection<object> list)
                 {
                     list.CollectionChanged += control.ObservableList_CollectionChanged;
@@ -236,7 +240,7 @@ namespace SolbeRia.XForms.SDK.Controls.Buttons.DropDown
 
             // Each row is the item height, plus 1 for the separator, plus the vertical item
             // margin. Three items with no margin give 3 * (32 + 1) = 99.
-            var totalMenuHeight = ItemsSource.Count() * (MenuItemHeight + 1 + ItemMargin.VerticalThickness);
+            var totalMenuHeight = Math.Min(ItemsSource.Count(), MaxDisplayedItemsCount) * (MenuItemHeight + 1 + ItemMargin.VerticalThickness);
 
             var shouldBeOnTop = DropDownPosition.HasFlag(DropDownPosition.Top);
             var shouldBeOnBottom = DropDownPosition.HasFlag(DropDownPosition.Bottom);
@@ -448,6 +452,10 @@ namespace SolbeRia.XForms.SDK.Controls.Buttons.DropDown
         public void Dispose()
         {
             menuFrame?.Behaviors?.Clear();
+            if (ItemsSource is ObservableCollection<object> list)
+            {
+                list.CollectionChanged -= ObservableList_CollectionChanged;
+            }
             RemoveBinding(ItemsSourceProperty);
         }
 
