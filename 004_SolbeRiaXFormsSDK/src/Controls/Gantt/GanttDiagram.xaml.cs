@@ -1824,7 +1824,7 @@ namespace SolbeRia.XForms.SDK.Controls.Gantt
         {
             // compute visible height overflows
             var maxToggleFacultativeHeight = _datesRowHeight + _toggleDimension + 2 * _toggleMargins;
-            var maxOverflow = _items.Count * _rowHeight + maxToggleFacultativeHeight - canvasView.CanvasSize.Height;
+            var maxOverflow = (_items?.Count ?? 0) * _rowHeight + maxToggleFacultativeHeight - canvasView.CanvasSize.Height;
             _canvasOffsetY = Math.Min(Math.Max(_canvasOffsetY + delta, -maxOverflow), 0);
         }
 
