@@ -248,10 +248,10 @@ namespace SolbeRia.XForms.SDK.Controls
         public double GetItemPositionX(int itemIndex)
         {
             // An empty list or an out-of-range index returns half the list width.
-            if(_list.Children.Any() && _list.Children.IndexInRange(itemIndex))
+            if(_list != null && _list.Children.Any() && _list.Children.IndexInRange(itemIndex))
                 return _list.Children.ElementAt(itemIndex).X;
             
-            return _list.Width / 2;
+            return (_list?.Width ?? Width) / 2;
         }
     }
 }
