@@ -73,6 +73,11 @@ namespace SolbeRia.XForms.SDK.Controls.OrderableListView
         /// </summary>
         private LifecycleEffect _lifecycleEffect;
 
+        /// <summary>
+        /// True while a ScrollDown or ScrollUp loop is running.
+        /// </summary>
+        private bool _isScrolling;
+
         #endregion
         #region Properties
 
@@ -199,6 +204,9 @@ namespace SolbeRia.XForms.SDK.Controls.OrderableListView
         {
             _dragPosition = location;
 
+            if (_isScrolling)
+                return;
+
             // Auto-scroll starts within 20 units of either edge. For example, with Bounds.Height
             // 600 and Y 590, 600 - 590 = 10 < 20, so the list scrolls down. The returned task is
             // not awaited, so DragMoved returns at once.
@@ -220,13 +228,21 @@ namespace SolbeRia.XForms.SDK.Controls.OrderableListView
         {
             // The condition re-reads _dragPosition on every step. The loop stops once the finger
             // leaves the edge band or DragEnded sets the position to null.
-            while (_dragPosition != null
-                && Bounds.Height - _dragPosition.Value.Y < _scrollThreshold)
+            _isScrolling = true;
+            try
             {
-                await base.ScrollToAsync(0, ScrollY + 1, false);
-                // _scrollThreshold is reused here as a delay of 20 ms. With 1 unit per step,
-                // scrolling runs at no more than about 50 units per second.
-                await Task.Delay(_scrollThreshold);
+                while (_dragPosition != null
+                    && Bounds.Height - _dragPosition.Value.Y < _scrollThreshold)
+                {
+                    await base.ScrollToAsync(0, ScrollY + 1, false);
+                    // _scrollThreshold is reused here as a delay of 20 ms. With 1 unit per step,
+                    // scrolling runs at no more than about 50 units per second.
+                    await Task.Delay(_scrollThreshold);
+                }
+            }
+            finally
+            {
+                _isScrolling = false;
             }
         }
 
@@ -236,11 +252,19 @@ namespace SolbeRia.XForms.SDK.Controls.OrderableListView
         /// <returns>asynchronous.</returns>
         private async Task ScrollUp()
         {
-            while (_dragPosition != null
-                && _dragPosition.Value.Y < _scrollThreshold)
+            _isScrolling = true;
+            try
             {
-                await base.ScrollToAsync(0, ScrollY - 1, false);
-                await Task.Delay(_scrollThreshold);
+                while (_dragPosition != null
+                    && _dragPosition.Value.Y < _scrollThreshold)
+                {
+                    await base.ScrollToAsync(0, ScrollY - 1, false);
+                    await Task.Delay(_scrollThreshold);
+                }
+            }
+            finally
+            {
+                _isScrolling = false;
             }
         }
 
