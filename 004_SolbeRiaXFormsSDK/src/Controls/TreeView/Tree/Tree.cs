@@ -268,10 +268,11 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView.Tree
             }
             // Null entries get no parent but are still passed to AddRange. Items is always an
             // ObservableCollectionExtended, so the type test below always passes.
-            newNodes.ForEach(node => { if (node != null) node.Parent = this; });
+            var nodeList = newNodes.ToList();
+            nodeList.ForEach(node => { if (node != null) node.Parent = this; });
             if (Items is ObservableCollectionExtended<INode> nodes)
             {
-                nodes.AddRange(newNodes);
+                nodes.AddRange(nodeList);
             }
         }
 
