@@ -97,5 +97,11 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView
             // change.
             DroppableEffect.DropContextChanged += DroppableEffect_DropContextChanged;
         }
+
+        protected override void OnDetachingFrom(BindableObject bindable)
+        {
+            DroppableEffect.DropContextChanged -= DroppableEffect_DropContextChanged;
+            base.OnDetachingFrom(bindable);
+        }
     }
 }
