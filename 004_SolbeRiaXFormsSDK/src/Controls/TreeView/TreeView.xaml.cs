@@ -23,6 +23,7 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView
 		private LifecycleEffect _lifecycleEffect;
 		private Point? _dragPosition;
 		private bool _isDragging;
+		private bool _isAutoScrolling;
 
 		public Func<object, double?> GetSkeletonLoaderHeightDelegate
 		{
@@ -137,6 +138,7 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView
 			InitializeComponent();
 
 			_lifecycleEffect = new LifecycleEffect();
+			_lifecycleEffect.Loaded += LifecycleEffect_Loaded;
 			_lifecycleEffect.Unloaded += LifecycleEffect_Unloaded;
 
 			Effects.Add(_lifecycleEffect);
@@ -165,10 +167,21 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView
 		/// </summary>
 		private void LifecycleEffect_Unloaded(object sender, EventArgs e)
 		{
+			DraggableView.DragStarted -= DraggableView_DragStarted;
+			DraggableView.DragEnded -= DraggableView_DragEnded;
+
 			if (RootNode is IDisposable removable)
 				removable.Dispose();
 
 			TemplatedControl.CancelCurrentBuilds();
+		}
+
+		private void LifecycleEffect_Loaded(object sender, EventArgs e)
+		{
+			DraggableView.DragStarted -= DraggableView_DragStarted;
+			DraggableView.DragEnded -= DraggableView_DragEnded;
+			DraggableView.DragStarted += DraggableView_DragStarted;
+			DraggableView.DragEnded += DraggableView_DragEnded;
 		}
 
 		/// <summary>
@@ -180,6 +193,9 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView
 		{
 			_dragPosition = location;
 
+			if (_isAutoScrolling)
+				return;
+
 			if ((Bounds.Height - location.Y) < _scrollThreshold)
 				_ = ScrollDown();
 			else if (location.Y < _scrollThreshold)
@@ -188,21 +204,37 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView
 
 		private async Task ScrollDown()
 		{
-			while (_dragPosition.HasValue && (Bounds.Height - _dragPosition.Value.Y) < _scrollThreshold)
+			_isAutoScrolling = true;
+			try
 			{
-				await base.ScrollToAsync(0, ScrollY + 1, false);
-				// _scrollThreshold also serves as the delay in milliseconds, so scrolling moves 1
-				// unit about every 20 ms, roughly 50 units per second.
-				await Task.Delay(_scrollThreshold);
+				while (_dragPosition.HasValue && (Bounds.Height - _dragPosition.Value.Y) < _scrollThreshold)
+				{
+					await base.ScrollToAsync(0, ScrollY + 1, false);
+					// _scrollThreshold also serves as the delay in milliseconds, so scrolling moves 1
+					// unit about every 20 ms, roughly 50 units per second.
+					await Task.Delay(_scrollThreshold);
+				}
+			}
+			finally
+			{
+				_isAutoScrolling = false;
 			}
 		}
 
 		private async Task ScrollUp()
 		{
-			while (_dragPosition.HasValue && _dragPosition.Value.Y < _scrollThreshold)
+			_isAutoScrolling = true;
+			try
 			{
-				await base.ScrollToAsync(0, ScrollY - 1, false);
-				await Task.Delay(_scrollThreshold);
+				while (_dragPosition.HasValue && _dragPosition.Value.Y < _scrollThreshold)
+				{
+					await base.ScrollToAsync(0, ScrollY - 1, false);
+					await Task.Delay(_scrollThreshold);
+				}
+			}
+			finally
+			{
+				_isAutoScrolling = false;
 			}
 		}
 
