@@ -117,11 +117,15 @@ namespace SolbeRia.XForms.SDK.Droid.Renderers
 
         private void TimerElapsed(object sender, ElapsedEventArgs e)
         {
-            if (Element is CustomVideoPlayer element)
+            global::Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
             {
-                // A Duration of 0 gives NaN or infinity here.
-                element.Completion = (double)Control.Player.CurrentPosition / (double)Control.Player.Duration;
-            }
+                var player = Control?.Player;
+                if (Element is CustomVideoPlayer element && player != null)
+                {
+                    // A Duration of 0 gives NaN or infinity here.
+                    element.Completion = (double)player.CurrentPosition / (double)player.Duration;
+                }
+            });
         }
 
         void CustomVideoPlayerRendererVideoSizeChanged(object sender, EventArgs e)
