@@ -63,8 +63,8 @@ namespace SolbeRia.XForms.SDK.Droid.Renderers
 
             if (e.NewElement == null)
             {
-                // Here Element still refers to the old element being released.
-                Element.PropertyChanged -= OnPropertyChanged;
+                // Here e.OldElement refers to the old element being released.
+                e.OldElement.PropertyChanged -= OnPropertyChanged;
                 GenericMotion -= HandleGenericMotion;
                 Touch -= HandleTouch;
             }
