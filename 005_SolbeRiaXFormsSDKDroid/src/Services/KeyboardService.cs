@@ -22,11 +22,20 @@ namespace SolbeRia.XForms.SDK.Droid.Services
         }
 
         /// <summary>
-        /// Later calls replace the activity but never add a second listener, so the listener stays
-        /// bound to the first activity.
+        /// Later calls with another activity move the listener from the previous activity's window
+        /// to the new one.
         /// </summary>
         public static void Init(Activity activity)
         {
+            if (_globalLayoutListener != null && _mainActivity != activity)
+            {
+                var oldObserver = _mainActivity?.Window?.DecorView?.ViewTreeObserver;
+                if (oldObserver != null && oldObserver.IsAlive)
+                {
+                    oldObserver.RemoveOnGlobalLayoutListener(_globalLayoutListener);
+                }
+                _globalLayoutListener = null;
+            }
             _mainActivity = activity;
             if (_globalLayoutListener == null)
             {
