@@ -279,7 +279,11 @@ namespace SolbeRia.PCL.ResourceBringer
                     Task conversionTask = new Task(() =>
                     {
                         token.ThrowIfCancellationRequested();
-                        Task.Run(() => ConvertFileAndCacheAsync(filename, inputFormat, outputFormat, token, maxWidth, maxHeight)).Wait();
+                        var convertedPath = Task.Run(() => ConvertFileAndCacheAsync(filename, inputFormat, outputFormat, token, maxWidth, maxHeight)).Result;
+                        if (convertedPath == null)
+                        {
+                            throw new InvalidOperationException("Conversion produced no data.");
+                        }
                     });
                     await _resourceTaskManagerConversion.ManageTaskAsync(filename, conversionTask, token).ConfigureAwait(false);
                 }
