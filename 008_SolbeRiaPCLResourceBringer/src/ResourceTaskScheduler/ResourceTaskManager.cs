@@ -30,7 +30,7 @@ namespace SolbeRia.PCL.ResourceBringer.ResourceTaskScheduler
                     task.Start(_scheduler);
                     await task.ConfigureAwait(false);
                 }
-                else if (_concurrentTasksDictionary.TryGetValue(id, out Tuple<Task, CancellationToken> taskInDict) && taskInDict.Item1.Status == TaskStatus.Running)
+                else if (_concurrentTasksDictionary.TryGetValue(id, out Tuple<Task, CancellationToken> taskInDict) && !taskInDict.Item1.IsCompleted)
                 {
                     if (!taskInDict.Item2.IsCancellationRequested)
                     {
