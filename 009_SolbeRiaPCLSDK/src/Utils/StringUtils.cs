@@ -67,7 +67,7 @@ namespace SolbeRia.PCL.SDK.Utils
         public static double DissimilarityToQuery(this string text, string query, double subwordThreshold = 0.25, bool caseSensitive = false, bool accentSensitive = false)
         {
             if (string.IsNullOrWhiteSpace(query) ^ string.IsNullOrWhiteSpace(text)) return 1; // Only one the two is empty => big dissimilarity. One is empty, not the other => no match
-            if (string.IsNullOrEmpty(text)) return 0; // Both are empty => fits perfectly 
+            if (string.IsNullOrWhiteSpace(text)) return 0; // Both are empty => fits perfectly 
 
             var refPhrase = text;
             var queryPhrase = query;
