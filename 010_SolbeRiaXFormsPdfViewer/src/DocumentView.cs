@@ -462,9 +462,9 @@ namespace SolbeRia.XForms.PdfViewer
 
             await _this.Handler.UnloadDocAsync();
 
-            // Cancellation during the unload surfaces as an exception, which the async void method
-            // does not catch.
-            token.ThrowIfCancellationRequested();
+            // A newer source change during the unload supersedes this one, so stop here.
+            if (token.IsCancellationRequested)
+                return;
 
             if (newValue != null)
                 if (newValue is Stream newStreamValue)
