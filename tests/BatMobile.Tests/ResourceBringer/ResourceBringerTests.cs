@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Http.Headers;
 using System.Threading;
@@ -181,6 +182,29 @@ namespace BatMobile.Tests.ResourceBringer
             Assert.Equal(ResourceBringerStatus.Cancelled, cancelled.ResourceStatus);
             Assert.Equal(ResourceBringerStatus.Available, after.ResourceStatus);
             Assert.Equal(_files["photo.jpg"], File.ReadAllBytes(after.Path));
+        }
+
+        [Fact]
+        public async Task AFileAskedTwiceWhileTheDownloadsAreBusyIsFetchedOnce()
+        {
+            for (int i = 0; i < 5; i++)
+                _files[$"photo{i}.jpg"] = new byte[] { (byte)i };
+            _holdResponses = true;
+            var bringer = await SolbeRia.PCL.ResourceBringer.ResourceBringer.InitializeNewResourceBringerAsync(_root, _cache);
+
+            // Four downloads fill the download queue's four places, so the fifth file waits its turn.
+            var busy = Enumerable.Range(0, 4).Select(i => bringer.BringResourceFileAsync($"photo{i}.jpg", $"photo{i}.jpg", ResourceOutputFormat.ORIGINAL)).ToList();
+            while (_requests.Count < 4)
+                await Task.Delay(10);
+            var first = bringer.BringResourceFileAsync("photo4.jpg", "photo4.jpg", ResourceOutputFormat.ORIGINAL);
+            var second = bringer.BringResourceFileAsync("photo4.jpg", "photo4.jpg", ResourceOutputFormat.ORIGINAL);
+            await Task.Delay(200);
+            _holdResponses = false;
+            _release.SetResult(true);
+            var results = await Task.WhenAll(busy.Append(first).Append(second));
+
+            Assert.All(results, result => Assert.Equal(ResourceBringerStatus.Available, result.ResourceStatus));
+            Assert.Single(_requests, request => request.Url.AbsolutePath == "/files/photo4.jpg");
         }
     }
 }
