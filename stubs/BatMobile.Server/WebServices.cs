@@ -1,5 +1,5 @@
 // Stand-in for the back end's web services whose callers read another shape than the document store's rows: each
-// answers from the store what the app's caller deserializes (see notes/server-api.md), and keeps what is posted.
+// answers from the store what the app's caller deserializes, and keeps what is posted.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
