@@ -1,5 +1,13 @@
 using BatMobile.Skeleton.Framework;
 using Xamarin.Forms.Xaml;
+using BatMobile.Export;
+using BatMobile.Site.Obvobex;
+using Humanizer;
+using Rg.Plugins.Popup.Services;
+using SolbeRia.XForms.SDK;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
 
 namespace BatMobile.Site.Clients.SharedAreas
 {

@@ -9,6 +9,15 @@ using Xamarin.Forms.Xaml;
 using SolbeRia.Forms.Core;
 using BatMobile.Site.GrillesCotation.PointsControle;
 using BatMobile.SDK.Loc;
+using System.Runtime.CompilerServices;
+using BatMobile.Site.GrillesCotation.ReserveGdc;
+using BatMobile.SDK.Utils;
+using Stubble.Core.Builders;
+using Stubble.Core.Settings;
+using SolbeRia.PCL.SDK.Observable;
+using SolbeRia.PCL.SDK.Utils;
+using SolbeRia.XForms.SDK.Utils;
+using Xamarin.Essentials;
 
 namespace BatMobile.Site.GrillesCotation.View
 {

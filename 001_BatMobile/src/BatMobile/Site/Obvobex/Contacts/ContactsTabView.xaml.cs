@@ -6,6 +6,8 @@ using Humanizer;
 using SolbeRia.XForms.SDK.Utils;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using BatMobile.Site;
+using SolbeRia;
 
 namespace BatMobile.Site.Obvobex.Contacts
 {

@@ -11,6 +11,12 @@ using SkiaSharp.Views.Forms;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using SKPoint = SkiaSharp.SKPoint;
+using Rg.Plugins.Popup.Pages;
+using Xamarin.CommunityToolkit.Extensions;
+using Xamarin.Forms.Internals;
+using Newtonsoft.Json;
+using Rg.Plugins.Popup.Extensions;
+using Xamarin.Essentials;
 
 namespace BatMobile.SDK.Controls.PhotoGallery.Annotation
 {

@@ -93,7 +93,7 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView
 
                 childrenStack.SetBinding(IsVisibleProperty, new Binding { Path = nameof(ITree.HasItems) });
                 childrenStack.SetBinding(BindableLayout.ItemsSourceProperty, new Binding { Path = nameof(ITree.Items) });
-                // Each child is built by the node template (TreeView.4), which finds "childrenStack"
+                // Each child is built by the node template (TreeView.ChildNodeTemplate), which finds "childrenStack"
                 // through this scope and "this" through the tree's.
                 NameScope.SetNameScope(rootStack, new NameScope());
                 ((INameScope)NameScope.GetNameScope(rootStack)).RegisterName("childrenStack", childrenStack);

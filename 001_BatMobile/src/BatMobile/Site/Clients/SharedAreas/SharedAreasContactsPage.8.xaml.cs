@@ -1,8 +1,0 @@
-using BatMobile.Skeleton.Framework;
-
-namespace BatMobile.Site.Clients.SharedAreas
-{
-	public partial class SharedAreasContactsPage : PageSkeleton
-	{
-	}
-}
