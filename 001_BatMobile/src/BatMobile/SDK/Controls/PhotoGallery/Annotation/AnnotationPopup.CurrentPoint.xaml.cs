@@ -61,7 +61,7 @@ namespace BatMobile.SDK.Controls.PhotoGallery.Annotation
 		#endregion
 		#endregion
 
-		private sealed partial class dzr
+		private sealed partial class ActionButtonTemplate
 		{
 			// The elements above the template, searched for resources before the application (none when built in code).
 			internal object[] parentValues;
