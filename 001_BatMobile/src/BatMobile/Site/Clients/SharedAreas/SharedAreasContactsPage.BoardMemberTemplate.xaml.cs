@@ -8,7 +8,7 @@ namespace BatMobile.Site.Clients.SharedAreas
 {
     public partial class SharedAreasContactsPage
     {
-        private sealed partial class cwc
+        private sealed partial class BoardMemberTemplate
         {
             internal SharedAreasContactsPage page;
 

@@ -11,7 +11,7 @@ namespace BatMobile.Site.Clients.SharedAreas
 {
 	public partial class SharedAreasContactsPage : PageSkeleton
 	{
-		private sealed partial class cwd
+		private sealed partial class ProjectManagerTemplate
 		{
 			internal object[] parentValues;
 

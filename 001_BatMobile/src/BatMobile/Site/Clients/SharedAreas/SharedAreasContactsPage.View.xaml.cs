@@ -155,9 +155,9 @@ namespace BatMobile.Site.Clients.SharedAreas
             return section;
         }
 
-        private object LoadCoOwnershipBoardMemberTemplate () => new cwc { page = this }.LoadDataTemplate ();
+        private object LoadCoOwnershipBoardMemberTemplate () => new BoardMemberTemplate { page = this }.LoadDataTemplate ();
 
-        private object LoadProjectManagerClientTemplate () => new cwd { parentValues = new object[] { this } }.LoadDataTemplate ();
+        private object LoadProjectManagerClientTemplate () => new ProjectManagerTemplate { parentValues = new object[] { this } }.LoadDataTemplate ();
 
         /// <summary>
         /// One management company row, as in SharedAreasContactsPage.xaml: its fields, editing on
