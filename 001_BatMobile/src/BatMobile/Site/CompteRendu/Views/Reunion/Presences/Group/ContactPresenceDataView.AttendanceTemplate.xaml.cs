@@ -30,7 +30,7 @@ namespace BatMobile.Site.CompteRendu.Views.Reunion.Presences.Group
         /// <summary>
         /// Loader of the attendance template that the built view instantiates.
         /// </summary>
-        private sealed class cla
+        private sealed class AttendanceTemplate
         {
             internal object[] parentValues;
             internal ContactPresenceDataView root;

@@ -115,7 +115,7 @@ namespace BatMobile.Site.CompteRendu.Views.Reunion.Presences.Group
 			attendancesLayout.SetBinding(VisualElement.IsVisibleProperty, new Binding("CanEditContactSpecificInfos"));
 			attendancesLayout.SetBinding(BindableLayout.ItemsSourceProperty, new Binding("AttendancesChoices"));
 			var attendanceTemplate = new DataTemplate();
-			var attendanceTemplateLoader = new cla();
+			var attendanceTemplateLoader = new AttendanceTemplate();
 			attendanceTemplateLoader.parentValues = new object[] { attendanceTemplate, attendancesLayout, thisPresence, this };
 			attendanceTemplateLoader.root = this;
 			((IDataTemplate)attendanceTemplate).LoadTemplate = attendanceTemplateLoader.LoadDataTemplate;
