@@ -8,7 +8,7 @@ namespace BatMobile.Site.CompteRendu.Views.Settings.Tabs.Customizing
 {
     public partial class MinuteCustomizingSettingsView : ContentView
     {
-        private sealed partial class cjf
+        private sealed partial class ColorSwatchTemplate
         {
             internal object LoadDataTemplate()
             {

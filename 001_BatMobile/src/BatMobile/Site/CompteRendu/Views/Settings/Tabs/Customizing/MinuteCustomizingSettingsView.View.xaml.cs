@@ -217,11 +217,11 @@ namespace BatMobile.Site.CompteRendu.Views.Settings.Tabs.Customizing
         // Item views of the three lists, built by the templates of the other pieces.
         private object CreateDelayModeItem() => CreateDelayModeTemplate().CreateContent();
 
-        private object CreateNewElementColorItem() => new cjf { parentValues = new object[] { this } }.LoadDataTemplate();
+        private object CreateNewElementColorItem() => new ColorSwatchTemplate { parentValues = new object[] { this } }.LoadDataTemplate();
 
         private object CreatePenaltySettingItem() => new CheckableItemTemplate { parentValues = new object[] { this }, root = this }.LoadDataTemplate();
 
-        private sealed partial class cjf
+        private sealed partial class ColorSwatchTemplate
         {
             internal object[] parentValues;
         }
