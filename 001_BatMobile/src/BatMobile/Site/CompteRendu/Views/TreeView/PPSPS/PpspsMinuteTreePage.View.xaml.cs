@@ -42,7 +42,7 @@ namespace BatMobile.Site.CompteRendu.Views.TreeView.PPSPS
             var resources = new ResourceDictionary();
             Resources = resources;
 
-            var entrepriseLoader = new cdg();
+            var entrepriseLoader = new EntrepriseTemplate();
             var entrepriseTemplate = new DataTemplate(entrepriseLoader.LoadDataTemplate);
             entrepriseLoader.parentValues = new object[] { entrepriseTemplate, resources, this };
             entrepriseLoader.root = this;
@@ -51,7 +51,7 @@ namespace BatMobile.Site.CompteRendu.Views.TreeView.PPSPS
             var dataTemplateSelector = new PpspsDataTemplateSelector { EntrepriseTemplate = entrepriseTemplate };
             resources.Add("dataTemplateSelector", dataTemplateSelector);
 
-            var clipboardLoader = new cdh();
+            var clipboardLoader = new ClipboardEntrepriseTemplate();
             var clipboardEntrepriseTemplate = new DataTemplate(clipboardLoader.LoadDataTemplate);
             clipboardLoader.parentValues = new object[] { clipboardEntrepriseTemplate, resources, this };
             clipboardLoader.root = this;
@@ -138,7 +138,7 @@ namespace BatMobile.Site.CompteRendu.Views.TreeView.PPSPS
             tree.ContainerHoverIndicatorColor = AppColor("MinuteNoteColor");
             tree.SetBinding(SdkTreeView.GetSkeletonLoaderHeightDelegateProperty, new Binding("GetSkeletonLoaderHeightDelegate", source: this));
 
-            var dropZoneLoader = new cdi();
+            var dropZoneLoader = new DropZoneTemplate();
             var dropZoneTemplate = new ControlTemplate(dropZoneLoader.LoadDataTemplate);
             dropZoneLoader.parentValues = new object[] { dropZoneTemplate, tree, root, this };
             dropZoneLoader.root = this;
@@ -331,21 +331,21 @@ namespace BatMobile.Site.CompteRendu.Views.TreeView.PPSPS
 
         // Template loaders that the compiled view above instantiates: the tree item, the clipboard
         // item and the drop zone.
-        private sealed class cdg
+        private sealed class EntrepriseTemplate
         {
             internal object[] parentValues;
             internal PpspsMinuteTreePage root;
             internal object LoadDataTemplate() => root.LoadDataTemplate().CreateContent();
         }
 
-        private sealed class cdh
+        private sealed class ClipboardEntrepriseTemplate
         {
             internal object[] parentValues;
             internal PpspsMinuteTreePage root;
             internal object LoadDataTemplate() => root.LoadHeaderDataTemplate();
         }
 
-        private sealed class cdi
+        private sealed class DropZoneTemplate
         {
             internal object[] parentValues;
             internal PpspsMinuteTreePage root;
