@@ -9,9 +9,9 @@ namespace BatMobile.Site.GrillesCotation.View
 {
     public partial class CheckListPage : ContentView
     {
-        private sealed partial class bfa
+        private sealed partial class PointControleTemplate
         {
-            internal sealed partial class bfb
+            internal sealed partial class ReserveTemplate
             {
                 internal object[] parentValues;
                 internal CheckListPage root;

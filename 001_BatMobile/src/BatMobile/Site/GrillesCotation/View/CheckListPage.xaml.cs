@@ -59,7 +59,7 @@ namespace BatMobile.Site.GrillesCotation.View
 
             var pieceTemplate = new DataTemplate(LoadDataTemplate);
             var souspieceTemplate = CreateSousPieceHeaderTemplate();
-            var pointcontroleTemplate = new DataTemplate(new bfa { root = this, parentValues = new object[] { this } }.LoadDataTemplate);
+            var pointcontroleTemplate = new DataTemplate(new PointControleTemplate { root = this, parentValues = new object[] { this } }.LoadDataTemplate);
 
             var listDataTemplateSelector = new ChecklistDataTemplateSelector
             {

@@ -12,7 +12,7 @@ using Xamarin.Forms.Internals;
 namespace BatMobile.Site.GrillesCotation.View {
 	public partial class CheckListPage : ContentView {
 
-		private sealed partial class bfa {
+		private sealed partial class PointControleTemplate {
 			internal object[] parentValues;
 			internal CheckListPage root;
 
@@ -351,7 +351,7 @@ namespace BatMobile.Site.GrillesCotation.View {
 				templateParents[3] = itemGrid;
 				// The reserve template loader runs once per reserve, so the chain built above is
 				// shared by every reserve row of this point.
-				var reserveTemplateLoader = new bfb();
+				var reserveTemplateLoader = new ReserveTemplate();
 				reserveTemplateLoader.parentValues = templateParents;
 				reserveTemplateLoader.root = root;
 				((IDataTemplate)reserveTemplate).LoadTemplate = reserveTemplateLoader.LoadDataTemplate;
