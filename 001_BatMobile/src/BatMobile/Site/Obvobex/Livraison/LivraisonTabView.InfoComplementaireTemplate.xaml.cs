@@ -9,7 +9,7 @@ namespace BatMobile.Site.Obvobex.Livraison
 
     public partial class LivraisonTabView : ContentView
     {
-        private sealed partial class bpf
+        private sealed partial class InfoComplementaireTemplate
         {
             internal object[] parentValues;
 

@@ -149,7 +149,7 @@ namespace BatMobile.Site.Obvobex.Livraison
             return entry;
         }
 
-        object CreateInfoComplementaireView() => new bpf { parentValues = new object[] { itemsList, this } }.LoadDataTemplate();
+        object CreateInfoComplementaireView() => new InfoComplementaireTemplate { parentValues = new object[] { itemsList, this } }.LoadDataTemplate();
 
         T Resource<T>(string key)
         {
