@@ -5,7 +5,7 @@ namespace BatMobile.Site.Reserve.FormTabs
 {
 	public partial class SubcontractorDescriptionTabView : ContentView
 	{
-		private sealed partial class qs
+		private sealed partial class FieldTemplate
 		{
 			internal object[] parentValues;
 			internal SubcontractorDescriptionTabView root;

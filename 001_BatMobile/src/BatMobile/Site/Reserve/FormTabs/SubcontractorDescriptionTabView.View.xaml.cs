@@ -208,7 +208,7 @@ namespace BatMobile.Site.Reserve.FormTabs
 
             var fieldsLayout = new StackLayout();
             fieldsLayout.SetBinding(BindableLayout.ItemsSourceProperty, new Binding("SubcontractorFieldVMs"));
-            var fieldTemplateLoader = new qs { root = this };
+            var fieldTemplateLoader = new FieldTemplate { root = this };
             var fieldTemplate = new DataTemplate(fieldTemplateLoader.LoadDataTemplate);
             BindableLayout.SetItemTemplate(fieldsLayout, fieldTemplate);
             detailsLayout.Children.Add(fieldsLayout);
