@@ -16,8 +16,8 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView {
 	using System.Windows.Input;
 
 	public partial class TreeView : ExtendedScrollView {
-		private sealed partial class an {
-			internal sealed partial class ao {
+		private sealed partial class ChildNodeTemplate {
+			internal sealed partial class Loader {
 				internal object[] parentValues;
 				/// <summary>
 				/// Builds the visual for one tree node each time the template is instantiated. The
@@ -167,7 +167,7 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView {
 					uv.Add("draganddrop", "clr-namespace:SolbeRia.XForms.SDK.Controls.DragAndDrop");
 					uv.Add("actions", "clr-namespace:SolbeRia.XForms.SDK.Animations.Actions");
 					// Types are resolved against the assembly that holds this template.
-					ut.Add(uu, (object)new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(uv, global::System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(global::SolbeRia.XForms.SDK.Controls.TreeView.TreeView.an.ao)).Assembly));
+					ut.Add(uu, (object)new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(uv, global::System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(global::SolbeRia.XForms.SDK.Controls.TreeView.TreeView.ChildNodeTemplate.Loader)).Assembly));
 					uo.Add(typeof(global::Xamarin.Forms.Xaml.IXmlLineInfoProvider), (object)new global::Xamarin.Forms.Xaml.Internals.XmlLineInfoProvider((global::System.Xml.IXmlLineInfo)new global::Xamarin.Forms.Xaml.XmlLineInfo(119, 41)));
 					// With the provider in place, the reference resolves to the named element.
 					object qh = ((global::Xamarin.Forms.Xaml.IMarkupExtension)un).ProvideValue((global::System.IServiceProvider)uo);
@@ -207,7 +207,7 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView {
 					ve.Add("treeview", "clr-namespace:SolbeRia.XForms.SDK.Controls.TreeView");
 					ve.Add("draganddrop", "clr-namespace:SolbeRia.XForms.SDK.Controls.DragAndDrop");
 					ve.Add("actions", "clr-namespace:SolbeRia.XForms.SDK.Animations.Actions");
-					vc.Add(vd, (object)new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(ve, global::System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(global::SolbeRia.XForms.SDK.Controls.TreeView.TreeView.an.ao)).Assembly));
+					vc.Add(vd, (object)new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(ve, global::System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(global::SolbeRia.XForms.SDK.Controls.TreeView.TreeView.ChildNodeTemplate.Loader)).Assembly));
 					ux.Add(typeof(global::Xamarin.Forms.Xaml.IXmlLineInfoProvider), (object)new global::Xamarin.Forms.Xaml.Internals.XmlLineInfoProvider((global::System.Xml.IXmlLineInfo)new global::Xamarin.Forms.Xaml.XmlLineInfo(120, 41)));
 					object qm = ((global::Xamarin.Forms.Xaml.IMarkupExtension)uw).ProvideValue((global::System.IServiceProvider)ux);
 					// The resource must be a DataTemplate or a subclass such as a
@@ -249,7 +249,7 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView {
 					vn.Add("treeview", "clr-namespace:SolbeRia.XForms.SDK.Controls.TreeView");
 					vn.Add("draganddrop", "clr-namespace:SolbeRia.XForms.SDK.Controls.DragAndDrop");
 					vn.Add("actions", "clr-namespace:SolbeRia.XForms.SDK.Animations.Actions");
-					vl.Add(vm, (object)new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(vn, global::System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(global::SolbeRia.XForms.SDK.Controls.TreeView.TreeView.an.ao)).Assembly));
+					vl.Add(vm, (object)new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(vn, global::System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(global::SolbeRia.XForms.SDK.Controls.TreeView.TreeView.ChildNodeTemplate.Loader)).Assembly));
 					vg.Add(typeof(global::Xamarin.Forms.Xaml.IXmlLineInfoProvider), (object)new global::Xamarin.Forms.Xaml.Internals.XmlLineInfoProvider((global::System.Xml.IXmlLineInfo)new global::Xamarin.Forms.Xaml.XmlLineInfo(128, 41)));
 					object qr = ((global::Xamarin.Forms.Xaml.IMarkupExtension)vf).ProvideValue((global::System.IServiceProvider)vg);
 					o.Source = qr;
@@ -291,7 +291,7 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView {
 					vw.Add("treeview", "clr-namespace:SolbeRia.XForms.SDK.Controls.TreeView");
 					vw.Add("draganddrop", "clr-namespace:SolbeRia.XForms.SDK.Controls.DragAndDrop");
 					vw.Add("actions", "clr-namespace:SolbeRia.XForms.SDK.Animations.Actions");
-					vu.Add(vv, (object)new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(vw, global::System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(global::SolbeRia.XForms.SDK.Controls.TreeView.TreeView.an.ao)).Assembly));
+					vu.Add(vv, (object)new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(vw, global::System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(global::SolbeRia.XForms.SDK.Controls.TreeView.TreeView.ChildNodeTemplate.Loader)).Assembly));
 					vp.Add(typeof(global::Xamarin.Forms.Xaml.IXmlLineInfoProvider), (object)new global::Xamarin.Forms.Xaml.Internals.XmlLineInfoProvider((global::System.Xml.IXmlLineInfo)new global::Xamarin.Forms.Xaml.XmlLineInfo(132, 49)));
 					object qx = ((global::Xamarin.Forms.Xaml.IMarkupExtension)vo).ProvideValue((global::System.IServiceProvider)vp);
 					// The deactivated action resizes the frame. It does not act on the padded
@@ -323,7 +323,7 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView {
 					wf.Add("treeview", "clr-namespace:SolbeRia.XForms.SDK.Controls.TreeView");
 					wf.Add("draganddrop", "clr-namespace:SolbeRia.XForms.SDK.Controls.DragAndDrop");
 					wf.Add("actions", "clr-namespace:SolbeRia.XForms.SDK.Animations.Actions");
-					wd.Add(we, (object)new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(wf, global::System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(global::SolbeRia.XForms.SDK.Controls.TreeView.TreeView.an.ao)).Assembly));
+					wd.Add(we, (object)new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(wf, global::System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(global::SolbeRia.XForms.SDK.Controls.TreeView.TreeView.ChildNodeTemplate.Loader)).Assembly));
 					vy.Add(typeof(global::Xamarin.Forms.Xaml.IXmlLineInfoProvider), (object)new global::Xamarin.Forms.Xaml.Internals.XmlLineInfoProvider((global::System.Xml.IXmlLineInfo)new global::Xamarin.Forms.Xaml.XmlLineInfo(133, 49)));
 					object rb = ((global::Xamarin.Forms.Xaml.IMarkupExtension)vx).ProvideValue((global::System.IServiceProvider)vy);
 					t.Source = rb;
@@ -358,7 +358,7 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView {
 					wo.Add("treeview", "clr-namespace:SolbeRia.XForms.SDK.Controls.TreeView");
 					wo.Add("draganddrop", "clr-namespace:SolbeRia.XForms.SDK.Controls.DragAndDrop");
 					wo.Add("actions", "clr-namespace:SolbeRia.XForms.SDK.Animations.Actions");
-					wm.Add(wn, (object)new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(wo, global::System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(global::SolbeRia.XForms.SDK.Controls.TreeView.TreeView.an.ao)).Assembly));
+					wm.Add(wn, (object)new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(wo, global::System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(global::SolbeRia.XForms.SDK.Controls.TreeView.TreeView.ChildNodeTemplate.Loader)).Assembly));
 					wh.Add(typeof(global::Xamarin.Forms.Xaml.IXmlLineInfoProvider), (object)new global::Xamarin.Forms.Xaml.Internals.XmlLineInfoProvider((global::System.Xml.IXmlLineInfo)new global::Xamarin.Forms.Xaml.XmlLineInfo(134, 49)));
 					object rg = ((global::Xamarin.Forms.Xaml.IMarkupExtension)wg).ProvideValue((global::System.IServiceProvider)wh);
 					// The resource must be a boxed int. A double or string value makes this
@@ -392,7 +392,7 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView {
 					wx.Add("treeview", "clr-namespace:SolbeRia.XForms.SDK.Controls.TreeView");
 					wx.Add("draganddrop", "clr-namespace:SolbeRia.XForms.SDK.Controls.DragAndDrop");
 					wx.Add("actions", "clr-namespace:SolbeRia.XForms.SDK.Animations.Actions");
-					wv.Add(ww, (object)new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(wx, global::System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(global::SolbeRia.XForms.SDK.Controls.TreeView.TreeView.an.ao)).Assembly));
+					wv.Add(ww, (object)new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(wx, global::System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(global::SolbeRia.XForms.SDK.Controls.TreeView.TreeView.ChildNodeTemplate.Loader)).Assembly));
 					wq.Add(typeof(global::Xamarin.Forms.Xaml.IXmlLineInfoProvider), (object)new global::Xamarin.Forms.Xaml.Internals.XmlLineInfoProvider((global::System.Xml.IXmlLineInfo)new global::Xamarin.Forms.Xaml.XmlLineInfo(138, 49)));
 					object rk = ((global::Xamarin.Forms.Xaml.IMarkupExtension)wp).ProvideValue((global::System.IServiceProvider)wq);
 					ct.SetValue(SolbeRia.XForms.SDK.Animations.AnimationBase.TargetObjectProperty, rk);
@@ -422,7 +422,7 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView {
 					xg.Add("treeview", "clr-namespace:SolbeRia.XForms.SDK.Controls.TreeView");
 					xg.Add("draganddrop", "clr-namespace:SolbeRia.XForms.SDK.Controls.DragAndDrop");
 					xg.Add("actions", "clr-namespace:SolbeRia.XForms.SDK.Animations.Actions");
-					xe.Add(xf, (object)new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(xg, global::System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(global::SolbeRia.XForms.SDK.Controls.TreeView.TreeView.an.ao)).Assembly));
+					xe.Add(xf, (object)new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(xg, global::System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(global::SolbeRia.XForms.SDK.Controls.TreeView.TreeView.ChildNodeTemplate.Loader)).Assembly));
 					wz.Add(typeof(global::Xamarin.Forms.Xaml.IXmlLineInfoProvider), (object)new global::Xamarin.Forms.Xaml.Internals.XmlLineInfoProvider((global::System.Xml.IXmlLineInfo)new global::Xamarin.Forms.Xaml.XmlLineInfo(139, 49)));
 					object ro = ((global::Xamarin.Forms.Xaml.IMarkupExtension)wy).ProvideValue((global::System.IServiceProvider)wz);
 					by.Source = ro;
@@ -454,7 +454,7 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView {
 					xp.Add("treeview", "clr-namespace:SolbeRia.XForms.SDK.Controls.TreeView");
 					xp.Add("draganddrop", "clr-namespace:SolbeRia.XForms.SDK.Controls.DragAndDrop");
 					xp.Add("actions", "clr-namespace:SolbeRia.XForms.SDK.Animations.Actions");
-					xn.Add(xo, (object)new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(xp, global::System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(global::SolbeRia.XForms.SDK.Controls.TreeView.TreeView.an.ao)).Assembly));
+					xn.Add(xo, (object)new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(xp, global::System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(global::SolbeRia.XForms.SDK.Controls.TreeView.TreeView.ChildNodeTemplate.Loader)).Assembly));
 					xi.Add(typeof(global::Xamarin.Forms.Xaml.IXmlLineInfoProvider), (object)new global::Xamarin.Forms.Xaml.Internals.XmlLineInfoProvider((global::System.Xml.IXmlLineInfo)new global::Xamarin.Forms.Xaml.XmlLineInfo(140, 49)));
 					object rt = ((global::Xamarin.Forms.Xaml.IMarkupExtension)xh).ProvideValue((global::System.IServiceProvider)xi);
 					// Same rule as the deactivated action: the resource must unbox to int.
@@ -488,7 +488,7 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView {
 					xy.Add("treeview", "clr-namespace:SolbeRia.XForms.SDK.Controls.TreeView");
 					xy.Add("draganddrop", "clr-namespace:SolbeRia.XForms.SDK.Controls.DragAndDrop");
 					xy.Add("actions", "clr-namespace:SolbeRia.XForms.SDK.Animations.Actions");
-					xw.Add(xx, (object)new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(xy, global::System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(global::SolbeRia.XForms.SDK.Controls.TreeView.TreeView.an.ao)).Assembly));
+					xw.Add(xx, (object)new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(xy, global::System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(global::SolbeRia.XForms.SDK.Controls.TreeView.TreeView.ChildNodeTemplate.Loader)).Assembly));
 					xr.Add(typeof(global::Xamarin.Forms.Xaml.IXmlLineInfoProvider), (object)new global::Xamarin.Forms.Xaml.Internals.XmlLineInfoProvider((global::System.Xml.IXmlLineInfo)new global::Xamarin.Forms.Xaml.XmlLineInfo(147, 49)));
 					object rx = ((global::Xamarin.Forms.Xaml.IMarkupExtension)xq).ProvideValue((global::System.IServiceProvider)xr);
 					id.Source = rx;
@@ -523,7 +523,7 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView {
 					yh.Add("treeview", "clr-namespace:SolbeRia.XForms.SDK.Controls.TreeView");
 					yh.Add("draganddrop", "clr-namespace:SolbeRia.XForms.SDK.Controls.DragAndDrop");
 					yh.Add("actions", "clr-namespace:SolbeRia.XForms.SDK.Animations.Actions");
-					yf.Add(yg, (object)new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(yh, global::System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(global::SolbeRia.XForms.SDK.Controls.TreeView.TreeView.an.ao)).Assembly));
+					yf.Add(yg, (object)new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(yh, global::System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(global::SolbeRia.XForms.SDK.Controls.TreeView.TreeView.ChildNodeTemplate.Loader)).Assembly));
 					ya.Add(typeof(global::Xamarin.Forms.Xaml.IXmlLineInfoProvider), (object)new global::Xamarin.Forms.Xaml.Internals.XmlLineInfoProvider((global::System.Xml.IXmlLineInfo)new global::Xamarin.Forms.Xaml.XmlLineInfo(148, 49)));
 					object sc = ((global::Xamarin.Forms.Xaml.IMarkupExtension)xz).ProvideValue((global::System.IServiceProvider)ya);
 					// The cast requires the named element to be a View. The Frame meets that.
@@ -554,7 +554,7 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView {
 					yq.Add("treeview", "clr-namespace:SolbeRia.XForms.SDK.Controls.TreeView");
 					yq.Add("draganddrop", "clr-namespace:SolbeRia.XForms.SDK.Controls.DragAndDrop");
 					yq.Add("actions", "clr-namespace:SolbeRia.XForms.SDK.Animations.Actions");
-					yo.Add(yp, (object)new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(yq, global::System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(global::SolbeRia.XForms.SDK.Controls.TreeView.TreeView.an.ao)).Assembly));
+					yo.Add(yp, (object)new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(yq, global::System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(global::SolbeRia.XForms.SDK.Controls.TreeView.TreeView.ChildNodeTemplate.Loader)).Assembly));
 					yj.Add(typeof(global::Xamarin.Forms.Xaml.IXmlLineInfoProvider), (object)new global::Xamarin.Forms.Xaml.Internals.XmlLineInfoProvider((global::System.Xml.IXmlLineInfo)new global::Xamarin.Forms.Xaml.XmlLineInfo(149, 49)));
 					object sg = ((global::Xamarin.Forms.Xaml.IMarkupExtension)yi).ProvideValue((global::System.IServiceProvider)yj);
 					@is.Source = sg;
@@ -597,7 +597,7 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView {
 					yz.Add("treeview", "clr-namespace:SolbeRia.XForms.SDK.Controls.TreeView");
 					yz.Add("draganddrop", "clr-namespace:SolbeRia.XForms.SDK.Controls.DragAndDrop");
 					yz.Add("actions", "clr-namespace:SolbeRia.XForms.SDK.Animations.Actions");
-					yx.Add(yy, (object)new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(yz, global::System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(global::SolbeRia.XForms.SDK.Controls.TreeView.TreeView.an.ao)).Assembly));
+					yx.Add(yy, (object)new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(yz, global::System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(global::SolbeRia.XForms.SDK.Controls.TreeView.TreeView.ChildNodeTemplate.Loader)).Assembly));
 					ys.Add(typeof(global::Xamarin.Forms.Xaml.IXmlLineInfoProvider), (object)new global::Xamarin.Forms.Xaml.Internals.XmlLineInfoProvider((global::System.Xml.IXmlLineInfo)new global::Xamarin.Forms.Xaml.XmlLineInfo(152, 49)));
 					object sm = ((global::Xamarin.Forms.Xaml.IMarkupExtension)yr).ProvideValue((global::System.IServiceProvider)ys);
 					@or.Source = sm;
@@ -633,7 +633,7 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView {
 					zi.Add("treeview", "clr-namespace:SolbeRia.XForms.SDK.Controls.TreeView");
 					zi.Add("draganddrop", "clr-namespace:SolbeRia.XForms.SDK.Controls.DragAndDrop");
 					zi.Add("actions", "clr-namespace:SolbeRia.XForms.SDK.Animations.Actions");
-					zg.Add(zh, (object)new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(zi, global::System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(global::SolbeRia.XForms.SDK.Controls.TreeView.TreeView.an.ao)).Assembly));
+					zg.Add(zh, (object)new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(zi, global::System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(global::SolbeRia.XForms.SDK.Controls.TreeView.TreeView.ChildNodeTemplate.Loader)).Assembly));
 					zb.Add(typeof(global::Xamarin.Forms.Xaml.IXmlLineInfoProvider), (object)new global::Xamarin.Forms.Xaml.Internals.XmlLineInfoProvider((global::System.Xml.IXmlLineInfo)new global::Xamarin.Forms.Xaml.XmlLineInfo(156, 45)));
 					object sr = ((global::Xamarin.Forms.Xaml.IMarkupExtension)za).ProvideValue((global::System.IServiceProvider)zb);
 					pv.Source = sr;
@@ -669,7 +669,7 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView {
 					zr.Add("treeview", "clr-namespace:SolbeRia.XForms.SDK.Controls.TreeView");
 					zr.Add("draganddrop", "clr-namespace:SolbeRia.XForms.SDK.Controls.DragAndDrop");
 					zr.Add("actions", "clr-namespace:SolbeRia.XForms.SDK.Animations.Actions");
-					zp.Add(zq, (object)new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(zr, global::System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(global::SolbeRia.XForms.SDK.Controls.TreeView.TreeView.an.ao)).Assembly));
+					zp.Add(zq, (object)new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(zr, global::System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(global::SolbeRia.XForms.SDK.Controls.TreeView.TreeView.ChildNodeTemplate.Loader)).Assembly));
 					zk.Add(typeof(global::Xamarin.Forms.Xaml.IXmlLineInfoProvider), (object)new global::Xamarin.Forms.Xaml.Internals.XmlLineInfoProvider((global::System.Xml.IXmlLineInfo)new global::Xamarin.Forms.Xaml.XmlLineInfo(157, 45)));
 					object sw = ((global::Xamarin.Forms.Xaml.IMarkupExtension)zj).ProvideValue((global::System.IServiceProvider)zk);
 					((global::Xamarin.Forms.NavigableElement)qa).Style = (global::Xamarin.Forms.Style)sw;
@@ -702,7 +702,7 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView {
 					aaa.Add("treeview", "clr-namespace:SolbeRia.XForms.SDK.Controls.TreeView");
 					aaa.Add("draganddrop", "clr-namespace:SolbeRia.XForms.SDK.Controls.DragAndDrop");
 					aaa.Add("actions", "clr-namespace:SolbeRia.XForms.SDK.Animations.Actions");
-					zy.Add(zz, (object)new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(aaa, global::System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(global::SolbeRia.XForms.SDK.Controls.TreeView.TreeView.an.ao)).Assembly));
+					zy.Add(zz, (object)new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(aaa, global::System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(global::SolbeRia.XForms.SDK.Controls.TreeView.TreeView.ChildNodeTemplate.Loader)).Assembly));
 					zt.Add(typeof(global::Xamarin.Forms.Xaml.IXmlLineInfoProvider), (object)new global::Xamarin.Forms.Xaml.Internals.XmlLineInfoProvider((global::System.Xml.IXmlLineInfo)new global::Xamarin.Forms.Xaml.XmlLineInfo(159, 49)));
 					object ta = ((global::Xamarin.Forms.Xaml.IMarkupExtension)zs).ProvideValue((global::System.IServiceProvider)zt);
 					py.Source = ta;

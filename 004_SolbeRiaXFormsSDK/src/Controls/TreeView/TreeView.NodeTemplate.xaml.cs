@@ -97,7 +97,7 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView
                 // through this scope and "this" through the tree's.
                 NameScope.SetNameScope(rootStack, new NameScope());
                 ((INameScope)NameScope.GetNameScope(rootStack)).RegisterName("childrenStack", childrenStack);
-                BindableLayout.SetItemTemplate(childrenStack, new DataTemplate(() => new an.ao { parentValues = new object[] { rootStack, this } }.LoadDataTemplate()));
+                BindableLayout.SetItemTemplate(childrenStack, new DataTemplate(() => new ChildNodeTemplate.Loader { parentValues = new object[] { rootStack, this } }.LoadDataTemplate()));
 
                 rootStack.Children.Add(childrenStack);
                 return rootStack;
