@@ -134,9 +134,7 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView {
 					// "childrenStack" is not registered in this node's scope. It is resolved
 					// through the enclosing values passed in parentValues.
 					a.Name = "childrenStack";
-					global::Xamarin.Forms.Xaml.ReferenceExtension un = a;
 					global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider uo = new global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider();
-					global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider up = uo;
 					global::System.Type uq = typeof(global::Xamarin.Forms.Xaml.IProvideValueTarget);
 					global::System.Int32 qe;
 					// The provider chain lists the object being set first, then its ancestors from
@@ -151,10 +149,8 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView {
 					// The target property is Binding.Source, so the reference becomes the
 					// binding's source object rather than a property value.
 					global::Xamarin.Forms.Xaml.Internals.SimpleValueTargetProvider us = new global::Xamarin.Forms.Xaml.Internals.SimpleValueTargetProvider(qf, (object)global::System.Reflection.RuntimeReflectionExtensions.GetRuntimeProperty(typeof(global::Xamarin.Forms.Xaml.BindingExtension), "Source"), (global::Xamarin.Forms.Internals.INameScope)qd);
-					object qg = us;
-					up.Add(uq, (object)us);
-					uo.Add(typeof(global::Xamarin.Forms.Xaml.IReferenceProvider), qg);
-					global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider ut = uo;
+					uo.Add(uq, (object)us);
+					uo.Add(typeof(global::Xamarin.Forms.Xaml.IReferenceProvider), us);
 					global::System.Type uu = typeof(global::Xamarin.Forms.Xaml.IXamlTypeResolver);
 					global::Xamarin.Forms.Xaml.Internals.XmlNamespaceResolver uv = new global::Xamarin.Forms.Xaml.Internals.XmlNamespaceResolver();
 					// This prefix table mirrors the namespaces declared in the XAML. It lets type
@@ -167,10 +163,10 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView {
 					uv.Add("draganddrop", "clr-namespace:SolbeRia.XForms.SDK.Controls.DragAndDrop");
 					uv.Add("actions", "clr-namespace:SolbeRia.XForms.SDK.Animations.Actions");
 					// Types are resolved against the assembly that holds this template.
-					ut.Add(uu, (object)new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(uv, global::System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(global::SolbeRia.XForms.SDK.Controls.TreeView.TreeView.ChildNodeTemplate.Loader)).Assembly));
+					uo.Add(uu, (object)new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(uv, global::System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(global::SolbeRia.XForms.SDK.Controls.TreeView.TreeView.ChildNodeTemplate.Loader)).Assembly));
 					uo.Add(typeof(global::Xamarin.Forms.Xaml.IXmlLineInfoProvider), (object)new global::Xamarin.Forms.Xaml.Internals.XmlLineInfoProvider((global::System.Xml.IXmlLineInfo)new global::Xamarin.Forms.Xaml.XmlLineInfo(119, 41)));
 					// With the provider in place, the reference resolves to the named element.
-					object qh = ((global::Xamarin.Forms.Xaml.IMarkupExtension)un).ProvideValue((global::System.IServiceProvider)uo);
+					object qh = ((global::Xamarin.Forms.Xaml.IMarkupExtension)a).ProvideValue((global::System.IServiceProvider)uo);
 					c.Source = qh;
 					// The children are visible only while the bound node's IsOpen is true. If the
 					// source has no BindingContext, or the context has no IsOpen, the binding
@@ -182,9 +178,7 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView {
 					// The child item template comes from a resource keyed "nodeTemplateSelector".
 					// The lookup fails at load time if no such resource exists in scope.
 					e.Key = "nodeTemplateSelector";
-					global::Xamarin.Forms.Xaml.StaticResourceExtension uw = e;
 					global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider ux = new global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider();
-					global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider uy = ux;
 					global::System.Type uz = typeof(global::Xamarin.Forms.Xaml.IProvideValueTarget);
 					global::System.Int32 qj;
 					// Same chain layout with two ancestors: the TemplatedControl first, then the
@@ -194,10 +188,8 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView {
 					qk[0] = l;
 					qk[1] = qc;
 					global::Xamarin.Forms.Xaml.Internals.SimpleValueTargetProvider vb = new global::Xamarin.Forms.Xaml.Internals.SimpleValueTargetProvider(qk, (object)TemplatedControl.ItemTemplateProperty, (global::Xamarin.Forms.Internals.INameScope)qd);
-					object ql = vb;
-					uy.Add(uz, (object)vb);
-					ux.Add(typeof(global::Xamarin.Forms.Xaml.IReferenceProvider), ql);
-					global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider vc = ux;
+					ux.Add(uz, (object)vb);
+					ux.Add(typeof(global::Xamarin.Forms.Xaml.IReferenceProvider), vb);
 					global::System.Type vd = typeof(global::Xamarin.Forms.Xaml.IXamlTypeResolver);
 					global::Xamarin.Forms.Xaml.Internals.XmlNamespaceResolver ve = new global::Xamarin.Forms.Xaml.Internals.XmlNamespaceResolver();
 					ve.Add("", "http://xamarin.com/schemas/2014/forms");
@@ -207,9 +199,9 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView {
 					ve.Add("treeview", "clr-namespace:SolbeRia.XForms.SDK.Controls.TreeView");
 					ve.Add("draganddrop", "clr-namespace:SolbeRia.XForms.SDK.Controls.DragAndDrop");
 					ve.Add("actions", "clr-namespace:SolbeRia.XForms.SDK.Animations.Actions");
-					vc.Add(vd, (object)new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(ve, global::System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(global::SolbeRia.XForms.SDK.Controls.TreeView.TreeView.ChildNodeTemplate.Loader)).Assembly));
+					ux.Add(vd, (object)new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(ve, global::System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(global::SolbeRia.XForms.SDK.Controls.TreeView.TreeView.ChildNodeTemplate.Loader)).Assembly));
 					ux.Add(typeof(global::Xamarin.Forms.Xaml.IXmlLineInfoProvider), (object)new global::Xamarin.Forms.Xaml.Internals.XmlLineInfoProvider((global::System.Xml.IXmlLineInfo)new global::Xamarin.Forms.Xaml.XmlLineInfo(120, 41)));
-					object qm = ((global::Xamarin.Forms.Xaml.IMarkupExtension)uw).ProvideValue((global::System.IServiceProvider)ux);
+					object qm = ((global::Xamarin.Forms.Xaml.IMarkupExtension)e).ProvideValue((global::System.IServiceProvider)ux);
 					// The resource must be a DataTemplate or a subclass such as a
 					// DataTemplateSelector. Any other type throws InvalidCastException on this
 					// cast.
@@ -225,9 +217,7 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView {
 					// "this" resolves to the TreeView through the outer scopes. The drop command
 					// and the heights therefore come from the tree, not from the node.
 					n.Name = "this";
-					global::Xamarin.Forms.Xaml.ReferenceExtension vf = n;
 					global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider vg = new global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider();
-					global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider vh = vg;
 					global::System.Type vi = typeof(global::Xamarin.Forms.Xaml.IProvideValueTarget);
 					global::System.Int32 qo;
 					global::System.Object[] qp = new global::System.Object[(qo = parentValues.Length) + 3];
@@ -236,10 +226,8 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView {
 					qp[1] = qb;
 					qp[2] = qc;
 					global::Xamarin.Forms.Xaml.Internals.SimpleValueTargetProvider vk = new global::Xamarin.Forms.Xaml.Internals.SimpleValueTargetProvider(qp, (object)global::System.Reflection.RuntimeReflectionExtensions.GetRuntimeProperty(typeof(global::Xamarin.Forms.Xaml.BindingExtension), "Source"), (global::Xamarin.Forms.Internals.INameScope)qd);
-					object qq = vk;
-					vh.Add(vi, (object)vk);
-					vg.Add(typeof(global::Xamarin.Forms.Xaml.IReferenceProvider), qq);
-					global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider vl = vg;
+					vg.Add(vi, (object)vk);
+					vg.Add(typeof(global::Xamarin.Forms.Xaml.IReferenceProvider), vk);
 					global::System.Type vm = typeof(global::Xamarin.Forms.Xaml.IXamlTypeResolver);
 					global::Xamarin.Forms.Xaml.Internals.XmlNamespaceResolver vn = new global::Xamarin.Forms.Xaml.Internals.XmlNamespaceResolver();
 					vn.Add("", "http://xamarin.com/schemas/2014/forms");
@@ -249,9 +237,9 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView {
 					vn.Add("treeview", "clr-namespace:SolbeRia.XForms.SDK.Controls.TreeView");
 					vn.Add("draganddrop", "clr-namespace:SolbeRia.XForms.SDK.Controls.DragAndDrop");
 					vn.Add("actions", "clr-namespace:SolbeRia.XForms.SDK.Animations.Actions");
-					vl.Add(vm, (object)new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(vn, global::System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(global::SolbeRia.XForms.SDK.Controls.TreeView.TreeView.ChildNodeTemplate.Loader)).Assembly));
+					vg.Add(vm, (object)new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(vn, global::System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(global::SolbeRia.XForms.SDK.Controls.TreeView.TreeView.ChildNodeTemplate.Loader)).Assembly));
 					vg.Add(typeof(global::Xamarin.Forms.Xaml.IXmlLineInfoProvider), (object)new global::Xamarin.Forms.Xaml.Internals.XmlLineInfoProvider((global::System.Xml.IXmlLineInfo)new global::Xamarin.Forms.Xaml.XmlLineInfo(128, 41)));
-					object qr = ((global::Xamarin.Forms.Xaml.IMarkupExtension)vf).ProvideValue((global::System.IServiceProvider)vg);
+					object qr = ((global::Xamarin.Forms.Xaml.IMarkupExtension)n).ProvideValue((global::System.IServiceProvider)vg);
 					o.Source = qr;
 					// A drop onto this area runs the tree's DropAfterNodeCommand.
 					o.Path = "DropAfterNodeCommand";
@@ -265,9 +253,7 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView {
 					// Both animation actions target the same frame. The visibility behavior does
 					// too.
 					r.Name = "dropFrame";
-					global::Xamarin.Forms.Xaml.ReferenceExtension vo = r;
 					global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider vp = new global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider();
-					global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider vq = vp;
 					global::System.Type vr = typeof(global::Xamarin.Forms.Xaml.IProvideValueTarget);
 					global::System.Int32 qu;
 					global::System.Object[] qv = new global::System.Object[(qu = parentValues.Length) + 3];
@@ -278,10 +264,8 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView {
 					// The chain starts with the action because its TargetObject is the property
 					// being set.
 					global::Xamarin.Forms.Xaml.Internals.SimpleValueTargetProvider vt = new global::Xamarin.Forms.Xaml.Internals.SimpleValueTargetProvider(qv, (object)SolbeRia.XForms.SDK.Animations.AnimationBase.TargetObjectProperty, (global::Xamarin.Forms.Internals.INameScope)qd);
-					object qw = vt;
-					vq.Add(vr, (object)vt);
-					vp.Add(typeof(global::Xamarin.Forms.Xaml.IReferenceProvider), qw);
-					global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider vu = vp;
+					vp.Add(vr, (object)vt);
+					vp.Add(typeof(global::Xamarin.Forms.Xaml.IReferenceProvider), vt);
 					global::System.Type vv = typeof(global::Xamarin.Forms.Xaml.IXamlTypeResolver);
 					global::Xamarin.Forms.Xaml.Internals.XmlNamespaceResolver vw = new global::Xamarin.Forms.Xaml.Internals.XmlNamespaceResolver();
 					vw.Add("", "http://xamarin.com/schemas/2014/forms");
@@ -291,16 +275,14 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView {
 					vw.Add("treeview", "clr-namespace:SolbeRia.XForms.SDK.Controls.TreeView");
 					vw.Add("draganddrop", "clr-namespace:SolbeRia.XForms.SDK.Controls.DragAndDrop");
 					vw.Add("actions", "clr-namespace:SolbeRia.XForms.SDK.Animations.Actions");
-					vu.Add(vv, (object)new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(vw, global::System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(global::SolbeRia.XForms.SDK.Controls.TreeView.TreeView.ChildNodeTemplate.Loader)).Assembly));
+					vp.Add(vv, (object)new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(vw, global::System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(global::SolbeRia.XForms.SDK.Controls.TreeView.TreeView.ChildNodeTemplate.Loader)).Assembly));
 					vp.Add(typeof(global::Xamarin.Forms.Xaml.IXmlLineInfoProvider), (object)new global::Xamarin.Forms.Xaml.Internals.XmlLineInfoProvider((global::System.Xml.IXmlLineInfo)new global::Xamarin.Forms.Xaml.XmlLineInfo(132, 49)));
-					object qx = ((global::Xamarin.Forms.Xaml.IMarkupExtension)vo).ProvideValue((global::System.IServiceProvider)vp);
+					object qx = ((global::Xamarin.Forms.Xaml.IMarkupExtension)r).ProvideValue((global::System.IServiceProvider)vp);
 					// The deactivated action resizes the frame. It does not act on the padded
 					// wrapper.
 					x.SetValue(SolbeRia.XForms.SDK.Animations.AnimationBase.TargetObjectProperty, qx);
 					s.Name = "this";
-					global::Xamarin.Forms.Xaml.ReferenceExtension vx = s;
 					global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider vy = new global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider();
-					global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider vz = vy;
 					global::System.Type wa = typeof(global::Xamarin.Forms.Xaml.IProvideValueTarget);
 					global::System.Int32 qy;
 					global::System.Object[] qz = new global::System.Object[(qy = parentValues.Length) + 4];
@@ -310,10 +292,8 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView {
 					qz[2] = qb;
 					qz[3] = qc;
 					global::Xamarin.Forms.Xaml.Internals.SimpleValueTargetProvider wc = new global::Xamarin.Forms.Xaml.Internals.SimpleValueTargetProvider(qz, (object)global::System.Reflection.RuntimeReflectionExtensions.GetRuntimeProperty(typeof(global::Xamarin.Forms.Xaml.BindingExtension), "Source"), (global::Xamarin.Forms.Internals.INameScope)qd);
-					object ra = wc;
-					vz.Add(wa, (object)wc);
-					vy.Add(typeof(global::Xamarin.Forms.Xaml.IReferenceProvider), ra);
-					global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider wd = vy;
+					vy.Add(wa, (object)wc);
+					vy.Add(typeof(global::Xamarin.Forms.Xaml.IReferenceProvider), wc);
 					global::System.Type we = typeof(global::Xamarin.Forms.Xaml.IXamlTypeResolver);
 					global::Xamarin.Forms.Xaml.Internals.XmlNamespaceResolver wf = new global::Xamarin.Forms.Xaml.Internals.XmlNamespaceResolver();
 					wf.Add("", "http://xamarin.com/schemas/2014/forms");
@@ -323,9 +303,9 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView {
 					wf.Add("treeview", "clr-namespace:SolbeRia.XForms.SDK.Controls.TreeView");
 					wf.Add("draganddrop", "clr-namespace:SolbeRia.XForms.SDK.Controls.DragAndDrop");
 					wf.Add("actions", "clr-namespace:SolbeRia.XForms.SDK.Animations.Actions");
-					wd.Add(we, (object)new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(wf, global::System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(global::SolbeRia.XForms.SDK.Controls.TreeView.TreeView.ChildNodeTemplate.Loader)).Assembly));
+					vy.Add(we, (object)new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(wf, global::System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(global::SolbeRia.XForms.SDK.Controls.TreeView.TreeView.ChildNodeTemplate.Loader)).Assembly));
 					vy.Add(typeof(global::Xamarin.Forms.Xaml.IXmlLineInfoProvider), (object)new global::Xamarin.Forms.Xaml.Internals.XmlLineInfoProvider((global::System.Xml.IXmlLineInfo)new global::Xamarin.Forms.Xaml.XmlLineInfo(133, 49)));
-					object rb = ((global::Xamarin.Forms.Xaml.IMarkupExtension)vx).ProvideValue((global::System.IServiceProvider)vy);
+					object rb = ((global::Xamarin.Forms.Xaml.IMarkupExtension)s).ProvideValue((global::System.IServiceProvider)vy);
 					t.Source = rb;
 					// When the drag leaves, the frame returns to the normal DropAreasHeight.
 					t.Path = "DropAreasHeight";
@@ -334,9 +314,7 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView {
 					// Both actions read the same "animationDuration" resource, so shrinking and
 					// growing take equal time.
 					v.Key = "animationDuration";
-					global::Xamarin.Forms.Xaml.StaticResourceExtension wg = v;
 					global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider wh = new global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider();
-					global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider wi = wh;
 					global::System.Type wj = typeof(global::Xamarin.Forms.Xaml.IProvideValueTarget);
 					global::System.Int32 rd;
 					global::System.Object[] re = new global::System.Object[(rd = parentValues.Length) + 3];
@@ -345,10 +323,8 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView {
 					re[1] = qb;
 					re[2] = qc;
 					global::Xamarin.Forms.Xaml.Internals.SimpleValueTargetProvider wl = new global::Xamarin.Forms.Xaml.Internals.SimpleValueTargetProvider(re, (object)SolbeRia.XForms.SDK.Animations.AnimationBase.DurationProperty, (global::Xamarin.Forms.Internals.INameScope)qd);
-					object rf = wl;
-					wi.Add(wj, (object)wl);
-					wh.Add(typeof(global::Xamarin.Forms.Xaml.IReferenceProvider), rf);
-					global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider wm = wh;
+					wh.Add(wj, (object)wl);
+					wh.Add(typeof(global::Xamarin.Forms.Xaml.IReferenceProvider), wl);
 					global::System.Type wn = typeof(global::Xamarin.Forms.Xaml.IXamlTypeResolver);
 					global::Xamarin.Forms.Xaml.Internals.XmlNamespaceResolver wo = new global::Xamarin.Forms.Xaml.Internals.XmlNamespaceResolver();
 					wo.Add("", "http://xamarin.com/schemas/2014/forms");
@@ -358,9 +334,9 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView {
 					wo.Add("treeview", "clr-namespace:SolbeRia.XForms.SDK.Controls.TreeView");
 					wo.Add("draganddrop", "clr-namespace:SolbeRia.XForms.SDK.Controls.DragAndDrop");
 					wo.Add("actions", "clr-namespace:SolbeRia.XForms.SDK.Animations.Actions");
-					wm.Add(wn, (object)new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(wo, global::System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(global::SolbeRia.XForms.SDK.Controls.TreeView.TreeView.ChildNodeTemplate.Loader)).Assembly));
+					wh.Add(wn, (object)new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(wo, global::System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(global::SolbeRia.XForms.SDK.Controls.TreeView.TreeView.ChildNodeTemplate.Loader)).Assembly));
 					wh.Add(typeof(global::Xamarin.Forms.Xaml.IXmlLineInfoProvider), (object)new global::Xamarin.Forms.Xaml.Internals.XmlLineInfoProvider((global::System.Xml.IXmlLineInfo)new global::Xamarin.Forms.Xaml.XmlLineInfo(134, 49)));
-					object rg = ((global::Xamarin.Forms.Xaml.IMarkupExtension)wg).ProvideValue((global::System.IServiceProvider)wh);
+					object rg = ((global::Xamarin.Forms.Xaml.IMarkupExtension)v).ProvideValue((global::System.IServiceProvider)wh);
 					// The resource must be a boxed int. A double or string value makes this
 					// unboxing cast throw InvalidCastException.
 					x.Duration = (int)rg;
@@ -368,9 +344,7 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView {
 					// The activated action targets the same frame as the deactivated one. The two
 					// animations therefore move a single height back and forth.
 					y.Name = "dropFrame";
-					global::Xamarin.Forms.Xaml.ReferenceExtension wp = y;
 					global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider wq = new global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider();
-					global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider wr = wq;
 					global::System.Type ws = typeof(global::Xamarin.Forms.Xaml.IProvideValueTarget);
 					global::System.Int32 rh;
 					global::System.Object[] ri = new global::System.Object[(rh = parentValues.Length) + 3];
@@ -379,10 +353,8 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView {
 					ri[1] = qb;
 					ri[2] = qc;
 					global::Xamarin.Forms.Xaml.Internals.SimpleValueTargetProvider wu = new global::Xamarin.Forms.Xaml.Internals.SimpleValueTargetProvider(ri, (object)SolbeRia.XForms.SDK.Animations.AnimationBase.TargetObjectProperty, (global::Xamarin.Forms.Internals.INameScope)qd);
-					object rj = wu;
-					wr.Add(ws, (object)wu);
-					wq.Add(typeof(global::Xamarin.Forms.Xaml.IReferenceProvider), rj);
-					global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider wv = wq;
+					wq.Add(ws, (object)wu);
+					wq.Add(typeof(global::Xamarin.Forms.Xaml.IReferenceProvider), wu);
 					global::System.Type ww = typeof(global::Xamarin.Forms.Xaml.IXamlTypeResolver);
 					global::Xamarin.Forms.Xaml.Internals.XmlNamespaceResolver wx = new global::Xamarin.Forms.Xaml.Internals.XmlNamespaceResolver();
 					wx.Add("", "http://xamarin.com/schemas/2014/forms");
@@ -392,14 +364,12 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView {
 					wx.Add("treeview", "clr-namespace:SolbeRia.XForms.SDK.Controls.TreeView");
 					wx.Add("draganddrop", "clr-namespace:SolbeRia.XForms.SDK.Controls.DragAndDrop");
 					wx.Add("actions", "clr-namespace:SolbeRia.XForms.SDK.Animations.Actions");
-					wv.Add(ww, (object)new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(wx, global::System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(global::SolbeRia.XForms.SDK.Controls.TreeView.TreeView.ChildNodeTemplate.Loader)).Assembly));
+					wq.Add(ww, (object)new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(wx, global::System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(global::SolbeRia.XForms.SDK.Controls.TreeView.TreeView.ChildNodeTemplate.Loader)).Assembly));
 					wq.Add(typeof(global::Xamarin.Forms.Xaml.IXmlLineInfoProvider), (object)new global::Xamarin.Forms.Xaml.Internals.XmlLineInfoProvider((global::System.Xml.IXmlLineInfo)new global::Xamarin.Forms.Xaml.XmlLineInfo(138, 49)));
-					object rk = ((global::Xamarin.Forms.Xaml.IMarkupExtension)wp).ProvideValue((global::System.IServiceProvider)wq);
+					object rk = ((global::Xamarin.Forms.Xaml.IMarkupExtension)y).ProvideValue((global::System.IServiceProvider)wq);
 					ct.SetValue(SolbeRia.XForms.SDK.Animations.AnimationBase.TargetObjectProperty, rk);
 					@as.Name = "this";
-					global::Xamarin.Forms.Xaml.ReferenceExtension wy = @as;
 					global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider wz = new global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider();
-					global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider xa = wz;
 					global::System.Type xb = typeof(global::Xamarin.Forms.Xaml.IProvideValueTarget);
 					global::System.Int32 rl;
 					global::System.Object[] rm = new global::System.Object[(rl = parentValues.Length) + 4];
@@ -409,10 +379,8 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView {
 					rm[2] = qb;
 					rm[3] = qc;
 					global::Xamarin.Forms.Xaml.Internals.SimpleValueTargetProvider xd = new global::Xamarin.Forms.Xaml.Internals.SimpleValueTargetProvider(rm, (object)global::System.Reflection.RuntimeReflectionExtensions.GetRuntimeProperty(typeof(global::Xamarin.Forms.Xaml.BindingExtension), "Source"), (global::Xamarin.Forms.Internals.INameScope)qd);
-					object rn = xd;
-					xa.Add(xb, (object)xd);
-					wz.Add(typeof(global::Xamarin.Forms.Xaml.IReferenceProvider), rn);
-					global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider xe = wz;
+					wz.Add(xb, (object)xd);
+					wz.Add(typeof(global::Xamarin.Forms.Xaml.IReferenceProvider), xd);
 					global::System.Type xf = typeof(global::Xamarin.Forms.Xaml.IXamlTypeResolver);
 					global::Xamarin.Forms.Xaml.Internals.XmlNamespaceResolver xg = new global::Xamarin.Forms.Xaml.Internals.XmlNamespaceResolver();
 					xg.Add("", "http://xamarin.com/schemas/2014/forms");
@@ -422,17 +390,15 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView {
 					xg.Add("treeview", "clr-namespace:SolbeRia.XForms.SDK.Controls.TreeView");
 					xg.Add("draganddrop", "clr-namespace:SolbeRia.XForms.SDK.Controls.DragAndDrop");
 					xg.Add("actions", "clr-namespace:SolbeRia.XForms.SDK.Animations.Actions");
-					xe.Add(xf, (object)new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(xg, global::System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(global::SolbeRia.XForms.SDK.Controls.TreeView.TreeView.ChildNodeTemplate.Loader)).Assembly));
+					wz.Add(xf, (object)new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(xg, global::System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(global::SolbeRia.XForms.SDK.Controls.TreeView.TreeView.ChildNodeTemplate.Loader)).Assembly));
 					wz.Add(typeof(global::Xamarin.Forms.Xaml.IXmlLineInfoProvider), (object)new global::Xamarin.Forms.Xaml.Internals.XmlLineInfoProvider((global::System.Xml.IXmlLineInfo)new global::Xamarin.Forms.Xaml.XmlLineInfo(139, 49)));
-					object ro = ((global::Xamarin.Forms.Xaml.IMarkupExtension)wy).ProvideValue((global::System.IServiceProvider)wz);
+					object ro = ((global::Xamarin.Forms.Xaml.IMarkupExtension)@as).ProvideValue((global::System.IServiceProvider)wz);
 					by.Source = ro;
 					by.Path = "HoveredDropAreasHeight";
 					Xamarin.Forms.BindingBase rp = ((global::Xamarin.Forms.Xaml.IMarkupExtension<Xamarin.Forms.BindingBase>)by).ProvideValue((global::System.IServiceProvider)null);
 					ct.SetBinding(SolbeRia.XForms.SDK.Animations.Actions.SizeAndColorAction.FinalHeightProperty, rp);
 					ci.Key = "animationDuration";
-					global::Xamarin.Forms.Xaml.StaticResourceExtension xh = ci;
 					global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider xi = new global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider();
-					global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider xj = xi;
 					global::System.Type xk = typeof(global::Xamarin.Forms.Xaml.IProvideValueTarget);
 					global::System.Int32 rq;
 					global::System.Object[] rr = new global::System.Object[(rq = parentValues.Length) + 3];
@@ -441,10 +407,8 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView {
 					rr[1] = qb;
 					rr[2] = qc;
 					global::Xamarin.Forms.Xaml.Internals.SimpleValueTargetProvider xm = new global::Xamarin.Forms.Xaml.Internals.SimpleValueTargetProvider(rr, (object)SolbeRia.XForms.SDK.Animations.AnimationBase.DurationProperty, (global::Xamarin.Forms.Internals.INameScope)qd);
-					object rs = xm;
-					xj.Add(xk, (object)xm);
-					xi.Add(typeof(global::Xamarin.Forms.Xaml.IReferenceProvider), rs);
-					global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider xn = xi;
+					xi.Add(xk, (object)xm);
+					xi.Add(typeof(global::Xamarin.Forms.Xaml.IReferenceProvider), xm);
 					global::System.Type xo = typeof(global::Xamarin.Forms.Xaml.IXamlTypeResolver);
 					global::Xamarin.Forms.Xaml.Internals.XmlNamespaceResolver xp = new global::Xamarin.Forms.Xaml.Internals.XmlNamespaceResolver();
 					xp.Add("", "http://xamarin.com/schemas/2014/forms");
@@ -454,18 +418,16 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView {
 					xp.Add("treeview", "clr-namespace:SolbeRia.XForms.SDK.Controls.TreeView");
 					xp.Add("draganddrop", "clr-namespace:SolbeRia.XForms.SDK.Controls.DragAndDrop");
 					xp.Add("actions", "clr-namespace:SolbeRia.XForms.SDK.Animations.Actions");
-					xn.Add(xo, (object)new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(xp, global::System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(global::SolbeRia.XForms.SDK.Controls.TreeView.TreeView.ChildNodeTemplate.Loader)).Assembly));
+					xi.Add(xo, (object)new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(xp, global::System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(global::SolbeRia.XForms.SDK.Controls.TreeView.TreeView.ChildNodeTemplate.Loader)).Assembly));
 					xi.Add(typeof(global::Xamarin.Forms.Xaml.IXmlLineInfoProvider), (object)new global::Xamarin.Forms.Xaml.Internals.XmlLineInfoProvider((global::System.Xml.IXmlLineInfo)new global::Xamarin.Forms.Xaml.XmlLineInfo(140, 49)));
-					object rt = ((global::Xamarin.Forms.Xaml.IMarkupExtension)xh).ProvideValue((global::System.IServiceProvider)xi);
+					object rt = ((global::Xamarin.Forms.Xaml.IMarkupExtension)ci).ProvideValue((global::System.IServiceProvider)xi);
 					// Same rule as the deactivated action: the resource must unbox to int.
 					ct.Duration = (int)rt;
 					((global::Xamarin.Forms.BindableObject)qb).SetValue(SolbeRia.XForms.SDK.Controls.DragAndDrop.Effects.DroppableEffect.ActivatedActionProperty, (object)ct);
 					((global::Xamarin.Forms.Element)qb).Effects.Add((global::Xamarin.Forms.Effect)@do);
 					// ShowDropAreas on the tree switches whether drop areas open at all.
 					ft.Name = "this";
-					global::Xamarin.Forms.Xaml.ReferenceExtension xq = ft;
 					global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider xr = new global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider();
-					global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider xs = xr;
 					global::System.Type xt = typeof(global::Xamarin.Forms.Xaml.IProvideValueTarget);
 					global::System.Int32 ru;
 					global::System.Object[] rv = new global::System.Object[(ru = parentValues.Length) + 4];
@@ -475,10 +437,8 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView {
 					rv[2] = qb;
 					rv[3] = qc;
 					global::Xamarin.Forms.Xaml.Internals.SimpleValueTargetProvider xv = new global::Xamarin.Forms.Xaml.Internals.SimpleValueTargetProvider(rv, (object)global::System.Reflection.RuntimeReflectionExtensions.GetRuntimeProperty(typeof(global::Xamarin.Forms.Xaml.BindingExtension), "Source"), (global::Xamarin.Forms.Internals.INameScope)qd);
-					object rw = xv;
-					xs.Add(xt, (object)xv);
-					xr.Add(typeof(global::Xamarin.Forms.Xaml.IReferenceProvider), rw);
-					global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider xw = xr;
+					xr.Add(xt, (object)xv);
+					xr.Add(typeof(global::Xamarin.Forms.Xaml.IReferenceProvider), xv);
 					global::System.Type xx = typeof(global::Xamarin.Forms.Xaml.IXamlTypeResolver);
 					global::Xamarin.Forms.Xaml.Internals.XmlNamespaceResolver xy = new global::Xamarin.Forms.Xaml.Internals.XmlNamespaceResolver();
 					xy.Add("", "http://xamarin.com/schemas/2014/forms");
@@ -488,9 +448,9 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView {
 					xy.Add("treeview", "clr-namespace:SolbeRia.XForms.SDK.Controls.TreeView");
 					xy.Add("draganddrop", "clr-namespace:SolbeRia.XForms.SDK.Controls.DragAndDrop");
 					xy.Add("actions", "clr-namespace:SolbeRia.XForms.SDK.Animations.Actions");
-					xw.Add(xx, (object)new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(xy, global::System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(global::SolbeRia.XForms.SDK.Controls.TreeView.TreeView.ChildNodeTemplate.Loader)).Assembly));
+					xr.Add(xx, (object)new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(xy, global::System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(global::SolbeRia.XForms.SDK.Controls.TreeView.TreeView.ChildNodeTemplate.Loader)).Assembly));
 					xr.Add(typeof(global::Xamarin.Forms.Xaml.IXmlLineInfoProvider), (object)new global::Xamarin.Forms.Xaml.Internals.XmlLineInfoProvider((global::System.Xml.IXmlLineInfo)new global::Xamarin.Forms.Xaml.XmlLineInfo(147, 49)));
-					object rx = ((global::Xamarin.Forms.Xaml.IMarkupExtension)xq).ProvideValue((global::System.IServiceProvider)xr);
+					object rx = ((global::Xamarin.Forms.Xaml.IMarkupExtension)ft).ProvideValue((global::System.IServiceProvider)xr);
 					id.Source = rx;
 					// This is the source of the behavior's Show flag.
 					id.Path = "ShowDropAreas";
@@ -499,9 +459,7 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView {
 					// The behavior animates the same frame as the effect's actions. Both may
 					// change its height.
 					@if.Name = "dropFrame";
-					global::Xamarin.Forms.Xaml.ReferenceExtension xz = @if;
 					global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider ya = new global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider();
-					global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider yb = ya;
 					global::System.Type yc = typeof(global::Xamarin.Forms.Xaml.IProvideValueTarget);
 					global::System.Int32 rz;
 					global::System.Object[] sa = new global::System.Object[(rz = parentValues.Length) + 3];
@@ -510,10 +468,8 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView {
 					sa[1] = qb;
 					sa[2] = qc;
 					global::Xamarin.Forms.Xaml.Internals.SimpleValueTargetProvider ye = new global::Xamarin.Forms.Xaml.Internals.SimpleValueTargetProvider(sa, (object)DropAreaVisibilityBehavior.AnimationTargetProperty, (global::Xamarin.Forms.Internals.INameScope)qd);
-					object sb = ye;
-					yb.Add(yc, (object)ye);
-					ya.Add(typeof(global::Xamarin.Forms.Xaml.IReferenceProvider), sb);
-					global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider yf = ya;
+					ya.Add(yc, (object)ye);
+					ya.Add(typeof(global::Xamarin.Forms.Xaml.IReferenceProvider), ye);
 					global::System.Type yg = typeof(global::Xamarin.Forms.Xaml.IXamlTypeResolver);
 					global::Xamarin.Forms.Xaml.Internals.XmlNamespaceResolver yh = new global::Xamarin.Forms.Xaml.Internals.XmlNamespaceResolver();
 					yh.Add("", "http://xamarin.com/schemas/2014/forms");
@@ -523,15 +479,13 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView {
 					yh.Add("treeview", "clr-namespace:SolbeRia.XForms.SDK.Controls.TreeView");
 					yh.Add("draganddrop", "clr-namespace:SolbeRia.XForms.SDK.Controls.DragAndDrop");
 					yh.Add("actions", "clr-namespace:SolbeRia.XForms.SDK.Animations.Actions");
-					yf.Add(yg, (object)new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(yh, global::System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(global::SolbeRia.XForms.SDK.Controls.TreeView.TreeView.ChildNodeTemplate.Loader)).Assembly));
+					ya.Add(yg, (object)new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(yh, global::System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(global::SolbeRia.XForms.SDK.Controls.TreeView.TreeView.ChildNodeTemplate.Loader)).Assembly));
 					ya.Add(typeof(global::Xamarin.Forms.Xaml.IXmlLineInfoProvider), (object)new global::Xamarin.Forms.Xaml.Internals.XmlLineInfoProvider((global::System.Xml.IXmlLineInfo)new global::Xamarin.Forms.Xaml.XmlLineInfo(148, 49)));
-					object sc = ((global::Xamarin.Forms.Xaml.IMarkupExtension)xz).ProvideValue((global::System.IServiceProvider)ya);
+					object sc = ((global::Xamarin.Forms.Xaml.IMarkupExtension)@if).ProvideValue((global::System.IServiceProvider)ya);
 					// The cast requires the named element to be a View. The Frame meets that.
 					pi.AnimationTarget = (global::Xamarin.Forms.View)sc;
 					@in.Name = "this";
-					global::Xamarin.Forms.Xaml.ReferenceExtension yi = @in;
 					global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider yj = new global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider();
-					global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider yk = yj;
 					global::System.Type yl = typeof(global::Xamarin.Forms.Xaml.IProvideValueTarget);
 					global::System.Int32 sd;
 					global::System.Object[] se = new global::System.Object[(sd = parentValues.Length) + 4];
@@ -541,10 +495,8 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView {
 					se[2] = qb;
 					se[3] = qc;
 					global::Xamarin.Forms.Xaml.Internals.SimpleValueTargetProvider yn = new global::Xamarin.Forms.Xaml.Internals.SimpleValueTargetProvider(se, (object)global::System.Reflection.RuntimeReflectionExtensions.GetRuntimeProperty(typeof(global::Xamarin.Forms.Xaml.BindingExtension), "Source"), (global::Xamarin.Forms.Internals.INameScope)qd);
-					object sf = yn;
-					yk.Add(yl, (object)yn);
-					yj.Add(typeof(global::Xamarin.Forms.Xaml.IReferenceProvider), sf);
-					global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider yo = yj;
+					yj.Add(yl, (object)yn);
+					yj.Add(typeof(global::Xamarin.Forms.Xaml.IReferenceProvider), yn);
 					global::System.Type yp = typeof(global::Xamarin.Forms.Xaml.IXamlTypeResolver);
 					global::Xamarin.Forms.Xaml.Internals.XmlNamespaceResolver yq = new global::Xamarin.Forms.Xaml.Internals.XmlNamespaceResolver();
 					yq.Add("", "http://xamarin.com/schemas/2014/forms");
@@ -554,9 +506,9 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView {
 					yq.Add("treeview", "clr-namespace:SolbeRia.XForms.SDK.Controls.TreeView");
 					yq.Add("draganddrop", "clr-namespace:SolbeRia.XForms.SDK.Controls.DragAndDrop");
 					yq.Add("actions", "clr-namespace:SolbeRia.XForms.SDK.Animations.Actions");
-					yo.Add(yp, (object)new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(yq, global::System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(global::SolbeRia.XForms.SDK.Controls.TreeView.TreeView.ChildNodeTemplate.Loader)).Assembly));
+					yj.Add(yp, (object)new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(yq, global::System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(global::SolbeRia.XForms.SDK.Controls.TreeView.TreeView.ChildNodeTemplate.Loader)).Assembly));
 					yj.Add(typeof(global::Xamarin.Forms.Xaml.IXmlLineInfoProvider), (object)new global::Xamarin.Forms.Xaml.Internals.XmlLineInfoProvider((global::System.Xml.IXmlLineInfo)new global::Xamarin.Forms.Xaml.XmlLineInfo(149, 49)));
-					object sg = ((global::Xamarin.Forms.Xaml.IMarkupExtension)yi).ProvideValue((global::System.IServiceProvider)yj);
+					object sg = ((global::Xamarin.Forms.Xaml.IMarkupExtension)@in).ProvideValue((global::System.IServiceProvider)yj);
 					@is.Source = sg;
 					// The tree's DragContext reaches every node's behavior, so all drop areas
 					// observe the same drag.
@@ -572,9 +524,7 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView {
 					// The open height the behavior applies comes from the tree's DropAreasHeight.
 					// This is the same value the deactivated action returns to.
 					on.Name = "this";
-					global::Xamarin.Forms.Xaml.ReferenceExtension yr = on;
 					global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider ys = new global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider();
-					global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider yt = ys;
 					global::System.Type yu = typeof(global::Xamarin.Forms.Xaml.IProvideValueTarget);
 					global::System.Int32 sj;
 					global::System.Object[] sk = new global::System.Object[(sj = parentValues.Length) + 4];
@@ -584,10 +534,8 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView {
 					sk[2] = qb;
 					sk[3] = qc;
 					global::Xamarin.Forms.Xaml.Internals.SimpleValueTargetProvider yw = new global::Xamarin.Forms.Xaml.Internals.SimpleValueTargetProvider(sk, (object)global::System.Reflection.RuntimeReflectionExtensions.GetRuntimeProperty(typeof(global::Xamarin.Forms.Xaml.BindingExtension), "Source"), (global::Xamarin.Forms.Internals.INameScope)qd);
-					object sl = yw;
-					yt.Add(yu, (object)yw);
-					ys.Add(typeof(global::Xamarin.Forms.Xaml.IReferenceProvider), sl);
-					global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider yx = ys;
+					ys.Add(yu, (object)yw);
+					ys.Add(typeof(global::Xamarin.Forms.Xaml.IReferenceProvider), yw);
 					global::System.Type yy = typeof(global::Xamarin.Forms.Xaml.IXamlTypeResolver);
 					global::Xamarin.Forms.Xaml.Internals.XmlNamespaceResolver yz = new global::Xamarin.Forms.Xaml.Internals.XmlNamespaceResolver();
 					yz.Add("", "http://xamarin.com/schemas/2014/forms");
@@ -597,9 +545,9 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView {
 					yz.Add("treeview", "clr-namespace:SolbeRia.XForms.SDK.Controls.TreeView");
 					yz.Add("draganddrop", "clr-namespace:SolbeRia.XForms.SDK.Controls.DragAndDrop");
 					yz.Add("actions", "clr-namespace:SolbeRia.XForms.SDK.Animations.Actions");
-					yx.Add(yy, (object)new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(yz, global::System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(global::SolbeRia.XForms.SDK.Controls.TreeView.TreeView.ChildNodeTemplate.Loader)).Assembly));
+					ys.Add(yy, (object)new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(yz, global::System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(global::SolbeRia.XForms.SDK.Controls.TreeView.TreeView.ChildNodeTemplate.Loader)).Assembly));
 					ys.Add(typeof(global::Xamarin.Forms.Xaml.IXmlLineInfoProvider), (object)new global::Xamarin.Forms.Xaml.Internals.XmlLineInfoProvider((global::System.Xml.IXmlLineInfo)new global::Xamarin.Forms.Xaml.XmlLineInfo(152, 49)));
-					object sm = ((global::Xamarin.Forms.Xaml.IMarkupExtension)yr).ProvideValue((global::System.IServiceProvider)ys);
+					object sm = ((global::Xamarin.Forms.Xaml.IMarkupExtension)on).ProvideValue((global::System.IServiceProvider)ys);
 					@or.Source = sm;
 					@or.Path = "DropAreasHeight";
 					Xamarin.Forms.BindingBase sn = ((global::Xamarin.Forms.Xaml.IMarkupExtension<Xamarin.Forms.BindingBase>)@or).ProvideValue((global::System.IServiceProvider)null);
@@ -608,9 +556,7 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView {
 					// The frame's starting height also comes from DropAreasHeight. Before any
 					// animation runs, the area therefore matches the resting size.
 					pu.Name = "this";
-					global::Xamarin.Forms.Xaml.ReferenceExtension za = pu;
 					global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider zb = new global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider();
-					global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider zc = zb;
 					global::System.Type zd = typeof(global::Xamarin.Forms.Xaml.IProvideValueTarget);
 					global::System.Int32 so;
 					global::System.Object[] sp = new global::System.Object[(so = parentValues.Length) + 4];
@@ -620,10 +566,8 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView {
 					sp[2] = qb;
 					sp[3] = qc;
 					global::Xamarin.Forms.Xaml.Internals.SimpleValueTargetProvider zf = new global::Xamarin.Forms.Xaml.Internals.SimpleValueTargetProvider(sp, (object)global::System.Reflection.RuntimeReflectionExtensions.GetRuntimeProperty(typeof(global::Xamarin.Forms.Xaml.BindingExtension), "Source"), (global::Xamarin.Forms.Internals.INameScope)qd);
-					object sq = zf;
-					zc.Add(zd, (object)zf);
-					zb.Add(typeof(global::Xamarin.Forms.Xaml.IReferenceProvider), sq);
-					global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider zg = zb;
+					zb.Add(zd, (object)zf);
+					zb.Add(typeof(global::Xamarin.Forms.Xaml.IReferenceProvider), zf);
 					global::System.Type zh = typeof(global::Xamarin.Forms.Xaml.IXamlTypeResolver);
 					global::Xamarin.Forms.Xaml.Internals.XmlNamespaceResolver zi = new global::Xamarin.Forms.Xaml.Internals.XmlNamespaceResolver();
 					zi.Add("", "http://xamarin.com/schemas/2014/forms");
@@ -633,9 +577,9 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView {
 					zi.Add("treeview", "clr-namespace:SolbeRia.XForms.SDK.Controls.TreeView");
 					zi.Add("draganddrop", "clr-namespace:SolbeRia.XForms.SDK.Controls.DragAndDrop");
 					zi.Add("actions", "clr-namespace:SolbeRia.XForms.SDK.Animations.Actions");
-					zg.Add(zh, (object)new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(zi, global::System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(global::SolbeRia.XForms.SDK.Controls.TreeView.TreeView.ChildNodeTemplate.Loader)).Assembly));
+					zb.Add(zh, (object)new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(zi, global::System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(global::SolbeRia.XForms.SDK.Controls.TreeView.TreeView.ChildNodeTemplate.Loader)).Assembly));
 					zb.Add(typeof(global::Xamarin.Forms.Xaml.IXmlLineInfoProvider), (object)new global::Xamarin.Forms.Xaml.Internals.XmlLineInfoProvider((global::System.Xml.IXmlLineInfo)new global::Xamarin.Forms.Xaml.XmlLineInfo(156, 45)));
-					object sr = ((global::Xamarin.Forms.Xaml.IMarkupExtension)za).ProvideValue((global::System.IServiceProvider)zb);
+					object sr = ((global::Xamarin.Forms.Xaml.IMarkupExtension)pu).ProvideValue((global::System.IServiceProvider)zb);
 					pv.Source = sr;
 					// The HeightRequest binding and the animations both write HeightRequest.
 					// Whichever writes last decides the height shown.
@@ -645,9 +589,7 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView {
 					// The frame's look comes from a resource keyed "dropAreaStyle". The lookup
 					// fails at load time if that key is missing.
 					pw.Key = "dropAreaStyle";
-					global::Xamarin.Forms.Xaml.StaticResourceExtension zj = pw;
 					global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider zk = new global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider();
-					global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider zl = zk;
 					global::System.Type zm = typeof(global::Xamarin.Forms.Xaml.IProvideValueTarget);
 					global::System.Int32 st;
 					global::System.Object[] su = new global::System.Object[(st = parentValues.Length) + 3];
@@ -656,10 +598,8 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView {
 					su[1] = qb;
 					su[2] = qc;
 					global::Xamarin.Forms.Xaml.Internals.SimpleValueTargetProvider zo = new global::Xamarin.Forms.Xaml.Internals.SimpleValueTargetProvider(su, (object)global::Xamarin.Forms.VisualElement.StyleProperty, (global::Xamarin.Forms.Internals.INameScope)qd);
-					object sv = zo;
-					zl.Add(zm, (object)zo);
-					zk.Add(typeof(global::Xamarin.Forms.Xaml.IReferenceProvider), sv);
-					global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider zp = zk;
+					zk.Add(zm, (object)zo);
+					zk.Add(typeof(global::Xamarin.Forms.Xaml.IReferenceProvider), zo);
 					global::System.Type zq = typeof(global::Xamarin.Forms.Xaml.IXamlTypeResolver);
 					global::Xamarin.Forms.Xaml.Internals.XmlNamespaceResolver zr = new global::Xamarin.Forms.Xaml.Internals.XmlNamespaceResolver();
 					zr.Add("", "http://xamarin.com/schemas/2014/forms");
@@ -669,16 +609,14 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView {
 					zr.Add("treeview", "clr-namespace:SolbeRia.XForms.SDK.Controls.TreeView");
 					zr.Add("draganddrop", "clr-namespace:SolbeRia.XForms.SDK.Controls.DragAndDrop");
 					zr.Add("actions", "clr-namespace:SolbeRia.XForms.SDK.Animations.Actions");
-					zp.Add(zq, (object)new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(zr, global::System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(global::SolbeRia.XForms.SDK.Controls.TreeView.TreeView.ChildNodeTemplate.Loader)).Assembly));
+					zk.Add(zq, (object)new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(zr, global::System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(global::SolbeRia.XForms.SDK.Controls.TreeView.TreeView.ChildNodeTemplate.Loader)).Assembly));
 					zk.Add(typeof(global::Xamarin.Forms.Xaml.IXmlLineInfoProvider), (object)new global::Xamarin.Forms.Xaml.Internals.XmlLineInfoProvider((global::System.Xml.IXmlLineInfo)new global::Xamarin.Forms.Xaml.XmlLineInfo(157, 45)));
-					object sw = ((global::Xamarin.Forms.Xaml.IMarkupExtension)zj).ProvideValue((global::System.IServiceProvider)zk);
+					object sw = ((global::Xamarin.Forms.Xaml.IMarkupExtension)pw).ProvideValue((global::System.IServiceProvider)zk);
 					((global::Xamarin.Forms.NavigableElement)qa).Style = (global::Xamarin.Forms.Style)sw;
 					// The chain here is five deep because the ContentView sits inside frame,
 					// wrapper and root.
 					px.Name = "this";
-					global::Xamarin.Forms.Xaml.ReferenceExtension zs = px;
 					global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider zt = new global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider();
-					global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider zu = zt;
 					global::System.Type zv = typeof(global::Xamarin.Forms.Xaml.IProvideValueTarget);
 					global::System.Int32 sx;
 					global::System.Object[] sy = new global::System.Object[(sx = parentValues.Length) + 5];
@@ -689,10 +627,8 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView {
 					sy[3] = qb;
 					sy[4] = qc;
 					global::Xamarin.Forms.Xaml.Internals.SimpleValueTargetProvider zx = new global::Xamarin.Forms.Xaml.Internals.SimpleValueTargetProvider(sy, (object)global::System.Reflection.RuntimeReflectionExtensions.GetRuntimeProperty(typeof(global::Xamarin.Forms.Xaml.BindingExtension), "Source"), (global::Xamarin.Forms.Internals.INameScope)qd);
-					object sz = zx;
-					zu.Add(zv, (object)zx);
-					zt.Add(typeof(global::Xamarin.Forms.Xaml.IReferenceProvider), sz);
-					global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider zy = zt;
+					zt.Add(zv, (object)zx);
+					zt.Add(typeof(global::Xamarin.Forms.Xaml.IReferenceProvider), zx);
 					global::System.Type zz = typeof(global::Xamarin.Forms.Xaml.IXamlTypeResolver);
 					global::Xamarin.Forms.Xaml.Internals.XmlNamespaceResolver aaa = new global::Xamarin.Forms.Xaml.Internals.XmlNamespaceResolver();
 					aaa.Add("", "http://xamarin.com/schemas/2014/forms");
@@ -702,9 +638,9 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView {
 					aaa.Add("treeview", "clr-namespace:SolbeRia.XForms.SDK.Controls.TreeView");
 					aaa.Add("draganddrop", "clr-namespace:SolbeRia.XForms.SDK.Controls.DragAndDrop");
 					aaa.Add("actions", "clr-namespace:SolbeRia.XForms.SDK.Animations.Actions");
-					zy.Add(zz, (object)new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(aaa, global::System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(global::SolbeRia.XForms.SDK.Controls.TreeView.TreeView.ChildNodeTemplate.Loader)).Assembly));
+					zt.Add(zz, (object)new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(aaa, global::System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(global::SolbeRia.XForms.SDK.Controls.TreeView.TreeView.ChildNodeTemplate.Loader)).Assembly));
 					zt.Add(typeof(global::Xamarin.Forms.Xaml.IXmlLineInfoProvider), (object)new global::Xamarin.Forms.Xaml.Internals.XmlLineInfoProvider((global::System.Xml.IXmlLineInfo)new global::Xamarin.Forms.Xaml.XmlLineInfo(159, 49)));
-					object ta = ((global::Xamarin.Forms.Xaml.IMarkupExtension)zs).ProvideValue((global::System.IServiceProvider)zt);
+					object ta = ((global::Xamarin.Forms.Xaml.IMarkupExtension)px).ProvideValue((global::System.IServiceProvider)zt);
 					py.Source = ta;
 					// The tree's DropZoneTemplate decides what is drawn inside each drop area. If
 					// it is null, the ContentView shows nothing.
