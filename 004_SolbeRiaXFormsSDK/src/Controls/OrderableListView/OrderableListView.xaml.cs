@@ -132,7 +132,7 @@ namespace SolbeRia.XForms.SDK.Controls.OrderableListView
         /// </summary>
         public object DragContext
         {
-            get => (object)GetValue(DragContextProperty);
+            get => GetValue(DragContextProperty);
             set => SetValue(DragContextProperty, value);
         }
 
@@ -141,7 +141,7 @@ namespace SolbeRia.XForms.SDK.Controls.OrderableListView
         /// </summary>
         public ControlTemplate DraggedViewTemplate
         {
-            get => (ControlTemplate)_draggedView?.ControlTemplate;
+            get => _draggedView?.ControlTemplate;
         }
 
         /// <summary>
