@@ -40,7 +40,7 @@ namespace BatMobile.Tests.Audits
             (await AuditAccessor.GetElementsByPartAsync(vm.Plan.Id, service.Module.Id, service.AuditId)).ToArray();
 
         /// <summary>
-        /// G1: tool sheet "point" → the form chosen → a tap on the 200 x 100 plan → validate in the edit bar → the element's
+        /// Tool sheet "point" → the form chosen → a tap on the 200 x 100 plan → validate in the edit bar → the element's
         /// form checked in its navigation bar: the element is saved at the tapped point.
         /// </summary>
         [Fact]
@@ -62,7 +62,7 @@ namespace BatMobile.Tests.Audits
         });
 
         /// <summary>
-        /// G1: the form made for surfaces too; tool sheet "surface" → the form chosen → three taps on the plan, its first corner touched again on the canvas
+        /// The form made for surfaces too; tool sheet "surface" → the form chosen → three taps on the plan, its first corner touched again on the canvas
         /// (closing it) → validate → the form checked: touched by its label on the plan, the saved surface's tooltip opens its form.
         /// </summary>
         [Fact]
@@ -97,7 +97,7 @@ namespace BatMobile.Tests.Audits
         });
 
         /// <summary>
-        /// G1: an element on the plan touched on the canvas → edit in its tooltip → off the plan in the edit bar: saved off
+        /// An element on the plan touched on the canvas → edit in its tooltip → off the plan in the edit bar: saved off
         /// the plan, it leaves the canvas and shows in the off-plan strip; copied there and pasted on the plan.
         /// </summary>
         [Fact]
@@ -138,7 +138,7 @@ namespace BatMobile.Tests.Audits
         });
 
         /// <summary>
-        /// C2 on the audit plan: its bar's list → searched on screen for the second form's name → the list's plan item: the
+        /// On the audit plan: its bar's list → searched on screen for the second form's name → the list's plan item: the
         /// new plan shows the matching element only.
         /// </summary>
         [Fact]
@@ -164,7 +164,7 @@ namespace BatMobile.Tests.Audits
         });
 
         /// <summary>
-        /// C2 and C3 on the audit plan: the legend from the menu; tool sheet "measure distance" → two taps on the plan 100 points apart (5 m at 20 per metre)
+        /// On the audit plan: the legend from the menu; tool sheet "measure distance" → two taps on the plan 100 points apart (5 m at 20 per metre)
         /// → the edit bar closes the measure, which saves nothing.
         /// </summary>
         [Fact]
@@ -172,7 +172,7 @@ namespace BatMobile.Tests.Audits
         {
             var (page, vm, service, _) = await OpenAuditPlanAsync(null, "Cracks");
             var canvas = vm.AuditViewModel;
-            // C2: the menu's legend shows the legend popup, which the back button closes.
+            // The menu's legend shows the legend popup, which the back button closes.
             Tap(Wording.Skeleton.legend, "menu");
             await AppTestHost.Until(() => HostScreen.CurrentPage() is AuditPlanLegendPopup);
             HostScreen.Back();
@@ -191,7 +191,7 @@ namespace BatMobile.Tests.Audits
             Assert.Empty(await SavedAsync(vm, service));
         });
 
-        /// <summary>G1 rules: a surface takes no point that makes its outline cross itself, and a moved point stays on the plan.</summary>
+        /// <summary>Rules: a surface takes no point that makes its outline cross itself, and a moved point stays on the plan.</summary>
         [Fact]
         public void SurfaceStaysAValidPolygonWithinThePlan() => AppTestHost.Run(async () =>
         {

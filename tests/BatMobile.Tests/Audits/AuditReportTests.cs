@@ -23,7 +23,7 @@ namespace BatMobile.Tests.Audits
 {
     public class AuditReportTests : SignedInTests
     {
-        /// <summary>G3: an audit with no element yet → its list → the filters' number: the range filter loads (its upper bound 0).</summary>
+        /// <summary>An audit with no element yet → its list → the filters' number: the range filter loads (its upper bound 0).</summary>
         [Fact]
         public void NumberFilterOfAnEmptyListLoads() => AppTestHost.Run(async () =>
         {
@@ -42,7 +42,7 @@ namespace BatMobile.Tests.Audits
             Assert.Equal("0", range.ToValue);
         });
 
-        /// <summary>G3: audit tile → section → list: the form title's filter keeps one element; the report asked for sends its options (the shown form's columns, the options picked on screen) and the pipeline lands in the inbox.</summary>
+        /// <summary>Audit tile → section → list: the form title's filter keeps one element; the report asked for sends its options (the shown form's columns, the options picked on screen) and the pipeline lands in the inbox.</summary>
         [Fact]
         public void ListFiltersElementsAndReportRequestIsSent() => AppTestHost.Run(async () =>
         {

@@ -18,7 +18,7 @@ namespace BatMobile.Tests.Audits
         static string[] Listed() => HostScreen.Lines().Where(l => l.Kind == "row").Select(l => l.Text).ToArray();
 
         /// <summary>
-        /// G2: the audit plan's menu "activated forms" → the composition page's pencil → the popup's rows show each form
+        /// The audit plan's menu "activated forms" → the composition page's pencil → the popup's rows show each form
         /// with its tick; a tap on "Cracks" and on "Leaks" swaps them; validated, "Leaks" is the site's active form.
         /// </summary>
         [Fact]

@@ -59,7 +59,7 @@ namespace BatMobile.Tests.Audits
         static void TapInRow(string point, string text) =>
             HostScreen.Tap(HostScreen.Lines().SkipWhile(l => l.Kind != "row" || l.Text?.StartsWith(point + " |") != true).Skip(1).First(l => l.Text == text).Number);
 
-        /// <summary>F1: GDC tile → section → unit tile: all points set conform, one then not conform, one N/A (the grid's header shows 50 %); saved; back home the GDC tile shows 50 %.</summary>
+        /// <summary>GDC tile → section → unit tile: all points set conform, one then not conform, one N/A (the grid's header shows 50 %); saved; back home the GDC tile shows 50 %.</summary>
         [Fact]
         public void ChecklistIsSavedAndTheTileShowsItsCompletion() => AppTestHost.Run(async () =>
         {
@@ -100,7 +100,7 @@ namespace BatMobile.Tests.Audits
             await AppTestHost.Until(() => HostScreen.Lines().Any(l => l.Kind == "row" && l.Text == $"{Wording.Business.grillesCotation} | {50.0:0.0}%"));
         });
 
-        /// <summary>F1 rule: completion weighs points, sub-rooms and rooms; a sub-room or room whose points are all N/A is left out.</summary>
+        /// <summary>Rule: completion weighs points, sub-rooms and rooms; a sub-room or room whose points are all N/A is left out.</summary>
         [Fact]
         public void CompletionIsWeightedAndLeavesOutWhatIsNotApplicable() => AppTestHost.Run(async () =>
         {

@@ -42,7 +42,7 @@ namespace BatMobile.Tests.Audits
             return (site, vm, service);
         }
 
-        /// <summary>C2: the plan opens with its PDF, its reserves on the plan as pins and the others off the plan.</summary>
+        /// <summary>The plan opens with its PDF, its reserves on the plan as pins and the others off the plan.</summary>
         [Fact]
         public void PlanShowsItsPinsAndOffPlanReserves() => AppTestHost.Run(async () =>
         {
@@ -56,7 +56,7 @@ namespace BatMobile.Tests.Audits
             Assert.Single(vm.OffPlanReserves);
         });
 
-        /// <summary>C3: the scale set on a plan is saved on it; distances and areas follow it, with undo and clear.</summary>
+        /// <summary>The scale set on a plan is saved on it; distances and areas follow it, with undo and clear.</summary>
         [Fact]
         public void MeasuresFollowTheScaleSavedOnThePlan() => AppTestHost.Run(async () =>
         {
@@ -92,7 +92,7 @@ namespace BatMobile.Tests.Audits
             Assert.Equal(24, surface.Surface);
         });
 
-        /// <summary>C3: a sync that brings the server's copy of the plan (no scale in it) keeps the scale the user set.</summary>
+        /// <summary>A sync that brings the server's copy of the plan (no scale in it) keeps the scale the user set.</summary>
         [Fact]
         public void ScaleSetOnThePlanOutlivesTheServerCopy() => AppTestHost.Run(async () =>
         {

@@ -20,7 +20,7 @@ using Xunit;
 
 namespace BatMobile.Tests.Data
 {
-    /// <summary>The sites page's views across the sites under the current group (B5, B6).</summary>
+    /// <summary>The sites page's views across the sites under the current group.</summary>
     public class CrossSiteTests : SignedInTests
     {
         static object Current => ((BatMobile.Skeleton.Framework.IPageSkeleton)AppViewModel.Instance.Nav.CurrentPage).ViewModel;
@@ -53,7 +53,7 @@ namespace BatMobile.Tests.Data
             return sites;
         }
 
-        /// <summary>B5: the dashboard counts the reserves of every site under the group; touching a site's bar filters
+        /// <summary>The dashboard counts the reserves of every site under the group; touching a site's bar filters
         /// to it; "late defects" lists the reserves past their due date.</summary>
         [Fact]
         public void Dashboard_CountsTheSitesReserves_ABarFilters_LateDefectsAreListed() => AppTestHost.Run(async () =>
@@ -85,7 +85,7 @@ namespace BatMobile.Tests.Data
             Assert.Equal(sites[0].Id, list.DisplayedReserves.Single().Model.IdRoot);
         });
 
-        /// <summary>B6: a subcontractor's reserve list across the sites holds only the sites he can open (a licence on them),
+        /// <summary>A subcontractor's reserve list across the sites holds only the sites he can open (a licence on them),
         /// through the subcontractor's access service; the dashboard is not offered to him.</summary>
         [Fact]
         public void SubcontractorReserveList_HoldsOnlyTheLicensedSites_AndNoDashboard() => AppTestHost.Run(async () =>

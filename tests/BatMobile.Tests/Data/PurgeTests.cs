@@ -15,7 +15,7 @@ namespace BatMobile.Tests.Data
 {
     public class PurgeTests : SignedInTests
     {
-        /// <summary>B2: the sync of the sites asks the server for the user's sites (chantierservices/infos); a local site it no
+        /// <summary>The sync of the sites asks the server for the user's sites (chantierservices/infos); a local site it no
         /// longer returns is purged, and the pre-sync tree offers only the sites returned.</summary>
         [Fact]
         public void SitesSync_PurgesTheSitesTheServerNoLongerReturns() => AppTestHost.Run(async () =>

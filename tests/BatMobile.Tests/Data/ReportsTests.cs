@@ -10,7 +10,7 @@ namespace BatMobile.Tests.Data
     public class ReportsTests : SignedInTests
     {
         /// <summary>
-        /// B7: the inbox, opened by the sites page's menu, shows the pipelines the server lists; a pipeline's header opens
+        /// The inbox, opened by the sites page's menu, shows the pipelines the server lists; a pipeline's header opens
         /// its jobs, and a finished job's menu downloads its file, which is written and notified.
         /// </summary>
         [Fact]

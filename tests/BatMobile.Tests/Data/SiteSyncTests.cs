@@ -26,7 +26,7 @@ namespace BatMobile.Tests.Data
             return popup;
         }
 
-        /// <summary>B3 from the site home: token refresh, server state, then the site list; a site the server no
+        /// <summary>From the site home: token refresh, server state, then the site list; a site the server no
         /// longer lists is purged, and the app goes back to the sites list with the single-site error popup.</summary>
         [Fact]
         public void SyncOfASiteNoLongerListed_PurgesIt_AndGoesBackToTheSitesWithTheError() => AppTestHost.Run(async () =>

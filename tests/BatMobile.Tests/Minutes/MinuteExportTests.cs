@@ -13,7 +13,7 @@ namespace BatMobile.Tests.Minutes
     public class MinuteExportTests : SignedInTests
     {
         /// <summary>
-        /// H5. For a synced minute, the report options popup opens; exporting sends the chosen options to the export
+        /// For a synced minute, the report options popup opens; exporting sends the chosen options to the export
         /// service, keeps the pipeline and its job the server answers, with the options echoed (where the inbox reads them), and tells the user.
         /// </summary>
         [Fact]

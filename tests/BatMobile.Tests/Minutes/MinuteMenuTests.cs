@@ -50,7 +50,7 @@ namespace BatMobile.Tests.Minutes
         }
 
         /// <summary>
-        /// H4. Validating archives the minute as it was, moves its infos to the next meeting (number + 1, date of the
+        /// Validating archives the minute as it was, moves its infos to the next meeting (number + 1, date of the
         /// next meeting, next meeting a week later) and, when the user does not keep them, removes the tasks done.
         /// </summary>
         [Fact]
@@ -79,7 +79,7 @@ namespace BatMobile.Tests.Minutes
         });
 
         /// <summary>
-        /// H5 (menu delete): after confirmation the app goes back; a minute the server knows stays, marked removed for
+        /// Menu delete: after confirmation the app goes back; a minute the server knows stays, marked removed for
         /// the next sync, one never synced is removed locally.
         /// </summary>
         [Theory]
@@ -100,7 +100,7 @@ namespace BatMobile.Tests.Minutes
             Assert.IsNotType<MinuteMenuPage>(AppViewModel.Instance.Nav.CurrentPage);
         });
 
-        /// <summary>H5 (menu delete): yes tapped twice (the confirmation still closing) deletes the minute once, and the app goes on.</summary>
+        /// <summary>Menu delete: yes tapped twice (the confirmation still closing) deletes the minute once, and the app goes on.</summary>
         [Fact]
         public void Delete_YesTappedTwice_DeletesTheMinuteOnce() => AppTestHost.Run(async () =>
         {
@@ -116,7 +116,7 @@ namespace BatMobile.Tests.Minutes
             Assert.IsNotType<MinuteMenuPage>(AppViewModel.Instance.Nav.CurrentPage);
         });
 
-        /// <summary>H5 (history): a minute never synced has nothing on the server: the user is told and nothing is sent.</summary>
+        /// <summary>History: a minute never synced has nothing on the server: the user is told and nothing is sent.</summary>
         [Fact]
         public void History_OfANeverSyncedMinute_IsRefused() => AppTestHost.Run(async () =>
         {

@@ -28,7 +28,7 @@ namespace BatMobile.Tests.Minutes
         }
 
         /// <summary>
-        /// H3. In the settings page the user adds a general sub-section, renames one, hides one, deletes one, hides the
+        /// In the settings page the user adds a general sub-section, renames one, hides one, deletes one, hides the
         /// attachments section and picks a border colour, a delay mode and a penalty: going back saves them all (the
         /// sync records too, read from the database) and the menu no longer lists the hidden section.
         /// </summary>
@@ -88,7 +88,7 @@ namespace BatMobile.Tests.Minutes
         });
 
         /// <summary>
-        /// H3 rule: a general sub-section added and then deleted before going back is not sent to the server as added
+        /// Rule: a general sub-section added and then deleted before going back is not sent to the server as added
         /// (nor moved) after its removal.
         /// </summary>
         [Fact]
@@ -112,7 +112,7 @@ namespace BatMobile.Tests.Minutes
         });
 
         /// <summary>
-        /// H3 rule: cancelling with changes asks first; once confirmed the page closes and nothing is saved (the edited
+        /// Rule: cancelling with changes asks first; once confirmed the page closes and nothing is saved (the edited
         /// copy stays in the serialization cache, see the report: the stored document is read).
         /// </summary>
         [Fact]

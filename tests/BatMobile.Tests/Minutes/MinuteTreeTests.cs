@@ -35,7 +35,7 @@ namespace BatMobile.Tests.Minutes
         }
 
         /// <summary>
-        /// H2 weather: on a new minute's weather page, the page's button adds an entry "Heavy rain" with a photo from the
+        /// Weather: on a new minute's weather page, the page's button adds an entry "Heavy rain" with a photo from the
         /// library (the gallery's "+"); the weather sub-section, once the entry shows.
         /// </summary>
         static async Task<MinuteSubSectionWithElements> AddWeatherEntryWithAPhotoAsync()
@@ -74,7 +74,7 @@ namespace BatMobile.Tests.Minutes
         }
 
         /// <summary>
-        /// H2. From the menu, the progress notes open in the tree; a title (the empty tree's button) and a task (the
+        /// From the menu, the progress notes open in the tree; a title (the empty tree's button) and a task (the
         /// creation bar's button) are written through their editors and shown, then the task is dragged into the
         /// title: the section saved for sync holds that structure.
         /// </summary>
@@ -109,7 +109,7 @@ namespace BatMobile.Tests.Minutes
         });
 
         /// <summary>
-        /// H2 task: in a new note's editor the state drop-down makes it a task in progress and the calendar gives its
+        /// Task: in a new note's editor the state drop-down makes it a task in progress and the calendar gives its
         /// planned period (the 15th to the 19th of this month); validated, the note is saved so.
         /// </summary>
         [Fact]
@@ -137,7 +137,7 @@ namespace BatMobile.Tests.Minutes
             Assert.Equal((MinuteNoteType.Task, MinuteNoteState.InProgress, 15, 19), (note.Type, note.State, note.ExpectedStartDate.Day, note.ExpectedEndDate.Day));
         });
 
-        /// <summary>H2 clipboard: a title copied with its note from its editor is in the clipboard, and the user is told how many elements.</summary>
+        /// <summary>Clipboard: a title copied with its note from its editor is in the clipboard, and the user is told how many elements.</summary>
         [Fact]
         public void CopyATitleWithItsNote_TellsHowManyElements() => AppTestHost.Run(async () =>
         {
@@ -162,7 +162,7 @@ namespace BatMobile.Tests.Minutes
         });
 
         /// <summary>
-        /// H2 planning: a note hidden from the planning in its editor (its menu) and validated stays hidden when it is
+        /// Planning: a note hidden from the planning in its editor (its menu) and validated stays hidden when it is
         /// opened again and validated.
         /// </summary>
         [Fact]
@@ -188,7 +188,7 @@ namespace BatMobile.Tests.Minutes
         });
 
         /// <summary>
-        /// H2: a note stored (as a sync stores it) with a span nested in a coloured span, text after it, shows all its
+        /// A note stored (as a sync stores it) with a span nested in a coloured span, text after it, shows all its
         /// text in the tree.
         /// </summary>
         [Fact]
@@ -219,7 +219,7 @@ namespace BatMobile.Tests.Minutes
             Assert.True(MinutesSpace.Shows("Pour the slab"), string.Join("\n", HostScreen.Lines()));
         });
 
-        /// <summary>H2 weather: the weather page's button adds an entry, written in its popup, shown and saved.</summary>
+        /// <summary>Weather: the weather page's button adds an entry, written in its popup, shown and saved.</summary>
         [Fact]
         public void WeatherEntry_AddedFromThePage_IsShownAndSaved() => AppTestHost.Run(async () =>
         {
@@ -229,7 +229,7 @@ namespace BatMobile.Tests.Minutes
         });
 
         /// <summary>
-        /// H2 weather: a photo deleted in an entry's editor, once validated, is gone from the app's storage when the
+        /// Weather: a photo deleted in an entry's editor, once validated, is gone from the app's storage when the
         /// server never had it, and is kept there only to tell the server of its removal when it had.
         /// </summary>
         [Theory]
@@ -266,7 +266,7 @@ namespace BatMobile.Tests.Minutes
                 Assert.Equal(CouchDB.Document.ActionFlag.ToRemove, kept.ActionFlag);
         });
 
-        /// <summary>H2 delays: a task's delay counts from its expected end (or the custom date) to the minute's date.</summary>
+        /// <summary>Delays: a task's delay counts from its expected end (or the custom date) to the minute's date.</summary>
         [Theory]
         [InlineData(DateFormat.Day, DelayComputationMode.Auto, MinuteNoteState.Todo, 10)]
         [InlineData(DateFormat.Week, DelayComputationMode.Auto, MinuteNoteState.Todo, 2)]

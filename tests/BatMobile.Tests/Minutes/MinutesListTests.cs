@@ -25,7 +25,7 @@ namespace BatMobile.Tests.Minutes
     public class MinutesListTests : SignedInTests
     {
         /// <summary>
-        /// H1. In the list's "+" popup the user picks a template and types the name: the minute made is a copy of the
+        /// In the list's "+" popup the user picks a template and types the name: the minute made is a copy of the
         /// template (its notes under new ids, its customization), the app opens it and the list shows it.
         /// </summary>
         [Fact]
@@ -67,7 +67,7 @@ namespace BatMobile.Tests.Minutes
             await AppTestHost.Until(() => MinutesSpace.Shows("Site meeting"));
         });
 
-        /// <summary>H1 rule: edit rights come from the profile; a user not assigned to the site may not create or delete.</summary>
+        /// <summary>Rule: edit rights come from the profile; a user not assigned to the site may not create or delete.</summary>
         [Fact]
         public void UnassignedUser_MayNotCreateOrDelete() => AppTestHost.Run(async () =>
         {

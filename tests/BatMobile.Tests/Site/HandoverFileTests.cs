@@ -64,7 +64,7 @@ namespace BatMobile.Tests.Site
             Assert.Equal("Cave 3", (await BatMobile.Suggestions.Suggestions.GetOrCreateCurrentSuggestionsAsync()).IntituleInfosSuggestions.Single());
         });
 
-        /// <summary>E2 from the tabs' views: an owner added in the contacts tab, a complement in the handover tab; both saved on leaving.</summary>
+        /// <summary>From the tabs' views: an owner added in the contacts tab, a complement in the handover tab; both saved on leaving.</summary>
         [Fact]
         public void HandoverFile_OwnerAndComplementAddedFromTheirTabs_AreSaved() => AppTestHost.Run(async () =>
         {
@@ -96,7 +96,7 @@ namespace BatMobile.Tests.Site
             Assert.Equal("Cave 3", saved.AdditionalInfoComplementaires.Single().Intitule);
         });
 
-        /// <summary>E2 property tab: an annex titled from the popup's default suggestions (the titles listed), saved on leaving.</summary>
+        /// <summary>Property tab: an annex titled from the popup's default suggestions (the titles listed), saved on leaving.</summary>
         [Fact]
         public void HandoverFile_AnnexTitledFromTheDefaultSuggestions_IsSaved() => AppTestHost.Run(async () =>
         {

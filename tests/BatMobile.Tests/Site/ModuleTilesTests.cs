@@ -71,7 +71,7 @@ namespace BatMobile.Tests.Site
             Assert.Same(d.Root, Assert.IsType<ReservesSectionViewModel>(Assert.IsType<SectionPage>(SiteData.CurrentPage).ViewModel).Model);
         });
 
-        /// <summary>The site home's menu scans a code (B4): the scanner opens.</summary>
+        /// <summary>The site home's menu scans a code: the scanner opens.</summary>
         [Fact]
         public void SiteHomeMenu_ScanOpensTheScanner() => AppTestHost.Run(async () =>
         {
