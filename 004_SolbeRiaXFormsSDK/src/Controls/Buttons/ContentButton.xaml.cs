@@ -349,8 +349,7 @@ namespace SolbeRia.XForms.SDK.Controls.Buttons
                         // Other views are left unchanged.
                         if (!(Content is ILayoutController))
                         {
-                            var child = Content;
-                            if (child is Label label)
+                            if (Content is Label label)
                             {
                                 if (!resetColor)
                                     _coloringTextColorTemp.Add(label.TextColor);
