@@ -47,8 +47,7 @@ namespace BatMobile.Tests.Audits
         public void PointElementDrawnOnThePlanIsSaved() => AppTestHost.Run(async () =>
         {
             var (page, vm, service, _) = await OpenAuditPlanAsync(null, "Cracks");
-            var canvas = vm.AuditViewModel;
-            await StartCreatingAsync(canvas, AuditFormType.Point);
+            await StartCreatingAsync(vm.AuditViewModel, AuditFormType.Point);
 
             TapAt("plan", 50, 50);
             Tap(Wording.Skeleton.validate, "button");
