@@ -93,11 +93,11 @@ namespace SolbeRia.XForms.SDK.Controls.TreeView
 
                 childrenStack.SetBinding(IsVisibleProperty, new Binding { Path = nameof(ITree.HasItems) });
                 childrenStack.SetBinding(BindableLayout.ItemsSourceProperty, new Binding { Path = nameof(ITree.Items) });
-                // Each child is built by the node template (TreeView.4), which finds "childrenStack"
+                // Each child is built by the node template (TreeView.ChildNodeTemplate), which finds "childrenStack"
                 // through this scope and "this" through the tree's.
                 NameScope.SetNameScope(rootStack, new NameScope());
                 ((INameScope)NameScope.GetNameScope(rootStack)).RegisterName("childrenStack", childrenStack);
-                BindableLayout.SetItemTemplate(childrenStack, new DataTemplate(() => new an.ao { parentValues = new object[] { rootStack, this } }.LoadDataTemplate()));
+                BindableLayout.SetItemTemplate(childrenStack, new DataTemplate(() => new ChildNodeTemplate.Loader { parentValues = new object[] { rootStack, this } }.LoadDataTemplate()));
 
                 rootStack.Children.Add(childrenStack);
                 return rootStack;
