@@ -85,7 +85,7 @@ namespace BatMobile.Services
         {
             // ID is the fixed key under which the server state is stored; a null database manager
             // is passed explicitly.
-            return await LazySerialization.GetAsync<SerializedServerState>(SerializedServerState.ID, (DatabaseManagerBase)null).NoSync();
+            return await LazySerialization.GetAsync<SerializedServerState>(SerializedServerState.ID, null).NoSync();
         }
 
         /// <summary>

@@ -28,7 +28,7 @@ namespace BatMobile.Database.Migration
             // "8.1.0", so the rule applies. Version.Parse throws on malformed text.
             bool condition = lastSynchroVersion != null && (Version.Parse(lastSynchroVersion) < Version.Parse(_datesMigrationVersion));
             if (condition)
-                condition = (await LazySerialization.GetAsync<ExecutedMigration>(GetMigrationId(), (DatabaseManagerBase)null)) == null;
+                condition = (await LazySerialization.GetAsync<ExecutedMigration>(GetMigrationId(), null)) == null;
 
             return condition;
         }

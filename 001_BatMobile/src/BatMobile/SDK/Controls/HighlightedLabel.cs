@@ -13,7 +13,7 @@ namespace BatMobile.SDK.Controls
         /// </summary>
         public static readonly BindableProperty HighlightedTextProperty = BindableProperty.Create("HighlightedText", typeof(string), typeof(HighlightedLabel), null, BindingMode.OneWay,null,(b, o, n) => OnHighlightedPropChanged(b));
         public static readonly BindableProperty BackgroundProperty = BindableProperty.Create("Background", typeof (Color), typeof (HighlightedLabel), Color.Accent, BindingMode.OneWay, null, (b, o,n) => OnHighlightedPropChanged(b));
-        public static readonly BindableProperty FullTextProperty = BindableProperty.Create("FullText", typeof (string), typeof (HighlightedLabel), (object)null, BindingMode.OneWay, null, (b, o, n) => OnHighlightedPropChanged(b));
+        public static readonly BindableProperty FullTextProperty = BindableProperty.Create("FullText", typeof (string), typeof (HighlightedLabel), null, BindingMode.OneWay, null, (b, o, n) => OnHighlightedPropChanged(b));
 
         public string HighlightedText
         {

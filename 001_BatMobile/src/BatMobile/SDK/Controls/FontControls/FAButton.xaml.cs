@@ -89,7 +89,7 @@ namespace BatMobile.SDK.Controls.FontControls
         public double TextAwesomeBackgroundSize
         {
             get { return (double)GetValue(TextAwesomeBackgroundSizeProperty); }
-            set { this.SetValue(TextAwesomeBackgroundSizeProperty, (object)value); }
+            set { this.SetValue(TextAwesomeBackgroundSizeProperty, value); }
         }
         public Color TextAwesomeBackgroundColor
         {
@@ -97,7 +97,7 @@ namespace BatMobile.SDK.Controls.FontControls
             {
                 return (Color)this.GetValue(TextAwesomeBackgroundColorProperty);
             }
-            set { ((BindableObject)this).SetValue(TextAwesomeBackgroundColorProperty, (object)value); }
+            set { SetValue(TextAwesomeBackgroundColorProperty, value); }
         }
 
         public FontAwesomeTypes TextAwesomeBackgroundType
@@ -108,7 +108,7 @@ namespace BatMobile.SDK.Controls.FontControls
             }
             set
             {
-                this.SetValue(TextAwesomeBackgroundTypeProperty, (object)value);
+                this.SetValue(TextAwesomeBackgroundTypeProperty, value);
             }
         }
 
@@ -118,7 +118,7 @@ namespace BatMobile.SDK.Controls.FontControls
             {
                 return (bool)this.GetValue(TextAwesomeIsBanProperty);
             }
-            set { ((BindableObject)this).SetValue(TextAwesomeIsBanProperty, (object)value); }
+            set { SetValue(TextAwesomeIsBanProperty, value); }
         }
 
         public Color TextAwesomeBanColor
@@ -127,13 +127,13 @@ namespace BatMobile.SDK.Controls.FontControls
             {
                 return (Color)this.GetValue(TextAwesomeBanColorProperty);
             }
-            set { ((BindableObject)this).SetValue(TextAwesomeBanColorProperty, (object)value); }
+            set { SetValue(TextAwesomeBanColorProperty, value); }
         }
 
         public double TextAwesomeBanSize
         {
             get { return (double)GetValue(TextAwesomeBanSizeProperty); }
-            set { this.SetValue(TextAwesomeBanSizeProperty, (object)value); }
+            set { this.SetValue(TextAwesomeBanSizeProperty, value); }
         }
 
         public FontAwesomeTypes TextAwesomeBanLabelType
@@ -142,7 +142,7 @@ namespace BatMobile.SDK.Controls.FontControls
             {
                 return (FontAwesomeTypes)this.GetValue(TextAwesomeBanLabelTypeProperty);
             }
-            set { ((BindableObject)this).SetValue(TextAwesomeBanLabelTypeProperty, (object)value); }
+            set { SetValue(TextAwesomeBanLabelTypeProperty, value); }
         }
 
         public FAButton()

@@ -58,7 +58,7 @@ namespace BatMobile.Site.Obvobex.Synchronization
         /// </summary>
         public static async Task<PlanInfosEditor> GetOrCreateEditorAsync(string siteId, string planId)
         {
-            var plan = await LazySerialization.GetAsync<PlanModel>(planId, (DatabaseManagerBase)null);
+            var plan = await LazySerialization.GetAsync<PlanModel>(planId, null);
             if (plan == null)
             {
                 return null;

@@ -36,7 +36,7 @@ namespace BatMobile.Site.Reserve.OBVOBEX
         {
             // Looked up by the prefixed defect id, so at most one sign-off record exists per
             // defect.
-            return await LazySerialization.GetAsync<SubcontractorReserve>(Prefix + reserve.Id, (DatabaseManagerBase)null);
+            return await LazySerialization.GetAsync<SubcontractorReserve>(Prefix + reserve.Id, null);
         }
 
         public override string GetWebServiceRelativeURI() =>

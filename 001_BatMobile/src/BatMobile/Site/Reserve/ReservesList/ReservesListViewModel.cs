@@ -574,7 +574,7 @@ namespace BatMobile.Site.Reserve.ReservesList
                 Dictionary<string, List<ReserveModelBase>> entreprisesGroups = new Dictionary<string, List<ReserveModelBase>>();
                 foreach (ReserveModelBase reserve in reserves)
                 {
-                    EntrepriseModel entreprise = await LazySerialization.GetAsync<EntrepriseModel>(reserve.EntrepriseId, (DatabaseManagerBase)null);
+                    EntrepriseModel entreprise = await LazySerialization.GetAsync<EntrepriseModel>(reserve.EntrepriseId, null);
                     string entrepriseName = entreprise?.Nom ?? (!string.IsNullOrEmpty(reserve.EntrepriseName) ? reserve.EntrepriseName : string.Empty);
                     if (!entreprisesGroups.ContainsKey(entrepriseName))
                     {
