@@ -148,6 +148,7 @@ namespace Java.Interop {
 					"com/lormevik/util/FileBrowserAdt$FileGridItem:SelmeRia.Droid.Util.FileBrowserAdt/FileGridItem",
 					"com/lormevik/util/FileBrowserAdt$SnatchItem:SelmeRia.Droid.Util.FileBrowserAdt/SnatchItem",
 					"com/lormevik/util/FileBrowserView:SelmeRia.Droid.Util.FileBrowserView",
+					"com/lormevik/util/LormevikPluginCallback:SelmeRia.Droid.Util.LormevikPluginCallback",
 					"com/lormevik/util/OutlineList:SelmeRia.Droid.Util.OutlineList",
 					"com/lormevik/util/OutlineListAdt:SelmeRia.Droid.Util.OutlineListAdt",
 					"com/lormevik/util/OutlineListAdt$outline_ui_item:SelmeRia.Droid.Util.OutlineListAdt/Outline_ui_item",
@@ -169,7 +170,6 @@ namespace Java.Interop {
 					"com/lormevik/util/PDFThumbView:SelmeRia.Droid.Util.PDFThumbView",
 					"com/lormevik/util/PopupEditAct:SelmeRia.Droid.Util.PopupEditAct",
 					"com/lormevik/util/SelmeRiaManager:SelmeRia.Droid.Util.SelmeRiaManager",
-					"com/lormevik/util/LormevikPluginCallback:SelmeRia.Droid.Util.LormevikPluginCallback",
 				};
 			}
 			return Lookup (package_com_lormevik_util_mappings, klass);
