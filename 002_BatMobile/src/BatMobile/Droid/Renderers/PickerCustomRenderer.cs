@@ -57,10 +57,10 @@ namespace BatMobile.Droid.Renderers
             });
             builder.SetPositiveButton(global::Android.Resource.String.Ok, (s, a) =>
             {
-                // The picked index is written to the model before the shown text is updated.
-                this.Element.SelectedIndex = this._picker.Value;
                 if (this.Element != null)
                 {
+                    // The picked index is written to the model before the shown text is updated.
+                    this.Element.SelectedIndex = this._picker.Value;
                     // A negative index means nothing is selected, and the text is left unchanged.
                     if (model.Items.Count > 0 && this.Element.SelectedIndex >= 0)
                     {
