@@ -278,9 +278,9 @@ namespace SolbeRia.XForms.PdfViewer
                 // Two-way so that hiding a view during a pan, zoom or off-page placement writes
                 // IsVisible back to the item.
                 view.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsVisible", BindingMode.TwoWay));
-                // InputTransparent follows IsVisible, so a marker takes touches exactly when it is
-                // shown; UpdateSingleItemPosition also sets it directly.
-                view.SetBinding(VisualElement.InputTransparentProperty, new Binding("IsVisible", BindingMode.OneWay));
+                // InputTransparent is the opposite of IsVisible, so a marker takes touches exactly
+                // when it is shown; UpdateSingleItemPosition also sets it directly.
+                view.SetBinding(VisualElement.InputTransparentProperty, new Binding("IsVisible", BindingMode.OneWay, new InverseBooleanConverter()));
                 Children.Add(view);
             }
             return view;
@@ -756,6 +756,13 @@ namespace SolbeRia.XForms.PdfViewer
             }
 
 
+        }
+
+        private class InverseBooleanConverter : IValueConverter
+        {
+            public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture) => !(bool)value;
+
+            public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture) => !(bool)value;
         }
     }
 }

@@ -77,6 +77,17 @@ namespace BatMobile.Tests.PdfViewer
         }
 
         [Fact]
+        public async Task ShownMarkersTakeTouchesAndHiddenOnesDoNot()
+        {
+            var (overlay, _, _) = await OverlayAsync();
+
+            // A new list's markers are built at once, before a pan or zoom places them.
+            overlay.ItemsSource = new ObservableCollection<object> { new Pin(new Point(0.25, 0.25)), new Pin(new Point(0.5, 0.5)) { IsVisible = false } };
+            Assert.False(overlay.Children[1].InputTransparent);
+            Assert.True(overlay.Children[2].InputTransparent);
+        }
+
+        [Fact]
         public async Task TapsInBrowseModeOrOffThePageAreNotPassedOn()
         {
             var (overlay, doc, pins) = await OverlayAsync();
