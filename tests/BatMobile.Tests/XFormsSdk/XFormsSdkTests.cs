@@ -1,10 +1,12 @@
 using System;
+using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using BatMobile.Host.Platform;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 using SolbeRia.XForms.SDK.Controls.Buttons.DropDown;
+using SolbeRia.XForms.SDK.Controls.Carousel;
 using SolbeRia.XForms.SDK.Controls.DragAndDrop.Effects;
 using SolbeRia.XForms.SDK.Controls.Gantt;
 using SolbeRia.XForms.SDK.Controls.TreeView;
@@ -100,6 +102,39 @@ namespace BatMobile.Tests.XFormsSdk
             Assert.Equal("two", picker.SelectedItemLabel);
             Assert.Empty(PopupNavigation.Instance.PopupStack.OfType<DropDownPopupMenu>());
             Assert.False(picker.IsOpen);
+        }
+
+        private class LabelSelector : DataTemplateSelector
+        {
+            protected override DataTemplate OnSelectTemplate(object item, BindableObject container) => new DataTemplate(typeof(Label));
+        }
+
+        [Fact]
+        public void SteppedCarousel_KeepsOnlyTheShownItemWhenItsItemsChange()
+        {
+            HostForms.Init();
+            HostForms.MainLoop.Invoke(() =>
+            {
+                Application.Current = Application.Current ?? new Application();
+                Application.Current.Resources["AppColorLum030"] = Color.Gray;
+                // The app's own copy of the carousel takes the same steps.
+                foreach (var (carousel, itemsSource, selector) in new (ContentView, BindableProperty, BindableProperty)[]
+                {
+                    (new SteppedCarousel(), SteppedCarousel.ItemsSourceProperty, SteppedCarousel.ItemTemplateSelectorProperty),
+                    (new BatMobile.SDK.Controls.Carousel.SteppedCarousel(), BatMobile.SDK.Controls.Carousel.SteppedCarousel.ItemsSourceProperty, BatMobile.SDK.Controls.Carousel.SteppedCarousel.ItemTemplateSelectorProperty),
+                })
+                {
+                    var items = new ObservableCollection<object> { "a" };
+                    carousel.SetValue(selector, new LabelSelector());
+                    carousel.SetValue(itemsSource, items);
+                    var container = (Grid)((Layout<View>)carousel.Content).Children[0];
+
+                    items.Add("b");
+                    Assert.Equal("a", Assert.Single(container.Children).BindingContext);
+                    carousel.SetValue(itemsSource, new ObservableCollection<object> { "c" });
+                    Assert.Equal("c", Assert.Single(container.Children).BindingContext);
+                }
+            });
         }
 
         [Fact]

@@ -182,6 +182,11 @@ namespace SolbeRia.XForms.SDK.Controls.Carousel
                     // removal happens after the animation ends.
                     HandlePreviousContentAnimation(list);
                 }
+                else if (container.Children.Count > 1)
+                {
+                    // A repeat of the same index replaces the item shown at once, with no slide.
+                    HandlePreviousContentAnimation(new List<Task>());
+                }
 
                 // Only true when the slide branch set the new item to 0, so items added without a
                 // slide appear without a fade.

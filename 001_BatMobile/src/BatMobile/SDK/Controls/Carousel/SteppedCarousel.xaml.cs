@@ -143,6 +143,11 @@ namespace BatMobile.SDK.Controls.Carousel
 
                     HandlePreviousContentAnimation(_animationList);
                 }
+                else if (container.Children.Count > 1)
+                {
+                    // A same-index refresh replaces the item shown at once, with no slide.
+                    HandlePreviousContentAnimation(new List<Task>());
+                }
 
                 if (_item.Opacity != 1)
                 {
