@@ -2,6 +2,8 @@ using System.Linq;
 using BatMobile.Database.Accessors;
 using BatMobile.SDK.Controls.Tile;
 using BatMobile.Site;
+using BatMobile.Site.Decoupage.Model;
+using BatMobile.Site.Decoupage.Model.Infos;
 using BatMobile.Sites;
 using BatMobile.Skeleton.Framework;
 using BatMobile.Skeleton.Save;
@@ -44,6 +46,34 @@ namespace BatMobile.Tests.Data
             Assert.Null(await SitesAccessor.GetSiteAsync("gone"));
             Assert.Equal(new[] { "kept" }, (await SitesAccessor.GetSitesAsync()).Select(site => site.Id));
             Assert.Equal(new[] { "kept" }, vm.PreSynchroPartsTree.OfType<INode<TileViewModel>>().Select(n => ((PreSynchroSiteViewModel)n.Data).Site.Id));
+            await BatMobile.Services.DisplayPopupService.Instance.CloseAllPopupAsync();
+        });
+
+        /// <summary>A purged site's plans go with their plan infos, which are found through the plans.</summary>
+        [Fact]
+        public void SitesSync_PurgesThePlanInfosOfAPurgedSite() => AppTestHost.Run(async () =>
+        {
+            using var s = await DataSession.CreateAsync(stored: async () =>
+            {
+                await new SiteModel("kept").SaveForImport();
+                await new SiteModel("gone").SaveForImport();
+                await new PlanModel("gone", "plan").SaveForImport();
+                await new PlanInfos("gone", "plan", PlanInfos.Prefix + "plan").SaveForImport();
+            });
+            s.Answer = (method, url, body) =>
+                url.Contains("/currentuser") ? (200, JsonConvert.SerializeObject(s.User))
+                : url.StartsWith("/webservices/chantierservices/infos") ? (200, "{\"rows\":[{\"id\":\"kept\",\"key\":[\"kept\",1],\"doc\":{\"$type\":\"SiteModel\",\"_id\":\"kept\"}}]}")
+                : url.StartsWith("/webservices/structureservices") ? (200, "{\"_id\":\"SitesStructure\"}")
+                : null;
+            var sites = (SitesViewModel)((IPageSkeleton)AppViewModel.Instance.Nav.CurrentPage).ViewModel;
+
+            await sites.SynchronizationManager.SynchronizeSitesCommand.ExecuteAsync();
+
+            var vm = (PreSynchroViewModel)PopupNavigation.Instance.PopupStack.OfType<PreSynchroPopup>().Single().BindingContext;
+            await AppTestHost.Until(() => !vm.IsLoading);
+            SerializationCache.Instance.Flush();
+            Assert.Null(await LazySerialization.GetAsync<PlanModel>("plan"));
+            Assert.Null(await LazySerialization.GetAsync<PlanInfos>(PlanInfos.Prefix + "plan"));
             await BatMobile.Services.DisplayPopupService.Instance.CloseAllPopupAsync();
         });
     }

@@ -305,6 +305,9 @@ namespace BatMobile.Database.Accessors
             await UserSpaceDatabaseManager.Instance.DeleteWhereAsync<ReserveModule>(idRootRecipe).NoSync();
             await UserSpaceDatabaseManager.Instance.DeleteWhereAsync<PrestataireModel>(idRootRecipe).NoSync();
             await UserSpaceDatabaseManager.Instance.DeleteWhereAsync<PositionnableItemModel>(idRootRecipe).NoSync();
+            // The PlanInfos filter uses the same subquery over PlanModel as
+            // GetSiteSynchronizedDataIds, so it runs before the PlanModel rows are deleted.
+            await UserSpaceDatabaseManager.Instance.DeleteWhereAsync<PlanInfos>($"Id in (select \"{nameof(PlanModel.PlanInfos)}\" || Id from {nameof(PlanModel)} where IdRoot = '{Escape(siteId)}')").NoSync();
             await UserSpaceDatabaseManager.Instance.DeleteWhereAsync<PlanModel>(idRootRecipe).NoSync();
             await UserSpaceDatabaseManager.Instance.DeleteWhereAsync<PieceChantier>(idRootRecipe).NoSync();
             await UserSpaceDatabaseManager.Instance.DeleteWhereAsync<CommentsPointControleChantier>(idRootRecipe).NoSync();
@@ -345,9 +348,6 @@ namespace BatMobile.Database.Accessors
             await UserSpaceDatabaseManager.Instance.DeleteWhereAsync<ChantierSuggestions>(chantierIdRecipe).NoSync();
             // Synchronization state is keyed by AncestorId and not by IdRoot.
             await UserSpaceDatabaseManager.Instance.DeleteWhereAsync<LocalAncestorSynchronizationState>($"AncestorId = '{Escape(siteId)}'").NoSync();
-            // The PlanInfos filter uses the same subquery over PlanModel as
-            // GetSiteSynchronizedDataIds.
-            await UserSpaceDatabaseManager.Instance.DeleteWhereAsync<PlanInfos>($"Id in (select \"{nameof(PlanModel.PlanInfos)}\" || Id from {nameof(PlanModel)} where IdRoot = '{Escape(siteId)}')").NoSync();
             // Removes the single affectation row whose id is built from the Prefix and the site
             // id.
             await UserSpaceDatabaseManager.Instance.DeleteWhereAsync<AffectationModel>($"Id = '{AffectationBase.Prefix}_{Escape(siteId)}'").NoSync();
