@@ -73,6 +73,19 @@ namespace BatMobile.Tests.Site
             Assert.False(Shows("Group B"));
         });
 
+        /// <summary>A user who is not an administrator gets on a site the rights of its groups that hold them, not of the others.</summary>
+        [Fact]
+        public void SiteAffectations_GiveAUserOnlyTheRightsOfTheGroupsThatHoldThem() => AppTestHost.Run(async () =>
+        {
+            var d = await SiteData.CreateAsync(ApplicationStatus.User);
+            await new BatMobile.SkeletonImpl.Users.ApplicationProfil("writer") { Rights = { ApplicationRights.Chantier_write } }.SaveForImport();
+            await JsonConvert.DeserializeObject<UserGroup>("{'_id':'others','UserIds':['someone']}").SaveForImport();
+            var affectations = JsonConvert.DeserializeObject<BatMobile.Site.Models.AffectationModel>(
+                $"{{'chantierId':'{d.Site.Id}','Affectations':{{}},'GroupAffectations':{{'others':'writer'}}}}");
+
+            Assert.False(await affectations.CheckRightAsync(new BatMobile.SkeletonImpl.Users.User { Id = d.User.UserKey }, ApplicationRights.Chantier_write));
+        });
+
         /// <summary>A search typed with a separate accent mark ("a" then a combining acute) keeps the matching site's tile shown.</summary>
         [Fact]
         public void SitesPage_SearchWithASeparateAccentMark_ShowsTheMatchingSite() => AppTestHost.Run(async () =>

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using BatMobile.Database;
+using BatMobile.Database.Accessors;
 using BatMobile.Referentiel;
 using BatMobile.Skeleton.Save;
 using BatMobile.Skeleton.Users;
@@ -129,11 +130,11 @@ namespace BatMobile.Site.Models
             if (_affectationsList.TryGetValue(utilisateur.Id, out idProfil))
                 profils.Add(await ReferentielHelper.Instance.Profils.GetProfilAsync(idProfil).NoSync());
 
-            // Profiles from every group entry are added; the group keys are not matched against
-            // the user.
-            foreach (var groupId in _groupAffectationsList.Values)
+            // Profiles are added only from the groups that hold the user.
+            foreach (var group in await UserGroupsAccessor.GetUserGroupsAsync(_groupAffectationsList.Keys).NoSync())
             {
-                profils.Add(await ReferentielHelper.Instance.Profils.GetProfilAsync(groupId).NoSync());
+                if (group?.HasUser(utilisateur.Id) == true)
+                    profils.Add(await ReferentielHelper.Instance.Profils.GetProfilAsync(_groupAffectationsList[group.Id]).NoSync());
             }
             return profils;
         }
