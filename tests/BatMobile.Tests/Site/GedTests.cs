@@ -115,6 +115,27 @@ namespace BatMobile.Tests.Site
             Assert.Contains(root.TilesList, t => t.Title == "Archives");
         });
 
+        /// <summary>
+        /// A folder whose name extends another's ("Plans", "PlansOld\Sub"): the shorter one neither shows the other's
+        /// subfolder nor counts its documents in its size.
+        /// </summary>
+        [Fact]
+        public void Ged_AFolderWhoseNameExtendsAnothersStaysOutOfIt() => AppTestHost.Run(async () =>
+        {
+            var d = await SiteData.CreateAsync();
+            await StoreDocumentsAsync(d, "Plans", "a.pdf");
+            await StoreDocumentsAsync(d, "PlansOld\\\\Sub", "b.txt");
+            var root = await OpenGedAsync(d);
+            var plans = root.TilesList.OfType<FolderTileViewModel>().Single(t => t.Title == "Plans");
+            Assert.Equal(3, plans.Model.Size);
+
+            BatMobile.Tests.Minutes.MinutesSpace.Tap("Plans", "row");
+            await AppTestHost.Until(() => SiteData.CurrentPage is GedPage p && p.ViewModel != root);
+            var folder = (GedViewModel)((GedPage)SiteData.CurrentPage).ViewModel;
+            await AppTestHost.Until(() => !folder.IsLoading && folder.TilesList.Any());
+            Assert.Equal(new[] { "a.pdf" }, folder.TilesList.Select(t => t.Title));
+        });
+
         /// <summary>Stores in the site's folder <paramref name="folder"/> ("" for its root) a document of 3 bytes for each name.</summary>
         private static async Task StoreDocumentsAsync(SiteData d, string folder, params string[] names)
         {

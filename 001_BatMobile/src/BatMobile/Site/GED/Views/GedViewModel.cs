@@ -257,7 +257,7 @@ namespace BatMobile.Site.GED.Views
 			                    var docVM = CreateFileTileViewModel(doc);
 			                    tmpListFiles.Add(docVM);
 		                    }
-		                    else if (doc.RelativePath.StartsWith(PathIn))
+		                    else if (doc.RelativePath.StartsWith(GedTools.CombineForGed(PathIn, string.Empty)))
 		                    {
 			                    string folderName = string.Empty;
 			                    // Regex.Escape is needed because backslash is a regex
@@ -311,10 +311,9 @@ namespace BatMobile.Site.GED.Views
                     {
                         if (PathIn.Equals(folder.PathIn))
                         {
-                            // The size sums every key that starts with the folder path. The count
-                            // takes the folder itself and keys under it followed by a separator,
-                            // so nested folders are included.
-                            var folderSize = _cacheLookupFolders.Sum(item => item.Key.StartsWith(folder.FullPathInName) ? item.Sum() : 0);
+                            // The size and the count take the folder itself and keys under it
+                            // followed by a separator, so nested folders are included.
+                            var folderSize = _cacheLookupFolders.Sum(item => item.Key.Equals(folder.FullPathInName) || item.Key.StartsWith(folder.FullPathInName + @"\") ? item.Sum() : 0);
                             var folderNbElt = _cacheLookupFolders.Sum(item => item.Key.Equals(folder.FullPathInName) || item.Key.StartsWith(folder.FullPathInName + @"\") ? item.Count() : 0);
                             folder.UpdateInfos(folderNbElt, 0, folderSize);
 
