@@ -1,6 +1,9 @@
 using System;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
+using BatMobile.Site.Reserve.ReservesList;
+using BatMobile.Synchronization.SynchronizationHistory;
 using BatMobile.Site;
 using BatMobile.Site.Models;
 using BatMobile.Site.Decoupage.Model;
@@ -94,5 +97,32 @@ namespace BatMobile.Tests.Data
             Assert.Equal((ActionFlag.None, 0), (local.ActionFlag, local.ChantiersIdsToAdd.Count));
             Assert.Equal(new[] { "site2" }, local.ActualFavorites);
         });
+
+        /// <summary>The history of synchronization errors: the header over the types sorts the rows by their type.</summary>
+        [Fact]
+        public void SyncHistory_TheTypeHeaderSortsByType() => AppTestHost.Run(async () =>
+        {
+            var vm = await OpenSyncHistoryAsync();
+            BatMobile.Tests.Minutes.MinutesSpace.Tap(Wording.Business.type);
+            // By type, whichever the direction (the next case checks it); by date would be B, C, A or A, C, B.
+            Assert.Contains(string.Join(",", vm.FilteredSynchronizationErrorCollection.Select(e => e.Type)), new[] { "A,B,C", "C,B,A" });
+        });
+
+        /// <summary>
+        /// A user with three stored synchronization errors (types A, B, C; B the oldest, A the newest), and the history
+        /// page opened by the sites page's command.
+        /// </summary>
+        private static async Task<SynchronizationHistoryViewModel> OpenSyncHistoryAsync()
+        {
+            await DataSession.SignInAsync(BatMobile.Skeleton.Users.ApplicationStatus.Administrator, async () =>
+            {
+                foreach (var (type, days) in new[] { ("A", 1), ("B", 3), ("C", 2) })
+                    await new SynchronizationError { Id = "error" + type, Type = type, Date = DateTime.UtcNow.AddDays(-days) }.SaveForImport();
+            });
+            await ((BatMobile.Sites.SitesViewModel)((BatMobile.Sites.SitesPage)AppViewModel.Instance.Nav.CurrentPage).ViewModel).ErrorSynchroCommand.ExecuteAsync();
+            var vm = (SynchronizationHistoryViewModel)((BatMobile.SynchronizationHistory.SynchronizationHistoryPage)AppViewModel.Instance.Nav.CurrentPage).ViewModel;
+            await AppTestHost.Until(() => !vm.IsLoading && vm.SynchronizationErrorTitleCollection.Count == 2);
+            return vm;
+        }
     }
 }

@@ -24,11 +24,12 @@ namespace BatMobile.Synchronization.SynchronizationHistory
     {
 
         /// <summary>
-        /// These ids double as indexes into SynchronizationErrorTitleCollection, so titles must be
-        /// added in this order.
+        /// These ids double as indexes into SynchronizationErrorTitleCollection and as the grid
+        /// columns of the page (the type first, then the date), so titles must be added in the
+        /// order of their ids.
         /// </summary>
-        public static readonly int DATEID  = 0;
-        public static readonly int TYPEID  = 1;
+        public static readonly int DATEID  = 1;
+        public static readonly int TYPEID  = 0;
 
         /// <summary>
         /// Filtres
@@ -159,8 +160,8 @@ namespace BatMobile.Synchronization.SynchronizationHistory
             // Appends, so calling load twice duplicates rows.
             SynchronizationErrorList.AddRange(await GetSynchronizationHistoryItemViewModels());
             FilteredSynchronizationErrorCollection.AddRange(SynchronizationErrorList);
-            SynchronizationErrorTitleCollection.Add(new SynchronizationHistoryTitleViewModel(DATEID, Wording.Business.type));
-            SynchronizationErrorTitleCollection.Add(new SynchronizationHistoryTitleViewModel(TYPEID, Wording.Business.date));
+            SynchronizationErrorTitleCollection.Add(new SynchronizationHistoryTitleViewModel(TYPEID, Wording.Business.type));
+            SynchronizationErrorTitleCollection.Add(new SynchronizationHistoryTitleViewModel(DATEID, Wording.Business.date));
             // Filters are built after the list is filled because their data callbacks read
             // SynchronizationErrorList.
             InitFilters();
