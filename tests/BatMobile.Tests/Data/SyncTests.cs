@@ -108,6 +108,18 @@ namespace BatMobile.Tests.Data
             Assert.Contains(string.Join(",", vm.FilteredSynchronizationErrorCollection.Select(e => e.Type)), new[] { "A,B,C", "C,B,A" });
         });
 
+        /// <summary>A column sorted the first time is in ascending order, as its state says, and in descending order the next.</summary>
+        [Fact]
+        public void SyncHistory_AColumnSortsAscendingFirst_ThenDescending() => AppTestHost.Run(async () =>
+        {
+            var vm = await OpenSyncHistoryAsync();
+            vm.SortCommand.Execute(SynchronizationHistoryViewModel.DATEID);
+            Assert.Equal(ReservesListColumnSortState.ASCENDING, vm.SynchronizationErrorTitleCollection[SynchronizationHistoryViewModel.DATEID].SortState);
+            Assert.Equal("B,C,A", string.Join(",", vm.FilteredSynchronizationErrorCollection.Select(e => e.Type)));
+            vm.SortCommand.Execute(SynchronizationHistoryViewModel.DATEID);
+            Assert.Equal("A,C,B", string.Join(",", vm.FilteredSynchronizationErrorCollection.Select(e => e.Type)));
+        });
+
         /// <summary>
         /// A user with three stored synchronization errors (types A, B, C; B the oldest, A the newest), and the history
         /// page opened by the sites page's command.

@@ -195,9 +195,9 @@ namespace BatMobile.Synchronization.SynchronizationHistory
             var title = SynchronizationErrorTitleCollection[id];
             title.NextSortState();
 
-            // NextSortState never yields NONE, so in practice this branch runs for DESCENDING
+            // NextSortState never yields NONE, so in practice this branch runs for ASCENDING
             // only.
-            if (title.SortState.Equals(ReservesListColumnSortState.NONE) || title.SortState.Equals(ReservesListColumnSortState.DESCENDING))
+            if (title.SortState.Equals(ReservesListColumnSortState.NONE) || title.SortState.Equals(ReservesListColumnSortState.ASCENDING))
             {
                 if (id == TYPEID)
                 {
