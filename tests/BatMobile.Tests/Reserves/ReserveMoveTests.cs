@@ -32,5 +32,23 @@ namespace BatMobile.Tests.Reserves
             Assert.Empty(vm.LocalizedReserves);
             Assert.True((await stored()).IsOutOfPlan);
         });
+
+        /// <summary>A pin's long press given a plain (not generic) command: the long press runs it on the pin's reserve.</summary>
+        [Fact]
+        public void APinsLongPress_RunsAPlainCommand() => AppTestHost.Run(async () =>
+        {
+            var s = await ReserveSite.CreateAsync();
+            await s.AddReserveAsync("Fissure", new Point(0.5, 0.5));
+            var vm = (PlanViewModel)(await s.OpenPlanAsync()).ViewModel;
+            await AppTestHost.Until(() => vm.LocalizedReserves.Any());
+            object pressed = null;
+            var line = HostScreen.Lines().Single(l => l.Kind == "button" && l.Text.Contains("number1"));
+            ((BatMobile.SDK.Controls.Buttons.ExtendedButton)line.View).LongPressCommand = new Command(p => pressed = p);
+
+            ReserveSite.Answer(true, Wording.Skeleton.cancel);
+            HostScreen.Hold(line.Number);
+            await AppTestHost.Until(() => pressed != null);
+            Assert.Same(vm.LocalizedReserves.Single(), pressed);
+        });
     }
 }

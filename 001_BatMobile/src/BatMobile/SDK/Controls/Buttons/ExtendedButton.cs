@@ -20,7 +20,7 @@ namespace BatMobile.SDK.Controls.Buttons
             BindableProperty.Create("LongPressed", typeof(bool), typeof(ExtendedButton), false, BindingMode.OneWayToSource, propertyChanged: LongPressPositioningChanged);
 
         public static readonly BindableProperty LongPressCommandProperty =
-            BindableProperty.Create("LongPressCommand", typeof(Command<object>), typeof(ExtendedButton), null);
+            BindableProperty.Create("LongPressCommand", typeof(Command), typeof(ExtendedButton), null);
 
         public static readonly BindableProperty LongPressCommandParameterProperty =
             BindableProperty.Create("LongPressCommandParameter", typeof(object), typeof(ExtendedButton), null);
@@ -61,7 +61,7 @@ namespace BatMobile.SDK.Controls.Buttons
 
         public Command LongPressCommand
         {
-            get => (Command<object>)GetValue(LongPressCommandProperty);
+            get => (Command)GetValue(LongPressCommandProperty);
             set => SetValue(LongPressCommandProperty, value);
         }
 
