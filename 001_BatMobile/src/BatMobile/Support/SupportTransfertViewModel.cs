@@ -114,6 +114,13 @@ namespace BatMobile.Support
 				IsLoading = true;
 				IsCopying = true;
 				ErrorMessage = "";
+				// While an earlier upload waits for a connection or retries, TryUploadFile would
+				// return without sending, and rebuilding the archive would break that upload.
+				if (SupportUploadService.IsTrying)
+				{
+					ErrorMessage = Business.uploadUserDataInProgress;
+					return;
+				}
 				// Id is used as the cloud folder credential, so stray spaces would break
 				// authentication.
 				Id = Id.Trim();

@@ -24,6 +24,7 @@ namespace BatMobile.Support
 
 		static bool _hasConnection = false;
 		static bool _isTrying = false;
+		public static bool IsTrying => _isTrying;
 
 		private static void ConnectionHelper_ConnectionChanged(object sender, EventArgs e)
 		{
