@@ -119,6 +119,25 @@ namespace BatMobile.Tests.Site
             Assert.Equal(("r_rs", "7"), (annex.Intitule, annex.Value));
         });
 
+        /// <summary>A zone's handover file: a value that only the second of its plans holds is not their common value.</summary>
+        [Fact]
+        public void ZoneHandoverFile_ValueOfTheSecondPlanOnly_IsNotShownAsCommon() => AppTestHost.Run(async () =>
+        {
+            var d = await SiteData.CreateAsync();
+            var zone = await d.AddPartAsync<ZoneModel>(d.Root, "Building A");
+            await d.AddPartAsync<PlanModel>(zone, "Lot 1");
+            var infos = await (await d.AddPartAsync<PlanModel>(zone, "Lot 2")).GetPlanInfosAsync();
+            infos.EntityString = "SCI Lee";
+            await infos.SaveForImport();
+            var section = await OpenObvobexSectionAsync(d);
+
+            await section.ShowTileInformationCommand.ExecuteAsync(section.ElementsVisualizationManager.Elements.Single());
+            var vm = Assert.IsType<SectionInfosEditionViewModel>(Assert.IsType<PlanInformationsPage>(SiteData.CurrentPage).ViewModel);
+            await AppTestHost.Until(() => vm.SyntheseTabVM.IsLoaded && !vm.IsLoading);
+
+            Assert.Equal(string.Empty, vm.VenteTabVM.EntityString);
+        });
+
         [Theory]
         [InlineData(false)]
         [InlineData(true)]

@@ -11,14 +11,15 @@ namespace BatMobile.Site.Obvobex
     public static class ObvobexTools
     {
         /// <summary>
-        /// A null target means no record has been merged yet, so the source is taken as is. Once
-        /// values disagree, the empty string sticks, since it differs from any later value.
+        /// A null target means no record has been merged yet, so the source is taken, a null one
+        /// as the empty string, which a later record's value must then equal. Once values
+        /// disagree, the empty string sticks, since it differs from any later value.
         /// </summary>
         public static string CopyIfEquals(string target, string source)
         {
             if (target == null)
             {
-                return source;
+                return source ?? string.Empty;
             }
             
             if (target.Equals(source))
