@@ -44,7 +44,8 @@ namespace BatMobile.Tests.Reserves
         public OprReserveAccessService Service;
 
         /// <param name="spaceForm">false: the space has no reserve form yet, the app's default form is used</param>
-        public static async Task<ReserveSite> CreateAsync(ApplicationStatus status = ApplicationStatus.Administrator, bool spaceForm = true)
+        /// <param name="formFields">the ids of the space form's fields (by default its title, observations and priority)</param>
+        public static async Task<ReserveSite> CreateAsync(ApplicationStatus status = ApplicationStatus.Administrator, bool spaceForm = true, string[] formFields = null)
         {
             var s = new ReserveSite();
             string id = Guid.NewGuid().ToString("N");
@@ -60,7 +61,7 @@ namespace BatMobile.Tests.Reserves
                 // The space's reserve form, as the reference data sync brings it.
                 var form = new ReserveFormTemplate { Id = "ReserveFormTemplate_Reserve" };
                 typeof(ReserveFormTemplate).GetProperty("Fields", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form,
-                    new[] { "IntituleFieldId", "ObservationFieldId", "PriorityFieldId" }.Select(f => new CustomField { Id = f, IsEnabled = true }).ToArray());
+                    (formFields ?? new[] { "IntituleFieldId", "ObservationFieldId", "PriorityFieldId" }).Select(f => new CustomField { Id = f, IsEnabled = true }).ToArray());
                 if (spaceForm)
                     await form.SaveForImport();
             });

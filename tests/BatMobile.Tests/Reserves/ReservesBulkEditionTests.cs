@@ -1,8 +1,11 @@
+using System;
+using System.Globalization;
 using System.Linq;
 using BatMobile.Host.Platform;
 using BatMobile.SDK.Controls;
 using BatMobile.SDK.Controls.StateRadioButtons;
 using BatMobile.Skeleton.Framework;
+using BatMobile.Site.Reserve;
 using BatMobile.Site.Reserve.Base;
 using BatMobile.Site.Reserve.OPR;
 using BatMobile.Site.Reserve.ReservesList;
@@ -47,6 +50,34 @@ namespace BatMobile.Tests.Reserves
             {
                 Assert.Equal(expected, (await ReserveSite.StoredAsync<ReserveOprModel>(r.Id)).State);
             }
+        });
+
+        /// <summary>The deadline field: a past date picked in its dialog shows the field's warning.</summary>
+        [Fact]
+        public void DeadlineField_PastDatePicked_ShowsItsWarning() => AppTestHost.Run(async () =>
+        {
+            var s = await ReserveSite.CreateAsync(formFields: new[] { "IntituleFieldId", "DateButoirFieldId" });
+            await s.AddReserveAsync("A", null);
+            var list = await s.OpenListAsync();
+            // [⋮] multiple edition, select all, confirm.
+            ReserveSite.Tap(Wording.Business.multipleEdition, "menu");
+            HostScreen.Tap(HostScreen.Lines().Single(l => l.View is SkeletonToolBarItem i && i.Command == list.SwitchAllCommand).Number);
+            ReserveSite.Tap("<f00c>");
+            ReservesBulkEditionPopup popup = null;
+            await AppTestHost.Until(() => (popup = PopupNavigation.Instance.PopupStack.OfType<ReservesBulkEditionPopup>().SingleOrDefault()) != null);
+            var vm = (ReservesBulkEditionPopupViewModel)popup.BindingContext;
+            await AppTestHost.Until(() => vm.Fields?.Any() == true);
+
+            // The field's drop-down, then its deadline row; the field starts at today, with no warning.
+            ReserveSite.Tap("<f078>", "tap");
+            ReserveSite.Tap(Wording.Business.dateTitle, "row");
+            await AppTestHost.Until(() => ReserveSite.Views<DateChoiceButton>(popup).Any());
+            Assert.DoesNotContain(HostScreen.Lines(), l => l.Text == Wording.Business.deadlineWarning);
+            // Its date button, and three days ago picked in the date dialog.
+            AppTestHost.PickedFile = DateTime.Today.AddDays(-3).ToString("d", CultureInfo.CurrentCulture);
+            HostScreen.Tap(HostScreen.Lines().Single(l => l.View is DateChoiceButton b && b.DateMode == DateButoirModes.Date).Number);
+
+            await AppTestHost.Until(() => HostScreen.Lines().Any(l => l.Kind == "label" && l.Text == Wording.Business.deadlineWarning));
         });
     }
 }

@@ -27,9 +27,11 @@ namespace BatMobile.Site.Reserve.Forms.LegacyFields.DateButoir
             {
                 Reserve.DateButoir = value;
                 // There is no equality check here, so every write updates the reserve and raises
-                // both notifications.
+                // the notifications of the date and of what derives from it.
                 OnPropertyChanged(nameof(DateButoir));
                 OnPropertyChanged(nameof(DateButoirValue));
+                OnPropertyChanged(nameof(DateButoirStringValue));
+                OnPropertyChanged(nameof(IsDateValid));
             }
         }
 
@@ -42,6 +44,8 @@ namespace BatMobile.Site.Reserve.Forms.LegacyFields.DateButoir
                 Reserve.DateButoirMode = value;
                 OnPropertyChanged(nameof(DateButoirMode));
                 OnPropertyChanged(nameof(DateButoirValue));
+                OnPropertyChanged(nameof(DateButoirStringValue));
+                OnPropertyChanged(nameof(IsDateValid));
                 // The mode is stored and announced before the date is cleared. Clearing goes
                 // through the DateButoir setter so its own notifications fire. Returning to Date
                 // keeps the reserve's current date.
