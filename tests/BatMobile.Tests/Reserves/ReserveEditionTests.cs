@@ -3,6 +3,7 @@ using BatMobile.Host.Platform;
 using BatMobile.Site.Plan;
 using BatMobile.Site.Reserve;
 using BatMobile.Site.Reserve.Base;
+using BatMobile.Site.Reserve.Forms.LegacyFields.DateButoir;
 using BatMobile.Site.Reserve.OPR;
 using BatMobile.SDK.Controls.StateRadioButtons;
 using Xamarin.Forms;
@@ -78,6 +79,30 @@ namespace BatMobile.Tests.Reserves
             await AppTestHost.Until(() => !(ReserveSite.CurrentPage is ReserveFormPage));
 
             Assert.Single((await ReserveSite.StoredAsync<ReserveOprModel>(reserve.Id)).Photos);
+        });
+
+        /// <summary>The deadline field's whole value is the reserve's deadline, and a value set on it is saved with the reserve.</summary>
+        [Fact]
+        public void DeadlineFieldsValue_IsTheReservesDeadline_AndSetOnItIsSaved() => AppTestHost.Run(async () =>
+        {
+            var s = await ReserveSite.CreateAsync(formFields: new[] { "IntituleFieldId", "DateButoirFieldId" });
+            var reserve = await s.AddReserveAsync("Fissure", null);
+            reserve.DateButoir = new System.DateTime(2026, 1, 5, 0, 0, 0, System.DateTimeKind.Utc);
+            await reserve.Save();
+            var list = await s.OpenListAsync();
+            await AppTestHost.Until(() => list.DisplayedReserves.Count == 1);
+            ReserveSite.Tap("<f054>", "tap");
+            var form = await ReserveSite.ShownFormAsync();
+            var field = form.DescriptionVM.FieldsVMs.OfType<ReserveDateButoirFieldViewModel>().Single();
+
+            Assert.Equal((reserve.DateButoir, DateButoirModes.Date), (field.DateButoirValue.DateButoir, field.DateButoirValue.DateButoirMode));
+            field.DateButoirValue = new DateButoirValue(field.DateButoirValue.DateButoir, DateButoirModes.Asap);
+            // The navigation bar's check.
+            await AppTestHost.Until(() => form.CanBeChecked);
+            ReserveSite.Tap("<f00c>");
+            await AppTestHost.Until(() => !(ReserveSite.CurrentPage is ReserveFormPage));
+
+            Assert.Equal(DateButoirModes.Asap, (await ReserveSite.StoredAsync<ReserveOprModel>(reserve.Id)).DateButoirMode);
         });
     }
 }

@@ -57,6 +57,20 @@ namespace BatMobile.Site.Reserve.Forms.LegacyFields.DateButoir
         }
 
         /// <inheritdoc />
+        public override DateButoirValue DateButoirValue
+        {
+            // Read from and written to the reserve, as the date and the mode are.
+            get => new DateButoirValue(Reserve.DateButoir, Reserve.DateButoirMode);
+            set
+            {
+                // The mode goes first, since leaving Date clears the date; the date is then stored
+                // as given, and both setters raise their notifications.
+                DateButoirMode = value.DateButoirMode;
+                DateButoir = value.DateButoir;
+            }
+        }
+
+        /// <inheritdoc />
         public override string DateButoirStringValue => Reserve.DateButoirValue;
 
         /// <summary>
