@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Threading.Tasks;
 using BatMobile.Database.Accessors;
 using BatMobile.SDK.Controls.Tile;
 using BatMobile.Site;
@@ -17,6 +18,19 @@ namespace BatMobile.Tests.Data
 {
     public class PurgeTests : SignedInTests
     {
+        /// <summary>The sites list's sync, against a server whose only site for the user is "kept".</summary>
+        private static async Task SynchronizeSitesKeepingOnlyKeptAsync(DataSession s)
+        {
+            s.Answer = (method, url, body) =>
+                url.Contains("/currentuser") ? (200, JsonConvert.SerializeObject(s.User))
+                : url.StartsWith("/webservices/chantierservices/infos") ? (200, "{\"rows\":[{\"id\":\"kept\",\"key\":[\"kept\",1],\"doc\":{\"$type\":\"SiteModel\",\"_id\":\"kept\"}}]}")
+                : url.StartsWith("/webservices/structureservices") ? (200, "{\"_id\":\"SitesStructure\"}")
+                : null;
+            var sites = (SitesViewModel)((IPageSkeleton)AppViewModel.Instance.Nav.CurrentPage).ViewModel;
+
+            await sites.SynchronizationManager.SynchronizeSitesCommand.ExecuteAsync();
+        }
+
         /// <summary>The sync of the sites asks the server for the user's sites (chantierservices/infos); a local site it no
         /// longer returns is purged, and the pre-sync tree offers only the sites returned.</summary>
         [Fact]
@@ -29,14 +43,7 @@ namespace BatMobile.Tests.Data
                     await new SiteModel(id).SaveForImport();
                 }
             });
-            s.Answer = (method, url, body) =>
-                url.Contains("/currentuser") ? (200, JsonConvert.SerializeObject(s.User))
-                : url.StartsWith("/webservices/chantierservices/infos") ? (200, "{\"rows\":[{\"id\":\"kept\",\"key\":[\"kept\",1],\"doc\":{\"$type\":\"SiteModel\",\"_id\":\"kept\"}}]}")
-                : url.StartsWith("/webservices/structureservices") ? (200, "{\"_id\":\"SitesStructure\"}")
-                : null;
-            var sites = (SitesViewModel)((IPageSkeleton)AppViewModel.Instance.Nav.CurrentPage).ViewModel;
-
-            await sites.SynchronizationManager.SynchronizeSitesCommand.ExecuteAsync();
+            await SynchronizeSitesKeepingOnlyKeptAsync(s);
 
             var popup = PopupNavigation.Instance.PopupStack.OfType<PreSynchroPopup>().Single();
             var vm = (PreSynchroViewModel)popup.BindingContext;
@@ -60,14 +67,7 @@ namespace BatMobile.Tests.Data
                 await new PlanModel("gone", "plan").SaveForImport();
                 await new PlanInfos("gone", "plan", PlanInfos.Prefix + "plan").SaveForImport();
             });
-            s.Answer = (method, url, body) =>
-                url.Contains("/currentuser") ? (200, JsonConvert.SerializeObject(s.User))
-                : url.StartsWith("/webservices/chantierservices/infos") ? (200, "{\"rows\":[{\"id\":\"kept\",\"key\":[\"kept\",1],\"doc\":{\"$type\":\"SiteModel\",\"_id\":\"kept\"}}]}")
-                : url.StartsWith("/webservices/structureservices") ? (200, "{\"_id\":\"SitesStructure\"}")
-                : null;
-            var sites = (SitesViewModel)((IPageSkeleton)AppViewModel.Instance.Nav.CurrentPage).ViewModel;
-
-            await sites.SynchronizationManager.SynchronizeSitesCommand.ExecuteAsync();
+            await SynchronizeSitesKeepingOnlyKeptAsync(s);
 
             var vm = (PreSynchroViewModel)PopupNavigation.Instance.PopupStack.OfType<PreSynchroPopup>().Single().BindingContext;
             await AppTestHost.Until(() => !vm.IsLoading);

@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.Linq;
+using System.Threading.Tasks;
 using BatMobile.Host.Platform;
 using BatMobile.SDK.Controls;
 using BatMobile.SDK.Controls.StateRadioButtons;
@@ -18,15 +19,10 @@ namespace BatMobile.Tests.Reserves
 {
     public class ReservesBulkEditionTests : SignedInTests
     {
-        [Theory]
-        [InlineData(true, ReserveModelBase.STATE_CLOS)]
-        [InlineData(false, ReserveModelBase.STATE_LEVE)]
-        public void NewState_IsSavedOnEachReserveOnceConfirmed(bool confirmed, int expected) => AppTestHost.Run(async () =>
+        /// <summary>The site's reserves list, [⋮] multiple edition, select all, confirm: the bulk edition popup, once its fields are shown.</summary>
+        private static async Task<(ReservesBulkEditionPopup, ReservesBulkEditionPopupViewModel)> OpenBulkEditionAsync(ReserveSite s)
         {
-            var s = await ReserveSite.CreateAsync();
-            var reserves = new[] { await s.AddReserveAsync("A", null), await s.AddReserveAsync("B", null) };
             var list = await s.OpenListAsync();
-            // [⋮] multiple edition, select all, confirm.
             ReserveSite.Tap(Wording.Business.multipleEdition, "menu");
             HostScreen.Tap(HostScreen.Lines().Single(l => l.View is SkeletonToolBarItem i && i.Command == list.SwitchAllCommand).Number);
             ReserveSite.Tap("<f00c>");
@@ -34,6 +30,17 @@ namespace BatMobile.Tests.Reserves
             await AppTestHost.Until(() => (popup = PopupNavigation.Instance.PopupStack.OfType<ReservesBulkEditionPopup>().SingleOrDefault()) != null);
             var vm = (ReservesBulkEditionPopupViewModel)popup.BindingContext;
             await AppTestHost.Until(() => vm.Fields?.Any() == true);
+            return (popup, vm);
+        }
+
+        [Theory]
+        [InlineData(true, ReserveModelBase.STATE_CLOS)]
+        [InlineData(false, ReserveModelBase.STATE_LEVE)]
+        public void NewState_IsSavedOnEachReserveOnceConfirmed(bool confirmed, int expected) => AppTestHost.Run(async () =>
+        {
+            var s = await ReserveSite.CreateAsync();
+            var reserves = new[] { await s.AddReserveAsync("A", null), await s.AddReserveAsync("B", null) };
+            var (popup, vm) = await OpenBulkEditionAsync(s);
 
             // The field's drop-down, then its state row.
             ReserveSite.Tap("<f078>", "tap");
@@ -58,15 +65,7 @@ namespace BatMobile.Tests.Reserves
         {
             var s = await ReserveSite.CreateAsync(formFields: new[] { "IntituleFieldId", "DateButoirFieldId" });
             await s.AddReserveAsync("A", null);
-            var list = await s.OpenListAsync();
-            // [⋮] multiple edition, select all, confirm.
-            ReserveSite.Tap(Wording.Business.multipleEdition, "menu");
-            HostScreen.Tap(HostScreen.Lines().Single(l => l.View is SkeletonToolBarItem i && i.Command == list.SwitchAllCommand).Number);
-            ReserveSite.Tap("<f00c>");
-            ReservesBulkEditionPopup popup = null;
-            await AppTestHost.Until(() => (popup = PopupNavigation.Instance.PopupStack.OfType<ReservesBulkEditionPopup>().SingleOrDefault()) != null);
-            var vm = (ReservesBulkEditionPopupViewModel)popup.BindingContext;
-            await AppTestHost.Until(() => vm.Fields?.Any() == true);
+            var (popup, vm) = await OpenBulkEditionAsync(s);
 
             // The field's drop-down, then its deadline row; the field starts at today, with no warning.
             ReserveSite.Tap("<f078>", "tap");
