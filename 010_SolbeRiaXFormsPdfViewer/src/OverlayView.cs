@@ -161,6 +161,7 @@ namespace SolbeRia.XForms.PdfViewer
                 {
                     oldObservableCollection.CollectionChanged -= instance.OnAreasCollectionChanged;
                 }
+                instance.OnAreasCollectionChanged(instance, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
             }
         }
 

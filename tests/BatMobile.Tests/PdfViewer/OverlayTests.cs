@@ -1,5 +1,6 @@
 using System.Collections.ObjectModel;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using BatMobile.Host.Platform;
 using SolbeRia.XForms.PdfViewer;
@@ -8,6 +9,7 @@ using SolbeRia.XForms.PdfViewer.Layers;
 using UglyToad.PdfPig.Writer;
 using Xamarin.Forms;
 using Xunit;
+using MaskPath = Xamarin.Forms.Shapes.Path;
 
 namespace BatMobile.Tests.PdfViewer
 {
@@ -55,6 +57,16 @@ namespace BatMobile.Tests.PdfViewer
         }
 
         private static Point CentreOf(View view) => AbsoluteLayout.GetLayoutBounds(view).Center;
+
+        private static Point[][] Square(double x, double y) =>
+            new[] { new[] { new Point(x, y), new Point(x + 0.25, y), new Point(x + 0.25, y + 0.25), new Point(x, y + 0.25) } };
+
+        /// <summary>The corner where the mask's one hole starts, in the unscaled page (200x300).</summary>
+        private static Point HoleOf(OverlayView overlay)
+        {
+            var mask = Assert.Single(overlay.Children.OfType<MaskPath>());
+            return ((Xamarin.Forms.Shapes.PathGeometry) ((Xamarin.Forms.Shapes.GeometryGroup) mask.Data).Children[1]).Figures.Single().StartPoint;
+        }
 
         [Fact]
         public async Task PinPlacedAtTapStaysOnItsPagePointWhenZoomed()
@@ -107,6 +119,17 @@ namespace BatMobile.Tests.PdfViewer
             Assert.Null(tapped);
             doc.NotifySingleTapped(150, 225);
             Assert.Equal(new Point(0.25, 0.25), tapped);
+        }
+
+        [Fact]
+        public async Task MaskAreasSetAfterTheRenderAreDrawn()
+        {
+            var (overlay, _, _) = await OverlayAsync();
+
+            overlay.MaskAreas = Square(0.25, 0.25);
+            Assert.Equal(new Point(50, 75), HoleOf(overlay));
+            overlay.MaskAreas = Square(0.5, 0.5);
+            Assert.Equal(new Point(100, 150), HoleOf(overlay));
         }
 
         [Fact]
