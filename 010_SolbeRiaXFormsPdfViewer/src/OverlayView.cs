@@ -555,12 +555,12 @@ namespace SolbeRia.XForms.PdfViewer
 
         protected void DrawMask()
         {
+            ClearMask();
             if (HasMask)
             {
                 var docView = DocumentView as DocumentView;
                 if (docView != null)
                 {
-                    ClearMask();
                     List<PolyBool.Polygon> polygons = new List<PolyBool.Polygon>();
 
                     MaskAreas.ForEach(area =>

@@ -122,7 +122,7 @@ namespace BatMobile.Tests.PdfViewer
         }
 
         [Fact]
-        public async Task MaskAreasSetAfterTheRenderAreDrawn()
+        public async Task MaskAreasSetAfterTheRenderAreDrawnAndRemovingThemClearsTheMask()
         {
             var (overlay, _, _) = await OverlayAsync();
 
@@ -130,6 +130,8 @@ namespace BatMobile.Tests.PdfViewer
             Assert.Equal(new Point(50, 75), HoleOf(overlay));
             overlay.MaskAreas = Square(0.5, 0.5);
             Assert.Equal(new Point(100, 150), HoleOf(overlay));
+            overlay.MaskAreas = new Point[0][];
+            Assert.Empty(overlay.Children.OfType<MaskPath>());
         }
 
         [Fact]
