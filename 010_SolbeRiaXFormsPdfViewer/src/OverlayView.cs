@@ -254,9 +254,10 @@ namespace SolbeRia.XForms.PdfViewer
         {
             if (_documentView == null || ItemsSource == null || ItemTemplate == null)
                 return;
-            // Child 0 is always the document view, added first in OnDocumentChanged, so every
-            // overlay child (markers and the mask path) is removed and only the document stays.
-            while (Children.Count > 1)
+            // Child 0 is always the document view, added first in OnDocumentChanged, and the mask
+            // path, when drawn, is child 1 below every marker, so the markers are removed from the
+            // end and the document and the mask stay.
+            while (Children.Count > 1 && !(Children[Children.Count - 1] is Path))
                 Children.RemoveAt(Children.Count - 1);
             AddItems(ItemsSource.OfType<IDocumentLocatable>());
         }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
@@ -38,7 +39,7 @@ namespace BatMobile.Tests.PdfViewer
             Assert.Same(rendered.Task, await Task.WhenAny(rendered.Task, Task.Delay(5000)));
         }
 
-        private static async Task<(OverlayView, DocumentView, ObservableCollection<object>)> OverlayAsync()
+        private static async Task<(OverlayView, DocumentView, ObservableCollection<object>)> OverlayAsync(IEnumerable<IEnumerable<Point>> mask = null)
         {
             HostForms.Init();
             var doc = new DocumentView();
@@ -47,7 +48,8 @@ namespace BatMobile.Tests.PdfViewer
             {
                 Content = doc,
                 ItemTemplate = new DataTemplate(() => new BoxView { WidthRequest = 20, HeightRequest = 20 }),
-                ItemsSource = pins
+                ItemsSource = pins,
+                MaskAreas = mask
             };
             // With no platform Forms lays out no children, so the document gets its size here.
             overlay.Layout(new Rectangle(0, 0, 400, 600));
@@ -132,6 +134,18 @@ namespace BatMobile.Tests.PdfViewer
             Assert.Equal(new Point(100, 150), HoleOf(overlay));
             overlay.MaskAreas = new Point[0][];
             Assert.Empty(overlay.Children.OfType<MaskPath>());
+        }
+
+        [Fact]
+        public async Task MaskStaysWhenTheMarkersAreReplaced()
+        {
+            var (overlay, doc, _) = await OverlayAsync(Square(0.25, 0.25));
+            Assert.Equal(new Point(50, 75), HoleOf(overlay));
+
+            overlay.ItemsSource = new ObservableCollection<object> { new Pin(new Point(0.25, 0.25)) };
+            doc.ZoomScale = 4;
+            Assert.Equal(new Point(50, 75), HoleOf(overlay));
+            Assert.Equal(4, overlay.Children.OfType<MaskPath>().Single().Scale);
         }
 
         [Fact]
