@@ -394,7 +394,7 @@ namespace SolbeRia.XForms.PdfViewer
 
                     // Indices are removed from highest to lowest so earlier removals do not shift
                     // the ones still pending.
-                    foreach (var removeIndex in removeList.Reverse<int>())
+                    foreach (var removeIndex in removeList.OrderByDescending(index => index))
                     {
                         Children.RemoveAt(removeIndex);
                     }

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -28,6 +29,17 @@ namespace BatMobile.Tests.PdfViewer
             public bool IsVisible { get; set; } = true;
         }
 
+        /// <summary>A list that removes several pins with one notification, as a range collection does.</summary>
+        private class BatchPins : ObservableCollection<object>
+        {
+            public void RemoveAll(params object[] items)
+            {
+                foreach (var item in items)
+                    Items.Remove(item);
+                OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, items));
+            }
+        }
+
         private static async Task LoadPlanAsync(DocumentView view, System.Action<Stream> setSource)
         {
             var builder = new PdfDocumentBuilder();
@@ -43,7 +55,7 @@ namespace BatMobile.Tests.PdfViewer
         {
             HostForms.Init();
             var doc = new DocumentView();
-            var pins = new ObservableCollection<object>();
+            var pins = new BatchPins();
             var overlay = new OverlayView
             {
                 Content = doc,
@@ -146,6 +158,19 @@ namespace BatMobile.Tests.PdfViewer
             doc.ZoomScale = 4;
             Assert.Equal(new Point(50, 75), HoleOf(overlay));
             Assert.Equal(4, overlay.Children.OfType<MaskPath>().Single().Scale);
+        }
+
+        [Fact]
+        public async Task PinsRemovedTogetherTakeTheirOwnMarkers()
+        {
+            var (overlay, _, pins) = await OverlayAsync();
+            var (a, b, c) = (new Pin(new Point(0.25, 0.25)), new Pin(new Point(0.5, 0.5)), new Pin(new Point(0.75, 0.75)));
+            pins.Add(a);
+            pins.Add(b);
+            pins.Add(c);
+
+            ((BatchPins) pins).RemoveAll(b, a);
+            Assert.Same(c, Assert.Single(overlay.Children.Skip(1)).BindingContext);
         }
 
         [Fact]
