@@ -93,13 +93,13 @@ namespace SolbeRia.PCL.ResourceBringer.ResourceCacher {
         }
 
         /// <summary>
-        /// Throws instead of returning null when the file is absent; the caller owns and must
-        /// dispose the returned stream.
+        /// Returns null when the file is absent, as IResourceCacher promises; the caller owns and
+        /// must dispose the returned stream.
         /// </summary>
         private async Task<Stream> ReadFileBytesAsync(string filename, bool InTempDirectory, CancellationToken token) {
             IFile targetFile = (await GetFileAsync(filename, InTempDirectory, token).ConfigureAwait(false));
             if (targetFile == null)
-                throw new FileNotFoundException("Target file does not exist.");
+                return null;
 
             return await targetFile.OpenAsync(FileAccess.Read, token).ConfigureAwait(false);
         }
@@ -245,6 +245,8 @@ namespace SolbeRia.PCL.ResourceBringer.ResourceCacher {
         public async Task<byte[]> RetrieveFileBytesAsync(string filename, bool InTempDirectory, CancellationToken token) {
             byte[] ret = null;
             using (Stream stream = await RetrieveFileStreamAsync(filename, InTempDirectory, token).ConfigureAwait(false)) {
+                if (stream == null)
+                    return null;
                 using (var ms = new System.IO.MemoryStream()) {
                     await stream.CopyToAsync(ms).ConfigureAwait(false);     // On copie une première fois pour libérer le stream le plus rapidement possible
                     if (stream.CanWrite)

@@ -8,6 +8,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using SkiaSharp;
 using SolbeRia.PCL.ResourceBringer;
+using SolbeRia.PCL.ResourceBringer.ResourceCacher;
 using Xunit;
 
 namespace BatMobile.Tests.ResourceBringer
@@ -205,6 +206,17 @@ namespace BatMobile.Tests.ResourceBringer
 
             Assert.All(results, result => Assert.Equal(ResourceBringerStatus.Available, result.ResourceStatus));
             Assert.Single(_requests, request => request.Url.AbsolutePath == "/files/photo4.jpg");
+        }
+
+        [Fact]
+        public async Task AFileMissingFromTheCacheIsRetrievedAsNull()
+        {
+            IResourceCacher cacher = new StorageResourceCacher(_cache);
+            await cacher.InitResourceCacherAsync();
+
+            // As the interface promises: null, not an exception.
+            Assert.Null(await cacher.RetrieveFileStreamAsync("missing.pdf", false, CancellationToken.None));
+            Assert.Null(await cacher.RetrieveFileBytesAsync("missing.pdf", true, CancellationToken.None));
         }
     }
 }
