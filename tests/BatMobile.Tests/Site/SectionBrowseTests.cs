@@ -73,5 +73,30 @@ namespace BatMobile.Tests.Site
             Assert.Equal(new[] { "Lot D", "Plan E" }, tree.TreeElements.OfType<SolbeRia.XForms.SDK.Controls.TreeView.Tree.INode<DecoupageBaseTileViewModel>>().Select(n => n.Data.Title).OrderBy(t => t));
             Assert.Equal("Zone B", Assert.Single(tree.Levels).Name);
         });
+
+        /// <summary>
+        /// In grid mode, a jump to a tile of the section opens it at once as a root tile, as in tree mode, and not as a
+        /// deeper part's tile, through the walk down the site's parts behind a loading page.
+        /// </summary>
+        [Fact]
+        public void GridMode_AJumpToATileOpensItAsARootTile() => AppTestHost.Run(async () =>
+        {
+            var d = await SiteData.CreateAsync();
+            var zone = await d.AddPartAsync<ZoneModel>(d.Root, "Zone B");
+            var service = new OprReserveAccessService(new ModuleContext());
+            await AppViewModel.Instance.NavigateAsync(new SectionPage(new ReservesSectionViewModel(d.Site, d.Root, service, new DecoupageTileResolver(d.Site, service))));
+            var vm = (ReservesSectionViewModel)((SectionPage)SiteData.CurrentPage).ViewModel;
+            await AppTestHost.Until(() => !vm.IsLoading && vm.ElementsVisualizationManager.Elements.Count == 1);
+            var pages = new System.Collections.Generic.List<string>();
+            System.EventHandler<Xamarin.Forms.NavigationEventArgs> pushed = (s, e) => pages.Add(e.Page.GetType().Name);
+            AppViewModel.Instance.Nav.Pushed += pushed;
+
+            await vm.JumpToPartCommand.ExecuteAsync(vm.ElementsVisualizationManager.Elements.Single());
+            AppViewModel.Instance.Nav.Pushed -= pushed;
+
+            var inner = (ReservesSectionViewModel)((SectionPage)SiteData.CurrentPage).ViewModel;
+            Assert.Same(zone, inner.Model);
+            Assert.Equal(new[] { "SectionPage" }, pages);
+        });
     }
 }

@@ -134,12 +134,9 @@ namespace BatMobile.Site.Decoupage.View
 
         private bool IsRootTile(DecoupageBaseTileViewModel tileVM)
         {
-            // A tile counts as a root tile when it is the data of a top-level tree node. This is
-            // checked by reference, and in grid mode it depends on what TreeElements currently
-            // holds.
-            return ElementsVisualizationManager.TreeElements
-                .OfType<INode<DecoupageBaseTileViewModel>>()
-                .Any((node) => node.Data == tileVM);
+            // A tile counts as a root tile when its part is a child of this section, as every tile
+            // of the grid and every top-level node of the tree (searched or not) is.
+            return tileVM.Model?.PredecessorId == Model.Id;
         }
 
         protected virtual bool CanOpenSharedAreasContacts()
