@@ -75,6 +75,32 @@ namespace BatMobile.Tests.Site
         });
 
         /// <summary>
+        /// Two users of one device, each with a store last synchronized before 14.0.0 and a document in the old attachments
+        /// format, sign in one after the other: the second one's migration also carries the document's attachment over.
+        /// </summary>
+        [Fact]
+        public void GedAttachmentsMigration_MigratesTheOldAttachmentsOfEachUserSigningIn() => AppTestHost.Run(async () =>
+        {
+            foreach (var id in new[] { Guid.NewGuid().ToString("N"), Guid.NewGuid().ToString("N") })
+            {
+                var user = JsonConvert.DeserializeObject<BatMobile.Skeleton.Users.UserDto>($"{{'id':'{id}','username':'{id}','userKey':'{id}','enabled':true,'typeBySpace':{{'space':{(int)BatMobile.Skeleton.Users.ApplicationStatus.Administrator}}}}}");
+                var space = new BatMobile.Skeleton.Spaces.SpaceDto { SourceId = "space", Organization = new BatMobile.Skeleton.Spaces.OrganizationDto { Id = "org" } };
+                await AppTestHost.SignInAsync(user, space, async () =>
+                {
+                    var states = await BatMobile.Skeleton.Synchronization.SerializedSiteStates.GetInstanceAsync();
+                    states.SetLastSynchroVersion("site" + id, "13.2.0");
+                    await states.SaveForImport();
+                    var old = JsonConvert.DeserializeObject<MyBaseDoc>($"{{'_id':'doc{id}','AttachmentName':'a.pdf','RelativePath':'\\\\Plans','ancestorId':'site{id}'}}");
+                    old.DeprecatedAttachmentsBlob = "{'a.pdf':{'content_type':'application/pdf','revpos':1,'length':3}}";
+                    await old.SaveForImport();
+                });
+
+                BatMobile.Skeleton.Save.SerializationCache.Instance.Flush();
+                Assert.Equal(3, (await BatMobile.Skeleton.Save.LazySerialization.GetAsync<MyBaseDoc>("doc" + id)).FileSize);
+            }
+        });
+
+        /// <summary>
         /// A document the server keeps refusing (401): a token refresh that fails reaches its download, and the next
         /// download refreshes once, asks again and ends in a message.
         /// </summary>

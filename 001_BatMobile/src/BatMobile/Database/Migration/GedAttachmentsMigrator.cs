@@ -32,8 +32,8 @@ namespace BatMobile.Database.Migration
 
         private static async Task<List<string>> GetGedDocIds()
         {
-            // Ids are cached for the life of the process, so a second run sees the Ids read the
-            // first time even if rows changed since.
+            // Ids are cached for one run: UpdateFilesAttachmentsBlobs clears them first, so a run
+            // for another user's database reads that database's Ids.
             if (_gedDocIds == null)
             {
                 var results = await UserSpaceDatabaseManager.Instance.Query($"SELECT Id FROM {MY_BASE_DOC} ORDER BY Id").NoSync();
@@ -120,6 +120,7 @@ namespace BatMobile.Database.Migration
             try
             {
                 var startTime = DateTime.Now;
+                _gedDocIds = null;
 
                 var queries = new List<string>();
                 var tuples = await GetGedDocDeprecatedAttachmentsBlobsDictionary().NoSync();
