@@ -161,6 +161,7 @@ namespace SolbeRia.XForms.PdfViewer
                 {
                     oldObservableCollection.CollectionChanged -= instance.OnAreasCollectionChanged;
                 }
+                instance.OnAreasCollectionChanged(instance, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
             }
         }
 
@@ -253,9 +254,10 @@ namespace SolbeRia.XForms.PdfViewer
         {
             if (_documentView == null || ItemsSource == null || ItemTemplate == null)
                 return;
-            // Child 0 is always the document view, added first in OnDocumentChanged, so every
-            // overlay child (markers and the mask path) is removed and only the document stays.
-            while (Children.Count > 1)
+            // Child 0 is always the document view, added first in OnDocumentChanged, and the mask
+            // path, when drawn, is child 1 below every marker, so the markers are removed from the
+            // end and the document and the mask stay.
+            while (Children.Count > 1 && !(Children[Children.Count - 1] is Path))
                 Children.RemoveAt(Children.Count - 1);
             AddItems(ItemsSource.OfType<IDocumentLocatable>());
         }
@@ -392,7 +394,7 @@ namespace SolbeRia.XForms.PdfViewer
 
                     // Indices are removed from highest to lowest so earlier removals do not shift
                     // the ones still pending.
-                    foreach (var removeIndex in removeList.Reverse<int>())
+                    foreach (var removeIndex in removeList.OrderByDescending(index => index))
                     {
                         Children.RemoveAt(removeIndex);
                     }
@@ -554,12 +556,12 @@ namespace SolbeRia.XForms.PdfViewer
 
         protected void DrawMask()
         {
+            ClearMask();
             if (HasMask)
             {
                 var docView = DocumentView as DocumentView;
                 if (docView != null)
                 {
-                    ClearMask();
                     List<PolyBool.Polygon> polygons = new List<PolyBool.Polygon>();
 
                     MaskAreas.ForEach(area =>

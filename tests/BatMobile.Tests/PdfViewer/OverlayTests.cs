@@ -1,5 +1,8 @@
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Collections.Specialized;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using BatMobile.Host.Platform;
 using SolbeRia.XForms.PdfViewer;
@@ -8,6 +11,7 @@ using SolbeRia.XForms.PdfViewer.Layers;
 using UglyToad.PdfPig.Writer;
 using Xamarin.Forms;
 using Xunit;
+using MaskPath = Xamarin.Forms.Shapes.Path;
 
 namespace BatMobile.Tests.PdfViewer
 {
@@ -25,6 +29,17 @@ namespace BatMobile.Tests.PdfViewer
             public bool IsVisible { get; set; } = true;
         }
 
+        /// <summary>A list that removes several pins with one notification, as a range collection does.</summary>
+        private class BatchPins : ObservableCollection<object>
+        {
+            public void RemoveAll(params object[] items)
+            {
+                foreach (var item in items)
+                    Items.Remove(item);
+                OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, items));
+            }
+        }
+
         private static async Task LoadPlanAsync(DocumentView view, System.Action<Stream> setSource)
         {
             var builder = new PdfDocumentBuilder();
@@ -36,16 +51,17 @@ namespace BatMobile.Tests.PdfViewer
             Assert.Same(rendered.Task, await Task.WhenAny(rendered.Task, Task.Delay(5000)));
         }
 
-        private static async Task<(OverlayView, DocumentView, ObservableCollection<object>)> OverlayAsync()
+        private static async Task<(OverlayView, DocumentView, ObservableCollection<object>)> OverlayAsync(IEnumerable<IEnumerable<Point>> mask = null)
         {
             HostForms.Init();
             var doc = new DocumentView();
-            var pins = new ObservableCollection<object>();
+            var pins = new BatchPins();
             var overlay = new OverlayView
             {
                 Content = doc,
                 ItemTemplate = new DataTemplate(() => new BoxView { WidthRequest = 20, HeightRequest = 20 }),
-                ItemsSource = pins
+                ItemsSource = pins,
+                MaskAreas = mask
             };
             // With no platform Forms lays out no children, so the document gets its size here.
             overlay.Layout(new Rectangle(0, 0, 400, 600));
@@ -55,6 +71,16 @@ namespace BatMobile.Tests.PdfViewer
         }
 
         private static Point CentreOf(View view) => AbsoluteLayout.GetLayoutBounds(view).Center;
+
+        private static Point[][] Square(double x, double y) =>
+            new[] { new[] { new Point(x, y), new Point(x + 0.25, y), new Point(x + 0.25, y + 0.25), new Point(x, y + 0.25) } };
+
+        /// <summary>The corner where the mask's one hole starts, in the unscaled page (200x300).</summary>
+        private static Point HoleOf(OverlayView overlay)
+        {
+            var mask = Assert.Single(overlay.Children.OfType<MaskPath>());
+            return ((Xamarin.Forms.Shapes.PathGeometry) ((Xamarin.Forms.Shapes.GeometryGroup) mask.Data).Children[1]).Figures.Single().StartPoint;
+        }
 
         [Fact]
         public async Task PinPlacedAtTapStaysOnItsPagePointWhenZoomed()
@@ -107,6 +133,44 @@ namespace BatMobile.Tests.PdfViewer
             Assert.Null(tapped);
             doc.NotifySingleTapped(150, 225);
             Assert.Equal(new Point(0.25, 0.25), tapped);
+        }
+
+        [Fact]
+        public async Task MaskAreasSetAfterTheRenderAreDrawnAndRemovingThemClearsTheMask()
+        {
+            var (overlay, _, _) = await OverlayAsync();
+
+            overlay.MaskAreas = Square(0.25, 0.25);
+            Assert.Equal(new Point(50, 75), HoleOf(overlay));
+            overlay.MaskAreas = Square(0.5, 0.5);
+            Assert.Equal(new Point(100, 150), HoleOf(overlay));
+            overlay.MaskAreas = new Point[0][];
+            Assert.Empty(overlay.Children.OfType<MaskPath>());
+        }
+
+        [Fact]
+        public async Task MaskStaysWhenTheMarkersAreReplaced()
+        {
+            var (overlay, doc, _) = await OverlayAsync(Square(0.25, 0.25));
+            Assert.Equal(new Point(50, 75), HoleOf(overlay));
+
+            overlay.ItemsSource = new ObservableCollection<object> { new Pin(new Point(0.25, 0.25)) };
+            doc.ZoomScale = 4;
+            Assert.Equal(new Point(50, 75), HoleOf(overlay));
+            Assert.Equal(4, overlay.Children.OfType<MaskPath>().Single().Scale);
+        }
+
+        [Fact]
+        public async Task PinsRemovedTogetherTakeTheirOwnMarkers()
+        {
+            var (overlay, _, pins) = await OverlayAsync();
+            var (a, b, c) = (new Pin(new Point(0.25, 0.25)), new Pin(new Point(0.5, 0.5)), new Pin(new Point(0.75, 0.75)));
+            pins.Add(a);
+            pins.Add(b);
+            pins.Add(c);
+
+            ((BatchPins) pins).RemoveAll(b, a);
+            Assert.Same(c, Assert.Single(overlay.Children.Skip(1)).BindingContext);
         }
 
         [Fact]
