@@ -67,6 +67,36 @@ namespace BatMobile.Tests.Minutes
             await AppTestHost.Until(() => MinutesSpace.Shows("Site meeting"));
         });
 
+        /// <summary>
+        /// Rule: a minute made after the user sorted the list by name takes its place in that sort, not in the
+        /// default date sort.
+        /// </summary>
+        [Fact]
+        public void ListSortedByName_StaysSortedByNameAfterACreation() => AppTestHost.Run(async () =>
+        {
+            var site = await MinutesSpace.SignInAsync();
+            var older = await (await MinuteCreationHelper.CreateNewMinuteAsync(site.Id, "Alpha", null)).GetSiteMinuteInfosAsync();
+            older.Date = older.Date.AddDays(-7);
+            await older.Save();
+            await new SiteTileViewModel(site).OpenSiteAsync();
+            var home = (MultiModulesViewModel)((PageSkeleton)AppViewModel.Instance.Nav.CurrentPage).ViewModel;
+            await AppTestHost.Until(() => !home.IsLoading);
+            await ((ApplicationModuleTileViewModel)home.Modules.Single(m => m.Model.Module == ApplicationModule.CR)).OpenCommand.ExecuteAsync();
+            await AppTestHost.Until(() => MinutesSpace.Shows("Alpha"));
+
+            MinutesSpace.Tap("sortBy");
+            await AppTestHost.Until(() => MinutesSpace.Shows("creationDate"));
+            MinutesSpace.Tap("name", "row");
+            await AppTestHost.Until(() => MinutesSpace.Shows("<f067>"));
+            MinutesSpace.Tap("<f067>");
+            await MinutesSpace.PopupAsync<MinuteCreationEditionPopup>();
+            HostScreen.Type(HostScreen.Find("", "entry"), "Zeta");
+            await AppTestHost.Until(() => AppViewModel.Instance.Nav.CurrentPage is MinuteMenuPage);
+            HostScreen.Back();
+            await AppTestHost.Until(() => MinutesSpace.Shows("Zeta"));
+            Assert.Equal(new[] { "Alpha", "Zeta" }, HostScreen.Lines().Where(l => l.Kind == "row").Select(l => l.Text.Split(" | ")[1]));
+        });
+
         /// <summary>Rule: edit rights come from the profile; a user not assigned to the site may not create or delete.</summary>
         [Fact]
         public void UnassignedUser_MayNotCreateOrDelete() => AppTestHost.Run(async () =>

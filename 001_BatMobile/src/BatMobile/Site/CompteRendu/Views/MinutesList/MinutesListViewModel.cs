@@ -114,6 +114,7 @@ namespace BatMobile.Site.CompteRendu.Views.MinutesList
             var sortedMinutes = Minutes.OrderBy(m => m.Name).ToList();
             Minutes.Clear();
             Minutes.AddRange(sortedMinutes);
+            _currentSort = SortActions[0];
         }
 
         private void SortByDate()
@@ -121,6 +122,7 @@ namespace BatMobile.Site.CompteRendu.Views.MinutesList
             var sortedMinutes = Minutes.OrderByDescending(m => m.Date).ToList();
             Minutes.Clear();
             Minutes.AddRange(sortedMinutes);
+            _currentSort = SortActions[1];
         }
 
         private async Task CreateCRAsync()
