@@ -54,16 +54,8 @@ namespace BatMobile.Tests.Site
         public void GedAttachmentsMigration_KeepsTheAttachmentsOfADocumentWithoutOldBlob() => AppTestHost.Run(async () =>
         {
             string id = Guid.NewGuid().ToString("N");
-            var user = JsonConvert.DeserializeObject<BatMobile.Skeleton.Users.UserDto>($"{{'id':'{id}','username':'{id}','userKey':'{id}','enabled':true,'typeBySpace':{{'space':{(int)BatMobile.Skeleton.Users.ApplicationStatus.Administrator}}}}}");
-            var space = new BatMobile.Skeleton.Spaces.SpaceDto { SourceId = "space", Organization = new BatMobile.Skeleton.Spaces.OrganizationDto { Id = "org" } };
-            await AppTestHost.SignInAsync(user, space, async () =>
-            {
-                var states = await BatMobile.Skeleton.Synchronization.SerializedSiteStates.GetInstanceAsync();
-                states.SetLastSynchroVersion("site" + id, "13.2.0");
-                await states.SaveForImport();
-                await JsonConvert.DeserializeObject<MyBaseDoc>($"{{'_id':'doc{id}','AttachmentName':'a.pdf','RelativePath':'\\\\Plans','ancestorId':'site{id}',"
-                    + "'_attachments':{'a.pdf':{'content_type':'application/pdf','revpos':1,'length':3}}}").SaveForImport();
-            });
+            await SignInWithADocumentSyncedBefore14Async(id, JsonConvert.DeserializeObject<MyBaseDoc>($"{{'_id':'doc{id}','AttachmentName':'a.pdf','RelativePath':'\\\\Plans','ancestorId':'site{id}',"
+                + "'_attachments':{'a.pdf':{'content_type':'application/pdf','revpos':1,'length':3}}}"));
             // The sites page's load ran the migrations.
             Assert.NotNull(await BatMobile.Skeleton.Save.LazySerialization.GetAsync<BatMobile.Database.Migration.ExecutedMigration>("GedAttachmentsMigration"));
 
@@ -83,17 +75,9 @@ namespace BatMobile.Tests.Site
         {
             foreach (var id in new[] { Guid.NewGuid().ToString("N"), Guid.NewGuid().ToString("N") })
             {
-                var user = JsonConvert.DeserializeObject<BatMobile.Skeleton.Users.UserDto>($"{{'id':'{id}','username':'{id}','userKey':'{id}','enabled':true,'typeBySpace':{{'space':{(int)BatMobile.Skeleton.Users.ApplicationStatus.Administrator}}}}}");
-                var space = new BatMobile.Skeleton.Spaces.SpaceDto { SourceId = "space", Organization = new BatMobile.Skeleton.Spaces.OrganizationDto { Id = "org" } };
-                await AppTestHost.SignInAsync(user, space, async () =>
-                {
-                    var states = await BatMobile.Skeleton.Synchronization.SerializedSiteStates.GetInstanceAsync();
-                    states.SetLastSynchroVersion("site" + id, "13.2.0");
-                    await states.SaveForImport();
-                    var old = JsonConvert.DeserializeObject<MyBaseDoc>($"{{'_id':'doc{id}','AttachmentName':'a.pdf','RelativePath':'\\\\Plans','ancestorId':'site{id}'}}");
-                    old.DeprecatedAttachmentsBlob = "{'a.pdf':{'content_type':'application/pdf','revpos':1,'length':3}}";
-                    await old.SaveForImport();
-                });
+                var old = JsonConvert.DeserializeObject<MyBaseDoc>($"{{'_id':'doc{id}','AttachmentName':'a.pdf','RelativePath':'\\\\Plans','ancestorId':'site{id}'}}");
+                old.DeprecatedAttachmentsBlob = "{'a.pdf':{'content_type':'application/pdf','revpos':1,'length':3}}";
+                await SignInWithADocumentSyncedBefore14Async(id, old);
 
                 BatMobile.Skeleton.Save.SerializationCache.Instance.Flush();
                 Assert.Equal(3, (await BatMobile.Skeleton.Save.LazySerialization.GetAsync<MyBaseDoc>("doc" + id)).FileSize);
@@ -163,6 +147,22 @@ namespace BatMobile.Tests.Site
         });
 
         /// <summary>Stores in the site's folder <paramref name="folder"/> ("" for its root) a document of 3 bytes for each name.</summary>
+        /// <summary>
+        /// Signs in a new administrator (id) whose store holds the document and last synchronized its site before 14.0.0.
+        /// </summary>
+        private static async Task SignInWithADocumentSyncedBefore14Async(string id, MyBaseDoc doc)
+        {
+            var user = JsonConvert.DeserializeObject<BatMobile.Skeleton.Users.UserDto>($"{{'id':'{id}','username':'{id}','userKey':'{id}','enabled':true,'typeBySpace':{{'space':{(int)BatMobile.Skeleton.Users.ApplicationStatus.Administrator}}}}}");
+            var space = new BatMobile.Skeleton.Spaces.SpaceDto { SourceId = "space", Organization = new BatMobile.Skeleton.Spaces.OrganizationDto { Id = "org" } };
+            await AppTestHost.SignInAsync(user, space, async () =>
+            {
+                var states = await BatMobile.Skeleton.Synchronization.SerializedSiteStates.GetInstanceAsync();
+                states.SetLastSynchroVersion("site" + id, "13.2.0");
+                await states.SaveForImport();
+                await doc.SaveForImport();
+            });
+        }
+
         private static async Task StoreDocumentsAsync(SiteData d, string folder, params string[] names)
         {
             foreach (var name in names)
